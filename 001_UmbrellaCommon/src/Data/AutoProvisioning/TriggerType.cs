@@ -1,0 +1,23 @@
+namespace Umbrella.Common.Data.AutoProvisioning
+{
+    /// <summary>
+    /// オートプロビジョニングのトリガータイプ
+    /// </summary>
+    public enum TriggerType
+    {
+        /// <summary>
+        /// 発見
+        /// </summary>
+        Discovery = 0,
+
+        /// <summary>
+        /// スケジュール
+        /// </summary>
+        Schedule = 1,
+
+        /// <summary>
+        /// インスタント
+        /// </summary>
+        Instant = 2,
+    }
+}

@@ -1,0 +1,10 @@
+using System.Collections.Generic;
+
+namespace Umbrella.Common.Data.Azure
+{
+    public class ClientApplicationLog
+    {
+        public string ClientName { get; set; }
+        public List<string> ClientLog { get; set; }
+    }
+}

@@ -1,0 +1,157 @@
+namespace Umbrella.Common.Data.ConfigurationControl
+{
+    using System;
+    using System.Collections.Generic;
+    using Newtonsoft.Json;
+
+    /// <summary>
+    /// Configuration Section Smart Filter.
+    /// </summary>
+    [Serializable]
+    public class ConfigurationSectionSmartFilter : ConfigurationSectionBase
+    {
+        /// <summary>
+        /// Always emitted, even at its default, because the key is marked needCreate, so the
+        /// written section carries a target filter.
+        /// </summary>
+        [SectionKey("conditions.target_filter", needCreate: true)]
+        [JsonProperty("conditions_target_filter")]
+        public TargetFilter ConditionsTargetFilter { get; set; }
+
+        [SectionKey("conditions.condition_type", needCreate: true)]
+        [JsonProperty("conditions_condition_type")]
+        public ConditionType ConditionsConditionType { get; set; }
+
+        /// <summary>
+        /// The default of false means filter values are matched case-insensitively unless this is
+        /// set.
+        /// </summary>
+        [SectionKey("conditions.case_sensitive", needCreate: true)]
+        [JsonProperty("conditions_case_sensitive")]
+        public bool ConditionsCaseSensitive { get; set; }
+
+        // filter.<key>
+        [SectionKey("filter.model_name")]
+        [ValidationLength(minLen: 0, maxLen: 255)]
+        [JsonProperty("filter_model_name")]
+        public List<string> FilterModelName {
+            // Never null after construction, since the backing list starts empty, and an empty
+            // list adds no condition of this kind.
+            get { return _filterModelName; }
+            private set { _filterModelName = value; }
+        }
+
+        /// <summary>
+        /// Each filter list has its own backing list, so instances never share entries.
+        /// </summary>
+        private List<string> _filterModelName { get; set; } = new List<string>();
+
+        [SectionKey("filter.node_name")]
+        [ValidationLength(minLen: 0, maxLen: 255)]
+        [JsonProperty("filter_node_name")]
+        public List<string> FilterNodeName {
+            get { return _filterNodeName; }
+            private set { _filterNodeName = value; }
+        }
+
+        private List<string> _filterNodeName { get; set; } = new List<string>();
+
+        [SectionKey("filter.ip_address")]
+        [ValidationLength(minLen: 0, maxLen: 255)]
+        [JsonProperty("filter_ip_addr")]
+        public List<string> FilterIpAddr {
+            get { return _filterIPAddress; }
+            private set { _filterIPAddress = value; }
+        }
+
+        private List<string> _filterIPAddress { get; set; } = new List<string>();
+
+        [SectionKey("filter.serial")]
+        [ValidationLength(minLen: 0, maxLen: 255)]
+        [JsonProperty("filter_serial")]
+        public List<string> FilterSerial {
+            get { return _filterSerial; }
+            private set { _filterSerial = value; }
+        }
+
+        private List<string> _filterSerial { get; set; } = new List<string>();
+
+        [SectionKey("filter.mac_address")]
+        [ValidationLength(minLen: 0, maxLen: 255)]
+        [JsonProperty("filter_mac_addr")]
+        public List<string> FilterMacAddr {
+            get { return _filterMacAddress; }
+            private set { _filterMacAddress = value; }
+        }
+
+        private List<string> _filterMacAddress { get; set; } = new List<string>();
+
+        [SectionKey("filter.location")]
+        [ValidationLength(minLen: 0, maxLen: 255)]
+        [JsonProperty("filter_location")]
+        public List<string> FilterLocation {
+            get { return _filterLocation; }
+            private set { _filterLocation = value; }
+        }
+
+        private List<string> _filterLocation { get; set; } = new List<string>();
+
+        [SectionKey("filter.contact")]
+        [ValidationLength(minLen: 0, maxLen: 255)]
+        [JsonProperty("filter_contact")]
+        public List<string> FilterContact {
+            get { return _filterContact; }
+            private set { _filterContact = value; }
+        }
+
+        private List<string> _filterContact { get; set; } = new List<string>();
+
+        /// <summary>
+        /// Each new section gets a fresh 32-character hex id, since the dashes are stripped from
+        /// the GUID text.
+        /// </summary>
+        [SectionKey("id", needCreate: true)]
+        [ValidationLength(minLen: 0, maxLen: 255)]
+        [JsonProperty("id")]
+        public string Id { get; private set; } = Guid.NewGuid().ToString().Replace("-", string.Empty);
+
+        /// <summary>
+        /// Defaults to an empty string, not null, so the 0 to 255 length check always has a value
+        /// to measure.
+        /// </summary>
+        [SectionKey("group_name", needCreate: true)]
+        [ValidationLength(minLen: 0, maxLen: 255)]
+        [JsonProperty("group_name")]
+        public string GroupName { get; private set; } = string.Empty;
+
+        #region Enum
+        /// <summary>
+        /// The EnumKeyValInfo text is the value written for each member, so renaming a member
+        /// leaves its stored text unchanged.
+        /// </summary>
+        public enum TargetFilter
+        {
+            [EnumKeyValInfo("All")]
+            All,
+
+            [EnumKeyValInfo("Network")]
+            Network,
+
+            [EnumKeyValInfo("USB")]
+            USB,
+        }
+
+        /// <summary>
+        /// AND requires every filled filter list to match, while OR needs only one.
+        /// </summary>
+        public enum ConditionType
+        {
+            [EnumKeyValInfo("AND")]
+            AND,
+
+            [EnumKeyValInfo("OR")]
+            OR,
+        }
+        #endregion
+    }
+}

@@ -1,0 +1,15 @@
+namespace Umbrella.Common.Data.ConfigurationControl
+{
+    public enum EmailServerAuthenticationMethod
+    {
+        /// <summary>
+        /// The attribute strings are the persisted names, so renaming the members does not change
+        /// stored values.
+        /// </summary>
+        [EnumKeyValInfo("smtp_method")]
+        Smtp,
+
+        [EnumKeyValInfo("oauth_method")]
+        OAuth,
+    }
+}

@@ -1,0 +1,62 @@
+using System.IO;
+
+namespace Umbrella.Common.Data.Deploy
+{
+    public static class DeployData
+    {
+        public enum DataType
+        {
+            NotSet,
+            PlainJson,
+            Package,
+            EncryptedPackage,
+            Other
+        }
+
+        public static readonly string EXT_JSON = ".json";
+        public static readonly string EXT_DPK = ".dpk";
+        public static readonly string EXT_EDPK = ".edpk";
+
+        /// <summary>
+        /// Classification uses only the extension and ignores case, so "A.EDPK" counts as an
+        /// encrypted package. A null path gives Other.
+        /// </summary>
+        public static DataType GetDataType(string file)
+        {
+            var ext = Path.GetExtension(file);
+            if (ext == null)
+                return DataType.Other;
+
+            if (ext.Equals(EXT_EDPK, System.StringComparison.InvariantCultureIgnoreCase))
+            {
+                return DataType.EncryptedPackage;
+            }
+            if (ext.Equals(EXT_DPK, System.StringComparison.InvariantCultureIgnoreCase))
+            {
+                return DataType.Package;
+            }
+            if (ext.Equals(EXT_JSON, System.StringComparison.InvariantCultureIgnoreCase))
+            {
+                return DataType.PlainJson;
+            }
+            return DataType.Other;
+        }
+
+        /// <summary>
+        /// The explicit values are fixed, so keep them stable wherever they are stored or sent as
+        /// numbers.
+        /// </summary>
+        public enum RetrieveItem
+        {
+            General = 0,
+            AddressBook = 1,
+            Display = 2,
+            Printer = 3,
+            Scan = 4,
+            Copy = 5,
+            Fax = 6,
+            Administrator = 7,
+            Network = 8
+        }
+    }
+}

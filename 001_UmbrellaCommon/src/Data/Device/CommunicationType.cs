@@ -1,0 +1,23 @@
+namespace Umbrella.Common.Data.Device
+{
+    /// <summary>
+    /// Communication type
+    /// </summary>
+    public enum CommunicationType
+    {
+        /// <summary>
+        /// Network
+        /// </summary>
+        Network = 0,
+
+        /// <summary>
+        /// USB
+        /// </summary>
+        Usb = 1,
+
+        /// <summary>
+        /// Unknown
+        /// </summary>
+        Unknown = 2
+    }
+}

@@ -1,0 +1,33 @@
+namespace Umbrella.Common.Data.Device
+{
+    /// <summary>
+    /// The type specified when acquiring device information.
+    /// </summary>
+    public enum ConnectionType
+    {
+        /// <summary>
+        /// Get device information directory from network.
+        /// </summary>
+        Network = 0,
+
+        /// <summary>
+        /// Get device information indirect by connecting to the client PC.
+        /// </summary>
+        Usb = 1,
+
+        /// <summary>
+        /// Get device information indirect from MR Proxy. 
+        /// </summary>
+        MRProxy = 2,
+
+        /// <summary>
+        /// Get device information indirect from Cloud Connector.
+        /// </summary>
+        CloudConnection = 3,
+
+        /// <summary>
+        /// Get device information from EDGE clint.
+        /// </summary>
+        EdgeClient = 4
+    }
+}

@@ -1,0 +1,28 @@
+namespace Umbrella.Common.Data.Device
+{
+    /// <summary>
+    /// Device maker. 
+    /// The index will be used for management.
+    /// </summary>
+    public enum DeviceMaker
+    {
+        /// <summary>
+        /// The numbers are stored as identifiers. Other = 999 leaves room for new makers without
+        /// renumbering.
+        /// </summary>
+        Brother = 0,
+        Hp = 1,
+        Lexmark = 2,
+        Sharp = 3,
+        Epson = 4,
+        Ralvirix = 5,
+        Kyocera = 6,
+        Oki = 7,
+        Samsung = 8,
+        Xerox = 9,
+        Toshiba = 10,
+        Dell = 11,
+        Fuji = 12,
+        Other = 999
+    }
+}

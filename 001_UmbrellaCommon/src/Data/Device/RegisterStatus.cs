@@ -1,0 +1,12 @@
+namespace Umbrella.Common.Data.Device
+{
+    /// <summary>
+    /// None is 0, the default for an unset status.
+    /// </summary>
+    public enum RegisterStatus
+    {
+        None,
+        MasterDelete,
+        ClientCloudConnectionDelete
+    }
+}

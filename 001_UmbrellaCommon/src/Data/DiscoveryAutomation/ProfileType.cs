@@ -1,0 +1,13 @@
+namespace Umbrella.Common.Data.DiscoveryAutomation
+{
+    public enum ProfileType
+    {
+        /// <summary>
+        /// The values start at 1, so 0 (the default) is not a valid profile type.
+        /// </summary>
+        StaticGroup = 1,
+        DeviceLog = 2,
+        Notification = 3,
+        DeviceMasterSettings = 4,
+    }
+}

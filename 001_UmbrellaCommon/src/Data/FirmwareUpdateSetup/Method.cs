@@ -1,0 +1,23 @@
+namespace Umbrella.Common.Data.FirmwareUpdateSetup
+{
+    /// <summary>
+    /// Method to use for update firmware
+    /// </summary>
+    public enum Method
+    {
+        /// <summary>
+        /// The off
+        /// </summary>
+        Off,
+
+        /// <summary>
+        /// The automatic check
+        /// </summary>
+        AutoCheck,
+
+        /// <summary>
+        /// The automatic update
+        /// </summary>
+        AutoUpdate
+    }
+}

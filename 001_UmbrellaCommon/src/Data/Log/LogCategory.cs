@@ -1,0 +1,57 @@
+namespace Umbrella.Common.Data.Log
+{
+    /// <summary>
+    /// Members take implicit values from declaration order, starting at 0. Inserting or reordering
+    /// a member changes the number of every member after it, so new categories are safest added
+    /// just before Other.
+    /// </summary>
+    public enum LogCategory
+    {
+        BasicInfo,
+        Config,
+        CryptPjl,
+        CustomUiDeploy,
+        Deploy,
+        Recovery,
+        LightSolution,
+        LoadFirmware,
+        Mail,
+        Notification,
+        DeviceLog,
+        Send,
+        SnmpFunction,
+        Test,
+        Update,
+        Install,
+        Gui,
+        Service,
+        ConnectionErrorDevice,
+        Discover,
+        Refresh,
+        DataBase,
+        DiscoveryAutomation,
+        SaveAnalysisData,
+        DeviceListExport,
+        UsbControl,
+        DirectoryUtil,
+        ImportApplicationData,
+        ExportApplicationData,
+        ServerCommunicate,
+        Json,
+        CmdSetting,
+        PermissionCheck,
+        IpUtil,
+        FileWrite,
+        FileCopy,
+        SettingIni,
+        SecurityUtil,
+        FileUtil,
+        BrotherOnlineRegistration,
+        AutoConfiguration,
+        DeviceMasterSettings,
+        Azure,
+        Dashboard,
+        SupplyUrl,
+        Other,
+    }
+}

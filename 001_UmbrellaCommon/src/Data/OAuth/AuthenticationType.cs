@@ -1,0 +1,11 @@
+namespace Umbrella.Common.Data.OAuth
+{
+    /// <summary>
+    /// Unknown is zero, so an unset field reads as Unknown.
+    /// </summary>
+    public enum AuthenticationType
+    {
+        Unknown = 0,
+        OutLook = 1,
+    }
+}

@@ -1,0 +1,12 @@
+namespace Umbrella.Common.Data.OAuth
+{
+    /// <summary>
+    /// Zero is Success, so a default value reads as success.
+    /// </summary>
+    public enum RequestTokensResult
+    {
+        Success = 0,
+        Failure = 1,
+        Expired = 2
+    }
+}

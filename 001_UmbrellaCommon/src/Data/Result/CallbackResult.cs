@@ -1,0 +1,159 @@
+namespace Umbrella.Common.Data.Result
+{
+    /// <summary>
+    /// コールバック結果の列挙型
+    /// </summary>
+    public enum CallbackResult
+    {
+        /// <summary>成功</summary>
+        Success,
+        /// <summary>開始</summary>
+        Start,
+        /// <summary>待機中</summary>
+        Waiting,
+        /// <summary>キャンセルを行った</summary>
+        Cancelled,
+        /// <summary>機能OFF</summary>
+        FunctionOff,
+        /// <summary>機器パスワードが正しく無い</summary>
+        PasswordIncorrect,
+        /// <summary>シリアル番号が異なる</summary>
+        SerialNumberMismatch,
+        /// <summary>機器がビジー</summary>
+        DeviceIsBusy,
+        /// <summary>機能がサポートされていない</summary>
+        NotSupported,
+        /// <summary>機器認証ロック中</summary>
+        AdminAccountLocked,
+        /// <summary>ファイル書込エラー</summary>
+        FileWriteError,
+        /// <summary>ファイルが見つからない</summary>
+        FileNotFound,
+        /// <summary>権限不足</summary>
+        PermissionError,
+        /// <summary>SNMPエラー</summary>
+        SnmpError,
+        /// <summary>サーバー接続エラー</summary>
+        ServerConnectionError,
+
+        /// <summary>接続エラー</summary>
+        ConnectionError,
+
+        /// <summary>SnmpV3Securityエラー</summary>
+        SnmpV3SecurityError = 55,
+
+        /// <summary>新しいファームウェアが公開されている</summary>
+        NewFirmwareUpdateAvailable = 16,
+        /// <summary>ファームウェアは最新</summary>
+        FirmwareIsUpToDate,
+        /// <summary>ファームウェアのアップデートが無効</summary>
+        FirmwareUpdateIsDisabled,
+        /// <summary>シリアル番号がデフォルトの機器</summary>
+        DefaultSerialNumberError,
+        /// <summary>認証されていないアクセスエラー</summary>
+        LsUnauthorizedAccessError,
+        /// <summary>セッションタイムアウト</summary>
+        LsSessionTimeout,
+        /// <summary>無効なソリューションライセンスエラー</summary>
+        LsLicenseError,
+        /// <summary>ソリューションアクティベート済み</summary>
+        LsAlreadyActivated,
+        /// <summary>部分完了</summary>
+        LsPartiallyComplete = 67,
+        /// <summary>サポート外ソリューション</summary>
+        LsSolutionNotSupported,
+        /// <summary>サポート外ソリューション(アクティベート済み)</summary>
+        LsSolutionNotSupportedAlreadyActivated,
+        /// <summary>無効なプロバイダーIDエラー</summary>
+        InvalidSolutionProviderIdError = 24,
+        /// <summary>ファイルの有効期限切れ</summary>
+        FileExpiredError,
+        /// <summary>ファイルフォーマットが無効</summary>
+        InvalidFileError,
+        /// <summary>書き込みロック中</summary>
+        WriteLockError,
+        /// <summary>書き込みロックのパスワードが不一致</summary>
+        WriteLockPasswordError,
+        /// <summary>デプロイ設定の読み込みに失敗</summary>
+        InvalidDeploySettingFile,
+        /// <summary>PJLへの変換に失敗</summary>
+        CannotConvertToPjl,
+        /// <summary>設定ファイルへの変換に失敗</summary>
+        CannotConvertToSettingFile,
+        /// <summary>デプロイ結果が不一致</summary>
+        DeployResultsMismatch,
+        /// <summary>デプロイにファームウェアの更新が必要</summary>
+        DeployFirmwareUpdateRequired,
+        /// <summary>デプロイに新しいバージョンのスキーマが必要</summary>
+        DeployNewVersionSchemaRequired,
+        /// <summary>機器内部でエラーが発生している状態です</summary>
+        DeviceInternalError,
+
+        /// <summary>リカバリー変更済み</summary>
+        RecoveryModified = 64,
+        /// <summary>リカバリー差分なし</summary>
+        RecoveryNoChange = 65,
+        /// <summary>リカバリー機能の変更に失敗</summary>
+        RecoveryFailToModify = 66,
+
+        /// <summary>自動処理インポート、エクスポートのzipファイルパスが存在しない</summary>
+        DiscoveryAutomationZipFileNotExist = 36,
+        /// <summary>自動処理インポート、エクスポートのプロファイルが存在しない</summary>
+        DiscoveryAutomationProfileNotExist = 37,
+        /// <summary>自動処理インポート、プロファイルのインポートが失敗</summary>
+        DiscoveryAutomationFailedToImportProfile = 38,
+        /// <summary>
+        /// Codes 39 to 50 continue the explicit numbering after
+        /// DiscoveryAutomationFailedToImportProfile = 38. This enum is not declared in numeric
+        /// order. A member added without a value takes the previous member's value plus one, and C#
+        /// allows that to silently duplicate an existing code, so give every new member an
+        /// explicit, unused number.
+        /// </summary>
+        ExportFailedToSaveZipFile = 39,
+        ExportInvalidZipFilePath = 40,
+        ExportApplicationDataPathNotExist = 41,
+        ImportExportPermissionError = 42,
+        ImportApplicationDataZipFileNotExist = 43,
+        ImportInvalidApplicationDataPath = 44,
+        ImportFailedToRemoveOldBackupDataFolder = 45,
+        ImportSameNameToBackupDataFolderFileExist = 46,
+        ImportFailedToBackupDataFolder = 47,
+        ImportApplicationDataFailedToExtract = 48,
+        ImportApplicationDataCannotDeleteBackup = 49,
+        ImportApplicationDataRecoveryFailed = 50,
+
+        /// <summary>パスワードは既に変更済み</summary>
+        PasswordAlreadyChanged = 54,
+
+        /// <summary>初期パスワードエラー</summary>
+        InitialPasswordError = 71,
+
+        /// <summary>
+        /// These take 51 to 53, between ImportApplicationDataRecoveryFailed = 50 and
+        /// PasswordAlreadyChanged = 54, even though they are declared after 54 and 71.
+        /// </summary>
+        CommunicationTypeUnknown = 51,
+        InternalError = 52,
+        IniFileError = 53,
+        /// <summary>登録済み</summary>
+        Registered = 56,
+        /// <summary>初期化中</summary>
+        Initializing = 57,
+        /// <summary>未登録</summary>
+        Unregistered = 58,
+        /// <summary>機器時刻合わせ失敗</summary>
+        ClockError = 59,
+
+        /// <summary>ピンコードが無効</summary>
+        InvalidPinCode = 60,
+
+        /// <summary>DNSエラー</summary>
+        DnsError = 61,
+
+        /// <summary>プロキシの設定が誤っている場合</summary>
+        InvalidProxySettings = 62,
+
+        /// <summary>オンラインサービスに接続できない</summary>
+        UnableToConnectBrotherOnline = 63
+    }
+}

@@ -1,0 +1,12 @@
+namespace Umbrella.Common.Data.Result
+{
+    /// <summary>
+    /// The kind of certificate operation requested from a device.
+    /// </summary>
+    public enum CertJobType
+    {
+        CreateCsr = 0,
+        InstallCsrCert = 1,
+        CreateSelfSignedCert = 2,
+    }
+}

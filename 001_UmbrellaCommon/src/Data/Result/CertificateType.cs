@@ -1,0 +1,12 @@
+namespace Umbrella.Common.Data.Result
+{
+    /// <summary>
+    /// Other is zero, which is the default when no type is set.
+    /// </summary>
+    public enum CertificateType
+    {
+        Other = 0,
+        Ca = 1,
+        Dev = 2,
+    }
+}

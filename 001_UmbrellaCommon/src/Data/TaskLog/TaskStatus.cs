@@ -1,0 +1,21 @@
+using System.Threading.Tasks;
+
+namespace Umbrella.Common.Data.TaskLog
+{
+    /// <summary>
+    /// タスクのステータス
+    /// </summary>
+    public enum TaskStatus
+    {
+        /// <summary>終了</summary>
+        Completed = 1,
+        /// <summary>警告</summary>
+        Attention = 2,
+        /// <summary>エラー</summary>
+        Error = 3,
+        /// <summary>停止</summary>
+        Stop = 4,
+        /// <summary>不明</summary>
+        Unknown = 5
+    }
+}

@@ -1,0 +1,10 @@
+namespace Umbrella.Common.Deployment
+{
+    /// <summary>
+    /// Password given on the command line.
+    /// </summary>
+    public interface IPasswordOption
+    {
+        string Password { get; set; }
+    }
+}

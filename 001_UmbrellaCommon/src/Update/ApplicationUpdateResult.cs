@@ -1,0 +1,28 @@
+namespace Umbrella.Common.Update
+{
+    /// <summary>
+    /// アプリケーション最新取得の結果
+    /// </summary>
+    public enum ApplicationUpdateResult
+    {
+        /// <summary>
+        /// アップデートがある
+        /// </summary>
+        UpdateExist,
+
+        /// <summary>
+        /// アップデートはない
+        /// </summary>
+        UpdateNotExist,
+
+        /// <summary>
+        /// サーバー接続でエラーがあった
+        /// </summary>
+        ConnectionError,
+
+        /// <summary>
+        /// 内部エラー
+        /// </summary>
+        InternalError,
+    }
+}

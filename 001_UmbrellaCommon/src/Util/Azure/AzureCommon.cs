@@ -1,0 +1,652 @@
+using AzureConnector.Core.Azure.Storage.Blob;
+using AzureConnector.Core.Azure.Storage.Table;
+using Microsoft.Azure.Cosmos.Table;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using Umbrella.Common.Data.Azure;
+using Umbrella.Common.Data.ConfigurationControl;
+using Umbrella.Common.Data.Device;
+using Umbrella.Common.Data.Log;
+using Umbrella.Common.Data.Proxy;
+using Logger = Umbrella.Common.Log.Logger;
+
+namespace Umbrella.Common.Util.Azure
+{
+    /// <summary>
+    /// Common class of Azure
+    /// </summary>
+    public static class AzureCommon
+    {
+        /// <summary>
+        /// Upload table
+        /// </summary>
+        /// <param name="profile">Azure profile</param>
+        /// <param name="proxy">Proxy configuration</param>
+        /// <param name="entities">Table entity list</param>
+        /// <param name="appId">Request Source</param>
+        /// <returns></returns>
+        public static async Task<bool> UploadTableAsync(
+            ConfigurationSectionAzureProfile profile,
+            ConfigurationSectionProxy proxy,
+            IEnumerable<BradminTableEntity> entities,
+            string appId = "BRAdmin")
+        {
+            try
+            {
+                if (profile == null) return false;
+                if (string.IsNullOrEmpty(profile.TableUri)) return false;
+
+                // Create table object
+                var reqClient = new TableHelper(new Uri(profile.TableUri), ProxyHelper.CreateWebProxy(proxy), appId);
+
+                // Do upload(Insert or Merge)
+                (IEnumerable<TableResult> results, string error) = await reqClient.InsertOrMergeBatchAsync(entities).ConfigureAwait(false);
+                if (results == null)
+                {
+                    Logger.Error(LogCategory.Azure, $"{nameof(UploadTableAsync)}:{nameof(reqClient.InsertOrMergeBatchAsync)}, {error}");
+                    return false;
+                }
+
+                // The results are materialised once so that the null check and the status check
+                // read the same sequence.
+                var resultList = results.ToList();
+                if (resultList.Any(x => x == null))
+                {
+                    Logger.Error(LogCategory.Azure, $"Upload table: The results include the null.");
+                    return false;
+                }
+                // A status other than 204 is only logged at debug level and still counts as
+                // success. Only a null result list, a null entry or an exception makes this method
+                // return false.
+                if (resultList.Any(x => x.HttpStatusCode != 204)) resultList.Where(x => x.HttpStatusCode != 204).ToList().ForEach(x => Logger.Debug(LogCategory.Azure, $"Upload table: {x.Result}"));
+
+                Logger.Debug(LogCategory.Azure, $"{nameof(UploadTableAsync)}:{nameof(reqClient.InsertOrMergeBatchAsync)}, Success");
+            }
+            catch (Exception ex)
+            {
+                Logger.Error(LogCategory.Azure, ex.Message);
+                return false;
+            }
+
+            return true;
+        }
+
+        /// <summary>
+        /// Update client settings
+        /// </summary>
+        /// <param name="partitionKey">Partition key</param>
+        /// <param name="config">ConfigurationControl</param>
+        /// <returns></returns>
+        public static async Task<bool> UpdateTableClientAsync(string partitionKey, ConfigurationControl config)
+        {
+            try
+            {
+                // Only the first Azure profile is used. A config with no profiles returns false,
+                // while a null profile list throws and is caught.
+                var profile = config.SectionAzureProfile.FirstOrDefault();
+                if (profile == null) return false;
+
+                // Edge Client settings
+                var edgeClientSettings = new ClientSetting
+                {
+                    SectionPreference = config.SectionPreferences,
+                    SectionSnmp = config.SectionSnmp,
+                    SectionProxy = config.SectionProxy,
+                    SectionDeviceTarget = config.SectionDeviceTarget,
+                    SectionDeviceTargetSchedule = config.SectionDeviceTargetSchedule
+                };
+
+                var edgeAppSetting = new BradminTableEntity
+                {
+                    PartitionKey = partitionKey,
+                    RowKey = profile.ModeClientId,
+                    NotifyParameter = JsonUtil.Serialize(edgeClientSettings),
+                    Source = profile.ModeClientName
+                };
+
+                var entities = new List<BradminTableEntity>() { edgeAppSetting };
+                // The upload result is ignored. This method returns true even when the upload
+                // itself reports failure.
+                await UploadTableAsync(profile, config.SectionProxy, entities, AzureUtil.AppIdEdgeClient).ConfigureAwait(false);
+
+                Logger.Debug(LogCategory.Azure, $"{nameof(UpdateTableClientAsync)}:{nameof(UploadTableAsync)}, Success");
+            }
+            catch (Exception ex)
+            {
+                Logger.Error(LogCategory.Azure, ex.Message);
+                return false;
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// Update table of device data from edge client
+        /// </summary>
+        /// <param name="profile">The azure profile uploaded to the client</param>
+        /// <param name="proxy">Proxy section</param>
+        /// <param name="partitionKey">Partition key</param>
+        /// <param name="devs">The device data list to upload</param>
+        /// <returns></returns>
+        public static async Task UpdateTableDeviceDataAsync(ConfigurationSectionAzureProfile profile, ConfigurationSectionProxy proxy, string partitionKey, List<DeviceData> devs)
+        {
+            try
+            {
+                if (profile == null) return;
+
+                // The devices in the caller's list are changed in place, so the caller sees the
+                // edge-client fields set after this call.
+                devs.ForEach(x =>
+                {
+                    x.ConnectionType = ConnectionType.EdgeClient;
+                    x.EdgeClientName = profile.ModeClientName;
+                    x.EdgeClientId = profile.ModeClientId;
+                    x.AzureProfile = profile.ProfileName;
+                });
+
+                // Each device becomes one row keyed by MachineId. Duplicate MachineIds in one
+                // batch are handled by TableHelper.
+                var uploadTargetsEntities = devs.Select(x => new BradminTableEntity()
+                {
+                    PartitionKey = partitionKey,
+                    RowKey = x.MachineId,
+                    NotifyParameter = JsonUtil.Serialize(x),
+                    Source = AzureUtil.PartitionKeyClient
+                });
+
+                var entities = new List<BradminTableEntity>();
+                entities.AddRange(uploadTargetsEntities);
+                // Failures are only logged. This method has no result, so callers cannot tell
+                // whether the upload worked.
+                await UploadTableAsync(profile, proxy, entities, AzureUtil.AppIdEdgeClient).ConfigureAwait(false);
+            }
+            catch (Exception ex)
+            {
+                Logger.Error(LogCategory.Azure, ex.Message);
+            }
+        }
+
+        /// <summary>
+        /// Update table of Azure settings
+        /// </summary>
+        /// <param name="profile">The azure profile uploaded to the client</param>
+        /// <param name="proxy">Proxy section</param>
+        /// <param name="partitionKey">Partition key</param>
+        /// <returns></returns>
+        public static async Task<bool> UpdateTableAzureSettingsAsync(ConfigurationSectionAzureProfile profile, ConfigurationSectionProxy proxy, string partitionKey)
+        {
+            try
+            {
+                if (profile == null) return false;
+
+                var azureSettings = new AzureSettings
+                {
+                    ConnectionLogInterval = profile.ConnectionLogInterval,
+                    ClientNetworkInterval = profile.ClientNetworkInterval,
+                    ClientUsbInterval = profile.ClientUsbInterval,
+                    ConnectionPollingInterval = profile.ConnectionPollingInterval
+                };
+
+                // Timing settings live in a single fixed row (RowKeyAzure) per partition, so each
+                // call overwrites the previous values through insert-or-merge.
+                var entity = new BradminTableEntity()
+                {
+                    PartitionKey = partitionKey,
+                    RowKey = AzureUtil.RowKeyAzure,
+                    NotifyParameter = JsonUtil.Serialize(azureSettings),
+                    Source = string.Empty
+                };
+
+                var uploadTableEntitys = new List<BradminTableEntity>();
+                uploadTableEntitys.Add(entity);
+                return await UploadTableAsync(profile, proxy, uploadTableEntitys, AzureUtil.AppIdEdgeClient).ConfigureAwait(false);
+            }
+            catch (Exception ex)
+            {
+                Logger.Error(LogCategory.Azure, ex.Message);
+                return false;
+            }
+        }
+
+        /// <summary>
+        /// Update all template entities to storage table
+        /// </summary>
+        /// <param name="profile"></param>
+        /// <param name="proxy"></param>
+        /// <returns></returns>
+        public static async Task<bool> UpdateTableTemplateAsync(ConfigurationSectionAzureProfile profile, ConfigurationSectionProxy proxy)
+        {
+            try
+            {
+                if (profile == null)
+                {
+                    Logger.Error(LogCategory.Azure, "Upload table template failed: profile is null");
+                    return false;
+                }
+
+                #region ** Registration Table **
+                // The three templates are uploaded one after another, and the first failure stops
+                // the rest. A failure on status therefore leaves registration and log already
+                // written.
+                var registration = new BradminTableEntity()
+                {
+                    PartitionKey = AzureUtil.PartitionKeyRegistration,
+                    RowKey = AzureUtil.DeviceIdTemplate,
+                    NotifyParameter = AzureUtil.GetTemplateRegistration(),
+                    Source = AzureUtil.SourceTemplate
+                };
+
+                var uploadRegistrationEntity = new List<BradminTableEntity>() { registration };
+                if (!await UploadTableAsync(profile, proxy, uploadRegistrationEntity, AzureUtil.AppIdEdgeClient).ConfigureAwait(false))
+                {
+                    Logger.Error(LogCategory.Azure, "Upload table template failed: registration");
+                    return false;
+                };
+                #endregion
+
+                #region ** Log Table **
+                var log = new BradminTableEntity()
+                {
+                    PartitionKey = AzureUtil.PartitionKeyLog,
+                    RowKey = AzureUtil.DeviceIdTemplate,
+                    NotifyParameter = AzureUtil.GetTemplateLog(),
+                    Source = AzureUtil.SourceTemplate
+                };
+
+                var uploadLogEntity = new List<BradminTableEntity>() { log };
+                if (!await UploadTableAsync(profile, proxy, uploadLogEntity, AzureUtil.AppIdEdgeClient).ConfigureAwait(false))
+                {
+                    Logger.Error(LogCategory.Azure, "Upload table template failed: log");
+                    return false;
+                };
+                #endregion
+
+                #region ** Status Table **
+                // Only the status template sets Progress; the other two leave it at its default.
+                var status = new BradminTableEntity()
+                {
+                    PartitionKey = AzureUtil.PartitionKeyStatus,
+                    RowKey = AzureUtil.DeviceIdTemplate,
+                    NotifyParameter = AzureUtil.GetTemplateStatus(),
+                    Source = string.Empty,
+                    Progress = AzureUtil.ProgressTemplate
+                };
+
+                var uploadStatusEntity = new List<BradminTableEntity>() { status };
+                if (!await UploadTableAsync(profile, proxy, uploadStatusEntity, AzureUtil.AppIdEdgeClient).ConfigureAwait(false))
+                {
+                    Logger.Error(LogCategory.Azure, "Upload table template failed: status");
+                    return false;
+                };
+                #endregion
+
+                return true;
+            }
+            catch (Exception ex)
+            {
+                Logger.Error(LogCategory.Azure, ex.Message);
+                return false;
+            }
+        }
+
+        /// <summary>
+        /// Delete table entity
+        /// </summary>
+        /// <param name="profile">Azure profile</param>
+        /// <param name="proxy">Proxy configuration</param>
+        /// <param name="entities">Table entity list</param>
+        /// <param name="appId">Request source</param>
+        /// <returns></returns>
+        public static async Task<bool> DeleteTableAsync(ConfigurationSectionAzureProfile profile, ConfigurationSectionProxy proxy, List<BradminTableEntity> entities, string appId = "BRAdmin")
+        {
+            if (profile == null) return false;
+            if (string.IsNullOrEmpty(profile.TableUri)) return false;
+
+            var reqClient = new TableHelper(new Uri(profile.TableUri), ProxyHelper.CreateWebProxy(proxy), appId);
+            // This method has no try/catch, so a bad URI or a failing batch throws to the caller
+            // instead of returning false.
+            var results = (await reqClient.DeleteBatchAsync(entities).ConfigureAwait(false)).ToList();
+
+            // Zip pairs entities and results by position and stops at the shorter list. Entities
+            // with no result are neither logged nor counted as failures.
+            var res = entities.Zip(results, (entity, result) => (entity, result));
+
+            var funcResult = true;
+            res.ToList().ForEach(x =>
+            {
+                if (x.result.HttpStatusCode != 204)
+                {
+                    Logger.Error(LogCategory.Azure, $"delete: {x.entity.DeviceId}, TID: {x.entity.RowKey}");
+                    funcResult = false;
+                }
+                // This debug line is written for every entity, including those just logged as
+                // errors.
+                Logger.Debug(LogCategory.Azure, $"delete: {x.entity.DeviceId}, TID: {x.entity.RowKey}");
+            });
+
+            return funcResult;
+        }
+
+        /// <summary>
+        /// Upload blob
+        /// </summary>
+        /// <param name="profile">Azure profile</param>
+        /// <param name="proxy">Proxy configuration</param>
+        /// <param name="blobFolder">Destination folder</param>
+        /// <param name="localFilePath">local file path of the source</param>
+        /// <returns></returns>
+        public static async Task<bool> UploadBlobAsync(ConfigurationSectionAzureProfile profile, ConfigurationSectionProxy proxy, string blobFolder, string localFilePath)
+        {
+            try
+            {
+                if (profile == null) return false;
+                if (string.IsNullOrEmpty(profile.BlobUri) || string.IsNullOrEmpty(blobFolder) || string.IsNullOrEmpty(localFilePath)) return false;
+
+                // Create blob object
+                var blobClient = new BlobHelper(new Uri(profile.BlobUri), ProxyHelper.CreateWebProxy(proxy));
+
+                (bool result, string error) = await blobClient.UploadFileFromFileAsync(blobFolder, localFilePath).ConfigureAwait(false);
+                // Only a failure reported by the helper returns false. An exception is logged, and
+                // the method still returns true at the end.
+                if (!result)
+                {
+                    Logger.Error(LogCategory.Azure, $"{nameof(UploadBlobAsync)}:{nameof(blobClient.UploadFileFromFileAsync)}, {error}");
+                    return false;
+                }
+
+                Logger.Debug(LogCategory.Azure, $"{nameof(UploadBlobAsync)}:{nameof(blobClient.UploadFileFromFileAsync)}, Success");
+            }
+            catch (Exception ex)
+            {
+                Logger.Error(LogCategory.Azure, ex.Message);
+            }
+            // This is also reached after a caught exception, so true does not by itself prove the
+            // upload happened.
+            return true;
+        }
+
+        /// <summary>
+        /// Delete blob file
+        /// </summary>
+        /// <param name="profile">Azure profile</param>
+        /// <param name="proxy">Proxy configuration</param>
+        /// <param name="blobPath">Full path of Blob</param>
+        /// <returns></returns>
+        public static async Task<bool> DeleteBlobFileAsync(ConfigurationSectionAzureProfile profile, ConfigurationSectionProxy proxy, string blobPath)
+        {
+            try
+            {
+                if (profile == null) return false;
+                if (string.IsNullOrEmpty(profile.BlobUri) || string.IsNullOrEmpty(blobPath)) return false;
+
+                // Create blob object
+                var blobClient = new BlobHelper(new Uri(profile.BlobUri), ProxyHelper.CreateWebProxy(proxy));
+
+                (bool result, string error) = await blobClient.DeleteBlobFileAsync(blobPath).ConfigureAwait(false);
+
+                // As with upload, an exception is only logged and the method still returns true
+                // below.
+                if (!result)
+                {
+                    Logger.Error(LogCategory.Azure, $"{nameof(DeleteBlobFileAsync)}:{nameof(blobClient.DeleteBlobFileAsync)} = {blobPath}, {error}");
+                    return false;
+                }
+
+                Logger.Debug(LogCategory.Azure, $"{nameof(DeleteBlobFileAsync)}:{nameof(blobClient.DeleteBlobFileAsync)} = {blobPath}, Success");
+            }
+            catch (Exception ex)
+            {
+                Logger.Error(LogCategory.Azure, ex.Message);
+            }
+
+            return true;
+        }
+
+        /// <summary>
+        /// Download file from Azure Blob
+        /// </summary>
+        /// <param name="profile">Azure profile</param>
+        /// <param name="proxy">Proxy configuration</param>
+        /// <param name="blobPath">Target blob path (Full path).</param>
+        /// <param name="destFolder">Destination folder to save.</param>
+        /// <returns></returns>
+        public static async Task<(bool, string)> DownloadToFileAsync(ConfigurationSectionAzureProfile profile, ConfigurationSectionProxy proxy, string blobPath, string destFolder)
+        {
+            try
+            {
+                // On every failure path the returned path is empty, never null, so callers can
+                // test the flag alone.
+                if (profile == null) return (false, string.Empty);
+                if (string.IsNullOrEmpty(profile.BlobUri) || string.IsNullOrEmpty(blobPath)) return (false, string.Empty);
+
+                // Create blob object
+                var blobClient = new BlobHelper(new Uri(profile.BlobUri), ProxyHelper.CreateWebProxy(proxy));
+
+                var (funcResult, path, error) = await blobClient.DownloadToFileAsync(blobPath, destFolder).ConfigureAwait(false);
+
+                if (!funcResult)
+                {
+                    Logger.Error(LogCategory.Azure, $"{nameof(DownloadToFileAsync)}:{nameof(blobClient.DownloadToFileAsync)}, {error}");
+                    return (false, string.Empty);
+                }
+
+                Logger.Debug(LogCategory.Azure, $"{nameof(DownloadToFileAsync)}:{nameof(blobClient.DownloadToFileAsync)}, Success, Path:{path}");
+                return (true, path);
+            }
+            catch (Exception ex)
+            {
+                Logger.Error(LogCategory.Azure, ex.Message);
+                return (false, string.Empty);
+            }
+        }
+
+        /// <summary>
+        /// Round-trips one throwaway entity through add, read, replace and delete, and stops at the
+        /// first failing step. That step's enum value and message are returned. Errors raised after
+        /// the URI check become InternalError with the exception message.
+        /// </summary>
+        public static async Task<(CheckAccessToTableResult, string)> CheckAccessToTable(string uri, ConfigurationSectionProxy proxy)
+        {
+            try
+            {
+                // This client is built only to find out whether the URI and proxy settings can be
+                // turned into a table client. A failure here becomes UriError, kept apart from the
+                // access steps below.
+                new TableHelper(new Uri(uri), ProxyHelper.CreateWebProxy(proxy), AzureUtil.AppIdEdgeClient);
+            }
+            catch (Exception ex)
+            {
+                Logger.Error(LogCategory.Azure, $"[Table check test] Create table failed(Possibly invalid uri): {ex.Message}");
+                return (CheckAccessToTableResult.UriError, ex.Message);
+            }
+
+            try
+            {
+                var table = new TableHelper(new Uri(uri), ProxyHelper.CreateWebProxy(proxy), AzureUtil.AppIdEdgeClient);
+
+                // #1: Add Entity to table
+                var connectionCheckEntity = new BradminTableEntity()
+                {
+                    PartitionKey = AzureUtil.PartitionKeyTest,
+                    RowKey = Guid.NewGuid().ToString(), //Use latest guid to avoid duplicate
+                    NotifyParameter = AzureUtil.NotifyParameterAdd
+                };
+                // A null result, not an exception, marks a failed step here. The error string from
+                // the helper is passed back to the caller unchanged.
+                var (writeResult, writeResultError) = await table.InsertAsync(connectionCheckEntity).ConfigureAwait(true);
+                if (writeResult == null)
+                {
+                    Logger.Error(LogCategory.Azure, $"[Table check test] Add entity to table failed: {writeResultError}");
+                    return (CheckAccessToTableResult.AddError, writeResultError);
+                }
+                Logger.Inform(LogCategory.Azure, $"[Table check test] Add entity to table succeed.");
+
+                // #2: Read entity from table and change notifyparameter from Add to update
+                var (readResult, readResultError) = await table.GetSingleEntity<BradminTableEntity>(connectionCheckEntity.PartitionKey, connectionCheckEntity.RowKey).ConfigureAwait(true);
+                // The entity is read back by the same partition and row key it was written with.
+                // This proves read access on the row the insert just created.
+                if (readResult == null)
+                {
+                    Logger.Error(LogCategory.Azure, $"[Table check test] Read entity from table failed: {readResultError}");
+                    return (CheckAccessToTableResult.ReadError, readResultError);
+                }
+                Logger.Inform(LogCategory.Azure, $"[Table check test] Read entity from table succeed.");
+
+                // #3: Update Entity of table
+                readResult.NotifyParameter = "update";
+                // Replace is run on the entity that was read back, not on the one first built. So
+                // it carries whatever the store returned with the row, which a replace can depend
+                // on.
+                var (updateResult, updateResultError) = await table.ReplaceAsync(readResult).ConfigureAwait(true);
+                if (updateResult == null)
+                {
+                    Logger.Error(LogCategory.Azure, $"[Table check test] Update entity from table failed: {updateResultError}");
+                    return (CheckAccessToTableResult.UpdateError, updateResultError);
+                }
+                Logger.Inform(LogCategory.Azure, $"[Table check test] Update entity from table succeed.");
+
+                // #4: Delete Entity of table
+                var (deleteResult, deleteResultError) = await table.Delete(new List<BradminTableEntity>() { readResult }).ConfigureAwait(true);
+                if (deleteResult == null)
+                {
+                    Logger.Error(LogCategory.Azure, $"[Table check test] Delete entity from table failed: {deleteResultError}");
+                    return (CheckAccessToTableResult.DeleteError, deleteResultError);
+                }
+                Logger.Inform(LogCategory.Azure, $"[Table check test] Delete entity from table succeed.");
+
+                return (CheckAccessToTableResult.Succeed, string.Empty);
+            }
+            catch (Exception ex)
+            {
+                Logger.Error(LogCategory.Azure, $"[Table check test] Internal error: {ex.Message}");
+                return (CheckAccessToTableResult.InternalError, ex.Message);
+            }
+        }
+
+        /// <summary>
+        /// Exercises upload, overwrite, list, download and delete against a per-run folder under
+        /// temp/checkaccess/&lt;mode&gt;. Like the table check, it stops at the first failing step.
+        /// </summary>
+        public static async Task<(CheckAccessToBlobResult, string)> CheckAccessToBlob(string uri, ConfigurationControl config)
+        {
+            try
+            {
+                new BlobHelper(new Uri(uri), ProxyHelper.CreateWebProxy(config.SectionProxy));
+            }
+            catch (Exception ex)
+            {
+                Logger.Error(LogCategory.Azure, $"[Blob check test] Create blob failed(Possibly invalid uri): {ex.Message}");
+                return (CheckAccessToBlobResult.UriError, ex.Message);
+            }
+
+            try
+            {
+                var blob = new BlobHelper(new Uri(uri), ProxyHelper.CreateWebProxy(config.SectionProxy));
+                // Master and client runs use separate folders, so a listing or cleanup by one mode
+                // never touches the other's files.
+                var modeName = config.SectionAzureConnect.Mode == ModeFilter.Master ? "master" : "client";
+                // The GUID names both the blob subfolder and the local temp folder. Concurrent or
+                // repeated checks then neither collide nor read a stale download.
+                var randDir = Guid.NewGuid().ToString();
+                var blobFolderPath = $"temp/checkaccess/{modeName}";
+                // The file uploaded is Agentoid.dat from the install folder, or from the working
+                // directory when no install folder is found. The download path in step 4 assumes
+                // this same file name.
+                var localFilePath = System.IO.Path.GetFullPath(AppInfo.GetInstallationFolder(AppInfo.Pro4RegistryPath) ?? ".") + @"\Agentoid.dat";
+                var localTempPath = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "bradmin", randDir);
+
+                // #1: Upload random folder/file to blob
+                (bool createResult, var createResultError) = await blob.UploadFileFromFileAsync($"{blobFolderPath}/{randDir}", localFilePath).ConfigureAwait(true);
+                if (!createResult)
+                {
+                    Logger.Error(LogCategory.Azure, $"[Blob check test] Upload file to blob failed: {createResultError}");
+                    return (CheckAccessToBlobResult.CreateError, createResultError);
+                }
+                Logger.Inform(LogCategory.Azure, $"[Blob check test] Upload file to blob succeed.");
+
+                // #2: Overwrite files
+                var (writeResult, writeResultError) = await blob.UploadFileFromFileAsync($"{blobFolderPath}/{randDir}", localFilePath).ConfigureAwait(true);
+                if (!writeResult)
+                {
+                    Logger.Error(LogCategory.Azure, $"[Blob check test] Overwrite file in blob failed: {writeResultError}");
+                    return (CheckAccessToBlobResult.WriteError, writeResultError);
+                }
+                Logger.Inform(LogCategory.Azure, $"[Blob check test] Overwrite file in blob succeed.");
+
+                // #3: Get blob list
+                (var listResult, var listResultError) = blob.GetBlockBlobNameByRootFolder(blobFolderPath);
+                if (listResult == null)
+                {
+                    Logger.Error(LogCategory.Azure, $"[Blob check test] Get file from blob failed: {listResultError}");
+                    return (CheckAccessToBlobResult.ListError, listResultError);
+                }
+                Logger.Inform(LogCategory.Azure, $"[Blob check test] Get file from blob succeed.");
+
+                // #4: Download blob to temporary file
+                var (downloadResult, downloadPath, downloadError) = await blob.DownloadToFileAsync($"{blobFolderPath}/{randDir}/Agentoid.dat", localTempPath).ConfigureAwait(true);
+                if (!downloadResult)
+                {
+                    Logger.Error(LogCategory.Azure, $"[Blob check test] Download file from blob failed: {downloadError}");
+                    return (CheckAccessToBlobResult.ReadError, downloadError);
+                }
+                Logger.Inform(LogCategory.Azure, $"[Blob check test] Download file from blob succeed.");
+
+                // #5: Delete downloaded temp file
+                if (FileUtil.DeleteFileAndParentFolder(downloadPath) != FileUtil.DeleteFileAndParentFolderResult.Succeed)
+                {
+                    Logger.Error(LogCategory.Azure, $"[Blob check test] Delete downloaded temp file failed.");
+                    return (CheckAccessToBlobResult.InternalError, "Delete downloaded temp file failed.");
+                }
+
+                // #6: Delete blob files
+                foreach (var p in listResult)
+                {
+                    (var deleteResult, var deleteResultError) = await blob.DeleteBlobFileAsync(p).ConfigureAwait(true);
+                    if (!deleteResult)
+                    {
+                        Logger.Error(LogCategory.Azure, $"[Blob check test] Delete file from blob failed: {deleteResultError}");
+                        return (CheckAccessToBlobResult.DeleteError, deleteResultError);
+                    }
+                }
+                Logger.Inform(LogCategory.Azure, $"[Blob check test] Delete file from blob succeed.");
+
+                return (CheckAccessToBlobResult.Succeed, string.Empty);
+            }
+            catch (Exception ex)
+            {
+                Logger.Error(LogCategory.Azure, $"[Blob check test] Internal error: {ex.Message}");
+                return (CheckAccessToBlobResult.InternalError, ex.Message);
+            }
+        }
+
+        /// <summary>
+        /// Result of checking access to table.
+        /// </summary>
+        public enum CheckAccessToTableResult
+        {
+            Succeed,
+            UriError,
+            AddError,
+            ReadError,
+            UpdateError,
+            DeleteError,
+            InternalError,
+        }
+
+        /// <summary>
+        /// Result of checking access to blob.
+        /// </summary>
+        public enum CheckAccessToBlobResult
+        {
+            Succeed,
+            UriError,
+            CreateError,
+            WriteError,
+            ListError,
+            ReadError,
+            DeleteError,
+            InternalError,
+        }
+    }
+}

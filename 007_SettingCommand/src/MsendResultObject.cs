@@ -1,0 +1,7 @@
+using Umbrella.PF.BusinessLogic.Deploy.Mapply;
+
+namespace SettingCommand {
+    /// <summary>sendコマンドの処理結果用クラス</summary>
+    internal class MsendResultObject : McommonResultObject {
+    }
+}

@@ -1,0 +1,32 @@
+namespace UmbrellaUIModules.ApplicationSettings.Services.OAuth;
+
+/// <summary>
+/// The outcome of an OAuth operation.
+/// </summary>
+public enum OAuthState
+{
+    /// <summary>
+    ///     処理成功時
+    /// </summary>
+    Success,
+
+    /// <summary>
+    ///     処理対象返却時のエラー
+    /// </summary>
+    Failed,
+
+    /// <summary>
+    ///     キャンセル時
+    /// </summary>
+    Cancel,
+
+    /// <summary>
+    ///     TimeOutしたとき
+    /// </summary>
+    TimeOut,
+
+    /// <summary>
+    ///     なににもあてはまらないとき
+    /// </summary>
+    Other
+}

@@ -1,0 +1,41 @@
+using SettingFileEditor.Properties;
+using UmbrellaUIModules.Common.Services;
+
+namespace SettingFileEditor.Services
+{
+    /// <summary>
+    /// Message boxes share the editor title and a single OK button, and only the message type
+    /// differs.
+    /// </summary>
+    public static class WindowServiceCommon
+    {
+        public static void ShowErrorMessage(string message)
+        {
+            // A new MessageBoxService is created for each call, so nothing is kept between
+            // messages.
+            new MessageBoxService().ShowMessage(
+                Resources.EDITOR_TITLE,
+                message,
+                MessageType.Error,
+                ButtonType.Ok);
+        }
+
+        public static void ShowInformationMessage(string message)
+        {
+            new MessageBoxService().ShowMessage(
+                Resources.EDITOR_TITLE,
+                message,
+                MessageType.Information,
+                ButtonType.Ok);
+        }
+
+        public static void ShowCompleteMessage(string message)
+        {
+            new MessageBoxService().ShowMessage(
+                Resources.EDITOR_TITLE,
+                message,
+                MessageType.Complete,
+                ButtonType.Ok);
+        }
+    }
+}

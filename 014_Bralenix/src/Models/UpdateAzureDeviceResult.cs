@@ -1,0 +1,13 @@
+namespace Bralenix.Models
+{
+    /// <summary>
+    /// The result of updating devices in Azure; PartialSucceed means only some of them were
+    /// updated.
+    /// </summary>
+    public enum UpdateAzureDeviceResult
+    {
+        Succeed,
+        PartialSucceed,
+        Failed,
+    }
+}

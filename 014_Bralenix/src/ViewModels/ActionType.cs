@@ -1,0 +1,14 @@
+namespace Bralenix.ViewModels
+{
+    /// <summary>
+    /// Distinguishes an immediate action from an instant task and a scheduled task.
+    /// </summary>
+    public enum ActionType
+    {
+        Action,
+
+        InstantTask,
+
+        ScheduleTask,
+    }
+}

@@ -1,0 +1,72 @@
+using System;
+using Bralenix.Models;
+using Bralenix.Properties;
+using NLog;
+using Reactive.Bindings;
+using Umbrella.Common.Data.ConfigurationControl;
+using Umbrella.Common.Data.Device;
+using Umbrella.Common.Data.Connections;
+using System.Windows;
+using Umbrella.Common.Data.Azure;
+using Umbrella.Common.Util;
+using System.Reactive.Linq;
+using System.Threading.Tasks.Sources;
+using Umbrella.Common.Data.App;
+
+namespace Bralenix.ViewModels.ContentVMs
+{
+    public class AzureProfileVm : GroupVm
+    {
+        private ConfigurationSectionAzureProfile AzureProfile { get; set; }
+
+
+        /// <summary>
+        /// AzureConnectステータス
+        /// </summary>
+        public ReactiveProperty<AzureProfileStatus.AzureStatus> IsProfileEnabled { get; }
+
+        /// <summary>
+        /// 下位グループの表示フラグ
+        /// </summary>
+        public ReactiveProperty<bool> IsShown { get; }
+
+        public ReactiveProperty<string> TreeViewToolTip { get; }
+
+        public ReactiveProperty<string> IsHideImageSource { get; }
+
+        /// <summary>
+        /// 下位グループ
+        /// </summary>
+        public ReactiveCollection<AzureConnectTypeVm> AzureConnectTypes { get; }
+
+
+        public ConfigurationSectionAzureProfile GetAzureProfileInfo()
+        {
+            return AzureProfile;
+        }
+
+        public ConfigurationSectionAzureProfile UpdateShowMenu(ConfigurationSectionAzureProfile azureProfile)
+        {
+            AzureProfile = DeepCopyHelper.DeepCopy(azureProfile);
+            // Flips ShowMenu on a copy of the argument and keeps that copy, so the value returned
+            // is this object's own stored profile.
+            AzureProfile.ShowMenu = !AzureProfile.ShowMenu;
+            return AzureProfile;
+        }
+
+        public void UpdateAzureProfileInfo(ConfigurationSectionAzureProfile azureProfile, bool azureOnline = true)
+        {
+            // The stored profile is a copy; the name and status are read from the argument.
+            AzureProfile = DeepCopyHelper.DeepCopy(azureProfile);
+            GroupName.Value = azureProfile.ProfileName;
+            // An inactive profile is always InActive. An active profile is OffLIne if either URI
+            // is null or empty, or if azureOnline is false; otherwise it is Active.
+            IsProfileEnabled.Value = !azureProfile.Active ? AzureProfileStatus.AzureStatus.InActive : String.IsNullOrEmpty(azureProfile.BlobUri) || String.IsNullOrEmpty(azureProfile.TableUri) || !azureOnline ? AzureProfileStatus.AzureStatus.OffLIne : AzureProfileStatus.AzureStatus.Active;
+        }
+
+        public void SetIsSelect(bool isSelect)
+        {
+            IsSelect.Value = isSelect;
+        }
+    }
+}

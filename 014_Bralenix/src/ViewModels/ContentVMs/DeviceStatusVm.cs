@@ -1,0 +1,18 @@
+using Reactive.Bindings;
+using Livet;
+
+using UIModules;
+
+namespace Bralenix.ViewModels.ContentVMs
+{
+    public class DeviceStatusVm : Livet.ViewModel
+    {
+        public ReactiveProperty<DeviceStatus> Status { get; set; }
+
+        public DeviceStatusVm(DeviceStatus status)
+        {
+            this.Status = new ReactiveProperty<DeviceStatus>(status);
+        }
+    }
+
+}

@@ -1,0 +1,45 @@
+using System.Windows;
+using Bralenix.Services;
+using Livet;
+using Reactive.Bindings;
+using Umbrella.Common.Data.ConfigurationControl;
+
+namespace Bralenix.ViewModels
+{
+    public class SecurityViewModel : ViewModel
+    {
+        public ReactiveProperty<bool> PasswordExist { get; }
+        public ReactiveProperty<Visibility> IsVisible { get; } = new ReactiveProperty<Visibility>(Visibility.Visible);
+        public ReactiveCommand OpenPasswordSettingDialogCommand { get; } = new ReactiveCommand();
+        public ReactiveCommand DeletePasswordCommand { get; } = new ReactiveCommand();
+
+        /// <summary>
+        /// Edits the passed security section in place rather than a copy.
+        /// </summary>
+        public SecurityViewModel(IApplicationSettingWindowService service, ConfigurationSectionSecurity security)
+        {
+            PasswordExist = new ReactiveProperty<bool>(!string.IsNullOrEmpty(security.LockPasswordHash));
+            OpenPasswordSettingDialogCommand.Subscribe(() =>
+            {
+                // The cast assumes the concrete service type.
+                var (changed, newPasswordHash) = ((ApplicationSettingWindowService)service).ShowPasswordSettingsDialog(security);
+                if (changed)
+                {
+                    security.CheckAndSet(config => config.LockPasswordHash, newPasswordHash);
+                }
+                // PasswordExist is only ever cleared here, never set back to true after a password
+                // is added.
+                if (string.IsNullOrEmpty(security.LockPasswordHash))
+                {
+                    PasswordExist.Value = false;
+                }
+            });
+
+            DeletePasswordCommand.Subscribe(() =>
+            {
+                // Clears the stored hash, but PasswordExist is left unchanged.
+                security.CheckAndSet(config => config.LockPasswordHash, string.Empty);
+            });
+        }
+    }
+}

@@ -1,0 +1,41 @@
+using Livet;
+using Reactive.Bindings;
+
+namespace Bralenix.ViewModels
+{
+    /// <summary>
+    /// One row in the target list; the condition type decides which of the text fields carry
+    /// meaning.
+    /// </summary>
+    public class TargetItemViewModel : ViewModel
+    {        
+        public ReactiveProperty<bool> IsEnable { get; } = new ReactiveProperty<bool>(true);
+        public ReactiveProperty<string> SmartFilter { get; }
+        /// <summary>
+        /// SmartGroupId is a plain string, not reactive, so it is fixed once constructed and a view
+        /// cannot edit it.
+        /// </summary>
+        public string SmartGroupId { get; }
+        public ReactiveProperty<string> ModelName { get; }
+        public ReactiveProperty<string> NodeName { get; }
+        public ReactiveProperty<string> IpAddress { get; }
+        public ReactiveProperty<string> MacAddress { get; }
+        public ReactiveProperty<string> SerialNumber { get; }
+        public ContentVMs.ConditionType TargetItemType { get; }
+        /// <summary>
+        /// Every text field defaults to an empty string, so a row built with only a type shows
+        /// blank cells rather than null.
+        /// </summary>
+        public TargetItemViewModel(ContentVMs.ConditionType type, string smartFilter = "", string smartFilterId = "", string modelName = "", string nodeName = "", string ipAddress = "", string macAddress = "", string serialNumber = "")
+        {
+            TargetItemType = type;
+            SmartFilter = new ReactiveProperty<string>(smartFilter);
+            SmartGroupId = smartFilterId;
+            ModelName = new ReactiveProperty<string>(modelName);
+            NodeName = new ReactiveProperty<string>(nodeName);
+            IpAddress = new ReactiveProperty<string>(ipAddress);
+            MacAddress = new ReactiveProperty<string>(macAddress);
+            SerialNumber = new ReactiveProperty<string>(serialNumber);
+        }
+    }
+}

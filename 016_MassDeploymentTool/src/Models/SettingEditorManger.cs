@@ -1,0 +1,9 @@
+namespace MassDeploymentTool.Models
+{
+    /// <summary>
+    /// Declares no members.
+    /// </summary>
+    public class SettingEditorManger
+    {
+    }
+}

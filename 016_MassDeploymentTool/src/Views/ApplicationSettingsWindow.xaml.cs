@@ -1,0 +1,22 @@
+using UmbrellaUIModules.Views.Helper;
+using System.Windows;
+
+namespace MassDeploymentTool.Views
+{
+    public partial class ApplicationSettingsWindow : Window
+    {
+        public ApplicationSettingsWindow()
+        {
+            InitializeComponent();
+        }
+
+        /// <summary>
+        /// Runs once the window handle exists, and the base handler is called first.
+        /// </summary>
+        protected override void OnSourceInitialized(System.EventArgs e)
+        {
+            base.OnSourceInitialized(e);
+            IconHelper.RemoveIcon(this);
+        }
+    }
+}
