@@ -204,7 +204,7 @@ namespace AzureConnector.Core.Azure.Storage.Table
             }
         }
 
-        public async Task<IEnumerable<Response>> DeleteBatchAsync<T>(IEnumerable<T> entities, CancellationToken cancel) where T : ITableEntity
+        public async Task<IEnumerable<Response>> DeleteBatchAsync<T>(IEnumerable<T> entities, CancellationToken cancel = default) where T : ITableEntity
         {
             if (entities == null)
                 throw new ArgumentNullException(nameof(entities));
