@@ -1,7 +1,5 @@
 using CommandLine;
 using CommandLine.Text;
-using Umbrella.Common.Data.Settings;
-using Umbrella.Common.Deployment.Command;
 
 namespace Umbrella.Common.Deployment
 {

@@ -27,6 +27,6 @@ namespace Umbrella.Common.Deployment
         /// <summary>
         /// Verifies arguments and options are all valid.
         /// </summary>
-        (bool, string, AppLayerResult) IsValid();
+        (bool result, string message, AppLayerResult appLayerResult) IsValid();
     }
 }

@@ -11,6 +11,7 @@ namespace Umbrella.Common.Log
         Inform,
         Warning,
         Error,
-        Fatal
+        Fatal,
+        Unknown
     }
 }

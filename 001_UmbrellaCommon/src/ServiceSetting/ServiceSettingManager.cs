@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using Umbrella.Common.Util;
+using Umbrella.Common.Util.Security;
 using Umbrella.Common.Data.ConfigurationControl;
 using System;
 
@@ -52,7 +53,7 @@ namespace Umbrella.Common.ServiceSetting
             var fileResult = settingInfo.GetFileWithErrorCode(AppInfo.GetSettingIniPath(AppInfo.Pro4RegistrySubPath, "\\user"), forMdt);
             // A file that was read but normalised (NormalModified) still counts as readable; any
             // other parse error denies the check.
-            if (fileResult.Item1 != ConfigurationControlBase.ParseIniFileError.None
+            if (fileResult.Item1 != ConfigurationControlBase.ParseIniFileError.Normal
                 && fileResult.Item1 != ConfigurationControlBase.ParseIniFileError.NormalModified)
             {
                 // It will return false if data file cannot be read.
@@ -83,7 +84,7 @@ namespace Umbrella.Common.ServiceSetting
             var fileResult = settingInfo.GetFileWithErrorCode(AppInfo.GetSettingIniPath(AppInfo.Pro4RegistrySubPath, "\\user"), forMdt);
             // Uses the same readability rule as CheckPassword, so both agree on when the settings
             // file counts as readable.
-            if (fileResult.Item1 != ConfigurationControlBase.ParseIniFileError.None
+            if (fileResult.Item1 != ConfigurationControlBase.ParseIniFileError.Normal
                 && fileResult.Item1 != ConfigurationControlBase.ParseIniFileError.NormalModified)
             {
                 // It will return null if data file cannot be read.

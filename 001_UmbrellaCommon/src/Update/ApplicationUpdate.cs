@@ -56,7 +56,7 @@ namespace Umbrella.Common.Update
 
                 // setup InspectMode
                 InspectMode inspectMode = (ConfigurationManager.AppSettings["InspectMode"] == "ON")
-                                            ? InspectMode.TestCommunication : InspectMode.None;
+                                            ? InspectMode.On : InspectMode.Off;
 
                 (bool, UpdateInformation) result = (false, new UpdateInformation());
                 var updateChecker = proxy == null ? new UpdateChecker() : new UpdateChecker(proxy);

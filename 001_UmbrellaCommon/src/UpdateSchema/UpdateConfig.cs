@@ -2,8 +2,6 @@ using Newtonsoft.Json.Linq;
 using System;
 using System.Collections.Generic;
 using System.IO;
-using Umbrella.Common.Data.UpdateSchema;
-using Umbrella.Common.Json;
 using Umbrella.Common.Util;
 namespace Umbrella.Common.UpdateSchema
 {

@@ -22,7 +22,7 @@ namespace Umbrella.Common.Util
 
         public static bool IsClientDevice(this DeviceData device)
         {
-            return device.ConnectionType == ConnectionType.Client;
+            return device.ConnectionType == ConnectionType.EdgeClient;
         }
 
         public static bool IsCloudConnectionDevice(this DeviceData device)

@@ -3,6 +3,7 @@ using System.Globalization;
 using Umbrella.Common.Data.Device;
 using Umbrella.Common.Data.Log;
 using Umbrella.Common.Log;
+using Umbrella.Common.Util.Security;
 
 namespace Umbrella.Common.Util
 {

@@ -495,9 +495,9 @@ namespace Umbrella.Common.Util
                 // Bytes are reversed so the octets read as one big-endian number and compare in
                 // address order; the cast to unsigned keeps addresses above 127.x.x.x from going
                 // negative.
-                var addrF = (UInt32)BitConverter.ToInt32(startIp.GetAddressBytes().Reverse().ToArray(), 0);
-                var addrS = (UInt32)BitConverter.ToInt32(endIp.GetAddressBytes().Reverse().ToArray(), 0);
-                var addrT = (UInt32)BitConverter.ToInt32(ip.GetAddressBytes().Reverse().ToArray(), 0);
+                var addrF = (UInt32)BitConverter.ToInt32(startIp.GetAddressBytes().AsEnumerable().Reverse().ToArray(), 0);
+                var addrS = (UInt32)BitConverter.ToInt32(endIp.GetAddressBytes().AsEnumerable().Reverse().ToArray(), 0);
+                var addrT = (UInt32)BitConverter.ToInt32(ip.GetAddressBytes().AsEnumerable().Reverse().ToArray(), 0);
 
                 return addrT >= addrF && addrT <= addrS;
             }

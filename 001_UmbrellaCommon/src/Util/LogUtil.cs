@@ -18,11 +18,11 @@ namespace Umbrella.Common.Util
         /// <param name="endTime">終了時刻</param>
         /// <param name="clientName">クライアント名</param>
         /// <returns>クラアント指定時間間のログ</returns>
-        public static EdgeClientApplicationLog GetSpecificTimeLog(DateTime startTime, DateTime endTime
+        public static ClientApplicationLog GetSpecificTimeLog(DateTime startTime, DateTime endTime
                                                                     , string clientName)
         {
             // クラアント指定時間間のログ取得結果
-            EdgeClientApplicationLog specificTimeLog = new EdgeClientApplicationLog
+            ClientApplicationLog specificTimeLog = new ClientApplicationLog
             {
                 // クライアント名 設定
                 ClientName = clientName,

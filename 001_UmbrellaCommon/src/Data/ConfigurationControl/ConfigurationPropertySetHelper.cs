@@ -1,5 +1,4 @@
 using log4net;
-using Umbrella.Common.Data.ConfigurationControl.Service;
 using System;
 
 using System.Collections.Concurrent;

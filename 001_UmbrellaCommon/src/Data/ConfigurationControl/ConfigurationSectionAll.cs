@@ -4,7 +4,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using StreamJsonRpc;
-using Umbrella.Common.Utils;
 
 #pragma warning disable CS8618
 

@@ -7,6 +7,7 @@ using System.Linq;
 using System.Reflection;
 using System.Text.RegularExpressions;
 using Umbrella.Common.Util;
+using Umbrella.Common.Util.Security;
 
 namespace Umbrella.Common.Data.ConfigurationControl
 {

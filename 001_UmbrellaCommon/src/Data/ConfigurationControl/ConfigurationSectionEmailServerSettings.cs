@@ -1,6 +1,5 @@
 using System;
 using log4net;
-using Umbrella.Common.Data.CommonConstants;
 using Umbrella.Common.Data.ConfigurationControl.ConfigConstants;
 using Umbrella.Common.Util;
 

@@ -8,15 +8,15 @@ namespace Umbrella.Common.Data.ConfigurationControl
         public SectionKeyAttribute(string tempSectionItem) : this(tempSectionItem, false, false)
         {
         }
-        public SectionKeyAttribute(string tempSectionItem, bool forceOutput) : this(tempSectionItem, forceOutput, false)
+        public SectionKeyAttribute(string tempSectionItem, bool needCreate) : this(tempSectionItem, needCreate, false)
         {
         }
-        public SectionKeyAttribute(string tempSectionItem, bool forceOutput, bool appendOutputNew)
+        public SectionKeyAttribute(string tempSectionItem, bool needCreate, bool appendOutputNew)
         {
             // Invariant casing keeps the key the same under any current culture. A null argument
             // throws here, so every key must be given a name.
             SectionItem = tempSectionItem.ToLowerInvariant();
-            ForceOutput = forceOutput;
+            ForceOutput = needCreate;
             AppendOutputNew = appendOutputNew;
         }
         public virtual string SectionItem { get; }

@@ -9,10 +9,10 @@ namespace Umbrella.Common.Data.ConfigurationControl
         /// Arguments are minimum first, then maximum; both are stored exactly as given, and nothing
         /// here checks that minimum is at most maximum.
         /// </summary>
-        public ValidationLengthAttribute(int tempMinLength, int tempMaxLength)
+        public ValidationLengthAttribute(int minLen, int maxLen)
         {
-            MaxLength = tempMaxLength;
-            MinLength = tempMinLength;
+            MaxLength = maxLen;
+            MinLength = minLen;
         }
 
         public virtual int MaxLength { get; }

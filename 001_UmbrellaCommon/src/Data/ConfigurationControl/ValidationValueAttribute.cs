@@ -9,10 +9,10 @@ namespace Umbrella.Common.Data.ConfigurationControl
         /// Takes the lower bound first, then the upper bound; both are stored unchanged, and their
         /// order is not checked.
         /// </summary>
-        public ValidationValueAttribute(int tempMin, int tempMax)
+        public ValidationValueAttribute(int value_start, int value_end)
         {
-            Max = tempMax;
-            Min = tempMin;
+            Max = value_end;
+            Min = value_start;
         }
 
         public virtual int Max { get; }

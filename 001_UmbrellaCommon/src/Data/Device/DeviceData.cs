@@ -1,3 +1,4 @@
+using Umbrella.Common.Data.Phoenix;
 using Umbrella.Common.Data.Db;
 using Umbrella.Common.Util;
 using System;
@@ -388,7 +389,7 @@ namespace Umbrella.Common.Data.Device
         }
 
         // CharsetRfc
-        private CharsetRfc3808 _charsetRfc = CharsetRfc3808.UTF8;
+        private CharsetRfc3808 _charsetRfc = CharsetRfc3808.Utf8;
 
         /// <summary>
         /// Gets or Sets device character set.
@@ -815,7 +816,7 @@ namespace Umbrella.Common.Data.Device
         }
 
         // DeviceStatusColor
-        private DeviceStatusColor _deviceStatusColor = DeviceStatusColor.Grey;
+        private DeviceStatusColor _deviceStatusColor = DeviceStatusColor.NoColor;
 
         /// <summary>
         /// Gets or sets device status color.
@@ -1801,14 +1802,14 @@ namespace Umbrella.Common.Data.Device
 
 
         // BrotherOnlineRegistrationStatus
-        private BrotherOnlineRegistrationStatus _brotherOnlineRegistrationStatus = BrotherOnlineRegistrationStatus.Unknown;
+        private BrotherOnlineRegistrationStatus _brotherOnlineRegistrationStatus = BrotherOnlineRegistrationStatus.Initializing;
         /// <summary>
         /// Gets or Sets the online service registration status.
         /// </summary>
         [Db(DbAttribute.DbAttributeType.DbTypeEnum)]
         public BrotherOnlineRegistrationStatus BrotherOnlineRegistrationStatus
         {
-            // Defaults to Unknown until a registration status is assigned.
+            // Defaults to Initializing until a registration status is assigned.
             get
             {
                 return _brotherOnlineRegistrationStatus;
@@ -1822,7 +1823,7 @@ namespace Umbrella.Common.Data.Device
 
 
         // ConnectionType
-        private ConnectionType _connectionType = ConnectionType.LAN;
+        private ConnectionType _connectionType = ConnectionType.Network;
 
         /// <summary>
         /// Gets or sets connection type.
@@ -1981,6 +1982,76 @@ namespace Umbrella.Common.Data.Device
                 _pcRegionLanguage = value;
             }
         }
+
+        #endregion
+
+        #region "Edge client, certificates and transferred files"
+
+        /// <summary>The model name prefix of devices made for other brands (ODM).</summary>
+        public const string OdmDevicePrefix = "ODM";
+
+        /// <summary>The Azure profiles the device is assigned to; AzureProfilesString keeps them.</summary>
+        [NotMapped]
+        public List<string> AzureProfiles = new List<string>();
+
+        [Db(DbAttribute.DbAttributeType.DbTypeText)]
+        public string AzureProfilesString
+        {
+            get => AzureProfiles == null ? string.Empty : string.Join("=", AzureProfiles);
+            set => AzureProfiles = value != null ? value.Split('=').Where(x => !string.IsNullOrEmpty(x)).ToList() : new List<string>();
+        }
+
+        /// <summary>The edge client that reaches the device.</summary>
+        [Db(DbAttribute.DbAttributeType.DbTypeText)]
+        public string ClientId { get; set; } = string.Empty;
+
+        [Db(DbAttribute.DbAttributeType.DbTypeEnum)]
+        public RegisterStatus RegisterStatus { get; set; }
+
+        [Db(DbAttribute.DbAttributeType.DbTypeText)]
+        public string ManageCertificateProfileId { get; set; } = string.Empty;
+
+        [Db(DbAttribute.DbAttributeType.DbTypeText)]
+        public string ManageCertificateProfileString { get; set; } = string.Empty;
+
+        [Db(DbAttribute.DbAttributeType.DbTypeText)]
+        public string LsActivationModelName { get; set; } = string.Empty;
+
+        [Db(DbAttribute.DbAttributeType.DbTypeText)]
+        public string DeviceValidationId { get; set; } = string.Empty;
+
+        [Db(DbAttribute.DbAttributeType.DbTypeBool)]
+        public bool IsSupportOdmTypeDeployment { get; set; }
+
+        /// <summary>What the device's web API supports, read from PhoenixCapabilityString.</summary>
+        [NotMapped]
+        public PhoenixCapability PhoenixCapability { get; set; } = new PhoenixCapability();
+
+        private string _phoenixCapabilityString = string.Empty;
+
+        /// <summary>The capability flags as the device reports them (hex).</summary>
+        [Db(DbAttribute.DbAttributeType.DbTypeText)]
+        public string PhoenixCapabilityString
+        {
+            get => _phoenixCapabilityString;
+            set
+            {
+                _phoenixCapabilityString = value;
+                PhoenixCapability = string.IsNullOrEmpty(value) ? new PhoenixCapability() : new PhoenixCapability(value);
+            }
+        }
+
+        [Db(DbAttribute.DbAttributeType.DbTypeInteger)]
+        public int? TemplateFilesCount { get; set; }
+
+        [Db(DbAttribute.DbAttributeType.DbTypeText)]
+        public string TemplateFilesString { get; set; } = string.Empty;
+
+        [Db(DbAttribute.DbAttributeType.DbTypeInteger)]
+        public int? DatabaseFilesCount { get; set; }
+
+        [Db(DbAttribute.DbAttributeType.DbTypeText)]
+        public string DatabaseFilesString { get; set; } = string.Empty;
 
         #endregion
     }

@@ -28,7 +28,7 @@ namespace Umbrella.Common.Data.Device
 		/// </summary>
 		public static bool IsClientDevice(this DeviceData device)
 		{
-			return device.ConnectionType == ConnectionType.Client;
+			return device.ConnectionType == ConnectionType.EdgeClient;
 		}
 
 		/// <summary>

@@ -4,7 +4,7 @@ using System.IO;
 using System.Reflection;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using Newtonsoft.Json.Schema;
+using NJsonSchema;
 
 namespace Umbrella.Common.Data.DeviceActionScenario
 {
@@ -35,8 +35,8 @@ namespace Umbrella.Common.Data.DeviceActionScenario
         /// </summary>
         public static bool Validate(string resultJsonString)
         {
-            var json_schema = JSchema.Parse(File.ReadAllText(Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) ?? throw new InvalidOperationException(), "result.schema.json")));
-            return (JObject.Parse(resultJsonString).IsValid(json_schema));
+            var json_schema = JsonSchema.FromJsonAsync(File.ReadAllText(Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) ?? throw new InvalidOperationException(), "result.schema.json"))).GetAwaiter().GetResult();
+            return json_schema.Validate(JObject.Parse(resultJsonString)).Count == 0;
         }
     }
 
@@ -99,8 +99,8 @@ namespace Umbrella.Common.Data.DeviceActionScenario
         /// </summary>
         public static bool Validate(string scheduleParameterJsonString)
         {
-            var json_schema = JSchema.Parse(File.ReadAllText(Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) ?? throw new InvalidOperationException(), "schedule_parameter.schema.json")));
-            return (JObject.Parse(scheduleParameterJsonString).IsValid(json_schema));
+            var json_schema = JsonSchema.FromJsonAsync(File.ReadAllText(Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) ?? throw new InvalidOperationException(), "schedule_parameter.schema.json"))).GetAwaiter().GetResult();
+            return json_schema.Validate(JObject.Parse(scheduleParameterJsonString)).Count == 0;
         }
 
         /// <summary>

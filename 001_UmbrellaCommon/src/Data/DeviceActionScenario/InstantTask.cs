@@ -4,7 +4,7 @@ using System.IO;
 using System.Reflection;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using Newtonsoft.Json.Schema;
+using NJsonSchema;
 using Umbrella.Common.Data.Device;
 using Umbrella.Common.Data.Deploy;
 
@@ -24,13 +24,13 @@ namespace Umbrella.Common.Data.DeviceActionScenario
         {
             string schemaText = File.ReadAllText(Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) 
                                                                ?? throw new InvalidOperationException(), "action_parameter.schema.json"));
-            JSchema schema = JSchema.Parse(schemaText);
+            JsonSchema schema = JsonSchema.FromJsonAsync(schemaText).GetAwaiter().GetResult();
 
             // JObject.Parse throws on malformed JSON or a top-level array, so only well-formed
             // objects reach the schema check.
             JObject json = JObject.Parse(actionParameterJsonString);
             // Returns false for a schema mismatch; no error details are reported to the caller.
-            return json.IsValid(schema);
+            return schema.Validate(json).Count == 0;
         }
         
         [JsonProperty("scheduled_task")] public ScheduledTask ScheduledTask;

@@ -1,4 +1,3 @@
-using Umbrella.Common.Control.General;
 
 namespace Umbrella.Common.Data.LightSolutionData
 {

@@ -53,5 +53,7 @@ namespace Umbrella.Common.Data.Log
         Dashboard,
         SupplyUrl,
         Other,
+        OAuth,
+        TransferredFilesExport,
     }
 }

@@ -2,7 +2,6 @@ using System;
 using System.ComponentModel.DataAnnotations.Schema;
 using System.Security.Cryptography;
 using System.Text;
-using Umbrella.Common.Converter;
 using Umbrella.Common.Data.Db;
 using Umbrella.Common.Data.Log;
 using Umbrella.Common.Log;

@@ -14,7 +14,7 @@ namespace Umbrella.Common.Data.Proxy
 
 			switch (config.Mode)
 			{
-				case ConfigurationSectionProxy.ProxyMode.Ie:
+				case ConfigurationSectionProxy.ProxyMode.Auto:
 					return Proxy.GetDefaultWebProxy();
 				case ConfigurationSectionProxy.ProxyMode.Manual:
 				default:

@@ -154,6 +154,13 @@ namespace Umbrella.Common.Data.Result
         InvalidProxySettings = 62,
 
         /// <summary>オンラインサービスに接続できない</summary>
-        UnableToConnectBrotherOnline = 63
+        UnableToConnectBrotherOnline = 63,
+
+        ManageCertificateComplete = 100,
+        ManageCertificateAttention = 101,
+        ManageCertificateNoRequiredCertificate = 102,
+        ManageCertificateSummaryError = 103,
+        ManageCertificateSummaryAttention = 104,
+        AppVersionOutdated = 105
     }
 }

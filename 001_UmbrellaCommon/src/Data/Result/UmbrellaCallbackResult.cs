@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+
 namespace Umbrella.Common.Data.Result
 {
     /// <summary>
@@ -8,5 +10,8 @@ namespace Umbrella.Common.Data.Result
         public string MachineId { get; set; }
 
         public CallbackResult Result { get; set; }
+
+        /// <summary>The per-certificate outcomes of a certificate management job.</summary>
+        public List<ManageCertResultMessage> ManageCertResultMessage { get; set; } = new List<ManageCertResultMessage>();
     }
 }

@@ -25,6 +25,8 @@ namespace Umbrella.Common.Util.Azure
         public static readonly string PartitionKeyTest = "test";
         public static readonly string RowKeyAzure = "azure";
         public static readonly string NotifyParameterAdd = "add";
+        /// <summary>ETag that matches any version of a row (unconditional update or delete).</summary>
+        public static readonly string ETagValue = "*";
                 
         /// <summary>
         /// Static fields initialize in textual order, so the key and token fields above must stay
@@ -60,6 +62,52 @@ namespace Umbrella.Common.Util.Azure
         public static string GetTemplateStatus()
         {
             return ReadAllText("\\template\\Template_Status.json");
+        }
+
+        /// <summary>
+        /// Encrypts a table field with AES-256-CBC. The key is the table URI (its path, without the
+        /// SAS query, which changes when the key is renewed) and the IV comes from the partition and
+        /// row key, so each row has its own IV. The result is Base64 text.
+        /// </summary>
+        public static (bool result, string encryptToBase64Char) EncryptTableData(string plainText, string tableUri, string partitionKey, string rowKey)
+        {
+            try
+            {
+                var (key, iv) = GetTableDataKey(tableUri, partitionKey, rowKey);
+                return (true, Convert.ToBase64String(Security.Cryptography.AesEncryptStringToBytes256Cbc(plainText, key, iv)));
+            }
+            catch (Exception e)
+            {
+                Logger.Error(LogCategory.Azure, e.Message);
+                return (false, string.Empty);
+            }
+        }
+
+        /// <summary>
+        /// Reverses EncryptTableData; the same table URI, partition key and row key must be given.
+        /// </summary>
+        public static (bool result, string decryptToBase64Char) DecryptTableData(string base64Text, string tableUri, string partitionKey, string rowKey)
+        {
+            try
+            {
+                var (key, iv) = GetTableDataKey(tableUri, partitionKey, rowKey);
+                return (true, Security.Cryptography.AesDecryptStringFromBytes256Cbc(Convert.FromBase64String(base64Text), key, iv));
+            }
+            catch (Exception e)
+            {
+                Logger.Error(LogCategory.Azure, e.Message);
+                return (false, string.Empty);
+            }
+        }
+
+        private static (byte[] key, byte[] iv) GetTableDataKey(string tableUri, string partitionKey, string rowKey)
+        {
+            var uri = new Uri(tableUri);
+            var key = System.Text.Encoding.UTF8.GetBytes(uri.GetLeftPart(UriPartial.Path));
+            using (var md5 = System.Security.Cryptography.MD5.Create())
+            {
+                return (key, md5.ComputeHash(System.Text.Encoding.UTF8.GetBytes(partitionKey + "/" + rowKey)));
+            }
         }
 
         private static string ReadAllText(string fpath)

@@ -1,6 +1,7 @@
 using AzureConnector.Core.Azure.Storage.Blob;
 using AzureConnector.Core.Azure.Storage.Table;
-using Microsoft.Azure.Cosmos.Table;
+using Azure;
+using System.Threading;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -42,7 +43,7 @@ namespace Umbrella.Common.Util.Azure
                 var reqClient = new TableHelper(new Uri(profile.TableUri), ProxyHelper.CreateWebProxy(proxy), appId);
 
                 // Do upload(Insert or Merge)
-                (IEnumerable<TableResult> results, string error) = await reqClient.InsertOrMergeBatchAsync(entities).ConfigureAwait(false);
+                (IEnumerable<Response> results, string error) = await reqClient.InsertOrMergeBatchAsync(entities, CancellationToken.None).ConfigureAwait(false);
                 if (results == null)
                 {
                     Logger.Error(LogCategory.Azure, $"{nameof(UploadTableAsync)}:{nameof(reqClient.InsertOrMergeBatchAsync)}, {error}");
@@ -60,7 +61,7 @@ namespace Umbrella.Common.Util.Azure
                 // A status other than 204 is only logged at debug level and still counts as
                 // success. Only a null result list, a null entry or an exception makes this method
                 // return false.
-                if (resultList.Any(x => x.HttpStatusCode != 204)) resultList.Where(x => x.HttpStatusCode != 204).ToList().ForEach(x => Logger.Debug(LogCategory.Azure, $"Upload table: {x.Result}"));
+                if (resultList.Any(x => x.Status != 204)) resultList.Where(x => x.Status != 204).ToList().ForEach(x => Logger.Debug(LogCategory.Azure, $"Upload table: {x.ReasonPhrase}"));
 
                 Logger.Debug(LogCategory.Azure, $"{nameof(UploadTableAsync)}:{nameof(reqClient.InsertOrMergeBatchAsync)}, Success");
             }
@@ -306,7 +307,7 @@ namespace Umbrella.Common.Util.Azure
             var reqClient = new TableHelper(new Uri(profile.TableUri), ProxyHelper.CreateWebProxy(proxy), appId);
             // This method has no try/catch, so a bad URI or a failing batch throws to the caller
             // instead of returning false.
-            var results = (await reqClient.DeleteBatchAsync(entities).ConfigureAwait(false)).ToList();
+            var results = (await reqClient.DeleteBatchAsync(entities, CancellationToken.None).ConfigureAwait(false)).ToList();
 
             // Zip pairs entities and results by position and stops at the shorter list. Entities
             // with no result are neither logged nor counted as failures.
@@ -315,7 +316,7 @@ namespace Umbrella.Common.Util.Azure
             var funcResult = true;
             res.ToList().ForEach(x =>
             {
-                if (x.result.HttpStatusCode != 204)
+                if (x.result.Status != 204)
                 {
                     Logger.Error(LogCategory.Azure, $"delete: {x.entity.DeviceId}, TID: {x.entity.RowKey}");
                     funcResult = false;
@@ -575,7 +576,7 @@ namespace Umbrella.Common.Util.Azure
                 Logger.Inform(LogCategory.Azure, $"[Blob check test] Overwrite file in blob succeed.");
 
                 // #3: Get blob list
-                (var listResult, var listResultError) = blob.GetBlockBlobNameByRootFolder(blobFolderPath);
+                (var listResult, var listResultError) = blob.GetBlobFilePathsByRootFolder(blobFolderPath);
                 if (listResult == null)
                 {
                     Logger.Error(LogCategory.Azure, $"[Blob check test] Get file from blob failed: {listResultError}");

@@ -609,15 +609,15 @@ namespace Umbrella.Common.Util.Azure
                 var ret = await tableHelper.Delete(entities).ConfigureAwait(false);
                 // An empty error string is treated as success, and the helper's tuple is returned
                 // unchanged in both cases.
-                if (string.IsNullOrEmpty(ret.error) == false)
+                if (string.IsNullOrEmpty(ret.exception) == false)
                 {
-                    Logger.Error(LogCategory.Azure, $"DeleteTableDataAsync: failed.({ret.error})");
+                    Logger.Error(LogCategory.Azure, $"DeleteTableDataAsync: failed.({ret.exception})");
                 }
                 else
                 {
-                    // On success, ret.response is enumerated here for the count and then returned,
+                    // On success, ret.results is enumerated here for the count and then returned,
                     // so the caller enumerates it again.
-                    Logger.Debug(LogCategory.Azure, $"DeleteTableDataAsync: succeed. Count:{ret.response.Count()}");
+                    Logger.Debug(LogCategory.Azure, $"DeleteTableDataAsync: succeed. Count:{ret.results.Count()}");
                 }
                 return ret;
             }
@@ -729,9 +729,9 @@ namespace Umbrella.Common.Util.Azure
                     // The byte list is copied into a new array for the stream, so the caller's
                     // list is left unchanged and can be reused.
                     var resultTuple = await blobHelper.UploadFromStreamAsync(blobFolder, localFilePath, new MemoryStream(fileDataBytes.ToArray())).ConfigureAwait(false);
-                    if (resultTuple.result == false)
+                    if (resultTuple.success == false)
                     {
-                        Logger.Error(LogCategory.Azure, "UploadBlobAsync:UploadFromStreamAsync, " + resultTuple.error);
+                        Logger.Error(LogCategory.Azure, "UploadBlobAsync:UploadFromStreamAsync, " + resultTuple.errorMessage);
                         return false;
                     }
                 }
@@ -739,9 +739,9 @@ namespace Umbrella.Common.Util.Azure
                 {
                     // With no byte list given, the file at localFilePath is read and uploaded.
                     var resultTuple = await blobHelper.UploadFileFromFileAsync(blobFolder, localFilePath).ConfigureAwait(false);
-                    if (resultTuple.result == false)
+                    if (resultTuple.success == false)
                     {
-                        Logger.Error(LogCategory.Azure, "UploadBlobAsync:UploadFileFromFileAsync, " + resultTuple.error);
+                        Logger.Error(LogCategory.Azure, "UploadBlobAsync:UploadFileFromFileAsync, " + resultTuple.errorMessage);
                         return false;
                     }
                 }
@@ -783,9 +783,9 @@ namespace Umbrella.Common.Util.Azure
 
                 // アップロード
                 var resultTuple = await blobHelper.UploadFromStreamAsync(blobFolder, fileName, stream).ConfigureAwait(false);
-                if (resultTuple.result == false)
+                if (resultTuple.success == false)
                 {
-                    Logger.Error(LogCategory.Azure, "UploadBlobStreamAsync, " + resultTuple.error);
+                    Logger.Error(LogCategory.Azure, "UploadBlobStreamAsync, " + resultTuple.errorMessage);
                     return false;
                 }
 
@@ -827,9 +827,9 @@ namespace Umbrella.Common.Util.Azure
 
                 // 削除
                 var resultTuple = await blobHelper.DeleteBlobFileAsync(blobPath).ConfigureAwait(false);
-                if (resultTuple.result == false)
+                if (resultTuple.success == false)
                 {
-                    Logger.Error(LogCategory.Azure, "DeleteBlobFileAsync = " + blobPath + ", " + resultTuple.error);
+                    Logger.Error(LogCategory.Azure, "DeleteBlobFileAsync = " + blobPath + ", " + resultTuple.errorMessage);
                     return false;
                 }
                 Logger.Debug(LogCategory.Azure, "DeleteBlobFileAsync = " + blobPath + ", Success");
@@ -960,15 +960,15 @@ namespace Umbrella.Common.Util.Azure
 
                 // ダウンロード
                 var result = await blobHelper.DownloadToStreamAsync(blobPath).ConfigureAwait(false);
-                if (result.result == false)
+                if (result.success == false)
                 {
-                    Logger.Error(LogCategory.Azure, "DownloadToFileAsync:DownloadToFileAsync, " + result.error);
+                    Logger.Error(LogCategory.Azure, "DownloadToFileAsync:DownloadToFileAsync, " + result.errorMessage);
                     return (false, null);
                 }
                 Logger.Debug(LogCategory.Azure, "DownloadToFileAsync:DownloadToFileAsync, Success");
                 // The MemoryStream comes from the helper, and the caller becomes responsible for
                 // disposing it.
-                return (true, result.memoryStream);
+                return (true, result.ms);
             }
             catch (Exception exc)
             {

@@ -3,9 +3,6 @@ using Umbrella.Common.Data;
 using Umbrella.Common.Data.Azure;
 using Umbrella.Common.Data.ConfigurationControl;
 using Umbrella.Common.Data.Log;
-using Umbrella.Common.Data.Monitor;
-using Umbrella.Common.Json;
-using Umbrella.Common.Util.Telephony;
 
 namespace Umbrella.Common.Util.Azure
 {
