@@ -16,6 +16,8 @@ namespace Umbrella.Common.Data.Deploy
         public static readonly string EXT_JSON = ".json";
         public static readonly string EXT_DPK = ".dpk";
         public static readonly string EXT_EDPK = ".edpk";
+        public static readonly string EXT_LDPK = ".ldpk";
+        public static readonly string EXT_ELDPK = ".eldpk";
 
         /// <summary>
         /// Classification uses only the extension and ignores case, so "A.EDPK" counts as an

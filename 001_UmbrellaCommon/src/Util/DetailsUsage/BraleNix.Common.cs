@@ -58,11 +58,21 @@ namespace Umbrella.Common.Util.Deploy
         private readonly static string sNativeSettingFile = ".json";
         private readonly DirectoryInfo _workingDirectory;
 
+        /// <summary>The kind of device or file the encryption is for; every kind uses the same key scheme here.</summary>
+        public enum Model
+        {
+            Other
+        }
+
         public class EncryptInfo
         {
             public EncryptInfo()
             {
                 this.IV = sIV;
+            }
+
+            public EncryptInfo(Model model) : this()
+            {
             }
 
             public string Password { get; set; }
