@@ -98,6 +98,15 @@ namespace Umbrella.Common.Data.ConfigurationControl
         [SectionName("Azure.Master", true)]
         public ConfigurationSectionAzureMaster SectionAzureMaster { get; set; } = new ConfigurationSectionAzureMaster();
 
+        [SectionName("DBMaintenance")]
+        public ConfigurationSectionDbMaintenance SectionDbMaintenance { get; set; } = new ConfigurationSectionDbMaintenance();
+
+        [SectionName("EmailServerSettings")]
+        public ConfigurationSectionEmailServerSettings SectionEmailServerSettings { get; set; } = new ConfigurationSectionEmailServerSettings();
+
+        [SectionName("TransferredFilesExport")]
+        public ConfigurationSectionTransferredFilesExport SectionTransferredFilesExport { get; set; } = new ConfigurationSectionTransferredFilesExport();
+
         /// <summary>
         /// Returns the base error unchanged, -1 on a duplicate section or item,
         /// SectionModifiedResult if any reported upgrade applied, otherwise 0.

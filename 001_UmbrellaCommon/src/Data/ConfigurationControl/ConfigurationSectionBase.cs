@@ -66,6 +66,11 @@ namespace Umbrella.Common.Data.ConfigurationControl
         /// </summary>
         /// <param name="key">キー情報</param>
         /// <returns>true/false</returns>
+        public void SetKeyExists(string key, bool exists)
+        {
+            KeyAssignedInfo[key] = exists;
+        }
+
         public bool IsKeyExists(string key)
         {
             bool exists;
