@@ -1,0 +1,9 @@
+namespace UmbrellaUIModules.Services
+{
+    /// <summary>
+    /// エージェント・アドレス設定画面
+    /// </summary>
+    public interface IAgentAddressSettingWindowService : ICollectionControllerService
+    {
+    }
+}
