@@ -30,7 +30,7 @@ internal class AddressListFileReader
         // Any exception raised while parsing one line is swallowed, and that line is dropped.
         try
         {
-            var result = IpUtil.IsValidIPv4AddressRange(text);
+            var result = IpUtil.CheckIPv4AddressRange(text);
             if (result.Item1)
             {
                 return ConvertIPAddressRangeInformation(result.Item2);
@@ -43,7 +43,7 @@ internal class AddressListFileReader
             }
 
 
-            if (IpUtil.IsValidNodeName(text))
+            if (IpUtil.NodeName_ValidCheck(text))
             {
                 return new NodeNameInformation(text);
             }

@@ -1,6 +1,4 @@
 using Livet;
-using Livet.Messaging;
-using Livet.Messaging.Windows;
 using Reactive.Bindings;
 using System;
 using System.Collections.Generic;
@@ -18,7 +16,6 @@ using Umbrella.Common.Data.DB;
 using Umbrella.Common.Enum;
 using UmbrellaUIModules;
 using UmbrellaUIModules.Models;
-using UmbrellaUIModules.ServiceControl.Common.DeviceDiscoveryMethod;
 using Umbrella.Common.Data.DB.Repository;
 using Umbrella.Common.Data.AgentDevice;
 using Umbrella.Common.Data.UmbrellaService;
@@ -91,13 +88,13 @@ public class DeviceDiscoveryMethodViewModel : ViewModel, ISettingErrorCheck
             DeviceSearchAgentSettingVM.GetSettings());
     }
 
-    public IEnumerable<(SettingErrorErrorType, string)> CheckSettins()
+    public IEnumerable<(SettingErrorErrorType errorType, string? message)> CheckSettins()
     {
         // Keeps only the error type and the message, dropping the two section captions.
         return GetErrors().Select(e => (e.Item1, e.Item4));
     }
 
-    public IEnumerable<(SettingErrorErrorType, string, string, string)> GetErrors()
+    public IEnumerable<(SettingErrorErrorType errorType, string? settingCategory, string? tabName, string? message)> GetErrors()
     {
         // Errors are checked on the converted result, the same values that would be saved, not on
         // the raw screen state.
@@ -110,7 +107,7 @@ public class DeviceDiscoveryMethodViewModel : ViewModel, ISettingErrorCheck
         {
             var checkResult = IsOverCountOfTargetDevices(deviceTarget, deviceTargetIpRanges);
             // Only one unicast error is reported at a time; too-many is tested first.
-            if (checkResult.Item1 == IpAddressListCheckResult.InvalidTooManyTargetAddresses)
+            if (checkResult.Item1 == CheckIpv4AddressListResult.OverSpecifiedDeviceMaxCountError)
             {
                 errors.Add((
                 SettingErrorErrorType.Error,
@@ -118,7 +115,7 @@ public class DeviceDiscoveryMethodViewModel : ViewModel, ISettingErrorCheck
                 Properties.Resources.SEARCH_SETTINGS_IP_UNICAST,
                 Properties.Resources.MESSAGE_ERROR_DEVICE_TOOMANY));
             }
-            else if(checkResult.Item1 == IpAddressListCheckResult.InvalidIpAddress)
+            else if(checkResult.Item1 == CheckIpv4AddressListResult.OtherError)
             {
                 errors.Add((
                 SettingErrorErrorType.Error,
@@ -131,7 +128,7 @@ public class DeviceDiscoveryMethodViewModel : ViewModel, ISettingErrorCheck
         return errors;
     }
 
-    private Tuple<Umbrella.Common.Util.IpAddressListCheckResult, List<string>> IsOverCountOfTargetDevices(
+    private Tuple<CheckIpv4AddressListResult, List<string>> IsOverCountOfTargetDevices(
     ConfigurationSectionDeviceTarget sectionDeviceTarget,
         List<ConfigurationTargetIpRange> sectionDeviceTargetIpRanges)
     {
@@ -142,12 +139,12 @@ public class DeviceDiscoveryMethodViewModel : ViewModel, ISettingErrorCheck
                 .Select(r => r.ToString())
                 .ToList())
             .ToList();
-        var ipAddressListCheckResult = IpUtil.GetValidIpv4AddressList(ipAddressInputDeviceIps, true);
+        var ipAddressListCheckResult = IpUtil.CheckIpv4AddressList(ipAddressInputDeviceIps, true);
         // A count above 70000 replaces whatever result the checker gave, even an invalid-address
         // result, so too-many wins over a bad address.
         if (ipAddressListCheckResult.Item2.Count > 70000)
         {
-            return new Tuple<Umbrella.Common.Util.IpAddressListCheckResult, List<string>>(Umbrella.Common.Util.IpAddressListCheckResult.InvalidTooManyTargetAddresses, ipAddressListCheckResult.Item2);
+            return new Tuple<CheckIpv4AddressListResult, List<string>>(CheckIpv4AddressListResult.OverSpecifiedDeviceMaxCountError, ipAddressListCheckResult.Item2);
         }
         return ipAddressListCheckResult;
     }

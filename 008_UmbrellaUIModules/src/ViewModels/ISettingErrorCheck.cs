@@ -11,12 +11,12 @@ namespace UmbrellaUIModules.ViewModels
         /// チェック実行
         /// </summary>
         /// <returns>エラー情報列挙</returns>
-        IEnumerable<(SettingErrorErrorType errroType, string message)> CheckSettins();
+        IEnumerable<(SettingErrorErrorType errorType, string message)> CheckSettins();
 
         /// <summary>
         /// エラーの表示用
         /// </summary>
         /// <returns>エラー構成情報</returns>
-        IEnumerable<(SettingErrorErrorType errroType, string no, string keyName, string message)> GetErrors();
+        IEnumerable<(SettingErrorErrorType errorType, string settingCategory, string tabName, string message)> GetErrors();
     }
 }

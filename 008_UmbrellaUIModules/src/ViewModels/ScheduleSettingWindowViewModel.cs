@@ -1,8 +1,4 @@
 using Livet;
-using Livet.Commands;
-using Livet.Messaging;
-using Livet.Messaging.IO;
-using Livet.Messaging.Windows;
 using Reactive.Bindings;
 using System;
 using System.Collections.Generic;

@@ -14,7 +14,7 @@ namespace UmbrellaUIModules.ApplicationSettings.Models
     /// </summary>
     public static class RpForConfigurationSectionBaseHelper
     {
-        public static ReactiveProperty<T> CreateReactiveProperty<TX, T>(TX model,
+        public static ReactiveProperty<T> CreateReactiveProperty<TX, T>(this TX model,
             Expression<Func<TX, T>> lambda)
             where TX : ConfigurationSectionBase
         {
@@ -51,7 +51,7 @@ namespace UmbrellaUIModules.ApplicationSettings.Models
         /// The caller owns the returned subscription and must dispose it to stop write-back into
         /// the model.
         /// </summary>
-        public static (ReactiveCollection<T>, IDisposable) CreateReactiveCollection<TX, T>(TX model,
+        public static (ReactiveCollection<T>, IDisposable) CreateReactiveCollection<TX, T>(this TX model,
             Expression<Func<TX, List<T>>> lambda)
             where TX : ConfigurationSectionBase
         {
@@ -78,8 +78,8 @@ namespace UmbrellaUIModules.ApplicationSettings.Models
             return (newProperty, disposable);
         }
 
-        public static ReactivePropertyForConfiguration<T> CreateReactiveErrorCheckedProperty<TX, T>(TX model,
-            Expression<Func<TX, T>> lambda, string defaultErrorMessage = null, int? optinalLength = null)
+        public static ReactivePropertyForConfiguration<T> CreateReactiveErrorCheckedProperty<TX, T>(this TX model,
+            Expression<Func<TX, T>> lambda, string defaultErrorMessage = null, int? minLength = null)
             where TX : ConfigurationSectionBase
         {
             var body = lambda?.Body as MemberExpression;
@@ -119,11 +119,11 @@ namespace UmbrellaUIModules.ApplicationSettings.Models
                 // written into the compiler-generated backing field of an auto-property.
                 newProperty.SetValueToPrivateProperty(nameof(newProperty.MaxLength), validationLength.MaxLength);
                 newProperty.SetValueToPrivateProperty(nameof(newProperty.MinLength), validationLength.MinLength);
-                // When optinalLength is given, it replaces the attribute's minimum length but
+                // When minLength is given, it replaces the attribute's minimum length but
                 // leaves the maximum unchanged.
-                if (optinalLength != null)
+                if (minLength != null)
                 {
-                    newProperty.SetValueToPrivateProperty(nameof(newProperty.MinLength), optinalLength.Value);
+                    newProperty.SetValueToPrivateProperty(nameof(newProperty.MinLength), minLength.Value);
                 }
             }
 

@@ -64,7 +64,7 @@ namespace UmbrellaUIModules.ApplicationSettings.ViewModels
 
         public OAuthData OAuthData { get; set; }
 
-        public ReactiveProperty<AuthenticationType> OAuthAuthenticationType { get; } = new ReactiveProperty<AuthenticationType>(AuthenticationType.None);
+        public ReactiveProperty<AuthenticationType> OAuthAuthenticationType { get; } = new ReactiveProperty<AuthenticationType>(AuthenticationType.Unknown);
 
         public ReactiveProperty<SignStep> CurrentSignStep { get; } = new(SignStep.SignIn);
 
@@ -100,7 +100,7 @@ namespace UmbrellaUIModules.ApplicationSettings.ViewModels
 
             // Unsupported types stop here: no image or name is set, the command stays unsubscribed
             // and InitializationValue is never run.
-            if (oAuthData.AuthenticationType == AuthenticationType.Outlook)
+            if (oAuthData.AuthenticationType == AuthenticationType.OutLook)
             {
                 OAuthImage.Value = $"pack://application:,,,/UIModules;component/Resources/Images/outlook.png";
 

@@ -69,7 +69,7 @@ namespace UmbrellaUIModules.ApplicationSettings.Services.OAuth
             _errorRedirectHtml = OAuthRedirectHtmlService.GetRedirectHtml(OAuthRedirectHtmlService.OAuthSignInResult.Error);
             _cancelRedirectHtml = OAuthRedirectHtmlService.GetRedirectHtml(OAuthRedirectHtmlService.OAuthSignInResult.Cancel);
 
-            if (authenticationType == AuthenticationType.Outlook)
+            if (authenticationType == AuthenticationType.OutLook)
             {
                 _oAuthCapability = new OutlookOAuthCapability(sectionProxy, clientId, _redirectUrl);
             }
