@@ -136,7 +136,7 @@ public class DeviceDiscoveryMethodViewModel : ViewModel, ISettingErrorCheck
         // the limit applies to their combined total.
         var ipAddressInputDeviceIps = sectionDeviceTarget.UnicastAddresses.Concat(
             sectionDeviceTargetIpRanges
-                .Select(r => r.ToString())
+                .Select(r => $"{r.Start}-{r.End}")
                 .ToList())
             .ToList();
         var ipAddressListCheckResult = IpUtil.CheckIpv4AddressList(ipAddressInputDeviceIps, true);

@@ -73,10 +73,10 @@ namespace UmbrellaUIModules.ApplicationSettings.ViewModels
 
             var authNames = new Dictionary<Snmpv3HashType, string>()
             {
-                { Snmpv3HashType.MD5, Properties.Resources.SnmpV3SettingsDlg_ComboBoxItem_Md5 },
-                { Snmpv3HashType.SHA1, Properties.Resources.SnmpV3SettingsDlg_ComboBoxItem_Sha1 },
-                { Snmpv3HashType.SHA256, Properties.Resources.SnmpV3SettingsDlg_ComboBoxItem_Sha256 },
-                { Snmpv3HashType.SHA512, Properties.Resources.SnmpV3SettingsDlg_ComboBoxItem_Sha512 },
+                { Snmpv3HashType.Md5, Properties.Resources.SnmpV3SettingsDlg_ComboBoxItem_Md5 },
+                { Snmpv3HashType.Sha1, Properties.Resources.SnmpV3SettingsDlg_ComboBoxItem_Sha1 },
+                { Snmpv3HashType.Sha256, Properties.Resources.SnmpV3SettingsDlg_ComboBoxItem_Sha256 },
+                { Snmpv3HashType.Sha512, Properties.Resources.SnmpV3SettingsDlg_ComboBoxItem_Sha512 },
             };
             // The display list follows the enum's declaration order, and every enum value needs an
             // entry in authNames or the lookup throws. The combo index is later cast straight back
@@ -113,9 +113,9 @@ namespace UmbrellaUIModules.ApplicationSettings.ViewModels
 
             var privacyNames = new Dictionary<Snmpv3PriProtocolType, string>()
             {
-                { Snmpv3PriProtocolType.DES, Properties.Resources.SnmpV3SettingsDlg_ComboBoxItem_Des },
-                { Snmpv3PriProtocolType.AES128 , Properties.Resources.SnmpV3SettingsDlg_ComboBoxItem_Aes128 },
-                { Snmpv3PriProtocolType.AES256 , Properties.Resources.SnmpV3SettingsDlg_ComboBoxItem_Aes256 },
+                { Snmpv3PriProtocolType.Des, Properties.Resources.SnmpV3SettingsDlg_ComboBoxItem_Des },
+                { Snmpv3PriProtocolType.Aes128 , Properties.Resources.SnmpV3SettingsDlg_ComboBoxItem_Aes128 },
+                { Snmpv3PriProtocolType.Aes256 , Properties.Resources.SnmpV3SettingsDlg_ComboBoxItem_Aes256 },
             };
             // This follows the same ordering rule as the authentication list: declaration order, a
             // name for every value, and values that match the combo index.
