@@ -12,18 +12,10 @@ using Umbrella.Common;
 using Umbrella.Common.Data;
 using Umbrella.Common.Util;
 using Umbrella.Common.Data.ConfigurationControl;
-using Umbrella.Common.Data.DB;
-using Umbrella.Common.Enum;
 using UmbrellaUIModules;
 using UmbrellaUIModules.Models;
-using Umbrella.Common.Data.DB.Repository;
-using Umbrella.Common.Data.AgentDevice;
-using Umbrella.Common.Data.UmbrellaService;
-using Umbrella.Common.Data.PrinterDriver;
-using Umbrella.Common.Mapper;
 using System.Reactive.Linq;
 using System.Reactive;
-using Umbrella.Common.Data.ConfigurationControl.IpRangeOptions;
 using System.Reactive.Concurrency;
 
 namespace UmbrellaUIModules.ViewModels;
