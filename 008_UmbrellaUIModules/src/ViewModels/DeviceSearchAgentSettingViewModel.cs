@@ -81,7 +81,7 @@ namespace UmbrellaUIModules.ViewModels
                         // Results are matched to rows by their string form; a row removed or
                         // renamed since the snapshot still gets updated, and an unmatched result
                         // is dropped.
-                        agents.FirstOrDefault(b => b.AgentInfo.ToString() == result.Item1)?.SetStatus(result.Item2 ? AgentStatus.Connected : AgentStatus.ConnectError);
+                        agents.FirstOrDefault(b => b.AgentInfo.ToString() == result.Item1)?.SetStatus(result.Item2 ? AgentStatus.Connected : AgentStatus.NotConnection);
                     }, agents.Select(c => c.AgentInfo.ToString()), this.AgentServerPort.Value).Wait();
 
                 }

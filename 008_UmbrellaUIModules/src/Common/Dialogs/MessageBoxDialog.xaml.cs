@@ -3,7 +3,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Imaging;
 using UmbrellaUIModules.Common.Services;
-using UmbrellaUIModules.Properties;
 
 namespace UmbrellaUIModules.Common.Dialogs;
 
@@ -26,20 +25,20 @@ public partial class MessageBoxDialog : Window
         switch (buttonType)
         {
             case ButtonType.OKCancel:
-                AddButton(Resources.APP_OK_FUNCTION, MessageBoxResult.OK, isDefault: true);
-                AddButton(Resources.APP_CANCEL_FUNCTION, MessageBoxResult.Cancel, isCancel: true);
+                AddButton(Properties.Resources.APP_OK_FUNCTION, MessageBoxResult.OK, isDefault: true);
+                AddButton(Properties.Resources.APP_CANCEL_FUNCTION, MessageBoxResult.Cancel, isCancel: true);
                 break;
             case ButtonType.YesNo:
-                AddButton(Resources.APP_YES_FUNCTION, MessageBoxResult.Yes, isDefault: true);
-                AddButton(Resources.APP_NO_FUNCTION, MessageBoxResult.No, isCancel: true);
+                AddButton(Properties.Resources.APP_YES_FUNCTION, MessageBoxResult.Yes, isDefault: true);
+                AddButton(Properties.Resources.APP_NO_FUNCTION, MessageBoxResult.No, isCancel: true);
                 break;
             case ButtonType.YesNoCancel:
-                AddButton(Resources.APP_YES_FUNCTION, MessageBoxResult.Yes, isDefault: true);
-                AddButton(Resources.APP_NO_FUNCTION, MessageBoxResult.No);
-                AddButton(Resources.APP_CANCEL_FUNCTION, MessageBoxResult.Cancel, isCancel: true);
+                AddButton(Properties.Resources.APP_YES_FUNCTION, MessageBoxResult.Yes, isDefault: true);
+                AddButton(Properties.Resources.APP_NO_FUNCTION, MessageBoxResult.No);
+                AddButton(Properties.Resources.APP_CANCEL_FUNCTION, MessageBoxResult.Cancel, isCancel: true);
                 break;
             default:
-                AddButton(Resources.APP_OK_FUNCTION, MessageBoxResult.OK, isDefault: true, isCancel: true);
+                AddButton(Properties.Resources.APP_OK_FUNCTION, MessageBoxResult.OK, isDefault: true, isCancel: true);
                 break;
         }
     }
