@@ -2,6 +2,7 @@ using Umbrella.Common.Data.ConfigurationControl;
 using Umbrella.Common.Data.Device;
 using Umbrella.Common.Util;
 using static Umbrella.Common.Data.ConfigurationControl.ConfigurationSectionSmartFilter;
+using TargetFilter = Umbrella.Common.Data.ConfigurationControl.ConfigurationSectionSmartFilter.TargetFilter;
 using System.Collections.Generic;
 using System.Linq;
 

@@ -332,7 +332,7 @@ namespace Umbrella.Common.UpdateSchema
             installedVersion = System.Reflection.Assembly.GetEntryAssembly()?.GetName().Version ?? System.Reflection.Assembly.GetExecutingAssembly().GetName().Version!;
 
             var mdt = UpdateConfig.DependencyPackage.Mdt;
-            bool outdated = updateConfig.IsUpdateRequired(mdt, installedVersion, showDetail: false);
+            bool outdated = updateConfig.IsUpdateRequired(mdt, installedVersion);
 
             // Dependencies are keyed by the enum member's name. minVersion is used only for
             // logging.

@@ -14,6 +14,9 @@ using Umbrella.Common.Log;
 using Umbrella.Common.Util.ConsumableReplacement;
 using Umbrella.Common.Util.DetailsUsage;
 using Umbrella.Common.Util.DeviceList;
+using Umbrella.Common.Util.TransferredFiles;
+using Umbrella.Common.Data.TransferredFiles;
+using Umbrella.Common.Data.ConfigurationControl;
 
 namespace Umbrella.Common.Util
 {
@@ -342,6 +345,57 @@ namespace Umbrella.Common.Util
             {
                 Logger.Error(LogCategory.FileWrite, $"{ex.Message}");
                 return (false, ex.Message);
+            }
+        }
+    
+
+        /// <summary>The character(s) written between CSV fields for the delimiter setting.</summary>
+        public static string DelimiterToString(ConfigurationSectionPreferences.Delimiter delimiter)
+        {
+            switch (delimiter)
+            {
+                case ConfigurationSectionPreferences.Delimiter.Colon: return ":";
+                case ConfigurationSectionPreferences.Delimiter.Equal: return "=";
+                case ConfigurationSectionPreferences.Delimiter.Semicolon: return ";";
+                case ConfigurationSectionPreferences.Delimiter.Space: return " ";
+                case ConfigurationSectionPreferences.Delimiter.Tab: return "\t";
+                default: return ",";
+            }
+        }
+
+        /// <summary>
+        /// The transferred-files list: one line per device under the header of
+        /// TransferredFilesCsvManager, with outputCount template and database slots (empty when the
+        /// device holds fewer files); timestamps in dateFormat.
+        /// </summary>
+        public static (bool result, string errorMessage, string csv) MakeTransferredFilesCsv(List<DeviceData> deviceDataList, int outputCount, string delimiter, string dateFormat)
+        {
+            try
+            {
+                var lines = new List<string[]> { TransferredFilesCsvManager.MakeTransferredFilesCsvHeader(outputCount).ToArray() };
+                foreach (var device in deviceDataList)
+                {
+                    var data = new TransferredFilesCsvData(device, outputCount);
+                    var line = new List<string> { data.ModelName, data.NodeName, data.IpAddress, data.SerialNumber, data.InstalledTemplates, data.InstalledDatabases };
+                    for (int i = 0; i < outputCount; i++)
+                    {
+                        var t = i < data.TemplateList.Count ? data.TemplateList[i] : null;
+                        line.AddRange(t == null ? new string[5] : new[] { t.Key.ToString(CultureInfo.InvariantCulture), t.FileName, t.Size.ToString(CultureInfo.InvariantCulture), DeviceDataUtil.ConvertDateFormat(t.Date, dateFormat), t.DbName });
+                    }
+                    for (int i = 0; i < outputCount; i++)
+                    {
+                        var d = i < data.DatabaseList.Count ? data.DatabaseList[i] : null;
+                        line.AddRange(d == null ? new string[4] : new[] { d.Key.ToString(CultureInfo.InvariantCulture), d.FileName, d.Size.ToString(CultureInfo.InvariantCulture), DeviceDataUtil.ConvertDateFormat(d.Date, dateFormat) });
+                    }
+                    lines.Add(line.Select(v => v ?? string.Empty).ToArray());
+                }
+                var csv = StringsToCsvText(lines, delimiter);
+                return string.IsNullOrEmpty(csv) ? (false, "The CSV text could not be made.", string.Empty) : (true, string.Empty, csv);
+            }
+            catch (Exception ex)
+            {
+                Logger.Error(LogCategory.TransferredFilesExport, ex.Message);
+                return (false, ex.Message, string.Empty);
             }
         }
     }

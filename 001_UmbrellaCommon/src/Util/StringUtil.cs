@@ -56,7 +56,7 @@ namespace Umbrella.Common.Util
         }
 
         /// <summary>'*' matches any run of characters, '?' any one character.</summary>
-        public static bool IsMatchWithWildcard(string value, string pattern, bool ignoreCase = false)
+        public static bool IsMatchWithWildcard(this string value, string pattern, bool ignoreCase = false)
         {
             if (value == null || pattern == null)
             {

@@ -94,6 +94,25 @@ namespace Umbrella.Common.Data.ConfigurationControl
         }
 
         /// <summary>
+        ///     CSV delimiter of the exported files; the order is that of the delimiter list on the settings screen.
+        /// </summary>
+        public enum Delimiter
+        {
+            [EnumKeyValInfo("colon")] Colon,
+            [EnumKeyValInfo("comma")] Comma,
+            [EnumKeyValInfo("equal")] Equal,
+            [EnumKeyValInfo("semicolon")] Semicolon,
+            [EnumKeyValInfo("space")] Space,
+            [EnumKeyValInfo("tab")] Tab
+        }
+
+        /// <summary>
+        ///     Gets or sets the CSV delimiter.
+        /// </summary>
+        [SectionKey("csv_delimiter", true)]
+        public Delimiter CsvDelimiter { get; set; } = Delimiter.Comma;
+
+        /// <summary>
         ///     Gets or sets the lang.
         /// </summary>
         /// <value>The lang.</value>

@@ -24,7 +24,7 @@ namespace Umbrella.Common.Util.AutoConfiguration
                 result.AlreadyApplied = false;
                 // A fresh empty list rather than a cleared one, so any other holder of the old
                 // list keeps its contents.
-                result.CompletedDeviceActionScenario = new List<(DeviceActionScenario.DeviceActionScenarioData.ActionType, int?)>();
+                result.CompletedDeviceActionScenario = new List<(Data.DeviceActionScenario.DeviceActionScenarioData.ActionType, int?)>();
             });
             profile.ExecutedFlag = false;
             return profile;
