@@ -20,12 +20,12 @@ namespace Umbrella.Common.SupplyUrlService
         /// <summary>
         /// URL for an online shop check
         /// </summary>
-        private const string CheckUrl = "http://update.vendor.example/Genuine/Redirect/urlcheck.aspx";
+        private static readonly string CheckUrl = (System.Configuration.ConfigurationManager.AppSettings["UpdateServerUrl"] ?? "http://update.vendor.example/").TrimEnd('/') + "/Genuine/Redirect/urlcheck.aspx";
 
         /// <summary>
         /// URL for an online shop
         /// </summary>
-        private const string ShopUrl = "http://update.vendor.example/Genuine/Redirect/index.aspx";
+        private static readonly string ShopUrl = (System.Configuration.ConfigurationManager.AppSettings["UpdateServerUrl"] ?? "http://update.vendor.example/").TrimEnd('/') + "/Genuine/Redirect/index.aspx";
 
         /// <summary>
         /// Format of HTTP GET parameter

@@ -79,7 +79,7 @@ namespace Umbrella.Common.Update
                     }
                 }
 
-                if (result.Item2.Result == Result.Exist)
+                if (result.Item2.Result == UpdateCheckResultType.UpdateExists)
                 {
                     Logger.Inform(LogCategory.Update, "Application Update exists");
                     Logger.Inform(LogCategory.Update, "End CheckApplicationUpdate");

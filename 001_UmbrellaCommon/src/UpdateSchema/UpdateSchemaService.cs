@@ -73,7 +73,7 @@ namespace Umbrella.Common.UpdateSchema
             Console.WriteLine("Start: update-schema");
 
             // Build the update_config URL from the application's update base URL.
-            const string updateBaseUrl = "https://updates.vendor.example/mass-deployment-tool/";
+            string updateBaseUrl = System.Configuration.ConfigurationManager.AppSettings["UpdateSchemaBaseUrl"] ?? "https://updates.vendor.example/mass-deployment-tool/";
             var updateConfigUrl = updateBaseUrl.EndsWith("/")
                 ? updateBaseUrl + "update_config.txt"
                 : updateBaseUrl + "/update_config.txt";

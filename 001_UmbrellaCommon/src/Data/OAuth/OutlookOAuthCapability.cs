@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Configuration;
 using System.Text;
 using System.Text.Json;
 using System.Threading.Tasks;
@@ -27,15 +28,18 @@ namespace Umbrella.Common.Data.OAuth
             // All endpoints use the common tenant, so both work and personal Microsoft accounts
             // can sign in.
             Proxy = ProxyHelper.CreateWebProxy(sectionProxy);
-            AuthorizeUrl = "https://login.microsoftonline.com/common/oauth2/v2.0/authorize";
+            // The sign-in and Graph servers can be pointed elsewhere (a local stand-in) by app.config.
+            var loginUrl = ConfigurationManager.AppSettings["OAuthLoginUrl"] ?? "https://login.microsoftonline.com";
+            var graphUrl = ConfigurationManager.AppSettings["GraphUrl"] ?? "https://graph.microsoft.com";
+            AuthorizeUrl = loginUrl + "/common/oauth2/v2.0/authorize";
             RedirectUrl = redirectUrl;
             ClientId = clientId;
             // offline_access is what makes the token endpoint return a refresh token; without it
             // the token cannot be renewed.
             Scope = "offline_access User.Read Mail.Send";
-            TokenRequestUrl = "https://login.microsoftonline.com/common/oauth2/v2.0/token";
-            AccountNameRequestUrl = "https://graph.microsoft.com/v1.0/me";
-            MailRequestUrl = "https://graph.microsoft.com/v1.0/me/sendMail";
+            TokenRequestUrl = loginUrl + "/common/oauth2/v2.0/token";
+            AccountNameRequestUrl = graphUrl + "/v1.0/me";
+            MailRequestUrl = graphUrl + "/v1.0/me/sendMail";
         }
 
         /// <summary>
