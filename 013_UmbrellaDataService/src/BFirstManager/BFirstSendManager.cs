@@ -6,25 +6,14 @@ using BfPlatformLib;
 using Umbrella.Common.Data.ConfigurationControl;
 using Umbrella.Common.Data.CustomerProfileData;
 using Umbrella.Common.Data.Device;
-using Umbrella.Common.Data.FolderClear;
-using Umbrella.Common.Data.InstallNotification;
 using Umbrella.Common.Data.Result;
-using Umbrella.Common.Data.StartUpNotification;
 using Umbrella.Common.Data.TaskLog;
-using Umbrella.Common.Data.UsabilityMeasurement;
 using Umbrella.Common.ServiceSetting;
 using Umbrella.Common.Util;
 using Umbrella.DataService.AutoProvisioningManager;
 using Umbrella.DataService.CustomerProfileDataManager;
 using Umbrella.DataService.DeviceManager;
-using Umbrella.DataService.DeviceManager.SQLite;
-using Umbrella.DataService.DeviceMonitor;
-using Umbrella.DataService.InstallNotificationManager;
-using Umbrella.DataService.MasterManager;
-using Umbrella.DataService.ServerConnectionManager;
-using Umbrella.DataService.StartUpNotificationManager;
 using Umbrella.DataService.TaskLogManager;
-using Umbrella.DataService.UsabilityMeasurementManager;
 
 namespace Umbrella.DataService.BFirstManager
 {

@@ -322,7 +322,7 @@ namespace Umbrella.DataService.TaskLogManager
         /// </summary>
         public void MaintenanceTaskLog(ConfigurationSectionDbMaintenance configDbMaintenance)
         {
-            if (configDbMaintenance.Mode == MethodFilter.period)
+            if (configDbMaintenance.Mode == MethodFilter.Period)
             {
                 DateTimeOffset period = DateTimeOffset.Now.AddMonths(configDbMaintenance.TaskLogPeriodMonths * -1);
                 try
