@@ -75,7 +75,7 @@ namespace Umbrella.DataService.AutoProvisioningManager
         /// <summary>
         /// プロファイル情報を取得
         /// </summary>
-        public List<AutoConfigurationProfile> GetAutoConfigurationProfileList(List<string> profileIds)
+        public List<AutoConfigurationProfile> GetAutoConfigurationProfileList(List<string> profileIds = null)
         {
             // Null means all rows. An empty list yields an empty result.
             if (profileIds == null)

@@ -75,7 +75,7 @@ namespace Umbrella.DataService.AutoProvisioningManager
         /// <summary>
         /// プロファイル情報を取得
         /// </summary>
-        public List<DeviceMasterSettingsProfile> GetDeviceMasterSettingsProfileList(List<string> profileIds)
+        public List<DeviceMasterSettingsProfile> GetDeviceMasterSettingsProfileList(List<string> profileIds = null)
         {
             // Null returns all rows. An empty list returns none.
             if (profileIds == null)

@@ -66,7 +66,7 @@ namespace Umbrella.DataService.DeviceManager
             return value?.Replace("'", "''");
         }
 
-        public List<DeviceData> GetDeviceList(List<string> deviceIds)
+        public List<DeviceData> GetDeviceList(List<string> deviceIds = null)
         {
             // A null list returns every device. Otherwise ids with no row are skipped and only the
             // first match is kept, so the result can be shorter than the input and follows its
@@ -416,7 +416,7 @@ namespace Umbrella.DataService.DeviceManager
         /// <param name="pfData"></param>
         /// <param name="pfDataManager"></param>
         /// <returns></returns>
-        public (bool, DeviceData, PlatformData) SetDeviceLogProfileAndDeviceLogId(
+        public (bool, DeviceData dev, PlatformData plat) SetDeviceLogProfileAndDeviceLogId(
             DeviceData deviceData, List<string> profileIdList, PlatformData pfData,
             PlatformDataManager.PlatformDataManager pfDataManager)
         {

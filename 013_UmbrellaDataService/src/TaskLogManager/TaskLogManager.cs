@@ -70,7 +70,7 @@ namespace Umbrella.DataService.TaskLogManager
         /// A null list returns every row; otherwise one select per id, so missing ids add nothing
         /// and a repeated id adds its row again.
         /// </summary>
-        public List<TaskLogData> GetTaskLog(List<long> logIdList)
+        public List<TaskLogData> GetTaskLog(List<long> logIdList = null)
         {
             if (logIdList != null)
             {
