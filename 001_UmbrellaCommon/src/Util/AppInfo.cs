@@ -128,6 +128,20 @@ namespace Umbrella.Common.Util
             return copyRight;
         }
 
+        /// <summary>Customer registry UUID from the registry; null when the installer left none.</summary>
+        public static string GetCustomerRegistryUuid(string regPath)
+        {
+            try
+            {
+                return (string)Registry.GetValue(regPath, "CustomerRegistryUuid", null);
+            }
+            catch (Exception ex)
+            {
+                Logger.Error(LogCategory.Other, MethodBase.GetCurrentMethod().Name + ": " + ex.Message);
+                return null;
+            }
+        }
+
         /// <summary>Database name</summary>
         public static string GetDbName()
         {

@@ -51,12 +51,12 @@ namespace Umbrella.DataService.BFirstManager
                         { "userinfo.reason", string.Join(".",customerProfile.SelectedReasonForUsing.Select(x=>((int)x).ToString()))},
                         { "usage.devices.total", list.Count.ToString() },
                         { "usage.devices.disconnected", list.Count(d=>d.Connected == false).ToString() },
-                        { "usage.devices.error", list.Count(d=>d.DeviceStatusColor == DeviceStatusColor.RED).ToString() },
-                        { "usage.devices.warning", list.Count(d=>d.DeviceStatusColor == DeviceStatusColor.ORANGE).ToString() },
+                        { "usage.devices.error", list.Count(d=>d.DeviceStatusColor == DeviceStatusColor.ErrorColor).ToString() },
+                        { "usage.devices.warning", list.Count(d=>d.DeviceStatusColor == DeviceStatusColor.WarningColor).ToString() },
                         { "usage.devices.if.network", list.Count(d=>d.ConnectionType == ConnectionType.Network).ToString() },
-                        { "usage.devices.if.usb", list.Count(d=>d.ConnectionType == ConnectionType.USB).ToString() },
-                        { "usage.devices.if.cloudConnection", list.Count(d=>d.ConnectionType == ConnectionType.Cloud).ToString() },
-                        { "usage.devices.if.client", list.Count(d=>d.ConnectionType == ConnectionType.Client).ToString() },
+                        { "usage.devices.if.usb", list.Count(d=>d.ConnectionType == ConnectionType.Usb).ToString() },
+                        { "usage.devices.if.cloudConnection", list.Count(d=>d.ConnectionType == ConnectionType.CloudConnection).ToString() },
+                        { "usage.devices.if.client", list.Count(d=>d.ConnectionType == ConnectionType.EdgeClient).ToString() },
                         { "usage.models", GetModelNameList(list.Select(d=>d.ModelName))}
                     };
 
@@ -128,7 +128,7 @@ namespace Umbrella.DataService.BFirstManager
                     // A profile-section error still allows the send. Any other parse error drops
                     // the scheduled-task report, and the instant-task report with it, because both
                     // go out in one dictionary.
-                    if (err != ConfigurationControlBase.ParseIniFileError.None && err != ConfigurationControlBase.ParseIniFileError.ErrProfileSectionNotProper)
+                    if (err != ConfigurationControlBase.ParseIniFileError.Normal && err != ConfigurationControlBase.ParseIniFileError.ErrProfileSectionNotProper)
                         return;
 
                     var logs = new Dictionary<string, string>();
@@ -136,7 +136,7 @@ namespace Umbrella.DataService.BFirstManager
                     // Only instant tasks started within the last spanDay days are kept. With
                     // spanDay 7, a task started 8 days ago is dropped. Zero or negative spanDay
                     // leaves nothing.
-                    var targetLog_1 = taskLogs.Where(t => t.TaskType == TaskType.Instant).Where(l => l.StartedTime.AddDays(spanDay) > DateTimeOffset.Now).ToList();
+                    var targetLog_1 = taskLogs.Where(t => t.TaskType == TaskType.InstantTask).Where(l => l.StartedTime.AddDays(spanDay) > DateTimeOffset.Now).ToList();
                     logs.Add("tasks.instant", string.Join("/", GetInstantTaskLogDetails(targetLog_1).Select(l => l.Item1 + "." + l.Item2)));
 
                     var arr = new List<string>();

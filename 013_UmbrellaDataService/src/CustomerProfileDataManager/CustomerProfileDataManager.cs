@@ -78,11 +78,11 @@ namespace Umbrella.DataService.CustomerProfileDataManager
         public void AddCustomerProfileData(CustomerProfileData data)
         {
             //出力ファイルが作成されていることを確認する。（正常に出力されていれば、ResultCode== NO_ERROR  or ERR_FILE_NOT_EXIST）
-            var (iniFileError, confData, data1) = ServiceSettingManager.GetSettingData(AppInfo.GetSettingIniPath(AppInfo.Pro4RegistrySubPath, AppInfo.ConfigFile));
+            var (iniFileError, confData, data1) = ServiceSettingManager.GetSettingData(AppInfo.GetSettingIniPath(AppInfo.Pro4RegistrySubPath, AppInfo.UserFolderName));
             // The profile is saved only when the settings file parsed cleanly or does not exist.
             // Any other parse result returns silently without writing.
-            if (iniFileError != ConfigurationControlBase.ParseIniFileError.NO_ERROR 
-                && iniFileError != ConfigurationControlBase.ParseIniFileError.ERR_FILE_NOT_EXIST)
+            if (iniFileError != ConfigurationControlBase.ParseIniFileError.Normal 
+                && iniFileError != ConfigurationControlBase.ParseIniFileError.FileNotFound)
             {
                 return;
             }
@@ -122,8 +122,8 @@ namespace Umbrella.DataService.CustomerProfileDataManager
             data.IsAcceptShareInformation = isAccept;
             data.SelectedIndustryType = info1;
             data.SelectedCompanySize = info2;
-            // A null list is stored as the single reason OTHERS.
-            data.SelectedReasonForUsing = info3 ?? new List<ReasonForUsing>() { ReasonForUsing.OTHERS };
+            // A null list is stored as the single reason None.
+            data.SelectedReasonForUsing = info3 ?? new List<ReasonForUsing>() { ReasonForUsing.None };
             
             // CompareCustomerRegistryUuid gives null when no profile is stored and false on a
             // mismatch, so the identifier is refreshed in both cases. A stored identifier is kept

@@ -959,26 +959,26 @@ namespace Umbrella.DataService.DbAccess
                     }
                     switch (type)
                     {
-                        case TaskStatusData.TaskType.InstantConfiguration:
-                            data.InstantTaskStatus = TaskStatusData.TaskStatus.Normal;
+                        case TaskStatusData.TaskType.InstantTask:
+                            data.InstantTaskStatus = TaskStatusData.TaskStatus.Finished;
                             break;
                         case TaskStatusData.TaskType.DeviceLog:
-                            data.DeviceLogStatus = TaskStatusData.TaskStatus.Normal;
+                            data.DeviceLogStatus = TaskStatusData.TaskStatus.Finished;
                             break;
                         case TaskStatusData.TaskType.DeviceStatus:
-                            data.DeviceStatusStatus = TaskStatusData.TaskStatus.Normal;
+                            data.DeviceStatusStatus = TaskStatusData.TaskStatus.Finished;
                             break;
                         case TaskStatusData.TaskType.DeviceList:
-                            data.DeviceListStatus = TaskStatusData.TaskStatus.Normal;
+                            data.DeviceListStatus = TaskStatusData.TaskStatus.Finished;
                             break;
                         case TaskStatusData.TaskType.AutoConfiguration:
-                            data.AutoConfigurationStatus = TaskStatusData.TaskStatus.Normal;
+                            data.AutoConfigurationStatus = TaskStatusData.TaskStatus.Finished;
                             break;
                         case TaskStatusData.TaskType.DeviceMasterSettings:
-                            data.DeviceMasterSettingsStatus = TaskStatusData.TaskStatus.Normal;
+                            data.DeviceMasterSettingsStatus = TaskStatusData.TaskStatus.Finished;
                             break;
                         case TaskStatusData.TaskType.ManageCertificate:
-                            data.ManageCertificateStatus = TaskStatusData.TaskStatus.Normal;
+                            data.ManageCertificateStatus = TaskStatusData.TaskStatus.Finished;
                             break;
                         default:
                             // An unhandled task type is thrown here and then caught below. It is

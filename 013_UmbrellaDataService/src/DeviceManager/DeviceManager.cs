@@ -326,7 +326,7 @@ namespace Umbrella.DataService.DeviceManager
                 {
                     var list = new List<DeviceData>();
 
-                    var result = con.Select<DeviceData>(x => x.CommunicationType == CommunicationType.USB);
+                    var result = con.Select<DeviceData>(x => x.CommunicationType == CommunicationType.Usb);
                     if (result != null && result.Any()) list.AddRange(result);
                     return list;
                 }
@@ -342,7 +342,7 @@ namespace Umbrella.DataService.DeviceManager
         {
             // A null list selects all USB devices; non-USB devices in the list are ignored, and
             // false means none were USB.
-            var deviceList = GetDeviceList(machineList).Where(x => x.CommunicationType == CommunicationType.USB)
+            var deviceList = GetDeviceList(machineList).Where(x => x.CommunicationType == CommunicationType.Usb)
                 .ToList();
             if (deviceList.Any() == false) return false;
 

@@ -270,12 +270,12 @@ namespace Umbrella.DataService.TaskLogManager
                         });
                         // A successful run that matched no device at all is downgraded to partial
                         // failure.
-                        if (!details.Any() && taskLog.Status == TaskStatus.Successful)
-                            taskLog.Status = TaskStatus.PartialFailure;
+                        if (!details.Any() && taskLog.Status == TaskStatus.Completed)
+                            taskLog.Status = TaskStatus.Attention;
                         break;
 
                     case DeviceActionScenarioData.ActionType.ContinuousDiscovery:
-                        taskLog.ModifiedDeviceNum = taskLog.DeviceResults.Count(result => result.Result == CallbackResult.ChangedSettings);
+                        taskLog.ModifiedDeviceNum = taskLog.DeviceResults.Count(result => result.Result == CallbackResult.RecoveryModified);
                         break;
 
                     default:
@@ -332,8 +332,8 @@ namespace Umbrella.DataService.TaskLogManager
                 }
                 catch (Exception e)
                 {
-                    Logger.Error(LogCategory.Database, e.Message);
-                    Logger.Debug(LogCategory.Database, "Delete all but the latest 20 Task logs because Task log deletion failed.");
+                    Logger.Error(LogCategory.DataBase, e.Message);
+                    Logger.Debug(LogCategory.DataBase, "Delete all but the latest 20 Task logs because Task log deletion failed.");
                     var command = "delete from " + _tableName + " where TaskLogId not in (select TaskLogId from " + _tableName + " order by TaskLogId desc limit 20)";
                     List<string> commandList = new() { command };
                     _db.Execute(commandList);

@@ -1188,6 +1188,7 @@ namespace Umbrella.Common.Data.ConfigurationControl
             RangeStartLargerValueThanRangeEnd = 9,
             SnmpV3WellKnownSimpleDesKeyError = 10,
             NormalModified = 11,
+            ErrProfileSectionNotProper = 12,
         }
     }
 }

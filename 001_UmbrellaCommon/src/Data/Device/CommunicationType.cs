@@ -18,6 +18,12 @@ namespace Umbrella.Common.Data.Device
         /// <summary>
         /// Unknown
         /// </summary>
-        Unknown = 2
+        Unknown = 2,
+
+        UDP = 3,
+
+        SNMP = 4,
+
+        HTTP = 5
     }
 }

@@ -29,7 +29,9 @@ namespace Umbrella.Common.Data.DeviceActionScenario
             AddToGroup,
             DiscoveryAutomation,
             ExportApplicationData,
-            BrotherOnlineRegistration
+            BrotherOnlineRegistration,
+            AutoConfiguration,
+            ContinuousDiscovery
         }
 
         public enum ApplicationType
@@ -105,5 +107,9 @@ namespace Umbrella.Common.Data.DeviceActionScenario
 
         [NotMapped]
         public List<ScheduleParameter> ScheduleParameterList { get; set; } = new List<ScheduleParameter>();
+
+        /// <summary>The result parameter JSON.</summary>
+        [Db(DbAttribute.DbAttributeType.DbTypeText)]
+        public string Result { get; set; }
     }
 }

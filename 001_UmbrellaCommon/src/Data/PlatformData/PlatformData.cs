@@ -106,6 +106,9 @@ namespace Umbrella.Common.Data.PlatformData
             set => ScheduleTaskCyclicBaseDatetimeInfoList = Util.JsonUtil.GetClassListFromString<ScheduleTaskCyclicBaseDatetimeInfo>(value);
         }
 
+        [Db(DbAttribute.DbAttributeType.DbTypeBool)]
+        public bool IsClientAzureConnected { get; set; }
+
         [NotMapped]
         public DateTimeOffset DeviceMasterSettingsLastUpdate { get; set; }
         [Db(DbAttribute.DbAttributeType.DbTypeText)]

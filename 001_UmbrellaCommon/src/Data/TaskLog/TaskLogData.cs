@@ -185,5 +185,40 @@ namespace Umbrella.Common.Data.TaskLog
             // Assigning the text replaces the whole result object.
             set => AutoConfigurationTaskLogResult = JsonUtil.Deserialize<AutoConfigurationTaskLogResult>(value);
         }
+
+        [NotMapped]
+        public List<AzureClientResult> ClientResults = new List<AzureClientResult>();
+
+        [Db(DbAttribute.DbAttributeType.DbTypeText)]
+        public string ClientResultString
+        {
+            get => JsonUtil.GetStringFromClassList(ClientResults);
+            set => ClientResults = JsonUtil.GetClassListFromString<AzureClientResult>(value);
+        }
+
+        [NotMapped]
+        public List<DeviceActionScenarioData.ActionType> AutomationFlowList = new List<DeviceActionScenarioData.ActionType>();
+
+        [Db(DbAttribute.DbAttributeType.DbTypeText)]
+        public string AutomationFlowListString
+        {
+            get => JsonUtil.Serialize(AutomationFlowList);
+            set => AutomationFlowList = JsonUtil.Deserialize<List<DeviceActionScenarioData.ActionType>>(value) ?? new List<DeviceActionScenarioData.ActionType>();
+        }
+
+        [Db(DbAttribute.DbAttributeType.DbTypeInteger)]
+        public int CompletedDevNum { get; set; }
+
+        [Db(DbAttribute.DbAttributeType.DbTypeInteger)]
+        public int ErrorDevNum { get; set; }
+
+        [Db(DbAttribute.DbAttributeType.DbTypeInteger)]
+        public int IgnoredDevNum { get; set; }
+
+        [Db(DbAttribute.DbAttributeType.DbTypeInteger)]
+        public int NotDiscoveredDevNum { get; set; }
+
+        [Db(DbAttribute.DbAttributeType.DbTypeInteger)]
+        public int ModifiedDeviceNum { get; set; }
     }
 }

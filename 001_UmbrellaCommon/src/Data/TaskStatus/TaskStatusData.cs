@@ -63,6 +63,9 @@ namespace Umbrella.Common.Data.TaskStatus
         [Db(DbAttribute.DbAttributeType.DbTypeEnum)]
         public TaskStatus AutoConfigurationStatus { get; set; }
 
+        [Db(DbAttribute.DbAttributeType.DbTypeEnum)]
+        public TaskStatus ManageCertificateStatus { get; set; }
+
         /// <summary>
         /// TaskStatus
         /// </summary>
@@ -119,7 +122,9 @@ namespace Umbrella.Common.Data.TaskStatus
             /// <summary>
             /// kind of Device Master Settings
             /// </summary>
-            DeviceMasterSettings
+            DeviceMasterSettings,
+
+            ManageCertificate
         }
     }
 }
