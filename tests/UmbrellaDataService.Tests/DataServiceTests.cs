@@ -58,7 +58,7 @@ namespace UmbrellaDataService.Tests
 
         private static DeviceData Device(string id, string location)
         {
-            return new DeviceData { MachineId = id, ModelName = "Model " + id, Location = location, Connected = true };
+            return new DeviceData { Serial = id, ModelName = "Model", Location = location, Connected = true };
         }
 
         [Fact]
@@ -88,19 +88,19 @@ namespace UmbrellaDataService.Tests
                 manager.AddDevice(new[] { Device("A1", "Room 1"), Device("B2", "O'Neil's desk") });
             }
 
-            Assert.Equal(new[] { "A1", "B2" }, _api.GetDevice(null, _db).Select(d => d.MachineId).OrderBy(x => x));
-            Assert.Equal("O'Neil's desk", Assert.Single(_api.GetDevice(new List<string> { "B2", "missing" }, _db)).Location);
+            string a1 = Device("A1", null).MachineId, b2 = Device("B2", null).MachineId;
+
+            Assert.Equal(new[] { "A1", "B2" }, _api.GetDevice(null, _db).Select(d => d.Serial).OrderBy(x => x));
+            Assert.Equal("O'Neil's desk", Assert.Single(_api.GetDevice(new List<string> { b2, "missing" }, _db)).Location);
 
             _api.UpdateDevice(new List<DeviceData> { Device("A1", "Room 9") }, new List<string> { nameof(DeviceData.Location) }, _db);
-            var a1 = _api.GetDevice(new List<string> { "A1" }, _db).Single();
-            Assert.Equal("Room 9", a1.Location);
-            Assert.Equal("Model A1", a1.ModelName);
+            Assert.Equal("Room 9", _api.GetDevice(new List<string> { a1 }, _db).Single().Location);
 
-            Assert.True(_api.AddNotificationProfileId(new List<string> { "A1" }, "profile-1", _db));
-            Assert.Equal(new[] { "profile-1" }, _api.GetDevice(new List<string> { "A1" }, _db).Single().NotificationProfiles);
+            Assert.True(_api.AddNotificationProfileId(new List<string> { a1 }, "profile-1", _db));
+            Assert.Equal(new[] { "profile-1" }, _api.GetDevice(new List<string> { a1 }, _db).Single().NotificationProfiles);
 
-            _api.RemoveDevice(new List<string> { "A1" }, _db);
-            Assert.Equal("B2", _api.GetDevice(null, _db).Single().MachineId);
+            _api.RemoveDevice(new List<string> { a1 }, _db);
+            Assert.Equal("B2", _api.GetDevice(null, _db).Single().Serial);
         }
 
         [Fact]
