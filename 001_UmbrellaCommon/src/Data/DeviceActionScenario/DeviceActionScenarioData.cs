@@ -1,6 +1,9 @@
+using System;
 using System.Collections.Generic;
+using System.Threading;
 using System.ComponentModel.DataAnnotations.Schema;
 using Umbrella.Common.Data.Db;
+using Umbrella.Common.Data.Result;
 
 namespace Umbrella.Common.Data.DeviceActionScenario
 {
@@ -34,12 +37,49 @@ namespace Umbrella.Common.Data.DeviceActionScenario
             ContinuousDiscovery
         }
 
+        /// <summary>The program that made a scenario (kept in the task log's ApplicationId).</summary>
         public enum ApplicationType
         {
+            Umbrella,
+            Gui,
+            Main,
+            Background,
+            BackGroundUnattend,
+            AutoProvisioning
         }
 
+        /// <summary>
+        /// Where a scenario stands. Names the callers use for the same state share its value
+        /// (Wait/Waiting, Cancel/Canceled, Done/Finish, InProcess/InProgress), so a state set
+        /// under one name is found under the other.
+        /// </summary>
         public enum TaskStatus
         {
+            Created,
+            TaskStatusReady,
+            Waiting,
+            Wait = Waiting,
+            Queueing,
+            Standby,
+            Started,
+            Running,
+            InProgress,
+            InProcess = InProgress,
+            Processing,
+            ExecutingScenario,
+            Execute,
+            Executed,
+            DoNotDo,
+            Completed,
+            Finish,
+            Done = Finish,
+            ScenarioHasBeenFinished,
+            TaskReceiveCompleted,
+            Error,
+            Canceled,
+            Cancel = Canceled,
+            Stopped,
+            Deleted
         }
 
         public enum DeployActionSubType
@@ -104,6 +144,28 @@ namespace Umbrella.Common.Data.DeviceActionScenario
 
         [Db(DbAttribute.DbAttributeType.DbTypeText)]
         public string ActionParameter { get; set; }
+
+        [Db(DbAttribute.DbAttributeType.DbTypeEnum)]
+        public TaskStatus Status { get; set; }
+
+        [Db(DbAttribute.DbAttributeType.DbTypeEnum)]
+        public ApplicationType ApplicationId { get; set; }
+
+        /// <summary>When the scenario last started running.</summary>
+        [NotMapped]
+        public DateTimeOffset StartedDate { get; set; }
+
+        /// <summary>Per-device results of the run in progress, handed to the programs that ask.</summary>
+        [NotMapped]
+        public List<UmbrellaCallbackResult> InterimResults { get; set; } = new List<UmbrellaCallbackResult>();
+
+        /// <summary>Cancels the run in progress; null while the scenario is not running.</summary>
+        [NotMapped]
+        public CancellationTokenSource CancellationTokenSource { get; set; }
+
+        /// <summary>The instant-task rows of the Azure table a scenario taken from there answers.</summary>
+        [NotMapped]
+        public List<string> AzureTransactionIdList { get; set; } = new List<string>();
 
         [NotMapped]
         public List<ScheduleParameter> ScheduleParameterList { get; set; } = new List<ScheduleParameter>();
