@@ -86,6 +86,13 @@ namespace Umbrella.Common.Data.ConfigurationControl
         [SectionName("StaticGroup")]
         public List<ConfigurationSectionStaticGroup> SectionStaticGroup { get; set; } = new List<ConfigurationSectionStaticGroup>();
 
+        /// <summary>The second and third levels of the static group tree; each names its parent group.</summary>
+        [SectionName("StaticGroup.Sub")]
+        public List<ConfigurationSectionStaticGroup> SectionStaticGroupSub { get; set; } = new List<ConfigurationSectionStaticGroup>();
+
+        [SectionName("StaticGroup.SubSub")]
+        public List<ConfigurationSectionStaticGroup> SectionStaticGroupSubSub { get; set; } = new List<ConfigurationSectionStaticGroup>();
+
         [SectionName("Azure", true)]
         public ConfigurationSectionAzureConnect SectionAzureConnect { get; set; } = new ConfigurationSectionAzureConnect();
 

@@ -20,5 +20,10 @@ namespace Umbrella.Common.Data.ConfigurationControl
 
         [SectionKey(ConfigConstantsStaticGroup.DeviceId)]
         public List<string> DeviceId { get; set; } = new List<string>();
+
+        /// <summary>The Id of the group one level up (sub-groups only).</summary>
+        [SectionKey(ConfigConstantsStaticGroup.ParentGroupId)]
+        [ValidationLength(0, 255)]
+        public string ParentGroupId { get; set; } = string.Empty;
     }
 }

@@ -21,5 +21,7 @@ namespace Umbrella.Common.Data.ConfigurationControl.ConfigConstants
         /// It must not be modified.
         /// </summary>
         public const string DeviceId = "device_id";
+
+        public const string ParentGroupId = "parent_group_id";
     }
 }
