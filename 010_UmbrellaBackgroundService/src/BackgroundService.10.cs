@@ -1,13 +1,12 @@
 using System;
+using Umbrella.BackgroundService.DeviceActionScenarioClassifier;
 using System.Collections.Generic;
 using System.Diagnostics.Eventing.Reader;
 using System.Linq;
 using System.ServiceProcess;
 using System.Threading.Tasks;
-using Umbrella.BackgroundService.DeviceActionScenarioClassifier;
 using Umbrella.Common.ApplicationCommunication.Command;
 using Umbrella.Common.ApplicationCommunication.NamedPipe;
-using Umbrella.Common.ApplicationCommunication.Result;
 using Umbrella.Common.Data.AutoProvisioning;
 using Umbrella.Common.Data.ConfigurationControl;
 using Umbrella.Common.Data.Device;
@@ -21,14 +20,11 @@ using Umbrella.Common.Util;
 using Umbrella.DataService.AutoProvisioningManager;
 using Umbrella.DataService.DeviceActionScenarioManager;
 using Umbrella.DataService.DeviceManager;
-using Umbrella.DataService.NotificationHistoryManager;
 using Umbrella.DataService.PlatformDataManager;
 using Umbrella.DataService.ClientDataManager;
 using Umbrella.DataService.TaskLogManager;
 using Umbrella.DataService.TaskStatusManager;
-using DeviceMasterSettings = Umbrella.Common.Data.AutoProvisioning.DeviceMasterSettings;
 using Umbrella.Common.Data.Azure.ClientConfigureSettings;
-using Umbrella.Common.ApplicationCommunication.Interface.DataSet;
 
 namespace Umbrella.BackgroundService
 {

@@ -9,13 +9,10 @@ using System.ServiceProcess;
 using System.Threading;
 using System.Threading.Tasks;
 
-using Umbrella.BackgroundService.Communication;
 using Umbrella.BackgroundService.DiscoveryAutomation;
 using Umbrella.Common;
 using Umbrella.Common.ApplicationCommunication.Command;
 using Umbrella.Common.ApplicationCommunication.NamedPipe;
-using Umbrella.Common.Interface;
-using Umbrella.Common.Data.ApplicationCommunication;
 using Umbrella.Common.Data.ConfigurationControl;
 using Umbrella.Common.Data.Device;
 using Umbrella.Common.Data.DeviceActionScenario;

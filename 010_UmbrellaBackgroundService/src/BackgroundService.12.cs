@@ -1,4 +1,5 @@
 using System;
+using Umbrella.Common.Util.OAuth;
 using System.Collections.Generic;
 using System.Linq;
 
@@ -19,11 +20,8 @@ using Umbrella.Common.Data.TaskLog;
 using Umbrella.Common.Log;
 using Umbrella.Common.Util;
 using Umbrella.Common.Util.Azure;
-using Umbrella.Common.Util.OAuth;
-using Umbrella.Common.ApplicationCommunication.Nonce;
 
 using Umbrella.BackgroundService.AutoConfiguration;
-using Umbrella.BackgroundService.Email;
 using Umbrella.BackgroundService.OAuth;
 using Umbrella.DataService.AutoProvisioningManager;
 using Umbrella.DataService.BFirstManager;
@@ -32,16 +30,12 @@ using Umbrella.DataService.TaskLogManager;
 
 using Q = Umbrella.Common.Data.DeviceActionScenario.DeviceActionScenarioData;
 using Umbrella.BackgroundService.DeviceActionScenario.ImportApplicationData;
-using Umbrella.Common.Data.Command;
 using Newtonsoft.Json.Linq;
 using System.Net.Sockets;
-using Umbrella.PF.BusinessLogic.Command.Command;
-using Q6 = Umbrella.PF.BusinessLogic.Command.Command.PaperInstructionScenario.Q6General;
 using Umbrella.BackgroundService.DeviceActionScenario.Azure;
 using Umbrella.BackgroundService.DeviceActionScenario.DbMaintenance;
 
 // Model
-using Umbrella.Common.Data.Backup;
 
 namespace Umbrella.BackgroundService
 {

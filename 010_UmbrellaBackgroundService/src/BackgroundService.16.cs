@@ -1,4 +1,5 @@
 using System;
+using Umbrella.Common.Util.OAuth;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -15,10 +16,7 @@ using Umbrella.Common.Data.PlatformData;
 using Umbrella.Common.Data.TaskLog;
 using Umbrella.Common.Log;
 using Umbrella.Common.Util;
-using Umbrella.Common.Util.OAuth;
-using Umbrella.Common.Util.Ping;
 using Umbrella.DataService.PlatformDataManager;
-using Umbrella.PF.BusinessLogic.ConnectionErrorDevice;
 using Umbrella.PF.BusinessLogic.Contents;
 using Umbrella.BackgroundService.DeviceActionScenario.DeviceListExport;
 using Umbrella.PF.Control.DeviceListExport;

@@ -5,19 +5,12 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 
-using Umbrella.Common.Application;
-using Umbrella.Common.Fingerprint;
 using Umbrella.Common.Data;
 using Umbrella.Common.Data.Azure;
 using Umbrella.Common.Data.Log;
 using Umbrella.Common.ApplicationCommunication.Command;
-using Umbrella.Common.ApplicationCommunication.Inform;
-using Umbrella.Common.IO;
 using Umbrella.Common.Log;
-using Umbrella.Common.Notification;
-using Umbrella.Common.Notification.BralenixAzure;
 using Umbrella.Common.Data.ConfigurationControl;
-using Umbrella.Common.Util.JsonRpc;
 using Umbrella.Common.Util;
 using Umbrella.Common.Util.Azure;
 using Umbrella.Common.Data.DeviceActionScenario;
@@ -26,8 +19,6 @@ using Umbrella.DataService.DbAccess;
 
 using Umbrella.PF.BusinessLogic;
 using Umbrella.PF.BusinessLogic.Contents;
-using Umbrella.PF.BusinessLogic.Device;
-using Umbrella.PF.BusinessLogic.Log;
 
 using Umbrella.BackgroundService.Signature;
 

@@ -8,10 +8,8 @@ using Newtonsoft.Json;
 using System.Linq;
 using Umbrella.Common.ApplicationCommunication.NamedPipe;
 using Umbrella.Common.Data.DeviceActionScenario;
-using Umbrella.Common.Data.Auth;
 using Umbrella.Common.Data.Device;
 using Umbrella.Common.Data.AutoProvisioning;
-using Umbrella.Common.Data.DeviceDelete;
 
 namespace Umbrella.BackgroundService
 {

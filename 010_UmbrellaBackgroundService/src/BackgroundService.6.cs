@@ -10,7 +10,6 @@ using Umbrella.DataService.CustomerProfileDataManager;
 using Umbrella.DataService.DeviceActionScenarioManager;
 using Umbrella.DataService.DeviceManager;
 using Umbrella.DataService.PlatformDataManager;
-using Umbrella.DataService.Utility;
 using Umbrella.Common.ApplicationCommunication.Command;
 using Umbrella.Common.ApplicationCommunication.NamedPipe;
 using Umbrella.Common.Data.ConfigurationControl;
@@ -18,9 +17,7 @@ using Umbrella.Common.Data.Device;
 using Umbrella.Common.Data.DeviceActionScenario;
 using Umbrella.Common.Data.Log;
 using Umbrella.Common.Data.PlatformData;
-using Umbrella.Common.Data.Utility;
 using Umbrella.Common.Log;
-using Umbrella.Common.File;
 
 namespace Umbrella.BackgroundService
 {

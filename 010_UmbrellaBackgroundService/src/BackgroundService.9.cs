@@ -8,13 +8,12 @@ namespace Umbrella.BackgroundService
     using Newtonsoft.Json.Linq;
     using Umbrella.Common.ApplicationCommunication.NamedPipe;
     using Umbrella.Common.ApplicationCommunication.Command;
-    using DeviceActionScenario = Common.Data.DeviceActionScenario.DeviceActionScenarioData;
+    using DeviceActionScenarioData = Common.Data.DeviceActionScenario.DeviceActionScenarioData;
     using DiscoveryAutomation = Common.Data.DiscoveryAutomation;
     using Umbrella.Common.Data.Device;
     using Umbrella.Common.Data.Azure.ClientConfigureSettings;
     using UmbrellaDataService = Umbrella.DataService;
     using Umbrella.Common.Util;
-    using Umbrella.Common.Data.DeviceActionLog;
 
     public partial class BackgroundService : ServiceBase
     {
@@ -23,12 +22,12 @@ namespace Umbrella.BackgroundService
         /// result list, sets the scenario status, stores the log, updates the task status and tells
         /// connected clients that the scenario has ended.
         /// </summary>
-        private void TaskDeInit(DeviceActionScenario scenario, Common.Data.AutoProvisioning.AutoConfigurationProfile profile, List<Common.Data.Device.DeviceData> devList)
+        private void TaskDeInit(DeviceActionScenarioData scenario, Common.Data.AutoProvisioning.AutoConfigurationProfile profile, List<Common.Data.Device.DeviceData> devList)
         {
             var taskLogData = new Common.Data.TaskLog.TaskLogData
             {
                 ActionTypeMainId = scenario.ActionTypeMainId,
-                ApplicationId = DeviceActionScenario.ApplicationType.AutoProvisioning,
+                ApplicationId = DeviceActionScenarioData.ApplicationType.AutoProvisioning,
                 AppliedDeviceNum = profile.AppliedDeviceNum,
                 StartedTime = scenario.StartedDate,
                 Status = GetAutoconfigurationTaskStatus(profile.AutoConfigurationResultList, profile.FailedDeviceNum),
@@ -53,19 +52,19 @@ namespace Umbrella.BackgroundService
             }
             // Only the Cancel and Run sub-actions change the stored scenario. Any other
             // ActionTypeSubId leaves its status as it was.
-            if (scenario.ActionTypeSubId == (int)DeviceActionScenario.ActionOption.Cancel)
+            if (scenario.ActionTypeSubId == (int)DeviceActionScenarioData.ActionOption.Cancel)
             {
                 using (var deviceActionScenarioManager = new UmbrellaDataService.DeviceActionScenarioManager.DeviceActionScenarioManager(_dataBasePath))
                 {
-                    scenario.Status = DeviceActionScenario.TaskStatus.Canceled;
+                    scenario.Status = DeviceActionScenarioData.TaskStatus.Canceled;
                     deviceActionScenarioManager.UpdateDeviceActionScenario(scenario);
                 }
             }
-            else if (scenario.ActionTypeSubId == (int)DeviceActionScenario.ActionOption.Run)
+            else if (scenario.ActionTypeSubId == (int)DeviceActionScenarioData.ActionOption.Run)
             {
                 using (var deviceActionScenarioManager = new UmbrellaDataService.DeviceActionScenarioManager.DeviceActionScenarioManager(_dataBasePath))
                 {
-                    scenario.Status = DeviceActionScenario.TaskStatus.Completed;
+                    scenario.Status = DeviceActionScenarioData.TaskStatus.Completed;
                     deviceActionScenarioManager.UpdateDeviceActionScenario(scenario);
                 }
             }
@@ -97,7 +96,7 @@ namespace Umbrella.BackgroundService
         /// </summary>
         private void TaskDeInit(Common.Data.AutoProvisioning.AutoConfigurationProfile profile, List<Common.Data.Device.DeviceData> devList, Common.Data.TaskLog.TaskLogData taskLogData)
         {
-            taskLogData.ApplicationId = DeviceActionScenario.ApplicationType.AutoProvisioning;
+            taskLogData.ApplicationId = DeviceActionScenarioData.ApplicationType.AutoProvisioning;
             taskLogData.AppliedDeviceNum = profile.AppliedDeviceNum;
             taskLogData.Status = GetAutoconfigurationTaskStatus(profile.AutoConfigurationResultList, profile.FailedDeviceNum);
             taskLogData.FinishedTime = DateTimeOffset.Now;
@@ -182,7 +181,7 @@ namespace Umbrella.BackgroundService
         /// Records a cancelled device task. Every device found gets UmbrellaAbort and the log
         /// status is Interrupt. Then the scenario is stored as Canceled and the clients are told.
         /// </summary>
-        private void TaskCancelDeInit(DeviceActionScenario scenario)
+        private void TaskCancelDeInit(DeviceActionScenarioData scenario)
         {
             var instantConfiguration = JsonUtil.Deserialize<Common.Data.DeviceActionScenario.ActionParameter>(scenario.ActionParameter);
             var finishedTime = DateTimeOffset.Now;
@@ -257,7 +256,7 @@ namespace Umbrella.BackgroundService
             }
             // The log is written before the scenario is marked Canceled and before clients are
             // notified. A client that reacts to the command can therefore already read the log.
-            scenario.Status = Common.Data.DeviceActionScenario.DeviceActionScenarioData.TaskStatus.Canceled;
+            scenario.Status = Common.Data.DeviceActionScenarioData.DeviceActionScenarioData.TaskStatus.Canceled;
             using (var deviceActionScenarioManager = new UmbrellaDataService.DeviceActionScenarioManager.DeviceActionScenarioManager(_dataBasePath))
             {
                 deviceActionScenarioManager.UpdateDeviceActionScenario(scenario);
@@ -272,7 +271,7 @@ namespace Umbrella.BackgroundService
         /// (AzureClientResult), not per device. ModifyTaskLogFilePath and password masking are not
         /// applied here.
         /// </summary>
-        private void TaskCancelDeInitForClient(DeviceActionScenario scenario)
+        private void TaskCancelDeInitForClient(DeviceActionScenarioData scenario)
         {
             var instantConfiguration = JsonUtil.Deserialize<Common.Data.DeviceActionScenario.ActionParameter>(scenario.ActionParameter);
             var finishedTime = DateTimeOffset.Now;
@@ -322,7 +321,7 @@ namespace Umbrella.BackgroundService
                     taskLogManager.AddTaskLog(taskLogData);
                 }
 
-                scenario.Status = Common.Data.DeviceActionScenario.DeviceActionScenarioData.TaskStatus.Canceled;
+                scenario.Status = Common.Data.DeviceActionScenarioData.DeviceActionScenarioData.TaskStatus.Canceled;
                 using (var deviceActionScenarioManager = new UmbrellaDataService.DeviceActionScenarioManager.DeviceActionScenarioManager(_dataBasePath))
                 {
                     deviceActionScenarioManager.UpdateDeviceActionScenario(scenario);
@@ -338,7 +337,7 @@ namespace Umbrella.BackgroundService
         /// Records an internal failure of a device task. It uses the dbPath it is given instead of
         /// _dataBasePath, and tolerates a null _servers.
         /// </summary>
-        private void TaskInternalErrorDeInit(DeviceActionScenario scenario, string dbPath)
+        private void TaskInternalErrorDeInit(DeviceActionScenarioData scenario, string dbPath)
         {
             var instantConfiguration = JsonUtil.Deserialize<Common.Data.DeviceActionScenario.ActionParameter>(scenario.ActionParameter);
             var finishedTime = DateTimeOffset.Now;
@@ -426,7 +425,7 @@ namespace Umbrella.BackgroundService
             }
             using (var deviceActionScenarioManager = new UmbrellaDataService.DeviceActionScenarioManager.DeviceActionScenarioManager(dbPath))
             {
-                scenario.Status = Common.Data.DeviceActionScenario.DeviceActionScenarioData.TaskStatus.Canceled;
+                scenario.Status = Common.Data.DeviceActionScenarioData.DeviceActionScenarioData.TaskStatus.Canceled;
                 deviceActionScenarioManager.UpdateDeviceActionScenario(scenario);
             }
             // The null-conditional lets this path run when no pipe servers exist. The log and

@@ -1,7 +1,7 @@
 using System;
+using Umbrella.Common.Util.OAuth;
 using System.Threading.Tasks;
 using Umbrella.Common.Data.OAuth;
-using Umbrella.Common.Util.OAuth;
 using Umbrella.DataService.OAuthManager;
 
 namespace Umbrella.BackgroundService.OAuth

@@ -64,6 +64,13 @@ namespace Umbrella.BackgroundService.Signature
         SubjectCertExpired = 0x800B0101,
         SubjectCertificateRevoked = 0x800B010C,
         UntrustedRoot = 0x800B0109,
+        HashMismatch = 0x80091007,
+        NotSignedError = 0x80096002,
+        ExecutionFailed = 0x80096001,
+        TimestampVerificationFailed = 0x80096005,
+        UntrustedTestRoot = 0x800B010D,
+        SubjectCertificateExpired = SubjectCertExpired,
+        UntrustedSubPublisher = 0x800B0112,
     }
 
     /// <summary>

@@ -11,7 +11,6 @@ using Umbrella.Common.Data.Result;
 using Umbrella.Common.Data.Snmp;
 using Umbrella.Common.Log;
 using Umbrella.DataService.DeviceManager;
-using Umbrella.PF.BusinessLogic.BrotherOnlineRegistration;
 
 namespace Umbrella.BackgroundService.DeviceActionScenario.BrotherOnlineRegistration
 {

@@ -9,7 +9,6 @@ using Umbrella.Common.Data.Device;
 using Umbrella.Common.Data.Result;
 using Umbrella.Common.Data.Snmp;
 using Umbrella.Common.Log;
-using Umbrella.PF.BusinessLogic.CryptPjl;
 
 namespace Umbrella.BackgroundService.DeviceActionScenario.CryptPjl
 {

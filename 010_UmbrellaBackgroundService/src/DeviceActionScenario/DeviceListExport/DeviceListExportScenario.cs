@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Umbrella.Common.Util.OAuth;
 using System.Threading.Tasks;
 using Umbrella.BackgroundService.OAuth;
 using Umbrella.Common.Data.ConfigurationControl;
@@ -6,7 +7,6 @@ using Umbrella.Common.Data.Device;
 using Umbrella.Common.Data.Log;
 using Umbrella.Common.Data.OAuth;
 using Umbrella.Common.Log;
-using Umbrella.Common.Util.OAuth;
 using Umbrella.PF.Control.DeviceListExport;
 
 namespace Umbrella.BackgroundService.DeviceActionScenario.DeviceListExport

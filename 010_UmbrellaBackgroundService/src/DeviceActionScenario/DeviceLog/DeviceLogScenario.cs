@@ -1,4 +1,5 @@
 using System;
+using Umbrella.Common.Util.OAuth;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
@@ -8,7 +9,6 @@ using Umbrella.Common.Data.Device;
 using Umbrella.Common.Data.DeviceLog;
 using Umbrella.Common.Data.OAuth;
 using Umbrella.Common.Data.TaskLog;
-using Umbrella.Common.Util.OAuth;
 using Umbrella.Common.Log;
 using Umbrella.DataService.DeviceLogManager;
 using Umbrella.DataService.DeviceManager;

@@ -7,8 +7,6 @@ using Umbrella.BackgroundService.DeviceActionScenario.Sub.SupplyUrl;
 using Umbrella.Common.Data.ConfigurationControl;
 using Umbrella.Common.Data.Device;
 using Umbrella.Common.Data.Log;
-using Umbrella.Common.Data.WebView;
-using Umbrella.Common.Exceptions;
 using Umbrella.Common.Log;
 using Umbrella.Common.Util;
 using Umbrella.Common.Util.Azure;

@@ -36,7 +36,7 @@ namespace Umbrella.BackgroundService.DeviceActionScenario.Discovery
         /// <param name="cancelToken">operation canceled</param>
         /// <param name="target">target: wire/wireless</param>
         /// <returns>refreshed devices</returns>
-        public async Task<List<DeviceData>> RefreshScenarioAsync(ConfigurationControl config, List<DeviceData> devList, string dbPath, CancellationToken cancelToken, CommunicationTarget target = CommunicationTarget.all)
+        public async Task<List<DeviceData>> RefreshScenarioAsync(ConfigurationControl config, List<DeviceData> devList, string dbPath, CancellationToken cancelToken, CommunicationTarget target = CommunicationTarget.Both)
         {
             // Times the whole refresh, including the Azure and supply-link steps, for the
             // end-of-run debug entry.
@@ -74,7 +74,7 @@ namespace Umbrella.BackgroundService.DeviceActionScenario.Discovery
                     return devList.Where(x => x.CommunicationType == CommunicationType.wire).ToList();
                 case CommunicationTarget.wireless:
                     return devList.Where(x => x.CommunicationType == CommunicationType.wireless).ToList();
-                case CommunicationTarget.all:
+                case CommunicationTarget.Both:
                     // Returns a copy even for "all", so callers can change the result without
                     // touching the caller's list.
                     return devList.ToList();
@@ -121,7 +121,7 @@ namespace Umbrella.BackgroundService.DeviceActionScenario.Discovery
         /// <param name="cancelToken">operation canceled</param>
         /// <param name="target">target: wire/wireless</param>
         /// <returns>refreshed device</returns>
-        public async Task<List<DeviceData>> RefreshClientModeAsync(ConfigurationControl config, List<DeviceData> devList, string dbPath, CancellationToken cancelToken, CommunicationTarget target = CommunicationTarget.all)
+        public async Task<List<DeviceData>> RefreshClientModeAsync(ConfigurationControl config, List<DeviceData> devList, string dbPath, CancellationToken cancelToken, CommunicationTarget target = CommunicationTarget.Both)
         {
             // Only the first Azure profile is used in client mode; a missing, inactive or URI-less
             // profile skips every Azure step below.
@@ -193,7 +193,7 @@ namespace Umbrella.BackgroundService.DeviceActionScenario.Discovery
         /// <param name="cancelToken">operation canceled</param>
         /// <param name="target">target: wire/wireless</param>
         /// <returns>refreshed device</returns>
-        public async Task<List<DeviceData>> RefreshMasterModeAsync(ConfigurationControl config, List<DeviceData> devList, string dbPath, CancellationToken cancelToken, CommunicationTarget target = CommunicationTarget.all)
+        public async Task<List<DeviceData>> RefreshMasterModeAsync(ConfigurationControl config, List<DeviceData> devList, string dbPath, CancellationToken cancelToken, CommunicationTarget target = CommunicationTarget.Both)
         {
             var (listLocal, listAzure) = SeparateDevicesForMaster(devList, target);
             var local = await RefreshLocalDeviceAsync(config, listLocal, dbPath, cancelToken, target);
@@ -258,7 +258,7 @@ namespace Umbrella.BackgroundService.DeviceActionScenario.Discovery
         /// <param name="cancelToken">operation canceled</param>
         /// <param name="target">target: wire/wireless</param>
         /// <returns>refreshed device</returns>
-        public async Task<List<DeviceData>> RefreshAzureDeviceAsync(List<DeviceData> oldAzureDevice, ConfigurationControl config, List<DeviceData> devList, string dbPath, CancellationToken cancelToken, CommunicationTarget target = CommunicationTarget.all)
+        public async Task<List<DeviceData>> RefreshAzureDeviceAsync(List<DeviceData> oldAzureDevice, ConfigurationControl config, List<DeviceData> devList, string dbPath, CancellationToken cancelToken, CommunicationTarget target = CommunicationTarget.Both)
         {
             var refresh = new Refresh();
             var azureRefresh = await refresh.RefreshAzureDevices(oldAzureDevice, config, devList, cancelToken, target, config.SectionPreferences.ConnectionMax);
@@ -300,7 +300,7 @@ namespace Umbrella.BackgroundService.DeviceActionScenario.Discovery
         /// <param name="cancelToken">operation canceled</param>
         /// <param name="target">target: wire/wireless</param>
         /// <returns>refreshed device</returns>
-        public async Task<List<DeviceData>> RefreshLocalDeviceAsync(ConfigurationControl config, List<DeviceData> devList, string dbPath, CancellationToken cancelToken, CommunicationTarget target = CommunicationTarget.all)
+        public async Task<List<DeviceData>> RefreshLocalDeviceAsync(ConfigurationControl config, List<DeviceData> devList, string dbPath, CancellationToken cancelToken, CommunicationTarget target = CommunicationTarget.Both)
         {
             var refresh = new Refresh();
             var local = await refresh.RefreshLocalDevices(config, devList, cancelToken, target, config.SectionPreferences.ConnectionMax);

@@ -1,18 +1,14 @@
 using System;
+using Umbrella.PF.BusinessLogic.ExportApplicationData;
 using System.Threading;
 using System.Threading.Tasks;
-using Umbrella.Common.Data.ControlSliderParam;
 using Umbrella.Common.Data.ImportApplicationData;
 using Umbrella.Common.Data.Log;
 using Umbrella.Common.Data.Result;
-using Umbrella.Common.Data.WebView;
 using Umbrella.Common.Log;
 using Umbrella.Common.Util;
-using Umbrella.Common.Util.Messaging;
 using Umbrella.DataService.DbManager;
-using Umbrella.PF.BusinessLogic.ExportApplicationData;
 using Umbrella.PF.BusinessLogic.ImportApplicationData;
-using Umbrella.PF.InternalCommunication;
 
 namespace Umbrella.BackgroundService.DeviceActionScenario.ImportApplicationData
 {

@@ -1,11 +1,10 @@
 using System;
+using Umbrella.PF.BusinessLogic.LightSolution;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Newtonsoft.Json;
 using Umbrella.BackgroundService.DeviceActionScenario.Snmp;
-using Umbrella.DataService.InstantTask;
-using Umbrella.Common.Const;
 using Umbrella.Common.Data.ConfigurationControl;
 using Umbrella.Common.Data.Device;
 using Umbrella.Common.Data.DeviceActionScenario;
@@ -16,7 +15,6 @@ using Umbrella.Common.Data.Result;
 using Umbrella.Common.Log;
 using Umbrella.Common.Util;
 using Umbrella.PF.BusinessLogic.Azure;
-using Umbrella.PF.BusinessLogic.LightSolution;
 using Umbrella.PF.Control.LightSolution;
 
 namespace Umbrella.BackgroundService.DeviceActionScenario.LightSolution

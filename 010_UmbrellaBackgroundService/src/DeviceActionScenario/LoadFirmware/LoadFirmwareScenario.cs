@@ -10,7 +10,6 @@ using Umbrella.Common.Data.Log;
 using Umbrella.Common.Data.ConfigurationControl;
 using Umbrella.Common.Data.Result;
 using Umbrella.Common.Data.Snmp;
-using Umbrella.Common.Error;
 using Umbrella.Common.Log;
 using Umbrella.DataService.DeviceManager;
 using Umbrella.PF.BusinessLogic.LoadFirmware;

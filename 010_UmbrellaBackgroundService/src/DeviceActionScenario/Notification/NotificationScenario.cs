@@ -1,4 +1,5 @@
 using System;
+using Umbrella.Common.Util.OAuth;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
@@ -8,7 +9,6 @@ using Umbrella.Common.Data.Device;
 using Umbrella.PF.Control.Notification;
 using Umbrella.PF.BusinessLogic.Contents;
 using Umbrella.Common.Util;
-using Umbrella.Common.Util.OAuth;
 using Umbrella.Common.Data.ConfigurationControl;
 using Umbrella.Common.Data.Proxy;
 using Umbrella.BackgroundService.OAuth;

@@ -1,4 +1,6 @@
 using System.Collections.Generic;
+using Umbrella.PF.BusinessLogic.NetworkSetting;
+using Umbrella.PF.BusinessLogic.Password;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
@@ -11,9 +13,7 @@ using Umbrella.Common.Data.Result;
 using Umbrella.Common.Data.Snmp;
 using Umbrella.Common.Util;
 using Umbrella.DataService.DeviceManager;
-using Umbrella.PF.BusinessLogic.NetworkSetting;
 using Umbrella.PF.BusinessLogic.Reboot;
-using Umbrella.PF.BusinessLogic.Password;
 
 namespace Umbrella.BackgroundService.DeviceActionScenario.Snmp
 {
