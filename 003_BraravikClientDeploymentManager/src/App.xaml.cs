@@ -1,0 +1,8 @@
+using System.Windows;
+
+namespace Braravik.Client.DeploymentManager
+{
+    public partial class App : Application
+    {
+    }
+}
