@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Newtonsoft.Json.Linq;
-using Newtonsoft.Json.Schema;
+using NJsonSchema;
+using NJsonSchema.Validation;
 using Umbrella.Common.Util;
 using Umbrella.Common.Log;
 using Umbrella.PF.Control.Deploy;
@@ -554,10 +556,10 @@ namespace ConvertSettingLib
             // ConvertV1ToV2. If the schema cannot be read, null is returned and the rest of the
             // pipeline receives null.
             string jsonSchemaPath = SettingUtils.GetSchemaPath(null, SchemaDefinition.RevisionNumber.MFP_Rev2);
-            JSchema schema;
+            JsonSchema schema;
             try
             {
-                schema = JSchema.Parse(System.IO.File.ReadAllText(jsonSchemaPath, System.Text.Encoding.UTF8));
+                schema = JsonSchema.FromJsonAsync(System.IO.File.ReadAllText(jsonSchemaPath, System.Text.Encoding.UTF8)).GetAwaiter().GetResult();
             }
             catch (Exception ex)
             {
@@ -565,22 +567,23 @@ namespace ConvertSettingLib
                 return null;
             }
 
-            IList<ValidationError> result;
-            destinationJsonJObject.IsValid(schema, out result);
+            var result = schema.Validate(destinationJsonJObject);
 
             // Nulls out only enum errors whose target value is an empty string, so those empty
             // values stop failing validation. All other errors are left for the final validation.
             foreach (var resultItem in result)
             {
-                var targetJObject = destinationJsonJObject.SelectToken("$." + resultItem.Path);
-                var path = resultItem.Path.Split('.');
+                // The validator writes paths as "#/a.b"; the JSON path is the part after "#/".
+                var errorPath = resultItem.Path.TrimStart('#', '/');
+                var targetJObject = destinationJsonJObject.SelectToken("$." + errorPath);
+                var path = errorPath.Split('.');
                 // Reads the value stored under the last path segment through the grandparent of
                 // the token. This works when the token is the value of a property inside an
                 // object. A path whose last segment is an array index, for example "[0]", would
                 // not resolve this way.
                 var targetParent = (string)((JToken)targetJObject.Parent.Parent)[path[path.Length - 1]];
 
-                if (ErrorType.Enum.Equals(resultItem.ErrorType) && "".Equals(targetParent))
+                if (ValidationErrorKind.NotInEnumeration.Equals(resultItem.Kind) && "".Equals(targetParent))
                 {
                     // The value is replaced with a JSON null rather than removed, so the property
                     // stays in place with a null value.
@@ -775,10 +778,10 @@ namespace ConvertSettingLib
                 return errorMessages;
             }
 
-            JSchema schema;
+            JsonSchema schema;
             try
             {
-                schema = JSchema.Parse(System.IO.File.ReadAllText(jsonSchemaPath, System.Text.Encoding.UTF8));
+                schema = JsonSchema.FromJsonAsync(System.IO.File.ReadAllText(jsonSchemaPath, System.Text.Encoding.UTF8)).GetAwaiter().GetResult();
             }
             catch (Exception ex)
             {
@@ -786,9 +789,10 @@ namespace ConvertSettingLib
                 errorMessages.Add("Parse of Schema is failed.");
                 return errorMessages;
             }
-            // The out parameter replaces the list created above, so the result holds the
-            // validator's messages, and the list is empty when the object is valid.
-            var isValid = jObject.IsValid(schema, out errorMessages);
+            // The validator's messages replace the list created above, so the list is empty when
+            // the object is valid.
+            errorMessages = schema.Validate(jObject).Select(error => error.ToString()).ToList();
+            var isValid = errorMessages.Count == 0;
 
             if (!isValid)
             {
