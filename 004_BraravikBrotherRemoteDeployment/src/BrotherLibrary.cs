@@ -12,25 +12,25 @@ using System.Threading;
 using System.Threading.Tasks;
 using CommandLine;
 using CommandLine.Text;
-using Brother.Umbrella.Common;
-using Brother.Umbrella.Common.Data;
-using Brother.Umbrella.Common.Data.ConfigurationControl;
-using Brother.Umbrella.Common.Data.Deploy;
-using Brother.Umbrella.Common.Data.Log;
-using Brother.Umbrella.Common.Data.Device;
-using Brother.Umbrella.Common.Data.Result;
-using Brother.Umbrella.Common.Deployment;
-using Brother.Umbrella.Common.Util.Deploy;
-using Brother.Umbrella.Common.Util.Http;
-using Brother.Umbrella.Common.Log;
-using Brother.Umbrella.PF.BusinessLogic.Deploy;
-using Brother.Umbrella.PF.BusinessLogic.Deploy.Mapply;
-using Brother.Umbrella.PF.BusinessLogic.UsbControl;
-using Brother.Umbrella.PF.Control.Deploy;
-using Brother.Umbrella.PF.Control.Deploy.PhoenixSessionManager;
+using Umbrella.Common;
+using Umbrella.Common.Data;
+using Umbrella.Common.Data.ConfigurationControl;
+using Umbrella.Common.Data.Deploy;
+using Umbrella.Common.Data.Log;
+using Umbrella.Common.Data.Device;
+using Umbrella.Common.Data.Result;
+using Umbrella.Common.Deployment;
+using Umbrella.Common.Util.Deploy;
+using Umbrella.Common.Util.Http;
+using Umbrella.Common.Log;
+using Umbrella.PF.BusinessLogic.Deploy;
+using Umbrella.PF.BusinessLogic.Deploy.Mapply;
+using Umbrella.PF.BusinessLogic.UsbControl;
+using Umbrella.PF.Control.Deploy;
+using Umbrella.PF.Control.Deploy.PhoenixSessionManager;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using Brother.Umbrella.Common.Util;
+using Umbrella.Common.Util;
 using System.Diagnostics;
 
 namespace Braravik.Brother.RemoteDeployment
@@ -267,7 +267,7 @@ namespace Braravik.Brother.RemoteDeployment
 
           // LastOrDefault keeps only the last callback result, so an earlier failure followed by
           // an OK result is not reported.
-          if (result == null || result.Result != CallbackResult.OK)
+          if (result == null || result.Result != CallbackResult.Success)
             throw new Exception($"Certificate deployment failed: {result?.Result}");
         }
 
@@ -295,7 +295,7 @@ namespace Braravik.Brother.RemoteDeployment
                 applyCommandOption.Password == null && applyCommandOption.DkeyFilePath == null)
             {
                 _logger?.WriteLine("MAKE_SURE_YOU_SPECIFIED_THE_CORRECT_PASSWORD", true);
-                ExitCode.ToExitCode(AppLayerResult.PASSWORD_ERROR);
+                ExitCode.ToExitCode(AppLayerResult.InvalidParameter);
                 return;
             }
 
@@ -310,7 +310,7 @@ namespace Braravik.Brother.RemoteDeployment
             if (encrypted && specifiedDeployKeyInfo != null && specifiedDeployKeyInfo.EdpkPassword == null)
             {
                 _logger?.WriteLine("THE_SPECIFIED_DEPLOY_KEY_FILE_DID_NOT_HAVE_AN_EDPK_PASSWORD", true);
-                ExitCode.ToExitCode(AppLayerResult.PASSWORD_ERROR);
+                ExitCode.ToExitCode(AppLayerResult.InvalidParameter);
                 return;
             }
 
@@ -433,7 +433,7 @@ namespace Braravik.Brother.RemoteDeployment
 
             _logger?.WriteLine("Result: " + message, true);
 
-            if (result.Result != CallbackResult.OK)
+            if (result.Result != CallbackResult.Success)
             {
                 /*
                   * If there is an error outside the deploy module.
@@ -681,7 +681,7 @@ namespace Braravik.Brother.RemoteDeployment
             if (!new List<string> { ".DPK", ".EDPK", ".LDPK", ".ELDPK" }.Contains(specifiedRetrievedFileExt))
             {
                 _logger?.WriteLine("Specify the file whose extension is .dpk or .edpk for --output.", true);
-                ExitCode.ToExitCode(AppLayerResult.PASSWORD_ERROR);
+                ExitCode.ToExitCode(AppLayerResult.InvalidParameter);
                 return;
             }
 
@@ -746,7 +746,7 @@ namespace Braravik.Brother.RemoteDeployment
                             PostProcess(results[0]);
                             // Write status is sent for any result that is not CANCELED, but
                             // PostProcess has already thrown for every non-OK result.
-                            if (results[0].Result != CallbackResult.CANCELED)
+                            if (results[0].Result != CallbackResult.Cancelled)
                             {
                                 PjlUtil.ExecuteWriteStatus(retrieveProfile.Device,
                                     LogCategory.CORE | LogCategory.APP | LogCategory.PROCESSOR);
@@ -775,7 +775,7 @@ namespace Braravik.Brother.RemoteDeployment
                                 null,
                                 true).Result;
                             PostProcess(results[0]);
-                            if (results[0].Result != CallbackResult.CANCELED)
+                            if (results[0].Result != CallbackResult.Cancelled)
                             {
                                 PjlUtil.ExecuteWriteStatus(deviceData,
                                     LogCategory.CORE | LogCategory.APP | LogCategory.PROCESSOR);
@@ -819,7 +819,7 @@ namespace Braravik.Brother.RemoteDeployment
             if (!fileToBeRead.Exists)
             {
                 _logger?.WriteLine("Make sure the file you want exists: " + fileToBeRead.FullName, true);
-                return Task.FromResult(ExitCode.ToExitCode(CallbackResult.INPUT_FILE_NOT_EXIST));
+                return Task.FromResult(ExitCode.ToExitCode(CallbackResult.FileNotFound));
             }
 
             // Get FilePackager.EncryptInfo
@@ -862,7 +862,7 @@ namespace Braravik.Brother.RemoteDeployment
             catch (System.Security.Cryptography.CryptographicException)
             {
                 _logger?.WriteLine("Package extraction error. Make sure you specified the correct password.", true);
-                return Task.FromResult(ExitCode.ToExitCode(CallbackResult.ILLEGAL_PASSWORD));
+                return Task.FromResult(ExitCode.ToExitCode(CallbackResult.PasswordIncorrect));
             }
             catch (Exception)
             {
@@ -891,7 +891,7 @@ namespace Braravik.Brother.RemoteDeployment
             /* Error */
             _logger?.WriteLine("Cannot extract the package file.", true);
             _logger?.WriteLine("Result: Error", true);
-            return Task.FromResult(ExitCode.ToExitCode(AppLayerResult.UNPACK_FAILED));
+            return Task.FromResult(ExitCode.ToExitCode(AppLayerResult.FailedToExtractPackage));
         }
 
         /// <summary>
