@@ -1,4 +1,5 @@
 using System.IO;
+using System.Threading.Tasks;
 using ConvertSettingLib;
 using Newtonsoft.Json.Linq;
 using NJsonSchema;
@@ -11,14 +12,14 @@ namespace ConvertSettingLib.Tests
         private static string Rev1Setting => File.ReadAllText(Path.Combine("Data", "setting_rev1.json"));
 
         [Fact]
-        public void Revision1FileConvertsToRevision4AndIsValidAgainstItsSchema()
+        public async Task Revision1FileConvertsToRevision4AndIsValidAgainstItsSchema()
         {
             var (result, converted) = SettingVersionConverter.ConvertSetting(Rev1Setting, 4);
 
             Assert.Equal(0, result);
             var json = JObject.Parse(converted);
             Assert.Equal(4, (int)json["attributes"]["schema_revision"]);
-            var schema = JsonSchema.FromJsonAsync(File.ReadAllText(Path.Combine("Schema", "setting_schema_rev4.json"))).GetAwaiter().GetResult();
+            var schema = await JsonSchema.FromJsonAsync(File.ReadAllText(Path.Combine("Schema", "setting_schema_rev4.json")));
             Assert.Empty(schema.Validate(json));
 
             // Rev1 -> Rev2: the fax preview moves, the screens go, the solution entries are keyed by
