@@ -1,0 +1,389 @@
+# Stand-in printer, web side: a plain local replacement for a networked printer's HTTP/HTTPS web
+# API ("phoenix") and its raw port 9100 (PJL), as the 002_UmbrellaPF code calls them. It keeps
+# its state in the shared state object (stubs/printer/state.py) so that what is applied can be
+# read back and a password that is set is then required. Python 3.11 standard library only;
+# the HTTPS certificate is made at start with the openssl command-line tool.
+import base64
+import io
+import json
+import os
+import socketserver
+import ssl
+import subprocess
+import tempfile
+import threading
+import zipfile
+from http.server import BaseHTTPRequestHandler, ThreadingHTTPServer
+from urllib.parse import parse_qs, urlparse
+
+# MIB keys that the code writes through the web API with a meaning beyond storing the value.
+PASSWORD_OID = "1.3.6.1.4.1.2435.2.3.9.4.2.1.5.8.2.1.0"
+REBOOT_OID = "1.3.6.1.4.1.1240.2.3.4.2.3.0"
+REBOOT_VALUE = 21930
+CERT_ENTRY_MAX = 5
+
+
+def _defaults(state):
+    """Adds the web side's fields to the shared state when its owner has not."""
+    for name, value in (("password", "initpass"), ("model", "MFC-STANDIN"), ("serial", "E00000001"),
+                        ("mib", {}), ("settings", {}), ("pjl", {}), ("certs", []), ("jobs", []),
+                        ("reboots", 0), ("sessions", {}), ("dpk_status", 0)):
+        if not hasattr(state, name):
+            setattr(state, name, value)
+    if not hasattr(state, "lock"):
+        state.lock = threading.RLock()
+    state.pjl.setdefault("PASSWORD", "0")
+    state.pjl.setdefault("COPIES", "1")
+
+
+def pjl_answer(state, data):
+    """Runs the @PJL lines of a job and returns what the printer writes back (may be empty)."""
+    out = []
+    text = data.decode("latin-1", "replace")
+    for raw in text.replace("\x1b%-12345X", "\n").splitlines():
+        line = raw.strip()
+        if not line.upper().startswith("@PJL"):
+            continue
+        words = line[4:].strip()
+        verb, _, rest = words.partition(" ")
+        verb = verb.upper()
+        rest = rest.strip()
+        if verb in ("SET", "DEFAULT") and "=" in rest:
+            key, _, value = rest.partition("=")
+            state.pjl[key.strip().upper()] = value.strip().strip('"')
+        elif verb in ("INQUIRE", "DINQUIRE"):
+            key = rest.upper()
+            value = state.pjl.get(key)
+            out.append("@PJL %s %s\r\n%s\r\n\x0c" % (verb, key, value if value is not None else "?"))
+        elif verb == "INFO":
+            what = rest.upper()
+            if what == "ID":
+                out.append('@PJL INFO ID\r\n"%s"\r\n\x0c' % state.model)
+            elif what == "CONFIG" or what == "VARIABLES":
+                body = "".join("%s=%s\r\n" % kv for kv in sorted(state.pjl.items()))
+                out.append("@PJL INFO %s\r\n%s\x0c" % (what, body))
+            elif what == "STATUS":
+                out.append("@PJL INFO STATUS\r\nCODE=10001\r\nDISPLAY=\"READY\"\r\nONLINE=TRUE\r\n\x0c")
+        elif verb == "ECHO":
+            out.append("@PJL ECHO %s\r\n\x0c" % rest)
+    return "".join(out).encode("latin-1", "replace")
+
+
+def _openssl(*args, data=None):
+    return subprocess.run(["openssl", *args], input=data, capture_output=True, check=True).stdout
+
+
+def _make_cert(common_name, days=365):
+    with tempfile.TemporaryDirectory() as tmp:
+        key, crt = os.path.join(tmp, "k.pem"), os.path.join(tmp, "c.pem")
+        _openssl("req", "-x509", "-newkey", "rsa:2048", "-nodes", "-keyout", key, "-out", crt,
+                 "-days", str(days), "-subj", "/CN=" + common_name)
+        with open(crt) as f:
+            return f.read()
+
+
+def _cert_facts(pem):
+    out = _openssl("x509", "-noout", "-subject", "-enddate", "-nameopt", "RFC2253",
+                   data=pem.encode()).decode()
+    facts = dict(line.split("=", 1) for line in out.splitlines() if "=" in line)
+    cn = facts.get("subject", "")
+    cn = cn.split("CN=", 1)[1].split(",")[0] if "CN=" in cn else cn
+    return cn, facts.get("notAfter", "")
+
+
+class Handler(BaseHTTPRequestHandler):
+    protocol_version = "HTTP/1.1"
+    state = None
+
+    def log_message(self, fmt, *args):
+        pass
+
+    # --- plumbing ---------------------------------------------------------------------------
+    def _send(self, code, body=b"", ctype="application/json"):
+        if isinstance(body, str):
+            body = body.encode("utf-8")
+        elif isinstance(body, (dict, list)):
+            body = json.dumps(body).encode("utf-8")
+        self.send_response(code)
+        if code == 401:
+            self.send_header("WWW-Authenticate", 'Basic realm="printer"')
+        self.send_header("Content-Type", ctype)
+        self.send_header("Content-Length", str(len(body)))
+        self.send_header("Connection", "close")
+        self.end_headers()
+        self.wfile.write(body)
+        self.close_connection = True
+
+    def _body(self):
+        n = int(self.headers.get("Content-Length") or 0)
+        return self.rfile.read(n) if n else b""
+
+    def _authorized(self):
+        """Basic credentials of the user "admin" must carry the current password."""
+        if not self.state.password:
+            return True
+        auth = self.headers.get("Authorization", "")
+        if not auth.startswith("Basic "):
+            return False
+        try:
+            user, _, pw = base64.b64decode(auth[6:]).decode("utf-8").partition(":")
+        except ValueError:
+            return False
+        return user == "admin" and pw == self.state.password
+
+    def do_GET(self):
+        self._route("GET")
+
+    def do_POST(self):
+        self._route("POST")
+
+    def do_PUT(self):
+        self._route("PUT")
+
+    def do_DELETE(self):
+        self._route("DELETE")
+
+    def _route(self, verb):
+        url = urlparse(self.path)
+        path = url.path.rstrip("/")
+        query = {k: v[0] for k, v in parse_qs(url.query).items()}
+        body = self._body()
+        method = self.headers.get("X-HTTP-Method-Override") or verb
+        state = self.state
+        if path == "/phoenix/capabilities":
+            return self._capabilities()
+        if path == "/phoenix/init_admin" and verb == "POST":
+            return self._init_admin(body)
+        if not path.startswith("/phoenix/"):
+            return self._send(404, {"error": "not found"})
+        if not self._authorized():
+            return self._send(401, {"error": "unauthorized"})
+        with state.lock:
+            name = path[len("/phoenix/"):]
+            if name == "device_info":
+                return self._device_info(query)
+            if name == "mib":
+                return self._mib(body)
+            if name == "session":
+                return self._session(verb, query)
+            if name == "dpk/setting":
+                return self._dpk_setting(verb, method, query, body)
+            if name == "dpk/status":
+                return self._send(200, {"code": state.dpk_status})
+            if name == "pjl":
+                state.jobs.append(body)
+                answer = pjl_answer(state, body)
+                return self._send(200, {"response": {"status": "done", "body": list(answer)}})
+            if name == "firmware":
+                state.jobs.append(body)
+                return self._send(200, {"response": {"status": "done"}})
+            if name == "send":
+                state.jobs.append(body)
+                return self._send(200, {"status": 0, "body": base64.b64encode(pjl_answer(state, body)).decode()})
+            if name.startswith("pki/certjob/"):
+                return self._certjob(name[len("pki/certjob/"):], query, body)
+            if name == "userdata/getinfo":
+                return self._send(200, {"userdata": [], "userdata_memory_size": 0})
+            if name == "command":
+                return self._send(200, {"status": 0})
+        return self._send(404, {"error": "not found"})
+
+    # --- pages -------------------------------------------------------------------------------
+    def _capabilities(self):
+        st = self.state
+        xml = ('<?xml version="1.0" encoding="UTF-8"?>\n'
+               '<mfp_capabilities result="success" model="%s">'
+               '<dpk supported="true"/><dataport supported="true"/><pjl supported="true"/>'
+               '<firmware supported="true"/><action supported="true"/></mfp_capabilities>') % st.model
+        return self._send(200, xml, "text/xml")
+
+    def _init_admin(self, body):
+        try:
+            req = json.loads(body or b"{}")
+        except ValueError:
+            return self._send(400, {"status": 2})
+        with self.state.lock:
+            if self.state.password not in ("", "initpass"):
+                return self._send(403, {"status": 7})
+            self.state.password = req.get("password", "")
+        return self._send(200, {"status": 0})
+
+    def _device_info(self, query):
+        st = self.state
+        if query.get("src") == "cert":
+            info = [{"id": c["id"], "common_name": c["common_name"], "expire_date": c["expire_date"]}
+                    for c in st.certs]
+            return self._send(200, {"entry_num": len(info), "entry_max": CERT_ENTRY_MAX, "cert_info": info})
+        return self._send(200, {"model": st.model, "serial": st.serial})
+
+    def _mib(self, body):
+        st = self.state
+        try:
+            items = json.loads(body)["request"]
+        except (ValueError, KeyError, TypeError):
+            return self._send(500, {"error": "bad request"})
+        results, reboot, new_password = [], False, None
+        for item in items:
+            key = item.get("key")
+            value = next((item[k] for k in ("int_value", "string_value", "hex_value") if k in item), None)
+            if key is None or value is None:
+                results.append({"key": key, "status": "InvalidArgument"})
+                continue
+            if key == PASSWORD_OID:
+                new_password = str(value)
+            elif key == REBOOT_OID:
+                if value != REBOOT_VALUE:
+                    results.append({"key": key, "status": "InvalidArgument"})
+                    continue
+                reboot = True
+            else:
+                st.mib[key] = value
+            results.append({"key": key, "status": "Success"})
+        if new_password is not None:
+            st.password = new_password
+        if reboot:
+            st.reboots += 1
+        return self._send(200, {"response": results})
+
+    def _session(self, verb, query):
+        st = self.state
+        if verb == "DELETE":
+            st.sessions.pop(query.get("session_id"), None)
+            return self._send(200, {"status": 0})
+        sid = str(len(st.sessions) + 1 + st.reboots * 1000)
+        while sid in st.sessions:
+            sid = str(int(sid) + 1)
+        st.sessions[sid] = True
+        return self._send(200, {"session_id": int(sid)})
+
+    def _settings_json(self, keys=None):
+        st = self.state
+        values = {k: v for k, v in st.settings.items() if not keys or k in keys}
+        return {"attributes": {"software_id": "pns_firmware", "model": st.model}, "settings": values}
+
+    def _dpk_setting(self, verb, method, query, body):
+        st = self.state
+        if query.get("session_id") not in st.sessions:
+            return self._send(403, {"error": "no session"})
+        ctype = (self.headers.get("Content-Type") or "").split(";")[0].strip()
+        try:
+            doc = self._read_package(ctype, body) if body else {}
+        except (ValueError, zipfile.BadZipFile):
+            st.dpk_status = 3
+            return self._send(500, {"code": st.dpk_status})
+        if verb == "PUT" and method != "GET":
+            attrs = doc.get("attributes") or {}
+            if attrs.get("model") not in (None, "", st.model):
+                st.dpk_status = 2
+                return self._send(200, {"code": st.dpk_status})
+            st.settings.update(doc.get("settings") or {})
+            st.dpk_status = 0
+            return self._send(200, {"code": 0})
+        keys = list((doc.get("settings") or {}).keys())
+        out = io.BytesIO()
+        with zipfile.ZipFile(out, "w") as z:
+            z.writestr("setting.json", json.dumps(self._settings_json(keys)))
+        return self._send(200, out.getvalue(), "application/zip")
+
+    @staticmethod
+    def _read_package(ctype, body):
+        if ctype == "application/zip" or body[:2] == b"PK":
+            with zipfile.ZipFile(io.BytesIO(body)) as z:
+                name = next(n for n in z.namelist() if n.lower().endswith(".json"))
+                return json.loads(z.read(name))
+        return json.loads(body.decode("utf-8-sig"))
+
+    def _certjob(self, job, query, body):
+        st = self.state
+        if job == "device_cert/content":
+            idx = int(query.get("entry_idx", "0"))
+            cert = next((c for c in st.certs if c["id"] == idx), None)
+            if cert is None:
+                return self._send(200, {"status": 12})
+            return self._send(200, {"status": 0, "body": cert["pem"]})
+        try:
+            req = json.loads(body)
+        except ValueError:
+            return self._send(200, {"status": 2})
+        free = [i for i in range(1, CERT_ENTRY_MAX + 1) if i not in {c["id"] for c in st.certs}]
+        if job == "create_csr":
+            cn = str(req.get("common_name", ""))
+            csr = _openssl("req", "-new", "-newkey", "rsa:2048", "-nodes", "-keyout", os.devnull,
+                           "-subj", "/CN=" + (cn or "printer")).decode()
+            return self._send(200, {"status": 0, "body": csr})
+        if job in ("create_self_signed_cert", "install_cert"):
+            if not free:
+                return self._send(200, {"status": 9})
+            if job == "install_cert":
+                pem = str(req.get("body", ""))
+                try:
+                    cn, expire = _cert_facts(pem)
+                except subprocess.CalledProcessError:
+                    return self._send(200, {"status": 5})
+            else:
+                cn = str(req.get("common_name", ""))
+                pem = _make_cert(cn or "printer")
+                expire = str(req.get("valid_date", ""))
+            st.certs.append({"id": free[0], "common_name": cn, "expire_date": expire, "pem": pem})
+            return self._send(200, {"status": 0, "id": free[0]})
+        return self._send(404, {"status": 6})
+
+
+class Port9100(socketserver.BaseRequestHandler):
+    state = None
+
+    def handle(self):
+        sock = self.request
+        sock.settimeout(2.0)
+        data = b""
+        try:
+            while True:
+                chunk = sock.recv(65536)
+                if not chunk:
+                    break
+                data += chunk
+                # A job ends with the universal exit language; answer without waiting for close.
+                if data.rstrip().endswith(b"\x1b%-12345X") and data.count(b"\x1b%-12345X") >= 2:
+                    break
+        except OSError:
+            pass
+        with self.state.lock:
+            self.state.jobs.append(data)
+            answer = pjl_answer(self.state, data)
+        if answer:
+            try:
+                sock.sendall(answer)
+            except OSError:
+                pass
+
+
+class _TcpServer(socketserver.ThreadingTCPServer):
+    allow_reuse_address = True
+    daemon_threads = True
+
+
+def _self_signed(host):
+    folder = tempfile.mkdtemp(prefix="standin-printer-")
+    crt, key = os.path.join(folder, "cert.pem"), os.path.join(folder, "key.pem")
+    _openssl("req", "-x509", "-newkey", "rsa:2048", "-nodes", "-keyout", key, "-out", crt,
+             "-days", "3650", "-subj", "/CN=" + host)
+    return crt, key
+
+
+def start(state, host="127.0.0.1", http_port=80, https_port=443, raw_port=9100):
+    """Starts HTTP, HTTPS and port 9100 on host in daemon threads; returns the servers."""
+    _defaults(state)
+    handler = type("BoundHandler", (Handler,), {"state": state})
+    raw = type("BoundPort9100", (Port9100,), {"state": state})
+    http = ThreadingHTTPServer((host, http_port), handler)
+    https = ThreadingHTTPServer((host, https_port), handler)
+    crt, key = _self_signed(host)
+    ctx = ssl.SSLContext(ssl.PROTOCOL_TLS_SERVER)
+    ctx.load_cert_chain(crt, key)
+    https.socket = ctx.wrap_socket(https.socket, server_side=True)
+    tcp = _TcpServer((host, raw_port), raw)
+    servers = [http, https, tcp]
+    for server in servers:
+        server.daemon_threads = True
+        threading.Thread(target=server.serve_forever, daemon=True).start()
+    return servers
