@@ -358,6 +358,16 @@ namespace Umbrella.Common.Util
         }
 
         /// <summary>
+        /// The device's web API address: "https://" + address (IPv6 in brackets) + "/" + path,
+        /// with "?" + query when one is given.
+        /// </summary>
+        public static string GetUrl(string address, string path, string query)
+        {
+            var host = address.Contains(":") && !address.StartsWith("[", StringComparison.Ordinal) ? "[" + address + "]" : address;
+            return "https://" + host + "/" + path + (string.IsNullOrEmpty(query) ? string.Empty : "?" + query);
+        }
+
+        /// <summary>
         /// リストからホストのIPアドレスのIPv4を取得する
         /// </summary>
         /// <param name="data">情報</param>

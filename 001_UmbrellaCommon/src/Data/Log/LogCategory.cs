@@ -53,5 +53,13 @@ namespace Umbrella.Common.Data.Log
         Dashboard,
         SupplyUrl,
         Other,
+
+        // added for 002 issue 5 (web API, certificates, send)
+        CertJob,
+        Certificate,
+        Debug,
+        PF,
+        Printer,
+        UserOperation,
     }
 }

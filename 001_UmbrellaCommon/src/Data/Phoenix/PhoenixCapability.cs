@@ -11,7 +11,11 @@ namespace Umbrella.Common.Data.Phoenix
         {
             Unsupported = 0,
             Enabled = 1,
-            Disabled = 2
+            Disabled = 2,
+
+            // Names the 002 code uses for an enabled capability.
+            Supported = Enabled,
+            IsSupport = Enabled,
         }
 
         /// <summary>

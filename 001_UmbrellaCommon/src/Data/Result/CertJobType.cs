@@ -8,5 +8,8 @@ namespace Umbrella.Common.Data.Result
         CreateCsr = 0,
         InstallCsrCert = 1,
         CreateSelfSignedCert = 2,
+
+        // added for 002 issue 5 (web API, certificates, send)
+        InstallCert,
     }
 }

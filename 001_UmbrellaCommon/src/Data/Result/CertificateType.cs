@@ -8,5 +8,10 @@ namespace Umbrella.Common.Data.Result
         Other = 0,
         Ca = 1,
         Dev = 2,
+        Client,
+        RootCertificate,
+        RawData,
+        DevCert,
+        preinstall,
     }
 }

@@ -17,6 +17,7 @@ using Umbrella.Common.Util;
 using Umbrella.PF.Control.Deploy.ADKCorePCL.src.ADKCore.Shared.DataControl.serio;
 using Umbrella.PF.Control.Phoenix;
 using Umbrella.PF.Control.Snmp;
+using Umbrella.PF.Protocol.Phoenix;
 using Umbrella.PF.Protocol.Phoenix.Phoenix;
 
 namespace Umbrella.PF.Control.CertJob
@@ -235,11 +236,11 @@ namespace Umbrella.PF.Control.CertJob
                         return CreateResultAndInvokeCallback(machineId, CallbackResult.InternalError, callbackAction);
                     }
 
-                    var (result, responseJson) = await SendCertJobJsonAsync(json, address, deviceData.DevicePassword, certJobType).ConfigureAwait(false);
+                    var (jobResult, responseJson) = await SendCertJobJsonAsync(json, address, deviceData.DevicePassword, certJobType).ConfigureAwait(false);
 
                     // Only a successful CSR creation writes a file; other job types and failures
                     // fall through to the generic result below.
-                    if (certJobType == CertJobType.CreateCsr && result == CallbackResult.Success)
+                    if (certJobType == CertJobType.CreateCsr && jobResult == CallbackResult.Success)
                     {
                         var fileInfo = new FileInfo(filePath);
                         var directory = fileInfo.DirectoryName;
@@ -298,10 +299,10 @@ namespace Umbrella.PF.Control.CertJob
 
                     // Also reached for a successful CSR whose input path has no directory, in
                     // which case no file is saved.
-                    var umbrellaCallbackResult = new UmbrellaCallbackResult { MachineId = machineId, Result = result };
+                    var umbrellaCallbackResult = new UmbrellaCallbackResult { MachineId = machineId, Result = jobResult };
                     callbackAction?.Invoke(umbrellaCallbackResult);
 
-                    var resultDetail = ConvertCertJobResultToResultDetail(result);
+                    var resultDetail = ConvertCertJobResultToResultDetail(jobResult);
                     return (umbrellaCallbackResult, resultDetail);
                 }
                 finally

@@ -34,6 +34,11 @@ namespace Umbrella.PF.Control.Deploy.ADKCorePCL.src.ADKCore.Shared.DataControl.s
             InternalServerError,
 
             /**
+             * Service Unavailable
+             */
+            ServiceUnavailable,
+
+            /**
              * Other
              */
             Other
