@@ -157,7 +157,7 @@ namespace Umbrella.Common.Data.Result
         UnableToConnectBrotherOnline = 63,
 
         // added for 002 issue 5 (web API, certificates, send)
-        AccessDenied,
+        AccessDenied = 200,
         AccessViolation,
         BadHttpResponse,
         Busy,
