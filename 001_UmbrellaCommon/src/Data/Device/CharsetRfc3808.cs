@@ -17,6 +17,7 @@ namespace Umbrella.Common.Data.Device
         Shiftjis = 17,
         Utf8 = 106,
         Roman8 = 2004,
-        Unknown = 0
+        Unknown = 0,
+        None = -1
     }
 }

@@ -13,7 +13,9 @@ namespace Umbrella.Common.Data.Snmp
         public enum SnmpV3KeyType
         {
             Password,
-            BinaryKey
+            BinaryKey,
+            PASSWORD = Password,
+            Key = BinaryKey
         }
 
         private string _authenticationBinaryKeyString;

@@ -8,7 +8,7 @@ namespace Umbrella.PF.Protocol.Snmp
     /// Holds one request's settings and the values decoded from its reply. Rcv-prefixed members are
     /// filled by the decoder, and the others are the values to send.
     /// </summary>
-    public class SnmpBase
+    public partial class SnmpBase
     {
         public int Ver { get; set; }                 /* SNMP message version            */
         public int Operation { get; set; }           /* SNMP operation type             */
