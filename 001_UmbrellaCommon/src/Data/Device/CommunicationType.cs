@@ -18,6 +18,11 @@ namespace Umbrella.Common.Data.Device
         /// <summary>
         /// Unknown
         /// </summary>
-        Unknown = 2
+        Unknown = 2,
+
+        /// <summary>
+        /// Network, as DiscoverAzure names it
+        /// </summary>
+        Tcp = Network
     }
 }

@@ -1,14 +1,8 @@
-using PRJMIX.Shared.ControlAPI;
 using System;
 using System.Net.Sockets;
 using System.Collections.Generic;
 using Umbrella.Common.Types.Userlog;
-using PRJMIX.Shared.Log;
-using PRJMIX.Shared.Common.data;
 using Umbrella.Common.Data.BrotherOnlineRegistration;
-using PRJMIX.Shared.SnmpAPI;
-using static PRJMIX.Shared.ControlAPI.MixApplicationRegistrationForBrotherOnline;
-using static PRJMIX.Shared.DataControlSupport.helper.DataControlSupportConvertFromString;
 using Umbrella.Common.Data.Device;
 using Umbrella.Common.Data.Snmp;
 using Umbrella.Common.Log;

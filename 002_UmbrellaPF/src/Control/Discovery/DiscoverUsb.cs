@@ -7,7 +7,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using Umbrella.Common.Data.Device;
 using Umbrella.Common.Data.Log;
-using Umbrella.Common.Interface;
 using Umbrella.Common.Log;
 using Umbrella.Common.Message;
 using Umbrella.Common.Util;

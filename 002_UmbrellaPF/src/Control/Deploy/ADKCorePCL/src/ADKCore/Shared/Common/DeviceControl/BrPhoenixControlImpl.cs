@@ -1,17 +1,11 @@
 using Umbrella.PF.Control.Deploy.ADKCorePCL.src.ADKCore.Shared.Connection.Network.DataControlHttp;
 using Umbrella.PF.Control.Deploy.ADKCorePCL.src.ADKCore.Shared.DataControl.generic;
 using Umbrella.PF.Control.Deploy.ADKCorePCL.src.ADKCore.Shared.DataControlStructure.generic;
-using PRJMIX.Shared.DataControlStructure.generic;
-using PRJMIX.Shared.Common.data;
-using PRJMIX.Shared.Log;
-using PRJMIX.Shared.SnmpAPI;
 using Umbrella.PF.Protocol.Snmp;
 using Umbrella.PF.Control.Deploy.ADKCorePCL.src.ADKCore.Shared.Connection.Network.DataControlSNMP;
 using Umbrella.PF.Control.Deploy.ADKCorePCL.src.ADKCore.Shared.Common.SnmpAPI;
 using Umbrella.PF.Control.Deploy.ADKCorePCL.src.ADKCore.Shared.Connection.Network;
 using Umbrella.PF.Control.Deploy.ADKCorePCL.src.ADKCore.Shared.Common.PrinterCheck;
-using static PRJMIX.Shared.ControlAPI.MixApplicationModifyConf;
-using PRJMIX.Shared.DataControlSupport.helper;
 
 namespace Umbrella.PF.Control.Deploy.ADKCorePCL.src.ADKCore.Shared.Common.DeviceControl
 {
