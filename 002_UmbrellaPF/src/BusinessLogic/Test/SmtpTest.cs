@@ -1,12 +1,11 @@
 using Umbrella.PF.Control.EmailControl;
-using Umbrella.Common.Data.SmtpConfig.Bean;
 using Umbrella.Common.Data.ConfigurationControl;
 using Umbrella.Common.Data.Log;
 using Umbrella.Common.Log;
 using Umbrella.Common.Message;
 using Umbrella.Common.Util;
 using Umbrella.PF.Protocol.Smtp;
-using Umbrella.PF.Protocol.Smtp.SmtpWrapper;
+using static Umbrella.PF.Protocol.Smtp.SmtpWrapper;
 using System;
 using System.Linq;
 using System.Net;
@@ -16,13 +15,13 @@ namespace Umbrella.PF.BusinessLogic.Test
     public static class SmtpTest
     {
         /// <summary>
-        /// Returns true only for Result.Success; the subject returned by DoSend is dropped. The
+        /// Returns true only for SmtpWrapperResult.Success; the error text returned by DoSend is dropped. The
         /// body is sent as US-ASCII.
         /// </summary>
         public static bool SendEmailTest(string title, String from, String emailTo, ConfigurationSectionSmtpSettings config)
         {
-            (Result Result, String Subject) result = EmailUtil.DoSend(title, Body(), from, emailTo, BrSmtpEncoding.UsAscii, config);
-            if(result.Result == Result.Success)
+            var result = EmailUtil.DoSend(title, Body(), from, emailTo, BrSmtpEncoding.UsAscii, config);
+            if(result.Item1 == SmtpWrapperResult.Success)
             {
                 return true;
             }

@@ -147,7 +147,7 @@ namespace Umbrella.PF.Control.ConnectionErrorDevice
                         {
                             // One failed recipient marks the whole run as failed, but the loop
                             // goes on so every failure is logged.
-                            if (result.Value != SmtpWrapperResult.SUCCESS)
+                            if (result.Value != SmtpWrapperResult.Success)
                             {
                                 connectionErrorDeviceResult.Result = CallbackResult.Error_UnexpectedError;
                                 Logger.Error(LogCategory.GetConnectionErrorDevice, "Failed to send email : " + result.Key);
@@ -275,7 +275,7 @@ namespace Umbrella.PF.Control.ConnectionErrorDevice
             foreach (var toAddress in config.SectionConnectionErrorDevice.EmailTo)
             {
                 var (ret1, ret2) = EmailUtil.DoSend(subject, body, fromAddress, toAddress, DeviceStatusLanguage.En, config.SectionSmtpSettings, fileName, fileContent);
-                if (ret1 == SmtpWrapperResult.SUCCESS)
+                if (ret1 == SmtpWrapperResult.Success)
                 {
                     Logger.Inform(LogCategory.GetConnectionErrorDevice, $"Send mail succeeded.  To Address : {toAddress} Result : {ret1}");
                 }
