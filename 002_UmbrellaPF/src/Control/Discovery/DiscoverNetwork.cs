@@ -37,7 +37,10 @@ namespace Umbrella.PF.Control.Discovery
 
         private static readonly MibId[] HexMibIds = { MibId.MacAddress, MibId.BrInfoMaintenance, MibId.BrInfoMaintenance2, MibId.Preference };
 
-        /// <summary>Search timeout in seconds (DiscoverParam.Timeout); 0 keeps the SNMP settings' own.</summary>
+        /// <summary>
+        /// Search timeout in seconds (DiscoverParam.Timeout). Each SNMP request waits as the SNMP
+        /// settings say, which come from the same setting.
+        /// </summary>
         private readonly int _timeout;
 
         public DiscoverNetwork()
@@ -77,7 +80,7 @@ namespace Umbrella.PF.Control.Discovery
             List<string> broadcastList, SnmpConfig cfg, CancellationToken token, int connectionMax = 1_000, bool useConnectionIp = false)
         {
             List<string> found;
-            using (var snmp = new SnmpManagerWrapperWithCancel(Config(cfg), token))
+            using (var snmp = new SnmpManagerWrapperWithCancel(cfg, token))
             {
                 found = snmp.BroadcastGet(broadcastList, new List<string> { MibUtil.ConvertMibId2Oid(MibId.ModelName) })
                     .Where(x => x.ErrSts == 0 && !string.IsNullOrEmpty(x.Address))
@@ -173,7 +176,7 @@ namespace Umbrella.PF.Control.Discovery
         {
             var oidIds = DeviceMibIds.ToDictionary(MibUtil.ConvertMibId2Oid, x => x);
             List<OidData> values;
-            using (var snmp = new SnmpManagerWrapperWithCancel(Config(cfg), token))
+            using (var snmp = new SnmpManagerWrapperWithCancel(cfg, token))
             {
                 var (_, result) = await snmp.GetV2V3(ip, oidIds.Keys.ToList()).ConfigureAwait(false);
                 values = result;
@@ -207,17 +210,6 @@ namespace Umbrella.PF.Control.Discovery
 
             device.CommunicationType = CommunicationType.Network;
             return device;
-        }
-
-        /// <summary>The SNMP settings, with this search's timeout when it has one.</summary>
-        private SnmpConfig Config(SnmpConfig cfg)
-        {
-            if (_timeout > 0)
-            {
-                cfg.Timeout = _timeout * 1000;
-            }
-
-            return cfg;
         }
     }
 }

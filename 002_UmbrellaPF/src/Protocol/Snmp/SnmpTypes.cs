@@ -75,6 +75,18 @@ namespace Umbrella.PF.Protocol.Snmp
         SNMPV3_PRIV_MODE_DES56 = 1,
     }
 
+    /// <summary>Value syntaxes for OidData.Syntax when a value is built from text.</summary>
+    public static class SnmpClient
+    {
+        public static class SnmpSyntax
+        {
+            public const int Integer = 0x02;
+            public const int OString = 0x04;
+            public const int Oid = 0x06;
+            public const int IpAddress = 0x40;
+        }
+    }
+
     public partial class SnmpBase
     {
         public enum SnmpPduType

@@ -1,0 +1,81 @@
+using System;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+using Umbrella.Common.Data.ConfigurationControl;
+using Umbrella.Common.Data.Snmp;
+using Umbrella.PF.BusinessLogic.Discovery;
+using Xunit;
+using SnmpFunction = Umbrella.PF.BusinessLogic.SnmpFunction.SnmpFunction;
+
+namespace UmbrellaPF.Tests
+{
+    /// <summary>SNMP search, reads and sets against the stand-in printer, through 002's own classes.</summary>
+    [Collection("printer")]
+    public class SnmpTests
+    {
+        private const string Location = "1.3.6.1.2.1.1.6.0";
+
+        private static SnmpConfig Config(string readCommunity = "public", int port = 161) =>
+            new SnmpConfig { ReadCommunity = readCommunity, SnmpPort = port, Timeout = 500, Retransmits = 1 };
+
+        [Fact]
+        public async Task UnicastSearchFindsThePrinterWithModelSerialAndStatus()
+        {
+            // As the service (010) searches: the local search of the configured unicast addresses.
+            var config = new ConfigurationControl();
+            config.SectionDeviceTarget.EnableUsb = false;
+            config.SectionDeviceTarget.EnableBroadcast = false;
+            config.SectionDeviceTarget.EnableUnicast = true;
+            config.SectionDeviceTarget.UnicastAddresses.Add(PrinterFixture.Address);
+
+            var devices = await new Discovery().DiscoverLocalDevice(config, CancellationToken.None);
+
+            var device = Assert.Single(devices);
+            Assert.Equal("MFC-STANDIN", device.ModelName);
+            Assert.Equal("E00000001", device.Serial);
+            Assert.Equal("Ready", device.PanelString);
+            Assert.Equal("00:80:77:00:00:01", device.MacAddress, ignoreCase: true);
+            Assert.Equal(PrinterFixture.Address, device.Ip);
+        }
+
+        [Fact]
+        public async Task SetValueIsReadBack()
+        {
+            var value = "Room " + Guid.NewGuid().ToString("N").Substring(0, 6);
+
+            var set = await SnmpFunction.SetByStringAsync(PrinterFixture.Address, Location, value, SnmpFunction.SetByStringType.String, Config());
+            var (get, read) = await SnmpFunction.GetByStringAsync(PrinterFixture.Address, Location, Config());
+
+            Assert.Equal(0, set);
+            Assert.Equal(0, get);
+            Assert.Equal(value, read);
+        }
+
+        [Fact]
+        public async Task SetOfAReadOnlyObjectIsRefused()
+        {
+            var serial = "1.3.6.1.2.1.43.5.1.1.17.1";
+
+            var set = await SnmpFunction.SetByStringAsync(PrinterFixture.Address, serial, "X", SnmpFunction.SetByStringType.String, Config());
+            var (_, read) = await SnmpFunction.GetByStringAsync(PrinterFixture.Address, serial, Config());
+
+            Assert.NotEqual(0, set);
+            Assert.Equal("E00000001", read);
+        }
+
+        [Fact]
+        public async Task UnansweredRequestsGiveTheTimeoutResult()
+        {
+            // Nothing listens on port 9: the device does not answer.
+            var (silent, silentValue) = await SnmpFunction.GetByStringAsync(PrinterFixture.Address, Location, Config(port: 9));
+            // A wrong community name is refused: the printer drops the request, as agents do.
+            var (refused, refusedValue) = await SnmpFunction.GetByStringAsync(PrinterFixture.Address, Location, Config("wrong"));
+
+            Assert.Equal(-1, silent);
+            Assert.Null(silentValue);
+            Assert.Equal(-1, refused);
+            Assert.Null(refusedValue);
+        }
+    }
+}
