@@ -22,7 +22,7 @@ namespace Umbrella.PF.Control.Discovery
             AzureSettings azureSetting,
             DateTimeOffset baseTime,
             ClientProgressData progressData,
-            BralenixTableEntity entity,
+            BradminTableEntity entity,
             List<DeviceData> oldAzureDevice
         )
         {
@@ -73,7 +73,7 @@ namespace Umbrella.PF.Control.Discovery
     
         #region inner method
     
-        private static bool IsOnlineCloudConnection(DateTimeOffset baseTime, BralenixTableEntity entity, int connectionErrorDuration)
+        private static bool IsOnlineCloudConnection(DateTimeOffset baseTime, BradminTableEntity entity, int connectionErrorDuration)
         {
             //To place a breakpoint, we also need to avoid by-referencing the property by using parentheses.
             bool isOnline = entity.Timestamp.HasValue && Math.Floor((baseTime - (entity.Timestamp.Value)).TotalMinutes) < connectionErrorDuration;
