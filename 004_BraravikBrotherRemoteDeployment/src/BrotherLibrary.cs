@@ -283,7 +283,7 @@ namespace Braravik.Brother.RemoteDeployment
             )
             {
                 _logger?.WriteLine("YOU_MUST_SPECIFY_A_SETTINGS_FILE", true);
-                ExitCode.ToExitCode(CallbackResult.PARAMETER_NOT_SET);
+                ExitCode.ToExitCode(CallbackResult.InvalidParam);
                 return;
             }
 
@@ -330,7 +330,7 @@ namespace Braravik.Brother.RemoteDeployment
             if (!IsPnsSettingFile(applyCommandOption.FilePath, deviceData.DevicePassword))
             {
                 _logger?.WriteLine("YOU_MUST_SPECIFY_A_SETTINGS_FILE", true);
-                ExitCode.ToExitCode(CallbackResult.PARAMETER_NOT_SET);
+                ExitCode.ToExitCode(CallbackResult.InvalidParam);
                 return;
             }
 
@@ -663,7 +663,7 @@ namespace Braravik.Brother.RemoteDeployment
             )
             {
                 _logger?.WriteLine("YOU_MUST_SPECIFY_A_SETTINGS_FILE", true);
-                ExitCode.ToExitCode(CallbackResult.PARAMETER_NOT_SET);
+                ExitCode.ToExitCode(CallbackResult.InvalidParam);
                 return;
             }
 
@@ -672,7 +672,7 @@ namespace Braravik.Brother.RemoteDeployment
             if (ext != null && !IsPnsSettingFile(retrieveOption.FilePath, retrieveOption.Password))
             {
                 _logger?.WriteLine("YOU_MUST_SPECIFY_A_SETTINGS_FILE", true);
-                ExitCode.ToExitCode(CallbackResult.PARAMETER_NOT_SET);
+                ExitCode.ToExitCode(CallbackResult.InvalidParam);
                 return;
             }
 
@@ -867,7 +867,7 @@ namespace Braravik.Brother.RemoteDeployment
             catch (Exception)
             {
                 _logger?.WriteLine("Package extraction error.  Please check if access to specified pass is properly authorized.", true);
-                return Task.FromResult(ExitCode.ToExitCode(CallbackResult.PACKAGE_EXTRACTION_FAILED));
+                return Task.FromResult(ExitCode.ToExitCode(CallbackResult.FileError));
             }
 
             /* Success Check */
