@@ -12,8 +12,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using CommandLine;
 using CommandLine.Text;
-using Umbrella.Common;
-using Umbrella.Common.Data;
 using Umbrella.Common.Data.ConfigurationControl;
 using Umbrella.Common.Data.Deploy;
 using Umbrella.Common.Data.Log;
