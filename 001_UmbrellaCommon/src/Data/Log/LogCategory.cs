@@ -53,6 +53,8 @@ namespace Umbrella.Common.Data.Log
         Dashboard,
         SupplyUrl,
         Other,
+        OAuth,
+        TransferredFilesExport,
 
         // added for 002 issue 5 (web API, certificates, send)
         CertJob,

@@ -156,6 +156,13 @@ namespace Umbrella.Common.Data.Result
         /// <summary>オンラインサービスに接続できない</summary>
         UnableToConnectBrotherOnline = 63,
 
+        ManageCertificateComplete = 100,
+        ManageCertificateAttention = 101,
+        ManageCertificateNoRequiredCertificate = 102,
+        ManageCertificateSummaryError = 103,
+        ManageCertificateSummaryAttention = 104,
+        AppVersionOutdated = 105,
+
         // added for 002 issue 5 (web API, certificates, send)
         AccessDenied = 200,
         AccessViolation,
