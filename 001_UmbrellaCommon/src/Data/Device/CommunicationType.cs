@@ -24,6 +24,11 @@ namespace Umbrella.Common.Data.Device
 
         SNMP = 4,
 
-        HTTP = 5
+        HTTP = 5,
+
+        /// <summary>
+        /// Network, as DiscoverAzure names it
+        /// </summary>
+        Tcp = Network
     }
 }
