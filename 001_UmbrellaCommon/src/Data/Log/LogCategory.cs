@@ -67,5 +67,9 @@ namespace Umbrella.Common.Data.Log
         PF,
         Printer,
         UserOperation,
+
+        // 008
+        UIModules_OAuth,
+        UIModules_OAuthSettings,
     }
 }
