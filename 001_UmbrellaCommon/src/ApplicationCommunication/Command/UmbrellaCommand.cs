@@ -58,14 +58,14 @@ namespace Umbrella.Common.ApplicationCommunication.Command
         }
 
         /// <summary>
-        /// Splits received text into the complete JSON objects it holds. Text after the last complete
-        /// object is returned as the rest, to be prefixed to the next packet. An object that does not
+        /// Splits received text into the complete JSON objects it holds. An unfinished last object is
+        /// returned as the rest, to be prefixed to the next packet. An object that does not
         /// read as a command gives a null entry.
         /// </summary>
         public static (List<UmbrellaCommand> commands, string rest) DeserializeAll(string text)
         {
             var commands = new List<UmbrellaCommand>();
-            int depth = 0, start = -1, end = 0;
+            int depth = 0, start = -1;
             bool inString = false, escaped = false;
             for (int i = 0; i < text.Length; i++)
             {
@@ -87,16 +87,11 @@ namespace Umbrella.Common.ApplicationCommunication.Command
                 else if (c == '}' && depth > 0 && --depth == 0)
                 {
                     commands.Add(Deserialize(text.Substring(start, i - start + 1)));
-                    end = i + 1;
-                }
-                else if (depth == 0 && !char.IsWhiteSpace(c) && c != '\0')
-                {
-                    // Text outside any object is dropped.
-                    end = i + 1;
                 }
             }
 
-            return (commands, text.Substring(end));
+            // Text outside the objects (padding) is dropped.
+            return (commands, depth > 0 ? text.Substring(start) : string.Empty);
         }
 
         private static UmbrellaCommand Deserialize(string json)

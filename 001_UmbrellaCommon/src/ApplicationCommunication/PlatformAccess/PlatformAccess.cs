@@ -1,0 +1,394 @@
+namespace Umbrella.Common.ApplicationCommunication.PlatformAccess
+{
+    using System;
+    using System.Collections.Generic;
+    using System.IO;
+    using System.IO.Pipes;
+    using System.Text;
+    using System.Threading.Tasks;
+    using StreamJsonRpc;
+    using Umbrella.Common.ApplicationCommunication.Command;
+    using Umbrella.Common.ApplicationCommunication.NamedPipe;
+    using Umbrella.Common.Data.DeviceActionScenario;
+    using Umbrella.Common.Data.DiscoveryAutomation;
+    using Umbrella.Common.Data.Log;
+    using Umbrella.Common.Data.OAuth;
+    using Umbrella.Common.Log;
+    using DD = Umbrella.Common.Data.Device;
+    using OD = Umbrella.Common.Data.PlatformData;
+    using PV = Umbrella.Common.Data.PrintVolume;
+    using TL = Umbrella.Common.Data.TaskLog;
+    using TS = Umbrella.Common.Data.TaskStatus.TaskStatusData;
+
+    /// <summary>
+    /// The programs' end of the service's pipes. Commands go both ways over "UmbrellaPipe" (UTF-16
+    /// JSON, one connection held while connected); each database call opens "UmbrellaRpcPipe",
+    /// names the protocol with the line "rpc" and calls the service's JSON-RPC API on it.
+    /// </summary>
+    public class PlatformAccess : IPlatformAccess, IDisposable
+    {
+        /// <summary>Scenario id that asks for every scenario.</summary>
+        private const int AllScenarios = -1;
+
+        /// <summary>Sub ids of the light solution scenarios.</summary>
+        private const int LightSolutionActivate = 1, LightSolutionRecovery = 2;
+
+        private readonly object _writeLock = new object();
+        private NamedPipeClientStream _pipe;
+        private string _dataBasePath;
+        private string _password;
+        private bool _isCallback;
+
+        public static PlatformAccess Instance { get; } = new PlatformAccess();
+
+        /// <summary>How long a connection to the service is waited for, in milliseconds.</summary>
+        public int ConnectTimeout { get; set; } = 5000;
+
+        public Func<UmbrellaCommand, Task> CallbackActionCommand { get; set; }
+
+        public bool Connect(string dataBasePath, string password = null)
+        {
+            return Connect(dataBasePath, password, true);
+        }
+
+        /// <summary>
+        /// Connects to the service's command pipe. Database calls afterwards use the given database.
+        /// </summary>
+        /// <param name="isCallback">Whether commands the service sends are handed to <see cref="CallbackActionCommand"/>.</param>
+        /// <returns>false when the service cannot be reached</returns>
+        public bool Connect(string dataBasePath, string password, bool isCallback)
+        {
+            Dispose();
+            _dataBasePath = dataBasePath;
+            _password = password;
+            _isCallback = isCallback;
+            var pipe = new NamedPipeClientStream(".", NamedPipeConfig.PipeName, PipeDirection.InOut, PipeOptions.Asynchronous);
+            try
+            {
+                pipe.Connect(ConnectTimeout);
+            }
+            catch (Exception e) when (e is TimeoutException || e is IOException)
+            {
+                Logger.Error(LogCategory.ServerCommunicate, "Connect: " + e.Message);
+                pipe.Dispose();
+                return false;
+            }
+
+            lock (_writeLock)
+            {
+                _pipe = pipe;
+            }
+            _ = Task.Run(() => ReceiveAsync(pipe));
+            return true;
+        }
+
+        public void Dispose()
+        {
+            lock (_writeLock)
+            {
+                _pipe?.Dispose();
+                _pipe = null;
+            }
+        }
+
+        /// <summary>
+        /// Reads the commands the service sends until the pipe closes.
+        /// </summary>
+        private async Task ReceiveAsync(Stream pipe)
+        {
+            var buffer = new byte[4096];
+            var decoder = Encoding.Unicode.GetDecoder();
+            var text = string.Empty;
+            try
+            {
+                int count;
+                while ((count = await pipe.ReadAsync(buffer, 0, buffer.Length).ConfigureAwait(false)) > 0)
+                {
+                    var chars = new char[decoder.GetCharCount(buffer, 0, count)];
+                    decoder.GetChars(buffer, 0, count, chars, 0);
+                    var (commands, rest) = UmbrellaCommand.DeserializeAll(text + new string(chars));
+                    text = rest;
+                    foreach (var command in commands)
+                    {
+                        var callback = CallbackActionCommand;
+                        if (command != null && _isCallback && callback != null)
+                        {
+                            await callback(command).ConfigureAwait(false);
+                        }
+                    }
+                }
+            }
+            catch (Exception e) when (e is IOException || e is ObjectDisposedException)
+            {
+                // The pipe was closed by Dispose or by the service.
+            }
+            catch (Exception e)
+            {
+                Logger.Error(LogCategory.ServerCommunicate, "Receive: " + e.Message);
+            }
+        }
+
+        /// <summary>
+        /// Sends a command to the service.
+        /// </summary>
+        /// <returns>false when not connected</returns>
+        private bool Send(UmbrellaCommand command)
+        {
+            var bytes = Encoding.Unicode.GetBytes(command.ToJson());
+            lock (_writeLock)
+            {
+                if (_pipe == null || !_pipe.IsConnected)
+                {
+                    return false;
+                }
+
+                try
+                {
+                    _pipe.Write(bytes, 0, bytes.Length);
+                    _pipe.Flush();
+                    return true;
+                }
+                catch (IOException e)
+                {
+                    Logger.Error(LogCategory.ServerCommunicate, "Send: " + e.Message);
+                    return false;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Runs one call on a new connection to the service's JSON-RPC pipe.
+        /// </summary>
+        /// <returns>the call's result, or <paramref name="failed"/> when the call fails</returns>
+        private async Task<T> CallAsync<T>(Func<IJsonRpcDbAccess, JsonRpc, Task<T>> call, T failed = default)
+        {
+            try
+            {
+                using (var stream = new NamedPipeClientStream(".", NamedPipeConfig.RpcPipeName, PipeDirection.InOut, PipeOptions.Asynchronous))
+                {
+                    await stream.ConnectAsync(ConnectTimeout).ConfigureAwait(false);
+                    var head = Encoding.UTF8.GetBytes("rpc\n");
+                    await stream.WriteAsync(head, 0, head.Length).ConfigureAwait(false);
+                    using (var rpc = JsonRpc.Attach(stream))
+                    {
+                        return await call(rpc.Attach<IJsonRpcDbAccess>(), rpc).ConfigureAwait(false);
+                    }
+                }
+            }
+            catch (Exception e)
+            {
+                Logger.Error(LogCategory.ServerCommunicate, "JSON-RPC: " + e.Message);
+                return failed;
+            }
+        }
+
+        private Task<T> CallAsync<T>(Func<IJsonRpcDbAccess, Task<T>> call, T failed = default)
+        {
+            return CallAsync((db, _) => call(db), failed);
+        }
+
+        private Task CallAsync(Func<IJsonRpcDbAccess, Task> call)
+        {
+            return CallAsync(async db => { await call(db).ConfigureAwait(false); return true; });
+        }
+
+        private Task<T> InvokeAsync<T>(string method, params object[] arguments)
+        {
+            return CallAsync((_, rpc) => rpc.InvokeAsync<T>(method, arguments));
+        }
+
+        private Task InvokeAsync(string method, params object[] arguments)
+        {
+            return CallAsync(async (_, rpc) => { await rpc.InvokeAsync(method, arguments).ConfigureAwait(false); return true; });
+        }
+
+        /// <summary>
+        /// Saves a scenario to run once now and tells the service to read the scenarios again.
+        /// </summary>
+        /// <returns>-1 on failure</returns>
+        private async Task<int> RunScenarioAsync(DeviceActionScenarioData.ActionType actionType, int actionSubType = 0, ActionParameter actionParameter = null)
+        {
+            var scenario = new DeviceActionScenarioData
+            {
+                ActionTypeMainId = actionType,
+                ActionTypeSubId = actionSubType,
+                Active = true,
+                Status = DeviceActionScenarioData.TaskStatus.Waiting,
+                ActionParameter = actionParameter == null ? null : Util.JsonUtil.Serialize(actionParameter),
+                ScheduleParameterList = new List<ScheduleParameter> { new ScheduleParameter { Frequency = FrequencyType.OneTime, StartTime = DateTime.Now } },
+            };
+            var result = await AddScenarioAsync(new List<DeviceActionScenarioData> { scenario }).ConfigureAwait(false);
+            if (result != -1)
+            {
+                UpdateScenario(false);
+            }
+
+            return result;
+        }
+
+        #region commands
+
+        /// <summary>
+        /// Tells the service to read the scenarios from the database again.
+        /// </summary>
+        public bool UpdateScenario(bool allClientSend)
+        {
+            return Send(new UmbrellaCommand { Type = CommandType.UpdateScenario, AllClientSend = allClientSend });
+        }
+
+        /// <summary>
+        /// Tells the service to read setting.ini again; it answers with UpdateConfigComplete.
+        /// </summary>
+        public bool UpdateConfig(bool allClientSend)
+        {
+            return Send(UmbrellaCommand.CreateUpdateConfigCommand(allClientSend));
+        }
+
+        /// <summary>
+        /// Asks the service to update this client's row in the Azure table; it answers with UpdateTableClientComplete.
+        /// </summary>
+        public bool UpdateTableClientSetting()
+        {
+            return Send(new UmbrellaCommand { Type = CommandType.AzureUpdateTableClientAsync });
+        }
+
+        public Task<int> DiscoverAsync()
+        {
+            return RunScenarioAsync(DeviceActionScenarioData.ActionType.Discover);
+        }
+
+        public Task<int> SendFileAsync(List<string> deviceId, string password, string filePath)
+        {
+            return RunScenarioAsync(DeviceActionScenarioData.ActionType.SendFile, 0,
+                DeviceTask(deviceId, password, new DeviceActionCommon { Send = new Send { SendFile = new SendFile { File = filePath } } }));
+        }
+
+        public Task<int> ActivateLightSolutionAsync(List<string> deviceId, string password, string licenseFile, string outputPath)
+        {
+            return ActivateLightSolutionAsync(deviceId, password, new ActivateLightSolution { LicenseFile = licenseFile, Output = outputPath });
+        }
+
+        public Task<int> ActivateLightSolutionAsync(List<string> deviceId, string password, List<string> licenseCode, string outputPath)
+        {
+            return ActivateLightSolutionAsync(deviceId, password, new ActivateLightSolution { LicenseCode = licenseCode, Output = outputPath });
+        }
+
+        private Task<int> ActivateLightSolutionAsync(List<string> deviceId, string password, ActivateLightSolution settings)
+        {
+            return RunScenarioAsync(DeviceActionScenarioData.ActionType.LightSolution, LightSolutionActivate,
+                DeviceTask(deviceId, password, new DeviceActionCommon { ManageSolution = new ManageSolution { ActivateLightSolution = settings } }));
+        }
+
+        public Task<int> RecoveryLightSolutionAsync(List<string> deviceId)
+        {
+            return RecoveryLightSolutionAsync(deviceId, null);
+        }
+
+        public Task<int> RecoveryLightSolutionAsync(List<string> deviceId, string password)
+        {
+            return RunScenarioAsync(DeviceActionScenarioData.ActionType.LightSolution, LightSolutionRecovery,
+                DeviceTask(deviceId, password, new DeviceActionCommon()));
+        }
+
+        private static ActionParameter DeviceTask(List<string> deviceId, string password, DeviceActionCommon action)
+        {
+            return new ActionParameter { DeviceId = deviceId, InstantTask = new InstantTask { DevicePassword = password, DeviceActionCommon = action } };
+        }
+
+        #endregion
+
+        #region database
+
+        public Task<int> AddScenarioAsync(List<DeviceActionScenarioData> list)
+            => CallAsync(db => db.AddScenario(list, _dataBasePath, _password), -1);
+
+        public Task<int> UpdateScenarioAsync(DeviceActionScenarioData scenario)
+            => CallAsync(db => db.UpdateScenario(scenario, _dataBasePath, _password), 1);
+
+        public Task<List<DeviceActionScenarioData>> GetDeviceActionScenarioAsync(int scenarioId = AllScenarios)
+            => CallAsync(db => db.GetDeviceActionScenario(scenarioId, _dataBasePath, _password));
+
+        public Task RemoveDeviceActionScenarioAsync(List<int> scenarioIdList)
+            => CallAsync(db => db.RemoveDeviceActionScenario(scenarioIdList, _dataBasePath, _password));
+
+        public Task<List<DD.DeviceData>> GetDeviceAsync(List<string> deviceIds = null)
+            => CallAsync(db => db.GetDevice(deviceIds, _dataBasePath, _password));
+
+        public Task RemoveDeviceAsync(List<string> machineList)
+            => CallAsync(db => db.RemoveDevice(machineList, _dataBasePath, _password));
+
+        public Task<string> GetSettingDataPathAsync()
+            => CallAsync(db => db.GetSettingDataPath());
+
+        public Task<List<TL.TaskLogData>> GetTaskLogAsync(List<long> logIdList)
+            => CallAsync(db => db.GetTaskLog(logIdList, _dataBasePath, _password));
+
+        public Task<List<TL.TaskLogData>> GetTaskLogWithoutDetailAsync(List<long> logIdList = null)
+            => InvokeAsync<List<TL.TaskLogData>>("GetTaskLogWithoutDetail", logIdList, _dataBasePath, _password);
+
+        public Task RemoveTaskLogAsync(List<long> logIdList)
+            => CallAsync(db => db.RemoveTaskLog(logIdList, _dataBasePath, _password));
+
+        public Task<bool> SetUsbLocationContactAsync(List<string> machineList, string location, string contact)
+            => CallAsync(db => db.SetUsbLocationContact(machineList, location, contact, _dataBasePath, _password));
+
+        public Task<bool> SetNotificationProfileIdAsync(Dictionary<string, List<string>> machineInfoList)
+            => CallAsync(db => db.SetNotificationProfileId(machineInfoList, _dataBasePath, _password));
+
+        public Task<bool> SetDeviceLogProfileIdAsync(Dictionary<string, List<string>> machineInfoList)
+            => CallAsync(db => db.SetDeviceLogProfileId(machineInfoList, _dataBasePath, _password));
+
+        public Task<bool> AddNotificationProfileIdAsync(List<string> machineList, string profileId)
+            => CallAsync(db => db.AddNotificationProfileId(machineList, profileId, _dataBasePath, _password));
+
+        public Task<bool> AddDeviceLogProfileIdAsync(List<string> machineList, string profileId)
+            => CallAsync(db => db.AddDeviceLogProfileId(machineList, profileId, _dataBasePath, _password));
+
+        public Task<bool> AddDiscoveryAutomationAsync(List<DiscoveryAutomationData> automationList)
+            => CallAsync(db => db.AddDiscoveryAutomation(automationList, _dataBasePath, _password));
+
+        public Task<List<DiscoveryAutomationData>> GetDiscoveryAutomationAsync(List<long> automationIdList)
+            => CallAsync(db => db.GetDiscoveryAutomation(automationIdList, _dataBasePath, _password));
+
+        public Task RemoveDiscoveryAutomationAsync(List<long> automationIdList)
+            => CallAsync(db => db.RemoveDiscoveryAutomation(automationIdList, _dataBasePath, _password));
+
+        public Task<bool> ChangeDiscoveryAutomationActiveAsync(long automationId, bool active)
+            => CallAsync(db => db.ChangeDiscoveryAutomationActive(automationId, active, _dataBasePath, _password));
+
+        public Task ClearTaskStatusDataAsync(TS.TaskType type)
+            => CallAsync(db => db.ClearTaskStatusData(type, _dataBasePath, _password));
+
+        public Task<TS> GetTaskStatusDataAsync()
+            => CallAsync(db => db.GetTaskStatusData(_dataBasePath, _password));
+
+        public Task<OD.PlatformData> GetPlatformDataAsync()
+            => CallAsync(db => db.GetPlatformData(_dataBasePath, _password));
+
+        public Task<List<PV.PrintVolumeData>> GetPrintVolumeListAsync(DateTimeOffset startDate, DateTimeOffset endDate)
+            => CallAsync(db => db.GetPrintVolumeList(startDate, endDate, _dataBasePath, _password));
+
+        public Task AddOAuthData(OAuthData oAuthData)
+            => InvokeAsync("AddOAuthData", oAuthData, _dataBasePath, _password);
+
+        public Task DeleteOAuthData()
+            => InvokeAsync("DeleteOAuthData", _dataBasePath, _password);
+
+        public Task<OAuthData> GetOAuthData()
+            => InvokeAsync<OAuthData>("GetOAuthData", _dataBasePath, _password);
+
+        /// <summary>
+        /// The device's settings that the service holds for the setting file editor.
+        /// </summary>
+        public Task<EditorDevInfo> GetFileDataWithEditorAsync()
+            => InvokeAsync<EditorDevInfo>("GetFileDataWithEditor");
+
+        /// <summary>
+        /// Hands the edited settings back to the service, which applies them to the device.
+        /// </summary>
+        public Task<bool> SetFileDataWithEditorAsync(EditorDevInfo editorDevInfo)
+            => InvokeAsync<bool>("SetFileDataWithEditor", editorDevInfo);
+
+        #endregion
+    }
+}
