@@ -1,9 +1,7 @@
 using Umbrella.Common.Data.Device;
-using Umbrella.Common.Data.PfData;
 using Umbrella.Common.Data.Snmp;
 using Umbrella.PF.Control.Send;
 using Umbrella.PF.Control.Snmp;
-using Umbrella.Common.Data.MibData;
 using Umbrella.Common.Data.Result;
 using Umbrella.Common.Data.Log;
 using System.Collections.Generic;
