@@ -146,5 +146,12 @@ namespace Umbrella.Common.Data.ConfigurationControl
         [SectionKey("connection.max", true)]
         [ValidationValue(1, 100000)]
         public int ConnectionMax { get; set; } = 1000;
+
+        /// <summary>
+        ///     Gets or sets how many devices one instant task works on at once.
+        /// </summary>
+        [SectionKey("instanttask.max", true)]
+        [ValidationValue(1, 1000)]
+        public int InstantTaskMax { get; set; } = 20;
     }
 }

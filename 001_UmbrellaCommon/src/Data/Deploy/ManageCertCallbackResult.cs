@@ -4,9 +4,12 @@ using System.Text.Json.Serialization;
 namespace Umbrella.Common.Data.Deploy
 {
     /// <summary>
-    /// Adds no members to UmbrellaCallbackResult; it only names a distinct type.
+    /// A device's result of a certificate task, with the device and its certificates.
     /// </summary>
     public class ManageCertCallbackResult : Result.UmbrellaCallbackResult
     {
+        public Device.DeviceData DeviceData { get; set; }
+
+        public System.Collections.Generic.List<CertificationInfoToDeploy> CertInfoToDeployList { get; set; }
     }
 }

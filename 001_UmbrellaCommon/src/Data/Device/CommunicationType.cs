@@ -23,6 +23,11 @@ namespace Umbrella.Common.Data.Device
         /// <summary>
         /// Network, as DiscoverAzure names it
         /// </summary>
-        Tcp = Network
+        Tcp = Network,
+
+        /// <summary>
+        /// Network, as the reboot and light-solution code name it
+        /// </summary>
+        Net = Network
     }
 }

@@ -63,5 +63,7 @@ namespace Umbrella.Common.Data.Log
         PF,
         Printer,
         UserOperation,
+        Control,
+        System,
     }
 }

@@ -219,5 +219,10 @@ namespace Umbrella.Common.Data.Result
         UnsupportedParameter,
         UnsupportedSpecParameter,
         UserAbort,
+        NG,
+        TargetNotFound,
+        InvalidDevice,
+        Proceeding,
+        FileOpenErr,
     }
 }

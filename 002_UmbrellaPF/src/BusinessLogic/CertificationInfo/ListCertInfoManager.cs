@@ -98,7 +98,7 @@ namespace Umbrella.PF.BusinessLogic.CertificationInfo
             {
                 MachineId = deviceCertInfo.certInfoOnDevice.DeviceData.MachineId,
                 DeviceData = deviceCertInfo.certInfoOnDevice.DeviceData,
-                CertInfoToDeployList = CertificationInfoOnDevice.ConvertToCertInfoToDeployList(deviceCertInfo.certInfoOnDevice, period),
+                CertInfoToDeployList = CertificationInfoOnDevice.ConvertToCertInfoToDeployList(deviceCertInfo.certInfoOnDevice, period, false),
                 Result = deviceCertInfo.callbackResult
             }));
             Logger.Inform(LogCategory.Control, $"{nameof(ListCertInfoManager)}() end.");

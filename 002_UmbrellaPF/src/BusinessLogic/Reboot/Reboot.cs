@@ -127,11 +127,11 @@ namespace Umbrella.PF.BusinessLogic.Reboot
                     }
                     else if (deviceData.CommunicationType == CommunicationType.Usb)
                     {
-                        Send send = new Send();
+                        var send = new Control.Send.Send();
 
                         // USB devices skip the busy and serial checks and receive the PJL reboot
                         // command directly.
-                        machineIdAndResult.Result = await send.SendBytesToDevice(deviceData, PjlSendData.PjlSetReboot, DataType.Pjl, config, true, true).ConfigureAwait(false);
+                        machineIdAndResult.Result = await send.SendFileToDevice(deviceData, PjlSendData.PjlSetReboot, DataType.Pjl, config, true, true).ConfigureAwait(false);
                     }
 
                     callbackAction?.Invoke(machineIdAndResult);

@@ -20,7 +20,7 @@ namespace Umbrella.PF.Control.CertificationInfo
         /// <param name="password">admin passwordf</param>
         /// <param name="certificateType">Type of Cert information to retrieve</param>
         /// <returns>Cert info string and error info</returns>
-        public static async Task<(string, List<SettingErrorInfo>)> GetCertInfoAsync(string address, string password, CertificateType certificateType = CertificateType.RootCertificate)
+        public static async Task<(string jString, List<SettingErrorInfo> settingErrorInfoList)> GetCertInfoAsync(string address, string password, CertificateType certificateType = CertificateType.RootCertificate)
         {
             // The CSV text is returned as received, even when the status code maps to an error.
             var (csvData, httpStatusCode) = await PhoenixFunction.GetCertificationInfoAsync(address, password, certificateType).ConfigureAwait(false);
