@@ -21,7 +21,7 @@ namespace Umbrella.PF.Control.Discovery
     public class DiscoverNetwork
     {
         /// <summary>MIBs read from each device; the hex ones are kept as hex text.</summary>
-        private static readonly MibId[] DeviceMibIds =
+        internal static readonly MibId[] DeviceMibIds =
         {
             MibId.Ip4Address, MibId.MacAddress, MibId.NodeName, MibId.ModelName, MibId.Serial,
             MibId.NetUserName, MibId.NetModelName, MibId.PanelString, MibId.UstatusCode,
@@ -35,7 +35,7 @@ namespace Umbrella.PF.Control.Discovery
             MibId.DeviceStatusColorTheme, MibId.EventType, MibId.EventCode,
         };
 
-        private static readonly MibId[] HexMibIds = { MibId.MacAddress, MibId.BrInfoMaintenance, MibId.BrInfoMaintenance2, MibId.Preference };
+        internal static readonly MibId[] HexMibIds = { MibId.MacAddress, MibId.BrInfoMaintenance, MibId.BrInfoMaintenance2, MibId.Preference };
 
         /// <summary>
         /// Search timeout in seconds (DiscoverParam.Timeout). Each SNMP request waits as the SNMP
