@@ -163,7 +163,7 @@ namespace Umbrella.Common.Data.Result
         ManageCertificateSummaryAttention = 104,
         AppVersionOutdated = 105,
         // added for 002 issue 5 (web API, certificates, send)
-        AccessDenied,
+        AccessDenied = 200,
         AccessViolation,
         BadHttpResponse,
         Busy,
