@@ -261,6 +261,12 @@ namespace Umbrella.Common.Data.ConfigurationControl
         /// </summary>
         [EnumKeyValInfo("Swedish")]
         Swedish,
+
+        /// <summary>
+        /// Slovenian
+        /// </summary>
+        [EnumKeyValInfo("Slovenian")]
+        Slovenian,
     }
 
     /// <summary>
@@ -369,5 +375,11 @@ namespace Umbrella.Common.Data.ConfigurationControl
         /// </summary>
         [EnumKeyValInfo("tls")]
         Tls,
+
+        /// <summary>
+        /// SSL without checking the server certificate
+        /// </summary>
+        [EnumKeyValInfo("sslIgnoreCertificate")]
+        SslIgnoreCertificate,
     }
 }

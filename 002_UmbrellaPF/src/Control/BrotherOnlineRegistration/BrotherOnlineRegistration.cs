@@ -15,7 +15,7 @@ using Umbrella.Common.Log;
 using Umbrella.Common.Data.Log;
 using Umbrella.PF.Protocol.Snmp;
 using Umbrella.PF.Control.Snmp;
-using Umbrella.PF.Protocol.Smtp.SmtpWrapper;
+using static Umbrella.PF.Protocol.Smtp.SmtpWrapper;
 using System.Diagnostics;
 using System.Threading.Tasks;
 using System.Text.RegularExpressions;

@@ -274,7 +274,7 @@ namespace Umbrella.PF.Control.ConnectionErrorDevice
 
             foreach (var toAddress in config.SectionConnectionErrorDevice.EmailTo)
             {
-                var (ret1, ret2) = EmailUtil.DoSend(subject, body, fromAddress, toAddress, DeviceStatusLanguage.En, config.SectionSmtpSettings, fileName, fileContent);
+                var (ret1, ret2) = EmailUtil.DoSend(subject, body, fromAddress, toAddress, DeviceStatusLanguage.English, config.SectionSmtpSettings, fileName, fileContent);
                 if (ret1 == SmtpWrapperResult.Success)
                 {
                     Logger.Inform(LogCategory.GetConnectionErrorDevice, $"Send mail succeeded.  To Address : {toAddress} Result : {ret1}");

@@ -127,7 +127,7 @@ namespace Umbrella.PF.Control.EmailControl
             {
                 case DeviceStatusLanguage.Japanese:
                     return SmtpWrapper.BrSmtpEncoding.Iso2022Jp;
-                case DeviceStatusLanguage.SimpleChinese:
+                case DeviceStatusLanguage.ChineseSimple:
                     return SmtpWrapper.BrSmtpEncoding.Gb2312;
                 case DeviceStatusLanguage.Russian:
                     return SmtpWrapper.BrSmtpEncoding.Windows1251;
@@ -136,7 +136,7 @@ namespace Umbrella.PF.Control.EmailControl
                 case DeviceStatusLanguage.English:
                     return SmtpWrapper.BrSmtpEncoding.UsAscii;
                 case DeviceStatusLanguage.French:
-                case DeviceStatusLanguage.German:
+                case DeviceStatusLanguage.Germany:
                 case DeviceStatusLanguage.Italian:
                 case DeviceStatusLanguage.Portuguese:
                 case DeviceStatusLanguage.Spanish:
