@@ -55,5 +55,13 @@ namespace Umbrella.Common.Data.Log
         Other,
         OAuth,
         TransferredFilesExport,
+
+        // added for 002 issue 5 (web API, certificates, send)
+        CertJob,
+        Certificate,
+        Debug,
+        PF,
+        Printer,
+        UserOperation,
     }
 }
