@@ -368,6 +368,50 @@ namespace Umbrella.Common.Util
         }
 
         /// <summary>
+        /// An IPv4 literal, or an IPv6 literal when useIpv6 is set.
+        /// </summary>
+        public static bool IsValidIpAddress(string ipaddress, bool useIpv6 = false)
+        {
+            return useIpv6 ? IsValidIpv6Address(ipaddress) : !string.IsNullOrEmpty(ipaddress) && IPv4Address_ValidCheck(ipaddress);
+        }
+
+        public static bool IsValidIpv6Address(string ipaddress)
+        {
+            return IPAddress.TryParse(ipaddress ?? string.Empty, out var ip) && ip.AddressFamily == AddressFamily.InterNetworkV6;
+        }
+
+        /// <summary>
+        /// The first IPv4 (or IPv6 when useIpv6) address the host name resolves to; empty when it does not resolve.
+        /// </summary>
+        public static string GetIpAddressByHost(string hostName, bool useIpv6)
+        {
+            try
+            {
+                var family = useIpv6 ? AddressFamily.InterNetworkV6 : AddressFamily.InterNetwork;
+                return Dns.GetHostAddresses(hostName).FirstOrDefault(x => x.AddressFamily == family)?.ToString() ?? string.Empty;
+            }
+            catch (Exception ex)
+            {
+                Log.Logger.Debug(LogCategory.IpUtil, $"Name resolution failed : {hostName} {ex.Message}");
+                return string.Empty;
+            }
+        }
+
+        public static string GetIpAddressByHost(DeviceData data, bool useIpv6)
+        {
+            return string.IsNullOrEmpty(data.NodeName) ? string.Empty : GetIpAddressByHost(data.NodeName, useIpv6);
+        }
+
+        /// <summary>
+        /// The address to contact: the node name's address when useNodeName is set and it resolves, else the stored Ip.
+        /// </summary>
+        public static string ResolveName(DeviceData data, bool useNodeName, bool useIpv6)
+        {
+            var address = useNodeName ? GetIpAddressByHost(data, useIpv6) : string.Empty;
+            return string.IsNullOrEmpty(address) ? data.Ip : address;
+        }
+
+        /// <summary>
         /// リストからホストのIPアドレスのIPv4を取得する
         /// </summary>
         /// <param name="data">情報</param>

@@ -291,6 +291,10 @@ namespace Umbrella.Common.Data.ConfigurationControl
         /// </summary>
         [EnumKeyValInfo("client")]
         Client,
+
+        // the master reads its devices from the cloud tables (002 Discovery/Refresh)
+        CloudOnly = Master,
+        ModeF_Azure = Master,
     }
 
     /// <summary>

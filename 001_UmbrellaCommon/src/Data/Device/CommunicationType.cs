@@ -23,6 +23,10 @@ namespace Umbrella.Common.Data.Device
         /// <summary>
         /// Network, as DiscoverAzure names it
         /// </summary>
-        Tcp = Network
+        Tcp = Network,
+        SNMP = Network,
+        Net = Network,
+        USB = Usb,
+        None = Unknown
     }
 }

@@ -28,6 +28,11 @@ namespace Umbrella.Common.Data.Device
         /// <summary>
         /// Get device information from EDGE clint.
         /// </summary>
-        EdgeClient = 4
+        EdgeClient = 4,
+        Azure = CloudConnection,
+        AzureWithoutWeb = EdgeClient,
+        AzureClient = EdgeClient,
+        AzureIot = EdgeClient,
+        UsbStandard = Usb
     }
 }

@@ -23,6 +23,8 @@ namespace Umbrella.Common.Data.Device
         Toshiba = 10,
         Dell = 11,
         Fuji = 12,
-        Other = 999
+        Other = 999,
+        // the maker whose devices the SNMP functions support (002 BusinessLogic SnmpFunction)
+        None = Brother
     }
 }

@@ -17,6 +17,9 @@ namespace Umbrella.Common.Data.Device
         Ads = 3,
         Cds = 4,
         Label = 5,
-        Unknown = 6
+        Unknown = 6,
+        LabelPrinter = Label,
+        // printers without the standby-state check (002 BusinessLogic SnmpFunction.IsDeviceBusyAsync)
+        Printer = 7
     }
 }

@@ -63,5 +63,18 @@ namespace Umbrella.Common.Data.Log
         PF,
         Printer,
         UserOperation,
+
+        // added for 002 issue 4 (SNMP, device search)
+        Snmp,
+        NetWork,
+        Unknown,
+        Default,
+        Discovery,
+        ConnectionTest,
+        Firmware,
+        Control,
+        System,
+        LibraryPrivate,
+        General,
     }
 }

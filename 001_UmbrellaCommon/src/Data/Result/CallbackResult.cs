@@ -219,5 +219,28 @@ namespace Umbrella.Common.Data.Result
         UnsupportedParameter,
         UnsupportedSpecParameter,
         UserAbort,
+
+        // added for 002 issue 4 (SNMP, device search): the names its callers use for the results above
+        Ok = Success,
+        UserCanceled = Cancelled,
+        AccountLock = AdminAccountLocked,
+        ApiSnmpError = SnmpError,
+        SnmpNg = SnmpError,
+        SnmpErrorNack = SnmpError,
+        ApiSnmpv3SecurityError = SnmpV3SecurityError,
+        DeviceConnectionError = ConnectionError,
+        DeviceUnsupported = NotSupported,
+        SerialNumberMiss = SerialNumberMismatch,
+        DeviceSnMissmatch = SerialNumberMismatch,
+        // and the results it adds
+        CustomUiWritePasswordIncorrect = 300,
+        DeviceBusyCheckFailError,
+        DeviceInformationMismatch,
+        FileOpenErr,
+        InvalidDevice,
+        NG,
+        Proceeding,
+        TargetNotFound,
+        UnexpectedError,
     }
 }
