@@ -261,6 +261,12 @@ namespace Umbrella.Common.Data.ConfigurationControl
         /// </summary>
         [EnumKeyValInfo("Swedish")]
         Swedish,
+
+        /// <summary>
+        /// Slovenian
+        /// </summary>
+        [EnumKeyValInfo("Slovenian")]
+        Slovenian,
     }
 
     /// <summary>
@@ -285,6 +291,10 @@ namespace Umbrella.Common.Data.ConfigurationControl
         /// </summary>
         [EnumKeyValInfo("client")]
         Client,
+
+        // the master reads its devices from the cloud tables (002 Discovery/Refresh)
+        CloudOnly = Master,
+        ModeF_Azure = Master,
     }
 
     /// <summary>
@@ -369,5 +379,11 @@ namespace Umbrella.Common.Data.ConfigurationControl
         /// </summary>
         [EnumKeyValInfo("tls")]
         Tls,
+
+        /// <summary>
+        /// SSL without checking the server certificate
+        /// </summary>
+        [EnumKeyValInfo("sslIgnoreCertificate")]
+        SslIgnoreCertificate,
     }
 }

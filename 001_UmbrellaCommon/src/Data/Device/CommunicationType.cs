@@ -24,10 +24,9 @@ namespace Umbrella.Common.Data.Device
         /// Network, as DiscoverAzure names it
         /// </summary>
         Tcp = Network,
-
-        /// <summary>
-        /// Network, as the reboot and light-solution code name it
-        /// </summary>
-        Net = Network
+        SNMP = Network,
+        Net = Network,
+        USB = Usb,
+        None = Unknown
     }
 }
