@@ -66,7 +66,7 @@ namespace Umbrella.DataService.DeviceManager
             return value?.Replace("'", "''");
         }
 
-        public List<DeviceData> GetDeviceList(List<string> deviceIds)
+        public List<DeviceData> GetDeviceList(List<string> deviceIds = null)
         {
             // A null list returns every device. Otherwise ids with no row are skipped and only the
             // first match is kept, so the result can be shorter than the input and follows its
@@ -326,7 +326,7 @@ namespace Umbrella.DataService.DeviceManager
                 {
                     var list = new List<DeviceData>();
 
-                    var result = con.Select<DeviceData>(x => x.CommunicationType == CommunicationType.USB);
+                    var result = con.Select<DeviceData>(x => x.CommunicationType == CommunicationType.Usb);
                     if (result != null && result.Any()) list.AddRange(result);
                     return list;
                 }
@@ -342,7 +342,7 @@ namespace Umbrella.DataService.DeviceManager
         {
             // A null list selects all USB devices; non-USB devices in the list are ignored, and
             // false means none were USB.
-            var deviceList = GetDeviceList(machineList).Where(x => x.CommunicationType == CommunicationType.USB)
+            var deviceList = GetDeviceList(machineList).Where(x => x.CommunicationType == CommunicationType.Usb)
                 .ToList();
             if (deviceList.Any() == false) return false;
 
@@ -416,7 +416,7 @@ namespace Umbrella.DataService.DeviceManager
         /// <param name="pfData"></param>
         /// <param name="pfDataManager"></param>
         /// <returns></returns>
-        public (bool, DeviceData, PlatformData) SetDeviceLogProfileAndDeviceLogId(
+        public (bool, DeviceData dev, PlatformData plat) SetDeviceLogProfileAndDeviceLogId(
             DeviceData deviceData, List<string> profileIdList, PlatformData pfData,
             PlatformDataManager.PlatformDataManager pfDataManager)
         {

@@ -24,9 +24,14 @@ namespace Umbrella.Common.Data.Device
         /// Network, as DiscoverAzure names it
         /// </summary>
         Tcp = Network,
-        SNMP = Network,
         Net = Network,
         USB = Usb,
-        None = Unknown
+        None = Unknown,
+
+        UDP = 3,
+
+        SNMP = 4,
+
+        HTTP = 5
     }
 }
