@@ -92,7 +92,10 @@ namespace Umbrella.Common.Message
             /// <summary>
             /// スウェーデン語
             /// </summary>
-            Swedish
+            Swedish,
+
+            // the name 002's device search uses
+            EN = English
         }
         #endregion
     }

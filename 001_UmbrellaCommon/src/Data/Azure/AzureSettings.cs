@@ -1,3 +1,5 @@
+using System;
+
 namespace Umbrella.Common.Data.Azure
 {
     /// <summary>
@@ -9,5 +11,7 @@ namespace Umbrella.Common.Data.Azure
         public int ClientNetworkInterval { get; set; }
         public int ClientUsbInterval { get; set; }
         public int ConnectionPollingInterval { get; set; }
+        /// <summary>When these settings were last written to the table.</summary>
+        public DateTimeOffset UpdateDateTime { get; set; }
     }
 }

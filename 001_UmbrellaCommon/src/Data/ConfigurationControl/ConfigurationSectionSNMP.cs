@@ -105,29 +105,35 @@ namespace Umbrella.Common.Data.ConfigurationControl
         /// </summary>
         public SnmpConfig ConvertToSnmpConfig()
         {
-            var config = new SnmpConfig
-            {
-                Snmpv1Enable = Snmpv1Enable,
-                Snmpv3Enable = Snmpv3Enable,
-                ReadCommunity = Snmpv1ReadCommunityName,
-                WriteCommunity = Snmpv1WriteCommunityName,
-                UserName = Snmpv3UserName,
-                V3AuthProto = (int)Snmpv3Hash,
-                V3PrivacyProto = (int)Snmpv3PriProtocol,
-                KeyType = Snmpv3Keytype == Snmpv3KeyType.BinaryKey ? SnmpConfig.SnmpV3KeyType.BinaryKey : SnmpConfig.SnmpV3KeyType.Password,
-                AuthenticationPassword = Snmpv3AuthPassword,
-                PrivacyPassword = Snmpv3PriPassword,
-                ContextName = Snmpv3ContextName,
-                Timeout = Timeout,
-                Retransmits = RetryCount,
-                V1v2priority = Snmpv1v2cPriority == V1v2cPriorityType.Snmpv1 ? SnmpConfig.V1v2Priority.Snmpv1 : SnmpConfig.V1v2Priority.Snmpv2c
-            };
+            var config = new SnmpConfig();
+            ConvertToSnmpConfig(config);
+            return config;
+        }
+
+        /// <summary>
+        ///     Writes the settings into the given SnmpConfig; its other fields are kept.
+        /// </summary>
+        public void ConvertToSnmpConfig(SnmpConfig config)
+        {
+            config.Snmpv1Enable = Snmpv1Enable;
+            config.Snmpv3Enable = Snmpv3Enable;
+            config.ReadCommunity = Snmpv1ReadCommunityName;
+            config.WriteCommunity = Snmpv1WriteCommunityName;
+            config.UserName = Snmpv3UserName;
+            config.V3AuthProto = (int)Snmpv3Hash;
+            config.V3PrivacyProto = (int)Snmpv3PriProtocol;
+            config.KeyType = Snmpv3Keytype == Snmpv3KeyType.BinaryKey ? SnmpConfig.SnmpV3KeyType.BinaryKey : SnmpConfig.SnmpV3KeyType.Password;
+            config.AuthenticationPassword = Snmpv3AuthPassword;
+            config.PrivacyPassword = Snmpv3PriPassword;
+            config.ContextName = Snmpv3ContextName;
+            config.Timeout = Timeout;
+            config.Retransmits = RetryCount;
+            config.V1v2priority = Snmpv1v2cPriority == V1v2cPriorityType.Snmpv1 ? SnmpConfig.V1v2Priority.Snmpv1 : SnmpConfig.V1v2Priority.Snmpv2c;
             if (Snmpv3Keytype == Snmpv3KeyType.BinaryKey)
             {
                 config.AuthenticationBinaryKeyString = Snmpv3AuthKey ?? string.Empty;
                 config.PrivacyBinaryKeyString = Snmpv3PriKey ?? string.Empty;
             }
-            return config;
         }
     }
 }

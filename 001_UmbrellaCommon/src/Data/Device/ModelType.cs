@@ -20,6 +20,8 @@ namespace Umbrella.Common.Data.Device
         Unknown = 6,
         LabelPrinter = Label,
         // printers without the standby-state check (002 BusinessLogic SnmpFunction.IsDeviceBusyAsync)
-        Printer = 7
+        Printer = 7,
+        A3 = 8,
+        Postscript = 9
     }
 }

@@ -76,5 +76,6 @@ namespace Umbrella.Common.Data.Log
         System,
         LibraryPrivate,
         General,
+        AzureControl,
     }
 }

@@ -242,5 +242,6 @@ namespace Umbrella.Common.Data.Result
         Proceeding,
         TargetNotFound,
         UnexpectedError,
+        Port9100Disable,
     }
 }

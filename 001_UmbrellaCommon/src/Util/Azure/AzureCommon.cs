@@ -186,7 +186,8 @@ namespace Umbrella.Common.Util.Azure
                     ConnectionLogInterval = profile.ConnectionLogInterval,
                     ClientNetworkInterval = profile.ClientNetworkInterval,
                     ClientUsbInterval = profile.ClientUsbInterval,
-                    ConnectionPollingInterval = profile.ConnectionPollingInterval
+                    ConnectionPollingInterval = profile.ConnectionPollingInterval,
+                    UpdateDateTime = DateTimeOffset.Now
                 };
 
                 // Timing settings live in a single fixed row (RowKeyAzure) per partition, so each

@@ -17,6 +17,8 @@ using Umbrella.PF.Protocol.Snmp;
 
 namespace Umbrella.PF.BusinessLogic.SnmpFunction
 {
+    using Send = Umbrella.PF.Control.Send.Send;
+
     /// <summary>
     /// Every call opens its own SnmpManagerWrapper and disposes it before returning, so no
     /// connection is shared between calls; the bulk overloads run many of these calls concurrently.

@@ -88,7 +88,7 @@ namespace Umbrella.PF.Control.Discovery
         {
             if (clientProgressData == null)
             {
-                Logger.Trace(LogCategory.Discovery, "No client progress data. Client:" + dev.ClientName + "(" + dev.ClientId + ")");
+                Logger.Trace(LogCategory.Discovery, "No client progress data. Client:" + dev.EdgeClientName + "(" + dev.ClientId + ")");
                 return false;
             }
     
@@ -101,7 +101,7 @@ namespace Umbrella.PF.Control.Discovery
             {
                 if (Math.Floor((baseTime - endTime).TotalMinutes) >= connectionErrorDuration)
                 {
-                    Logger.Trace(LogCategory.Discovery, $"Client offline. baseTime:{baseTime}, endTime:{endTime}, Duration:{connectionErrorDuration}, MachineId:{dev.MachineId}, Client:{dev.ClientName}");
+                    Logger.Trace(LogCategory.Discovery, $"Client offline. baseTime:{baseTime}, endTime:{endTime}, Duration:{connectionErrorDuration}, MachineId:{dev.MachineId}, Client:{dev.EdgeClientName}");
                     return false;
                 }
             }
@@ -110,7 +110,7 @@ namespace Umbrella.PF.Control.Discovery
             // it offline.
             if (Math.Floor((endTime - dev.LastUpdateDate).TotalMinutes) >= connectionErrorDuration + UploadTimeThresholdMinutes)
             {
-                Logger.Trace(LogCategory.Discovery, $"Device offline. endTime:{endTime}, LastUpdateDate:{dev.LastUpdateDate}, Duration:{connectionErrorDuration}, MachineId:{dev.MachineId}, Client:{dev.ClientName}");
+                Logger.Trace(LogCategory.Discovery, $"Device offline. endTime:{endTime}, LastUpdateDate:{dev.LastUpdateDate}, Duration:{connectionErrorDuration}, MachineId:{dev.MachineId}, Client:{dev.EdgeClientName}");
                 return false;
             }
     

@@ -262,7 +262,7 @@ namespace Umbrella.PF.Control.Discovery
                 }
 
                 var fileInfo = new FileInfo(DataFile);
-                var fileLenArray = BitConverter.GetBytes((int)fileInfo.Length).Reverse().ToArray();
+                var fileLenArray = BitConverter.GetBytes((int)fileInfo.Length).AsEnumerable().Reverse().ToArray();
 
                 token.ThrowIfCancellationRequested();
 

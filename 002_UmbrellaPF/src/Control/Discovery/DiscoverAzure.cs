@@ -79,7 +79,7 @@ namespace Umbrella.PF.Control.Discovery
 
                     // The table timestamp replaces the discovery date that ParseDeviceData set to
                     // now.
-                    device.InitialDiscoveryDate = entity.Timestamp;
+                    device.InitialDiscoveryDate = entity.Timestamp ?? device.InitialDiscoveryDate;
                     device.AzureMasterId = profile.ProfileId;
 
                     devlist.Add(device);
@@ -148,7 +148,7 @@ namespace Umbrella.PF.Control.Discovery
                             break;
                     }
 
-                    device.InitialDiscoveryDate = entity.Timestamp;
+                    device.InitialDiscoveryDate = entity.Timestamp ?? device.InitialDiscoveryDate;
                     device.AzureMasterId = profile.ProfileId;
 
                     devlist.Add(device);

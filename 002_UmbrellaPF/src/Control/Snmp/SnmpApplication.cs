@@ -1166,6 +1166,32 @@ namespace Umbrella.PF.Control.Snmp
         }
 
         /// <summary>
+        /// Whether a firmware update file may be sent: Success, or FirmwareUpdateIsDisabled.
+        /// </summary>
+        public static async Task<CallbackResult> IsFirmwareUpdatePossibleAsync(string address, SnmpConfig config)
+        {
+            return await IsFirmwareUpdateEnable(address, config).ConfigureAwait(false) ? CallbackResult.Success : CallbackResult.FirmwareUpdateIsDisabled;
+        }
+
+        /// <summary>
+        /// Whether the device's raw port 9100 is enabled: Success, Port9100Disable, or the SNMP error.
+        /// </summary>
+        public static async Task<CallbackResult> IsDevicePort9100EnabledAsync(string address, SnmpConfig config)
+        {
+            const string oidPort9100Enable = "1.3.6.1.4.1.2435.2.4.3.2435.5.900.150.0";
+            using (var client = new SnmpManagerWrapper(config))
+            {
+                var (res, val) = await client.Get(address, oidPort9100Enable).ConfigureAwait(false);
+                if (res != 0)
+                {
+                    Logger.Error(LogCategory.Snmp, $"Port9100 check: SNMP Error (Address = {address}, Error = {res})");
+                    return res <= -101 && res >= -106 ? CallbackResult.SnmpV3SecurityError : CallbackResult.SnmpError;
+                }
+                return (int)val.IntValue == 1 ? CallbackResult.Success : CallbackResult.Port9100Disable;
+            }
+        }
+
+        /// <summary>
         /// Determine whether it is a firmware update target.
         /// </summary>
         public static async Task<bool> IsFirmwareUpdateEnable(string address, SnmpConfig config)
@@ -1432,6 +1458,7 @@ namespace Umbrella.PF.Control.Snmp
         public enum ValidatePasswordResult : int
         {
             Ok = 0,
+            Success = Ok,
             Ng = 1,
             AccountLock = 2,
         }

@@ -363,7 +363,7 @@ namespace Umbrella.PF.Control.Snmp
                 return result;
             }
 
-            var errorCode = await SnmpApplication.SetCustomUiWriteLock(address, bWriteLockOn, writeLockPassword, config).ConfigureAwait(false);
+            var errorCode = await SnmpApplication.SetRemixUiDataWriteLock(address, bWriteLockOn, writeLockPassword, config).ConfigureAwait(false);
 
             // For this call, 3 or 10 means the write-lock password is wrong, not the device
             // password, which was already checked above.
