@@ -29,6 +29,8 @@ BOOT_METHOD = "1.3.6.1.4.1.1240.2.3.4.5.2.6.0"
 USTATUS = "1.3.6.1.4.1.2435.2.3.9.4.2.1.5.5.6.0"
 FIRMWARE = "1.3.6.1.4.1.2435.2.3.9.4.2.1.5.5.17.0"
 ENGINE_ID = "1.3.6.1.6.3.10.2.1.1.0"
+BUSY = "1.3.6.1.4.1.11.2.3.9.1.1.2.14.0"  # 0: idle (SnmpApplication.IsDeviceBusyAsync)
+PORT9100 = "1.3.6.1.4.1.2435.2.4.3.2435.5.900.150.0"  # 1: raw port 9100 enabled
 
 # Value types other than INTEGER (int) and OCTET STRING (str or bytes), by their BER tag.
 OBJECT_ID, IP_ADDRESS, COUNTER, GAUGE, TIMETICKS = 0x06, 0x40, 0x41, 0x42, 0x43
@@ -77,6 +79,8 @@ class State:
         m[BOOT_METHOD] = 1
         m[USTATUS] = "10001"
         m[FIRMWARE] = "1.00"
+        m[BUSY] = 0
+        m[PORT9100] = 1
         m[ENGINE_ID] = bytes.fromhex("8000086303" + mac.replace(":", ""))
 
     def set(self, oid, value, tag=None):

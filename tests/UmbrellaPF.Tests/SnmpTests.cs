@@ -1,10 +1,12 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using Umbrella.Common.Data.ConfigurationControl;
+using Umbrella.Common.Data.Result;
 using Umbrella.Common.Data.Snmp;
-using Umbrella.PF.BusinessLogic.Discovery;
+using Umbrella.PF.Control.Discovery;
 using Xunit;
 using SnmpFunction = Umbrella.PF.BusinessLogic.SnmpFunction.SnmpFunction;
 
@@ -22,14 +24,10 @@ namespace UmbrellaPF.Tests
         [Fact]
         public async Task UnicastSearchFindsThePrinterWithModelSerialAndStatus()
         {
-            // As the service (010) searches: the local search of the configured unicast addresses.
-            var config = new ConfigurationControl();
-            config.SectionDeviceTarget.EnableUsb = false;
-            config.SectionDeviceTarget.EnableBroadcast = false;
-            config.SectionDeviceTarget.EnableUnicast = true;
-            config.SectionDeviceTarget.UnicastAddresses.Add(PrinterFixture.Address);
-
-            var devices = await new Discovery().DiscoverLocalDevice(config, CancellationToken.None);
+            // As Discovery and Refresh search the configured unicast addresses.
+            var found = await new DiscoverNetwork(500).SearchNetworkMachineUniCast(
+                new List<string> { PrinterFixture.Address }, CancellationToken.None, Config(), null, isDiscovery: true);
+            var devices = found.Item2;
 
             var device = Assert.Single(devices);
             Assert.Equal("MFC-STANDIN", device.ModelName);
@@ -76,6 +74,19 @@ namespace UmbrellaPF.Tests
             Assert.Null(silentValue);
             Assert.Equal(-1, refused);
             Assert.Null(refusedValue);
+        }
+
+        [Fact]
+        public async Task RebootChecksPassForTheIdlePrinterAndCatchAnotherSerial()
+        {
+            // The checks Reboot makes before it resets a network device.
+            var busy = await Umbrella.PF.Control.Snmp.SnmpFunction.IsDeviceBusyAsync(PrinterFixture.Address, Config());
+            var (match, _) = await Umbrella.PF.Control.Snmp.SnmpFunction.IsDeviceSerialMatchAsync(PrinterFixture.Address, "E00000001", Config());
+            var (otherMatch, _) = await Umbrella.PF.Control.Snmp.SnmpFunction.IsDeviceSerialMatchAsync(PrinterFixture.Address, "E99999999", Config());
+
+            Assert.Equal(CallbackResult.Success, busy);
+            Assert.True(match);
+            Assert.False(otherMatch);
         }
     }
 }
