@@ -77,8 +77,8 @@ namespace Umbrella.Common.Data.Log
         ConnectionTest,
         Firmware,
         Control,
-        System,
         LibraryPrivate,
         General,
+        AzureControl,
     }
 }
