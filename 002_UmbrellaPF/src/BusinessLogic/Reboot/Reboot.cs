@@ -102,7 +102,7 @@ namespace Umbrella.PF.BusinessLogic.Reboot
                         }
 
                         // 該当すプリンタがビジー状態かどうか判定
-                        CallbackResult ret = await SnmpFunction.SnmpFunction.IsDeviceBusyAsync(deviceData, config, bUseNodeName).ConfigureAwait(false);
+                        CallbackResult ret = await SnmpFunction.IsDeviceBusyAsync(deviceData, config, bUseNodeName).ConfigureAwait(false);
                         // Any non-Success busy result is reported as is and stops the reboot for
                         // this device.
                         if (ret != CallbackResult.Success)
@@ -113,7 +113,7 @@ namespace Umbrella.PF.BusinessLogic.Reboot
                         }
 
                         // SerialNoが一致するか判定
-                        var (match, snmpRet) = await SnmpFunction.SnmpFunction.IsDeviceSerialMatchAsync(ip, deviceData.Serial, config).ConfigureAwait(false);
+                        var (match, snmpRet) = await SnmpFunction.IsDeviceSerialMatchAsync(ip, deviceData.Serial, config).ConfigureAwait(false);
                         // A serial mismatch reports the SNMP result, so the device at that address
                         // is not rebooted.
                         if (!match)
