@@ -10,7 +10,11 @@ namespace Umbrella.Common.Data.Deploy
             PlainJson,
             Package,
             EncryptedPackage,
-            Other
+            Other,
+            // the names 002's deploy engine gives the same kinds
+            CSV = PlainJson,
+            Archive = Package,
+            EDPK = EncryptedPackage,
         }
 
         public static readonly string EXT_JSON = ".json";

@@ -51,7 +51,7 @@ namespace Umbrella.PF.Control.Deploy
 
             // The session maintainer stays alive across every batch and is disposed only after the
             // last one.
-            using (new PF.PhoenixSessionManager.PhoenixSessionManagerMaintainer(CommunicationMode))
+            using (new PhoenixSessionManager.PhoenixSessionManagerMaintainer(CommunicationMode))
             using (var cancelTokenSource = new CancellationTokenSource())
             {
                 // Buffer splits the profiles into chunks of at most 100, and the last chunk may be

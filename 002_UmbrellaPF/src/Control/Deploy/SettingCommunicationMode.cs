@@ -1,0 +1,14 @@
+namespace Umbrella.PF.Control.Deploy
+{
+    /// <summary>
+    /// How the deploy engine talks to a device's web API: SecureConnection opens a session per
+    /// task, PhoenixSessionManagerMode keeps the sessions of a run in PhoenixSessionManager until
+    /// its maintainer is disposed, NOT_OPEN_SESSION uses no session manager run at all.
+    /// </summary>
+    public enum SettingCommunicationMode
+    {
+        SecureConnection,
+        PhoenixSessionManagerMode,
+        NOT_OPEN_SESSION,
+    }
+}
