@@ -80,5 +80,12 @@ namespace Umbrella.Common.Data.Log
         LibraryPrivate,
         General,
         AzureControl,
+
+        // added for 002 issue 5 (deploy engine)
+        SETTING,
+        ToolApp,
+        RecoveryCommand,
+        RecoveryOperation,
+        PortControl,
     }
 }

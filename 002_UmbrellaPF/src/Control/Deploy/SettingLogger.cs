@@ -13,7 +13,6 @@ using System.Text;
 using System.Threading.Tasks;
 using Umbrella.Common.Data.Log;
 using Umbrella.Common.Log;
-using Umbrella.PF.Common.Deploy.SettingData;
 
 namespace Umbrella.PF.Control.Deploy
 {
