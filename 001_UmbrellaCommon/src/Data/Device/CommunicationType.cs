@@ -20,11 +20,16 @@ namespace Umbrella.Common.Data.Device
         /// </summary>
         Unknown = 2,
 
+        UDP = 3,
+
+        SNMP = 4,
+
+        HTTP = 5,
+
         /// <summary>
         /// Network, as DiscoverAzure names it
         /// </summary>
         Tcp = Network,
-        SNMP = Network,
         Net = Network,
         USB = Usb,
         None = Unknown
