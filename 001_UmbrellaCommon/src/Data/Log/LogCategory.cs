@@ -77,7 +77,6 @@ namespace Umbrella.Common.Data.Log
         ConnectionTest,
         Firmware,
         Control,
-        System,
         LibraryPrivate,
         General,
     }
