@@ -18,6 +18,9 @@ namespace Umbrella.Common.Util
         /// <summary>
         /// その他のエラー
         /// </summary>
-        OtherError
+        OtherError,
+
+        // the name 002's device search uses
+        TooManyDevices = OverSpecifiedDeviceMaxCountError
     }
 }

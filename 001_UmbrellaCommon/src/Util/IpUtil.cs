@@ -23,6 +23,7 @@ namespace Umbrella.Common.Util
         /// not exceed it.
         /// </summary>
         public const int SpecifiedDeviceMaxCount = 70000;
+        public const int MaxDevice = SpecifiedDeviceMaxCount;
 
         // IPアドレス正規表現キー
         public const string RegexIpAddressKeys = @"[0-9.]";

@@ -237,7 +237,7 @@ namespace Umbrella.PF.BusinessLogic.Discovery
                     }
                     else if (result == CheckIpv4AddressListResult.TooManyDevices)
                     {
-                        Logger.Warn(LogCategory.GetWarning(WarnType.Exist),
+                        Logger.Warn(LogCategory.Discovery,
                             String.Format("Too many devices were specified (the maximum is {0}).", IpUtil.MaxDevice));
                     }
                 }
@@ -263,7 +263,7 @@ namespace Umbrella.PF.BusinessLogic.Discovery
             }
             catch (Exception e)
             { 
-                Logger.Debug(LogCategory.GetDebug(DebugType.Unexpected), e.ToString());
+                Logger.Debug(LogCategory.Discovery, e.ToString());
                 return 0;
             }
         }
@@ -329,7 +329,7 @@ namespace Umbrella.PF.BusinessLogic.Discovery
                     }
                     else if (result == CheckIpv4AddressListResult.TooManyDevices)
                     {
-                        Logger.Warn(LogCategory.GetWarning(WarnType.Exist),
+                        Logger.Warn(LogCategory.Discovery,
                             String.Format("Too many devices were specified (the maximum is {0}).", IpUtil.MaxDevice));
                     }
                 }
@@ -410,14 +410,14 @@ namespace Umbrella.PF.BusinessLogic.Discovery
             }
             catch (OperationCanceledException)
             {
-                Logger.Inform(LogCategory.GetInform(InformType.Cancel), "Discovery function was canceled.");
+                Logger.Inform(LogCategory.Discovery, "Discovery function was canceled.");
                 // Cancellation or any failure discards all partial results and returns an empty
                 // list.
                 merged.Clear();
             }
             catch (Exception e)
             {
-                Logger.Error(LogCategory.GetError(ErrorType.Unexpected), e.ToString());
+                Logger.Error(LogCategory.Discovery, e.ToString());
                 merged.Clear();
             }
 
