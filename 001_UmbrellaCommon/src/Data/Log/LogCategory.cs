@@ -79,5 +79,6 @@ namespace Umbrella.Common.Data.Log
         Control,
         LibraryPrivate,
         General,
+        AzureControl,
     }
 }
