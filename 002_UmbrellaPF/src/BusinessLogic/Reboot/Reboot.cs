@@ -16,6 +16,8 @@ using Umbrella.PF.Control.Contents;
 
 namespace Umbrella.PF.BusinessLogic.Reboot
 {
+    using SnmpFunction = Umbrella.PF.Control.Snmp.SnmpFunction;
+
     /// <summary>
     /// 再起動処理に関する機能を提供するクラスです。
     /// </summary>
