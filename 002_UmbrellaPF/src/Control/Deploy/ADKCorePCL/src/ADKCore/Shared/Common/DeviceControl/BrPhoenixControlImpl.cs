@@ -1,11 +1,6 @@
 using Umbrella.PF.Control.Deploy.ADKCorePCL.src.ADKCore.Shared.Connection.Network.DataControlHttp;
 using Umbrella.PF.Control.Deploy.ADKCorePCL.src.ADKCore.Shared.DataControl.generic;
-using Umbrella.PF.Control.Deploy.ADKCorePCL.src.ADKCore.Shared.DataControlStructure.generic;
 using Umbrella.PF.Protocol.Snmp;
-using Umbrella.PF.Control.Deploy.ADKCorePCL.src.ADKCore.Shared.Connection.Network.DataControlSNMP;
-using Umbrella.PF.Control.Deploy.ADKCorePCL.src.ADKCore.Shared.Common.SnmpAPI;
-using Umbrella.PF.Control.Deploy.ADKCorePCL.src.ADKCore.Shared.Connection.Network;
-using Umbrella.PF.Control.Deploy.ADKCorePCL.src.ADKCore.Shared.Common.PrinterCheck;
 
 namespace Umbrella.PF.Control.Deploy.ADKCorePCL.src.ADKCore.Shared.Common.DeviceControl
 {

@@ -57,7 +57,7 @@ namespace Umbrella.PF.Control.Deploy.ADKCorePCL.src.ADKCore.Shared.DataControl.c
             var feature = BrPsfFeature.FindFirstOf(PsfFeatureList, BrPsfFeatureName.PageOutputColor);
             // ListOf maps the feature's options onto enum values through PageOutputColorTable.
             // Unknown is passed as the value for entries that do not match.
-            return new BrSerioNameAltItemListCollection<BrPageOutputColor>().ListOf<BrPageOutputColor>(feature, BrTool.GetEnumValues<BrPageOutputColor>(), BrPageOutputColor.Unknown, BrEnumDictionaries.PageOutputColorTable);
+            return new BrSerioNameAltItemListCollection<BrPageOutputColor>().ListOf<BrPageOutputColor>(feature, BrTool.GetEnumValues<BrPageOutputColor>(), BrPageOutputColor.Unknown, types.BrEnumDictionaries.PageOutputColorTable);
         }
 
         public List<BrPageOutputQuality> GetPageOutputQualityList() {
@@ -66,7 +66,7 @@ namespace Umbrella.PF.Control.Deploy.ADKCorePCL.src.ADKCore.Shared.DataControl.c
 
         public BrSerioNameAltItemListCollection<BrPageOutputQuality> GetPageOutputQualityListWithAltItem() {
             var feature = BrPsfFeature.FindFirstOf(PsfFeatureList, BrPsfFeatureName.PageOutputQuality);
-            return new BrSerioNameAltItemListCollection<BrPageOutputQuality>().ListOf<BrPageOutputQuality>(feature, BrTool.GetEnumValues<BrPageOutputQuality>(), BrPageOutputQuality.Unknown, BrEnumDictionaries.PageOutputQualityTable);
+            return new BrSerioNameAltItemListCollection<BrPageOutputQuality>().ListOf<BrPageOutputQuality>(feature, BrTool.GetEnumValues<BrPageOutputQuality>(), BrPageOutputQuality.Unknown, types.BrEnumDictionaries.PageOutputQualityTable);
         }
 
         /// <summary>
@@ -75,7 +75,7 @@ namespace Umbrella.PF.Control.Deploy.ADKCorePCL.src.ADKCore.Shared.DataControl.c
         /// </summary>
         public BrSerioNameAltItemListCollection<BrDocumentInputBin> GetDocumentInputBinListWithAltItem() {
             var feature = BrPsfFeature.FindFirstOf(PsfFeatureList, BrPsfFeatureName.DocumentInputBin);
-            return new BrSerioNameAltItemListCollection<BrDocumentInputBin>().ListOf<BrDocumentInputBin>(feature, BrTool.GetEnumValues<BrDocumentInputBin>(), BrDocumentInputBin.Unknown, BrEnumDictionaries.DocumentInputBinTable);
+            return new BrSerioNameAltItemListCollection<BrDocumentInputBin>().ListOf<BrDocumentInputBin>(feature, BrTool.GetEnumValues<BrDocumentInputBin>(), BrDocumentInputBin.Unknown, types.BrEnumDictionaries.DocumentInputBinTable);
         }
 
         /// <summary>
@@ -93,7 +93,7 @@ namespace Umbrella.PF.Control.Deploy.ADKCorePCL.src.ADKCore.Shared.DataControl.c
 
         public BrSerioNameAltItemListCollection<BrDocumentNup> GetDocumentNupListWithAltItem() {
             var feature = BrPsfFeature.FindFirstOf(PsfFeatureList, BrPsfFeatureName.DocumentNup);
-            return new BrSerioNameAltItemListCollection<BrDocumentNup>().ListOf<BrDocumentNup>(feature, BrTool.GetEnumValues<BrDocumentNup>(), BrDocumentNup.Unknown, BrEnumDictionaries.DocumentNupTable);
+            return new BrSerioNameAltItemListCollection<BrDocumentNup>().ListOf<BrDocumentNup>(feature, BrTool.GetEnumValues<BrDocumentNup>(), BrDocumentNup.Unknown, types.BrEnumDictionaries.DocumentNupTable);
         }
 
         public List<BrPageOrientation> GetPageOrientationList() {
@@ -102,7 +102,7 @@ namespace Umbrella.PF.Control.Deploy.ADKCorePCL.src.ADKCore.Shared.DataControl.c
 
         public BrSerioNameAltItemListCollection<BrPageOrientation> GetPageOrientationListWithAltItem() {
             var feature = BrPsfFeature.FindFirstOf(PsfFeatureList, BrPsfFeatureName.PageOrientation);
-            return new BrSerioNameAltItemListCollection<BrPageOrientation>().ListOf<BrPageOrientation>(feature, BrTool.GetEnumValues<BrPageOrientation>(), BrPageOrientation.Unknown, BrEnumDictionaries.PageOrientationTable);
+            return new BrSerioNameAltItemListCollection<BrPageOrientation>().ListOf<BrPageOrientation>(feature, BrTool.GetEnumValues<BrPageOrientation>(), BrPageOrientation.Unknown, types.BrEnumDictionaries.PageOrientationTable);
         }
 
         public List<BrDocumentDuplex> GetDocumentDuplexList() {
@@ -111,7 +111,7 @@ namespace Umbrella.PF.Control.Deploy.ADKCorePCL.src.ADKCore.Shared.DataControl.c
 
         public BrSerioNameAltItemListCollection<BrDocumentDuplex> GetDocumentDuplexListWithAltItem() {
             var feature = BrPsfFeature.FindFirstOf(PsfFeatureList, BrPsfFeatureName.DocumentDuplex);
-            return new BrSerioNameAltItemListCollection<BrDocumentDuplex>().ListOf<BrDocumentDuplex>(feature, BrTool.GetEnumValues<BrDocumentDuplex>(), BrDocumentDuplex.Unknown, BrEnumDictionaries.DocumentDuplexTable);
+            return new BrSerioNameAltItemListCollection<BrDocumentDuplex>().ListOf<BrDocumentDuplex>(feature, BrTool.GetEnumValues<BrDocumentDuplex>(), BrDocumentDuplex.Unknown, types.BrEnumDictionaries.DocumentDuplexTable);
         }
 
         public List<BrDocumentCollate> GetDocumentCollateList() {
@@ -120,7 +120,7 @@ namespace Umbrella.PF.Control.Deploy.ADKCorePCL.src.ADKCore.Shared.DataControl.c
 
         public BrSerioNameAltItemListCollection<BrDocumentCollate> GetDocumentCollateListWithAltItem() {
             var feature = BrPsfFeature.FindFirstOf(PsfFeatureList, BrPsfFeatureName.DocumentCollate);
-            return new BrSerioNameAltItemListCollection<BrDocumentCollate>().ListOf<BrDocumentCollate>(feature, BrTool.GetEnumValues<BrDocumentCollate>(), BrDocumentCollate.Unknown, BrEnumDictionaries.DocumentCollateTable);
+            return new BrSerioNameAltItemListCollection<BrDocumentCollate>().ListOf<BrDocumentCollate>(feature, BrTool.GetEnumValues<BrDocumentCollate>(), BrDocumentCollate.Unknown, types.BrEnumDictionaries.DocumentCollateTable);
         }
 
         /// <summary>
@@ -142,7 +142,7 @@ namespace Umbrella.PF.Control.Deploy.ADKCorePCL.src.ADKCore.Shared.DataControl.c
 
         public BrSerioNameAltItemListCollection<BrDocumentLoader> GetDocumentLoaderListWithAltItem() {
             var feature = BrPsfFeature.FindFirstOf(PsfFeatureList, BrPsfFeatureName.DocumentLoader);
-            return new BrSerioNameAltItemListCollection<BrDocumentLoader>().ListOf<BrDocumentLoader>(feature, BrTool.GetEnumValues<BrDocumentLoader>(), BrDocumentLoader.Unknown, BrEnumDictionaries.DocumentLoaderTable);
+            return new BrSerioNameAltItemListCollection<BrDocumentLoader>().ListOf<BrDocumentLoader>(feature, BrTool.GetEnumValues<BrDocumentLoader>(), BrDocumentLoader.Unknown, types.BrEnumDictionaries.DocumentLoaderTable);
         }
 
         public List<BrDensity> GetDensityList() {
@@ -151,7 +151,7 @@ namespace Umbrella.PF.Control.Deploy.ADKCorePCL.src.ADKCore.Shared.DataControl.c
 
         public BrSerioNameAltItemListCollection<BrDensity> GetDensityListWithAltItem() {
             var feature = BrPsfFeature.FindFirstOf(PsfFeatureList, BrPsfFeatureName.Density);
-            return new BrSerioNameAltItemListCollection<BrDensity>().ListOf<BrDensity>(feature, BrTool.GetEnumValues<BrDensity>(), BrDensity.Unknown, BrEnumDictionaries.DensityTable);
+            return new BrSerioNameAltItemListCollection<BrDensity>().ListOf<BrDensity>(feature, BrTool.GetEnumValues<BrDensity>(), BrDensity.Unknown, types.BrEnumDictionaries.DensityTable);
         }
 
         public List<BrContrast> GetContrastList() {
@@ -160,7 +160,7 @@ namespace Umbrella.PF.Control.Deploy.ADKCorePCL.src.ADKCore.Shared.DataControl.c
 
         public BrSerioNameAltItemListCollection<BrContrast> GetContrastListWithAltItem() {
             var feature = BrPsfFeature.FindFirstOf(PsfFeatureList, BrPsfFeatureName.Contrast);
-            return new BrSerioNameAltItemListCollection<BrContrast>().ListOf<BrContrast>(feature, BrTool.GetEnumValues<BrContrast>(), BrContrast.Unknown, BrEnumDictionaries.ContrastTable);
+            return new BrSerioNameAltItemListCollection<BrContrast>().ListOf<BrContrast>(feature, BrTool.GetEnumValues<BrContrast>(), BrContrast.Unknown, types.BrEnumDictionaries.ContrastTable);
         }
 
         //**********************************************************************************
@@ -173,7 +173,7 @@ namespace Umbrella.PF.Control.Deploy.ADKCorePCL.src.ADKCore.Shared.DataControl.c
 
         public BrSerioNameAltItemListCollection<BrImageFileTransferProtocol> GetImageFileTransferProtocolListWithAltItem() {
             var feature = BrPsfFeature.FindFirstOf(PsfFeatureList, BrPsfFeatureName.ImageFileTransferProtocol);
-            return new BrSerioNameAltItemListCollection<BrImageFileTransferProtocol>().ListOf<BrImageFileTransferProtocol>(feature, BrTool.GetEnumValues<BrImageFileTransferProtocol>(), BrImageFileTransferProtocol.Unknown, BrEnumDictionaries.ImageFileTransferProtocolTable);
+            return new BrSerioNameAltItemListCollection<BrImageFileTransferProtocol>().ListOf<BrImageFileTransferProtocol>(feature, BrTool.GetEnumValues<BrImageFileTransferProtocol>(), BrImageFileTransferProtocol.Unknown, types.BrEnumDictionaries.ImageFileTransferProtocolTable);
         }
 
         /// <summary>
@@ -206,7 +206,7 @@ namespace Umbrella.PF.Control.Deploy.ADKCorePCL.src.ADKCore.Shared.DataControl.c
             // The indexer throws KeyNotFoundException for any colour with no entry in
             // PageOutputColorTable. The JSON export loops over every colour except Unknown, so
             // each of those colours must have an entry in the table.
-            var parentName = BrEnumDictionaries.PageOutputColorTable[pageOutputColor];
+            var parentName = types.BrEnumDictionaries.PageOutputColorTable[pageOutputColor];
             var option = BrPsfOption.FindFirstOf(feature.GetPsfOptionList(), parentName);
             if (option == null) {
                 return new BrSerioNameAltItemListCollection<BrPageResolution>(BrPageResolution.Unknown);
@@ -221,7 +221,7 @@ namespace Umbrella.PF.Control.Deploy.ADKCorePCL.src.ADKCore.Shared.DataControl.c
             if (optionFeature == null) {
                 return new BrSerioNameAltItemListCollection<BrPageResolution>(BrPageResolution.Unknown);
             }
-            return new BrSerioNameAltItemListCollection<BrPageResolution>().ListOf<BrPageResolution>(optionFeature, BrTool.GetEnumValues<BrPageResolution>(), BrPageResolution.Unknown, BrEnumDictionaries.PageResolutionTable);
+            return new BrSerioNameAltItemListCollection<BrPageResolution>().ListOf<BrPageResolution>(optionFeature, BrTool.GetEnumValues<BrPageResolution>(), BrPageResolution.Unknown, types.BrEnumDictionaries.PageResolutionTable);
         }
 
         public List<BrJpegQuality> GetJpegQualityList() {
@@ -230,7 +230,7 @@ namespace Umbrella.PF.Control.Deploy.ADKCorePCL.src.ADKCore.Shared.DataControl.c
 
         public BrSerioNameAltItemListCollection<BrJpegQuality> GetJpegQualityListWithAltItem() {
             var feature = BrPsfFeature.FindFirstOf(PsfFeatureList, BrPsfFeatureName.JpegQuality);
-            return new BrSerioNameAltItemListCollection<BrJpegQuality>().ListOf<BrJpegQuality>(feature, BrTool.GetEnumValues<BrJpegQuality>(), BrJpegQuality.Unknown, BrEnumDictionaries.JpegQualityTable);
+            return new BrSerioNameAltItemListCollection<BrJpegQuality>().ListOf<BrJpegQuality>(feature, BrTool.GetEnumValues<BrJpegQuality>(), BrJpegQuality.Unknown, types.BrEnumDictionaries.JpegQualityTable);
         }
 
         public List<BrPhoenixFileType> GetFileTypeList() {
@@ -239,7 +239,7 @@ namespace Umbrella.PF.Control.Deploy.ADKCorePCL.src.ADKCore.Shared.DataControl.c
 
         public BrSerioNameAltItemListCollection<BrPhoenixFileType> GetFileTypeListWithAltItem() {
             var feature = BrPsfFeature.FindFirstOf(PsfFeatureList, BrPsfFeatureName.FileType);
-            return new BrSerioNameAltItemListCollection<BrPhoenixFileType>().ListOf<BrPhoenixFileType>(feature, BrTool.GetEnumValues<BrPhoenixFileType>(), BrPhoenixFileType.Unknown, BrEnumDictionaries.PhoenixFileTypeTable);
+            return new BrSerioNameAltItemListCollection<BrPhoenixFileType>().ListOf<BrPhoenixFileType>(feature, BrTool.GetEnumValues<BrPhoenixFileType>(), BrPhoenixFileType.Unknown, types.BrEnumDictionaries.PhoenixFileTypeTable);
         }
 
         public List<BrPageMediaSize> GetPageMediaSizeList() {
@@ -248,7 +248,7 @@ namespace Umbrella.PF.Control.Deploy.ADKCorePCL.src.ADKCore.Shared.DataControl.c
 
         public BrSerioNameAltItemListCollection<BrPageMediaSize> GetPageMediaSizeListWithAltItem() {
             var feature = BrPsfFeature.FindFirstOf(PsfFeatureList, BrPsfFeatureName.PageMediaSize);
-            return new BrSerioNameAltItemListCollection<BrPageMediaSize>().ListOf<BrPageMediaSize>(feature, BrTool.GetEnumValues<BrPageMediaSize>(), BrPageMediaSize.Unknown, BrEnumDictionaries.PageMediaSizeTable);
+            return new BrSerioNameAltItemListCollection<BrPageMediaSize>().ListOf<BrPageMediaSize>(feature, BrTool.GetEnumValues<BrPageMediaSize>(), BrPageMediaSize.Unknown, types.BrEnumDictionaries.PageMediaSizeTable);
         }
 
 
