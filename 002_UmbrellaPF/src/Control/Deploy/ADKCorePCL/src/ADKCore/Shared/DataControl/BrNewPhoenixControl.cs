@@ -21,7 +21,7 @@ namespace Umbrella.PF.Control.Deploy.ADKCorePCL.src.ADKCore.Shared.DataControl
     /// HTTP operations on the device's phoenix endpoint: applying, retrieving and querying setting
     /// packages, and forwarding PJL commands and firmware data.
     /// </summary>
-    public class BrNewPhoenixControl : serio.BrNewSerioControl, IBrNewPhoenixControl
+    public partial class BrNewPhoenixControl : serio.BrNewSerioControl, IBrNewPhoenixControl
     {
         private static readonly string SettingHeaderAccept = "*/*";
         private static readonly string PJL_PORT_CONTENT_TYPE = "application/octet-stream";

@@ -26,6 +26,11 @@ namespace Umbrella.PF.Control.Deploy.ADKCorePCL.src.ADKCore.Shared.DataControl
         Task<BrDPKSettingType> ExecuteRetrieveSetting(serio.IBrSessionControl session, BrDPKSettingData applyData, Stream retrievedData);
         Task<BrPjlResponseStatusType> ExecutePjlPortAsync(Stream request, Stream result = null);
         Task<BrFirmwareResponseStatus> ExecuteFirmwarePortAsync(Stream request);
+        Task<(bool success, int error_code, string approvalToken)> GetApprovalTokenAsync();
+        Task<(bool success, int error_code, string authToken)> PutAzureRegistrationTokenAsync(string approvalToken, string serializedContent);
+        Task<(int status, int errorCode)> GetJobStatusAsync(string approvalToken, string authToken);
+        Task<(bool success, int statusCode)> DeleteJobIdAsync(string approvalToken, string authToken);
+        Task<(bool success, int statusCode)> DeleteApprovalTokenAsync(string approvalToken);
     }
 
     /// <summary>A failed exchange with the device's web API; the code is the HTTP status when there was one.</summary>
