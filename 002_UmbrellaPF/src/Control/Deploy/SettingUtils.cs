@@ -12,7 +12,7 @@ namespace Umbrella.PF.Control.Deploy
     /// Helpers of the deploy engine: schema paths, the program's folders, setting json parsing
     /// and the device description written to the logs.
     /// </summary>
-    public static class SettingUtils
+    public static partial class SettingUtils
     {
         public static readonly string CONFIGDIR_NAME = "Config";
 
@@ -85,18 +85,6 @@ namespace Umbrella.PF.Control.Deploy
         {
             var text = Encoding.UTF8.GetString(settingJson.Contents).TrimStart('\uFEFF');
             return Encoding.UTF8.GetBytes(JToken.Parse(text).ToString(formatting));
-        }
-
-        /// <summary>
-        /// The device as the logs describe it.
-        /// </summary>
-        public static string MakeDeviceProfileString(DeviceProfile device)
-        {
-            if (device == null)
-            {
-                return string.Empty;
-            }
-            return $"Model: {device.ModelName}, Serial: {device.SerialNumber}, Address: {device.Interface?.IPAddress}, Node: {device.Interface?.NodeName}, Firmware: {device.FirmwareInformation}";
         }
 
         /// <summary>
