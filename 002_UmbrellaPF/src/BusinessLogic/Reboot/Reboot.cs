@@ -1,9 +1,7 @@
 using Umbrella.Common.Data.Device;
-using Umbrella.Common.Data.PfData;
 using Umbrella.Common.Data.Snmp;
 using Umbrella.PF.Control.Send;
 using Umbrella.PF.Control.Snmp;
-using Umbrella.Common.Data.MibData;
 using Umbrella.Common.Data.Result;
 using Umbrella.Common.Data.Log;
 using System.Collections.Generic;
@@ -18,6 +16,8 @@ using Umbrella.PF.Control.Contents;
 
 namespace Umbrella.PF.BusinessLogic.Reboot
 {
+    using SnmpFunction = Umbrella.PF.Control.Snmp.SnmpFunction;
+
     /// <summary>
     /// 再起動処理に関する機能を提供するクラスです。
     /// </summary>
@@ -129,11 +129,11 @@ namespace Umbrella.PF.BusinessLogic.Reboot
                     }
                     else if (deviceData.CommunicationType == CommunicationType.Usb)
                     {
-                        Send send = new Send();
+                        var send = new Control.Send.Send();
 
                         // USB devices skip the busy and serial checks and receive the PJL reboot
                         // command directly.
-                        machineIdAndResult.Result = await send.SendBytesToDevice(deviceData, PjlSendData.PjlSetReboot, DataType.Pjl, config, true, true).ConfigureAwait(false);
+                        machineIdAndResult.Result = await send.SendFileToDevice(deviceData, PjlSendData.PjlSetReboot, DataType.Pjl, config, true, true).ConfigureAwait(false);
                     }
 
                     callbackAction?.Invoke(machineIdAndResult);
