@@ -13,5 +13,10 @@ namespace Umbrella.Common.Data.Result
         RawData,
         DevCert,
         preinstall,
+
+        // added for 002 issue 6 (task log export of certificate tasks)
+        CaCertificate,
+        DeviceCertificate,
+        AutoConfiguration,
     }
 }

@@ -14,7 +14,6 @@ using Umbrella.Common.Data.Result;
 using Umbrella.Common.Log;
 using Umbrella.Common.Util;
 using Umbrella.Common.Util.Azure;
-using Umbrella.PF.BusinessLogic.Azure.Scenario;
 using CallbackResult = Umbrella.Common.Data.Result.CallbackResult;
 
 namespace Umbrella.PF.BusinessLogic.Azure
@@ -152,7 +151,7 @@ namespace Umbrella.PF.BusinessLogic.Azure
         /// <param name="results">結果リスト</param>
         /// <param name="clientLog">クライアントログ</param>
         /// <returns>true:書き込み実行 false:対象なしまたは失敗</returns>
-        public static async Task<bool> UpdateInstantTaskResultAsync(string tableUri, IWebProxy proxy, List<string> transactionIds, List<UmbrellaCallbackResult> results, EdgeClientApplicationLog clientLog)
+        public static async Task<bool> UpdateInstantTaskResultAsync(string tableUri, IWebProxy proxy, List<string> transactionIds, List<UmbrellaCallbackResult> results, ClientApplicationLog clientLog)
         {
             try
             {
@@ -283,16 +282,16 @@ namespace Umbrella.PF.BusinessLogic.Azure
         /// <param name="deviceIds">デバイスID配列</param>
         /// <param name="transactionIds">トランザクションIDの配列</param>
         /// <returns>Tuple<デバイスID, 処理結果, 実行結果, azureログ></returns>
-        public static async Task<List<(string, AzureUtil.AzureResult, CallbackResult, EdgeClientApplicationLog)>> GetInstantTaskResultsAsync(string tableUri, IWebProxy proxy, List<string> deviceIds, List<string> transactionIds)
+        public static async Task<List<(string, AzureUtil.AzureResult, CallbackResult, ClientApplicationLog)>> GetInstantTaskResultsAsync(string tableUri, IWebProxy proxy, List<string> deviceIds, List<string> transactionIds)
         {
             if (string.IsNullOrEmpty(tableUri))
             {
                 // With no table URI, every requested device is reported as a processing error with
                 // no response.
-                return deviceIds.Select(x => (x, AzureUtil.AzureResult.ProcessingError, CallbackResult.NoResponseError, new EdgeClientApplicationLog())).ToList();
+                return deviceIds.Select(x => (x, AzureUtil.AzureResult.ProcessingError, CallbackResult.NoResponseError, new ClientApplicationLog())).ToList();
             }
 
-            var results = new Dictionary<string, (AzureUtil.AzureResult, CallbackResult, EdgeClientApplicationLog)>();
+            var results = new Dictionary<string, (AzureUtil.AzureResult, CallbackResult, ClientApplicationLog)>();
 
             try
             {
@@ -307,7 +306,7 @@ namespace Umbrella.PF.BusinessLogic.Azure
                 if (existEntities.Count != transactionIds.Count)
                 {
                     Logger.Trace(LogCategory.AzureUtil, "existEntities.Count != transactionIds.Count");
-                    return deviceIds.Select(x => (x, AzureUtil.AzureResult.ProcessingError, CallbackResult.NoResponseError, new EdgeClientApplicationLog())).ToList();
+                    return deviceIds.Select(x => (x, AzureUtil.AzureResult.ProcessingError, CallbackResult.NoResponseError, new ClientApplicationLog())).ToList();
                 }
 
                 foreach (var entity in existEntities)
@@ -322,7 +321,7 @@ namespace Umbrella.PF.BusinessLogic.Azure
                         Logger.Debug(LogCategory.AzureUtil, $"wait: {entity.DeviceId}, TID: {entity.RowKey}, Progress{entity.Progress}");
                         // Dictionary.Add throws on a second row with the same DeviceId. The catch
                         // then turns the whole call into errors for every device.
-                        results.Add(entity.DeviceId, (AzureUtil.AzureResult.Wait, CallbackResult.Success, new EdgeClientApplicationLog()));
+                        results.Add(entity.DeviceId, (AzureUtil.AzureResult.Wait, CallbackResult.Success, new ClientApplicationLog()));
                         continue;
                     }
 
@@ -331,7 +330,7 @@ namespace Umbrella.PF.BusinessLogic.Azure
                         // NotifyParameter must parse as an integer to map onto CallbackResult.
                         // Other text still counts as Succeed, but with NoResponseError. Unlike
                         // GetInstantTaskResultAsync, finished rows are not deleted here.
-                        results.Add(entity.DeviceId, int.TryParse(entity.NotifyParameter, out var result) ? (AzureUtil.AzureResult.Succeed, (CallbackResult)result, JsonUtil.Deserialize<EdgeClientApplicationLog>(entity.Log)) : (AzureUtil.AzureResult.Succeed, CallbackResult.NoResponseError, JsonUtil.Deserialize<EdgeClientApplicationLog>(entity.Log)));
+                        results.Add(entity.DeviceId, int.TryParse(entity.NotifyParameter, out var result) ? (AzureUtil.AzureResult.Succeed, (CallbackResult)result, JsonUtil.Deserialize<ClientApplicationLog>(entity.Log)) : (AzureUtil.AzureResult.Succeed, CallbackResult.NoResponseError, JsonUtil.Deserialize<ClientApplicationLog>(entity.Log)));
                         continue;
                     }
 
@@ -347,7 +346,7 @@ namespace Umbrella.PF.BusinessLogic.Azure
             catch (Exception ex)
             {
                 Logger.Error(LogCategory.AzureUtil, ex.Message);
-                return deviceIds.Select(x => (x, AzureUtil.AzureResult.ProcessingError, CallbackResult.NoResponseError, new EdgeClientApplicationLog())).ToList();
+                return deviceIds.Select(x => (x, AzureUtil.AzureResult.ProcessingError, CallbackResult.NoResponseError, new ClientApplicationLog())).ToList();
             }
         }
 

@@ -35,12 +35,12 @@ namespace Umbrella.PF.BusinessLogic.Azure
             return scenario;
         }
 
-        public static List<BralenixTableEntity> CreateScenarioEntities(DeviceActionScenarioData scenario, ConfigurationSectionAzureMaster master, List<string> deviceIds, string clientId)
+        public static List<BradminTableEntity> CreateScenarioEntities(DeviceActionScenarioData scenario, ConfigurationSectionAzureMaster master, List<string> deviceIds, string clientId)
         {
             // One record per device, all in the same partition with a fresh GUID row key. Each
             // carries the same serialized scenario. Empty deviceIds give an empty list.
             return deviceIds
-                .Select(x => new BralenixTableEntity()
+                .Select(x => new BradminTableEntity()
                 {
                     PartitionKey = AzureUtil.PartitionKeyInstanttask,
                     RowKey = Guid.NewGuid().ToString("D"),
@@ -62,14 +62,14 @@ namespace Umbrella.PF.BusinessLogic.Azure
         /// <summary>
         /// Get all setting instant task results from azure
         /// </summary>
-        public static async Task<(List<UmbrellaCallbackResult> resultList, List<EdgeClientApplicationLog> clientLogs)> GetInstantTaskResultFromAzureAsync(List<ConfigurationSectionAzureProfile> profileList, ConfigurationControl config, Dictionary<string, List<string>> allProfileDeviceIds, Dictionary<string, List<string>> allProfileTransIds, CancellationToken cancelToken)
+        public static async Task<(List<UmbrellaCallbackResult> resultList, List<ClientApplicationLog> clientLogs)> GetInstantTaskResultFromAzureAsync(List<ConfigurationSectionAzureProfile> profileList, ConfigurationControl config, Dictionary<string, List<string>> allProfileDeviceIds, Dictionary<string, List<string>> allProfileTransIds, CancellationToken cancelToken)
         {
             var allProfileResult = new List<(string deviceId,
                                                 AzureUtil.AzureResult azureResult,
                                                 CallbackResult result,
-                                                EdgeClientApplicationLog clientLog)>();
+                                                ClientApplicationLog clientLog)>();
             var resultList = new List<UmbrellaCallbackResult>();
-            var clientLogs = new List<EdgeClientApplicationLog>();
+            var clientLogs = new List<ClientApplicationLog>();
             string logString = null;
             // Up to 100 rounds with a device still Processing, 5 s apart, give a timeout of about
             // 100 × 5 s = 500 s plus query time.
@@ -218,7 +218,7 @@ namespace Umbrella.PF.BusinessLogic.Azure
             return scenario;
         }
 
-        public static async Task<List<DeviceActionScenarioData>> CreateScenarioFromAzureEntitiesAsync(List<BralenixTableEntity> entities, string blobUri, IWebProxy proxy)
+        public static async Task<List<DeviceActionScenarioData>> CreateScenarioFromAzureEntitiesAsync(List<BradminTableEntity> entities, string blobUri, IWebProxy proxy)
         {
             var scenarioAndAp = new List<(DeviceActionScenarioData scenario, ActionParameter ap, string deviceId, string transId)>();
             entities.ForEach(x =>

@@ -12,7 +12,6 @@ using Umbrella.Common.Data.Proxy;
 using Umbrella.Common.Data.Result;
 using Umbrella.Common.Data.Snmp;
 using Umbrella.Common.Data.Update.Device;
-using Umbrella.Common.Device;
 using Umbrella.Common.Log;
 using Umbrella.Common.Message;
 using Umbrella.Common.Util;

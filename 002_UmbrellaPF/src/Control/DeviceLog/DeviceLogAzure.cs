@@ -17,8 +17,6 @@ using Umbrella.Common.Log;
 using Umbrella.Common.Util;
 using Umbrella.Common.Util.Azure;
 using Umbrella.PF.BusinessLogic.DeviceLog;
-using Umbrella.PF.Common;
-using EnumerableEx = System.Linq.EnumerableEx;
 
 namespace Umbrella.PF.Control.DeviceLog
 {
