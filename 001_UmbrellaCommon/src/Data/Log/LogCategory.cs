@@ -63,5 +63,18 @@ namespace Umbrella.Common.Data.Log
         PF,
         Printer,
         UserOperation,
+
+        // added for 002 issue 6 (notifications, logs, exports, Azure, USB)
+        ActionSchedule,
+        AzurePostLog,
+        AzureUtil,
+        Device,
+        Line,
+        Network,
+        PfControl,
+        Syslog,
+        System,
+        PjlUsbUtil,
+        Usb,
     }
 }

@@ -219,5 +219,11 @@ namespace Umbrella.Common.Data.Result
         UnsupportedParameter,
         UnsupportedSpecParameter,
         UserAbort,
+
+        // added for 002 issue 6 (mail, firmware check, Azure tasks)
+        NeedToUpdate = 300,
+        UpdatedAlready,
+        Processing,
+        SmtpSendFail,
     }
 }

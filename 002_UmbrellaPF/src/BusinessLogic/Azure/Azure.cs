@@ -225,7 +225,7 @@ namespace Umbrella.PF.BusinessLogic.Azure
             {
                 if (string.IsNullOrEmpty(tableUri))
                 {
-                    return AzureUtil.AzureResult.ProcessingError;
+                    return AzureUtil.AzureResult.Error;
                 }
                 Uri url;
                 try
@@ -234,7 +234,7 @@ namespace Umbrella.PF.BusinessLogic.Azure
                 }
                 catch
                 {
-                    return AzureUtil.AzureResult.ProcessingError;
+                    return AzureUtil.AzureResult.Error;
                 }
 
                 var table = new TableHelper(url, proxy, "BRAdmin");
@@ -248,7 +248,7 @@ namespace Umbrella.PF.BusinessLogic.Azure
                     if (entity?.Progress == AzureUtil.ProgressRequestTemplate || entity?.Progress == AzureUtil.ProgressProcessingTemplate)
                     {
                         Logger.Debug(LogCategory.AzureUtil, $"wait: {deviceId}, TID: {transactionId}");
-                        return AzureUtil.AzureResult.Wait;
+                        return AzureUtil.AzureResult.Waiting;
                     }
 
                     // A finished row is deleted as soon as it is read. A later poll for the same
@@ -258,7 +258,7 @@ namespace Umbrella.PF.BusinessLogic.Azure
                     if (resultList.FirstOrDefault() == null || resultList.FirstOrDefault()?.HttpStatusCode != 204)
                     {
                         Logger.Error(LogCategory.AzureUtil, $"delete: {resultList.FirstOrDefault()}");
-                        return AzureUtil.AzureResult.ProcessingError;
+                        return AzureUtil.AzureResult.Error;
                     }
 
                     Logger.Debug(LogCategory.AzureUtil, $"delete: {deviceId}, TID: {transactionId}");
@@ -266,11 +266,11 @@ namespace Umbrella.PF.BusinessLogic.Azure
 
                 Logger.Debug(LogCategory.AzureUtil, $"end: {deviceId}, TID: {transactionId}");
 
-                return AzureUtil.AzureResult.Succeed;
+                return AzureUtil.AzureResult.Success;
             }
             catch (Exception ex)
             {
-                return AzureUtil.AzureResult.ProcessingError;
+                return AzureUtil.AzureResult.Error;
             }
         }
 
@@ -288,7 +288,7 @@ namespace Umbrella.PF.BusinessLogic.Azure
             {
                 // With no table URI, every requested device is reported as a processing error with
                 // no response.
-                return deviceIds.Select(x => (x, AzureUtil.AzureResult.ProcessingError, CallbackResult.NoResponseError, new ClientApplicationLog())).ToList();
+                return deviceIds.Select(x => (x, AzureUtil.AzureResult.Error, CallbackResult.NoResponse, new ClientApplicationLog())).ToList();
             }
 
             var results = new Dictionary<string, (AzureUtil.AzureResult, CallbackResult, ClientApplicationLog)>();
@@ -306,7 +306,7 @@ namespace Umbrella.PF.BusinessLogic.Azure
                 if (existEntities.Count != transactionIds.Count)
                 {
                     Logger.Trace(LogCategory.AzureUtil, "existEntities.Count != transactionIds.Count");
-                    return deviceIds.Select(x => (x, AzureUtil.AzureResult.ProcessingError, CallbackResult.NoResponseError, new ClientApplicationLog())).ToList();
+                    return deviceIds.Select(x => (x, AzureUtil.AzureResult.Error, CallbackResult.NoResponse, new ClientApplicationLog())).ToList();
                 }
 
                 foreach (var entity in existEntities)
@@ -321,7 +321,7 @@ namespace Umbrella.PF.BusinessLogic.Azure
                         Logger.Debug(LogCategory.AzureUtil, $"wait: {entity.DeviceId}, TID: {entity.RowKey}, Progress{entity.Progress}");
                         // Dictionary.Add throws on a second row with the same DeviceId. The catch
                         // then turns the whole call into errors for every device.
-                        results.Add(entity.DeviceId, (AzureUtil.AzureResult.Wait, CallbackResult.Success, new ClientApplicationLog()));
+                        results.Add(entity.DeviceId, (AzureUtil.AzureResult.Waiting, CallbackResult.Success, new ClientApplicationLog()));
                         continue;
                     }
 
@@ -330,7 +330,7 @@ namespace Umbrella.PF.BusinessLogic.Azure
                         // NotifyParameter must parse as an integer to map onto CallbackResult.
                         // Other text still counts as Succeed, but with NoResponseError. Unlike
                         // GetInstantTaskResultAsync, finished rows are not deleted here.
-                        results.Add(entity.DeviceId, int.TryParse(entity.NotifyParameter, out var result) ? (AzureUtil.AzureResult.Succeed, (CallbackResult)result, JsonUtil.Deserialize<ClientApplicationLog>(entity.Log)) : (AzureUtil.AzureResult.Succeed, CallbackResult.NoResponseError, JsonUtil.Deserialize<ClientApplicationLog>(entity.Log)));
+                        results.Add(entity.DeviceId, int.TryParse(entity.NotifyParameter, out var result) ? (AzureUtil.AzureResult.Success, (CallbackResult)result, JsonUtil.Deserialize<ClientApplicationLog>(entity.Log)) : (AzureUtil.AzureResult.Success, CallbackResult.NoResponse, JsonUtil.Deserialize<ClientApplicationLog>(entity.Log)));
                         continue;
                     }
 
@@ -346,7 +346,7 @@ namespace Umbrella.PF.BusinessLogic.Azure
             catch (Exception ex)
             {
                 Logger.Error(LogCategory.AzureUtil, ex.Message);
-                return deviceIds.Select(x => (x, AzureUtil.AzureResult.ProcessingError, CallbackResult.NoResponseError, new ClientApplicationLog())).ToList();
+                return deviceIds.Select(x => (x, AzureUtil.AzureResult.Error, CallbackResult.NoResponse, new ClientApplicationLog())).ToList();
             }
         }
 
@@ -423,7 +423,7 @@ namespace Umbrella.PF.BusinessLogic.Azure
         {
             if (string.IsNullOrEmpty(tableUri))
             {
-                return AzureUtil.AzureResult.ProcessingError;
+                return AzureUtil.AzureResult.Error;
             }
             Uri url;
             try
@@ -432,7 +432,7 @@ namespace Umbrella.PF.BusinessLogic.Azure
             }
             catch
             {
-                return AzureUtil.AzureResult.ProcessingError;
+                return AzureUtil.AzureResult.Error;
             }
 
             var table = new TableHelper(url, proxy, "BRAdmin");
@@ -444,7 +444,7 @@ namespace Umbrella.PF.BusinessLogic.Azure
             var existEntities = entities.Where(x => (date - x.Timestamp).TotalDays > validDays).ToList();
             if (!existEntities.Any())
             {
-                return AzureUtil.AzureResult.Succeed;
+                return AzureUtil.AzureResult.Success;
             }
 
             var (result, errorMessage) = await table.Delete(existEntities);
@@ -454,10 +454,10 @@ namespace Umbrella.PF.BusinessLogic.Azure
             {
                 Logger.Error(LogCategory.AzureUtil, $"MaintenanceTaskInstantTaskAsync: delete error {r}");
                 // Returns on the first failure, so only that one failure is logged.
-                return AzureUtil.AzureResult.ProcessingError;
+                return AzureUtil.AzureResult.Error;
             }
 
-            return AzureUtil.AzureResult.Succeed;
+            return AzureUtil.AzureResult.Success;
         }
     }
 }

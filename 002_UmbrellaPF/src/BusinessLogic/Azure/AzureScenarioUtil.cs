@@ -171,7 +171,7 @@ namespace Umbrella.PF.BusinessLogic.Azure
                         {
                             if (r.Result == CallbackResult.Processing)
                             {
-                                r.Result = CallbackResult.Fail;
+                                r.Result = CallbackResult.Failure;
                             }
                         });
 

@@ -41,11 +41,11 @@ namespace Umbrella.PF.BusinessLogic.ImportApplicationData
             // disk untouched.
             if (string.IsNullOrEmpty(applicationDataPath) || !Directory.Exists(applicationDataPath))
             {
-                return (ImportApplicationDataResult.ApplicationDataFolderNotFound, errMsg);
+                return (ImportApplicationDataResult.InvalidApplicationDataPath, errMsg);
             }
             if (string.IsNullOrEmpty(zipFilePath) || !File.Exists(zipFilePath))
             {
-                return (ImportApplicationDataResult.ImportFileNotFound, errMsg);
+                return (ImportApplicationDataResult.ZipFileNotExist, errMsg);
             }
 
             string applicationDataBackupFolder;
@@ -64,7 +64,7 @@ namespace Umbrella.PF.BusinessLogic.ImportApplicationData
             var (importResult, backupApplicationFolderNameErrMsg) = BackupApplicationFolder(applicationDataPath, applicationDataBackupFolder);
             // The backup must be complete before any data is overwritten, because the rollback
             // below restores only from it.
-            if (importResult != ImportApplicationDataResult.Succeeded)
+            if (importResult != ImportApplicationDataResult.Success)
             {
                 return (importResult, backupApplicationFolderNameErrMsg);
             }
@@ -84,7 +84,7 @@ namespace Umbrella.PF.BusinessLogic.ImportApplicationData
                     // A failed copy may leave applicationDataPath partly overwritten. The rollback
                     // below restores it from .bak.
                     errMsg = "IOException Exception Occured: Copy failure during import.";
-                    importResult = ImportApplicationDataResult.RestoreFailureAfterCopyingApplicationDataFolder;
+                    importResult = ImportApplicationDataResult.FailedToExtract;
                 }
 
                 //キャンセル
@@ -99,35 +99,35 @@ namespace Umbrella.PF.BusinessLogic.ImportApplicationData
             {
                 // Every exception, cancellation included, maps to the same result code.
                 errMsg = "IOException Exception Occured:" + ex.Message;
-                importResult = ImportApplicationDataResult.RestoreFailureAfterCopyingApplicationDataFolder;
+                importResult = ImportApplicationDataResult.FailedToExtract;
             }
 
             //復元最終確認
-            if (importResult == ImportApplicationDataResult.Succeeded)
+            if (importResult == ImportApplicationDataResult.Success)
             {
                 //setting.iniを読み込んで検証する。
                 var configurationControlTest = new ConfigurationControl();
                 (ConfigurationControlBase.ParseIniFileError ret, List<string> err) = configurationControlTest.GetFileWithErrorCode(applicationDataPath + @"\setting.ini");
-                // ReadIniPath is accepted alongside NoError. Any other parse error counts as a
+                // NormalModified is accepted alongside Normal. Any other parse error counts as a
                 // failed restore and is rolled back.
-                if (ret != ConfigurationControlBase.ParseIniFileError.NoError && ret != ConfigurationControlBase.ParseIniFileError.ReadIniPath)
+                if (ret != ConfigurationControlBase.ParseIniFileError.Normal && ret != ConfigurationControlBase.ParseIniFileError.NormalModified)
                 {
                     errMsg = ConfigurationMessage.MakeMessage(ret, err);
-                    importResult = ImportApplicationDataResult.RestoreFailureAfterCopyingApplicationDataFolder;
+                    importResult = ImportApplicationDataResult.FailedToExtract;
                 }
             }
 
             //もし、インポートが失敗していたら、applicationDataBackupFolder の内容を applicationDataBackup レストアし、
             //applicationDataBackupFolderの内容は削除
             //インポートが成功していたら、applicationDataBackupFolderの内容は削除（extractedApplicationDataPathも）
-            if (importResult != ImportApplicationDataResult.Succeeded)
+            if (importResult != ImportApplicationDataResult.Success)
             {
                 (bool backupRecoverFlag, string backupRecoverErrMsg) = RecoverApplicationData(applicationDataPath, applicationDataBackupFolder);
                 // A failed rollback replaces the restore result, and errMsg then carries only the
                 // rollback message.
                 if (backupRecoverFlag == false)
                 {
-                    importResult = ImportApplicationDataResult.FailedBackupRecoverApplicationData;
+                    importResult = ImportApplicationDataResult.RecoveryFailed;
                     errMsg = backupRecoverErrMsg;
                 }
             }
@@ -146,7 +146,7 @@ namespace Umbrella.PF.BusinessLogic.ImportApplicationData
                 }
                 catch (Exception ex)
                 {
-                    importResult = ImportApplicationDataResult.FailedRemoveBackupFolder;
+                    importResult = ImportApplicationDataResult.CannotDeleteBackup;
                     errMsg = "Fail to Delete BackupFolder.:" + ex.Message;
                 }
             }
@@ -176,7 +176,7 @@ namespace Umbrella.PF.BusinessLogic.ImportApplicationData
                 catch (Exception ex)
                 {
                     errMsg = "Cannot Remove Old Backup Folder:Exception Exception Occured:" + ex.Message;
-                    return (ImportApplicationDataResult.ExceptionClearBackupFolder, errMsg);
+                    return (ImportApplicationDataResult.FailedToRemoveOldBackupDataFolder, errMsg);
                 }
             }
             else if (File.Exists(applicationDataBackupFolder))
@@ -185,7 +185,7 @@ namespace Umbrella.PF.BusinessLogic.ImportApplicationData
                 errMsg = "A File which Name is same to Backup Folder Exist.";
                 // The backup cannot be created while a file holds its name, so the import stops
                 // before touching any data.
-                return (ImportApplicationDataResult.ExistsSameNameFileBackupFolder, errMsg);
+                return (ImportApplicationDataResult.SameNameToBackupDataFolderFileExist, errMsg);
             }
 
             //ここにきたら、ApplicationDataBackupFolder は存在しない。
@@ -205,24 +205,24 @@ namespace Umbrella.PF.BusinessLogic.ImportApplicationData
                     catch (Exception ex)
                     {
                         errMsg = "Cannot Remove Backup Folder:Exception Exception Occured:" + ex.Message;
-                        return (ImportApplicationDataResult.ExceptionClearBackupFolder, errMsg);
+                        return (ImportApplicationDataResult.FailedToRemoveOldBackupDataFolder, errMsg);
                     }
                     errMsg = "IOException Occured(Backup):Folder copy failed.";
-                    return (ImportApplicationDataResult.FailedCopyApplicationData, errMsg);
+                    return (ImportApplicationDataResult.FailedToBackupDataFolder, errMsg);
                 }
             }
             catch (IOException ex)
             {
                 errMsg = "IOException Occured(Rename):" + ex.Message;
-                return (ImportApplicationDataResult.FailedCopyApplicationData, errMsg);
+                return (ImportApplicationDataResult.FailedToBackupDataFolder, errMsg);
             }
             catch (UnauthorizedAccessException)
             {
                 errMsg = "UnauthorizedAccessException Exception Occured(Rename)";
-                return (ImportApplicationDataResult.AccessAttributeFailedCopyApplicationData, errMsg);
+                return (ImportApplicationDataResult.PermissionError, errMsg);
             }
 
-            return (ImportApplicationDataResult.Succeeded, errMsg);
+            return (ImportApplicationDataResult.Success, errMsg);
         }
 
         /// <summary>

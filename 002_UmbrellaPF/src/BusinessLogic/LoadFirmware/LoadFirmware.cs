@@ -151,10 +151,10 @@ namespace Umbrella.PF.BusinessLogic.LoadFirmware
                 var lf = new Control.LoadFirmware.LoadFirmware();
                 // This is a deferred query over the caller's list. Only BROTHER devices are
                 // queried on the device and then on the server.
-                var extractedSourceDevDataList = deviceDataList.Where(x => x.DeviceMaker == DeviceMaker.BROTHER);
+                var extractedSourceDevDataList = deviceDataList.Where(x => x.DeviceMaker == DeviceMaker.Brother);
 
                 // ファームウェア更新対象でない機器状態を一括初期化
-                deviceDataList.Where(x => x.DeviceMaker != DeviceMaker.BROTHER)
+                deviceDataList.Where(x => x.DeviceMaker != DeviceMaker.Brother)
                               .ForEach(x =>
                               {
                                   // Their check date is left unchanged; only the availability flag
@@ -205,7 +205,7 @@ namespace Umbrella.PF.BusinessLogic.LoadFirmware
                                             })).ConfigureAwait(false)).ToList();
 
                 //通信してきたモデルを整理し、ASR対象を選定。UpdateDateやUpDateVerもサーバ連携するためDeviceInformationを更新する
-                deviceInformationList = retour1.Where(x => x.Item1 == CallbackResult.Succeed).Select(x => x.Item2).ToList();
+                deviceInformationList = retour1.Where(x => x.Item1 == CallbackResult.Success).Select(x => x.Item2).ToList();
                 // Only devices whose version query returned Succeeded reach this point. Failed
                 // devices keep their flag and check date. Each pair holds a request device and its
                 // sub-devices.

@@ -73,7 +73,7 @@ namespace Umbrella.PF.BusinessLogic.Mail
             await Task.WhenAny(Task.WhenAll(tasks.ToArray()), Task.Delay(Timeout.Infinite)).ConfigureAwait(false);
 
             // Every task has finished here, so Result does not block.
-            CallbackResult callbackResult = (tasks.Any(t => t.Result.Item1 != SmtpWrapperResult.Success)) ? CallbackResult.SmtpSendFail : CallbackResult.Succeed;
+            CallbackResult callbackResult = (tasks.Any(t => t.Result.Item1 != SmtpWrapperResult.Success)) ? CallbackResult.SmtpSendFail : CallbackResult.Success;
 
             return new UmbrellaCallbackResult()
             {

@@ -37,17 +37,17 @@ namespace Umbrella.PF.Control.ConnectionErrorDevice
                 // before any setting is checked or logged.
                 if (!config.SectionConnectionErrorDevice.OutputEmail && !config.SectionConnectionErrorDevice.OutputFile)
                 {
-                    connectionErrorDeviceResult.Result = CallbackResult.Cancel;
+                    connectionErrorDeviceResult.Result = CallbackResult.Cancelled;
                     return (connectionErrorDeviceResult, deviceDataList, null);
                 }
 
-                Logger.Inform(LogCategory.GetConnectionErrorDevice, "Start ConnectionErrorDevice");
+                Logger.Inform(LogCategory.ConnectionErrorDevice, "Start ConnectionErrorDevice");
 
                 // Verify ConnectionErrorDevice settings.
                 if (string.IsNullOrEmpty(config.SectionConnectionErrorDevice.FileName))
                 {
-                    connectionErrorDeviceResult.Result = CallbackResult.Error_InvalidParameter;
-                    Logger.Error(LogCategory.GetConnectionErrorDevice, "No file name error");
+                    connectionErrorDeviceResult.Result = CallbackResult.InvalidParam;
+                    Logger.Error(LogCategory.ConnectionErrorDevice, "No file name error");
                     return (connectionErrorDeviceResult, deviceDataList, null);
                 }
 
@@ -55,22 +55,22 @@ namespace Umbrella.PF.Control.ConnectionErrorDevice
                 {
                     if (config.SectionConnectionErrorDevice.EmailFrom.Length == 0)
                     {
-                        connectionErrorDeviceResult.Result = CallbackResult.Error_InvalidParameter;
-                        Logger.Error(LogCategory.GetConnectionErrorDevice, "No source address error");
+                        connectionErrorDeviceResult.Result = CallbackResult.InvalidParam;
+                        Logger.Error(LogCategory.ConnectionErrorDevice, "No source address error");
                         return (connectionErrorDeviceResult, deviceDataList, null);
                     }
                     if (!config.SectionConnectionErrorDevice.EmailTo.Any())
                     {
-                        connectionErrorDeviceResult.Result = CallbackResult.Error_InvalidParameter;
-                        Logger.Error(LogCategory.GetConnectionErrorDevice, "No destination address error");
+                        connectionErrorDeviceResult.Result = CallbackResult.InvalidParam;
+                        Logger.Error(LogCategory.ConnectionErrorDevice, "No destination address error");
                         return (connectionErrorDeviceResult, deviceDataList, null);
                     }
                 }
 
                 if ((config.SectionConnectionErrorDevice.OutputFile) && (config.SectionConnectionErrorDevice.Folder.Length == 0))
                 {
-                    connectionErrorDeviceResult.Result = CallbackResult.Error_InvalidParameter;
-                    Logger.Error(LogCategory.GetConnectionErrorDevice, "CSVFile Folder is invalid");
+                    connectionErrorDeviceResult.Result = CallbackResult.InvalidParam;
+                    Logger.Error(LogCategory.ConnectionErrorDevice, "CSVFile Folder is invalid");
                     return (connectionErrorDeviceResult, deviceDataList, null);
                 }
 
@@ -84,8 +84,8 @@ namespace Umbrella.PF.Control.ConnectionErrorDevice
                     string tempDirectoryPath = Path.Combine(AppInfo.UserFolder, TempDirectory);
                     if (!DirectoryUtil.SafeCreateDirectory(tempDirectoryPath))
                     {
-                        connectionErrorDeviceResult.Result = CallbackResult.Error_OutputFile;
-                        Logger.Error(LogCategory.GetConnectionErrorDevice, "Failed to create directory to save CSV File");
+                        connectionErrorDeviceResult.Result = CallbackResult.FileWriteError;
+                        Logger.Error(LogCategory.ConnectionErrorDevice, "Failed to create directory to save CSV File");
                         return (connectionErrorDeviceResult, deviceDataList, connectionErrorDeviceList);
                     }
 
@@ -103,8 +103,8 @@ namespace Umbrella.PF.Control.ConnectionErrorDevice
                     var (state, connectionErrorListData) = CreateConnectionErrorDeviceCsvFile(connectionErrorDeviceTempFilePath, connectionErrorDeviceList);
                     if (state != FileUtil.FileState.Normal)
                     {
-                        connectionErrorDeviceResult.Result = CallbackResult.Error_OutputFile;
-                        Logger.Error(LogCategory.GetConnectionErrorDevice, "Failed to save CSV File");
+                        connectionErrorDeviceResult.Result = CallbackResult.FileWriteError;
+                        Logger.Error(LogCategory.ConnectionErrorDevice, "Failed to save CSV File");
                         return (connectionErrorDeviceResult, deviceDataList, connectionErrorDeviceList);
                     }
 
@@ -112,8 +112,8 @@ namespace Umbrella.PF.Control.ConnectionErrorDevice
                     {
                         if (!Directory.Exists(config.SectionConnectionErrorDevice.Folder))
                         {
-                            connectionErrorDeviceResult.Result = CallbackResult.Error_OutputFile;
-                            Logger.Error(LogCategory.GetConnectionErrorDevice, "No destination folder error");
+                            connectionErrorDeviceResult.Result = CallbackResult.FileWriteError;
+                            Logger.Error(LogCategory.ConnectionErrorDevice, "No destination folder error");
                             return (connectionErrorDeviceResult, deviceDataList, connectionErrorDeviceList);
                         }
 
@@ -128,8 +128,8 @@ namespace Umbrella.PF.Control.ConnectionErrorDevice
                         // folder.
                         if (FileUtil.FileCopy(connectionErrorDeviceTempFilePath, connectionErrorDeviceOutputFilePath, true) != FileUtil.FileState.Normal)
                         {
-                            connectionErrorDeviceResult.Result = CallbackResult.Error_OutputFile;
-                            Logger.Error(LogCategory.GetConnectionErrorDevice, "Failed to save CSV File to destination folder");
+                            connectionErrorDeviceResult.Result = CallbackResult.FileWriteError;
+                            Logger.Error(LogCategory.ConnectionErrorDevice, "Failed to save CSV File to destination folder");
                             return (connectionErrorDeviceResult, deviceDataList, connectionErrorDeviceList);
                         }
                     }
@@ -149,8 +149,8 @@ namespace Umbrella.PF.Control.ConnectionErrorDevice
                             // goes on so every failure is logged.
                             if (result.Value != SmtpWrapperResult.Success)
                             {
-                                connectionErrorDeviceResult.Result = CallbackResult.Error_UnexpectedError;
-                                Logger.Error(LogCategory.GetConnectionErrorDevice, "Failed to send email : " + result.Key);
+                                connectionErrorDeviceResult.Result = CallbackResult.InternalError;
+                                Logger.Error(LogCategory.ConnectionErrorDevice, "Failed to send email : " + result.Key);
                             }
                         }
                     }
@@ -164,16 +164,16 @@ namespace Umbrella.PF.Control.ConnectionErrorDevice
                 }
                 else
                 {
-                   connectionErrorDeviceResult.Result = CallbackResult.Cancel;
-                   Logger.Inform(LogCategory.GetConnectionErrorDevice, "No new Connection Error Device exists");
+                   connectionErrorDeviceResult.Result = CallbackResult.Cancelled;
+                   Logger.Inform(LogCategory.ConnectionErrorDevice, "No new Connection Error Device exists");
                    return (connectionErrorDeviceResult, deviceDataList, null);
                 }
 
                 // Complete
                 if (connectionErrorDeviceResult.Result == CallbackResult.Success)
                 {
-                    Logger.Inform(LogCategory.GetConnectionErrorDevice, $"Success ({connectionErrorDeviceList.Count} Connection Error Devices)");
-                    Logger.Inform(LogCategory.GetConnectionErrorDevice, "End ConnectionErrorDevice");
+                    Logger.Inform(LogCategory.ConnectionErrorDevice, $"Success ({connectionErrorDeviceList.Count} Connection Error Devices)");
+                    Logger.Inform(LogCategory.ConnectionErrorDevice, "End ConnectionErrorDevice");
 
                     return (connectionErrorDeviceResult, deviceDataList, connectionErrorDeviceList);
                 }
@@ -277,11 +277,11 @@ namespace Umbrella.PF.Control.ConnectionErrorDevice
                 var (ret1, ret2) = EmailUtil.DoSend(subject, body, fromAddress, toAddress, DeviceStatusLanguage.English, config.SectionSmtpSettings, fileName, fileContent);
                 if (ret1 == SmtpWrapperResult.Success)
                 {
-                    Logger.Inform(LogCategory.GetConnectionErrorDevice, $"Send mail succeeded.  To Address : {toAddress} Result : {ret1}");
+                    Logger.Inform(LogCategory.ConnectionErrorDevice, $"Send mail succeeded.  To Address : {toAddress} Result : {ret1}");
                 }
                 else
                 {
-                    Logger.Error(LogCategory.GetConnectionErrorDevice, $"Send mail failed. To Address : {toAddress} Result : {ret1}{(string.IsNullOrEmpty(ret2) ? string.Empty : " (" + ret2 + ")")}");
+                    Logger.Error(LogCategory.ConnectionErrorDevice, $"Send mail failed. To Address : {toAddress} Result : {ret1}{(string.IsNullOrEmpty(ret2) ? string.Empty : " (" + ret2 + ")")}");
                 }
 
                 ret.Add(toAddress, ret1);

@@ -115,7 +115,7 @@ namespace Umbrella.PF.Control.FirmwareUpdateSetup
                     break;
             }
 
-            return CallbackResult.Fail;
+            return CallbackResult.Failure;
         }
     }
 }

@@ -42,7 +42,7 @@ namespace Umbrella.PF.Control.Notification
             Enable = true;
             foreach (var configStatusThreshold in configStatusThresholds)
             {
-                if (configStatusThreshold.FilterType == ConfigurationSectionDeviceStatusThreshold.ThresholdFilterType.MODEL)
+                if (configStatusThreshold.FilterType == ConfigurationSectionDeviceStatusThreshold.ThresholdFilterType.Model)
                 {
                     foreach (var modelName in configStatusThreshold.FilterString)
                     {
@@ -55,7 +55,7 @@ namespace Umbrella.PF.Control.Notification
                         }
                     }
                 }
-                else if (configStatusThreshold.FilterType == ConfigurationSectionDeviceStatusThreshold.ThresholdFilterType.SERIAL_NUMBER)
+                else if (configStatusThreshold.FilterType == ConfigurationSectionDeviceStatusThreshold.ThresholdFilterType.Serial)
                 {
                     foreach (var serialNumber in configStatusThreshold.FilterString)
                     {
@@ -65,7 +65,7 @@ namespace Umbrella.PF.Control.Notification
                         }
                     }
                 }
-                else if (configStatusThreshold.FilterType == ConfigurationSectionDeviceStatusThreshold.ThresholdFilterType.NODENAME)
+                else if (configStatusThreshold.FilterType == ConfigurationSectionDeviceStatusThreshold.ThresholdFilterType.NodeName)
                 {
                     foreach (var nodeName in configStatusThreshold.FilterString)
                     {
@@ -75,7 +75,7 @@ namespace Umbrella.PF.Control.Notification
                         }
                     }
                 }
-                else if (configStatusThreshold.FilterType == ConfigurationSectionDeviceStatusThreshold.ThresholdFilterType.MASTER)
+                else if (configStatusThreshold.FilterType == ConfigurationSectionDeviceStatusThreshold.ThresholdFilterType.None)
                 {
                     // Unlike the filter maps, a later MASTER entry replaces an earlier one, so the
                     // last one wins.
