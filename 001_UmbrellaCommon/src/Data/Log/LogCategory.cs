@@ -64,16 +64,27 @@ namespace Umbrella.Common.Data.Log
         Printer,
         UserOperation,
 
+        // added for 002 issue 4 (SNMP, device search)
+        Snmp,
+        NetWork,
+        Unknown,
+        Default,
+        Discovery,
+        ConnectionTest,
+        Firmware,
+        Control,
+        System,
+        LibraryPrivate,
+        General,
+
         // added for 002 issue 6 (notifications, logs, exports, Azure, USB)
         ActionSchedule,
         AzurePostLog,
         AzureUtil,
         Device,
         Line,
-        Network,
         PfControl,
         Syslog,
-        System,
         PjlUsbUtil,
         Usb,
     }
