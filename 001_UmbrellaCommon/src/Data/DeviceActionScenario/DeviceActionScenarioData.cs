@@ -29,7 +29,12 @@ namespace Umbrella.Common.Data.DeviceActionScenario
             AddToGroup,
             DiscoveryAutomation,
             ExportApplicationData,
-            BrotherOnlineRegistration
+            BrotherOnlineRegistration,
+
+            // added for 002 issue 6 (Azure instant tasks)
+            Send,
+            SendCryptPjl,
+            DeviceApplication,
         }
 
         public enum ApplicationType
@@ -38,6 +43,8 @@ namespace Umbrella.Common.Data.DeviceActionScenario
 
         public enum TaskStatus
         {
+            // added for 002 issue 6: a scenario taken from an Azure table runs at once
+            Execute,
         }
 
         public enum DeployActionSubType
@@ -89,7 +96,7 @@ namespace Umbrella.Common.Data.DeviceActionScenario
         }
 
         [Db(DbAttribute.DbAttributeType.DbTypeIntegerPrimaryKey)]
-        public long DeviceActionScenarioId { get; set; }
+        public long? DeviceActionScenarioId { get; set; }
 
         [Db(DbAttribute.DbAttributeType.DbTypeEnum)]
         public ActionType ActionTypeMainId { get; set; }
@@ -102,6 +109,14 @@ namespace Umbrella.Common.Data.DeviceActionScenario
 
         [Db(DbAttribute.DbAttributeType.DbTypeText)]
         public string ActionParameter { get; set; }
+
+        // added for 002 issue 6: the state of a scenario and, for one taken from an Azure table,
+        // the instant-task rows it answers
+        [NotMapped]
+        public TaskStatus Status { get; set; }
+
+        [NotMapped]
+        public List<string> AzureTransactionIdList { get; set; } = new List<string>();
 
         [NotMapped]
         public List<ScheduleParameter> ScheduleParameterList { get; set; } = new List<ScheduleParameter>();

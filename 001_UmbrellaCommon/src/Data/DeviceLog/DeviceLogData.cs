@@ -20,6 +20,13 @@ namespace Umbrella.Common.Data.DeviceLog
         /// </summary>
         [NotMapped]
         public ModelType ModelType { get; set; } = ModelType.Unknown;
+
+        /// <summary>
+        /// When the edge client wrote this log into the Azure table (added for 002 issue 6: the
+        /// newest row of a device wins when logs are merged).
+        /// </summary>
+        [NotMapped]
+        public DateTimeOffset AzureTimeStamp { get; set; }
         /// <summary>
         /// Device Name
         /// </summary>

@@ -24,6 +24,11 @@ namespace Umbrella.Common.Data.Notification
         /// <summary>
         /// 機器内部のエラー。原因不明な失敗。
         /// </summary>
-        InternalErrorUnknown
+        InternalErrorUnknown,
+
+        // added for 002 issue 6 (statuses read back from the Azure table)
+        ClientEncrypted,
+        HexParseError,
+        NoComponentsOrReadOnly,
     }
 }

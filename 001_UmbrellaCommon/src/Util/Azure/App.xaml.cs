@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using Umbrella.Common.Data.Azure;
 using Umbrella.Common.Data.Log;
 using Umbrella.Common.Log;
@@ -47,6 +48,15 @@ namespace Umbrella.Common.Util.Azure
             Success,
             Waiting,
             Error
+        }
+
+        /// <summary>
+        /// The container (table or blob container) a SAS URI names: the last segment of its path
+        /// (added for 002 issue 6, for log lines).
+        /// </summary>
+        public static string GetContainerName(string uri)
+        {
+            return Uri.TryCreate(uri, UriKind.Absolute, out var u) ? u.AbsolutePath.TrimEnd('/').Split('/').Last() : string.Empty;
         }
 
         public static string GetTemplateLog()

@@ -5,6 +5,7 @@ using System.Threading;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Net;
 using System.Threading.Tasks;
 using Umbrella.Common.Data.Azure;
 using Umbrella.Common.Data.ConfigurationControl;
@@ -299,6 +300,42 @@ namespace Umbrella.Common.Util.Azure
         /// <param name="entities">Table entity list</param>
         /// <param name="appId">Request source</param>
         /// <returns></returns>
+        /// <summary>
+        /// Reads the device-log rows the edge clients left in the profile's table (added for 002
+        /// issue 6). The flag is false when the table could not be read; each row is paired with
+        /// true.
+        /// </summary>
+        public static Task<(bool, List<(bool, BradminTableEntity)>)> GetTableDeviceLogAsync(ConfigurationSectionAzureProfile profile, IWebProxy proxy, string appId)
+        {
+            return GetTablePartitionAsync(profile, proxy, AzureUtil.PartitionKeyLog, appId);
+        }
+
+        /// <summary>
+        /// Reads the device-status rows the edge clients left in the profile's table (added for 002
+        /// issue 6), as GetTableDeviceLogAsync does for the logs.
+        /// </summary>
+        public static Task<(bool, List<(bool, BradminTableEntity)>)> GetTableDeviceNotificationAsync(ConfigurationSectionAzureProfile profile, IWebProxy proxy, List<Data.Notification.DeviceStatusScenarioResult> devList)
+        {
+            return GetTablePartitionAsync(profile, proxy, AzureUtil.PartitionKeyStatus, AzureUtil.AppIdEdgeClient);
+        }
+
+        private static async Task<(bool, List<(bool, BradminTableEntity)>)> GetTablePartitionAsync(ConfigurationSectionAzureProfile profile, IWebProxy proxy, string partitionKey, string appId)
+        {
+            if (string.IsNullOrEmpty(profile?.TableUri)) return (false, new List<(bool, BradminTableEntity)>());
+
+            try
+            {
+                var rows = await new TableHelper(new Uri(profile.TableUri), proxy, appId).GetEntityAsync<BradminTableEntity>(partitionKey).ConfigureAwait(false);
+                // TableHelper gives null when the query failed.
+                return rows == null ? (false, new List<(bool, BradminTableEntity)>()) : (true, rows.Select(x => (true, x)).ToList());
+            }
+            catch (Exception ex)
+            {
+                Logger.Error(LogCategory.Azure, ex.Message);
+                return (false, new List<(bool, BradminTableEntity)>());
+            }
+        }
+
         public static async Task<bool> DeleteTableAsync(ConfigurationSectionAzureProfile profile, ConfigurationSectionProxy proxy, List<BradminTableEntity> entities, string appId = "BRAdmin")
         {
             if (profile == null) return false;

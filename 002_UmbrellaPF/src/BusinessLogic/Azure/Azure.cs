@@ -80,7 +80,7 @@ namespace Umbrella.PF.BusinessLogic.Azure
 
                 // Only the first batch result is inspected, and 204 (No Content) is the success
                 // status. A different status is logged but does not change the return value.
-                if (resultList.FirstOrDefault() == null || resultList.FirstOrDefault()?.HttpStatusCode != 204)
+                if (resultList.FirstOrDefault() == null || resultList.FirstOrDefault()?.Status != 204)
                 {
                     Logger.Error(LogCategory.AzureUtil, $"Upload Status template: {resultList.FirstOrDefault()}");
                 }
@@ -197,7 +197,7 @@ namespace Umbrella.PF.BusinessLogic.Azure
 
                 var resultList = result1.ToList();
 
-                if (resultList.FirstOrDefault() == null || resultList.FirstOrDefault()?.HttpStatusCode != 204)
+                if (resultList.FirstOrDefault() == null || resultList.FirstOrDefault()?.Status != 204)
                 {
                     Logger.Error(LogCategory.AzureUtil, $"UpdateInstantTaskResultAsync: {resultList.FirstOrDefault()}");
                 }
@@ -255,7 +255,7 @@ namespace Umbrella.PF.BusinessLogic.Azure
                     // transaction therefore returns Succeed without a result.
                     var (result, errorM) = await table.Delete(new List<BradminTableEntity> { entity });
                     var resultList = result.ToList();
-                    if (resultList.FirstOrDefault() == null || resultList.FirstOrDefault()?.HttpStatusCode != 204)
+                    if (resultList.FirstOrDefault() == null || resultList.FirstOrDefault()?.Status != 204)
                     {
                         Logger.Error(LogCategory.AzureUtil, $"delete: {resultList.FirstOrDefault()}");
                         return AzureUtil.AzureResult.Error;
@@ -282,7 +282,7 @@ namespace Umbrella.PF.BusinessLogic.Azure
         /// <param name="deviceIds">デバイスID配列</param>
         /// <param name="transactionIds">トランザクションIDの配列</param>
         /// <returns>Tuple<デバイスID, 処理結果, 実行結果, azureログ></returns>
-        public static async Task<List<(string, AzureUtil.AzureResult, CallbackResult, ClientApplicationLog)>> GetInstantTaskResultsAsync(string tableUri, IWebProxy proxy, List<string> deviceIds, List<string> transactionIds)
+        public static async Task<List<(string deviceId, AzureUtil.AzureResult azureResult, CallbackResult result, ClientApplicationLog clientLog)>> GetInstantTaskResultsAsync(string tableUri, IWebProxy proxy, List<string> deviceIds, List<string> transactionIds)
         {
             if (string.IsNullOrEmpty(tableUri))
             {
@@ -399,7 +399,7 @@ namespace Umbrella.PF.BusinessLogic.Azure
             var funcResult = true;
             combine.ForEach(x =>
             {
-                if (x.result.HttpStatusCode != 204)
+                if (x.result.Status != 204)
                 {
                     Logger.Error(LogCategory.AzureUtil, "delete: " + x.entity.DeviceId + ", TID: " + x.entity.RowKey);
                     funcResult = false;
@@ -441,7 +441,7 @@ namespace Umbrella.PF.BusinessLogic.Azure
             // Timestamp is the server's last-modified time, and rows of every progress value are
             // compared. For example, with validDays 3 a row last changed 3.5 days ago is deleted,
             // while one changed exactly 72 hours ago is kept.
-            var existEntities = entities.Where(x => (date - x.Timestamp).TotalDays > validDays).ToList();
+            var existEntities = entities.Where(x => (date - x.Timestamp)?.TotalDays > validDays).ToList();
             if (!existEntities.Any())
             {
                 return AzureUtil.AzureResult.Success;
@@ -449,7 +449,7 @@ namespace Umbrella.PF.BusinessLogic.Azure
 
             var (result, errorMessage) = await table.Delete(existEntities);
             // Any missing result, or any status other than 204, counts as a failure.
-            var resultList = result.ToList().Where(r => r == null || r.HttpStatusCode != 204).ToList();
+            var resultList = result.ToList().Where(r => r == null || r.Status != 204).ToList();
             foreach (var r in resultList)
             {
                 Logger.Error(LogCategory.AzureUtil, $"MaintenanceTaskInstantTaskAsync: delete error {r}");

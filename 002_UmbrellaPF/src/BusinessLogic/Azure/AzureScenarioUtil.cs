@@ -11,6 +11,7 @@ using Umbrella.Common.Data.Log;
 using Umbrella.Common.Data.Proxy;
 using Umbrella.Common.Data.Result;
 using Umbrella.Common.Log;
+using Umbrella.Common.Util;
 using Umbrella.Common.Util.Azure;
 
 namespace Umbrella.PF.BusinessLogic.Azure
@@ -126,12 +127,12 @@ namespace Umbrella.PF.BusinessLogic.Azure
                     .GroupBy(r => r.deviceId)
                     .ForEach(oneDeviceResults =>
                     {
-                        // A device counts as Processing unless one of its rows is None or
-                        // Processing. Then the first such row's result is used and rows with other
-                        // states are ignored. Devices with no rows get no entry at all.
+                        // A device counts as Processing unless one of its rows is finished (Success
+                        // or Error). Then the first such row's result is used and waiting rows are
+                        // ignored. Devices with no rows get no entry at all.
                         var results = oneDeviceResults
-                            .Where(r => r.azureResult == AzureUtil.AzureResult.None ||
-                                        r.azureResult == AzureUtil.AzureResult.Processing)
+                            .Where(r => r.azureResult == AzureUtil.AzureResult.Success ||
+                                        r.azureResult == AzureUtil.AzureResult.Error)
                             .ToList();
 
                         resultList.Add(new UmbrellaCallbackResult()

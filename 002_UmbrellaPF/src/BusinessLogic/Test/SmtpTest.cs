@@ -38,12 +38,12 @@ namespace Umbrella.PF.BusinessLogic.Test
 
             string body =
                 // Fixed character strings
-                Smtp2Str.GetMessage(SmtpMessageId.BODY_FIXED_MSG1, MessageConstants.LanguageId.Location_EnGb) + backSlash +
+                Smtp2Str.GetMessage(SmtpMessageId.BODY_FIXED_MSG1, MessageConstants.LanguageId.English) + backSlash +
                 backSlash +
-                Smtp2Str.GetMessage(SmtpMessageId.BODY_FIXED_MSG2, MessageConstants.LanguageId.Location_EnGb) + backSlash +
-                Smtp2Str.GetMessage(SmtpMessageId.BODY_COMPUTER_NAME, MessageConstants.LanguageId.Location_EnGb) + GetPcName() + backSlash +
+                Smtp2Str.GetMessage(SmtpMessageId.BODY_FIXED_MSG2, MessageConstants.LanguageId.English) + backSlash +
+                Smtp2Str.GetMessage(SmtpMessageId.BODY_COMPUTER_NAME, MessageConstants.LanguageId.English) + GetPcName() + backSlash +
 
-                Smtp2Str.GetMessage(SmtpMessageId.BODY_SOFTWARE_VERSION, MessageConstants.LanguageId.Location_EnGb) + AppInfo.GetProductVersion(AppInfo.Pro4RegistryPath);
+                Smtp2Str.GetMessage(SmtpMessageId.BODY_SOFTWARE_VERSION, MessageConstants.LanguageId.English) + AppInfo.GetProductVersion(AppInfo.Pro4RegistryPath);
 
             return body;
         }

@@ -1,36 +1,8 @@
 using CsvHelper;
 using System.Collections.Generic;
 using UC = Umbrella.Common;
-using UCD = Umbrella.Common.Data;
-using UPCCDC = Umbrella.PF.Control.DeviceCharacteristics;
-using UPCDL = Umbrella.PF.Control.DeviceLog;
-using UPCDO = Umbrella.PF.Control.DeviceOption;
-using UPCDM = Umbrella.PF.Control.DeviceMaintenance;
-using UPCFW = Umbrella.PF.Control.FileWrapper;
-using UPCNW = Umbrella.PF.Control.Network;
-using UPCSNMP = Umbrella.PF.Control.Snmp;
-using UPCUSB = Umbrella.PF.Control.Usb;
-using UPPFC = Umbrella.PF.Protocol.Brilanix;
-using UPPZC = Umbrella.PF.Protocol.Zero;
-using UPPSNMP = Umbrella.PF.Protocol.Snmp;
-using UPPNML = Umbrella.PF.Protocol.NetworkMp3;
-using AzureConnector;
-using Umbrella.Common.Data.DeviceOptionData;
-using Umbrella.PF.Control.DeviceCommonDataWrapper;
-using Umbrella.PF.Protocol.DeviceCommonDataProtocol;
 using System.Net.Sockets;
 using System.Management;
-using Umbrella.PF.Protocol.NetworkMp3;
-using Umbrella.PF.Protocol.DeviceProtocol.NTP.type6;
-using Umbrella.PF.Protocol.DeviceProtocol.NTP.type7;
-using Umbrella.PF.Protocol.Brilanix;
-using Umbrella.PF.Protocol.DeviceProtocol.Snmp.type1;
-using Umbrella.PF.Control.Datadirectorymanager;
-using Umbrella.PF.Control.UsbConfigurationMgr;
-using Umbrella.PF.Protocol.DeviceProtocol.Snmp.type2;
-using Umbrella.PF.Protocol.Jdl;
-using Umbrella.PF.Protocol.DeviceProtocol.Snmp.type4;
-using Umbrella.PF.Protocol.DeviceProtocol.Snmp.type5;
 
 namespace Umbrella.PF.Control.DeviceLog
 {

@@ -213,7 +213,7 @@ namespace Umbrella.PF.Control.Notification
             DeviceStatusScenarioStatus deviceErrorStatus = await GetDeviceInfo(deviceStatus, address, modelName, serial, rfc, snmpWrapper, definitionData);
             // A mismatch found here discards every supply level already collected and returns only
             // the error status.
-            if (deviceErrorStatus != DeviceStatusScenarioStatus.Successful)
+            if (deviceErrorStatus != DeviceStatusScenarioStatus.Success)
             {
                 return new DeviceStatusScenarioResult(deviceErrorStatus);
             }
@@ -411,7 +411,7 @@ namespace Umbrella.PF.Control.Notification
                 }
             }
 
-            return DeviceStatusScenarioStatus.Successful;
+            return DeviceStatusScenarioStatus.Success;
         }
 
         private static async Task<bool> SetDeviceInfoToDic(IDictionary<string, string> deviceStatus, OidData mibval, string address, string modelName, string serial, CharsetRfc3808 rfc, SnmpManagerWrapper snmpWrapper, OtherDeviceDefinitionData definitionData)

@@ -80,7 +80,7 @@ namespace Umbrella.PF.Control.Notification
                         // status result here.
                         case "device":   //printer
                             var aDic = JsonUtil.Deserialize<Dictionary<string, string>>(val.NotifyParameter);
-                                resXGood = ParseNotificationData(aDic, val.RowKey, CharsetRfc3808.UTF8);
+                                resXGood = ParseNotificationData(aDic, val.RowKey, CharsetRfc3808.Utf8);
                             break;
 
                         // Client rows already hold a serialized DeviceStatusScenarioResult and are
