@@ -35,21 +35,24 @@ public class MailTests : IDisposable
             OutputFile = true,
             FileName = "devices",
             Folder = _folder,
-            EmailFrom = "pf@localhost",
-            EmailTo = new List<string> { "admin@localhost" },
+            EmailFrom = "pf@example.com",
         };
-        var devices = new List<DeviceData> { new DeviceData { ModelName = "HL-TEST", Serial = "E12345", IpAddress = "127.0.0.1" } };
+        profile.CheckAndSet(x => x.EmailTo, new List<string> { "admin@example.com" });
+        var devices = new List<DeviceData> { new DeviceData { ModelName = "HL-TEST", Serial = "E12345", Ip = "127.0.0.1" } };
+
+        var columns = new ConfigurationSectionDeviceListColumn();
+        columns.SetColumns(new List<(string, bool)> { ("model_name", true), ("serial_number", true) });
 
         var result = await new Umbrella.PF.BusinessLogic.DeviceListExport.DeviceListExport().DoDeviceListExport(
-            profile, Smtp(_sink.Port), new ConfigurationSectionDeviceListColumn(), new ConfigurationSectionPreferences(), devices);
+            profile, Smtp(_sink.Port), columns, new ConfigurationSectionPreferences(), devices);
 
         Assert.Equal(DeviceListExportStatus.Success, result.FileSaveResult);
         var csv = File.ReadAllText(Path.Combine(_folder, "devices.csv"));
         Assert.Contains("E12345", csv);
         Assert.Equal(DeviceListExportStatus.Success, result.EmailResult.Item1);
-        Assert.Equal(SmtpWrapperResult.Success, result.EmailResult.Item2["admin@localhost"]);
+        Assert.Equal(SmtpWrapperResult.Success, result.EmailResult.Item2["admin@example.com"]);
         Assert.True(_sink.Messages.TryTake(out var mail, 5000));
-        Assert.Equal("<admin@localhost>", mail.To);
+        Assert.Equal("<admin@example.com>", mail.To);
         Assert.Contains("Subject: Devices List", mail.Data);
         Assert.Contains("filename=devices.csv", mail.Data);
     }
@@ -59,9 +62,9 @@ public class MailTests : IDisposable
     {
         var config = new SmtpConfig { ServerName = "127.0.0.1", ServerPort = SmtpSink.ClosedPort() };
 
-        var refused = await SendEmail.Send("t", "m", "pf@localhost", "admin@localhost", SmtpWrapper.BrSmtpEncoding.UsAscii, config, timeout: 5);
+        var refused = await SendEmail.Send("t", "m", "pf@example.com", "admin@example.com", SmtpWrapper.BrSmtpEncoding.UsAscii, config, timeout: 5);
         config.ServerPort = _sink.Port;
-        var sent = await SendEmail.Send("t", "m", "pf@localhost", "admin@localhost", SmtpWrapper.BrSmtpEncoding.UsAscii, config, timeout: 5);
+        var sent = await SendEmail.Send("t", "m", "pf@example.com", "admin@example.com", SmtpWrapper.BrSmtpEncoding.UsAscii, config, timeout: 5);
 
         Assert.Equal(CallbackResult.SmtpSendFail, refused.Result);
         Assert.NotEqual(CallbackResult.SmtpSendFail, sent.Result);
