@@ -70,7 +70,7 @@ namespace Umbrella.DataService.TaskLogManager
         /// A null list returns every row; otherwise one select per id, so missing ids add nothing
         /// and a repeated id adds its row again.
         /// </summary>
-        public List<TaskLogData> GetTaskLog(List<long> logIdList)
+        public List<TaskLogData> GetTaskLog(List<long> logIdList = null)
         {
             if (logIdList != null)
             {
@@ -115,11 +115,13 @@ namespace Umbrella.DataService.TaskLogManager
 
         /// <summary>
         /// excludeName must not be null. A null id list selects every row, an empty one returns an
-        /// empty list without querying; ids 3 and 7 give "('3','7')".
+        /// empty list without querying; ids 3 and 7 give "('3','7')". Only the table's [Db]
+        /// columns are named: SQLite builds without the double-quoted-string fallback reject the
+        /// [NotMapped] names.
         /// </summary>
         public List<TaskLogData> GetTaskLog(List<long> logIdList, List<string> excludeName)
         {
-            List<PropertyInfo> propeties = typeof(TaskLogData).GetProperties().Where(x => !excludeName.Contains(x.Name)).ToList();
+            List<PropertyInfo> propeties = typeof(TaskLogData).GetProperties().Where(x => !excludeName.Contains(x.Name) && x.GetCustomAttribute<DbAttribute>() != null).ToList();
             string dbData = string.Join(", ", propeties.Select(x => $"\"{x.Name}\""));
             List<TaskLogData> logList = new();
             if (logIdList != null)
@@ -270,12 +272,12 @@ namespace Umbrella.DataService.TaskLogManager
                         });
                         // A successful run that matched no device at all is downgraded to partial
                         // failure.
-                        if (!details.Any() && taskLog.Status == TaskStatus.Successful)
-                            taskLog.Status = TaskStatus.PartialFailure;
+                        if (!details.Any() && taskLog.Status == TaskStatus.Completed)
+                            taskLog.Status = TaskStatus.Attention;
                         break;
 
                     case DeviceActionScenarioData.ActionType.ContinuousDiscovery:
-                        taskLog.ModifiedDeviceNum = taskLog.DeviceResults.Count(result => result.Result == CallbackResult.ChangedSettings);
+                        taskLog.ModifiedDeviceNum = taskLog.DeviceResults.Count(result => result.Result == CallbackResult.RecoveryModified);
                         break;
 
                     default:
@@ -322,7 +324,7 @@ namespace Umbrella.DataService.TaskLogManager
         /// </summary>
         public void MaintenanceTaskLog(ConfigurationSectionDbMaintenance configDbMaintenance)
         {
-            if (configDbMaintenance.Mode == MethodFilter.period)
+            if (configDbMaintenance.Mode == MethodFilter.Period)
             {
                 DateTimeOffset period = DateTimeOffset.Now.AddMonths(configDbMaintenance.TaskLogPeriodMonths * -1);
                 try
@@ -332,8 +334,8 @@ namespace Umbrella.DataService.TaskLogManager
                 }
                 catch (Exception e)
                 {
-                    Logger.Error(LogCategory.Database, e.Message);
-                    Logger.Debug(LogCategory.Database, "Delete all but the latest 20 Task logs because Task log deletion failed.");
+                    Logger.Error(LogCategory.DataBase, e.Message);
+                    Logger.Debug(LogCategory.DataBase, "Delete all but the latest 20 Task logs because Task log deletion failed.");
                     var command = "delete from " + _tableName + " where TaskLogId not in (select TaskLogId from " + _tableName + " order by TaskLogId desc limit 20)";
                     List<string> commandList = new() { command };
                     _db.Execute(commandList);

@@ -30,6 +30,8 @@ namespace Umbrella.Common.Data.DeviceActionScenario
             DiscoveryAutomation,
             ExportApplicationData,
             BrotherOnlineRegistration,
+            AutoConfiguration,
+            ContinuousDiscovery,
 
             // added for 002 issue 6 (Azure instant tasks)
             Send,
@@ -120,5 +122,9 @@ namespace Umbrella.Common.Data.DeviceActionScenario
 
         [NotMapped]
         public List<ScheduleParameter> ScheduleParameterList { get; set; } = new List<ScheduleParameter>();
+
+        /// <summary>The result parameter JSON.</summary>
+        [Db(DbAttribute.DbAttributeType.DbTypeText)]
+        public string Result { get; set; }
     }
 }

@@ -52,6 +52,10 @@ namespace Umbrella.Common.Data.Log
         Azure,
         Dashboard,
         SupplyUrl,
+        Application,
+        System,
+        Main,
+        BFirstSendManager,
         Other,
         OAuth,
         TransferredFilesExport,
@@ -73,9 +77,9 @@ namespace Umbrella.Common.Data.Log
         ConnectionTest,
         Firmware,
         Control,
-        System,
         LibraryPrivate,
         General,
+        AzureControl,
 
         // added for 002 issue 6 (notifications, logs, exports, Azure, USB)
         ActionSchedule,

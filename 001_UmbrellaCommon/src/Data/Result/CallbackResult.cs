@@ -242,6 +242,7 @@ namespace Umbrella.Common.Data.Result
         Proceeding,
         TargetNotFound,
         UnexpectedError,
+        Port9100Disable,
 
         // added for 002 issue 6 (mail, firmware check, Azure tasks)
         NeedToUpdate = 400,
