@@ -162,6 +162,7 @@ namespace Umbrella.Common.Data.Result
         ManageCertificateSummaryError = 103,
         ManageCertificateSummaryAttention = 104,
         AppVersionOutdated = 105,
+
         // added for 002 issue 5 (web API, certificates, send)
         AccessDenied = 200,
         AccessViolation,
