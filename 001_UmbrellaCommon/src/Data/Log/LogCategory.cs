@@ -91,5 +91,6 @@ namespace Umbrella.Common.Data.Log
         Syslog,
         PjlUsbUtil,
         Usb,
+        Threads,
     }
 }

@@ -29,7 +29,7 @@ namespace Umbrella.PF.BusinessLogic.Notification
             // Taken once, so every device and color is compared against the same instant.
             var now = System.DateTimeOffset.Now;
 
-            var send = new Send();
+            var send = new Control.Send.Send();
 
             // Passed through to every send to choose how the device is addressed.
             var useNodeName = config.SectionDeviceTarget.TargetNetworkDestinationAddressUseNodename;
@@ -397,7 +397,7 @@ namespace Umbrella.PF.BusinessLogic.Notification
         /// <param name="send"></param>
         /// <param name="useNodeName"></param>
         /// <returns></returns>
-        private static bool SendResetCommand(NotificationData dev, List<DeviceData> deviceList, SnmpConfig config, string pjl, Send send, bool useNodeName)
+        private static bool SendResetCommand(NotificationData dev, List<DeviceData> deviceList, SnmpConfig config, string pjl, Control.Send.Send send, bool useNodeName)
         {
             // Devices are matched by MachineId. With no match nothing is sent, nothing is logged,
             // and the reset counts as not sent.
