@@ -18,6 +18,10 @@ namespace Umbrella.Common.Data.Device
         DnsErrorOnUnregistered = 9,
         DnsErrorOnRegistered = 10,
         DisableOnUnregistered = 11,
-        DisableOnRegistered = 12
+        DisableOnRegistered = 12,
+
+        // added for 002 issue 6: the passing states the registration waits through
+        InProgress,
+        Reserved
     }
 }

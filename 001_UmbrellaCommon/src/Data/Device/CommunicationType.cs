@@ -31,6 +31,7 @@ namespace Umbrella.Common.Data.Device
         /// </summary>
         Tcp = Network,
         Net = Network,
+        NET = Network,
         USB = Usb,
         None = Unknown
     }

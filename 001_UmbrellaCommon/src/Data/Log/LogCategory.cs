@@ -92,5 +92,8 @@ namespace Umbrella.Common.Data.Log
         PjlUsbUtil,
         Usb,
         Threads,
+        FILE,
+        Server,
+        BrotherOnline,
     }
 }

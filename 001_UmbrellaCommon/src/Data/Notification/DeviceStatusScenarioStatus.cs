@@ -30,5 +30,6 @@ namespace Umbrella.Common.Data.Notification
         ClientEncrypted,
         HexParseError,
         NoComponentsOrReadOnly,
+        DeviceErrorResponse,
     }
 }

@@ -1,7 +1,6 @@
 using System;
 using System.Net.Sockets;
 using System.Collections.Generic;
-using Umbrella.Common.Types.Userlog;
 using Umbrella.Common.Data.BrotherOnlineRegistration;
 using Umbrella.Common.Data.Device;
 using Umbrella.Common.Data.Snmp;

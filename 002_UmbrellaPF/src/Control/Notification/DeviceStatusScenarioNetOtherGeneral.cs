@@ -6,6 +6,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.Threading.Tasks;
 using Umbrella.Common.Data.Device;
+using Umbrella.Common.Data.Notification;
 using Umbrella.Common.Data.Log;
 using Umbrella.Common.Data.OtherDeviceDefinitionData;
 using Umbrella.Common.Data.Snmp;

@@ -1,4 +1,5 @@
 using Umbrella.Common.Data.Device;
+using Umbrella.Common.Data.Notification;
 using Umbrella.Common.Data.Log;
 using Umbrella.Common.Data.Snmp;
 using Umbrella.Common.Log;
@@ -281,7 +282,7 @@ namespace Umbrella.PF.Control.Notification
         /// Gets mib id list.
         /// </summary>
         /// <returns>Mib id list.</returns>
-        private static List<MibId> MibIds()
+        internal static List<MibId> MibIds()
         {
             // Each entry costs one sequential SNMP Get. Keep NTFGROUPID ahead of PrtUstatusCode,
             // because the fallback group lookup depends on that order.
