@@ -10,7 +10,7 @@ using Umbrella.Common.Data.Update.Device;
 using Umbrella.Common.Log;
 using Umbrella.Common.Util;
 using Umbrella.PF.Control.Contents;
-using Umbrella.PF.Control.Contents.PjlIdContents;
+using static Umbrella.PF.Control.Contents.PjlIdContents;
 
 namespace Umbrella.PF.Control.UsbControl
 {

@@ -9,7 +9,7 @@ using Umbrella.Common.Data.Update.Device;
 using Umbrella.Common.Log;
 using Umbrella.Common.Util;
 using Umbrella.PF.Control.Contents;
-using Umbrella.PF.Control.Contents.PjlIdContents;
+using static Umbrella.PF.Control.Contents.PjlIdContents;
 using Umbrella.PF.Protocol.UsbPort;
 
 namespace Umbrella.PF.Control.UsbControl
