@@ -34,7 +34,12 @@ namespace Umbrella.Common.Data.DeviceActionScenario
             ExportApplicationData,
             BrotherOnlineRegistration,
             AutoConfiguration,
-            ContinuousDiscovery
+            ContinuousDiscovery,
+
+            // added for 002 issue 6 (Azure instant tasks)
+            Send,
+            SendCryptPjl,
+            DeviceApplication,
         }
 
         /// <summary>The program that made a scenario (kept in the task log's ApplicationId).</summary>
@@ -131,7 +136,7 @@ namespace Umbrella.Common.Data.DeviceActionScenario
         }
 
         [Db(DbAttribute.DbAttributeType.DbTypeIntegerPrimaryKey)]
-        public long DeviceActionScenarioId { get; set; }
+        public long? DeviceActionScenarioId { get; set; }
 
         [Db(DbAttribute.DbAttributeType.DbTypeEnum)]
         public ActionType ActionTypeMainId { get; set; }

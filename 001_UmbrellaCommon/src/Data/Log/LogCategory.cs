@@ -91,5 +91,19 @@ namespace Umbrella.Common.Data.Log
         RecoveryCommand,
         RecoveryOperation,
         PortControl,
+        // added for 002 issue 6 (notifications, logs, exports, Azure, USB)
+        ActionSchedule,
+        AzurePostLog,
+        AzureUtil,
+        Device,
+        Line,
+        PfControl,
+        Syslog,
+        PjlUsbUtil,
+        Usb,
+        Threads,
+        FILE,
+        Server,
+        BrotherOnline,
     }
 }

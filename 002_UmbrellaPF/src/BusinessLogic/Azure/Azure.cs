@@ -14,7 +14,6 @@ using Umbrella.Common.Data.Result;
 using Umbrella.Common.Log;
 using Umbrella.Common.Util;
 using Umbrella.Common.Util.Azure;
-using Umbrella.PF.BusinessLogic.Azure.Scenario;
 using CallbackResult = Umbrella.Common.Data.Result.CallbackResult;
 
 namespace Umbrella.PF.BusinessLogic.Azure
@@ -81,7 +80,7 @@ namespace Umbrella.PF.BusinessLogic.Azure
 
                 // Only the first batch result is inspected, and 204 (No Content) is the success
                 // status. A different status is logged but does not change the return value.
-                if (resultList.FirstOrDefault() == null || resultList.FirstOrDefault()?.HttpStatusCode != 204)
+                if (resultList.FirstOrDefault() == null || resultList.FirstOrDefault()?.Status != 204)
                 {
                     Logger.Error(LogCategory.AzureUtil, $"Upload Status template: {resultList.FirstOrDefault()}");
                 }
@@ -152,7 +151,7 @@ namespace Umbrella.PF.BusinessLogic.Azure
         /// <param name="results">結果リスト</param>
         /// <param name="clientLog">クライアントログ</param>
         /// <returns>true:書き込み実行 false:対象なしまたは失敗</returns>
-        public static async Task<bool> UpdateInstantTaskResultAsync(string tableUri, IWebProxy proxy, List<string> transactionIds, List<UmbrellaCallbackResult> results, EdgeClientApplicationLog clientLog)
+        public static async Task<bool> UpdateInstantTaskResultAsync(string tableUri, IWebProxy proxy, List<string> transactionIds, List<UmbrellaCallbackResult> results, ClientApplicationLog clientLog)
         {
             try
             {
@@ -198,7 +197,7 @@ namespace Umbrella.PF.BusinessLogic.Azure
 
                 var resultList = result1.ToList();
 
-                if (resultList.FirstOrDefault() == null || resultList.FirstOrDefault()?.HttpStatusCode != 204)
+                if (resultList.FirstOrDefault() == null || resultList.FirstOrDefault()?.Status != 204)
                 {
                     Logger.Error(LogCategory.AzureUtil, $"UpdateInstantTaskResultAsync: {resultList.FirstOrDefault()}");
                 }
@@ -226,7 +225,7 @@ namespace Umbrella.PF.BusinessLogic.Azure
             {
                 if (string.IsNullOrEmpty(tableUri))
                 {
-                    return AzureUtil.AzureResult.ProcessingError;
+                    return AzureUtil.AzureResult.Error;
                 }
                 Uri url;
                 try
@@ -235,7 +234,7 @@ namespace Umbrella.PF.BusinessLogic.Azure
                 }
                 catch
                 {
-                    return AzureUtil.AzureResult.ProcessingError;
+                    return AzureUtil.AzureResult.Error;
                 }
 
                 var table = new TableHelper(url, proxy, "BRAdmin");
@@ -249,17 +248,17 @@ namespace Umbrella.PF.BusinessLogic.Azure
                     if (entity?.Progress == AzureUtil.ProgressRequestTemplate || entity?.Progress == AzureUtil.ProgressProcessingTemplate)
                     {
                         Logger.Debug(LogCategory.AzureUtil, $"wait: {deviceId}, TID: {transactionId}");
-                        return AzureUtil.AzureResult.Wait;
+                        return AzureUtil.AzureResult.Waiting;
                     }
 
                     // A finished row is deleted as soon as it is read. A later poll for the same
                     // transaction therefore returns Succeed without a result.
                     var (result, errorM) = await table.Delete(new List<BradminTableEntity> { entity });
                     var resultList = result.ToList();
-                    if (resultList.FirstOrDefault() == null || resultList.FirstOrDefault()?.HttpStatusCode != 204)
+                    if (resultList.FirstOrDefault() == null || resultList.FirstOrDefault()?.Status != 204)
                     {
                         Logger.Error(LogCategory.AzureUtil, $"delete: {resultList.FirstOrDefault()}");
-                        return AzureUtil.AzureResult.ProcessingError;
+                        return AzureUtil.AzureResult.Error;
                     }
 
                     Logger.Debug(LogCategory.AzureUtil, $"delete: {deviceId}, TID: {transactionId}");
@@ -267,11 +266,11 @@ namespace Umbrella.PF.BusinessLogic.Azure
 
                 Logger.Debug(LogCategory.AzureUtil, $"end: {deviceId}, TID: {transactionId}");
 
-                return AzureUtil.AzureResult.Succeed;
+                return AzureUtil.AzureResult.Success;
             }
             catch (Exception ex)
             {
-                return AzureUtil.AzureResult.ProcessingError;
+                return AzureUtil.AzureResult.Error;
             }
         }
 
@@ -283,16 +282,16 @@ namespace Umbrella.PF.BusinessLogic.Azure
         /// <param name="deviceIds">デバイスID配列</param>
         /// <param name="transactionIds">トランザクションIDの配列</param>
         /// <returns>Tuple<デバイスID, 処理結果, 実行結果, azureログ></returns>
-        public static async Task<List<(string, AzureUtil.AzureResult, CallbackResult, EdgeClientApplicationLog)>> GetInstantTaskResultsAsync(string tableUri, IWebProxy proxy, List<string> deviceIds, List<string> transactionIds)
+        public static async Task<List<(string deviceId, AzureUtil.AzureResult azureResult, CallbackResult result, ClientApplicationLog clientLog)>> GetInstantTaskResultsAsync(string tableUri, IWebProxy proxy, List<string> deviceIds, List<string> transactionIds)
         {
             if (string.IsNullOrEmpty(tableUri))
             {
                 // With no table URI, every requested device is reported as a processing error with
                 // no response.
-                return deviceIds.Select(x => (x, AzureUtil.AzureResult.ProcessingError, CallbackResult.NoResponseError, new EdgeClientApplicationLog())).ToList();
+                return deviceIds.Select(x => (x, AzureUtil.AzureResult.Error, CallbackResult.NoResponse, new ClientApplicationLog())).ToList();
             }
 
-            var results = new Dictionary<string, (AzureUtil.AzureResult, CallbackResult, EdgeClientApplicationLog)>();
+            var results = new Dictionary<string, (AzureUtil.AzureResult, CallbackResult, ClientApplicationLog)>();
 
             try
             {
@@ -307,7 +306,7 @@ namespace Umbrella.PF.BusinessLogic.Azure
                 if (existEntities.Count != transactionIds.Count)
                 {
                     Logger.Trace(LogCategory.AzureUtil, "existEntities.Count != transactionIds.Count");
-                    return deviceIds.Select(x => (x, AzureUtil.AzureResult.ProcessingError, CallbackResult.NoResponseError, new EdgeClientApplicationLog())).ToList();
+                    return deviceIds.Select(x => (x, AzureUtil.AzureResult.Error, CallbackResult.NoResponse, new ClientApplicationLog())).ToList();
                 }
 
                 foreach (var entity in existEntities)
@@ -322,7 +321,7 @@ namespace Umbrella.PF.BusinessLogic.Azure
                         Logger.Debug(LogCategory.AzureUtil, $"wait: {entity.DeviceId}, TID: {entity.RowKey}, Progress{entity.Progress}");
                         // Dictionary.Add throws on a second row with the same DeviceId. The catch
                         // then turns the whole call into errors for every device.
-                        results.Add(entity.DeviceId, (AzureUtil.AzureResult.Wait, CallbackResult.Success, new EdgeClientApplicationLog()));
+                        results.Add(entity.DeviceId, (AzureUtil.AzureResult.Waiting, CallbackResult.Success, new ClientApplicationLog()));
                         continue;
                     }
 
@@ -331,7 +330,7 @@ namespace Umbrella.PF.BusinessLogic.Azure
                         // NotifyParameter must parse as an integer to map onto CallbackResult.
                         // Other text still counts as Succeed, but with NoResponseError. Unlike
                         // GetInstantTaskResultAsync, finished rows are not deleted here.
-                        results.Add(entity.DeviceId, int.TryParse(entity.NotifyParameter, out var result) ? (AzureUtil.AzureResult.Succeed, (CallbackResult)result, JsonUtil.Deserialize<EdgeClientApplicationLog>(entity.Log)) : (AzureUtil.AzureResult.Succeed, CallbackResult.NoResponseError, JsonUtil.Deserialize<EdgeClientApplicationLog>(entity.Log)));
+                        results.Add(entity.DeviceId, int.TryParse(entity.NotifyParameter, out var result) ? (AzureUtil.AzureResult.Success, (CallbackResult)result, JsonUtil.Deserialize<ClientApplicationLog>(entity.Log)) : (AzureUtil.AzureResult.Success, CallbackResult.NoResponse, JsonUtil.Deserialize<ClientApplicationLog>(entity.Log)));
                         continue;
                     }
 
@@ -347,7 +346,7 @@ namespace Umbrella.PF.BusinessLogic.Azure
             catch (Exception ex)
             {
                 Logger.Error(LogCategory.AzureUtil, ex.Message);
-                return deviceIds.Select(x => (x, AzureUtil.AzureResult.ProcessingError, CallbackResult.NoResponseError, new EdgeClientApplicationLog())).ToList();
+                return deviceIds.Select(x => (x, AzureUtil.AzureResult.Error, CallbackResult.NoResponse, new ClientApplicationLog())).ToList();
             }
         }
 
@@ -400,7 +399,7 @@ namespace Umbrella.PF.BusinessLogic.Azure
             var funcResult = true;
             combine.ForEach(x =>
             {
-                if (x.result.HttpStatusCode != 204)
+                if (x.result.Status != 204)
                 {
                     Logger.Error(LogCategory.AzureUtil, "delete: " + x.entity.DeviceId + ", TID: " + x.entity.RowKey);
                     funcResult = false;
@@ -424,7 +423,7 @@ namespace Umbrella.PF.BusinessLogic.Azure
         {
             if (string.IsNullOrEmpty(tableUri))
             {
-                return AzureUtil.AzureResult.ProcessingError;
+                return AzureUtil.AzureResult.Error;
             }
             Uri url;
             try
@@ -433,7 +432,7 @@ namespace Umbrella.PF.BusinessLogic.Azure
             }
             catch
             {
-                return AzureUtil.AzureResult.ProcessingError;
+                return AzureUtil.AzureResult.Error;
             }
 
             var table = new TableHelper(url, proxy, "BRAdmin");
@@ -442,23 +441,23 @@ namespace Umbrella.PF.BusinessLogic.Azure
             // Timestamp is the server's last-modified time, and rows of every progress value are
             // compared. For example, with validDays 3 a row last changed 3.5 days ago is deleted,
             // while one changed exactly 72 hours ago is kept.
-            var existEntities = entities.Where(x => (date - x.Timestamp).TotalDays > validDays).ToList();
+            var existEntities = entities.Where(x => (date - x.Timestamp)?.TotalDays > validDays).ToList();
             if (!existEntities.Any())
             {
-                return AzureUtil.AzureResult.Succeed;
+                return AzureUtil.AzureResult.Success;
             }
 
             var (result, errorMessage) = await table.Delete(existEntities);
             // Any missing result, or any status other than 204, counts as a failure.
-            var resultList = result.ToList().Where(r => r == null || r.HttpStatusCode != 204).ToList();
+            var resultList = result.ToList().Where(r => r == null || r.Status != 204).ToList();
             foreach (var r in resultList)
             {
                 Logger.Error(LogCategory.AzureUtil, $"MaintenanceTaskInstantTaskAsync: delete error {r}");
                 // Returns on the first failure, so only that one failure is logged.
-                return AzureUtil.AzureResult.ProcessingError;
+                return AzureUtil.AzureResult.Error;
             }
 
-            return AzureUtil.AzureResult.Succeed;
+            return AzureUtil.AzureResult.Success;
         }
     }
 }
