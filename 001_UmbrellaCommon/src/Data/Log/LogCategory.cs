@@ -80,5 +80,20 @@ namespace Umbrella.Common.Data.Log
         LibraryPrivate,
         General,
         AzureControl,
+
+        // added for 002 issue 6 (notifications, logs, exports, Azure, USB)
+        ActionSchedule,
+        AzurePostLog,
+        AzureUtil,
+        Device,
+        Line,
+        PfControl,
+        Syslog,
+        PjlUsbUtil,
+        Usb,
+        Threads,
+        FILE,
+        Server,
+        BrotherOnline,
     }
 }

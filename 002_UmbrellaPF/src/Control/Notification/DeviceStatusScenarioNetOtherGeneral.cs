@@ -6,6 +6,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.Threading.Tasks;
 using Umbrella.Common.Data.Device;
+using Umbrella.Common.Data.Notification;
 using Umbrella.Common.Data.Log;
 using Umbrella.Common.Data.OtherDeviceDefinitionData;
 using Umbrella.Common.Data.Snmp;
@@ -213,7 +214,7 @@ namespace Umbrella.PF.Control.Notification
             DeviceStatusScenarioStatus deviceErrorStatus = await GetDeviceInfo(deviceStatus, address, modelName, serial, rfc, snmpWrapper, definitionData);
             // A mismatch found here discards every supply level already collected and returns only
             // the error status.
-            if (deviceErrorStatus != DeviceStatusScenarioStatus.Successful)
+            if (deviceErrorStatus != DeviceStatusScenarioStatus.Success)
             {
                 return new DeviceStatusScenarioResult(deviceErrorStatus);
             }
@@ -411,7 +412,7 @@ namespace Umbrella.PF.Control.Notification
                 }
             }
 
-            return DeviceStatusScenarioStatus.Successful;
+            return DeviceStatusScenarioStatus.Success;
         }
 
         private static async Task<bool> SetDeviceInfoToDic(IDictionary<string, string> deviceStatus, OidData mibval, string address, string modelName, string serial, CharsetRfc3808 rfc, SnmpManagerWrapper snmpWrapper, OtherDeviceDefinitionData definitionData)
