@@ -21,6 +21,8 @@ PASSWORD_OID = "1.3.6.1.4.1.2435.2.3.9.4.2.1.5.8.2.1.0"
 REBOOT_OID = "1.3.6.1.4.1.1240.2.3.4.2.3.0"
 REBOOT_VALUE = 21930
 CERT_ENTRY_MAX = 5
+# The XML namespace of the capability document's parts, as the code's model names it.
+BDI = "http://schemas.brother.info/mfc/controller/phx/2013/04/deviceinfoschemakeywords"
 
 
 def _defaults(state):
@@ -64,6 +66,10 @@ def pjl_answer(state, data):
                 out.append("@PJL INFO %s\r\n%s\x0c" % (what, body))
             elif what == "STATUS":
                 out.append("@PJL INFO STATUS\r\nCODE=10001\r\nDISPLAY=\"READY\"\r\nONLINE=TRUE\r\n\x0c")
+        elif verb == "RESET":
+            # the code's reboot command: the printer restarts, its sessions end
+            state.reboots += 1
+            state.sessions.clear()
         elif verb == "ECHO":
             out.append("@PJL ECHO %s\r\n\x0c" % rest)
     return "".join(out).encode("latin-1", "replace")
@@ -169,7 +175,7 @@ class Handler(BaseHTTPRequestHandler):
             if name == "dpk/setting":
                 return self._dpk_setting(verb, method, query, body)
             if name == "dpk/status":
-                return self._send(200, {"code": state.dpk_status})
+                return self._send(200, {"status": "done", "code": state.dpk_status})
             if name == "pjl":
                 state.jobs.append(body)
                 answer = pjl_answer(state, body)
@@ -184,17 +190,19 @@ class Handler(BaseHTTPRequestHandler):
                 return self._certjob(name[len("pki/certjob/"):], query, body)
             if name == "userdata/getinfo":
                 return self._send(200, {"userdata": [], "userdata_memory_size": 0})
+            if name.startswith("mup/"):
+                return self._mup(name[len("mup/"):], verb, query, body)
             if name == "command":
                 return self._send(200, {"status": 0})
         return self._send(404, {"error": "not found"})
 
     # --- pages -------------------------------------------------------------------------------
     def _capabilities(self):
-        st = self.state
+        """The capability document: its General part names the web-API functions offered."""
         xml = ('<?xml version="1.0" encoding="UTF-8"?>\n'
-               '<mfp_capabilities result="success" model="%s">'
-               '<dpk supported="true"/><dataport supported="true"/><pjl supported="true"/>'
-               '<firmware supported="true"/><action supported="true"/></mfp_capabilities>') % st.model
+               '<MfpCapabilities xmlns="%s"><General>'
+               '<DPK/><DataPort/><Action/><PJL/><Firmware/>'
+               '</General></MfpCapabilities>') % BDI
         return self._send(200, xml, "text/xml")
 
     def _init_admin(self, body):
@@ -255,6 +263,30 @@ class Handler(BaseHTTPRequestHandler):
             sid = str(int(sid) + 1)
         st.sessions[sid] = True
         return self._send(200, {"session_id": int(sid)})
+
+    def _mup(self, what, verb, query, body):
+        """Cloud registration: an approval token, the registration under it, its job, deletes."""
+        st = self.state
+        mup = st.__dict__.setdefault("mup", {})
+        if what == "approval_token" and verb == "POST":
+            mup["approval"] = "A%d" % (len(st.jobs) + 1)
+            return self._send(200, {"error_code": 0, "approval_token": mup["approval"]})
+        if query.get("approval_token") != mup.get("approval"):
+            return self._send(403, {"error": "unknown approval token"})
+        if what == "approval_token" and verb == "DELETE":
+            mup.clear()
+            return self._send(200, {})
+        if what == "registration" and verb == "PUT":
+            if "auth" in mup:
+                return self._send(200, {"error_code": -1})
+            mup["auth"], mup["content"] = "T" + mup["approval"], body
+            return self._send(200, {"error_code": 0, "auth_token": mup["auth"]})
+        if what == "job" and query.get("auth_token") == mup.get("auth"):
+            if verb == "DELETE":
+                mup.pop("auth", None)
+                return self._send(200, {})
+            return self._send(200, {"status": 0, "error_code": 2})
+        return self._send(404, {"error": "not found"})
 
     def _settings_json(self, keys=None):
         st = self.state
