@@ -175,6 +175,8 @@ class Handler(BaseHTTPRequestHandler):
             if name == "dpk/setting":
                 return self._dpk_setting(verb, method, query, body)
             if name == "dpk/status":
+                if query.get("session_id") not in state.sessions:
+                    return self._send(403, {"error": "no session"})
                 return self._send(200, {"status": "done", "code": state.dpk_status})
             if name == "pjl":
                 state.jobs.append(body)

@@ -42,7 +42,7 @@ namespace UmbrellaPF.Tests
         }
 
         [Fact]
-        public async Task AppliedSetting_IsDoneAndReadsBackChanged()
+        public async Task AppliedSetting_IsDoneAndReadsBackChanged_UntilTheSessionCloses()
         {
             var control = Control("initpass");
             var session = await control.CreateSessionControl();
@@ -51,10 +51,13 @@ namespace UmbrellaPF.Tests
             var status = await control.ExecuteGetStatus(session);
             var retrieved = new MemoryStream();
             var type = await control.ExecuteRetrieveSetting(session, Json("{\"settings\":{\"web.test.value\":\"\"}}"), retrieved);
+            ((BrNewSessionControl)session).Dispose();
+            var closed = await Assert.ThrowsAsync<BrPhoenixIOException>(() => control.ExecuteGetStatus(session));
 
             Assert.Equal(BrDPKStatusType.Done, status.Status);
             Assert.Equal(0, status.Code);
             Assert.Equal(BrDPKSettingType.DPK, type);
+            Assert.Equal(BrSerioIOException.ErrorType.Forbidden, closed.getErrorType());
             retrieved.Position = 0;
             using (var zip = new ZipArchive(retrieved))
             using (var reader = new StreamReader(zip.Entries[0].Open()))

@@ -65,14 +65,29 @@ namespace Umbrella.PF.Control.Deploy.ADKCorePCL.src.ADKCore.Shared.DataControl.s
         IBrSerioControlConfig GetConfig();
     }
 
-    public class BrNewSessionControl : IBrSessionControl
+    /// <summary>Disposing closes the session on the device (once; a failure to close is not raised).</summary>
+    public class BrNewSessionControl : IBrSessionControl, IDisposable
     {
         private readonly IBrSerioControlConfig _config;
+        private Func<Task> _close;
 
-        public BrNewSessionControl(IBrSerioControlConfig config, int sessionId)
+        public BrNewSessionControl(IBrSerioControlConfig config, int sessionId, Func<Task> close = null)
         {
             _config = config;
             SessionId = sessionId;
+            _close = close;
+        }
+
+        public void Dispose()
+        {
+            var close = System.Threading.Interlocked.Exchange(ref _close, null);
+            try
+            {
+                close?.Invoke().Wait();
+            }
+            catch (AggregateException)
+            {
+            }
         }
 
         public int SessionId { get; }
@@ -214,7 +229,13 @@ namespace Umbrella.PF.Control.Deploy.ADKCorePCL.src.ADKCore.Shared.DataControl.s
                 using (var reader = new StreamReader(response.ResponseStream))
                 {
                     var json = JObject.Parse(await reader.ReadToEndAsync().ConfigureAwait(false));
-                    return new BrNewSessionControl(config, (int)json["session_id"]);
+                    int sessionId = (int)json["session_id"];
+                    return new BrNewSessionControl(config, sessionId, async () =>
+                    {
+                        using (await ExecuteDelete(SessionRequestFactory(), BrTool.Set(URL_SESSION(), "session_id", sessionId.ToString(CultureInfo.InvariantCulture))).ConfigureAwait(false))
+                        {
+                        }
+                    });
                 }
             }
             catch (WebException ex)
