@@ -68,6 +68,10 @@ namespace Umbrella.Common.Data.Log
         Printer,
         UserOperation,
 
+        // 008
+        UIModules_OAuth,
+        UIModules_OAuthSettings,
+
         // added for 002 issue 4 (SNMP, device search)
         Snmp,
         NetWork,
@@ -95,5 +99,12 @@ namespace Umbrella.Common.Data.Log
         FILE,
         Server,
         BrotherOnline,
+
+        // added for 002 issue 5 (deploy engine)
+        SETTING,
+        ToolApp,
+        RecoveryCommand,
+        RecoveryOperation,
+        PortControl,
     }
 }
