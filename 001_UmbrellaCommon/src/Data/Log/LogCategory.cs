@@ -105,5 +105,7 @@ namespace Umbrella.Common.Data.Log
         FILE,
         Server,
         BrotherOnline,
+
+        // added for 002 issue 5 (deploy engine)
     }
 }
