@@ -22,13 +22,17 @@ namespace Umbrella.Common.Data.Device
 
         UDP = 3,
 
-        SNMP = 4,
-
         HTTP = 5,
 
         /// <summary>
         /// Network, as DiscoverAzure names it
         /// </summary>
-        Tcp = Network
+        Tcp = Network,
+        // network devices are reached over SNMP: 002's SNMP functions and 013's error counts name them so
+        SNMP = Network,
+        Net = Network,
+        NET = Network,
+        USB = Usb,
+        None = Unknown
     }
 }

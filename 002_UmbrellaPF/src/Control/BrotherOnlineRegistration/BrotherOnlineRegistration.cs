@@ -1,7 +1,6 @@
 using System;
 using System.Net.Sockets;
 using System.Collections.Generic;
-using Umbrella.Common.Types.Userlog;
 using Umbrella.Common.Data.BrotherOnlineRegistration;
 using Umbrella.Common.Data.Device;
 using Umbrella.Common.Data.Snmp;
@@ -9,7 +8,7 @@ using Umbrella.Common.Log;
 using Umbrella.Common.Data.Log;
 using Umbrella.PF.Protocol.Snmp;
 using Umbrella.PF.Control.Snmp;
-using Umbrella.PF.Protocol.Smtp.SmtpWrapper;
+using static Umbrella.PF.Protocol.Smtp.SmtpWrapper;
 using System.Diagnostics;
 using System.Threading.Tasks;
 using System.Text.RegularExpressions;
