@@ -194,7 +194,7 @@ namespace Umbrella.BackgroundService
         private void NotifyUpdateConfig(int pipeId = -1)
         {
             // A pipeId of -1 means the command is broadcast to every connected pipe; any other
-            // value sends it to that pipe only.
+            // value sends it to every pipe but that one (the sender).
             if (pipeId == -1)
                 _servers?.Write(UmbrellaCommand.CreateUpdateConfigCommand(false).ToJson());
             else

@@ -32,11 +32,12 @@ namespace Umbrella.Common.ApplicationCommunication.NamedPipe
         }
 
         /// <summary>
-        /// Sends the text to the program connected on the given instance.
+        /// Passes the text on to the other programs: all connected ones except the one on the given
+        /// instance, which sent the change.
         /// </summary>
         public void Write(int pipeId, string message)
         {
-            _servers.FirstOrDefault(server => server.PipeId == pipeId)?.Write(message);
+            _servers.Where(server => server.PipeId != pipeId).ToList().ForEach(server => server.Write(message));
         }
 
         public void Close()

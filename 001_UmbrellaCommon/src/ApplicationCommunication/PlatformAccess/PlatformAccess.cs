@@ -257,6 +257,15 @@ namespace Umbrella.Common.ApplicationCommunication.PlatformAccess
             return RunScenarioAsync(DeviceActionScenarioData.ActionType.Discover);
         }
 
+        /// <summary>
+        /// Has the service import the discovery automation settings packed in the zip file.
+        /// </summary>
+        public Task<int> ImportDiscoveryAutomationDataAsync(string zipFile)
+        {
+            return RunScenarioAsync(DeviceActionScenarioData.ActionType.DiscoverAutomationData, DeviceActionScenarioData.ActionTypeSubDiscoverAutomationData.ImportDiscoveryDeviceEntry,
+                DeviceTask(null, null, new DeviceActionCommon { ImportDiscoveryAutomationData = new ImportDiscoveryAutomationData { ZipFileFullPathName = zipFile } }));
+        }
+
         public Task<int> SendFileAsync(List<string> deviceId, string password, string filePath)
         {
             return RunScenarioAsync(DeviceActionScenarioData.ActionType.SendFile, 0,

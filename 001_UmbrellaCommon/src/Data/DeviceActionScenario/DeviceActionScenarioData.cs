@@ -31,6 +31,7 @@ namespace Umbrella.Common.Data.DeviceActionScenario
             ApplyProfile,
             AddToGroup,
             DiscoveryAutomation,
+            DiscoverAutomationData = DiscoveryAutomation,
             ExportApplicationData,
             BrotherOnlineRegistration,
             AutoConfiguration,
@@ -121,6 +122,13 @@ namespace Umbrella.Common.Data.DeviceActionScenario
 
         public enum DiscoveryAutomationActionSubType
         {
+        }
+
+        /// <summary>Sub ids of the DiscoverAutomationData scenarios.</summary>
+        public static class ActionTypeSubDiscoverAutomationData
+        {
+            public const int ExportDiscoveryDeviceEntry = 1;
+            public const int ImportDiscoveryDeviceEntry = 2;
         }
 
         public enum LightSolutionActionSubType
