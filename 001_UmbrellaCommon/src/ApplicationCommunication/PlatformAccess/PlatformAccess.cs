@@ -9,6 +9,10 @@ namespace Umbrella.Common.ApplicationCommunication.PlatformAccess
     using StreamJsonRpc;
     using Umbrella.Common.ApplicationCommunication.Command;
     using Umbrella.Common.ApplicationCommunication.NamedPipe;
+    using Umbrella.Common.Data.AutoProvisioning;
+    using Umbrella.Common.Data.ConfigurationControl;
+    using Umbrella.Common.Data.Azure.ClientConfigureSettings;
+    using Umbrella.Common.Data.CustomerProfileData;
     using Umbrella.Common.Data.DeviceActionScenario;
     using Umbrella.Common.Data.DiscoveryAutomation;
     using Umbrella.Common.Data.Log;
@@ -187,7 +191,7 @@ namespace Umbrella.Common.ApplicationCommunication.PlatformAccess
             return CallAsync((db, _) => call(db), failed);
         }
 
-        private Task CallAsync(Func<IJsonRpcDbAccess, Task> call)
+        private Task<bool> CallAsync(Func<IJsonRpcDbAccess, Task> call)
         {
             return CallAsync(async db => { await call(db).ConfigureAwait(false); return true; });
         }
@@ -197,7 +201,7 @@ namespace Umbrella.Common.ApplicationCommunication.PlatformAccess
             return CallAsync((_, rpc) => rpc.InvokeAsync<T>(method, arguments));
         }
 
-        private Task InvokeAsync(string method, params object[] arguments)
+        private Task<bool> InvokeAsync(string method, params object[] arguments)
         {
             return CallAsync(async (_, rpc) => { await rpc.InvokeAsync(method, arguments).ConfigureAwait(false); return true; });
         }
@@ -250,6 +254,118 @@ namespace Umbrella.Common.ApplicationCommunication.PlatformAccess
         public bool UpdateTableClientSetting()
         {
             return Send(new UmbrellaCommand { Type = CommandType.AzureUpdateTableClientAsync });
+        }
+
+        public bool UpdateAutoConfigurationProfile(bool allClientSend)
+        {
+            return Send(new UmbrellaCommand { Type = CommandType.UpdateAutoConfigProfile, AllClientSend = allClientSend });
+        }
+
+        public bool UpdateScheduledTask()
+        {
+            return Send(new UmbrellaCommand { Type = CommandType.UpdateScheduledTaskScenario });
+        }
+
+        public bool UpdateDeviceMasterSettingsScenario()
+        {
+            return Send(new UmbrellaCommand { Type = CommandType.UpdateDeviceMasterSettingsProfile });
+        }
+
+        public bool CancelScenario(long? scenarioId)
+        {
+            return Send(new UmbrellaCommand { Type = CommandType.CancelScenario, ScenarioId = scenarioId });
+        }
+
+        /// <summary>
+        /// Asks for the results so far of a running task; they come back as TaskDetailUpdateListNotice.
+        /// </summary>
+        public bool RequestInstantTaskInterimResults(int scenarioId)
+        {
+            return Send(new UmbrellaCommand { Type = CommandType.GetInstantTaskInterimResults, ScenarioId = scenarioId });
+        }
+
+        /// <summary>
+        /// Asks whether the service may write the path; the answer comes back as ActionStart (yes) or ActionFinish (no).
+        /// </summary>
+        public bool CheckWritePermissionScenario(string path, DeviceActionScenarioData.ActionType actionType)
+        {
+            return Send(new UmbrellaCommand { Type = CommandType.ExtensiblePermissionCheck, Path = path, ActionType = actionType });
+        }
+
+        /// <summary>
+        /// Asks whether the service may read the path; the answer comes back as ActionReadStart (yes) or ActionReadFinish (no).
+        /// </summary>
+        public bool CheckReadPermissionScenario(string path, DeviceActionScenarioData.ActionType actionType)
+        {
+            return Send(new UmbrellaCommand { Type = CommandType.ExtensibleReadPermissionCheck, Path = path, ActionType = actionType });
+        }
+
+        public bool FilePathPermissionCheckScenario(ConfigurationControl config)
+        {
+            return Send(new UmbrellaCommand { Type = CommandType.FilePathPermissionCheck, Config = config });
+        }
+
+        public bool IsRemoveOldFlowFromAutoConfigProfileScenario()
+        {
+            return Send(new UmbrellaCommand { Type = CommandType.RemoveOldFlowFromAutoConfigProfile });
+        }
+
+        public bool ValidateDeploymentProfile(string path, string zipPassword)
+        {
+            return Send(new UmbrellaCommand { Type = CommandType.ValidateDeploymentProfile, Path = path, ZipPassword = zipPassword });
+        }
+
+        public bool TaskLogExport(List<TL.TaskLogData> taskLogList, string filePath)
+        {
+            return Send(UmbrellaCommand.CreateTaskLogExportScheduledScenarioCommand(taskLogList, filePath));
+        }
+
+        public bool CheckAccessToTable(string uri, ConfigurationSectionProxy proxy)
+        {
+            return SendAzure(CommandType.AzureCheckAccess, new AzureCommandData { Uri = uri, Proxy = proxy });
+        }
+
+        public bool CheckAccessToBlob(string uri, ConfigurationSectionProxy proxy)
+        {
+            return SendAzure(CommandType.AzureCheckAccessForUserSetting, new AzureCommandData { Uri = uri, Proxy = proxy });
+        }
+
+        public bool GetTableAzureSettings(ConfigurationSectionAzureProfile profile, ConfigurationSectionProxy proxy)
+        {
+            return SendAzure(CommandType.AzureGetTableSettingsAsync, new AzureCommandData { Profile = profile, Proxy = proxy });
+        }
+
+        public bool UpdateTableSettingsAndTemplate(ConfigurationSectionAzureProfile profile, ConfigurationSectionProxy proxy)
+        {
+            return SendAzure(CommandType.AzureUpdateTableSettingsAsync, new AzureCommandData { Profile = profile, Proxy = proxy });
+        }
+
+        public bool UpdateTableDeviceRegistration(ConfigurationSectionAzureProfile profile, ConfigurationSectionProxy proxy, List<string> deviceIds)
+        {
+            return SendAzure(CommandType.AzureUpdateTableDeviceDataAsync, new AzureCommandData { Profile = profile, Proxy = proxy, ActionParamList = deviceIds });
+        }
+
+        public bool UpdateTableDeviceProgress(List<string> deviceIds, DD.RegisterStatus status)
+        {
+            return SendAzure(CommandType.AzureUpdateTableDeviceProgressAsync, new AzureCommandData { ActionParamString = status.ToString(), ActionParamList = deviceIds });
+        }
+
+        public bool UpdateTableDeviceImage(ConfigurationSectionAzureProfile profile, ConfigurationSectionProxy proxy, List<string> modelNames)
+        {
+            return SendAzure(CommandType.AzureUpdateTableDeviceImageAsync, new AzureCommandData { Profile = profile, Proxy = proxy, ActionParamList = modelNames });
+        }
+
+        /// <summary>
+        /// Deletes the rows with the given row keys under one partition key of the profile's table.
+        /// </summary>
+        public bool DeleteTableRecordsSamePartitionKey(ConfigurationSectionAzureProfile profile, ConfigurationSectionProxy proxy, string partitionKey, List<string> rowKeys)
+        {
+            return SendAzure(CommandType.AzureDeleteTableDataBatchAsync, new AzureCommandData { Profile = profile, Uri = profile?.TableUri, Proxy = proxy, ActionParamString = partitionKey, ActionParamList = rowKeys });
+        }
+
+        private bool SendAzure(CommandType type, AzureCommandData data)
+        {
+            return Send(new UmbrellaCommand { Type = type, ExtendAzureParam = data });
         }
 
         public Task<int> DiscoverAsync()
@@ -376,6 +492,69 @@ namespace Umbrella.Common.ApplicationCommunication.PlatformAccess
 
         public Task<List<PV.PrintVolumeData>> GetPrintVolumeListAsync(DateTimeOffset startDate, DateTimeOffset endDate)
             => CallAsync(db => db.GetPrintVolumeList(startDate, endDate, _dataBasePath, _password));
+
+        public Task<bool> RemoveNotificationProfileIdAsync(List<string> machineList, List<string> delProfileIdList)
+            => CallAsync(db => db.RemoveNotificationProfileIdAsync(machineList, delProfileIdList, _dataBasePath, _password));
+
+        public Task<bool> RemoveDeviceLogProfileIdAsync(List<string> machineList, List<string> delProfileIdList)
+            => CallAsync(db => db.RemoveDeviceLogProfileIdAsync(machineList, delProfileIdList, _dataBasePath, _password));
+
+        public Task<bool> SetDeviceMasterSettingsProfileIdAsync(List<string> machineList, string profileId)
+            => CallAsync(db => db.SetDeviceMasterSettingsProfileId(machineList, profileId, _dataBasePath, _password));
+
+        public Task<bool> RemoveDeviceMasterSettingsProfileIdAsync(List<string> machineList)
+            => CallAsync(db => db.RemoveDeviceMasterSettingsProfileId(machineList, _dataBasePath, _password));
+
+        public Task<bool> SetManageCertificateProfileIdAsync(List<string> machineList, string profileId, string profileName)
+            => InvokeAsync<bool>("SetManageCertificateProfileId", machineList, profileId, profileName, _dataBasePath, _password);
+
+        public Task<bool> RemoveManageCertificateProfileIdAsync(List<string> machineList)
+            => InvokeAsync<bool>("RemoveManageCertificateProfileId", machineList, _dataBasePath, _password);
+
+        public Task<bool> AddAutoConfigurationProfileAsync(List<AutoConfigurationProfile> profileList)
+            => CallAsync(db => db.AddAutoConfigurationProfile(profileList, _dataBasePath, _password));
+
+        public Task<List<AutoConfigurationProfile>> GetAutoConfigurationProfileListAsync(List<string> profileIdList = null)
+            => CallAsync(db => db.GetAutoConfigurationProfileList(profileIdList, _dataBasePath, _password));
+
+        public Task<bool> RemoveAutoConfigurationProfileListAsync(List<string> profileIdList)
+            => CallAsync(db => db.RemoveAutoConfigurationProfileList(profileIdList, _dataBasePath, _password));
+
+        public Task<List<DeviceMasterSettingsProfile>> GetDeviceMasterSettingsProfileListAsync(List<string> profileIdList = null)
+            => CallAsync(db => db.GetDeviceMasterSettingsProfileList(profileIdList, _dataBasePath, _password));
+
+        public Task<List<ManageCertificateProfile>> GetManageCertificateProfileListAsync(List<string> profileIdList = null)
+            => InvokeAsync<List<ManageCertificateProfile>>("GetManageCertificateProfileList", profileIdList, _dataBasePath, _password);
+
+        public Task<List<ClientData>> GetClientDataAsync(List<string> ids = null)
+            => InvokeAsync<List<ClientData>>("GetClientData", ids, _dataBasePath, _password);
+
+        public Task<bool> UpdateClientDataAsync(List<ClientData> clientList)
+            => InvokeAsync("UpdateClientData", clientList, _dataBasePath, _password);
+
+        public Task<bool> RemoveClientDataAsync(List<string> ids)
+            => InvokeAsync("RemoveClientData", ids, _dataBasePath, _password);
+
+        public Task<bool> UpdateDbDeviceAzureProfileAsync(List<(string DeviceId, string ConnectFrom, string Profile)> deviceList)
+            => InvokeAsync("UpdateDbDeviceAzureProfile", deviceList, _dataBasePath, _password);
+
+        public Task<bool> SetPcRegionLanguage(string region, string language)
+            => CallAsync(db => db.SetPcRegionLanguage(region, language, _dataBasePath, _password));
+
+        public Task<CustomerProfileData> GetCustomerProfileDataAsync()
+            => InvokeAsync<CustomerProfileData>("GetCustomerProfileData", _dataBasePath, _password);
+
+        public Task<bool> SetCustomerInputData(bool isAccept, IndustryType industry, CompanySize companySize, List<ReasonForUsing> reasons)
+            => InvokeAsync("SetCustomerInputData", isAccept, industry, companySize, reasons, _dataBasePath, _password);
+
+        public Task<bool> ResetCustomerRegistryUuid()
+            => InvokeAsync("ResetCustomerRegistryUuid", _dataBasePath, _password);
+
+        /// <summary>
+        /// Whether the customer registry id kept here matches the server's; null when unknown.
+        /// </summary>
+        public Task<bool?> CompareCustomerRegistryUuid()
+            => InvokeAsync<bool?>("CompareCustomerRegistryUuid", _dataBasePath, _password);
 
         public Task AddOAuthData(OAuthData oAuthData)
             => InvokeAsync("AddOAuthData", oAuthData, _dataBasePath, _password);
