@@ -82,14 +82,6 @@ namespace Umbrella.Common.Data.ConfigurationControl
         }
 
         /// <summary>
-        /// Records whether a key counts as present, as SetKeyValue does.
-        /// </summary>
-        public void SetKeyExists(string key, bool exists)
-        {
-            KeyAssignedInfo[key] = exists;
-        }
-
-        /// <summary>
         /// SubSection情報を作成する
         /// </summary>
         private void MakeSubSectionInfo()
