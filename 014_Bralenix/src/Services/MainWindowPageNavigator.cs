@@ -8,7 +8,6 @@ using Bralenix.ViewModels;
 using Bralenix.ViewModels.ContentVMs;
 using Umbrella.Common.Data.AutoProvisioning;
 using Umbrella.Common.Data.ConfigurationControl;
-using Umbrella.Common.ManageNCompose.Environment;
 using System.Collections.ObjectModel;
 using System.Reactive.Subjects;
 using System.Timers;

@@ -3,7 +3,6 @@ using Reactive.Bindings;
 using System;
 using System.Windows;
 using Livet;
-using Reactive.Bindings.TinyLinq;
 
 namespace Bralenix.ViewModels
 {

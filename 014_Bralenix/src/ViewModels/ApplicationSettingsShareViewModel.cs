@@ -1,14 +1,10 @@
 using System.Net.NetworkInformation;
 using System.Windows;
 using Bralenix.Models.Filtering;
-using Umbrella.Common.ApplicationCommunication.Responses;
 using Umbrella.Common.ApplicationCommunication;
 using Umbrella.Common.Data.ConfigurationControl;
-using Umbrella.Common.Utilities;
 using Beans = Umbrella.Common.Utilities.Beans;
 using Bralenix.Views.Pages;
-using Bralenix.Views.Pages.Managements;
-using Bralenix.Views.Pages.Managements.Detail;
 using Reactive.Bindings;
 using Umbrella.Common.Data.Device;
 

@@ -1,7 +1,6 @@
 using Bralenix.Models;
 using Bralenix.Models.Azure;
 using Bralenix.Services;
-using Bralenix.Views.Control;
 using Livet;
 using Reactive.Bindings;
 using System;
@@ -11,7 +10,6 @@ using System.Reactive.Subjects;
 using System.Security;
 using System.Windows;
 using System.Windows.Controls;
-using Bradmin.Util;
 using Umbrella.Common.Data.ConfigurationControl;
 using Umbrella.Common.Log;
 using log = Bralenix.Properties.Resources;

@@ -14,7 +14,6 @@ using Umbrella.Common.ApplicationCommunication.PlatformAccess;
 using Umbrella.Common.Data.Device;
 using Umbrella.Common.Data.Deploy.DeployData;
 using Umbrella.Common.Log;
-using Umbrella.Common.PackageCore.Systems.Settings;
 
 namespace Bralenix.ViewModels
 {

@@ -12,11 +12,9 @@ using System.Reflection;
 using System.Collections.Generic;
 using Bralenix.Properties;
 using Livet;
-using Livet.Messaging;
 using Reactive.Bindings;
 using Reactive.Bindings.Extensions;
 using Reactive.Bindings.Notifiers;
-using Reactive.Bindings.ObjectExtensions;
 using ReactiveProperty = Reactive.Bindings.ReactiveProperty;
 
 namespace Bralenix.ViewModels

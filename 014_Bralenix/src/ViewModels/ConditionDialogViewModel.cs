@@ -9,7 +9,6 @@ using Livet;
 using Reactive.Bindings;
 using Reactive.Bindings.Interactivity;
 using Umbrella.Common.Log;
-using Bralenix.Models.CSVManage;
 using Bralenix.Properties;
 using Bralenix.Services;
 using Bralenix.ViewModels.ContentVMs;

@@ -7,7 +7,6 @@ using System.Reactive.Subjects;
 using System.Threading.Tasks;
 using System.Windows;
 using Livet;
-using Livet.Messaging;
 using Bralenix.Models.Filtering;
 using Bralenix.Services;
 using Bralenix.ViewModels.ContentVMs;

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using Livet.Messaging.Windows;
 using Reactive.Bindings;
 using Umbrella.Common.Util;
 using Umbrella.Common.Data.ConfigurationControl;

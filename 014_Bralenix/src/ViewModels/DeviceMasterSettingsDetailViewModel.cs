@@ -3,14 +3,10 @@ using System.Linq;
 using System.Net.NetworkInformation;
 using System.Windows;
 using Bralenix.Models.Filtering;
-using Umbrella.Common.ApplicationCommunication.Responses;
 using Umbrella.Common.ApplicationCommunication;
 using Umbrella.Common.Data.ConfigurationControl;
-using Umbrella.Common.Utilities;
 using Beans = Umbrella.Common.Utilities.Beans;
 using Bralenix.Views.Pages;
-using Bralenix.Views.Pages.Managements;
-using Bralenix.Views.Pages.Managements.Detail;
 using Bralenix.Views.Pages.PageNavigations;
 using Reactive.Bindings;
 using Umbrella.Common.Data.Device;
@@ -19,15 +15,9 @@ using System.Reactive.Linq;
 using System.Linq.Expressions;
 using System.Reactive;
 using Bralenix.Models;
-using Umbrella.Common.Utilities.Interpolation;
 using System.Windows.Controls;
 using Bralenix.ViewModels.ContentVMs;
-using Bralenix.Models.DataLogs.ApplicationLog;
 using Livet;
-using Livet.EventListeners;
-using Livet.Messaging;
-using Bralenix.Models.Dispatcher;
-using Livet.Commands;
 
 namespace Bralenix.ViewModels
 {

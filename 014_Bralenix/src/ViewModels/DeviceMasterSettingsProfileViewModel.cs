@@ -6,7 +6,6 @@ using System.Reactive.Linq;
 using System.Reactive.Subjects;
 using Bralenix.Models;
 using Bralenix.Services;
-using Bralenix.Views.MessageDialog;
 using Livet;
 using Reactive.Bindings;
 using Reactive.Bindings.Extensions;

@@ -1,6 +1,5 @@
 using System;
 using System.Windows;
-using Bralenix.Models.DataLogs.ApplicationLog;
 using Bralenix.Models.Settings;
 using Bralenix.Services;
 using Bralenix.Views.Pages;

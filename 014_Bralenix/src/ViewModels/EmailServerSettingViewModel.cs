@@ -13,7 +13,6 @@ using System.Windows;
 using UmbrellaUIModules.ApplicationSettings.Services;
 using Umbrella.Common.ApplicationCommunication.PlatformAccess;
 using Umbrella.Common.ApplicationCommunication;
-using Umbrella.Common.Data.Identification;
 using Bralenix.Services;
 using System.Threading.Tasks;
 using Reactive.Bindings.Extensions;

@@ -1,10 +1,8 @@
 using System;
 using System.Threading.Tasks;
 using Bralenix.Services;
-using Bralenix.Views.MessageDialog;
 using Livet;
 using Reactive.Bindings;
-using Umbrella.Common.AnalysisData;
 
 namespace Bralenix.ViewModels
 {

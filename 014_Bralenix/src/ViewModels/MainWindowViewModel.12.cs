@@ -11,10 +11,6 @@ using Bralenix.Services;
 using Bralenix.ViewModels.ContentVMs;
 using Bralenix.ViewModels.Dashboard;
 using Livet;
-using Livet.Commands;
-using Livet.EventListeners;
-using Livet.Messaging;
-using Livet.Messaging.IO;
 using Umbrella.Common.ApplicationCommunication.PlatformAccess;
 using Umbrella.Common.Data.AutoProvisioning;
 using Umbrella.Common.Data.Azure.ClientConfigureSettings;
@@ -23,10 +19,7 @@ using Umbrella.Common.Data.Device;
 using Umbrella.Common.Data.DeviceActionScenario;
 using Umbrella.Common.Data.Result;
 using Umbrella.Common.Data.TaskLog;
-using Umbrella.Common.Environment;
-using Umbrella.Common.ExternalAppForwarding;
 using Umbrella.Common.Log;
-using Umbrella.Common.Utility;
 
 namespace Bralenix.ViewModels
 {

@@ -1,10 +1,4 @@
-using Bradmin.Shared.Extensions;
-using Bradmin.Shared.ValueConverters;
-using Bralenix.ViewModels.Base;
 using Bralenix.ViewModels.ContentVMs;
-using Bralenix.ViewModels.MainWindow;
-using Bralenix.ViewModels.MainWindow.TasksTab;
-using BRAdmin.Shared.Logger;
 using Livet;
 using LiveCharts;
 using LiveCharts.Wpf;
@@ -23,15 +17,12 @@ using System.Windows;
 using System.Windows.Documents;
 using System.Windows.Threading;
 using Umbrella.Common.ApplicationCommunication.Command;
-using Umbrella.Common.ApplicationCommunication.Notice;
 using Umbrella.Common.ApplicationCommunication.PlatformAccess;
-using Umbrella.Common.ApplicationCommunication.UI;
 using Umbrella.Common.Data.Azure;
 using Umbrella.Common.Data.ConfigurationControl;
 using Umbrella.Common.Data.Device;
 using Umbrella.Common.Data.DeviceActionScenario.DeviceActionScenarioData;
 using Umbrella.Common.Data.TaskLog;
-using Umbrella.Common.Data.Umbrella;
 using LogData = Umbrella.Common.Data.LogDataManagement.LogData;
 
 namespace Bralenix.ViewModels

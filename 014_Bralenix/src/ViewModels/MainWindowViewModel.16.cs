@@ -11,10 +11,8 @@ using Bralenix.Models;
 using Bralenix.Models.Filtering;
 using Bralenix.Properties;
 using Bralenix.Services;
-using Bradmin.Utility;
 using Bralenix.ViewModels.ContentVMs;
 using Bralenix.ViewModels.Dashboard;
-using Bralenix.ViewModels.FooterVMs;
 using Livet;
 using Reactive.Bindings;
 using Reactive.Bindings.Extensions;
@@ -23,16 +21,10 @@ using static Umbrella.Common.ErrorAndLog.LogAccess.Log;
 
 using Umbrella.Common;
 using Umbrella.Common.ApplicationCommunication.PlatformAccess;
-using Umbrella.Common.AzureIoTHub;
-using Umbrella.Common.AzureIoTHub.DeviceTwin;
-using Umbrella.Common.Data.ApplicationControl;
 using Umbrella.Common.Data.AutoProvisioning;
 using Umbrella.Common.Data.ConfigurationControl;
 using Umbrella.Common.Data.Device;
-using Umbrella.Common.Data.License;
-using Umbrella.Common.Data.Task;
 using Umbrella.Common.Data.TaskLog;
-using Umbrella.Common.Network.DeviceAgent;
 
 namespace Bralenix.ViewModels
 {

@@ -4,34 +4,17 @@ using System.Linq;
 using System.Reactive.Linq;
 using System.Windows;
 using System.Windows.Documents;
-using Bradmin.Common;
 using Bralenix.Services;
-using Bradmin.UIModules.Common;
-using Livet.EventListeners;
-using Livet.Messaging;
 using Reactive.Bindings;
 using System.Reactive;
-using Bradmin.Utils;
-using Bradmin.UIModules.Models;
-using Bradmin.UIModules.ViewModels;
-using Umbrella.Common.Data.UserSetting;
 using System.Windows.Controls.Primitives;
 using Umbrella.Common.ApplicationCommunication.Command;
 using Umbrella.Common.Data.TaskLog;
 using Umbrella.Common.ApplicationCommunication;
 using UmbrellaUIModules;
-using Bradmin.UIModules.Common.Mail;
-using Bradmin.UIModules.Common.HintAssist.Behaviors;
 using Umbrella.Common.Data.DeviceActionScenario;
 using Umbrella.Common.Data.Device;
-using Umbrella.Common.Data.ActionHistoryFile;
 using UmbrellaUIModules.Properties;
-using Bradmin.UIModules.Common.Message;
-using Bradmin.UIModules.Common.UserControls;
-using Bradmin.Controllers;
-using Umbrella.Common.Data.DataType;
-using Bradmin.UIModules.CollectionLogControl;
-using Livet.UICommands;
 
 namespace Bralenix.ViewModels
 {

@@ -6,30 +6,18 @@ using System.Reactive.Concurrency;
 using System.Reactive.Linq;
 using System.Windows;
 using Livet;
-using Livet.Messaging;
 using Reactive.Bindings;
 using Reactive.Bindings.Extensions;
-using Reactive.Bindings.ObjectExtensions;
-using Bradmin.Commands;
-using Bradmin.DataList;
-using Bradmin.Extensions;
-using Bradmin.Managers.Install;
 using Bralenix.Models;
 using Bralenix.Models.Filtering;
 using Bralenix.Services;
 using Bralenix.ViewModels.ContentVMs;
-using Bralenix.ViewModels.DataList;
-using Bralenix.Views.ContentViews;
 using Microsoft.WindowsAPICodePack.Dialogs;
-using BRAdmin.Common.Log;
-using BRAdmin.PF.Common;
 using LiveCharts.Wpf;
-using Umbrella.Common.Const;
 using Umbrella.Common.Data.ConfigurationControl;
 using Umbrella.Common.Data.Device;
 using Umbrella.Common.Data.DeviceActionScenario;
 using Umbrella.Common.Data.TaskLog;
-using Umbrella.TaskReporter;
 
 namespace Bralenix.ViewModels
 {

@@ -1,4 +1,3 @@
-using Bralenix.Extensions;
 using Bralenix.Models;
 using Bralenix.Models.Filtering;
 using Bralenix.Models.Settings;

@@ -9,7 +9,6 @@ using System.Windows.Controls;
 using Bralenix.Models;
 using Bralenix.Models.Filtering;
 using Bralenix.Services;
-using Bralenix.Tasks;
 using Bralenix.Views.Pages.PageNavigations;
 using Livet;
 using Reactive.Bindings;

@@ -1,4 +1,3 @@
-using Bralenix.Command;
 using Bralenix.Models.Filtering;
 using Bralenix.Properties;
 using Bralenix.Services;
@@ -14,7 +13,6 @@ using Umbrella.Common.ApplicationCommunication.PlatformAccess;
 using Umbrella.Common.Data.ConfigurationControl;
 using Umbrella.Common.Data.Log;
 using Umbrella.Common.Log;
-using Umbrella.Utility;
 
 namespace Bralenix.ViewModels {
     /// <summary>

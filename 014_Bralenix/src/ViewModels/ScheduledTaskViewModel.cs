@@ -26,7 +26,6 @@ using Umbrella.Common.Data.OAuth;
 using Umbrella.Common.Data.Phoenix;
 using Umbrella.Common.Data.Result;
 using Umbrella.Common.Log;
-using Umbrella.Common.Login.OAuth;
 using Umbrella.Common.Util;
 
 namespace Bralenix.ViewModels

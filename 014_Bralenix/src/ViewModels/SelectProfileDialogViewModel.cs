@@ -16,7 +16,6 @@ using System.Windows.Controls;
 using Umbrella.Common.ApplicationCommunication.PlatformAccess;
 using Umbrella.Common.Data.Result;
 using Reactive.Bindings;
-using Bradmin.Utility.Notice.ToDo;
 
 namespace Bralenix.ViewModels
 {

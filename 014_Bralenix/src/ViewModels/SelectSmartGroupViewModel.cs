@@ -1,4 +1,3 @@
-using Bradmin.Utility.Notice.ToDo;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Windows;
 using Bralenix.Models;
 using Bralenix.Services;
-using Bralenix.Views.Dialog;
 using Livet;
 using Reactive.Bindings;
 using Umbrella.Common.ApplicationCommunication.PlatformAccess;

@@ -14,7 +14,6 @@ using Bralenix.Services;
 using Bralenix.Views.Pages.PageNavigations;
 using Reactive.Bindings;
 using Umbrella.Common.ApplicationCommunication.PlatformAccess;
-using Umbrella.Common.AzureConnect;
 using Umbrella.Common.Data.AutoProvisioning;
 using Umbrella.Common.Data.ConfigurationControl;
 using Umbrella.Common.Data.Device;

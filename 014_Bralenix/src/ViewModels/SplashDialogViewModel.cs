@@ -5,7 +5,6 @@ using System;
 using System.Reactive.Subjects;
 using System.Reactive.Linq;
 using Bralenix.Properties;
-using Bralenix.Models.Scheduler;
 using System.Windows;
 using Umbrella.Common.Util;
 

@@ -7,7 +7,6 @@ using System.Reactive.Subjects;
 using System.Windows.Controls;
 using Bralenix.Services;
 using Bralenix.ViewModels.ContentVMs;
-using BraleNix.Common.Utility;
 using Livet;
 using Reactive.Bindings;
 using Umbrella.Common;

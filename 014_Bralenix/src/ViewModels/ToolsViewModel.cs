@@ -1,8 +1,6 @@
 using Bralenix.Models;
 using Bralenix.Services;
-using Bralenix.Views.Dialog;
 using Livet;
-using Livet.EventListeners;
 using Reactive.Bindings;
 using System;
 using System.Diagnostics;

@@ -7,7 +7,6 @@ using Bralenix.Views.Pages.PageNavigations;
 using Umbrella.Common.ApplicationCommunication.PlatformAccess;
 using Umbrella.Common.Data.ConfigurationControl;
 using Umbrella.Common.Log;
-using Umbrella.Common.Model.ProfileEdit;
 
 namespace Bralenix.Views
 {

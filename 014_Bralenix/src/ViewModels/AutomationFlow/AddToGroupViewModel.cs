@@ -5,7 +5,6 @@ using System.Reactive.Linq;
 using System.Reactive.Subjects;
 using System.Threading.Tasks;
 using System.Windows;
-using Bralenix.Features.DeviceGroup;
 using Bralenix.Services;
 using Bralenix.ViewModels.ContentVMs;
 using Livet;
@@ -13,7 +12,6 @@ using Reactive.Bindings;
 using Umbrella.Common.Data.ConfigurationControl;
 using Umbrella.Common.Data.DeviceActionScenario;
 using Umbrella.Common.Data.DiscoveryAutomation;
-using Umbrella.Common.Data.DiscoveryResult;
 using Umbrella.Common.Util;
 using Umbrella.Common.Util.AutoConfiguration;
 

@@ -6,7 +6,6 @@ using System.Reactive.Linq;
 using System.Windows;
 using Bralenix.Models;
 using Bralenix.Models.Configurations;
-using Bralenix.Resources;
 using Bralenix.Services;
 using Bralenix.ViewModels.ContentVMs;
 using Livet;

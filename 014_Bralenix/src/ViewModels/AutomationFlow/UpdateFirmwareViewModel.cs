@@ -6,7 +6,6 @@ using Bralenix.Models;
 using Bralenix.Services;
 using Reactive.Bindings;
 using Umbrella.Common.Data.DeviceActionScenario;
-using Umbrella.Common.Data.DeviceCommand;
 using Umbrella.Common.Util;
 using Umbrella.Common.Util.AutoConfiguration;
 

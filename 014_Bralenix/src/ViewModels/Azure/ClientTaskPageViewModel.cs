@@ -2,7 +2,6 @@ using Bralenix.Models.Azure;
 using Bralenix.Properties;
 using Bralenix.Services;
 using Bralenix.Views.Pages.PageNavigations;
-using Livet.Messaging;
 using Reactive.Bindings;
 using System;
 using System.Collections.Generic;

@@ -3,7 +3,6 @@ using Bralenix.Models;
 using Bralenix.Properties;
 using NLog;
 using Reactive.Bindings;
-using Umbrella.Common.Data.Connections;
 using System.Windows;
 using System.Reactive.Subjects;
 using System.Threading.Tasks.Sources;

@@ -3,8 +3,6 @@ using Bralenix.Models;
 using Bralenix.Properties;
 using NLog;
 using Reactive.Bindings;
-using Umbrella.Common.Data.App;
-using Umbrella.Common.Data.Connections;
 using Umbrella.Common.Data.Device;
 using Umbrella.Common.Util;
 using Reactive.Bindings;

@@ -5,13 +5,11 @@ using NLog;
 using Reactive.Bindings;
 using Umbrella.Common.Data.ConfigurationControl;
 using Umbrella.Common.Data.Device;
-using Umbrella.Common.Data.Connections;
 using System.Windows;
 using Umbrella.Common.Data.Azure;
 using Umbrella.Common.Util;
 using System.Reactive.Linq;
 using System.Threading.Tasks.Sources;
-using Umbrella.Common.Data.App;
 
 namespace Bralenix.ViewModels.ContentVMs
 {

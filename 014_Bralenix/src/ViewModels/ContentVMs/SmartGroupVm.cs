@@ -3,7 +3,6 @@ using NLog;
 using Reactive.Bindings;
 using System.Collections.Generic;
 using Umbrella.Common.Data.ConfigurationControl;
-using Umbrella.Common.Data.Connections;
 using Umbrella.Common.Data.Device;
 using Umbrella.Common.Util;
 

@@ -1,14 +1,10 @@
 using Bralenix.Models;
-using Communication.File;
 using NLog;
 using Reactive.Bindings;
-using Umbrella.Common.Data.App;
 using Umbrella.Common.Data.ConfigurationControl;
 using System.Collections.Generic;
 using Bralenix.Properties;
-using Umbrella.Common.Data.Connections;
 using Umbrella.Common.Data.Device;
-using Umbrella.Common.Data.SystemSetting;
 using Umbrella.Common.Util;
 using System.Windows;
 

@@ -1,7 +1,6 @@
 using Bralenix.Models;
 using Bralenix.Properties;
 using NLog;
-using NLog.Fluent;
 using Reactive.Bindings;
 using System;
 using System.Collections.ObjectModel;

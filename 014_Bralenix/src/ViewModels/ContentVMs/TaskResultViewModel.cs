@@ -9,7 +9,6 @@ using Umbrella.Common.Data.AutoProvisioning;
 using Umbrella.Common.Data.ConfigurationControl;
 using Umbrella.Common.Data.DeviceActionScenario.DeviceActionScenarioData;
 using Umbrella.Common.Data.DiscoveryAutomation;
-using Umbrella.Common.Data.Libs;
 using Umbrella.Common.Data.Result;
 using Umbrella.Common.Data.TaskLog;
 using Umbrella.Common.Util;

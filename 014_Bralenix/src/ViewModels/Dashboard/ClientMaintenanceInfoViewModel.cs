@@ -8,9 +8,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reactive.Linq;
-using Umbrella.Common.Data.Client;
 using Umbrella.Common.Util;
-using Umbrella.Common.Data.Dashboard;
 
 namespace Bralenix.ViewModels.Dashboard
 {

@@ -9,7 +9,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reactive.Linq;
 using System.Windows;
-using Bralenix.UIModules.View;
 using Microsoft.WindowsAPICodePack.Dialogs;
 using Umbrella.Common.Util;
 using Umbrella.Common.Util.ConsumableReplacement;

@@ -12,14 +12,12 @@ using Bralenix.Models.Filtering;
 using Bralenix.Properties;
 using Bralenix.Services;
 using Bralenix.ViewModels.Azure;
-using Bralenix.ViewModels.Base;
 using Bralenix.ViewModels.ContentVMs;
 using Livet;
 using Reactive.Bindings;
 using Umbrella.Common.Data.AutoProvisioning;
 using Umbrella.Common.Data.ConfigurationControl;
 using Umbrella.Common.Data.TaskLog;
-using Umbrella.Common.Enum;
 
 namespace Bralenix.ViewModels.Dashboard
 {

@@ -11,7 +11,6 @@ using Reactive.Bindings;
 using Umbrella.Common.Data.ConfigurationControl;
 using Umbrella.Common.Data.Result;
 using Umbrella.Common.Util;
-using Umbrella.Common.Util.RequiringCertificateUpdate;
 using Bralenix.Services;
 
 namespace Bralenix.ViewModels.Dashboard;

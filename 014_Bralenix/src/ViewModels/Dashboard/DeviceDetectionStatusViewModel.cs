@@ -4,7 +4,6 @@ using System.Linq;
 using System.Reactive.Linq;
 using Bralenix.Models.Configurations;
 using Bralenix.ViewModels.ContentVMs;
-using BRAdmin.Common.Utility.Resource.Properties;
 using Livet;
 using LiveCharts;
 using Reactive.Bindings;

@@ -10,7 +10,6 @@ using Bralenix.ViewModels.ContentVMs;
 using Reactive.Bindings;
 using Umbrella.Common.Data.ConfigurationControl;
 using Umbrella.Common.Data.Device;
-using Umbrella.Common.Data.ExtendedData;
 
 namespace Bralenix.ViewModels.Dashboard;
 

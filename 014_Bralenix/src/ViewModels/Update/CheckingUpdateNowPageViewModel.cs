@@ -3,7 +3,6 @@ using Bralenix.Models.Configurations;
 using Bralenix.Services;
 using Livet;
 using Reactive.Bindings;
-using Reactive.Bindings.TinyLinq;
 using System;
 using System.Reactive.Concurrency;
 using System.Reactive.Linq;

@@ -1,7 +1,6 @@
 using Bralenix.Services;
 using Livet;
 using Reactive.Bindings;
-using Reactive.Bindings.TinyLinq;
 using System;
 
 namespace Bralenix.ViewModels.Update

@@ -1,7 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using UmbrellaUIModules.Common.Class;
-using UmbrellaUIModules.Common.Constants;
 using UmbrellaUIModules.Common.Helper;
 using UmbrellaUIModules.Views.Helper;
 
