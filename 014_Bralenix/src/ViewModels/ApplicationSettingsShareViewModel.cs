@@ -3,7 +3,6 @@ using System.Windows;
 using Bralenix.Models.Filtering;
 using Umbrella.Common.ApplicationCommunication;
 using Umbrella.Common.Data.ConfigurationControl;
-using Beans = Umbrella.Common.Utilities.Beans;
 using Bralenix.Views.Pages;
 using Reactive.Bindings;
 using Umbrella.Common.Data.Device;

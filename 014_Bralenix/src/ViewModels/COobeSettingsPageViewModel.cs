@@ -12,7 +12,7 @@ using Livet;
 using Reactive.Bindings;
 using Umbrella.Common.ApplicationCommunication.PlatformAccess;
 using Umbrella.Common.Data.Device;
-using Umbrella.Common.Data.Deploy.DeployData;
+using static Umbrella.Common.Data.Deploy.DeployData;
 using Umbrella.Common.Log;
 
 namespace Bralenix.ViewModels

@@ -5,7 +5,6 @@ using System.Windows;
 using Bralenix.Models.Filtering;
 using Umbrella.Common.ApplicationCommunication;
 using Umbrella.Common.Data.ConfigurationControl;
-using Beans = Umbrella.Common.Utilities.Beans;
 using Bralenix.Views.Pages;
 using Bralenix.Views.Pages.PageNavigations;
 using Reactive.Bindings;

@@ -1,3 +1,14 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Reactive.Subjects;
+using Bralenix.Services;
+using Bralenix.ViewModels.ContentVMs;
+using Umbrella.Common.ApplicationCommunication.Command;
+using Umbrella.Common.Data.AutoProvisioning;
+using Umbrella.Common.Data.ConfigurationControl;
+using Umbrella.Common.Data.TaskLog;
+
 namespace Bralenix.ViewModels;
 /// <summary>
 /// Distribution setting task

@@ -6,7 +6,6 @@ using System.Windows;
 using Bralenix.Models.Filtering;
 using Umbrella.Common.ApplicationCommunication;
 using Umbrella.Common.Data.ConfigurationControl;
-using Beans = Umbrella.Common.Utilities.Beans;
 using Bralenix.Services;
 using Bralenix.Views.Pages;
 using Bralenix.Views.Pages.PageNavigations;

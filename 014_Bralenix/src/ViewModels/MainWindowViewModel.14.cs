@@ -11,7 +11,6 @@ using System.Runtime.CompilerServices;
 using System.Runtime.Remoting.Contexts;
 using System.Security.Cryptography;
 using System.Xml.Linq;
-using UIModules;
 using Umbrella.Common;
 using Umbrella.Common.Data;
 using Umbrella.Common.Data.ConfigurationControl;

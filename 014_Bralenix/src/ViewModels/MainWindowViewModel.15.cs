@@ -21,7 +21,7 @@ using Umbrella.Common.ApplicationCommunication.PlatformAccess;
 using Umbrella.Common.Data.Azure;
 using Umbrella.Common.Data.ConfigurationControl;
 using Umbrella.Common.Data.Device;
-using Umbrella.Common.Data.DeviceActionScenario.DeviceActionScenarioData;
+using static Umbrella.Common.Data.DeviceActionScenario.DeviceActionScenarioData;
 using Umbrella.Common.Data.TaskLog;
 using LogData = Umbrella.Common.Data.LogDataManagement.LogData;
 

@@ -31,7 +31,7 @@ using Umbrella.Common.Data.Result;
 using Umbrella.Common.Data.TaskLog;
 using UmbrellaUIModules.Common.UserControls;
 using Task = System.Threading.Tasks.Task;
-using DeviceListDataGrid = Bradmin.UserControls.DeviceListDataGrid;
+using DeviceListDataGrid = Bralenix.Views.UserControls.DeviceListDataGrid;
 
 namespace Bralenix.ViewModels
 {

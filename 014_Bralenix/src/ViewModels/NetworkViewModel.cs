@@ -4,7 +4,7 @@ using System;
 using System.Diagnostics.CodeAnalysis;
 using System.Reactive.Linq;
 using Umbrella.Common.Data.ConfigurationControl;
-using Umbrella.Common.Data.ConfigurationControl.ConfigurationSectionProxy;
+using static Umbrella.Common.Data.ConfigurationControl.ConfigurationSectionProxy;
 using UmbrellaUIModules.ApplicationSettings.Models;
 
 namespace Bralenix.ViewModels

@@ -622,6 +622,25 @@ namespace Umbrella.Common.Util.Azure
         }
 
         /// <summary>
+        /// Result of checking access to a cloud folder, as the programs report it (OK, or the
+        /// first step that failed).
+        /// </summary>
+        public enum AccessCheckResult
+        {
+            OK,
+            NG_Directory,
+            NG_Read,
+            NG_Download,
+            NG_Add,
+            NG_Upload,
+            NG_Overwrite,
+            NG_Update,
+            NG_Delete,
+            NG_DownloadPathDoesNotExist,
+            Exception,
+        }
+
+        /// <summary>
         /// Result of checking access to table.
         /// </summary>
         public enum CheckAccessToTableResult

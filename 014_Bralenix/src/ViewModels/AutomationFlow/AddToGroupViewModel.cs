@@ -314,7 +314,7 @@ namespace Bralenix.ViewModels.AutomationFlow
             }
         }
 
-        public (bool Result, string Message) CheckSetting()
+        public (bool isSucceed, string message) CheckSetting()
         {
             if (IsSet.Value)
             {

@@ -20,7 +20,7 @@ using Umbrella.Common.Util.AutoConfiguration;
 using Umbrella.Common.Util.Deploy;
 using static Bralenix.Models.FolderHelper;
 using static Bralenix.Services.AutomationFlowService;
-using static Bralenix.ViewModels.AutomationFlow.SendFilesTaskPageViewModel;
+using static Bralenix.ViewModels.SendFilesTaskPageViewModel;
 using static Umbrella.Common.Data.DeviceActionScenario.DeviceActionScenarioData;
 using static Umbrella.Common.Util.AutoConfiguration.AutoConfigurationSettingsUtil;
 using static Umbrella.Common.Util.Deploy.FilePackager;
@@ -255,7 +255,7 @@ namespace Bralenix.ViewModels.AutomationFlow
             }
             return string.Empty;
         }
-        public (bool isValid, string message) CheckSetting()
+        public (bool isSucceed, string message) CheckSetting()
         {
             // An inactive step is always valid whatever its file list holds.
             if (!IsSet.Value)

@@ -1,7 +1,6 @@
 using Reactive.Bindings;
 using Livet;
 
-using UIModules;
 
 namespace Bralenix.ViewModels.ContentVMs
 {

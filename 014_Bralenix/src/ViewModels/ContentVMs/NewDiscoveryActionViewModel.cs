@@ -7,7 +7,7 @@ using Livet;
 using Reactive.Bindings;
 using Umbrella.Common.Data.AutoProvisioning;
 using Umbrella.Common.Data.ConfigurationControl;
-using Umbrella.Common.Data.DeviceActionScenario.DeviceActionScenarioData;
+using static Umbrella.Common.Data.DeviceActionScenario.DeviceActionScenarioData;
 using Umbrella.Common.Data.DiscoveryAutomation;
 using Umbrella.Common.Data.Result;
 using Umbrella.Common.Data.TaskLog;

@@ -4,7 +4,6 @@ using System.Linq;
 using Reactive.Bindings;
 using Livet;
 using Bralenix.Views.UserControls;
-using UIModules;
 using Bralenix.Properties;
 
 

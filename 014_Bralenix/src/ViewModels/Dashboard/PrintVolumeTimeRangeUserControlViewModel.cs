@@ -21,7 +21,7 @@ namespace Bralenix.ViewModels.Dashboard
         {
         }
 
-        public override (bool result, DateTimeOffset start, DateTimeOffset end) ShowCustomDialog(ConfigurationControl config)
+        public override (bool Result, DateTimeOffset End, DateTimeOffset Start) ShowCustomDialog(ConfigurationControl config)
         {
             // The dialog is seeded with the saved custom start and end strings, so it reopens on
             // the last chosen period.

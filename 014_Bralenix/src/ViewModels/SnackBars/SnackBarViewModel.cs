@@ -9,7 +9,6 @@ using Reactive.Bindings;
 using UmbrellaUIModules.Common.UserControls;
 using Umbrella.Common.Data.TaskLog;
 using Bralenix.Services;
-using static Bralenix.Services.ServerTaskService;
 
 namespace Bralenix.ViewModels.SnackBars
 {

@@ -7,7 +7,7 @@ namespace Bralenix.Views.UserControls
 	using System.Windows.Media;
 	using System.Windows.Media.Animation;
 
-	using Umbrella.Common.Data.Azure.AzureProfileStatus;
+	using static Umbrella.Common.Data.Azure.AzureProfileStatus;
 
 	/// <summary>
 	/// Pro4 Azureプロファイルカスタムコントロール
