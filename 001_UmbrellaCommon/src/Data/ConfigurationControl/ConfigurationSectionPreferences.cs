@@ -94,6 +94,25 @@ namespace Umbrella.Common.Data.ConfigurationControl
         }
 
         /// <summary>
+        ///     CSV delimiter of the exported files; the order is that of the delimiter list on the settings screen.
+        /// </summary>
+        public enum Delimiter
+        {
+            [EnumKeyValInfo("colon")] Colon,
+            [EnumKeyValInfo("comma")] Comma,
+            [EnumKeyValInfo("equal")] Equal,
+            [EnumKeyValInfo("semicolon")] Semicolon,
+            [EnumKeyValInfo("space")] Space,
+            [EnumKeyValInfo("tab")] Tab
+        }
+
+        /// <summary>
+        ///     Gets or sets the CSV delimiter.
+        /// </summary>
+        [SectionKey("csv_delimiter", true)]
+        public Delimiter CsvDelimiter { get; set; } = Delimiter.Comma;
+
+        /// <summary>
         ///     Gets or sets the lang.
         /// </summary>
         /// <value>The lang.</value>
@@ -146,5 +165,12 @@ namespace Umbrella.Common.Data.ConfigurationControl
         [SectionKey("connection.max", true)]
         [ValidationValue(1, 100000)]
         public int ConnectionMax { get; set; } = 1000;
+
+        /// <summary>
+        ///     Gets or sets how many devices one instant task works on at once.
+        /// </summary>
+        [SectionKey("instanttask.max", true)]
+        [ValidationValue(1, 1000)]
+        public int InstantTaskMax { get; set; } = 20;
     }
 }

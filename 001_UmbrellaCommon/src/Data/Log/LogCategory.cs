@@ -59,5 +59,53 @@ namespace Umbrella.Common.Data.Log
         Other,
         OAuth,
         TransferredFilesExport,
+
+        // added for 002 issue 5 (web API, certificates, send)
+        CertJob,
+        Certificate,
+        Debug,
+        PF,
+        Printer,
+        UserOperation,
+
+        // 008
+        UIModules_OAuth,
+        UIModules_OAuthSettings,
+
+        // added for 002 issue 4 (SNMP, device search)
+        Snmp,
+        NetWork,
+        Unknown,
+        Default,
+        Discovery,
+        ConnectionTest,
+        Firmware,
+        Control,
+        LibraryPrivate,
+        General,
+        AzureControl,
+
+        // added for 002 issue 5 (deploy engine)
+        SETTING,
+        ToolApp,
+        RecoveryCommand,
+        RecoveryOperation,
+        PortControl,
+        // added for 002 issue 6 (notifications, logs, exports, Azure, USB)
+        ActionSchedule,
+        AzurePostLog,
+        AzureUtil,
+        Device,
+        Line,
+        PfControl,
+        Syslog,
+        PjlUsbUtil,
+        Usb,
+        Threads,
+        FILE,
+        Server,
+        BrotherOnline,
+
+        // added for 002 issue 5 (deploy engine)
     }
 }

@@ -8,5 +8,15 @@ namespace Umbrella.Common.Data.Result
         Other = 0,
         Ca = 1,
         Dev = 2,
+        Client,
+        RootCertificate,
+        RawData,
+        DevCert,
+        preinstall,
+
+        // added for 002 issue 6 (task log export of certificate tasks)
+        CaCertificate,
+        DeviceCertificate,
+        AutoConfiguration,
     }
 }

@@ -1,12 +1,11 @@
 using Umbrella.PF.Control.EmailControl;
-using Umbrella.Common.Data.SmtpConfig.Bean;
 using Umbrella.Common.Data.ConfigurationControl;
 using Umbrella.Common.Data.Log;
 using Umbrella.Common.Log;
 using Umbrella.Common.Message;
 using Umbrella.Common.Util;
 using Umbrella.PF.Protocol.Smtp;
-using Umbrella.PF.Protocol.Smtp.SmtpWrapper;
+using static Umbrella.PF.Protocol.Smtp.SmtpWrapper;
 using System;
 using System.Linq;
 using System.Net;
@@ -16,13 +15,13 @@ namespace Umbrella.PF.BusinessLogic.Test
     public static class SmtpTest
     {
         /// <summary>
-        /// Returns true only for Result.Success; the subject returned by DoSend is dropped. The
+        /// Returns true only for SmtpWrapperResult.Success; the error text returned by DoSend is dropped. The
         /// body is sent as US-ASCII.
         /// </summary>
         public static bool SendEmailTest(string title, String from, String emailTo, ConfigurationSectionSmtpSettings config)
         {
-            (Result Result, String Subject) result = EmailUtil.DoSend(title, Body(), from, emailTo, BrSmtpEncoding.UsAscii, config);
-            if(result.Result == Result.Success)
+            var result = EmailUtil.DoSend(title, Body(), from, emailTo, BrSmtpEncoding.UsAscii, config);
+            if(result.Item1 == SmtpWrapperResult.Success)
             {
                 return true;
             }
@@ -39,12 +38,12 @@ namespace Umbrella.PF.BusinessLogic.Test
 
             string body =
                 // Fixed character strings
-                Smtp2Str.GetMessage(SmtpMessageId.BODY_FIXED_MSG1, MessageConstants.LanguageId.Location_EnGb) + backSlash +
+                Smtp2Str.GetMessage(SmtpMessageId.BODY_FIXED_MSG1, MessageConstants.LanguageId.English) + backSlash +
                 backSlash +
-                Smtp2Str.GetMessage(SmtpMessageId.BODY_FIXED_MSG2, MessageConstants.LanguageId.Location_EnGb) + backSlash +
-                Smtp2Str.GetMessage(SmtpMessageId.BODY_COMPUTER_NAME, MessageConstants.LanguageId.Location_EnGb) + GetPcName() + backSlash +
+                Smtp2Str.GetMessage(SmtpMessageId.BODY_FIXED_MSG2, MessageConstants.LanguageId.English) + backSlash +
+                Smtp2Str.GetMessage(SmtpMessageId.BODY_COMPUTER_NAME, MessageConstants.LanguageId.English) + GetPcName() + backSlash +
 
-                Smtp2Str.GetMessage(SmtpMessageId.BODY_SOFTWARE_VERSION, MessageConstants.LanguageId.Location_EnGb) + AppInfo.GetProductVersion(AppInfo.Pro4RegistryPath);
+                Smtp2Str.GetMessage(SmtpMessageId.BODY_SOFTWARE_VERSION, MessageConstants.LanguageId.English) + AppInfo.GetProductVersion(AppInfo.Pro4RegistryPath);
 
             return body;
         }

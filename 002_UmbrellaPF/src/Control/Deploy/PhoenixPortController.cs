@@ -13,7 +13,6 @@ using Umbrella.PF.Control.Deploy.ADKCorePCL.src.ADKCore.Shared.DataControl.firmw
 using Umbrella.PF.Control.Deploy.ADKCorePCL.src.ADKCore.Shared.DataControl.pjl;
 using Umbrella.PF.Control.Deploy.ADKCorePCL.src.ADKCore.Shared.DataControl.serio;
 using Environment = Umbrella.PF.Control.Deploy.ADKCorePCL.src.ADKCore.Shared.Environment;
-using Umbrella.PF.Control.Deploy.ADKCorePCL.src.ADKCore.Shared.Interface;
 
 namespace Umbrella.PF.Control.Deploy
 {
