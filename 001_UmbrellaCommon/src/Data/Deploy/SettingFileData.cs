@@ -54,6 +54,11 @@ namespace Umbrella.Common.Data.Deploy
                 }
                 return _data;
             }
+            // the deploy engine (002) puts reformatted or re-encrypted bytes back
+            set
+            {
+                _data = value;
+            }
         }
 
         public string ReadAllText()

@@ -33,6 +33,8 @@ namespace Umbrella.Common.Data.Device
         Net = Network,
         NET = Network,
         USB = Usb,
-        None = Unknown
+        None = Unknown,
+        // added for 002 issue 5 (interface still to be detected)
+        Detect = 6
     }
 }

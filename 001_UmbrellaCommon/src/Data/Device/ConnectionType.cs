@@ -33,6 +33,9 @@ namespace Umbrella.Common.Data.Device
         AzureWithoutWeb = EdgeClient,
         AzureClient = EdgeClient,
         AzureIot = EdgeClient,
-        UsbStandard = Usb
+        UsbStandard = Usb,
+        // added for 002 issue 5 (release connections, never deployed to)
+        PreRelease = 5,
+        GeneralRelease = 6
     }
 }

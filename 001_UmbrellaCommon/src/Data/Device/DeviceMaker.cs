@@ -25,6 +25,10 @@ namespace Umbrella.Common.Data.Device
         Fuji = 12,
         Other = 999,
         // the maker whose devices the SNMP functions support (002 BusinessLogic SnmpFunction)
-        None = Brother
+        None = Brother,
+        // added for 002 issue 5 (device profiles)
+        CompanyBrother = Brother,
+        Others = Other,
+        OTHER = Other
     }
 }

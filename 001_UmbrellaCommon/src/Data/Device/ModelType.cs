@@ -22,6 +22,11 @@ namespace Umbrella.Common.Data.Device
         // printers without the standby-state check (002 BusinessLogic SnmpFunction.IsDeviceBusyAsync)
         Printer = 7,
         A3 = 8,
-        Postscript = 9
+        Postscript = 9,
+        // added for 002 issue 5 (device search, deploy checks)
+        ADSUSB = 10,
+        System = 11,
+        SecurePrint = 12,
+        NONE = Unknown
     }
 }

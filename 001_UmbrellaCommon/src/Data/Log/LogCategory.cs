@@ -107,5 +107,6 @@ namespace Umbrella.Common.Data.Log
         BrotherOnline,
 
         // added for 002 issue 5 (deploy engine)
+        NetCommon,
     }
 }

@@ -250,5 +250,8 @@ namespace Umbrella.Common.Data.Result
         UpdatedAlready,
         Processing,
         SmtpSendFail,
+        // added for 002 issue 5 (device search over the network)
+        NetworkConnectFailed,
+        SystemError,
     }
 }

@@ -7,7 +7,9 @@ namespace Umbrella.Common.Data.Snmp
         public enum V1v2Priority
         {
             Snmpv1,
-            Snmpv2c
+            Snmpv2c,
+            // added for 002 issue 5 (device search)
+            V1 = Snmpv1
         }
 
         public enum SnmpV3KeyType

@@ -61,7 +61,11 @@ namespace Umbrella.Common.Util.Deploy
         /// <summary>The kind of device or file the encryption is for; every kind uses the same key scheme here.</summary>
         public enum Model
         {
-            Other
+            Other,
+            // added for 002 issue 5 (vendor list, ODM scanner packages)
+            Specified,
+            Ads4_Cds3,
+            CDS3
         }
 
         public class EncryptInfo

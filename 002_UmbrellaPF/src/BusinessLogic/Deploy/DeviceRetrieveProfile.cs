@@ -2,8 +2,6 @@ using System.IO;
 using Umbrella.Common.Data.Device;
 using Umbrella.Common.Data.Deploy;
 using Umbrella.PF.Control.Deploy;
-using Umbrella.PF.Control.Deploy.DataParse;
-using Umbrella.PF.Protocol.Telnet.Wrapper;
 
 namespace Umbrella.PF.BusinessLogic.Deploy
 {

@@ -1,8 +1,6 @@
 using Umbrella.Common.Data.Device;
 using Umbrella.Common.Data.Deploy;
 using Umbrella.PF.Control.Deploy;
-using Umbrella.PF.Control.Deploy.DataParse;
-using Umbrella.PF.Protocol.Telnet.Wrapper;
 
 namespace Umbrella.PF.BusinessLogic.Deploy
 {

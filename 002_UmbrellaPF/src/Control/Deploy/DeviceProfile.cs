@@ -143,7 +143,7 @@ namespace Umbrella.PF.Control.Deploy
                         DeviceProfile deviceProfile;
                         // Fails on any status other than NoError, on a null result, or on a model
                         // or serial mismatch.
-                        if (SettingUtils.UpdateDeviceProfile(this, out deviceProfile, cts.Token) != KyoceraUsbWrapper.KyoceraStatus.NoError ||
+                        if (SettingUtils.UpdateDeviceProfile(this, out deviceProfile, cts.Token).Item1 != SettingUtils.UpdateResult.Success ||
                             deviceProfile == null
                             || (!string.IsNullOrEmpty(ModelName) && !ModelName.Equals(deviceProfile.ModelName, StringComparison.OrdinalIgnoreCase))
                             || (!string.IsNullOrEmpty(SerialNumber) && !SerialNumber.Equals(deviceProfile.SerialNumber, StringComparison.OrdinalIgnoreCase)))

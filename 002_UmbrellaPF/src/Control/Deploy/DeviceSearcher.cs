@@ -18,7 +18,6 @@ using Umbrella.PF.Control.Discovery;
 using Umbrella.PF.Control.UsbControl;
 using Umbrella.PF.Control.Contents;
 using Umbrella.PF.Control.Deploy.Extensions;
-using Umbrella.PF.Protocol.Network;
 using Umbrella.PF.Protocol.Snmp;
 using Umbrella.PF.Protocol.UsbPort;
 

@@ -21,6 +21,9 @@ namespace Umbrella.PF.Control.Deploy
 
         public string OutputFile { get; set; }
 
+        /// <summary>Whether a retrieve writes OutputFile (an apply's verification reads only).</summary>
+        public bool NeedOutputFile { get; set; } = true;
+
         public string RetrievedPackagePassword { get; set; }
 
         public SettingCommunicationMode CommunicationMode { get; set; }

@@ -10,6 +10,15 @@ namespace Umbrella.PF.Control.Deploy
     /// </summary>
     public abstract class SettingConverter
     {
+        /// <summary>What a PML frame asks or answers (DmInfoParam; the USB side's static SettingConverter names the same).</summary>
+        public enum CommandType
+        {
+            Get,
+            Set,
+            ReplyGet,
+            ReplySet,
+        }
+
         protected SettingConverter(ConvertOptions convertOptions)
         {
             ConvertOptions = convertOptions;

@@ -179,7 +179,7 @@ namespace Umbrella.PF.Control.Deploy
         {
             string result;
             // USB wins; otherwise node name, then IP, then MAC, then "Network".
-            if (devProf.Interface.Connection == DeviceInterfaoceType.USB)
+            if (devProf.Interface.Connection == DeviceInterface.ConnectionType.USB)
             {
                 result = "USB";
             }

@@ -4,13 +4,9 @@ using System.Threading.Tasks;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
 using Newtonsoft.Json.Linq;
-using Umbrella.Common.PF.Device;
 using Umbrella.Common.Data.Device;
 using Umbrella.Common.Data.Deploy;
-using Umbrella.Common.Tracking.Deploy;
 using Umbrella.Common.Util.Deploy;
-using DeviceInterface = Umbrella.Common.PF.DeviceInterface;
-using SettingNativeConvertHelper = Umbrella.PF.Control.Deploy.SettingJsonConvertHelper.SettingNativeConvertHelper;
 
 namespace Umbrella.PF.Control.Deploy
 {
