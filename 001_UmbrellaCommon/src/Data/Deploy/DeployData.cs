@@ -15,6 +15,7 @@ namespace Umbrella.Common.Data.Deploy
             CSV = PlainJson,
             Archive = Package,
             EDPK = EncryptedPackage,
+            RawDataEncrypted = EncryptedPackage,
         }
 
         public static readonly string EXT_JSON = ".json";

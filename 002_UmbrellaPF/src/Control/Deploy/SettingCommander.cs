@@ -27,7 +27,7 @@ namespace Umbrella.PF.Control.Deploy
             var running = new List<Tuple<SettingProfile, Task<object>>>();
             while (waiting.Count > 0 || running.Count > 0)
             {
-                while (waiting.Count > 0 && running.Count < ParallelTaskExecutor.PARALLEL_EXECUTION_COUNTS_MAX)
+                while (waiting.Count > 0 && running.Count < SettingTask.ParallelTaskExecutor.PARALLEL_EXECUTION_COUNTS_MAX)
                 {
                     var profile = waiting.Dequeue();
                     running.Add(Tuple.Create(profile, Task.Run(() => CreateExecutionTask(profile, logger, cancelToken))));

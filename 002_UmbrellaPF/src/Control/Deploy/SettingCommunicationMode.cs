@@ -10,5 +10,9 @@ namespace Umbrella.PF.Control.Deploy
         SecureConnection,
         PhoenixSessionManagerMode,
         NOT_OPEN_SESSION,
+        // a trial run: nothing is restarted (FinalizeApplyCommonTask)
+        PreTest,
+        // the device is only identified: no wait for it to be ready (FinalizeApplyTask)
+        Identify,
     }
 }

@@ -100,6 +100,12 @@ namespace Umbrella.PF.Control.Deploy
             }
         }
 
+        /// <summary>The setting json as text (logs and dumps).</summary>
+        public string ToJson()
+        {
+            return ToString();
+        }
+
         public override string ToString()
         {
             return Encoding.UTF8.GetString(SettingJsonData?.Contents ?? new byte[0]);

@@ -228,7 +228,7 @@ namespace Umbrella.PF.Control.Deploy.SettingTask
         protected override async Task ResolveDelayCauseAsync()
         {
             // Pre-Test mode, no need to reboot
-            if (ApplyOptions.CommunicationMode == CommunicationMode.PreTest)
+            if (ApplyOptions.CommunicationMode == SettingCommunicationMode.PreTest)
             {
                 // Pre-test runs skip the base resolution step.
                 return;

@@ -329,7 +329,7 @@ namespace Umbrella.PF.Control.Deploy.SettingTask
         private async Task<bool> DeviceRebootAsync(CancellationToken token)
         {
             bool rebootSuccess = true;
-            if (this._clonedDevice.Interface.Connection == BrInterfaceType.USB)
+            if (this._clonedDevice.Interface.Connection == DeviceInterface.ConnectionType.USB)
             {
                 rebootSuccess = await SettingUtils.RequestDeviceRebootAsync(this._clonedDevice, token, true).ConfigureAwait(false);
             }
@@ -437,7 +437,7 @@ namespace Umbrella.PF.Control.Deploy.SettingTask
         /// </summary>
         protected override async Task ResolveDelayCauseAsync()
         {
-            if (this.ApplyOptions.CommunicationMode == CommunicationMode.Identify)
+            if (this.ApplyOptions.CommunicationMode == SettingCommunicationMode.Identify)
             {
                 return;
             }
