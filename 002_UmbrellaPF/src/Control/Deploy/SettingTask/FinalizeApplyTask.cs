@@ -206,7 +206,7 @@ namespace Umbrella.PF.Control.Deploy.SettingTask
                                     _settingData.Settings,
                                     retrieveResult.Setting.Settings,
                                     SettingPjlConvertHelper.LoadPjlTable(this.ApplyOptions.ConvertOptions),
-                                    out errors,
+                                    ref errors,
                                     _settingData.Converter.NoVerifyPaths).AreIdentical)
                         {
                             await WriteDebugLogAsync(SettingLogger.LogLevel.Trace, "[Comparing] Compared result is not same.").ConfigureAwait(false);
