@@ -10,6 +10,8 @@ namespace Umbrella.PF.BusinessLogic.DeviceLog
         public Dictionary<string , DeviceLogScenarioStatus> CollectionResult;
         public Dictionary<string, SmtpWrapperResult> SmtpResult;
         public DeviceLogOtherError OtherResult;
+        // The state of the OAuth account the log was mailed with.
+        public Umbrella.Common.Data.OAuth.RequestTokensResult OauthResult;
         public DeviceLogMainResult() 
         {
             CollectionResult = new Dictionary<string , DeviceLogScenarioStatus>();

@@ -8,5 +8,8 @@ namespace Umbrella.PF.Control.DeviceLog
     {
         Success = 0,
         Undefined = Success,
+        // added for the export of the device log job (DeviceLogMain)
+        ProfileNotFound,
+        FileSaveError,
     }
 }

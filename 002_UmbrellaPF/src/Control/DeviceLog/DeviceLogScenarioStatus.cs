@@ -29,5 +29,8 @@ namespace Umbrella.PF.Control.DeviceLog
         /// The Status of the Scenario result is Internal Error
         /// </summary>
         InternalErrorUnknown,
+
+        // a device of the table whose log did not come (the service's device log job)
+        Err,
     }
 }
