@@ -2,7 +2,6 @@ using Bralenix.Models;
 using Bralenix.Services;
 using Bralenix.ViewModels.ContentVMs;
 using Livet;
-using Livet.Messaging.Windows;
 using Reactive.Bindings;
 using System;
 using System.Collections.Generic;
@@ -16,13 +15,12 @@ using System.Windows.Controls;
 using Umbrella.Common.Data.AutoProvisioning;
 using Umbrella.Common.Data.ConfigurationControl;
 using Umbrella.Common.Data.DeviceActionScenario;
-using Umbrella.Common.Data.SystemMonitor;
 using Umbrella.Common.Util;
 using Umbrella.Common.Util.AutoConfiguration;
 using Umbrella.Common.Util.Deploy;
 using static Bralenix.Models.FolderHelper;
 using static Bralenix.Services.AutomationFlowService;
-using static Bralenix.ViewModels.AutomationFlow.SendFilesTaskPageViewModel;
+using static Bralenix.ViewModels.SendFilesTaskPageViewModel;
 using static Umbrella.Common.Data.DeviceActionScenario.DeviceActionScenarioData;
 using static Umbrella.Common.Util.AutoConfiguration.AutoConfigurationSettingsUtil;
 using static Umbrella.Common.Util.Deploy.FilePackager;
@@ -257,7 +255,7 @@ namespace Bralenix.ViewModels.AutomationFlow
             }
             return string.Empty;
         }
-        public (bool isValid, string message) CheckSetting()
+        public (bool isSucceed, string message) CheckSetting()
         {
             // An inactive step is always valid whatever its file list holds.
             if (!IsSet.Value)
