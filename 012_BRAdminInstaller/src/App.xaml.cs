@@ -244,7 +244,7 @@ namespace BRAdmin.Installer {
                 PlatformAccess.Instance.CallbackActionCommand = command => Task.Run (() => CallbackAction (command));
                 var platformAccess = PlatformAccess.Instance;
                 if (!platformAccess.Connect (AppInfo.GetDataBaseFolder () + AppInfo.DbFileName, null, true)) {
-                    MainWindowService.ShowErrorDialog (Properties.Resources.Message_Error_BackgroundService, Application.Current.MainWindow);
+                    MainWindowService.ShowErrorDialog (Installer.Properties.Resources.Message_Error_BackgroundService, Application.Current.MainWindow);
                     Logger.Error (LogCategory.Application, "BRAdmin Service Error.");
                     MergeLogAndExit (false);
                 }
@@ -311,7 +311,7 @@ namespace BRAdmin.Installer {
                     command => Task.Run (() => CallbackAction (command));
                 var platformAccess = PlatformAccess.Instance;
                 if (!platformAccess.Connect (AppInfo.GetDataBaseFolder () + AppInfo.DbFileName, null, true)) {
-                    MainWindowService.ShowErrorDialog (Properties.Resources.Message_Error_BackgroundService, Application.Current.MainWindow);
+                    MainWindowService.ShowErrorDialog (Installer.Properties.Resources.Message_Error_BackgroundService, Application.Current.MainWindow);
                     Logger.Error (LogCategory.Application, "BRAdmin Service Error.");
                     MergeLogAndExit (false);
                 }
@@ -382,7 +382,7 @@ namespace BRAdmin.Installer {
                     if (!_isNoGui) {
                         // The dialog is modal and closing it exits with code 1, so the loop does
                         // not go on after a failed import.
-                        ShowImportError (Properties.Resources.Message_Error_ImportSettingFailed);
+                        ShowImportError (Installer.Properties.Resources.Message_Error_ImportSettingFailed);
                     }
                     else {
                         MergeLogAndExit (false);
@@ -404,7 +404,7 @@ namespace BRAdmin.Installer {
                 if (returnValue == -1) {
                     Logger.Error (LogCategory.Application, "Import DiscoveryAutomation Error.");
                     if (!_isNoGui) {
-                        ShowImportError (Properties.Resources.Message_Error_ImportSettingFailed);
+                        ShowImportError (Installer.Properties.Resources.Message_Error_ImportSettingFailed);
                     }
                     else {
                         MergeLogAndExit (false);
@@ -517,22 +517,22 @@ namespace BRAdmin.Installer {
                     case CallbackResult.ErrorNoImportZipFile:
                         Logger.Error (LogCategory.Application, "Import failed. ZipFile does not exist.");
                         isError = true;
-                        msg = Properties.Resources.Message_Error_ImportFailedNoZipFile;
+                        msg = Installer.Properties.Resources.Message_Error_ImportFailedNoZipFile;
                         break;
                     case CallbackResult.ErrorImportProfile:
                         Logger.Error (LogCategory.Application, "Failed to import Profiles into setting.ini.");
                         isError = true;
-                        msg = Properties.Resources.Message_Error_ImportFailed;
+                        msg = Installer.Properties.Resources.Message_Error_ImportFailed;
                         break;
                     case CallbackResult.ExistNoDistributionProfile:
                         Logger.Error (LogCategory.Application, "Import failed. Profile does not exist.");
                         isError = true;
-                        msg = Properties.Resources.Message_Error_ImportFailedNoProfile;
+                        msg = Installer.Properties.Resources.Message_Error_ImportFailedNoProfile;
                         break;
                     default:
                         Logger.Error (LogCategory.Application, "Internal error.");
                         isError = true;
-                        msg = Properties.Resources.Message_Error_Internal;
+                        msg = Installer.Properties.Resources.Message_Error_Internal;
                         break;
                     }
 

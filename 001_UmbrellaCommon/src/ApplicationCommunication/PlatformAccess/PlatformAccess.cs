@@ -31,7 +31,7 @@ namespace Umbrella.Common.ApplicationCommunication.PlatformAccess
         private const int AllScenarios = -1;
 
         /// <summary>Sub ids of the light solution scenarios.</summary>
-        private const int LightSolutionActivate = 1, LightSolutionRecovery = 2;
+        private const int LightSolutionActivate = 1, LightSolutionRecovery = 2, ImportDiscoveryDeviceEntry = 2;
 
         private readonly object _writeLock = new object();
         private NamedPipeClientStream _pipe;
@@ -255,6 +255,16 @@ namespace Umbrella.Common.ApplicationCommunication.PlatformAccess
         public Task<int> DiscoverAsync()
         {
             return RunScenarioAsync(DeviceActionScenarioData.ActionType.Discover);
+        }
+
+        /// <summary>
+        /// Asks the service to import a discovery-automation package (zip); the result comes back
+        /// through the task log of the scenario.
+        /// </summary>
+        public Task<int> ImportDiscoveryAutomationDataAsync(string zipFileFullPathName)
+        {
+            return RunScenarioAsync(DeviceActionScenarioData.ActionType.DiscoveryAutomation, ImportDiscoveryDeviceEntry,
+                DeviceTask(null, null, new DeviceActionCommon { ImportDiscoveryAutomationData = new ImportDiscoveryAutomationData { ZipFileFullPathName = zipFileFullPathName } }));
         }
 
         public Task<int> SendFileAsync(List<string> deviceId, string password, string filePath)

@@ -235,6 +235,24 @@ namespace Umbrella.Common.Data.ConfigurationControl
             return 0;
         }
 
+        /// <summary>
+        /// Puts back the client and master ids of an earlier setting.ini, so that a reinstall
+        /// keeps this PC's identity in the Azure tables (the installer, 012).
+        /// </summary>
+        public void UpdateClientId(ConfigurationControl previous)
+        {
+            var previousClientId = previous?.SectionAzureProfile.FirstOrDefault()?.ModeClientId;
+            if (!string.IsNullOrEmpty(previousClientId) && SectionAzureProfile.Any())
+            {
+                SectionAzureProfile.First().CheckAndSet(x => x.ModeClientId, previousClientId);
+            }
+
+            if (!string.IsNullOrEmpty(previous?.SectionAzureMaster.ModeMasterId))
+            {
+                SectionAzureMaster.CheckAndSet(x => x.ModeMasterId, previous.SectionAzureMaster.ModeMasterId);
+            }
+        }
+
         public bool ModifySectionAzureProfile()
         {
             var hasModified = false;

@@ -1189,6 +1189,15 @@ namespace Umbrella.Common.Data.ConfigurationControl
             SnmpV3WellKnownSimpleDesKeyError = 10,
             NormalModified = 11,
             ErrProfileSectionNotProper = 12,
+
+            // the installer's (012) names: read, and read with values normalised
+            NoUsage = Normal,
+            ParseIniFileSuccess = Normal,
+            DateFormatError = NormalModified,
+            ParseIniFileWarning = NormalModified,
+            // and its own checks: too many items, a folder path that is not absolute
+            ParseIniFileErrorDataFormat = 100,
+            InvalidPath,
         }
     }
 }

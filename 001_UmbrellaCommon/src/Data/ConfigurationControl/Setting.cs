@@ -295,6 +295,8 @@ namespace Umbrella.Common.Data.ConfigurationControl
         // the master reads its devices from the cloud tables (002 Discovery/Refresh)
         CloudOnly = Master,
         ModeF_Azure = Master,
+        // the installer (012): this PC uses the Azure connection as a client (its table row)
+        Use = Client,
     }
 
     /// <summary>

@@ -40,6 +40,9 @@ namespace Umbrella.Common.Data.DeviceActionScenario
             Send,
             SendCryptPjl,
             DeviceApplication,
+
+            // the end of a discovery, as the installer (012) reads DeviceDiscoveryProgressUpdate
+            Completed,
         }
 
         /// <summary>The program that made a scenario (kept in the task log's ApplicationId).</summary>

@@ -250,5 +250,11 @@ namespace Umbrella.Common.Data.Result
         UpdatedAlready,
         Processing,
         SmtpSendFail,
+
+        // the installer's (012) import results
+        NoError = Success,
+        ErrorNoImportZipFile = 500,
+        ErrorImportProfile,
+        ExistNoDistributionProfile,
     }
 }
