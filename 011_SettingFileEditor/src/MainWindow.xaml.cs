@@ -45,7 +45,7 @@ namespace SettingFileEditor
             if (MdtEulaUtil.NeedsMdtEula()
                 && !ApplicationAuthenticator.AlreadyAccepted)
             {
-                Window messageWindow = new MessageBoxDialog(Properties.Resources.EDITOR_TITLE, "", Properties.Resources.EDITOR_EULA_ERROR, MessageType.Error, ButtonType.Ok);
+                Window messageWindow = new MessageBoxDialog(Properties.Resources.EDITOR_TITLE, "", Properties.Resources.EDITOR_EULA_ERROR, MessageType.Caution, ButtonType.OK);
                 messageWindow.WindowStartupLocation = WindowStartupLocation.CenterScreen;
                 messageWindow.ShowDialog();
                 Environment.Exit(0);

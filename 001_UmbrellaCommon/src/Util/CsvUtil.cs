@@ -28,7 +28,7 @@ namespace Umbrella.Common.Util
         /// <param name="csvText"></param>
         /// <param name="delim"></param>
         /// <returns></returns>
-        public static List<string[]> CsvTextToList(string csvText, string delim = ",")
+        public static List<string[]> CsvTextToList(string csvText, string delim = ",", bool trimFields = false)
         {
             var lines = new List<string[]>();
 
@@ -42,6 +42,10 @@ namespace Umbrella.Common.Util
             using (var parser = new CsvParser(sr, CultureInfo.InvariantCulture))
             {
                 parser.Configuration.Delimiter = delim;
+                if (trimFields)
+                {
+                    parser.Configuration.TrimOptions = CsvHelper.Configuration.TrimOptions.Trim;
+                }
                 string[] values;
                 // Read returns null at end of input; each array is one record, with quoted commas
                 // and line breaks kept inside a single field.

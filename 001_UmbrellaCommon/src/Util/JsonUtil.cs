@@ -10,6 +10,18 @@ namespace Umbrella.Common.Util
     public static class JsonUtil
     {
         /// <summary>
+        /// Parses a JSON object leaving date strings as strings, so that no time zone conversion
+        /// changes them (the setting file editor, 011).
+        /// </summary>
+        public static Newtonsoft.Json.Linq.JObject ParseToJObjectWoTimeZoneConversion(string json)
+        {
+            using (var reader = new JsonTextReader(new System.IO.StringReader(json)) { DateParseHandling = DateParseHandling.None })
+            {
+                return Newtonsoft.Json.Linq.JObject.Load(reader);
+            }
+        }
+
+        /// <summary>
         /// Json文字列をClassにデシリアライズ
         /// </summary>
         /// <typeparam name="T">デシリアル対象Class</typeparam>

@@ -27,13 +27,13 @@ namespace SettingFileEditor.Models
         // 拡張子を格納した辞書
         private static readonly Dictionary<ExtType, string> extensionTable = new Dictionary<ExtType, string>()
         {
-            { ExtType.Setting, ".json" },
-            { ExtType.PJL,     ".pjl"  },
-            { ExtType.PRN,     ".prn"  },
-            { ExtType.DJF,     ".djf"  },
-            { ExtType.DPK,     ".dpk"  },
-            { ExtType.EDPK,    ".edpk" },
-            { ExtType.CSV,     ".csv"  }
+            { ExtType.Json, ".json" },
+            { ExtType.Pjl,     ".pjl"  },
+            { ExtType.Prn,     ".prn"  },
+            { ExtType.Djf,     ".djf"  },
+            { ExtType.Dpk,     ".dpk"  },
+            { ExtType.Edpk,    ".edpk" },
+            { ExtType.Csv,     ".csv"  }
         };
     }
 }

@@ -1,5 +1,4 @@
 using Livet;
-using Livet.Messaging.IO;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Reactive.Bindings;

@@ -1,4 +1,3 @@
-using Livet.Messaging;
 using SettingFileEditor.Models.ETC.Files;
 using SettingFileEditor.Services.FileDialogs;
 using SettingFileEditor.ViewModels;
@@ -6,6 +5,8 @@ using SettingFileEditor.Views;
 using System.Collections.Generic;
 using System.Windows;
 using UmbrellaUIModules.Models;
+using ExtType = UmbrellaUIModules.Models.ExtType;
+using StandardFileDialogService = SettingFileEditor.Services.FileDialogs.StandardFileDialogService;
 
 namespace SettingFileEditor.Services
 {
@@ -50,7 +51,7 @@ namespace SettingFileEditor.Services
         public static string OpenImportFileDialog(string filePath = "")
         {
             return StandardFileDialogService.OpenFile(
-                filterExtTypes: new[] { ExtType.csv, ExtType._csv },
+                filterExtTypes: new[] { ExtType.Csv, ExtType.Zip },
                 filterName: Properties.Resources.MAIN_SELECT_DEPLOYMENT_PROFILE_FILTER,
                 saveFolderManager: new SaveFolderManager("SaveFolderPath"),
                 initialFilePath: filePath);
@@ -64,8 +65,8 @@ namespace SettingFileEditor.Services
         {
             var filterTypes = new Dictionary<IEnumerable<ExtType>, string>
             {
-                { new[] { ExtType.csv }, Properties.Resources.MAIN_SELECT_DEPLOYMENT_PROFILE_FILTER },
-                { new[] { ExtType._csv }, Properties.Resources.MAIN_SELECT_DEPLOYMENT_PROFILE_FILTER }
+                { new[] { ExtType.Csv }, Properties.Resources.MAIN_SELECT_DEPLOYMENT_PROFILE_FILTER },
+                { new[] { ExtType.Zip }, Properties.Resources.MAIN_SELECT_DEPLOYMENT_PROFILE_FILTER }
             };
             // With no initial path, the dialog starts in the remembered folder and the first
             // filter is selected.
@@ -80,8 +81,8 @@ namespace SettingFileEditor.Services
         {
             var filterTypes = new Dictionary<IEnumerable<ExtType>, string>
             {
-                { new[] { ExtType.csv }, Properties.Resources.MAIN_SELECT_DEPLOYMENT_PROFILE_FILTER },
-                { new[] { ExtType._csv }, Properties.Resources.MAIN_SELECT_DEPLOYMENT_PROFILE_FILTER }
+                { new[] { ExtType.Csv }, Properties.Resources.MAIN_SELECT_DEPLOYMENT_PROFILE_FILTER },
+                { new[] { ExtType.Zip }, Properties.Resources.MAIN_SELECT_DEPLOYMENT_PROFILE_FILTER }
             };
             return StandardFileDialogService.SaveFile(filterExtTypePairs: filterTypes, saveFolderManager: new SaveFolderManager("SaveFolderPath"), oldFilePath);
         }

@@ -9,6 +9,14 @@ namespace SettingFileEditor.Services
     /// </summary>
     public static class WindowServiceCommon
     {
+        /// <summary>
+        /// The answers of the save dialogs (their SelectedStatus).
+        /// </summary>
+        public static class DialogStatus
+        {
+            public const string Save = "Save", NoSave = "NoSave", Cancel = "Cancel";
+        }
+
         public static void ShowErrorMessage(string message)
         {
             // A new MessageBoxService is created for each call, so nothing is kept between
@@ -16,8 +24,8 @@ namespace SettingFileEditor.Services
             new MessageBoxService().ShowMessage(
                 Resources.EDITOR_TITLE,
                 message,
-                MessageType.Error,
-                ButtonType.Ok);
+                MessageType.Caution,
+                ButtonType.OK);
         }
 
         public static void ShowInformationMessage(string message)
@@ -26,7 +34,7 @@ namespace SettingFileEditor.Services
                 Resources.EDITOR_TITLE,
                 message,
                 MessageType.Information,
-                ButtonType.Ok);
+                ButtonType.OK);
         }
 
         public static void ShowCompleteMessage(string message)
@@ -35,7 +43,7 @@ namespace SettingFileEditor.Services
                 Resources.EDITOR_TITLE,
                 message,
                 MessageType.Complete,
-                ButtonType.Ok);
+                ButtonType.OK);
         }
     }
 }

@@ -96,7 +96,7 @@ namespace SettingFileEditor.ViewModels
                 {
                     string importCsvTeext = null;
                     string importCsvFilePath = DeployProfileFilePath.Value;
-                    if (importCsvFilePath.EndsWith(ExtType.ZIP.GetString(), StringComparison.InvariantCultureIgnoreCase))
+                    if (importCsvFilePath.EndsWith(ExtType.Zip.GetString(), StringComparison.InvariantCultureIgnoreCase))
                     {
                         // Only the first entry of the archive is read, using the password verified
                         // by CheckZip.
@@ -156,7 +156,7 @@ namespace SettingFileEditor.ViewModels
                 }
 
                 // The output format follows the chosen save extension, not the input's.
-                if (exportCsvFilePath.EndsWith(ExtType.ZIP.GetString(), StringComparison.InvariantCultureIgnoreCase))
+                if (exportCsvFilePath.EndsWith(ExtType.Zip.GetString(), StringComparison.InvariantCultureIgnoreCase))
                 {
                     // パスワード
                     ResultInfo<string> inputPassword =  new InputPasswordWindowService(null).Show(owner: null, isAllowEmpty: false);
@@ -171,7 +171,7 @@ namespace SettingFileEditor.ViewModels
                     using (var createStream = new ZipOutputStream(fileStream) {Password = inputPassword.Value})
                     {
                         // The single entry is named after the zip file, with the CSV extension.
-                        createStream.PutNextEntry(Path.GetFileNameWithoutExtension(exportCsvFilePath) + "." + ExtType.CSV.GetString());
+                        createStream.PutNextEntry(Path.GetFileNameWithoutExtension(exportCsvFilePath) + "." + ExtType.Csv.GetString());
                         // Both output paths write UTF-8 without a byte order mark.
                         var csvByteArray = Encoding.UTF8.GetBytes(csvText);
                         createStream.Write(csvByteArray, 0, csvByteArray.Length);
@@ -195,7 +195,7 @@ namespace SettingFileEditor.ViewModels
 
         private void CheckZip()
         {
-            if (DeployProfileFilePath?.Value?.EndsWith(ExtType.ZIP.GetString(), StringComparison.OrdinalIgnoreCase) != true)
+            if (DeployProfileFilePath?.Value?.EndsWith(ExtType.Zip.GetString(), StringComparison.OrdinalIgnoreCase) != true)
             {
                 return;
             }

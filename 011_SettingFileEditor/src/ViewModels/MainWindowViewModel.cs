@@ -1,5 +1,4 @@
 using Ionic.Zip;
-using Livet.EventListeners;
 using Newtonsoft.Json.Linq;
 using Reactive.Bindings;
 using Reactive.Bindings.Extensions;
@@ -17,7 +16,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Forms;
 using Umbrella.Common.Data.Deploy;
-using Umbrella.Common.Properties;
 using Umbrella.Common.Util;
 using UmbrellaUIModules.Models;
 using ssp = SettingFileEditor.Properties;
@@ -181,7 +179,7 @@ namespace SettingFileEditor.ViewModels
 					}
 				}
 
-				if (ExtensionService.GetExtType(filepath) == ExtType.edpk)
+				if (ExtensionService.GetExtType(filepath) == ExtType.Edpk)
 				{
 					var result = new InputPasswordWindowService().Show();
 					if (!result.IsSuccess)
@@ -333,7 +331,7 @@ namespace SettingFileEditor.ViewModels
 
 			// Only a Safed result closes the app; any other state is shown as a message and the
 			// editor stays open for another try.
-			if (resultState == AdvancedModeManager.ApplyResultState.Safed)
+			if (resultState == AdvancedModeManager.ApplyResultState.Success)
 			{
 				ShowCompleteMessage(ssp.Resources.EDITOR_AUTO_CLOSE_MESSAGE);
 				Environment.Exit(0);
@@ -567,7 +565,7 @@ namespace SettingFileEditor.ViewModels
 				{
 					return;
 				}
-				if (filePath.EndsWith(ExtType.zip.GetString(), StringComparison.InvariantCultureIgnoreCase))
+				if (filePath.EndsWith(ExtType.Zip.GetString(), StringComparison.InvariantCultureIgnoreCase))
 				{
 					var result = new InputPasswordWindowService().Show();
 					if (!result.IsSuccess)

@@ -42,7 +42,7 @@ namespace SettingFileEditor.Views
             base.OnSourceInitialized(e);
             // Done here rather than in the constructor because the window handle exists by this
             // point.
-            Helper.IconHelper.RemoveIcon(this);
+            UmbrellaUIModules.Views.Helper.IconHelper.RemoveIcon(this);
         }
     }
 }

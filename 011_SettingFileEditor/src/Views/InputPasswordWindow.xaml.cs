@@ -1,7 +1,7 @@
 using System;
 using System.Windows;
 using System.Windows.Controls;
-using SettingFileEditor.Views.Helper;
+using UmbrellaUIModules.Views.Helper;
 
 namespace SettingFileEditor.Views
 {

@@ -10,7 +10,7 @@ namespace SettingFileEditor.Views
         protected override void OnSourceInitialized(System.EventArgs e)
         {
             base.OnSourceInitialized(e);
-            Helper.IconHelper.RemoveIcon(this);
+            UmbrellaUIModules.Views.Helper.IconHelper.RemoveIcon(this);
         }
 
         /// <summary>

@@ -11,7 +11,7 @@ namespace SettingFileEditor.Views
         protected override void OnSourceInitialized(System.EventArgs e)
         {
             base.OnSourceInitialized(e);
-            Helper.IconHelper.RemoveIcon(this);
+            UmbrellaUIModules.Views.Helper.IconHelper.RemoveIcon(this);
         }
         public string SelectedStatus { get; private set; }
 

@@ -15,6 +15,10 @@ namespace Umbrella.Common.Data.Deploy
             CSV = PlainJson,
             Archive = Package,
             EDPK = EncryptedPackage,
+            // and the setting file editor (011)
+            dat = PlainJson,
+            dpk = Package,
+            edpk = EncryptedPackage,
         }
 
         public static readonly string EXT_JSON = ".json";

@@ -1,5 +1,5 @@
-using Livet.Messaging;
 using UmbrellaUIModules.Models;
+using ExtType = UmbrellaUIModules.Models.ExtType;
 using SettingFileEditor.Models.ETC.Files;
 using System.Collections.Generic;
 using SettingFileEditor.Properties;
@@ -16,7 +16,7 @@ namespace SettingFileEditor.Services.FileDialogs
         /// remembered under "SaveFolderPath".
         /// </summary>
         public static string OpenFileDialog() => StandardFileDialogService.OpenFile(
-            filterExtTypes: new[] { ExtType.csv, ExtType._csv },
+            filterExtTypes: new[] { ExtType.Csv, ExtType.Zip },
             filterName: Resources.EDITOR_MAPPLY_CSV_FILE,
             saveFolderManager: new SaveFolderManager("SaveFolderPath"));
 
@@ -28,8 +28,8 @@ namespace SettingFileEditor.Services.FileDialogs
         {
             var filterTypes = new Dictionary<IEnumerable<ExtType>, string>
             {
-                { new[] { ExtType.csv }, Resources.EDITOR_MAPPLY_CSV_FILE },
-                { new[] { ExtType._csv }, Resources.EDITOR_MAPPLY_CSV_FILE }
+                { new[] { ExtType.Csv }, Resources.EDITOR_MAPPLY_CSV_FILE },
+                { new[] { ExtType.Zip }, Resources.EDITOR_MAPPLY_CSV_FILE }
             };
             return StandardFileDialogService.SaveFile(filterExtTypePairs: filterTypes, saveFolderManager: new SaveFolderManager("SaveFolderPath"), oldFilePath);
         }

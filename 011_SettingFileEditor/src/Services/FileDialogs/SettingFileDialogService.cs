@@ -2,6 +2,7 @@ using SettingFileEditor.Models.ETC.Files;
 using SettingFileEditor.Services.FileDialogs;
 using System.Collections.Generic;
 using UmbrellaUIModules.Models;
+using ExtType = UmbrellaUIModules.Models.ExtType;
 
 namespace SettingFileEditor.Services.FileDialogs
 {
@@ -15,7 +16,7 @@ namespace SettingFileEditor.Services.FileDialogs
         /// under "SaveFolderPath".
         /// </summary>
         public static string OpenFileDialog() => StandardFileDialogService.OpenFile(
-            filterExtTypes: new[] { ExtType.brd, ExtType.bin, ExtType._bin },
+            filterExtTypes: new[] { ExtType.Json, ExtType.Dpk, ExtType.Edpk },
             filterName: Properties.Resources.MAIN_PROFILE_LIST_HEADER_SETTINGFILE,
             saveFolderManager: new SaveFolderManager("SaveFolderPath"));
 
@@ -27,9 +28,9 @@ namespace SettingFileEditor.Services.FileDialogs
         {
             var filterTypes = new Dictionary<IEnumerable<ExtType>, string>
             {
-                { new[] { ExtType.brd }, Properties.Resources.MAIN_PROFILE_LIST_HEADER_SETTINGFILE },
-                { new[] { ExtType.bin }, Properties.Resources.MAIN_PROFILE_LIST_HEADER_SETTINGFILE },
-                { new[] { ExtType._bin }, Properties.Resources.MAIN_PROFILE_LIST_HEADER_SETTINGFILE }
+                { new[] { ExtType.Json }, Properties.Resources.MAIN_PROFILE_LIST_HEADER_SETTINGFILE },
+                { new[] { ExtType.Dpk }, Properties.Resources.MAIN_PROFILE_LIST_HEADER_SETTINGFILE },
+                { new[] { ExtType.Edpk }, Properties.Resources.MAIN_PROFILE_LIST_HEADER_SETTINGFILE }
             };
             return StandardFileDialogService.SaveFile(filterExtTypePairs: filterTypes, saveFolderManager: new SaveFolderManager("SaveFolderPath"), oldFilePath);
         }

@@ -4,6 +4,7 @@ using System.Linq;
 using Microsoft.Win32;
 using SettingFileEditor.Models.ETC.Files;
 using UmbrellaUIModules.Models;
+using ExtType = UmbrellaUIModules.Models.ExtType;
 
 namespace SettingFileEditor.Services.FileDialogs
 {

@@ -15,7 +15,7 @@ namespace SettingFileEditor.Services.InputPassword
         /// <param name="password">初期値</param>
         /// <param name="isPasswordVisible">パスワード表示するかどうか true:表示 false:非表示</param>
         /// <returns></returns>
-        public ResultInfo<string> Show(string password = null, bool isPasswordVisible = false, bool isAllowEmpty = true)
+        public ResultInfo<string> Show(string password = null, bool isPasswordVisible = false, bool isAllowEmpty = true, Window owner = null, bool isCheck = false)
         {
             InputPasswordWindowViewModel viewModel = new InputPasswordWindowViewModel(password, isPasswordVisible, isAllowEmpty);
 
