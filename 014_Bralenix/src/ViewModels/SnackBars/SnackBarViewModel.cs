@@ -2,16 +2,13 @@ using System;
 using System.Reactive.Linq;
 using System.Windows;
 using System.Windows.Controls;
-using Bralenix.Views.Clients;
 using LiveCharts;
 using Livet;
 using Microsoft.WindowsAPICodePack.Dialogs;
 using Reactive.Bindings;
-using Reactive.Bindings.TinyLinq;
 using UmbrellaUIModules.Common.UserControls;
 using Umbrella.Common.Data.TaskLog;
 using Bralenix.Services;
-using static Bralenix.Services.ServerTaskService;
 
 namespace Bralenix.ViewModels.SnackBars
 {
