@@ -16,6 +16,10 @@ namespace Umbrella.Common.Data.Deploy
             Archive = Package,
             EDPK = EncryptedPackage,
             RawDataEncrypted = EncryptedPackage,
+            // and the setting file editor (011)
+            dat = PlainJson,
+            dpk = Package,
+            edpk = EncryptedPackage,
         }
 
         public static readonly string EXT_JSON = ".json";

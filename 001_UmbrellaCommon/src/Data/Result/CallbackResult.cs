@@ -253,5 +253,11 @@ namespace Umbrella.Common.Data.Result
         // added for 002 issue 5 (device search over the network)
         NetworkConnectFailed,
         SystemError,
+
+        // the installer's (012) import results
+        NoError = Success,
+        ErrorNoImportZipFile = 500,
+        ErrorImportProfile,
+        ExistNoDistributionProfile,
     }
 }

@@ -62,6 +62,8 @@ namespace Umbrella.Common.Util.Deploy
         public enum Model
         {
             Other,
+            // the name the setting file editor (011) gives it
+            AESCBCPKCS5 = Other,
             // added for 002 issue 5 (vendor list, ODM scanner packages)
             Specified,
             Ads4_Cds3,
