@@ -106,6 +106,9 @@ namespace Umbrella.Common.Data.ConfigurationControl
         /// </summary>
         [EnumKeyValInfo("cyclic")]
         Cyclic,
+
+        // 010 (the service)
+        ScheduleDaily = Daily, ScheduleWeekly = Weekly, ScheduleMonthly = Monthly, ScheduleCyclic = Cyclic,
     }
 
     /// <summary>
@@ -295,6 +298,12 @@ namespace Umbrella.Common.Data.ConfigurationControl
         // the master reads its devices from the cloud tables (002 Discovery/Refresh)
         CloudOnly = Master,
         ModeF_Azure = Master,
+
+        // 010 (the service): its names for the modes above; AllOn is no mode setting.ini can set
+        Disable = None,
+        MasterPc = Master, ServerAzure = Master, MasterSettings = Master, Advanced = Master, CloudLink = Master, ExportMode = Master, Enable = Master,
+        ClientPc = Client, ClientAzure = Client, Umbrella = Client, OnlineMonitoringOnly = Client,
+        AllOn = 3,
     }
 
     /// <summary>

@@ -33,6 +33,9 @@ namespace Umbrella.Common.Data.Device
         Net = Network,
         NET = Network,
         USB = Usb,
-        None = Unknown
+        None = Unknown,
+        // used by 010 (the service)
+        Lan = Network, wire = Network, wireless = Network
+
     }
 }

@@ -33,6 +33,9 @@ namespace Umbrella.Common.Data.Device
         AzureWithoutWeb = EdgeClient,
         AzureClient = EdgeClient,
         AzureIot = EdgeClient,
-        UsbStandard = Usb
+        UsbStandard = Usb,
+        // used by 010 (the service)
+        WakeUp = 5, WebSocket = 6, Direct = Network, ClientCloud = EdgeClient
+
     }
 }

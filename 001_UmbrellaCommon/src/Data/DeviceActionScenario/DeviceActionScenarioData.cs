@@ -40,6 +40,40 @@ namespace Umbrella.Common.Data.DeviceActionScenario
             Send,
             SendCryptPjl,
             DeviceApplication,
+
+            // used by 010 (the service): its own jobs, then the other names it gives the jobs above
+            ClientRefresh, ClientAllDiscovery, ClientReset, ClientSettingManagement, DiscoverClient, AddDeviceRemote,
+            ImportApplicationData, BackupRestore, NotificationTest, DeviceListCsvUpload, DeviceList,
+            OutputListManagement, UnrefreshedDevice, NoticeService, InstantConfiguration, DeploymentSettingsManagement,
+            FactoryResetAndWriteBackup, RetrieveDeviceSettings, DeviceMasterSettings,
+            ManageCertificate, DeviceCertificateReference, AutoConfigureExclusionDevice, DefaultValueDecision,
+            PJLCommand, Mapply, Execute_Command, StandardSetting, CommonButtonPressActivate, DeviceCommand, Dsr,
+            Ots, FleetMgtImport, FleetMgtImportResetSomeDeviceSettings, UpdateDevicePeriodically, Printer, ConfigSupport,
+            LivingWithDevice, AttributionPreset, AutoUpdateConfigurationFileScenario, AutoUpdateDeviceSettingScenario,
+            ExecuteAutoConfigAutomationInstantTask, ChangeIpMode, CyclicSendB, DeploySettingsAndPrintDriver,
+            DeviceIPAddressConfirmation, Maintenance,
+            Unknown = Other,
+            Discovery = Discover, ActionTypeMainIdScan = Discover,
+            AllRefresh = Refresh, DeviceDataRefresh = Refresh, DeviceStatusRefresh = Refresh,
+            Log = DeviceLog, ActionTypeMainIdBack = DeviceLog, DeviceLogExport = DeviceLog, DeviceLogCollection = DeviceLog,
+            GenerateDeviceLog = DeviceLog, CollectDeviceLog = DeviceLog, DeviceLogManagement = DeviceLog,
+            ActionTypeMainIdDStatus = Notification, DeviceStatus = Notification, NotifyDeviceStatus = Notification,
+            SendDeviceNotification = Notification, NotificationSetting = Notification,
+            Export = ExportDeviceList, ActionTypeMainIdDeviceList = ExportDeviceList, DeviceListExport = ExportDeviceList,
+            DeviceListManagement = ExportDeviceList,
+            FileTransfer = SendFile,
+            Firmware = FirmwareUpdate, FirmwareDownload = FirmwareUpdate, ScenarioLoadFirmware = FirmwareUpdate, Download = FirmwareUpdate,
+            DeviceSetting = Deploy, ApplyDeviceSetting = Deploy, ApplyDeviceSettingFile = Deploy, DeviceSettingsCommand = Deploy,
+            DeviceSettingManagement = Deploy,
+            DeployCustomUi = CustomUiDeploy,
+            ManageSolution = LightSolution, Management = LightSolution,
+            DiscoverAutomationData = DiscoveryAutomation,
+            OnlineRegistration = BrotherOnlineRegistration, ProductRegistration = BrotherOnlineRegistration,
+            AutoConfigure = AutoConfiguration, ApplyConfig = AutoConfiguration,
+            BackUpDeviceSettings = RetrieveDeviceSettings,
+            DeviceMaster = DeviceMasterSettings, DeviceMasterSettingsData = DeviceMasterSettings, DeviceMasterSettingManagement = DeviceMasterSettings,
+            CertificateManagement = ManageCertificate,
+            DeviceStatusExport = Notification, DeviceMasterSettingExportOrImport = DeviceMasterSettings,
         }
 
         /// <summary>The program that made a scenario (kept in the task log's ApplicationId).</summary>
@@ -84,7 +118,8 @@ namespace Umbrella.Common.Data.DeviceActionScenario
             Canceled,
             Cancel = Canceled,
             Stopped,
-            Deleted
+            Deleted,
+            enable = TaskStatusReady
         }
 
         public enum DeployActionSubType
@@ -135,6 +170,33 @@ namespace Umbrella.Common.Data.DeviceActionScenario
         {
         }
 
+        // 010 (the service): the sub ids (ActionTypeSubId) of its jobs, and what a stored scenario asks for
+        public static class ActionTypeSubLogManagement { public const int LogTest = 1; }
+        public static class ActionTypeSubNotificationManagement { public const int Test = 1; }
+        public static class ActionTypeSubNotificationSetting { public const int NetworkSetting = 1, UsbSetting = 2; }
+        public static class ActionTypeSubDeviceListManage { public const int Test = 1, ConfigureUnconfiguredDevices = 2; }
+        public static class ActionTypeSubOutputListManagement { public const int ExportTest = 1; }
+        public static class ActionTypeSubDiscoverAutomationData { public const int ExportDiscoveryDeviceEntry = 1, ImportDiscoveryDeviceEntry = 2; }
+        public enum ActionOption { Run = 1, Cancel = 2 }
+        public enum TaskTriggerType { Scheduled = 0, InstantTask = 1 }
+        public enum DownloadSubActionType { DownloadOnly = 1, DownloadAndInstall, EraseDownloadAndInstall }
+        public enum DsrSubActionType { DownloadForMobile = 1, DownloadForMobileAndPrint }
+        public enum DeviceCommandSubActionType { ConnectSettingChange = 1 }
+
+        /// <summary>The sub id of a send-file scenario, from the kind of file it sends (firmware or other).</summary>
+        public static int ConvertSendFilePathToActionTypeSubId(string filePath)
+            => string.Equals(System.IO.Path.GetExtension(filePath), ".djf", StringComparison.OrdinalIgnoreCase) ? 2 : 1;
+
+        /// <summary>Jobs of the client PC, which share the instant task status.</summary>
+        public static bool IsClientTask(ActionType actionType)
+            => actionType == ActionType.ClientRefresh || actionType == ActionType.ClientAllDiscovery || actionType == ActionType.ClientReset
+               || actionType == ActionType.ClientSettingManagement || actionType == ActionType.DiscoverClient;
+
+        /// <summary>Jobs without a task status of their own (the scheduled kinds have one each).</summary>
+        public static bool IsInstantTask(ActionType actionType)
+            => actionType != ActionType.DeviceLog && actionType != ActionType.Notification && actionType != ActionType.ExportDeviceList
+               && actionType != ActionType.AutoConfiguration && actionType != ActionType.DeviceMasterSettings && actionType != ActionType.ManageCertificate;
+
         [Db(DbAttribute.DbAttributeType.DbTypeIntegerPrimaryKey)]
         public long? DeviceActionScenarioId { get; set; }
 
@@ -178,5 +240,9 @@ namespace Umbrella.Common.Data.DeviceActionScenario
         /// <summary>The result parameter JSON.</summary>
         [Db(DbAttribute.DbAttributeType.DbTypeText)]
         public string Result { get; set; }
+
+        /// <summary>Why the scenario ended in error (010 sets it with the Error status).</summary>
+        [NotMapped]
+        public string ResultMessage { get; set; }
     }
 }

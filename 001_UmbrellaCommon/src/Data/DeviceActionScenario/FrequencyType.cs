@@ -6,6 +6,10 @@ namespace Umbrella.Common.Data.DeviceActionScenario
         /// The values are implicit 0 to 4. Adding a member in the middle renumbers every later
         /// value.
         /// </summary>
-        Everyday, Weekly, Monthly, Cycle, OneTime
+        Everyday, Weekly, Monthly, Cycle, OneTime,
+        // used by 010 (the service)
+        OnStartup, MasterSettingTransaction, Daily = Everyday, ByDay = Everyday, ByWeek = Weekly, ByMonth = Monthly,
+        Cyclic = Cycle, ByMinute = Cycle, Instant = OneTime, InstantTask = OneTime
+
     }
 }

@@ -9,5 +9,9 @@ namespace Umbrella.Common.Data.DiscoveryAutomation
         DeviceLog = 2,
         Notification = 3,
         DeviceMasterSettings = 4,
+        // used by 010 (the service)
+        LogProfile = DeviceLog, DeviceLogProfile = DeviceLog, NotificationProfile = Notification, DeviceStatus = Notification,
+        DeviceStatusProfile = Notification, DeviceSettingSaver = DeviceMasterSettings,
+
     }
 }

@@ -28,6 +28,9 @@ namespace Umbrella.Common.Data.ExportApplicationData
         /// <summary>
         /// User authority error
         /// </summary>
-        PermissionError = 4
+        PermissionError = 4,
+        // used by 010 (the service)
+        InvalidData = 5, InvalidPath = InvalidZipFilePath, Failed = FailedToCompress, Does_not_have_permission = PermissionError
+
     }
 }

@@ -55,7 +55,13 @@ namespace Umbrella.Common.Data.ImportApplicationData
         /// <summary>
         /// Failed to recover data folder.
         /// </summary>
-        RecoveryFailed = 9
+        RecoveryFailed = 9,
+        // used by 010 (the service)
+        IOException = 10, InvalidData, InvalidData_restore,
+        InvalidPath = InvalidApplicationDataPath, Can_not_remove_backup_folder = FailedToRemoveOldBackupDataFolder,
+        DuplicateBackUpFile = SameNameToBackupDataFolderFileExist, CanNotBackUp = FailedToBackupDataFolder,
+        Does_not_have_permission = PermissionError, Failed_to_recover = RecoveryFailed
+
 
 
     }

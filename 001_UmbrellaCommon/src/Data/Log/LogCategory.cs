@@ -107,5 +107,10 @@ namespace Umbrella.Common.Data.Log
         BrotherOnline,
 
         // added for 002 issue 5 (deploy engine)
+            // used by 010 (the service)
+        ApplicationLog, AutoProvisioning, AzureContainerService, AzureDiscovery, AzureSystem, BackgroundService, BackgroundServiceLog,
+        Backup, CertificateAutoProvisioning, CertificateManagement, ClientRefreshDeviceSetting, Communication, ConnectingAzure, Core,
+        DISCOVERYAUTOMATION, Data, Database, DeviceAction, DeviceActionScenario, DiscoverProcessing, JsonRPCPipe, None, Reserve, Run,
+        Schedule, ServiceDoActionScenario, Setting, UserRequest,
     }
 }

@@ -250,5 +250,22 @@ namespace Umbrella.Common.Data.Result
         UpdatedAlready,
         Processing,
         SmtpSendFail,
+            // used by 010 (the service): results it reports, then its other names for results above
+        AlreadyExist = 500, BadParameter, CloudLink, ConnectMaxLessThan70, ConnectServerFail, Cyclic, DeleteFileIsNotDelete,
+        DeletionOfFilesIneligibleExists, DeviceSettingsAreTheSame, DeviceSettingsFailed, DeviceSettingsSuccess, DirectoryWriteError,
+        EmptyData, ErrorFailedToApply, ErrorLoginProfileNot, ErrorNotificationProfileNot, ErrorStaticGroupNot, Fail_FileAclNotAccept,
+        Fail_FileDisabled, Ignored, InstantInitial, ManageCertificateCancel, NoMatchingData, NoProfileFoundInJson,
+        NoResult, Normal0, NotSupportedModel, NumberOfConfigurationIssue, PartialSuccess, ReadFileFailed, RebootFailedWithSetting,
+        ScenarioNotFound, ServiceIsNotRunningOnTheMachine, SomethingError, SpecifiedFileCannotBeRead, SpecifiedFileDoesNotExist,
+        SpecifiedFileIsInvalid, StandardSettingIpV4Unsupported, StandardSettingIpV6Unsupported, SucceededFromCopyIdCardUnsupportedModel,
+        SucceededFromDownloadUnsupportedModel, SucceededFromEraseUnsupportedModel, SucceededFromInstallUnsupportedModel,
+        SuccessfulMasterUpdate, SystemError, TaskFinished, TeeSecuredExternalApplication, TransferInProcessOtherUsers, UmbrellaAbort,
+        WebBadRequest, WebConflict, WebDestinationNotFound, WebFailedDependency, WebGone, WebNotExtended, WebPreconditionFailed,
+        WebServerError, WebTemporaryRedirect, WebTooEarly, WebUnsupportedMediaType, WebVariantAlsoNegotiates,
+        Succeeded = Success, RESULT_SUCCESS = Success, Cancel = Cancelled, Canceled = Cancelled, ERR_OPERATION_IS_CANCELED = Cancelled,
+        Failed = Failure, UnknownError = ErrorUnknown, DeviceNotFound = NotFound, Fail_FileNotFound = FileNotFound,
+        InvalidSettingFile = InvalidDeploySettingFile, Modified = RecoveryModified, NoChange = RecoveryNoChange,
+        FailToModify = RecoveryFailToModify, WAR_FIRMWARE_IS_UPDATE_EXIST = NewFirmwareUpdateAvailable,
+        WAR_FIRMWARE_IS_UPDATE_NOT_EXIST = FirmwareIsUpToDate, NoNewFirmwareIsAvailable = FirmwareIsUpToDate,
     }
 }

@@ -16,6 +16,11 @@ namespace Umbrella.Common.Data.TaskLog
         /// <summary>停止</summary>
         Stop = 4,
         /// <summary>不明</summary>
-        Unknown = 5
+        Unknown = 5,
+        // used by 010 (the service)
+        Complete = Completed, Success = Completed, Successful = Completed, OK = Completed, Normal = Completed,
+        Warning = Attention, Warning1 = Attention, PartialFailure = Attention, Fail = Error, Failed = Error, Failure = Error,
+        Cancel = Stop, Cancelled = Stop, Interrupt = Stop
+
     }
 }

@@ -11,5 +11,9 @@ namespace Umbrella.Common.Data.TaskLog
         ScheduledTask = 2,
         /// <summary>発見</summary>
         DiscoveryTask = 3,
+        // used by 010 (the service)
+        AutoProvisioning = 4, DeviceRefresh, DeviceStatusWrite, ExecHistory,
+        Test = InstantTask, ByScenario = ScheduledTask, DeviceAutomation = DiscoveryTask,
+
     }
 }

@@ -86,7 +86,11 @@ namespace Umbrella.Common.Data.TaskStatus
             /// <summary>
             /// kind of error end
             /// </summary>
-            Error
+            Error,
+        // used by 010 (the service)
+            Idle = None, Standby = None, TaskStatusWaiting = New, Started = New, Running = New, InProgress = New, TaskStatusExecuting = New,
+            Completed = Finished, Success = Finished, Fail = Error, Failed = Error, Failure = Error
+
         }
 
         /// <summary>

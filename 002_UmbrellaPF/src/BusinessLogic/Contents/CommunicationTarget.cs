@@ -8,5 +8,8 @@ namespace Umbrella.PF.BusinessLogic.Contents
         Both = 0,
         Network = 1,
         Usb = 2,
+        // used by 010 (the service)
+        NetworkOnly = Network, UsbOnly = Usb, wire = Network, wireless = Network,
+
     }
 }

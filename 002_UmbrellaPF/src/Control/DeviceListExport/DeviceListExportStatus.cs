@@ -34,5 +34,8 @@ namespace Umbrella.PF.Control.DeviceListExport
         /// Initial state.
         /// </summary>
         Initial,
+        // used by 010 (the service)
+        Canceled, Error = Failure, Completed = Success, True = Success,
+
     }
 }
