@@ -133,7 +133,7 @@ namespace Umbrella.Common.Util
         {
             try
             {
-                return (string)Registry.GetValue(regPath, "CustomerRegistryUuid", null);
+                return (string)Registry.GetValue(regPath, "Customer Registry Uuid", null);
             }
             catch (Exception ex)
             {

@@ -1189,6 +1189,9 @@ namespace Umbrella.Common.Data.ConfigurationControl
             SnmpV3WellKnownSimpleDesKeyError = 10,
             NormalModified = 11,
             ErrProfileSectionNotProper = 12,
+            // used by 010 (the service)
+            ParseSuccess = Normal
+
         }
     }
 }

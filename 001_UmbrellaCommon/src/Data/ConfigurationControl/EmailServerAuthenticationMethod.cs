@@ -11,5 +11,8 @@ namespace Umbrella.Common.Data.ConfigurationControl
 
         [EnumKeyValInfo("oauth_method")]
         OAuth,
+        // used by 010 (the service)
+        SmtpOAuth = OAuth
+
     }
 }

@@ -7,6 +7,9 @@ namespace Umbrella.Common.Data.Device
     {
         None,
         MasterDelete,
-        ClientCloudConnectionDelete
+        ClientCloudConnectionDelete,
+        // used by 010 (the service)
+        NotRegister = None
+
     }
 }

@@ -80,6 +80,20 @@ namespace Umbrella.Common.Data.DeviceActionScenario
     public class DeviceMasterSettings
     {
         [JsonProperty("device_master_settings_profile")] public string DeviceMasterSettingsProfile;
+        /// <summary>The profile itself, sent with a task a client PC runs for the cloud (010).</summary>
+        [JsonProperty("device_master_settings_entity")] public Umbrella.Common.Data.AutoProvisioning.DeviceMasterSettingsProfile DeviceMasterSettingsEntity;
+
+        public enum ExecutionClassification { DirectExecution, CommunicationTaskRequired }
+
+        /// <summary>
+        /// Where a device master settings run for a device happens: devices reached through the
+        /// cloud (an edge client's or cloud connection) need a communication task to their PC;
+        /// the others are set from here.
+        /// </summary>
+        public static ExecutionClassification CanExecute(Umbrella.Common.Data.Device.DeviceData device, int authorityLevel, bool isInstantTask)
+            => device.ConnectionType == Umbrella.Common.Data.Device.ConnectionType.EdgeClient || device.ConnectionType == Umbrella.Common.Data.Device.ConnectionType.CloudConnection
+                ? ExecutionClassification.CommunicationTaskRequired
+                : ExecutionClassification.DirectExecution;
     }
 
     public class AddDevice

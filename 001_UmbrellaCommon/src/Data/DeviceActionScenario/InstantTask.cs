@@ -187,6 +187,8 @@ namespace Umbrella.Common.Data.DeviceActionScenario
     {
         [JsonProperty("setting_file")] public string SettingFile;
         [JsonProperty("edpk_password")] public string EdpkPassword;
+        /// <summary>The authority level the setting file asks for (read by 010).</summary>
+        [JsonProperty("authority_level")] public int AuthorityLevel;
     }
 
     public class AutoCheckFirmwareUpdate

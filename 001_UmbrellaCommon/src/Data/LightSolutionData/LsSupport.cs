@@ -8,6 +8,9 @@ namespace Umbrella.Common.Data.LightSolutionData
     {
         None,
         Supported,
-        NotSupported
+        NotSupported,
+        // used by 010 (the service)
+        AzureNotSupport = NotSupported
+
     }
 }

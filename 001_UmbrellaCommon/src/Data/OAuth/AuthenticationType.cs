@@ -7,5 +7,8 @@ namespace Umbrella.Common.Data.OAuth
     {
         Unknown = 0,
         OutLook = 1,
+        // used by 010 (the service)
+        Imprivata = 2
+
     }
 }

@@ -7,6 +7,9 @@ namespace Umbrella.Common.Data.OAuth
     {
         Success = 0,
         Failure = 1,
-        Expired = 2
+        Expired = 2,
+        // used by 010 (the service)
+        RefreshExpired = Expired
+
     }
 }

@@ -174,6 +174,120 @@ namespace Umbrella.Common.Data.PlatformData
         /// load time rather than MinValue.
         /// </summary>
         public DateTimeOffset BaseDateTime { get; set; } = DateTimeOffset.Now;
+
+        // the service's (010) cyclic schedules, kept like the pairs above
+        [NotMapped]
+        public DateTimeOffset AzureInstantTaskMaintenanceBaseDateTime { get; set; }
+        [Db(DbAttribute.DbAttributeType.DbTypeText)]
+        public string AzureInstantTaskMaintenanceBaseDateTimeString
+        {
+            get => AzureInstantTaskMaintenanceBaseDateTime.ToString(CultureInfo.InvariantCulture);
+            set => AzureInstantTaskMaintenanceBaseDateTime = DateTimeOffset.TryParse(value, CultureInfo.InvariantCulture, DateTimeStyles.None, out var result) ? result : DateTimeOffset.MinValue;
+        }
+        [NotMapped]
+        public DateTimeOffset AzureInstantTaskMaintenanceNextDateTime { get; set; }
+        [Db(DbAttribute.DbAttributeType.DbTypeText)]
+        public string AzureInstantTaskMaintenanceNextDateTimeString
+        {
+            get => AzureInstantTaskMaintenanceNextDateTime.ToString(CultureInfo.InvariantCulture);
+            set => AzureInstantTaskMaintenanceNextDateTime = DateTimeOffset.TryParse(value, CultureInfo.InvariantCulture, DateTimeStyles.None, out var result) ? result : DateTimeOffset.MinValue;
+        }
+        [NotMapped]
+        public DateTimeOffset ClientAzureCheckBaseDateTime { get; set; }
+        [Db(DbAttribute.DbAttributeType.DbTypeText)]
+        public string ClientAzureCheckBaseDateTimeString
+        {
+            get => ClientAzureCheckBaseDateTime.ToString(CultureInfo.InvariantCulture);
+            set => ClientAzureCheckBaseDateTime = DateTimeOffset.TryParse(value, CultureInfo.InvariantCulture, DateTimeStyles.None, out var result) ? result : DateTimeOffset.MinValue;
+        }
+        [NotMapped]
+        public DateTimeOffset ClientAzureCheckNextDateTime { get; set; }
+        [Db(DbAttribute.DbAttributeType.DbTypeText)]
+        public string ClientAzureCheckNextDateTimeString
+        {
+            get => ClientAzureCheckNextDateTime.ToString(CultureInfo.InvariantCulture);
+            set => ClientAzureCheckNextDateTime = DateTimeOffset.TryParse(value, CultureInfo.InvariantCulture, DateTimeStyles.None, out var result) ? result : DateTimeOffset.MinValue;
+        }
+        [NotMapped]
+        public DateTimeOffset ClientDeviceLogBaseDateTime { get; set; }
+        [Db(DbAttribute.DbAttributeType.DbTypeText)]
+        public string ClientDeviceLogBaseDateTimeString
+        {
+            get => ClientDeviceLogBaseDateTime.ToString(CultureInfo.InvariantCulture);
+            set => ClientDeviceLogBaseDateTime = DateTimeOffset.TryParse(value, CultureInfo.InvariantCulture, DateTimeStyles.None, out var result) ? result : DateTimeOffset.MinValue;
+        }
+        [NotMapped]
+        public DateTimeOffset ClientDeviceLogNextDateTime { get; set; }
+        [Db(DbAttribute.DbAttributeType.DbTypeText)]
+        public string ClientDeviceLogNextDateTimeString
+        {
+            get => ClientDeviceLogNextDateTime.ToString(CultureInfo.InvariantCulture);
+            set => ClientDeviceLogNextDateTime = DateTimeOffset.TryParse(value, CultureInfo.InvariantCulture, DateTimeStyles.None, out var result) ? result : DateTimeOffset.MinValue;
+        }
+        [NotMapped]
+        public DateTimeOffset ClientNotificationNetBaseDateTime { get; set; }
+        [Db(DbAttribute.DbAttributeType.DbTypeText)]
+        public string ClientNotificationNetBaseDateTimeString
+        {
+            get => ClientNotificationNetBaseDateTime.ToString(CultureInfo.InvariantCulture);
+            set => ClientNotificationNetBaseDateTime = DateTimeOffset.TryParse(value, CultureInfo.InvariantCulture, DateTimeStyles.None, out var result) ? result : DateTimeOffset.MinValue;
+        }
+        [NotMapped]
+        public DateTimeOffset ClientNotificationNetNextDateTime { get; set; }
+        [Db(DbAttribute.DbAttributeType.DbTypeText)]
+        public string ClientNotificationNetNextDateTimeString
+        {
+            get => ClientNotificationNetNextDateTime.ToString(CultureInfo.InvariantCulture);
+            set => ClientNotificationNetNextDateTime = DateTimeOffset.TryParse(value, CultureInfo.InvariantCulture, DateTimeStyles.None, out var result) ? result : DateTimeOffset.MinValue;
+        }
+        [NotMapped]
+        public DateTimeOffset ClientNotificationUsbBaseDateTime { get; set; }
+        [Db(DbAttribute.DbAttributeType.DbTypeText)]
+        public string ClientNotificationUsbBaseDateTimeString
+        {
+            get => ClientNotificationUsbBaseDateTime.ToString(CultureInfo.InvariantCulture);
+            set => ClientNotificationUsbBaseDateTime = DateTimeOffset.TryParse(value, CultureInfo.InvariantCulture, DateTimeStyles.None, out var result) ? result : DateTimeOffset.MinValue;
+        }
+        [NotMapped]
+        public DateTimeOffset ClientNotificationUsbNextDateTime { get; set; }
+        [Db(DbAttribute.DbAttributeType.DbTypeText)]
+        public string ClientNotificationUsbNextDateTimeString
+        {
+            get => ClientNotificationUsbNextDateTime.ToString(CultureInfo.InvariantCulture);
+            set => ClientNotificationUsbNextDateTime = DateTimeOffset.TryParse(value, CultureInfo.InvariantCulture, DateTimeStyles.None, out var result) ? result : DateTimeOffset.MinValue;
+        }
+        [NotMapped]
+        public DateTimeOffset CyclicSendBFirstLogBaseDateTime { get; set; }
+        [Db(DbAttribute.DbAttributeType.DbTypeText)]
+        public string CyclicSendBFirstLogBaseDateTimeString
+        {
+            get => CyclicSendBFirstLogBaseDateTime.ToString(CultureInfo.InvariantCulture);
+            set => CyclicSendBFirstLogBaseDateTime = DateTimeOffset.TryParse(value, CultureInfo.InvariantCulture, DateTimeStyles.None, out var result) ? result : DateTimeOffset.MinValue;
+        }
+        [NotMapped]
+        public DateTimeOffset CyclicSendBFirstLogNextDateTime { get; set; }
+        [Db(DbAttribute.DbAttributeType.DbTypeText)]
+        public string CyclicSendBFirstLogNextDateTimeString
+        {
+            get => CyclicSendBFirstLogNextDateTime.ToString(CultureInfo.InvariantCulture);
+            set => CyclicSendBFirstLogNextDateTime = DateTimeOffset.TryParse(value, CultureInfo.InvariantCulture, DateTimeStyles.None, out var result) ? result : DateTimeOffset.MinValue;
+        }
+        [NotMapped]
+        public DateTimeOffset DbMaintenanceBaseDateTime { get; set; }
+        [Db(DbAttribute.DbAttributeType.DbTypeText)]
+        public string DbMaintenanceBaseDateTimeString
+        {
+            get => DbMaintenanceBaseDateTime.ToString(CultureInfo.InvariantCulture);
+            set => DbMaintenanceBaseDateTime = DateTimeOffset.TryParse(value, CultureInfo.InvariantCulture, DateTimeStyles.None, out var result) ? result : DateTimeOffset.MinValue;
+        }
+        [NotMapped]
+        public DateTimeOffset DbMaintenanceNextDateTime { get; set; }
+        [Db(DbAttribute.DbAttributeType.DbTypeText)]
+        public string DbMaintenanceNextDateTimeString
+        {
+            get => DbMaintenanceNextDateTime.ToString(CultureInfo.InvariantCulture);
+            set => DbMaintenanceNextDateTime = DateTimeOffset.TryParse(value, CultureInfo.InvariantCulture, DateTimeStyles.None, out var result) ? result : DateTimeOffset.MinValue;
+        }
     }
 
 }
