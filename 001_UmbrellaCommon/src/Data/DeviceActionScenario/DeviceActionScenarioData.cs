@@ -68,7 +68,6 @@ namespace Umbrella.Common.Data.DeviceActionScenario
             DeviceSettingManagement = Deploy,
             DeployCustomUi = CustomUiDeploy,
             ManageSolution = LightSolution, Management = LightSolution,
-            DiscoverAutomationData = DiscoveryAutomation,
             OnlineRegistration = BrotherOnlineRegistration, ProductRegistration = BrotherOnlineRegistration,
             AutoConfigure = AutoConfiguration, ApplyConfig = AutoConfiguration,
             BackUpDeviceSettings = RetrieveDeviceSettings,
@@ -184,7 +183,6 @@ namespace Umbrella.Common.Data.DeviceActionScenario
         public static class ActionTypeSubNotificationSetting { public const int NetworkSetting = 1, UsbSetting = 2; }
         public static class ActionTypeSubDeviceListManage { public const int Test = 1, ConfigureUnconfiguredDevices = 2; }
         public static class ActionTypeSubOutputListManagement { public const int ExportTest = 1; }
-        public static class ActionTypeSubDiscoverAutomationData { public const int ExportDiscoveryDeviceEntry = 1, ImportDiscoveryDeviceEntry = 2; }
         public enum ActionOption { Run = 1, Cancel = 2 }
         public enum TaskTriggerType { Scheduled = 0, InstantTask = 1 }
         public enum DownloadSubActionType { DownloadOnly = 1, DownloadAndInstall, EraseDownloadAndInstall }
