@@ -19,6 +19,10 @@ namespace Umbrella.Common.Data.AutoProvisioning
         [Db(DbAttribute.DbAttributeType.DbTypeText)]
         public string ProfileId { get; set; } = System.Guid.NewGuid().ToString().Replace("-", string.Empty);
 
+        /// <summary>The service's (010) name for ProfileId.</summary>
+        [NotMapped]
+        public string Id => ProfileId;
+
         [Db(DbAttribute.DbAttributeType.DbTypeText)]
         public string Name { get; set; } = string.Empty;
 

@@ -41,6 +41,12 @@ namespace Umbrella.Common.Data.DeviceActionScenario
         /// A list, so one parameter can target several devices, or none when the list is empty.
         /// </summary>
         [JsonProperty("device_id")] public List<string> DeviceId;
+        // the service's (010) client PC tasks and profile runs
+        [JsonProperty("client_id")] public List<string> ClientId;
+        [JsonProperty("profile_id")] public List<string> ProfileId;
+
+        /// <summary>This parameter as JSON text (the task log keeps it).</summary>
+        public string Serialize<T>() where T : ActionParameter => Umbrella.Common.Util.JsonUtil.Serialize((T)this);
     }
     
     public class InstantTask
@@ -53,6 +59,8 @@ namespace Umbrella.Common.Data.DeviceActionScenario
         /// password.
         /// </summary>
         [JsonProperty("device_password")] public string DevicePassword;
+        /// <summary>How a client PC shows a task the cloud sent it (010's AzureTaskType).</summary>
+        [JsonProperty("client_task_display")] public int ClientTaskDisplay;
     }
         
     public class DeviceActionNetwork
@@ -148,6 +156,8 @@ namespace Umbrella.Common.Data.DeviceActionScenario
         /// </summary>
         [JsonProperty("Auto_Configuration")] public AutoConfiguration AutoConfiguration;
         [JsonProperty("device_master_settings")] public DeviceMasterSettings DeviceMasterSettings;
+        [JsonProperty("manage_certificate")] public ManageCertificate ManageCertificate;
+        [JsonProperty("mapply")] public Mapply Mapply;
     }
 
     public class Send
@@ -164,6 +174,7 @@ namespace Umbrella.Common.Data.DeviceActionScenario
     public class SendFile
     {
         [JsonProperty("file")] public string File;
+        [JsonProperty("is_firmware_update")] public bool IsFirmwareUpdate;
     }
     
     public class SendCryptPjl
@@ -175,6 +186,9 @@ namespace Umbrella.Common.Data.DeviceActionScenario
     public class RetrieveDeviceSettingFile
     {
         [JsonProperty("output")] public string Output;
+        /// <summary>False when the retrieved settings are kept in RetrieveResults instead of files (010).</summary>
+        [JsonProperty("need_output_file")] public bool NeedOutputFile = true;
+        [JsonIgnore] public System.Collections.Generic.Dictionary<string, byte[]> RetrieveResults;
         /// <summary>
         /// When true, the backup item list below may be ignored or left empty.
         /// </summary>

@@ -11,6 +11,14 @@ namespace Umbrella.Common.Data.Result
 
         public CallbackResult Result { get; set; }
 
+        /// <summary>The client PC the result came from (010's client tasks).</summary>
+        public string ClientId { get; set; }
+
+        /// <summary>Results that end a task with a warning rather than an error.</summary>
+        public static bool IsAttention(CallbackResult result)
+            => result == CallbackResult.ManageCertificateAttention || result == CallbackResult.ManageCertificateSummaryAttention
+               || result == CallbackResult.LsPartiallyComplete || result == CallbackResult.PartialSuccess;
+
         /// <summary>The per-certificate outcomes of a certificate management job.</summary>
         public List<ManageCertResultMessage> ManageCertResultMessage { get; set; } = new List<ManageCertResultMessage>();
     }

@@ -36,6 +36,9 @@ namespace Umbrella.Common.Data.TaskLog
     /// </summary>
     public class MachineInfo
     {
+        [JsonProperty("manage_cert_result_info")]
+        public ManageCertResultInfo ManageCertResultInfo;
+
         /// <summary>
         /// Model name
         /// </summary>

@@ -28,6 +28,10 @@ namespace Umbrella.Common.Data.TaskLog
         [Db(DbAttribute.DbAttributeType.DbTypeInteger)]
         public long DeviceActionScenarioId { get; set; }
 
+        /// <summary>True when the task came from the cloud (the service sets it from the scenario's Azure transactions).</summary>
+        [Db(DbAttribute.DbAttributeType.DbTypeBool)]
+        public bool IsRemoteTask { get; set; }
+
         /// <summary>
         /// アプリケーションID
         /// </summary>
