@@ -159,21 +159,6 @@ namespace Umbrella.Common.Data.PlatformData
             get => EdgeClientAzureCheckNextDateTime.ToString(CultureInfo.InvariantCulture);
             set => EdgeClientAzureCheckNextDateTime = DateTimeOffset.TryParse(value, CultureInfo.InvariantCulture, DateTimeStyles.None, out var result) ? result : DateTimeOffset.MinValue;
         }
-    }
-
-    /// <summary>
-    /// One entry per action type and profile, giving the base time from which a cyclic schedule is
-    /// counted.
-    /// </summary>
-    public class ScheduleTaskCyclicBaseDatetimeInfo
-    {
-        public DeviceActionScenario.DeviceActionScenarioData.ActionType ActionTypeMainId { get; set; }
-        public string ProfileId { get; set; }
-        /// <summary>
-        /// Defaults to the time of construction. If a stored entry has no BaseDateTime, it gets the
-        /// load time rather than MinValue.
-        /// </summary>
-        public DateTimeOffset BaseDateTime { get; set; } = DateTimeOffset.Now;
 
         // the service's (010) cyclic schedules, kept like the pairs above
         [NotMapped]
@@ -288,6 +273,22 @@ namespace Umbrella.Common.Data.PlatformData
             get => DbMaintenanceNextDateTime.ToString(CultureInfo.InvariantCulture);
             set => DbMaintenanceNextDateTime = DateTimeOffset.TryParse(value, CultureInfo.InvariantCulture, DateTimeStyles.None, out var result) ? result : DateTimeOffset.MinValue;
         }
+    }
+
+    /// <summary>
+    /// One entry per action type and profile, giving the base time from which a cyclic schedule is
+    /// counted.
+    /// </summary>
+    public class ScheduleTaskCyclicBaseDatetimeInfo
+    {
+        public DeviceActionScenario.DeviceActionScenarioData.ActionType ActionTypeMainId { get; set; }
+        public string ProfileId { get; set; }
+        /// <summary>
+        /// Defaults to the time of construction. If a stored entry has no BaseDateTime, it gets the
+        /// load time rather than MinValue.
+        /// </summary>
+        public DateTimeOffset BaseDateTime { get; set; } = DateTimeOffset.Now;
+
     }
 
 }
