@@ -1198,6 +1198,9 @@ namespace Umbrella.Common.Data.ConfigurationControl
             // and its own checks: too many items, a folder path that is not absolute
             ParseIniFileErrorDataFormat = 100,
             InvalidPath,
+            // used by 010 (the service)
+            ParseSuccess = Normal
+
         }
     }
 }

@@ -35,6 +35,9 @@ namespace Umbrella.Common.Data.Device
         USB = Usb,
         None = Unknown,
         // added for 002 issue 5 (interface still to be detected)
-        Detect = 6
+        Detect = 6,
+        // used by 010 (the service)
+        Lan = Network, wire = Network, wireless = Network
+
     }
 }

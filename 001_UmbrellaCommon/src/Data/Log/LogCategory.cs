@@ -110,5 +110,10 @@ namespace Umbrella.Common.Data.Log
 
         // added for 002 issue 5 (deploy engine)
         NetCommon,
+            // used by 010 (the service)
+        ApplicationLog, AutoProvisioning, AzureContainerService, AzureDiscovery, AzureSystem, BackgroundService, BackgroundServiceLog,
+        Backup, CertificateAutoProvisioning, CertificateManagement, ClientRefreshDeviceSetting, Communication, ConnectingAzure, Core,
+        DISCOVERYAUTOMATION, Data, Database, DeviceAction, DeviceActionScenario, DiscoverProcessing, JsonRPCPipe, Reserve, Run,
+        Schedule, ServiceDoActionScenario, Setting, UserRequest,
     }
 }
