@@ -37,5 +37,14 @@ namespace Umbrella.Common.Deployment
         /// Contains invalid EDPK path (EDPK file does not exist at least one EDPK directory path inside deployment profile).
         /// </summary>
         ContainsInvalidEdpkPath = 7,
+        // used by 014
+        CsvInvalidFilePath,
+        InvalidFormatForMapply,
+        InvalidPasswordForMapply,
+        NotAuthority,
+        NotExistFile,
+        SsfInvalidFilePath,
+        Success,
+        WrongPasswordForMapply
     }
 }

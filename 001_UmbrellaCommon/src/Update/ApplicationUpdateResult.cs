@@ -24,5 +24,8 @@ namespace Umbrella.Common.Update
         /// 内部エラー
         /// </summary>
         InternalError,
+        // used by 014
+        NoLatest,
+        Update
     }
 }

@@ -14,5 +14,8 @@ namespace UmbrellaUIModules.ViewModels
         /// エラー
         /// </summary>
         Error,
+        // used by 014
+        Broadcast,
+        Unicast
     }
 }

@@ -9,5 +9,7 @@ namespace Bralenix.Models
         Succeed,
         PartialSucceed,
         Failed,
+        // used by 014
+        PartiallyFailed
     }
 }

@@ -22,5 +22,7 @@ namespace Bralenix.Services
         Tools,
         BackupAndRestore,
         Solution,
+        // used by 014
+        Preferences
     }
 }

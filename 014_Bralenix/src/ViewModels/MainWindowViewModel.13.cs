@@ -20,7 +20,6 @@ using Umbrella.Common.Data.Device;
 using Umbrella.Common.Data.DeviceActionScenario;
 using Umbrella.Common.Data.DeviceLog;
 using Umbrella.Common.Data.TaskLog;
-using Constants = UmbrellaHttpClient.Constants;
 using TimeSpan = System.TimeSpan;
 
 namespace Bralenix.ViewModels

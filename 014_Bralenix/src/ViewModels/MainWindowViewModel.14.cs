@@ -17,7 +17,6 @@ using Umbrella.Common.Data.ConfigurationControl;
 using Umbrella.Common.Data.Device;
 using Umbrella.Common.Log;
 using Umbrella.Common.Util;
-using static Bralenix.ViewModels.ContentVMs.ContentWindowViewModel;
 
 namespace Bralenix.ViewModels
 {

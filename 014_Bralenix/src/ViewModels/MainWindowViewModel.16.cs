@@ -17,7 +17,6 @@ using Livet;
 using Reactive.Bindings;
 using Reactive.Bindings.Extensions;
 
-using static Umbrella.Common.ErrorAndLog.LogAccess.Log;
 
 using Umbrella.Common;
 using Umbrella.Common.ApplicationCommunication.PlatformAccess;

@@ -21,7 +21,6 @@ using Umbrella.Common.Data;
 using Umbrella.Common.Data.ConfigurationControl;
 using Umbrella.Common.Data.TaskLog;
 using Umbrella.Common.Util;
-using DialogService = Bralenix.Services.DialogService;
 using Point = System.Drawing.Point;
 
 namespace Bralenix.ViewModels

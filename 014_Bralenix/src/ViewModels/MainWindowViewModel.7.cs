@@ -15,7 +15,6 @@ using Umbrella.Common.Data.ConfigurationControl;
 using Umbrella.Common.Data.Device;
 using Umbrella.Common.Log;
 using Umbrella.Common.SmartFilter;
-using DevicesDTO = Umbrella.Common.ApplicationCommunication.PlatformAccess.DevicesDto;
 using Timer = System.Timers.Timer;
 
 namespace Bralenix.ViewModels

@@ -19,5 +19,8 @@ namespace Umbrella.Common.Data.AutoProvisioning
         /// インスタント
         /// </summary>
         Instant = 2,
+        // used by 014
+        Immediate,
+        Now
     }
 }

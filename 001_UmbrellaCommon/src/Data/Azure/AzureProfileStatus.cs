@@ -17,6 +17,9 @@ namespace Umbrella.Common.Data.Azure
             Active,
             Inactive,
             Offline,
+            // used by 014
+            InActive,
+            OffLIne
         }
 
         /// <summary>

@@ -1189,6 +1189,18 @@ namespace Umbrella.Common.Data.ConfigurationControl
             SnmpV3WellKnownSimpleDesKeyError = 10,
             NormalModified = 11,
             ErrProfileSectionNotProper = 12,
+            // used by 014
+            DuplicatedKey,
+            DuplicatedSection,
+            Incorrect8CharacterKey,
+            IncorrectIpRange,
+            IncorrectKey,
+            IncorrectKeyUnderSection,
+            IncorrectSection,
+            IniFileNotFound,
+            InternalError,
+            MultipleDeviceLogKey,
+            SectionNameNotMatch
         }
     }
 }

@@ -90,7 +90,10 @@ namespace Umbrella.Common.Data.ConfigurationControl
             /// <summary>
             ///     The swedish
             /// </summary>
-            [EnumKeyValInfo("Swedish")] Swedish
+            [EnumKeyValInfo("Swedish")] Swedish,
+            // used by 014
+            VIETNAMESE,
+            日本語
         }
 
         /// <summary>

@@ -11,5 +11,10 @@ namespace Umbrella.Common.Data.ConfigurationControl
 
         [EnumKeyValInfo("oauth_method")]
         OAuth,
+        // used by 014
+        BASIC_AUTH,
+        OAuth2,
+        SMTP,
+        SMTPAuth
     }
 }

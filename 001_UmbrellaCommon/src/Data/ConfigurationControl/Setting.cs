@@ -28,6 +28,11 @@ namespace Umbrella.Common.Data.ConfigurationControl
         /// </summary>
         [EnumKeyValInfo("custom")]
         Custom,
+        // used by 014
+        CUSTOM_TIME = Custom,
+        Last14Days = Last14days,
+        Last30Days = Last30days,
+        Last7Days = Last7days
     }
 
     /// <summary>
@@ -106,6 +111,8 @@ namespace Umbrella.Common.Data.ConfigurationControl
         /// </summary>
         [EnumKeyValInfo("cyclic")]
         Cyclic,
+        // used by 014
+        DAILY = Daily
     }
 
     /// <summary>
@@ -159,6 +166,10 @@ namespace Umbrella.Common.Data.ConfigurationControl
         /// </summary>
         [EnumKeyValInfo("Sat")]
         Sat,
+        // used by 014
+        MON = Mon,
+        Monday = Mon,
+        NotDefine = UnInitialized
     }
 
     /// <summary>
@@ -295,6 +306,11 @@ namespace Umbrella.Common.Data.ConfigurationControl
         // the master reads its devices from the cloud tables (002 Discovery/Refresh)
         CloudOnly = Master,
         ModeF_Azure = Master,
+        // used by 014
+        Azure = Master,
+        AzureProfile = Master,
+        Cloud1018 = 3,
+        Discarding
     }
 
     /// <summary>
@@ -355,6 +371,10 @@ namespace Umbrella.Common.Data.ConfigurationControl
         /// </summary>
         [EnumKeyValInfo("smtp-auth")]
         SmtpAuth,
+        // used by 014
+        Authentication = SmtpAuth,
+        Off = None,
+        On = SmtpAuth
     }
 
     /// <summary>
@@ -385,5 +405,9 @@ namespace Umbrella.Common.Data.ConfigurationControl
         /// </summary>
         [EnumKeyValInfo("sslIgnoreCertificate")]
         SslIgnoreCertificate,
+        // used by 014
+        Off = None,
+        SMTPS = Ssl,
+        STARTTLS = Tls
     }
 }

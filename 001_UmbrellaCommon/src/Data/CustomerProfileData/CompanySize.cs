@@ -13,5 +13,14 @@ namespace Umbrella.Common.Data.CustomerProfileData
         SizeClass6,
         SizeClass7,
         None,
+        // used by 014
+        From1000To4999,
+        From100To299,
+        From10To99,
+        From1To9,
+        From300To999,
+        From5000To14999,
+        MoreThan15000,
+        Other
     }
 }

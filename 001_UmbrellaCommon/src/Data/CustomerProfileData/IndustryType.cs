@@ -17,6 +17,17 @@ namespace Umbrella.Common.Data.CustomerProfileData
         PublicService = 10,
         ItInformationProcessing = 11,
         Other = 12,
-        None
+        None,
+        // used by 014
+        Agriculture,
+        Construction,
+        EducationAndLearningSupport,
+        FinanceAndInsurance,
+        MedicineWelfareAndPublicHealth,
+        MiningUtilitiesFacilityServices,
+        OtherServices,
+        ProfessionalAndBusinessServices,
+        TransportationInformationAndCommunications,
+        WholesaleRetail
     }
 }

@@ -13,5 +13,14 @@ namespace Umbrella.Common.Data.CustomerProfileData
         Troubleshooting,
         HardwareRepair,
         None,
+        // used by 014
+        EvaluateService,
+        ManageMultipleCompaniesUsers,
+        ManageMultipurposeSmallDevices,
+        MonitorTemporarily,
+        Other,
+        PartialDeployment,
+        Test,
+        ValidateService
     }
 }

@@ -33,6 +33,10 @@ namespace Umbrella.Common.Data.Device
         Net = Network,
         NET = Network,
         USB = Usb,
-        None = Unknown
+        None = Unknown,
+        // used by 014
+        CloudConnection = 6,
+        IPP,
+        Wifi
     }
 }

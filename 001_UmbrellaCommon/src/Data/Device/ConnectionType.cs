@@ -33,6 +33,11 @@ namespace Umbrella.Common.Data.Device
         AzureWithoutWeb = EdgeClient,
         AzureClient = EdgeClient,
         AzureIot = EdgeClient,
-        UsbStandard = Usb
+        UsbStandard = Usb,
+        // used by 014
+        MasterModeAzure = 5,
+        Mqtt,
+        Network1,
+        Wired
     }
 }

@@ -25,6 +25,11 @@ namespace Umbrella.Common.Data.Device
         Fuji = 12,
         Other = 999,
         // the maker whose devices the SNMP functions support (002 BusinessLogic SnmpFunction)
-        None = Brother
+        None = Brother,
+        // used by 014
+        BrotherMfp = 13,
+        Panasonic,
+        SHARP,
+        WebVisionary
     }
 }

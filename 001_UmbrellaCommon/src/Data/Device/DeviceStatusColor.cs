@@ -24,6 +24,10 @@ namespace Umbrella.Common.Data.Device
         /// <summary>
         /// Without error or warning.
         /// </summary>
-        ReadyColor = 3
+        ReadyColor = 3,
+        // used by 014
+        Green,
+        Red,
+        Yellow
     }
 }

@@ -22,6 +22,8 @@ namespace Umbrella.Common.Data.Device
         // printers without the standby-state check (002 BusinessLogic SnmpFunction.IsDeviceBusyAsync)
         Printer = 7,
         A3 = 8,
-        Postscript = 9
+        Postscript = 9,
+        // used by 014
+        Linux
     }
 }

@@ -6,6 +6,11 @@ namespace Umbrella.Common.Data.DeviceActionScenario
         /// The values are implicit 0 to 4. Adding a member in the middle renumbers every later
         /// value.
         /// </summary>
-        Everyday, Weekly, Monthly, Cycle, OneTime
+        Everyday, Weekly, Monthly, Cycle, OneTime,
+        // used by 014
+        Day,
+        None,
+        Now,
+        Specific
     }
 }

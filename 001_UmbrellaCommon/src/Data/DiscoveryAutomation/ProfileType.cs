@@ -9,5 +9,17 @@ namespace Umbrella.Common.Data.DiscoveryAutomation
         DeviceLog = 2,
         Notification = 3,
         DeviceMasterSettings = 4,
+        // used by 014
+        AddToGroup,
+        DeviceGroup,
+        DeviceLogAcquisition,
+        DeviceStatus,
+        GroupProfile,
+        Log,
+        ManageCertificate,
+        NotificationLogProfile,
+        NotificationStatusProfile,
+        SendLog,
+        UserSettings
     }
 }

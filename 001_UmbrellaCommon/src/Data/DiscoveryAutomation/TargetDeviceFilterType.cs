@@ -10,6 +10,11 @@ namespace Umbrella.Common.Data.DiscoveryAutomation
         /// <summary>
         /// SmartFilterID is 11, set apart from the device field filters numbered 1 to 5.
         /// </summary>
-        SmartFilterID = 11
+        SmartFilterID = 11,
+        // used by 014
+        Model,
+        PrinterFunction,
+        SerialNo,
+        SmartFilter
     }
 }

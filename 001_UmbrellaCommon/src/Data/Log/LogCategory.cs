@@ -106,6 +106,29 @@ namespace Umbrella.Common.Data.Log
         Server,
         BrotherOnline,
 
-        // added for 002 issue 5 (deploy engine)
+        // added for 002 issue 5 (deploy engine),
+        // used by 014
+        Action,
+        AllSection,
+        ApplicationError,
+        BradminUIInformation,
+        CatchError,
+        CommonConfig,
+        Exception,
+        File,
+        Function,
+        Info,
+        NoHandling,
+        Permit,
+        ProcessingControl,
+        ProgramStart,
+        SecurityAccess,
+        Settings,
+        SnmpLog,
+        Started,
+        TaskArrangementUnit,
+        TaskExecutionUnit,
+        TaskManager,
+        User
     }
 }

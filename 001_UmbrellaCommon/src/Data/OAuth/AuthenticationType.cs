@@ -7,5 +7,7 @@ namespace Umbrella.Common.Data.OAuth
     {
         Unknown = 0,
         OutLook = 1,
+        // used by 014
+        OAuth
     }
 }

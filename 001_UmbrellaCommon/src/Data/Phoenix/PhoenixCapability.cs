@@ -16,6 +16,8 @@ namespace Umbrella.Common.Data.Phoenix
             // Names the 002 code uses for an enabled capability.
             Supported = Enabled,
             IsSupport = Enabled,
+            // used by 014
+            Avaliable
         }
 
         /// <summary>

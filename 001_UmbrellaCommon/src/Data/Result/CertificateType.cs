@@ -18,5 +18,7 @@ namespace Umbrella.Common.Data.Result
         CaCertificate,
         DeviceCertificate,
         AutoConfiguration,
+        // used by 014
+        Device
     }
 }

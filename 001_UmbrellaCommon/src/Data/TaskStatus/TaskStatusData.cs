@@ -124,7 +124,12 @@ namespace Umbrella.Common.Data.TaskStatus
             /// </summary>
             DeviceMasterSettings,
 
-            ManageCertificate
+            ManageCertificate,
+            // used by 014
+            AdministratorImportedList,
+            Autoconfiguration,
+            SendDeviceList,
+            SendDeviceLog
         }
     }
 }

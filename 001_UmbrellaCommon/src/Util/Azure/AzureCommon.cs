@@ -676,6 +676,8 @@ namespace Umbrella.Common.Util.Azure
             NG_Delete,
             NG_DownloadPathDoesNotExist,
             Exception,
+            // used by 014
+            Success
         }
 
         /// <summary>

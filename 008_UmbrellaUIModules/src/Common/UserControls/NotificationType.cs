@@ -10,6 +10,8 @@ namespace UmbrellaUIModules.Common.UserControls
 public enum NotificationType
 {
     Normal, // 通常
-    Error //エラー
+    Error, //エラー
+    // used by 014 (SnackBarViewModel's default: a normal notice)
+    info = Normal
 }
 }

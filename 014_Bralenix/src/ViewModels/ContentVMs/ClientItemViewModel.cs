@@ -2,6 +2,7 @@ using System;
 using Livet;
 using Reactive.Bindings;
 using Umbrella.Common.Data.Azure;
+using ClientConfigureSettings = Umbrella.Common.Data.Azure.ClientConfigureSettings;
 
 namespace Bralenix.ViewModels.ContentVMs
 {

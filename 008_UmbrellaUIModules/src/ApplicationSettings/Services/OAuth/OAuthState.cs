@@ -28,5 +28,8 @@ public enum OAuthState
     /// <summary>
     ///     なににもあてはまらないとき
     /// </summary>
-    Other
+    Other,
+    // used by 014
+    AUTHORIZE_SUCCESS,
+    AUTHORIZE_TIMEOUT
 }
