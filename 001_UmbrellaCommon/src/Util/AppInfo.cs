@@ -142,6 +142,23 @@ namespace Umbrella.Common.Util
             }
         }
 
+        /// <summary>
+        /// The installer's silent-start mark ("TRUE" when the program was started by a silent install);
+        /// null when the registry holds none.
+        /// </summary>
+        public static string GetSilentStartedStatus(string regPath)
+        {
+            try
+            {
+                return Registry.GetValue(regPath, "SilentStarted", null) as string;
+            }
+            catch (Exception ex)
+            {
+                Logger.Error(LogCategory.Other, MethodBase.GetCurrentMethod().Name + ": " + ex.Message);
+                return null;
+            }
+        }
+
         /// <summary>Database name</summary>
         public static string GetDbName()
         {

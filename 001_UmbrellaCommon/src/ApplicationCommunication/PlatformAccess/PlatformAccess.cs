@@ -243,7 +243,7 @@ namespace Umbrella.Common.ApplicationCommunication.PlatformAccess
         /// <summary>
         /// Tells the service to read setting.ini again; it answers with UpdateConfigComplete.
         /// </summary>
-        public bool UpdateConfig(bool allClientSend)
+        public bool UpdateConfig(bool allClientSend = true)
         {
             return Send(UmbrellaCommand.CreateUpdateConfigCommand(allClientSend));
         }

@@ -1,0 +1,16 @@
+using System.Windows;
+using System.Windows.Controls;
+
+namespace Bralenix.Views
+{
+    /// <summary>
+    /// Plain view; the code that opens it sets its view model as DataContext.
+    /// </summary>
+    public partial class EditSendApplicationLogDialog : Window
+    {
+        public EditSendApplicationLogDialog()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,16 @@
+using System.Windows;
+using System.Windows.Controls;
+
+namespace Bralenix.Views.Update.Pages
+{
+    /// <summary>
+    /// Plain view; the code that opens it sets its view model as DataContext.
+    /// </summary>
+    public partial class CheckingUpdateNowPage : Page
+    {
+        public CheckingUpdateNowPage()
+        {
+            InitializeComponent();
+        }
+    }
+}
