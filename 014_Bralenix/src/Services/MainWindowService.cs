@@ -120,7 +120,7 @@ public class MainWindowService : DialogServiceCommon
         // dropped before the addresses are checked as IPv4, and only the valid ones are returned.
         return (
             res == true,
-            vm.Get() == null ? new List<string>() : IpUtil.GetValidIpv4AddressList(vm.Get().Where(a => a != null).Select(a => a.ToString()).ToList(), true).Item2,
+            vm.Get() == null ? new List<string>() : IpUtil.CheckIpv4AddressList(vm.Get().Where(a => a != null).Select(a => a.ToString()).ToList(), true).Item2,
             vm.IsUsb.Value,
             vm.IsAzure.Value,
             vm.GetAddressInfo());

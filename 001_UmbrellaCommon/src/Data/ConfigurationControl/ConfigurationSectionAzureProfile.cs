@@ -103,5 +103,13 @@ namespace Umbrella.Common.Data.ConfigurationControl
         [SectionKey("connection.polling.interval", true)]
         [ValidationValue(1, 3600)]
         public int ConnectionPollingInterval { get; set; } = 1;
+
+        /// <summary>Whether the settings of this profile are locked behind the setting-lock password (014).</summary>
+        [SectionKey("setting.lock", true)]
+        public bool IsSettingLockMode { get; set; }
+
+        /// <summary>Hash of the setting-lock password (014).</summary>
+        [SectionKey("setting.lock.password", true)]
+        public string SettingLockPasswordHash { get; set; } = string.Empty;
     }
 }
