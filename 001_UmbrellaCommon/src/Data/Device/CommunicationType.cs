@@ -34,8 +34,10 @@ namespace Umbrella.Common.Data.Device
         NET = Network,
         USB = Usb,
         None = Unknown,
+        // added for 002 issue 5 (interface still to be detected)
+        Detect = 6,
         // used by 014
-        CloudConnection = 6,
+        CloudConnection = 7,
         IPP,
         Wifi
     }

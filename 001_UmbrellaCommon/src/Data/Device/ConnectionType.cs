@@ -34,8 +34,11 @@ namespace Umbrella.Common.Data.Device
         AzureClient = EdgeClient,
         AzureIot = EdgeClient,
         UsbStandard = Usb,
+        // added for 002 issue 5 (release connections, never deployed to)
+        PreRelease = 5,
+        GeneralRelease = 6,
         // used by 014
-        MasterModeAzure = 5,
+        MasterModeAzure = 7,
         Mqtt,
         Network1,
         Wired

@@ -23,7 +23,12 @@ namespace Umbrella.Common.Data.Device
         Printer = 7,
         A3 = 8,
         Postscript = 9,
+        // added for 002 issue 5 (device search, deploy checks)
+        ADSUSB = 10,
+        System = 11,
+        SecurePrint = 12,
+        NONE = Unknown,
         // used by 014
-        Linux
+        Linux = 13
     }
 }

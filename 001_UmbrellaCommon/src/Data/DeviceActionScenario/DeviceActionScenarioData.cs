@@ -41,6 +41,9 @@ namespace Umbrella.Common.Data.DeviceActionScenario
             Send,
             SendCryptPjl,
             DeviceApplication,
+
+            // the end of a discovery, as the installer (012) reads DeviceDiscoveryProgressUpdate
+            Completed,
             // used by 014
             ActionFirmwareUpdate,
             ActivateLightSolution,

@@ -7,6 +7,8 @@ namespace Umbrella.Common.Data.Log
     /// </summary>
     public enum LogCategory
     {
+        // the installer (012) logs its start failure under it
+        None = -1,
         BasicInfo,
         Config,
         CryptPjl,
@@ -106,7 +108,8 @@ namespace Umbrella.Common.Data.Log
         Server,
         BrotherOnline,
 
-        // added for 002 issue 5 (deploy engine),
+        // added for 002 issue 5 (deploy engine)
+        NetCommon,
         // used by 014
         Action,
         AllSection,

@@ -250,6 +250,15 @@ namespace Umbrella.Common.Data.Result
         UpdatedAlready,
         Processing,
         SmtpSendFail,
+        // added for 002 issue 5 (device search over the network)
+        NetworkConnectFailed,
+        SystemError,
+
+        // the installer's (012) import results
+        NoError = Success,
+        ErrorNoImportZipFile = 500,
+        ErrorImportProfile,
+        ExistNoDistributionProfile,
         // used by 014
         AccLocked,
         Activated,

@@ -3,13 +3,16 @@ using System.Net;
 namespace Umbrella.Common.Util.Http
 {
     /// <summary>
-    /// Sets the TLS versions the programs' HTTPS connections offer (called once at start).
+    /// Outbound HTTPS of the programs and the service.
     /// </summary>
     public static class ProtocolSetup
     {
+        /// <summary>
+        /// Allows TLS 1.2 for outbound connections, beside what the system already allows.
+        /// </summary>
         public static void SetTlsVersion()
         {
-            ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12 | (SecurityProtocolType)12288; // 12288: TLS 1.3
+            ServicePointManager.SecurityProtocol |= SecurityProtocolType.Tls12;
         }
     }
 }
