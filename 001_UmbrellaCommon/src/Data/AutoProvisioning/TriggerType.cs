@@ -21,6 +21,8 @@ namespace Umbrella.Common.Data.AutoProvisioning
         Instant = 2,
         // used by 010 (the service)
         Manual = Instant, Scheduled = Schedule,
-
+        // used by 014
+        Immediate = 3,
+        Now,
     }
 }

@@ -28,6 +28,11 @@ namespace Umbrella.Common.Data.ConfigurationControl
         /// </summary>
         [EnumKeyValInfo("custom")]
         Custom,
+        // used by 014
+        CUSTOM_TIME = Custom,
+        Last14Days = Last14days,
+        Last30Days = Last30days,
+        Last7Days = Last7days
     }
 
     /// <summary>
@@ -109,6 +114,8 @@ namespace Umbrella.Common.Data.ConfigurationControl
 
         // 010 (the service)
         ScheduleDaily = Daily, ScheduleWeekly = Weekly, ScheduleMonthly = Monthly, ScheduleCyclic = Cyclic,
+        // used by 014
+        DAILY = Daily,
     }
 
     /// <summary>
@@ -162,6 +169,10 @@ namespace Umbrella.Common.Data.ConfigurationControl
         /// </summary>
         [EnumKeyValInfo("Sat")]
         Sat,
+        // used by 014
+        MON = Mon,
+        Monday = Mon,
+        NotDefine = UnInitialized
     }
 
     /// <summary>
@@ -306,6 +317,11 @@ namespace Umbrella.Common.Data.ConfigurationControl
         MasterPc = Master, ServerAzure = Master, MasterSettings = Master, Advanced = Master, CloudLink = Master, ExportMode = Master, Enable = Master,
         ClientPc = Client, ClientAzure = Client, Umbrella = Client, OnlineMonitoringOnly = Client,
         AllOn = 3,
+        // used by 014
+        Azure = Master,
+        AzureProfile = Master,
+        Cloud1018 = 3,
+        Discarding,
     }
 
     /// <summary>
@@ -366,6 +382,10 @@ namespace Umbrella.Common.Data.ConfigurationControl
         /// </summary>
         [EnumKeyValInfo("smtp-auth")]
         SmtpAuth,
+        // used by 014
+        Authentication = SmtpAuth,
+        Off = None,
+        On = SmtpAuth
     }
 
     /// <summary>
@@ -396,5 +416,9 @@ namespace Umbrella.Common.Data.ConfigurationControl
         /// </summary>
         [EnumKeyValInfo("sslIgnoreCertificate")]
         SslIgnoreCertificate,
+        // used by 014
+        Off = None,
+        SMTPS = Ssl,
+        STARTTLS = Tls
     }
 }

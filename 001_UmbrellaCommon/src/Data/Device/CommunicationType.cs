@@ -37,7 +37,10 @@ namespace Umbrella.Common.Data.Device
         // added for 002 issue 5 (interface still to be detected)
         Detect = 6,
         // used by 010 (the service)
-        Lan = Network, wire = Network, wireless = Network
-
+        Lan = Network, wire = Network, wireless = Network,
+        // used by 014
+        CloudConnection = 7,
+        IPP,
+        Wifi,
     }
 }

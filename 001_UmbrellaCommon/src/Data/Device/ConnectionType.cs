@@ -38,7 +38,11 @@ namespace Umbrella.Common.Data.Device
         PreRelease = 5,
         GeneralRelease = 6,
         // used by 010 (the service)
-        WakeUp = 7, WebSocket = 8, Direct = Network, ClientCloud = EdgeClient
-
+        WakeUp = 7, WebSocket = 8, Direct = Network, ClientCloud = EdgeClient,
+        // used by 014
+        MasterModeAzure = 9,
+        Mqtt,
+        Network1,
+        Wired,
     }
 }

@@ -29,7 +29,8 @@ namespace Umbrella.Common.Data.Device
         SecurePrint = 12,
         NONE = Unknown,
         // used by 010 (the service)
-        LabelMedia = Label, LargeFormat = A3, Product = Unknown
-
+        LabelMedia = Label, LargeFormat = A3, Product = Unknown,
+        // used by 014
+        Linux = 13,
     }
 }

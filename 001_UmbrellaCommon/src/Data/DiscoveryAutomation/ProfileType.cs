@@ -12,6 +12,16 @@ namespace Umbrella.Common.Data.DiscoveryAutomation
         // used by 010 (the service)
         LogProfile = DeviceLog, DeviceLogProfile = DeviceLog, NotificationProfile = Notification, DeviceStatus = Notification,
         DeviceStatusProfile = Notification, DeviceSettingSaver = DeviceMasterSettings,
-
+        // used by 014
+        AddToGroup,
+        DeviceGroup,
+        DeviceLogAcquisition,
+        GroupProfile,
+        Log,
+        ManageCertificate,
+        NotificationLogProfile,
+        NotificationStatusProfile,
+        SendLog,
+        UserSettings,
     }
 }
