@@ -347,7 +347,7 @@ namespace Umbrella.BackgroundService
                     // it is re-serialized into the scenario.
                     actionParameter.DeviceId = targetDeviceList.Select(x => x.MachineId).ToList();
 
-                    if (_config.SectionAzureConnect.Mode == ModeFilter.MasterSettings)
+                    if (_config.SectionAzureConnect.Mode == ModeFilter.Master)
                     {
                         // In MasterSettings mode every schedule is switched to
                         // MasterSettingTransaction frequency before the scenario is saved below.
@@ -416,7 +416,7 @@ namespace Umbrella.BackgroundService
                 // In MasterSettings mode client devices get an extra refresh notification limited
                 // to their own results, flagged true. The full result list is then sent unflagged
                 // below.
-                if (_config.SectionAzureConnect.Mode == ModeFilter.MasterSettings)
+                if (_config.SectionAzureConnect.Mode == ModeFilter.Master)
                 {
                     var clientDevices = targetDeviceList.Where(device =>
                         DeviceDataHelper.IsClientDevice(device)).ToList();

@@ -240,7 +240,7 @@ namespace Umbrella.BackgroundService
             try
             {
                 // Azure IoT clientモードでない場合は終了する
-                if (this._config.SectionAzureConnect.Mode != ModeFilter.Umbrella)
+                if (this._config.SectionAzureConnect.Mode != ModeFilter.Client)
                 {
                     return;
                 }
@@ -260,7 +260,7 @@ namespace Umbrella.BackgroundService
         {
             try
             {
-                if (this._config.SectionAzureConnect.Mode != ModeFilter.Umbrella)
+                if (this._config.SectionAzureConnect.Mode != ModeFilter.Client)
                 {
                     return;
                 }

@@ -31,7 +31,7 @@ namespace Umbrella.BackgroundService
                 SetNextDateTimeCyclicSendBFirstLog(pfData);
 
                 //アズール追加機能
-                if (_config.SectionAzureConnect.Mode == ModeFilter.MasterPc
+                if (_config.SectionAzureConnect.Mode == ModeFilter.Master
                     && _config.SectionAzureProfile.Any())
                 {
                     //Instant通知のメンテナンス
@@ -41,7 +41,7 @@ namespace Umbrella.BackgroundService
                 // This is a separate check, not an else. Mode is compared against two different
                 // values, so at most one of the two branches runs. The client branch does not
                 // require a profile, because each method below returns early when none exists.
-                if (_config.SectionAzureConnect.Mode == ModeFilter.ClientPc)
+                if (_config.SectionAzureConnect.Mode == ModeFilter.Client)
                 {
                     //クライアント端末向け
                     //Azure側の状態をチェック

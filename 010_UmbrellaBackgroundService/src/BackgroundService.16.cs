@@ -198,7 +198,7 @@ namespace Umbrella.BackgroundService
 					// Tokens are refreshed only when connection-error e-mail goes out over SMTP
 					// OAuth and at least one listed device has not yet been notified. Otherwise
 					// the unrefreshed util is passed on.
-					if (_config.SectionConnectionErrorDevice.OutputEmail && _config.SectionEmailServerSettings.AuthenticationMethod == EmailServerAuthenticationMethod.SmtpOAuth)
+					if (_config.SectionConnectionErrorDevice.OutputEmail && _config.SectionEmailServerSettings.AuthenticationMethod == EmailServerAuthenticationMethod.OAuth)
 					{
 						//Set device list to send BCC
 						var deviceList = Umbrella.PF.Control.ConnectionErrorDevice.ConnectionErrorDevice.CreateConnectionErrorDeviceList(_config.SectionConnectionErrorDevice.ConnectionErrorDurationDay, processDeviceList);
@@ -273,7 +273,7 @@ namespace Umbrella.BackgroundService
 
                                     var util = new OAuthUtil(oAuthData, _config.SectionProxy, clientId, "http://localhost:55850/");
 
-                                    if (_config.SectionConnectionErrorDevice.OutputEmail && _config.SectionEmailServerSettings.AuthenticationMethod == EmailServerAuthenticationMethod.SmtpOAuth)
+                                    if (_config.SectionConnectionErrorDevice.OutputEmail && _config.SectionEmailServerSettings.AuthenticationMethod == EmailServerAuthenticationMethod.OAuth)
                                     {
                                         //Set device list to send BCC
                                         var deviceList = Umbrella.PF.Control.ConnectionErrorDevice.ConnectionErrorDevice.CreateConnectionErrorDeviceList(_config.SectionConnectionErrorDevice.ConnectionErrorDurationDay, processDeviceList);

@@ -390,7 +390,7 @@ namespace Umbrella.BackgroundService
             // frequency set.
             switch (schedule.Period)
             {
-                case SchedulePeriod.ScheduleDaily:
+                case SchedulePeriod.Daily:
                     scheduleParameter.Frequency = FrequencyType.ByDay;
                     // StartTime is parsed only when StartTimeCheck accepts the text; otherwise it
                     // keeps its default value.
@@ -401,7 +401,7 @@ namespace Umbrella.BackgroundService
                         scheduleParameter.StartTime = DateTime.Parse(schedule.DailyTime, CultureInfo.InvariantCulture);
                     }
                     break;
-                case SchedulePeriod.ScheduleWeekly:
+                case SchedulePeriod.Weekly:
                     scheduleParameter.Frequency = FrequencyType.ByWeek;
                     // Weekly schedules convert the configured weekday flags to DayOfWeek values.
                     scheduleParameter.Week = schedule.ConvertWeekday2DayOfWeek();
@@ -410,7 +410,7 @@ namespace Umbrella.BackgroundService
                         scheduleParameter.StartTime = DateTime.Parse(schedule.WeeklyTime, CultureInfo.InvariantCulture);
                     }
                     break;
-                case SchedulePeriod.ScheduleMonthly:
+                case SchedulePeriod.Monthly:
                     scheduleParameter.Frequency = FrequencyType.ByMonth;
                     scheduleParameter.Day = schedule.MonthlyDay;
                     if (StartTimeCheck(schedule.MonthlyTime))
@@ -418,7 +418,7 @@ namespace Umbrella.BackgroundService
                         scheduleParameter.StartTime = DateTime.Parse(schedule.MonthlyTime, CultureInfo.InvariantCulture);
                     }
                     break;
-                case SchedulePeriod.ScheduleCyclic:
+                case SchedulePeriod.Cyclic:
                     // The frequency is by minute, yet the interval is taken from CyclicHour; the
                     // else branch below treats that same value as hours.
                     scheduleParameter.Frequency = FrequencyType.ByMinute;

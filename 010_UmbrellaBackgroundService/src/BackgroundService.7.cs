@@ -484,7 +484,7 @@ namespace Umbrella.BackgroundService
             // In online-monitoring-only mode, sub id 3 with at least one successful device also
             // registers devices in Azure. Clients then get an AddDeviceRemote finished
             // notification carrying the number returned.
-            if (this._config.SectionAzureConnect.Mode == ModeFilter.OnlineMonitoringOnly && taskLogData.ActionTypeSubId == 3)
+            if (this._config.SectionAzureConnect.Mode == ModeFilter.Client && taskLogData.ActionTypeSubId == 3)
             {
                 // 正常のデバイスがあった場合、Azureのデバイスを登録する。
                 if (result.Any(x => x.Result == CallbackResult.Success))

@@ -110,7 +110,7 @@ namespace Umbrella.BackgroundService
                 actionParameter.DeviceId = targetDeviceList.Select(x => x.MachineId).ToList();
                 //　証明書更新インスタント作業処理は認可トークン期限日考慮しない。
                 //　ただし、Azure連携ライト版で証明書更新インスタント作業処理を実行する場合はスケジュールの頻度を日次にし認可トークン期限日を考慮する。
-                if (_config.SectionAzureConnect.Mode == ModeFilter.ClientAzure)
+                if (_config.SectionAzureConnect.Mode == ModeFilter.Client)
                 {
                     // Every schedule entry is forced to Daily, whatever frequency was configured.
                     // This follows the comment above about the authorization token expiry date.
@@ -182,7 +182,7 @@ namespace Umbrella.BackgroundService
                 manager.AddPlatformData(data);
             }
 
-            if (_config.SectionAzureConnect.Mode == ModeFilter.ClientAzure)
+            if (_config.SectionAzureConnect.Mode == ModeFilter.Client)
             {
                 var clientDevices = targetDeviceList.Where(device => device.IsClientDevice()).ToList();
                 if (clientDevices.Any())
@@ -208,7 +208,7 @@ namespace Umbrella.BackgroundService
             var ap = JsonUtil.Deserialize<ActionParameter>(scenario.ActionParameter);
             var reqClientIds = ap.ClientId;
             var clientDataList = new List<ClientData>();
-            if (_config.SectionAzureConnect.Mode != ModeFilter.ServerAzure)
+            if (_config.SectionAzureConnect.Mode != ModeFilter.Master)
             {
                 using (ClientDataManager manager = new ClientDataManager(_dataBasePath))
                 {

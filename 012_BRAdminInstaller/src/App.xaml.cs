@@ -255,7 +255,7 @@ namespace BRAdmin.Installer {
                 await _updateConfigSubject.FirstAsync ();
                 // The table client update is requested and awaited only when the Azure connect
                 // mode is Use.
-                if (ret.Item3.SectionAzureConnect.Mode == ModeFilter.Use) {
+                if (ret.Item3.SectionAzureConnect.Mode == ModeFilter.Client) {
                     platformAccess.UpdateTableClientSetting ();
                     await _updateTableClientSubject.FirstAsync ();
                 }

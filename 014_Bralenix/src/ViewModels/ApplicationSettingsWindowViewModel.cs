@@ -375,7 +375,7 @@ namespace Bralenix.ViewModels
                 this.SendApplicationLogVm.Value.IsVisible.Value = Visibility.Collapsed;
             }
 
-            if (settings.SectionAzureConnect.Mode == ModeFilter.Azure)
+            if (settings.SectionAzureConnect.Mode == ModeFilter.Master)
             {
                 // In Azure mode the first Azure profile is assumed to exist, and the lock state is
                 // taken from it. First() throws if the list is empty.
@@ -700,7 +700,7 @@ namespace Bralenix.ViewModels
                                         this.GeneralVm.Value.UpdateRefreshSettingDisplay(mpClientSetting);
                                     }
 
-                                    if (backupSetting.SectionAzureConnect.Mode == ModeFilter.Azure)
+                                    if (backupSetting.SectionAzureConnect.Mode == ModeFilter.Master)
                                     {
                                         // Remote Desktop user refresh table info from Cloud after Reload INI
                                         PlatformAccess.Instance.UpdateTableClientSetting();
@@ -1104,7 +1104,7 @@ namespace Bralenix.ViewModels
             // earlier assignment would be overwritten.
             bool isUseNodeName;
             (isUseNodeName, this.Settings.SectionPreferences) = this.GeneralVm.Value.GetSettings();
-            if (this.Settings.SectionAzureConnect.Mode == ModeFilter.Azure)
+            if (this.Settings.SectionAzureConnect.Mode == ModeFilter.Master)
             {
                 var newAzureProfileSetting = this.AzureProfileViewModel.Value.GetSetting();
                 // The edited Azure profile replaces the stored one with the same ProfileId at the
@@ -1228,7 +1228,7 @@ namespace Bralenix.ViewModels
 
             // メール送信サーバー
             // 認証あり選択時、ユーザー名・パスワードが入力されていない。
-            if (this.EmailServerSettingVm.Value.SmtpSettingVm.Value.Auth.Value == SmtpSettingAuth.Authentication)
+            if (this.EmailServerSettingVm.Value.SmtpSettingVm.Value.Auth.Value == SmtpSettingAuth.SmtpAuth)
             {
                 // With authentication selected, an empty user name or an empty password is
                 // reported as one error.

@@ -40,7 +40,7 @@ namespace Bralenix.ViewModels
             // This is created before the mode check, but it is only used by the connection check
             // command, which is wired up only in profile mode.
             var checkUri = new CheckUri();
-            if (config.SectionAzureConnect.Mode != ModeFilter.AzureProfile)
+            if (config.SectionAzureConnect.Mode != ModeFilter.Master)
             {
                 // Leaving here keeps the tab collapsed. GetSetting must not be called in this
                 // state, because _azureProfile is still null.
@@ -80,7 +80,7 @@ namespace Bralenix.ViewModels
         /// </summary>
         public (bool isValid, string title, string message1, string message2) CheckSetting()
         {
-            if (Mode.Value == ModeFilter.AzureProfile)
+            if (Mode.Value == ModeFilter.Master)
             {
                 if (IsEnabled.Value)
                 {

@@ -38,7 +38,7 @@ namespace Bralenix.ViewModels
             StartTime = new ReactiveProperty<DateTime>(DateTime.Parse(GetTime(scheduleInfo), CultureInfo.GetCultureInfo("en-US").DateTimeFormat));
             // An undefined weekday or a monthly day of -1 falls back to Monday and day 1, so the
             // pickers always hold a valid value.
-            WeekDay = new ReactiveProperty<Weekday>(scheduleInfo.WeeklyWeekday == Weekday.NotDefine ? Weekday.Monday : scheduleInfo.WeeklyWeekday);
+            WeekDay = new ReactiveProperty<Weekday>(scheduleInfo.WeeklyWeekday == Weekday.UnInitialized ? Weekday.Mon : scheduleInfo.WeeklyWeekday);
             Day = new ReactiveProperty<int>(scheduleInfo.MonthlyDay == -1 ? 1 : scheduleInfo.MonthlyDay);
 
             FrequencyType = new ReactiveProperty<SchedulePeriod>(scheduleInfo.Period);

@@ -299,7 +299,7 @@ namespace Bralenix.ViewModels
 			schedule.CyclicHour = 24;
 			ConfigurationPropertySetHelper.CheckAndSet(schedule, s => s.MonthlyDay, 1);
 			schedule.Period = SchedulePeriod.Daily;
-			schedule.WeeklyWeekday = Weekday.Monday;
+			schedule.WeeklyWeekday = Weekday.Mon;
 
 			return schedule;
 		}

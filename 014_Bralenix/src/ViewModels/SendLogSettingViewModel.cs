@@ -667,8 +667,8 @@ namespace Bralenix.ViewModels
             schedule.CheckAndSet(s => s.DailyTime, "13:00");
             schedule.CyclicHour = 24;
             schedule.CheckAndSet(s => s.MonthlyDay, 1);
-            schedule.Period = SchedulePeriod.DAILY;
-            schedule.WeeklyWeekday = Weekday.MON;
+            schedule.Period = SchedulePeriod.Daily;
+            schedule.WeeklyWeekday = Weekday.Mon;
             return schedule;
         }
 

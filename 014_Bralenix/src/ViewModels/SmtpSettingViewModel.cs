@@ -139,11 +139,11 @@ namespace Bralenix.ViewModels
 			Auth = new ReactiveProperty<SmtpSettingAuth>(smtpSetting.Auth);
 			Auth.Subscribe((x) =>
 			{
-				if (x == SmtpSettingAuth.Off)
+				if (x == SmtpSettingAuth.None)
 				{
 					AuthMethodType.Value = SmtpWrapper.AuthMethodType.NoAuth;
 				}
-				else if (x == SmtpSettingAuth.On)
+				else if (x == SmtpSettingAuth.SmtpAuth)
 				{
 					AuthMethodType.Value = SmtpWrapper.AuthMethodType.PlainText;
 				}
@@ -156,19 +156,19 @@ namespace Bralenix.ViewModels
 			// so this also runs once here with the loaded Ssl.
 			Ssl.Subscribe((x) =>
 			{
-				if (x == SmtpSettingSsl.Off)
+				if (x == SmtpSettingSsl.None)
 				{
 					ServerPort.Value = "25";
 					this.ServerPortNum.Value = 25;
 					EncryptionType.Value = SmtpWrapper.EncryptionType.None;
 				}
-				else if (x == SmtpSettingSsl.SMTPS)
+				else if (x == SmtpSettingSsl.Ssl)
 				{
 					ServerPort.Value = "465";
 					this.ServerPortNum.Value = 465;
 					EncryptionType.Value = SmtpWrapper.EncryptionType.SMTPS;
 				}
-				else if (x == SmtpSettingSsl.STARTTLS)
+				else if (x == SmtpSettingSsl.Tls)
 				{
 					ServerPort.Value = "587";
 					this.ServerPortNum.Value = 587;
@@ -227,7 +227,7 @@ namespace Bralenix.ViewModels
 		/// </summary>
 		private void CheckEmailServer()
 		{
-			if (Auth.Value == SmtpSettingAuth.On)
+			if (Auth.Value == SmtpSettingAuth.SmtpAuth)
 			{
 				// Only an exact empty string is caught here; a null username or password passes on
 				// to the connection check.

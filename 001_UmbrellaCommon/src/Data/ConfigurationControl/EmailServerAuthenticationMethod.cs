@@ -12,7 +12,6 @@ namespace Umbrella.Common.Data.ConfigurationControl
         [EnumKeyValInfo("oauth_method")]
         OAuth,
         // used by 010 (the service)
-        SmtpOAuth = OAuth,
         // used by 014
         BASIC_AUTH,
         OAuth2,

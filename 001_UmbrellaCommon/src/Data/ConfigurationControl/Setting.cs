@@ -29,10 +29,6 @@ namespace Umbrella.Common.Data.ConfigurationControl
         [EnumKeyValInfo("custom")]
         Custom,
         // used by 014
-        CUSTOM_TIME = Custom,
-        Last14Days = Last14days,
-        Last30Days = Last30days,
-        Last7Days = Last7days
     }
 
     /// <summary>
@@ -113,9 +109,7 @@ namespace Umbrella.Common.Data.ConfigurationControl
         Cyclic,
 
         // 010 (the service)
-        ScheduleDaily = Daily, ScheduleWeekly = Weekly, ScheduleMonthly = Monthly, ScheduleCyclic = Cyclic,
         // used by 014
-        DAILY = Daily,
     }
 
     /// <summary>
@@ -170,9 +164,6 @@ namespace Umbrella.Common.Data.ConfigurationControl
         [EnumKeyValInfo("Sat")]
         Sat,
         // used by 014
-        MON = Mon,
-        Monday = Mon,
-        NotDefine = UnInitialized
     }
 
     /// <summary>
@@ -307,20 +298,12 @@ namespace Umbrella.Common.Data.ConfigurationControl
         Client,
 
         // the master reads its devices from the cloud tables (002 Discovery/Refresh)
-        CloudOnly = Master,
-        ModeF_Azure = Master,
         // the installer (012): this PC uses the Azure connection as a client (its table row)
-        Use = Client,
 
         // 010 (the service): its names for the modes above; AllOn is no mode setting.ini can set
-        Disable = None,
-        MasterPc = Master, ServerAzure = Master, MasterSettings = Master, Advanced = Master, CloudLink = Master, ExportMode = Master, Enable = Master,
-        ClientPc = Client, ClientAzure = Client, Umbrella = Client, OnlineMonitoringOnly = Client,
         AllOn = 3,
         // used by 014
-        Azure = Master,
-        AzureProfile = Master,
-        Cloud1018 = 3,
+        Cloud1018 = 4,
         Discarding,
     }
 
@@ -383,9 +366,6 @@ namespace Umbrella.Common.Data.ConfigurationControl
         [EnumKeyValInfo("smtp-auth")]
         SmtpAuth,
         // used by 014
-        Authentication = SmtpAuth,
-        Off = None,
-        On = SmtpAuth
     }
 
     /// <summary>
@@ -417,8 +397,5 @@ namespace Umbrella.Common.Data.ConfigurationControl
         [EnumKeyValInfo("sslIgnoreCertificate")]
         SslIgnoreCertificate,
         // used by 014
-        Off = None,
-        SMTPS = Ssl,
-        STARTTLS = Tls
     }
 }

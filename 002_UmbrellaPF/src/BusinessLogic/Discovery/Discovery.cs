@@ -348,7 +348,7 @@ namespace Umbrella.PF.BusinessLogic.Discovery
 
                 // Cloud tables are searched only in cloud mode and only when at least one profile
                 // is active. Profiles without a TableUri are skipped.
-                if(param.AzureProfileList.Any(x => x.Active) && param.AzureMode == ModeFilter.ModeF_Azure)
+                if(param.AzureProfileList.Any(x => x.Active) && param.AzureMode == ModeFilter.Master)
                 {
                     param.AzureProfileList.ForEach(x =>
                     {
@@ -384,7 +384,7 @@ namespace Umbrella.PF.BusinessLogic.Discovery
                     merged = merged.Union(task.Result.Item2).ToList();
                 }
 
-                if(param.AzureMode == ModeFilter.ModeF_Azure)
+                if(param.AzureMode == ModeFilter.Master)
                 {
                     // Groups cloud entries by MachineId and collects every AzureMasterId in each
                     // group, so one machine found through several profiles gets one combined id.

@@ -203,7 +203,7 @@ namespace Umbrella.PF.BusinessLogic.Discovery
             // The table query runs only in CloudOnly mode with at least one active profile.
             // Profiles without a TableUri are skipped. The local refresh passes an empty profile
             // list, so it never reaches this.
-            if (param.AzureProfileList.Any(x => x.Active) && param.AzureMode == ModeFilter.CloudOnly)
+            if (param.AzureProfileList.Any(x => x.Active) && param.AzureMode == ModeFilter.Master)
             {
                 param.AzureProfileList.ForEach(x =>
                 {
@@ -241,7 +241,7 @@ namespace Umbrella.PF.BusinessLogic.Discovery
             // One machine can come back from several active Azure profiles. Every Azure or
             // AzureIot copy of a MachineId gets the comma-joined AzureMasterId of all those
             // copies. For example, copies with "A" and "B" both end up with "A,B".
-            if (param.AzureMode == ModeFilter.CloudOnly)
+            if (param.AzureMode == ModeFilter.Master)
             {
                 var tempDic = tempDeviceList
                     .Where(x => x.ConnectionType == ConnectionType.Azure || x.ConnectionType == ConnectionType.AzureIot)

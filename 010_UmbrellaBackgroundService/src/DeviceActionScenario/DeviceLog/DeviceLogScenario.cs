@@ -149,7 +149,7 @@ namespace Umbrella.BackgroundService.DeviceActionScenario.DeviceLog
                 List<DeviceData> azureDev = devs.Where(y => y.IsAzureDevice()).ToList();
 
                 // Azure
-                if (azureDev.Any() && config.SectionAzureConnect.Mode == ModeFilter.ExportMode)
+                if (azureDev.Any() && config.SectionAzureConnect.Mode == ModeFilter.Master)
                 {
                     // Only active Azure profiles are queried. A device listed under two active
                     // profiles is fetched twice, and the merge keeps the entry with the newest

@@ -44,7 +44,7 @@ namespace Umbrella.BackgroundService.DeviceActionScenario.Discovery
             sw.Start();
             List<DeviceData> result = null;
             //Change the mode to Client: Update refresh for Device that registered with LS server
-            if (config.SectionAzureConnect.Mode == ModeFilter.Enable)
+            if (config.SectionAzureConnect.Mode == ModeFilter.Master)
             {
                 result = await RefreshClientModeAsync(config, devList, dbPath, cancelToken, target);
             }
@@ -203,7 +203,7 @@ namespace Umbrella.BackgroundService.DeviceActionScenario.Discovery
             using var mng = new DeviceManager(dbPath);
             // Azure devices are only refreshed when cloud connect is off, i.e. this instance acts
             // as the master.
-            var isRefreshAzureDevice = config.SectionAzureConnect.Mode == ModeFilter.Disable && listAzure.Any();
+            var isRefreshAzureDevice = config.SectionAzureConnect.Mode == ModeFilter.None && listAzure.Any();
             if (isRefreshAzureDevice)
             {
                 if (config.SectionAzureProfile.Any(x => x.Active))

@@ -114,7 +114,7 @@ namespace Umbrella.BackgroundService.DeviceActionScenario.LightSolution
             _targetDevs = devs;
 
             // No connection if it's ignored by the loading priority in Light Solution.
-            if (config.SectionAzureConnect.Mode != ModeFilter.CloudLink)
+            if (config.SectionAzureConnect.Mode != ModeFilter.Master)
             {
                 // Outside CloudLink mode, Azure devices get a CloudLink result here, so the next
                 // UpdateTargetDevice call removes them.
@@ -291,7 +291,7 @@ namespace Umbrella.BackgroundService.DeviceActionScenario.LightSolution
                 _targetDevs = deviceDataList;
 
                 // No connection if it's ignored by the loading priority in Light Solution.
-                if (config.SectionAzureConnect.Mode != ModeFilter.CloudLink)
+                if (config.SectionAzureConnect.Mode != ModeFilter.Master)
                 {
                     ExcludeAzureDevice(callbackAction);
                     if (!UpdateTargetDevice())

@@ -54,7 +54,7 @@ namespace Umbrella.BackgroundService.DeviceActionScenario.Notification
 
         // Azureからの通知を処理するタスクを作成
         if( config.SectionAzureProfile.Any( x => x.Active) &&
-          config.SectionAzureConnect.Mode == ModeFilter.Advanced)
+          config.SectionAzureConnect.Mode == ModeFilter.Master)
         {
           // Only devices with at least one notification profile take part; devices without one are
           // never polled or mailed.
@@ -272,7 +272,7 @@ namespace Umbrella.BackgroundService.DeviceActionScenario.Notification
         }
         // Azureのデバイスの取得
         if( config.SectionAzureProfile.Any( x => x.Active) &&
-          config.SectionAzureConnect.Mode == ModeFilter.Advanced)
+          config.SectionAzureConnect.Mode == ModeFilter.Master)
         {
           var tmpDev = devs.Where( x => x.NotificationProfiles.Any()).Where( y => y.IsAzureDevice()).ToList();
           if( tmpDev.Any())

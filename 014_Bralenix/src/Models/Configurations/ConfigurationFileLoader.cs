@@ -75,17 +75,17 @@ namespace Bralenix.Models.Configurations
                 // While Azure mode stays on, an unlocked state already in memory overrides the
                 // lock flag read from the file. First() throws if either config has no Azure
                 // profile.
-                if (oldConfig != null && oldConfig.SectionAzureConnect.Mode == ModeFilter.Azure
+                if (oldConfig != null && oldConfig.SectionAzureConnect.Mode == ModeFilter.Master
                                               && !oldConfig.SectionAzureProfile.First().IsSettingLockMode
-                                              && result.Item3.SectionAzureConnect.Mode == ModeFilter.Azure)
+                                              && result.Item3.SectionAzureConnect.Mode == ModeFilter.Master)
                 {
                     result.Item3.SectionAzureProfile.First().IsSettingLockMode = oldConfig.SectionAzureProfile.First().IsSettingLockMode;
                 }
 
                 // When switching into Azure mode from another mode, the first profile always
                 // starts unlocked.
-                if (oldConfig != null && oldConfig.SectionAzureConnect.Mode != ModeFilter.Azure
-                    && result.Item3.SectionAzureConnect.Mode == ModeFilter.Azure)
+                if (oldConfig != null && oldConfig.SectionAzureConnect.Mode != ModeFilter.Master
+                    && result.Item3.SectionAzureConnect.Mode == ModeFilter.Master)
                 {
                     result.Item3.SectionAzureProfile.First().IsSettingLockMode = false;
                 }

@@ -53,9 +53,9 @@ namespace Bralenix.Models.Dashboard
         {
             switch (timeRange)
             {
-                case TimeRange.Last30Days: return (DateTimeOffset.Now.AddDays(-Last30Days).Date, DateTimeOffset.Now.Date, true);
-                case TimeRange.Last14Days: return (DateTimeOffset.Now.AddDays(-Last14Days).Date, DateTimeOffset.Now.Date, true);
-                case TimeRange.Last7Days: return (DateTimeOffset.Now.AddDays(-Last7Days).Date, DateTimeOffset.Now.Date, true);
+                case TimeRange.Last30days: return (DateTimeOffset.Now.AddDays(-Last30Days).Date, DateTimeOffset.Now.Date, true);
+                case TimeRange.Last14days: return (DateTimeOffset.Now.AddDays(-Last14Days).Date, DateTimeOffset.Now.Date, true);
+                case TimeRange.Last7days: return (DateTimeOffset.Now.AddDays(-Last7Days).Date, DateTimeOffset.Now.Date, true);
                 case TimeRange.Custom:
                     {
                         bool startResult = DateTimeOffset.TryParse(startTime, out var start);

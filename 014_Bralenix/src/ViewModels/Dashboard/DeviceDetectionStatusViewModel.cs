@@ -86,7 +86,7 @@ namespace Bralenix.ViewModels.Dashboard
                 ? endTime
                 : DateTimeOffset.Now.Date;
             // Only the custom range ends at the chosen date; other ranges end today.
-            DiscoverInfo.Value = new DiscoverInfo(_deviceList,days, _config.SectionDashBoard.DeviceDetectionTimeRange == TimeRange.CUSTOM_TIME? selectTime : DateTimeOffset.Now.Date);
+            DiscoverInfo.Value = new DiscoverInfo(_deviceList,days, _config.SectionDashBoard.DeviceDetectionTimeRange == TimeRange.Custom? selectTime : DateTimeOffset.Now.Date);
         }
         
         /// <summary>
