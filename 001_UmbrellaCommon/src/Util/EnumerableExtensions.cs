@@ -13,5 +13,15 @@ namespace Umbrella.Common.Util
                 action(item);
             }
         }
+
+        /// <summary>Passes each item through, running the action on it as it is enumerated (lazy).</summary>
+        public static IEnumerable<T> Do<T>(this IEnumerable<T> source, Action<T> action)
+        {
+            foreach (var item in source)
+            {
+                action(item);
+                yield return item;
+            }
+        }
     }
 }

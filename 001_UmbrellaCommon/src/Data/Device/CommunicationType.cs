@@ -36,5 +36,8 @@ namespace Umbrella.Common.Data.Device
         None = Unknown,
         // added for 002 issue 5 (interface still to be detected)
         Detect = 6
+        ,
+        // added for 002 issue 6 (a USB device reached through its scanner (WIA) side)
+        WIA = 7
     }
 }

@@ -25,5 +25,8 @@ namespace Umbrella.Common.Data.Device
         /// Without error or warning.
         /// </summary>
         ReadyColor = 3
+        ,
+        // added for 002 issue 6 (USB discovery: a warning shown in yellow)
+        Yellow = WarningColor
     }
 }

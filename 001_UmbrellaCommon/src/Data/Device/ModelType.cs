@@ -27,6 +27,9 @@ namespace Umbrella.Common.Data.Device
         ADSUSB = 10,
         System = 11,
         SecurePrint = 12,
+        // added for 002 issue 6 (USB discovery)
+        ML = 13,
+        Mfc = 14,
         NONE = Unknown
     }
 }

@@ -108,5 +108,14 @@ namespace Umbrella.Common.Data.Log
 
         // added for 002 issue 5 (deploy engine)
         NetCommon,
+
+        // added for 002 issue 6 (USB layer)
+        Pml,
+        Pjl,
+        Ads,
+        Print,
+        DiscoverUsb,
+        FirmwareUpdate,
+        UsbPortFirm,
     }
 }

@@ -253,5 +253,17 @@ namespace Umbrella.Common.Data.Result
         // added for 002 issue 5 (device search over the network)
         NetworkConnectFailed,
         SystemError,
+        // added for 002 issue 6 (USB layer: firmware check, send, PML)
+        Succeeded = Success,
+        ComlinkError = 500,
+        UsbSendFail,
+        CallerError,
+        PrintMediaNotFound,
+        PermissionErrorFileOpen,
+        NotDeviceError,
+        DeviceInformationGetNGNoDevice,
+        FailedToJudgeFirmwareUpdateDisabled,
+        FirmwareUpdateUsbPortAccessError,
+        UsbWriteError,
     }
 }

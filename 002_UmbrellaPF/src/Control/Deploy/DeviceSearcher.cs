@@ -182,7 +182,7 @@ namespace Umbrella.PF.Control.Deploy
                     (bool pswdResult, CallbackResult snmpResult) = await Umbrella.PF.BusinessLogic.SnmpFunction.SnmpFunction.UmbrellaValidatePasswordAsync(
                         address: address,
                         password: dp.DevicePassword,
-                        snmpConfig: SnmpApplicationSettings.SnmpConfig).ConfigureAwait(false);
+                        config: SnmpApplicationSettings.SnmpConfig).ConfigureAwait(false);
 
                     // Connection failure(User error) :
                     // - Error log and return.
@@ -201,7 +201,7 @@ namespace Umbrella.PF.Control.Deploy
                     (bool pswdResult, CallbackResult snmpResult) = await Umbrella.PF.BusinessLogic.SnmpFunction.SnmpFunction.UmbrellaValidatePasswordAsync(
                         address: address,
                         password: string.Empty,
-                        snmpConfig: SnmpApplicationSettings.SnmpConfig);
+                        config: SnmpApplicationSettings.SnmpConfig);
 
                     // Connection failure(User error) :
                     // - When CallbackResult is NetworkConnectFailed :
@@ -1060,7 +1060,7 @@ namespace Umbrella.PF.Control.Deploy
                 byte[] bytes = MakeGetPmlString(oids);
 
                 // Send the PML OID request command to the printer and return the response.
-                (byte[] bytesRead, bool timeoutOcurred) = await new UsbSwitcher(devProf.ToDeviceData(), cancelToken).GetReadBackFromPml(string.Empty, PjlUsbWrapper.InvalidHandler, bytes, oids.Count, 30);
+                (byte[] bytesRead, int timeoutOcurred) = await new UsbSwitcher(devProf.ToDeviceData(), cancelToken).GetReadBackFromPml(string.Empty, PjlUsbWrapper.InvalidHandler, bytes, oids.Count, 30);
                 bytesRead = bytesRead ?? Array.Empty<byte>();
 
                 string response = Encoding.UTF8.GetString(bytesRead, 0, bytesRead.Length);

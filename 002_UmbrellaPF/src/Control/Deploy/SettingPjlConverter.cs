@@ -19,11 +19,11 @@ namespace Umbrella.PF.Control.Deploy
 
         /// <summary>
         /// Tells whether the bytes read back from a device hold a whole PJL answer (they end with
-        /// a form feed).
+        /// a form feed); the request sent is not looked at.
         /// </summary>
-        public Func<byte[], bool> ReadDataEndCheckFunc()
+        public Func<byte[], byte[], bool> ReadDataEndCheckFunc()
         {
-            return data => data != null && data.Length > 0 && data[data.Length - 1] == PjlAnswerEnd;
+            return (data, sent) => data != null && data.Length > 0 && data[data.Length - 1] == PjlAnswerEnd;
         }
     }
 }

@@ -85,7 +85,7 @@ namespace Umbrella.PF.Control.Send
         /// </summary>
         public async Task<(CallbackResult result, byte[] response)> SendFileToDeviceEx(DeviceData device, byte[] sendBuf,
             DataType dataType, SnmpConfig config, bool bUseNodeName, int readTimeout = 3, int writeTimeOut = 3,
-            bool bSerialCheck = true, Func<byte[], bool> readDataEndCheck = null)
+            bool bSerialCheck = true, Func<byte[], byte[], bool> readDataEndCheck = null)
         {
             var address = bUseNodeName ? IpUtil.GetHostIpv4Address(device) : device.Ip;
             if (bSerialCheck)
@@ -103,7 +103,7 @@ namespace Umbrella.PF.Control.Send
             {
                 return (CallbackResult.ConnectionError, null);
             }
-            if (readDataEndCheck != null && !readDataEndCheck(recv))
+            if (readDataEndCheck != null && !readDataEndCheck(recv, sendBuf))
             {
                 return (CallbackResult.ErrorOccured, recv);
             }

@@ -12,7 +12,7 @@ namespace Umbrella.PF.Control.UsbControl
 		/// Copies MODEL and SPEC into deviceInformation and pairs FIRMID with FIRMVER values. MODEL
 		/// and SPEC are kept even when the result is false.
 		/// </summary>
-		public static ValueTuple<bool, DeviceInformation> AnalyzeFirmwareInfo(DeviceInformation deviceInformation, string resultData)
+		public static (bool Result, DeviceInformation DeviceInfo) AnalyzeFirmwareInfo(DeviceInformation deviceInformation, string resultData)
 		{
 			string[] array = resultData.Split(PjlUtil.DelimiterChars, StringSplitOptions.RemoveEmptyEntries);
 			List<string> list = new List<string>();

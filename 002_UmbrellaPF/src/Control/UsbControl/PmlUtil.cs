@@ -10,6 +10,7 @@ using Umbrella.Common.Util;
 using System.Diagnostics;
 using Umbrella.Common.Log;
 using Umbrella.Common.Data.Log;
+using Umbrella.PF.Control.Deploy;
 using Umbrella.PF.Protocol.UsbPort;
 
 namespace Umbrella.PF.Control.UsbControl

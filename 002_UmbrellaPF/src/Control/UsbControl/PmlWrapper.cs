@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Umbrella.PF.Control.Deploy;
 
 namespace Umbrella.PF.Control.UsbControl
 {

@@ -11,7 +11,7 @@ using Umbrella.Common.Data.Result;
 using Umbrella.Common.Log;
 using Umbrella.PF.Control.Deploy;
 using Umbrella.PF.Control.Deploy.Extensions;
-using Umbrella.PF.Control.Deploy.SettingLogger;
+using static Umbrella.PF.Control.Deploy.SettingLogger;
 using Umbrella.PF.Protocol.UsbPort;
 
 namespace Umbrella.PF.Control.UsbControl

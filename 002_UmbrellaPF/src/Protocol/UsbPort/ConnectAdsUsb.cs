@@ -24,11 +24,11 @@ namespace Umbrella.PF.Protocol.UsbPort
         /// <summary>Sends a PJL request and reads the answer up to the form feed that ends it.</summary>
         public static byte[] GetPjlDataFromAds(USBDevice usbDev, byte[] data)
         {
-            return GetDataFromAds(usbDev, data, PjlTimeoutSec, (sent, received) => received.Contains((byte)'\f'));
+            return GetDataFromAds(usbDev, data, PjlTimeoutSec, (received, sent) => received.Contains((byte)'\f'));
         }
 
         /// <summary>
-        /// Sends data and reads until endCheckFunc(sent, received) holds, or, without one, until a
+        /// Sends data and reads until endCheckFunc(received, sent) holds, or, without one, until a
         /// read gives nothing after some data; null when nothing came within readTimeout seconds.
         /// </summary>
         public static byte[] GetDataFromAds(USBDevice usbDev, byte[] data, int readTimeout, Func<byte[], byte[], bool> endCheckFunc = null)
@@ -48,7 +48,7 @@ namespace Umbrella.PF.Protocol.UsbPort
             {
                 var read = usbInterface.InPipe.Read(buffer);
                 received.AddRange(buffer.Take(read));
-                if (endCheckFunc != null ? endCheckFunc(data, received.ToArray()) : read == 0 && received.Count > 0)
+                if (endCheckFunc != null ? endCheckFunc(received.ToArray(), data) : read == 0 && received.Count > 0)
                 {
                     break;
                 }
@@ -60,6 +60,21 @@ namespace Umbrella.PF.Protocol.UsbPort
             }
 
             return received.Count == 0 ? null : received.ToArray();
+        }
+
+        /// <summary>Writes data to the device's vendor-specific interface; false when it has none or the write fails.</summary>
+        public static bool SendOperationForUsb(USBDevice usbDev, byte[] data)
+        {
+            var usbInterface = usbDev.Interfaces.Find(USBBaseClass.VendorSpecific);
+            try
+            {
+                usbInterface?.OutPipe.Write(data);
+                return usbInterface != null;
+            }
+            catch (Exception)
+            {
+                return false;
+            }
         }
 
         /// <summary>Reads and drops what the device still has to send (at most four reads).</summary>

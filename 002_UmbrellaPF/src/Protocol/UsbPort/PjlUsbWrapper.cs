@@ -102,11 +102,11 @@ namespace Umbrella.PF.Protocol.UsbPort
             return Brlm03aCaller.WriteToPrinter(DriverName, PrinterHandler, data, out _);
         }
 
-        /// <summary>Sends data and reads the answer until endCheck(sent, received) holds, or the time is up.</summary>
+        /// <summary>Sends data and reads the answer until endCheck(received, sent) holds, or the time is up.</summary>
         public (int, byte[]) SendDataEx(byte[] data, int readTimeoutSec, Func<byte[], byte[], bool> endCheck = null)
         {
             Brlm03aCaller.Exchange(PrinterHandler, data, readTimeoutSec,
-                endCheck == null ? (Func<List<byte>, bool>)null : received => endCheck(data, received.ToArray()), out var readBack, out var result);
+                endCheck == null ? (Func<List<byte>, bool>)null : received => endCheck(received.ToArray(), data), out var readBack, out var result);
             return (result, readBack);
         }
 
