@@ -36,6 +36,9 @@ namespace Umbrella.Common.Data.Device
         UsbStandard = Usb,
         // added for 002 issue 5 (release connections, never deployed to)
         PreRelease = 5,
-        GeneralRelease = 6
+        GeneralRelease = 6,
+        // used by 010 (the service)
+        WakeUp = 7, WebSocket = 8, Direct = Network, ClientCloud = EdgeClient
+
     }
 }

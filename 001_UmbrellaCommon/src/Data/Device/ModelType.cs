@@ -30,6 +30,10 @@ namespace Umbrella.Common.Data.Device
         // added for 002 issue 6 (USB discovery)
         ML = 13,
         Mfc = 14,
-        NONE = Unknown
+        InkJet = Ink,
+        NONE = Unknown,
+        // used by 010 (the service)
+        LabelMedia = Label, LargeFormat = A3, Product = Unknown
+
     }
 }

@@ -254,8 +254,7 @@ namespace Umbrella.Common.Data.Result
         NetworkConnectFailed,
         SystemError,
         // added for 002 issue 6 (USB layer: firmware check, send, PML)
-        Succeeded = Success,
-        ComlinkError = 500,
+        ComlinkError = 600,
         UsbSendFail,
         CallerError,
         PrintMediaNotFound,
@@ -265,5 +264,28 @@ namespace Umbrella.Common.Data.Result
         FailedToJudgeFirmwareUpdateDisabled,
         FirmwareUpdateUsbPortAccessError,
         UsbWriteError,
+
+        // the installer's (012) import results
+        NoError = Success,
+        ErrorNoImportZipFile = 500,
+        ErrorImportProfile,
+        ExistNoDistributionProfile,
+            // used by 010 (the service): results it reports, then its other names for results above
+        AlreadyExist = 500, BadParameter, CloudLink, ConnectMaxLessThan70, ConnectServerFail, Cyclic, DeleteFileIsNotDelete,
+        DeletionOfFilesIneligibleExists, DeviceSettingsAreTheSame, DeviceSettingsFailed, DeviceSettingsSuccess, DirectoryWriteError,
+        EmptyData, ErrorFailedToApply, ErrorLoginProfileNot, ErrorNotificationProfileNot, ErrorStaticGroupNot, Fail_FileAclNotAccept,
+        Fail_FileDisabled, Ignored, InstantInitial, ManageCertificateCancel, NoMatchingData, NoProfileFoundInJson,
+        NoResult, Normal0, NotSupportedModel, NumberOfConfigurationIssue, PartialSuccess, ReadFileFailed, RebootFailedWithSetting,
+        ScenarioNotFound, ServiceIsNotRunningOnTheMachine, SomethingError, SpecifiedFileCannotBeRead, SpecifiedFileDoesNotExist,
+        SpecifiedFileIsInvalid, StandardSettingIpV4Unsupported, StandardSettingIpV6Unsupported, SucceededFromCopyIdCardUnsupportedModel,
+        SucceededFromDownloadUnsupportedModel, SucceededFromEraseUnsupportedModel, SucceededFromInstallUnsupportedModel,
+        SuccessfulMasterUpdate, TaskFinished, TeeSecuredExternalApplication, TransferInProcessOtherUsers, UmbrellaAbort,
+        WebBadRequest, WebConflict, WebDestinationNotFound, WebFailedDependency, WebGone, WebNotExtended, WebPreconditionFailed,
+        WebServerError, WebTemporaryRedirect, WebTooEarly, WebUnsupportedMediaType, WebVariantAlsoNegotiates,
+        Succeeded = Success, RESULT_SUCCESS = Success, Cancel = Cancelled, Canceled = Cancelled, ERR_OPERATION_IS_CANCELED = Cancelled,
+        Failed = Failure, UnknownError = ErrorUnknown, DeviceNotFound = NotFound, Fail_FileNotFound = FileNotFound,
+        InvalidSettingFile = InvalidDeploySettingFile, Modified = RecoveryModified, NoChange = RecoveryNoChange,
+        FailToModify = RecoveryFailToModify, WAR_FIRMWARE_IS_UPDATE_EXIST = NewFirmwareUpdateAvailable,
+        WAR_FIRMWARE_IS_UPDATE_NOT_EXIST = FirmwareIsUpToDate, NoNewFirmwareIsAvailable = FirmwareIsUpToDate,
     }
 }
