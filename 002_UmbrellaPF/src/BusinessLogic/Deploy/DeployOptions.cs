@@ -10,6 +10,8 @@ namespace Umbrella.PF.BusinessLogic.Deploy
         /// Wait time in milliseconds, 5000 by default.
         /// </summary>
         public long WaitMsec { get; set; } = 5000L;
+        public bool NoReboot { get; set; } = false;
+        public bool UseIpv6 { get; set; } = false;
         /// <summary>
         /// Any leaves HTTPS optional, while Https sets ForceHttps.
         /// </summary>
@@ -42,6 +44,7 @@ namespace Umbrella.PF.BusinessLogic.Deploy
         {
             Any,
             Https,
+            Http,
         }
     }
 }

@@ -14,6 +14,9 @@ namespace Umbrella.PF.BusinessLogic.Deploy
 
         public ApplyResult Detail { get; }
 
+        /// <summary>The profile (device and setting file) the result is for.</summary>
+        public Profile Profile { get; set; }
+
         public DeployResult(string machineId, CallbackResult result, List<SettingErrorInfo> errors, ApplyResult detail)
         {
             MachineId = machineId;

@@ -1,4 +1,3 @@
-using Umbrella.Common.Xml;
 
 namespace Umbrella.PF.Control.Deploy
 {

@@ -116,10 +116,10 @@ namespace Umbrella.PF.Control.Deploy
 
         /// <summary>
         /// Sessions are cached by taskId alone, so later calls with the same taskId reuse the first
-        /// session even if the device or user differs. Failures return null instead of throwing, so
-        /// callers must check the result.
+        /// session even if the device or user differs. Failures give a null controller and the
+        /// exception instead of throwing, so callers must check the first item.
         /// </summary>
-        public static async Task<PhoenixPortController> CreatePhoenixPortController(string taskId, DeviceProfile device, string targetUser = "admin")
+        public static async Task<(PhoenixPortController Controller, Exception Error)> CreatePhoenixPortController(string taskId, DeviceProfile device, string targetUser = "admin")
         {
             var controller = new PhoenixPortController(device, targetUser);
 
@@ -140,13 +140,13 @@ namespace Umbrella.PF.Control.Deploy
                     await WriteDebugLog(device, SettingLogger.LogLevel.Information,
                         string.Format("[PhoenixPortController] Session ID : {0}", bsc.SessionId)).ConfigureAwait(false);
                 }
-                return controller;
+                return (controller, null);
             }
             catch (Exception ex)
             {
                 await WriteDebugLog(device, SettingLogger.LogLevel.Error, ex.Message).ConfigureAwait(false);
+                return (null, ex);
             }
-            return null;
         }
 
         public IBrSessionControl SessionObject { get; private set; }

@@ -12,6 +12,8 @@ namespace Umbrella.PF.Control.Deploy
 
         public bool SkipVerify { get; set; }
 
+        public bool NoReboot { get; set; }
+
         public string SourcePackagePassword { get; set; }
 
         public SettingCommunicationMode CommunicationMode { get; set; }

@@ -16,6 +16,9 @@ namespace Umbrella.PF.Control.Deploy
     {
         public SettingCommunicationMode CommunicationMode { get; set; } = SettingCommunicationMode.PhoenixSessionManagerMode;
 
+        /// <summary>Runs a commander's check, apply and finalize tasks, several devices at a time.</summary>
+        protected SettingTask.ParallelTaskExecutor TaskExcecutor { get; } = new SettingTask.ParallelTaskExecutor();
+
         protected abstract Task<object> CreateExecutionTask(SettingProfile profile, SettingLogger logger, CancellationToken cancelToken);
 
         protected abstract void CompleteExecutionTask(Tuple<SettingProfile, Task<object>> item);

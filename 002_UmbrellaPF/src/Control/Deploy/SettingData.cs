@@ -75,6 +75,12 @@ namespace Umbrella.PF.Control.Deploy
             return false;
         }
 
+        /// <summary>A setting file's bytes, typed by its extension (see SetData).</summary>
+        public bool SetFileData(SettingFileData file, ref List<SettingErrorInfo> errors, string password = null)
+        {
+            return SetData(file.Contents, DeployData.GetDataType(file.FullName), ref errors, password);
+        }
+
         /// <summary>
         /// The package to send: the setting json archived as a .dpk, encrypted (.edpk) when
         /// PackageEncryptPassword is set.

@@ -6,7 +6,6 @@ using System.Threading.Tasks;
 using Umbrella.Common.Data.Device;
 using Umbrella.Common.Data.Deploy;
 
-using DeviceInterface = Umbrella.Common.PF.DeviceInterface;
 using Umbrella.PF.Control.Deploy.SettingProfilesConverter;
 
 namespace Umbrella.PF.Control.Deploy
@@ -119,7 +118,7 @@ namespace Umbrella.PF.Control.Deploy
 
             // Order matters: the first converter that accepts the text wins, so Ver2 is tried
             // before Ver1.
-            var converter = new List<ISettingProfilesConverter> { new SettingProfilesVer2Converter(), new SettingProfilesVer1Converter(), new BraleNixProfilesConverter() }.FirstOrDefault(c => c.IsAbleToConvert(settingsText));
+            var converter = new List<ISettingProfilesConverter> { new SettingProfilesVer2Converter(), new SettingProfilesVer1Converter(), new BrAdminProfilesConverter() }.FirstOrDefault(c => c.IsAbleToConvert(settingsText));
             if (converter == null) throw new ArgumentException(settingProfilesFile.Name + " is not able to read.");
 
             // If the converter returns null, the result is null rather than an empty list.

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Threading;
 using System.Threading.Tasks;
-using Umbrella.PF.Control.Connector;
-using Umbrella.PF.Control.Deploy.Task;
 
 namespace Umbrella.PF.Control.Deploy
 {

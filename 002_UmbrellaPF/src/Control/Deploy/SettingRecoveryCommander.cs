@@ -1,3 +1,4 @@
+extern alias Ix;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -5,6 +6,7 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using Umbrella.PF.Control.Deploy.Extensions;
+using static Ix::System.Linq.EnumerableEx;
 
 namespace Umbrella.PF.Control.Deploy
 {
@@ -183,7 +185,7 @@ namespace Umbrella.PF.Control.Deploy
                     options.Recorder.RecordLine(SettingLogger.LogLevel.Trace, $"State: {state.ToString()}");
                     switch (state)
                     {
-                        case SettingTask.CheckProgress.CheckState.Start:
+                        case SettingTask.CheckProgress.CheckState.Started:
                             this.SettingRecoveryProcessing.Invoke(this, new SettingRecoveryCommandProcessingEventArgs(RecoveryProgress.RecoveryState.Started) { Profile = profile});
                             break;
                     }
@@ -205,7 +207,7 @@ namespace Umbrella.PF.Control.Deploy
         {
             // The session object is keyed by the check's RetrieveID, which is the profile's
             // UniqueID text.
-            PF.PhoenixSessionManager.Instance.RemoveSessionObject(settingCheckResult.RequestedOptions.RetrieveID);
+            PhoenixSessionManager.Instance.RemoveSessionObject(settingCheckResult.RequestedOptions.RetrieveID);
             if (applyResult == null)
             {
                 settingCheckResult.RequestedOptions.Recorder.RecordLine(settingCheckResult.Result == SettingTask.SettingCheckResult.ResultType.Error ? SettingLogger.LogLevel.Error : SettingLogger.LogLevel.Information, $"Setting check result: {settingCheckResult.Result.ToString()}");

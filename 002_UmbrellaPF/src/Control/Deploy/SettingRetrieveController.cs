@@ -87,7 +87,7 @@ namespace Umbrella.PF.Control.Deploy
                     DeployData.DataType? dataType = null;
                     if (port == SettingCommunicationPort.PhoenixSettingPort)
                     {
-                        var phoenix = await PhoenixPortController.CreatePhoenixPortController(_retrieveOptions.RetrieveID, _targetDevice).ConfigureAwait(false);
+                        var (phoenix, _) = await PhoenixPortController.CreatePhoenixPortController(_retrieveOptions.RetrieveID, _targetDevice).ConfigureAwait(false);
                         if (phoenix == null)
                         {
                             return await Error(SettingErrorInfo.ErrorType.AuthenticationError, "Data Retrieve", "The device's web API session could not be opened.").ConfigureAwait(false);

@@ -13,6 +13,7 @@ namespace Umbrella.PF.Control.Deploy.Extensions
             {
                 SkipValidate = options.SkipValidate,
                 SkipVerify = options.SkipVerify,
+                NoReboot = options.NoReboot,
                 WaitMsec = options.WaitMsec,
                 CommunicationMode = GetCommunicationMode(options.Port),
                 ForceHttps = GetForceHttps(options.Port),

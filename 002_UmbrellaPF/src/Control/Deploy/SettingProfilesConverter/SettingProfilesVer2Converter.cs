@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using Umbrella.PF.Control.Deploy.SettingProfilesConverter.Common;
+using Umbrella.PF.Control.Deploy.SettingProfilesConverter.SettingFileLabelConverter;
 
 namespace Umbrella.PF.Control.Deploy.SettingProfilesConverter
 {

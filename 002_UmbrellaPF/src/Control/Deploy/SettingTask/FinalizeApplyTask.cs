@@ -246,7 +246,7 @@ namespace Umbrella.PF.Control.Deploy.SettingTask
                     }
 
                     // リブートリクエスト。失敗してもリカバリーしない、ただしエラーは返却する
-                    if (rebootRequired)
+                    if (rebootRequired && !ApplyOptions.NoReboot)
                     {
                         await WriteDebugLogAsync(SettingLogger.LogLevel.Trace, "[Device DeviceReboot] Start DeviceReboot requesting...").ConfigureAwait(false);
                         var success = await DeviceRebootAsync(token);
@@ -373,7 +373,7 @@ namespace Umbrella.PF.Control.Deploy.SettingTask
                             }
                             await WriteDebugLogAsync(SettingLogger.LogLevel.Trace, "[Verification] SettingData has password. RetriveOptions.RetrivePackagePassword is updated by it.").ConfigureAwait(false);
                             this._clonedDevice.DevicePassword = devicePasswordNew;
-                            var obj3 = await PhoenixPortController.CreatePhoenixPortController(this.ApplyOptions.ApplyID, this._clonedDevice, "admin").ConfigureAwait(false);
+                            var (obj3, _) = await PhoenixPortController.CreatePhoenixPortController(this.ApplyOptions.ApplyID, this._clonedDevice, "admin").ConfigureAwait(false);
                             obj3.Controller.GetConfig().setPassword(devicePasswordNew);
                             obj3.SessionObject.GetConfig().setPassword(devicePasswordNew);
                             try
@@ -403,7 +403,7 @@ namespace Umbrella.PF.Control.Deploy.SettingTask
                     }
                     else
                     {
-                        var obj3 = await PhoenixPortController.CreatePhoenixPortController(this.ApplyOptions.ApplyID, this._clonedDevice, "admin").ConfigureAwait(false);
+                        var (obj3, _) = await PhoenixPortController.CreatePhoenixPortController(this.ApplyOptions.ApplyID, this._clonedDevice, "admin").ConfigureAwait(false);
                         status = await obj3.Controller.ExecuteGetStatus(obj3.SessionObject).ConfigureAwait(false);
                         if (status.Status == BrDPKStatusType.Processing)
                         {
