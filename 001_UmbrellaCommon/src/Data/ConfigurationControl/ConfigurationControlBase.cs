@@ -1189,6 +1189,18 @@ namespace Umbrella.Common.Data.ConfigurationControl
             SnmpV3WellKnownSimpleDesKeyError = 10,
             NormalModified = 11,
             ErrProfileSectionNotProper = 12,
+
+            // the installer's (012) names: read, and read with values normalised
+            NoUsage = Normal,
+            ParseIniFileSuccess = Normal,
+            DateFormatError = NormalModified,
+            ParseIniFileWarning = NormalModified,
+            // and its own checks: too many items, a folder path that is not absolute
+            ParseIniFileErrorDataFormat = 100,
+            InvalidPath,
+            // used by 010 (the service)
+            ParseSuccess = Normal
+
         }
     }
 }

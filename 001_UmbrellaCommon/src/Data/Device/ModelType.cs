@@ -27,6 +27,9 @@ namespace Umbrella.Common.Data.Device
         ADSUSB = 10,
         System = 11,
         SecurePrint = 12,
-        NONE = Unknown
+        NONE = Unknown,
+        // used by 010 (the service)
+        LabelMedia = Label, LargeFormat = A3, Product = Unknown
+
     }
 }

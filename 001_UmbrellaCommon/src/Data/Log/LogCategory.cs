@@ -7,6 +7,8 @@ namespace Umbrella.Common.Data.Log
     /// </summary>
     public enum LogCategory
     {
+        // the installer (012) logs its start failure under it
+        None = -1,
         BasicInfo,
         Config,
         CryptPjl,
@@ -108,5 +110,10 @@ namespace Umbrella.Common.Data.Log
 
         // added for 002 issue 5 (deploy engine)
         NetCommon,
+            // used by 010 (the service)
+        ApplicationLog, AutoProvisioning, AzureContainerService, AzureDiscovery, AzureSystem, BackgroundService, BackgroundServiceLog,
+        Backup, CertificateAutoProvisioning, CertificateManagement, ClientRefreshDeviceSetting, Communication, ConnectingAzure, Core,
+        DISCOVERYAUTOMATION, Data, Database, DeviceAction, DeviceActionScenario, DiscoverProcessing, JsonRPCPipe, Reserve, Run,
+        Schedule, ServiceDoActionScenario, Setting, UserRequest,
     }
 }
