@@ -29,7 +29,9 @@ namespace Umbrella.Common.Data.Device
         SecurePrint = 12,
         NONE = Unknown,
         // used by 010 (the service)
-        LabelMedia = Label, LargeFormat = A3, Product = Unknown
-
+        LabelMedia = Label, LargeFormat = A3, Product = Unknown,
+        // added for 002 issue 6 (USB discovery)
+        ML = 13,
+        Mfc = 14,
     }
 }

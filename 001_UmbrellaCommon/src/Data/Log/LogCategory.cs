@@ -115,5 +115,14 @@ namespace Umbrella.Common.Data.Log
         Backup, CertificateAutoProvisioning, CertificateManagement, ClientRefreshDeviceSetting, Communication, ConnectingAzure, Core,
         DISCOVERYAUTOMATION, Data, Database, DeviceAction, DeviceActionScenario, DiscoverProcessing, JsonRPCPipe, Reserve, Run,
         Schedule, ServiceDoActionScenario, Setting, UserRequest,
+
+        // added for 002 issue 6 (USB layer)
+        Pml,
+        Pjl,
+        Ads,
+        Print,
+        DiscoverUsb,
+        FirmwareUpdate,
+        UsbPortFirm,
     }
 }

@@ -276,5 +276,16 @@ namespace Umbrella.Common.Data.Result
         InvalidSettingFile = InvalidDeploySettingFile, Modified = RecoveryModified, NoChange = RecoveryNoChange,
         FailToModify = RecoveryFailToModify, WAR_FIRMWARE_IS_UPDATE_EXIST = NewFirmwareUpdateAvailable,
         WAR_FIRMWARE_IS_UPDATE_NOT_EXIST = FirmwareIsUpToDate, NoNewFirmwareIsAvailable = FirmwareIsUpToDate,
+        // added for 002 issue 6 (USB layer: firmware check, send, PML)
+        ComlinkError = 600,
+        UsbSendFail,
+        CallerError,
+        PrintMediaNotFound,
+        PermissionErrorFileOpen,
+        NotDeviceError,
+        DeviceInformationGetNGNoDevice,
+        FailedToJudgeFirmwareUpdateDisabled,
+        FirmwareUpdateUsbPortAccessError,
+        UsbWriteError,
     }
 }
