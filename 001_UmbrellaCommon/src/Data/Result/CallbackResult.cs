@@ -253,6 +253,17 @@ namespace Umbrella.Common.Data.Result
         // added for 002 issue 5 (device search over the network)
         NetworkConnectFailed,
         SystemError,
+        // added for 002 issue 6 (USB layer: firmware check, send, PML)
+        ComlinkError = 700,
+        UsbSendFail,
+        CallerError,
+        PrintMediaNotFound,
+        PermissionErrorFileOpen,
+        NotDeviceError,
+        DeviceInformationGetNGNoDevice,
+        FailedToJudgeFirmwareUpdateDisabled,
+        FirmwareUpdateUsbPortAccessError,
+        UsbWriteError,
 
         // the installer's (012) import results
         NoError = Success,

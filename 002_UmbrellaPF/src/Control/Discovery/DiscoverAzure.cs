@@ -101,7 +101,7 @@ namespace Umbrella.PF.Control.Discovery
         }
 
         /// <summary>Refresh azure devices from azure table</summary>
-        public async Task<Tuple<int, List<DeviceData>>> RefreshDeviceFromTable(ConfigurationSectionAzureProfile profile, System.Net.IWebProxy proxy, CancellationToken token)
+        public async Task<Tuple<int, List<DeviceData>>> RefreshDeviceFromTable(ConfigurationSectionAzureProfile profile, System.Net.IWebProxy proxy, CancellationToken token = default)
         {
             // Same flow as SearchDeviceFromTable, but it reads the status partition.
             int ret = 0;
