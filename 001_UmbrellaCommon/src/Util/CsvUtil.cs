@@ -258,6 +258,29 @@ namespace Umbrella.Common.Util
             }
         }
 
+        /// <summary>The task log list: the columns of TaskLogDataMapper, fields split by delimiter.</summary>
+        public static (bool, string, string) MakeTaskLogDataCsv(List<Util.TaskLogData.TaskLogDataResult> results, string delimiter)
+        {
+            try
+            {
+                using (var sw = new StringWriter())
+                using (var writer = new CsvWriter(sw, CultureInfo.InvariantCulture))
+                {
+                    writer.Configuration.Delimiter = delimiter;
+                    writer.Configuration.HasHeaderRecord = true;
+                    writer.Configuration.RegisterClassMap(Util.TaskLogData.TaskLogDataMapper.CreateTaskLogMapper());
+                    writer.WriteRecords(results);
+                    writer.Flush();
+                    return (true, string.Empty, sw.ToString());
+                }
+            }
+            catch (Exception ex)
+            {
+                Logger.Error(LogCategory.FileWrite, $"{ex.Message}");
+                return (false, ex.Message, string.Empty);
+            }
+        }
+
         public static List<DeviceDataUi> CsvToDeviceList(string path)
         {
             // The header is split on plain commas, so a quoted header containing a comma would

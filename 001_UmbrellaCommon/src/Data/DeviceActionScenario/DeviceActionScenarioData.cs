@@ -271,7 +271,19 @@ namespace Umbrella.Common.Data.DeviceActionScenario
         DevicePassword,
         Reboot,
         Reset,
-        SetDeviceUnconfigured
+        SetDeviceUnconfigured,
+        // used by 002 (task log list)
+        SetTwoSnmpParameter,
+        SetDisableSnmpVersion1,
+        SetSnmpGetCommunityString,
+        SetSnmpSetCommunityString
+        }
+
+        /// <summary>Sub ids of a device setting task: the file it applies</summary>
+        public enum ApplyDeviceSettingType
+        {
+            DeviceSettingFile = 1,
+            MaintenanceFile = 3
         }
 
         public enum ExportDeviceListActionSubType

@@ -17,6 +17,8 @@ namespace Umbrella.Common.Data.TaskLog
         Stop = 4,
         /// <summary>不明</summary>
         Unknown = 5,
+        /// <summary>中断中</summary>
+        Offsetting = 6,
         // used by 010 (the service)
         Complete = Completed, Success = Completed, Successful = Completed, OK = Completed, Normal = Completed,
         Warning = Attention, Warning1 = Attention, PartialFailure = Attention, Fail = Error, Failed = Error, Failure = Error,

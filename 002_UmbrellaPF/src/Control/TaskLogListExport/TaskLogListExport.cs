@@ -143,7 +143,7 @@ namespace Umbrella.PF.Control.TaskLogListExport
                     // For remote interlock, auto-configuration and certificate tasks, the finish
                     // time is left blank. Only instant tasks keep it, and only instant tasks get a
                     // type label built from the main and sub action IDs.
-                    if (taskLogData.ActionTypeMainId == ActionType.RemoteInterlockTask)
+                    if (taskLogData.ActionTypeMainId == ActionType.DeviceMasterSettings)
                     {
                         finishTime = "";
                     }
@@ -201,8 +201,8 @@ namespace Umbrella.PF.Control.TaskLogListExport
         /// </summary>
         internal static bool IsFinishedStatus(TaskStatus status)
         {
-            return status == TaskStatus.Finished ||
-                   status == TaskStatus.Stopped ||
+            return status == TaskStatus.Completed ||
+                   status == TaskStatus.Stop ||
                    status == TaskStatus.Failed ||
                    status == TaskStatus.Offsetting;
         }
@@ -351,7 +351,7 @@ namespace Umbrella.PF.Control.TaskLogListExport
                     break;
                 }
                 // CryptPJLコマンド送信
-                case ActionType.SendCommand:
+                case ActionType.SendCryptPjl:
                 {
                     appliedFilePath = parameter.InstantTask?.DeviceActionCommon?.Send?.SendCryptPjl?.File;
                     if (IsRemoteTask(taskLogData) && !string.IsNullOrEmpty(appliedFilePath))
@@ -373,7 +373,7 @@ namespace Umbrella.PF.Control.TaskLogListExport
                     break;
                 }
                 // ファームウェアアップデートチェック
-                case ActionType.AutoCheckFirmwareUpdate:
+                case ActionType.FirmwareUpdate:
                 {
                     var autoCheck =
                         parameter.InstantTask?.DeviceActionCommon?.AutoCheckFirmwareUpdate?.AutoCheck;
@@ -424,7 +424,7 @@ namespace Umbrella.PF.Control.TaskLogListExport
                     break;
                 }
                 // SNMP設定
-                case ActionType.PasswordSnmp:
+                case ActionType.Snmp:
                 {
                     switch ((SnmpActionSubType)actionTypeSub)
                     {
@@ -434,8 +434,8 @@ namespace Umbrella.PF.Control.TaskLogListExport
                         case SnmpActionSubType.SetDisableSnmpVersion1:
                             break;
 
-                        case SnmpActionSubType.SetAdminPassword:
-                            subName = Message2Str.GetDevicePasswordString(SnmpActionSubType.SetAdminPassword,
+                        case SnmpActionSubType.ChangeAdminPassword:
+                            subName = Message2Str.GetDevicePasswordString(SnmpActionSubType.ChangeAdminPassword,
                                                                           lang);
                             break;
 
@@ -452,7 +452,7 @@ namespace Umbrella.PF.Control.TaskLogListExport
                     break;
                 }
                 // DeviceMasterSettingsProfile
-                case ActionType.RemoteInterlockTask:
+                case ActionType.DeviceMasterSettings:
                 {
                     // CommentText is read a second time with the interlock profile type. This
                     // assumes SettingsFile is present.
