@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Configuration;
 using System.Net;
 using System.Threading;
@@ -8,6 +9,7 @@ using Umbrella.Common.Data.Update;
 using Umbrella.Common.Data.Update.Application;
 using Umbrella.Common.Data.Update.Application.XML;
 using Umbrella.Common.Data.Update.Device;
+using Umbrella.Common.Data.Update.Device.XML;
 using Umbrella.Common.Util.Xml;
 using Logger = Umbrella.Common.Log.Logger;
 
@@ -22,6 +24,8 @@ namespace Umbrella.Common.Util.Http
     {
         private const string DefaultUpdateServerUrl = "http://update.vendor.example/";
         private const string ApplicationCheckPath = "app/check";
+        private const string FirmwareCheckPath = "firm/check";
+        private const string FirmwareLogPath = "firm/log";
 
         private readonly IWebProxy _proxy;
 
@@ -70,6 +74,86 @@ namespace Umbrella.Common.Util.Http
                 Logger.Error(LogCategory.Update, "Unreadable update server response: " + ex.Message);
                 return (false, new UpdateInformation());
             }
+        }
+    
+
+        /// <summary>
+        /// Asks the server about each firmware of the device (request RequestInfoForFirmware, answer
+        /// ResponseInfoForFirmware). Empty when any of them gets no readable answer, so the caller
+        /// may ask again.
+        /// </summary>
+        public async Task<IList<KeyValuePair<Firmware, UpdateInformation>>> CheckUpdateAsync(DeviceInformation device, InspectMode inspectMode = InspectMode.Off, CancellationToken? token = null)
+        {
+            var results = new List<KeyValuePair<Firmware, UpdateInformation>>();
+            foreach (var firmware in device.Firmwares)
+            {
+                var (success, responseText) = await new ServerCommunicator().PostAsync(ServerUrl(FirmwareCheckPath),
+                    ToFirmwareRequest(device, firmware, inspectMode, true), _proxy, token, "text/xml").ConfigureAwait(false);
+                FirmwareUpdateInfoForFirmware updateInfo = null;
+                try
+                {
+                    updateInfo = success && !string.IsNullOrEmpty(responseText)
+                        ? new XMLManager().Deserialize<ResponseInfoForFirmware>(responseText)?.FirmUpdateInfo
+                        : null;
+                }
+                catch (InvalidOperationException ex)
+                {
+                    Logger.Error(LogCategory.Update, "Unreadable update server response: " + ex.Message);
+                }
+                if (updateInfo == null)
+                {
+                    return new List<KeyValuePair<Firmware, UpdateInformation>>();
+                }
+                results.Add(new KeyValuePair<Firmware, UpdateInformation>(firmware,
+                    updateInfo.VersionCheck == VersionCheckResult.UpdateExists
+                        ? new UpdateInformation(updateInfo.Path, updateInfo.LatestVersion, updateInfo.DownloadTime)
+                        : new UpdateInformation()));
+            }
+            return results;
+        }
+
+        /// <summary>Tells the server the firmware the device now has; true when it took the log.</summary>
+        public async Task<bool> NotifyLogAsync(DeviceInformation device, InspectMode inspectMode = InspectMode.Off, CancellationToken? token = null)
+        {
+            foreach (var firmware in device.Firmwares)
+            {
+                var (success, _) = await new ServerCommunicator().PostAsync(ServerUrl(FirmwareLogPath),
+                    ToFirmwareRequest(device, firmware, inspectMode, false), _proxy, token, "text/xml").ConfigureAwait(false);
+                if (!success)
+                {
+                    return false;
+                }
+            }
+            return true;
+        }
+
+        private static string ToFirmwareRequest(DeviceInformation device, Firmware firmware, InspectMode inspectMode, bool needResponse)
+        {
+            return new XMLManager().Serialize(new RequestInfoForFirmware
+            {
+                FirmUpdateToolInfo = new FirmUpdateToolInformationForRequest { FirmId = firmware.FirmId, Os = "WIN", InspectMode = (int)inspectMode },
+                FirmUpdateInfo = new FirmUpdateInformationForRequest
+                {
+                    IsNeedResponse = needResponse ? 1 : 0,
+                    ModelInfo = new Data.Update.Device.XML.ModelInformationForRequest
+                    {
+                        SerialNumber = device.SerialNumber,
+                        Name = device.ModelNameForServerRequest ?? device.ModelName,
+                        Spec = device.Spec,
+                        FirmInfo = new FirmInformationForRequest
+                        {
+                            Firm = new FirmForRequest
+                            {
+                                Firms = new List<FirmForRequestTemp>
+                                {
+                                    new FirmForRequestTemp { Id = firmware.FirmId, Version = needResponse || string.IsNullOrEmpty(firmware.UpdateInformation?.NewVersion)
+                                        ? firmware.Version : firmware.UpdateInformation.NewVersion }
+                                }
+                            }
+                        }
+                    }
+                }
+            });
         }
     }
 }

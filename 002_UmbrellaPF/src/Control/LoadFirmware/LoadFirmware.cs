@@ -22,9 +22,11 @@ using Umbrella.Common.Util;
 using Umbrella.Common.Util.Http;
 using Umbrella.PF.BusinessLogic.SnmpFunction;
 using Umbrella.PF.Control.NetworkControl;
+using Umbrella.PF.Control.Send;
 using Umbrella.PF.Control.Snmp;
 using Umbrella.PF.Control.UsbControl;
 using Umbrella.PF.Protocol.UsbPort;
+using SnmpFunction = Umbrella.PF.Control.Snmp.SnmpFunction;
 
 namespace Umbrella.PF.Control.LoadFirmware
 {
@@ -36,20 +38,20 @@ namespace Umbrella.PF.Control.LoadFirmware
       List<DeviceInformation> deviceInformationList = new List<DeviceInformation>();
       foreach (DeviceData deviceData in deviceDataList)
       {
-        if (deviceData.DeviceMaker != DeviceMaker.RALVIRIX_SUPPORT_DEVICE)
+        if (deviceData.DeviceMaker != DeviceMaker.Brother)
         {
           UmbrellaCallbackResult umbrellaCallbackResult = new UmbrellaCallbackResult()
           {
             MachineId = deviceData.MachineId,
-            Result = CallbackResult.FIRMUPDATE_NOT_SUPPORTED
+            Result = CallbackResult.NotSupported
           };
           callbackAction(umbrellaCallbackResult);
           machineIdAndResultList.Add(umbrellaCallbackResult);
-          Logger.Error(LogCategory.APPLICATION, "NotSupported Device : Model Name = " + deviceData.ModelName + " Serial Number = " + deviceData.Serial);
+          Logger.Error(LogCategory.Application, "NotSupported Device : Model Name = " + deviceData.ModelName + " Serial Number = " + deviceData.Serial);
         }
         else
         {
-          if (deviceData.CommunicationType == CommunicationType.NETWORK)
+          if (deviceData.CommunicationType == CommunicationType.Network)
           {
             if (bUseNodeName)
             {
@@ -69,7 +71,7 @@ namespace Umbrella.PF.Control.LoadFirmware
               continue;
             }
             CallbackResult callbackResult = await SnmpFunction.IsDeviceBusyAsync(deviceData, snmp, bUseNodeName).ConfigureAwait(false);
-            if (callbackResult != CallbackResult.SUCCESS)
+            if (callbackResult != CallbackResult.Success)
             {
               UmbrellaCallbackResult umbrellaCallbackResult = new UmbrellaCallbackResult()
               {
@@ -91,7 +93,7 @@ namespace Umbrella.PF.Control.LoadFirmware
       List<DeviceInformation> deviceInformationsToUpdate = new List<DeviceInformation>();
       foreach (LoadFirmwareResult firmwareUpdateInformation in firmwareUpdateInformationList)
       {
-        if (firmwareUpdateInformation.Result == CallbackResult.FIRMUPDATE_AVAILABLE)
+        if (firmwareUpdateInformation.Result == CallbackResult.NeedToUpdate)
         {
           deviceInformationsToUpdate.Add(firmwareUpdateInformation.DeviceInformation);
         }
@@ -110,7 +112,7 @@ namespace Umbrella.PF.Control.LoadFirmware
         machineIdAndResultList.AddRange(umbrellaCallbackResultList);
       }
       foreach (UmbrellaCallbackResult umbrellaCallbackResult in machineIdAndResultList)
-        Logger.Debug(LogCategory.APPLICATION, string.Format("Machine ID = {0}, Update Result = {1}", umbrellaCallbackResult.MachineId, umbrellaCallbackResult.Result));
+        Logger.Debug(LogCategory.Application, string.Format("Machine ID = {0}, Update Result = {1}", umbrellaCallbackResult.MachineId, umbrellaCallbackResult.Result));
       return machineIdAndResultList;
     }
 
@@ -126,22 +128,22 @@ namespace Umbrella.PF.Control.LoadFirmware
           UmbrellaCallbackResult umbrellaCallbackResult = new UmbrellaCallbackResult()
           {
             MachineId = deviceInformation.MachineId,
-            Result = CallbackResult.FIRMUPDATE_UNEXPECTED_ERROR
+            Result = CallbackResult.UnexpectedError
           };
           callbackAction(umbrellaCallbackResult);
           umbrellaCallbackResultList.Add(umbrellaCallbackResult);
         }
-        Logger.Error(LogCategory.APPLICATION, "Failed to create Directory to download Firmware File");
+        Logger.Error(LogCategory.Application, "Failed to create Directory to download Firmware File");
         return umbrellaCallbackResultList;
       }
       (List<DeviceInformation> deviceInformationList1, List<DeviceInformation> deviceInformationList2) = await DownloadAllFirmwareFile(tempDirectoryPath, deviceInformationList.ToList(), proxy).ConfigureAwait(false);
       foreach (DeviceInformation deviceInformation in deviceInformationList2)
       {
-        Logger.Error(LogCategory.APPLICATION, "Failed to Download Firmware File : Model Name = " + deviceInformation.ModelName + " Serial Number = " + deviceInformation.SerialNumber);
+        Logger.Error(LogCategory.Application, "Failed to Download Firmware File : Model Name = " + deviceInformation.ModelName + " Serial Number = " + deviceInformation.SerialNumber);
         UmbrellaCallbackResult umbrellaCallbackResult = new UmbrellaCallbackResult()
         {
           MachineId = deviceInformation.MachineId,
-          Result = CallbackResult.FIRMUPDATE_DOWNLOAD_FAILED
+          Result = CallbackResult.ServerConnectionError
         };
         callbackAction(umbrellaCallbackResult);
         downloadErrorCallbackResultList.Add(umbrellaCallbackResult);
@@ -156,7 +158,7 @@ namespace Umbrella.PF.Control.LoadFirmware
           Dictionary<string, CallbackResult> firmIdAndResult = new Dictionary<string, CallbackResult>();
           foreach (Firmware firmware in deviceInformation.Firmwares)
           {
-            if (firmware.UpdateInformation.Result == UpdateCheckResultType.UPDATE)
+            if (firmware.UpdateInformation.Result == UpdateCheckResultType.UpdateExists)
               firmIdAndFirmware.Add(firmware.FirmId, firmware);
           }
           List<string> keyList = SortFirmIdList(firmIdAndFirmware.Keys.ToList());
@@ -171,17 +173,17 @@ namespace Umbrella.PF.Control.LoadFirmware
             string str = Path.Combine(tempDirectoryPath, fileName);
             if (!System.IO.File.Exists(str))
               break;
-            CallbackResult callbackResult = CallbackResult.FIRMUPDATE_GENERIC_ERROR;
+            CallbackResult callbackResult = CallbackResult.Failure;
             switch (deviceInformation.CommunicationType)
             {
-              case CommunicationType.NETWORK:
+              case CommunicationType.Network:
                 SendFileToNetDevice sendFileToNetDevice = new SendFileToNetDevice();
-                callbackResult = sendFileToNetDevice.SendFile(str, deviceInformation.IpAddress, deviceInformation.Password);
+                callbackResult = await sendFileToNetDevice.SendFileForNetAsync(str, deviceInformation.IpAddress, deviceInformation.Password, snmp, null).ConfigureAwait(false);
                 break;
               case CommunicationType.USB:
                 SendDataToUsbDevice sendDataToUsbDevice = new SendDataToUsbDevice();
                 SendDataToAds sendDataToAds = new SendDataToAds();
-                if (deviceInformation.ModelType == ModelType.AdsDevice)
+                if (deviceInformation.ModelType == ModelType.Ads)
                 {
                   callbackResult = sendDataToAds.SendDataFromFile(deviceInformation.ModelName, deviceInformation.SerialNumber, str);
                 }
@@ -190,33 +192,33 @@ namespace Umbrella.PF.Control.LoadFirmware
                   PjlUsbWrapper pjlUsbWrapper = new PjlUsbWrapper(deviceInformation.ModelName, deviceInformation.SerialNumber);
                   callbackResult = sendDataToUsbDevice.DoSendDataFromFile(pjlUsbWrapper, str);
                   if (!PjlUtil.WriteStatus(pjlUsbWrapper))
-                    Logger.Debug(LogCategory.APPLICATION, "WriteStatus error:(ModelName:" + deviceInformation.ModelName + ", Serial Number:" + deviceInformation.SerialNumber + ")");
+                    Logger.Debug(LogCategory.Application, "WriteStatus error:(ModelName:" + deviceInformation.ModelName + ", Serial Number:" + deviceInformation.SerialNumber + ")");
                 }
                 break;
             }
-            if (callbackResult != CallbackResult.SUCCESS)
+            if (callbackResult != CallbackResult.Success)
             {
-              Logger.Error(LogCategory.APPLICATION, "Failed to send firmware file : Model Name = " + deviceInformation.ModelName + " Serial Number = " + deviceInformation.SerialNumber);
+              Logger.Error(LogCategory.Application, "Failed to send firmware file : Model Name = " + deviceInformation.ModelName + " Serial Number = " + deviceInformation.SerialNumber);
               firmIdAndResult.Add(firmId, callbackResult);
               break;
             }
-            Logger.Inform(LogCategory.APPLICATION, "Complete to send firmware file(" + firmId + ") : Model Name = " + deviceInformation.ModelName + " Serial Number = " + deviceInformation.SerialNumber);
-            Logger.Debug(LogCategory.APPLICATION, "Firmware file path → " + firmId + ":" + str + " (Model Name = " + deviceInformation.ModelName + " Serial Number = " + deviceInformation.SerialNumber + ")");
+            Logger.Inform(LogCategory.Application, "Complete to send firmware file(" + firmId + ") : Model Name = " + deviceInformation.ModelName + " Serial Number = " + deviceInformation.SerialNumber);
+            Logger.Debug(LogCategory.Application, "Firmware file path → " + firmId + ":" + str + " (Model Name = " + deviceInformation.ModelName + " Serial Number = " + deviceInformation.SerialNumber + ")");
             if (!await UpdateCheck(deviceInformation, firmIdAndFirmware[firmId], long.Parse(firmIdAndFirmware[firmId].UpdateInformation.DownloadTime, CultureInfo.InvariantCulture) * 2L + 60000L, snmp).ConfigureAwait(false))
             {
-              Logger.Warn(LogCategory.APPLICATION, "Firmware file transfer completed, but can not check for updates : Model Name = " + deviceInformation.ModelName + " Serial Number = " + deviceInformation.SerialNumber);
-              firmIdAndResult.Add(firmId, CallbackResult.FIRMUPDATE_GENERIC_ERROR);
+              Logger.Warn(LogCategory.Application, "Firmware file transfer completed, but can not check for updates : Model Name = " + deviceInformation.ModelName + " Serial Number = " + deviceInformation.SerialNumber);
+              firmIdAndResult.Add(firmId, CallbackResult.Failure);
               break;
             }
             if (!await NotifyLog(deviceInformation, firmIdAndFirmware[firmId], proxy).ConfigureAwait(false))
-              Logger.Debug(LogCategory.APPLICATION, "Failed to notify 'Success' to Server");
-            firmIdAndResult.Add(firmId, CallbackResult.SUCCESS);
+              Logger.Debug(LogCategory.Application, "Failed to notify 'Success' to Server");
+            firmIdAndResult.Add(firmId, CallbackResult.Success);
           }
-          KeyValuePair<string, CallbackResult> keyValuePair = firmIdAndResult.FirstOrDefault(x => x.Value != CallbackResult.SUCCESS);
+          KeyValuePair<string, CallbackResult> keyValuePair = firmIdAndResult.FirstOrDefault(x => x.Value != CallbackResult.Success);
           UmbrellaCallbackResult umbrellaCallbackResult = new UmbrellaCallbackResult()
           {
             MachineId = deviceInformation.MachineId,
-            Result = keyValuePair.Equals(new KeyValuePair<string, CallbackResult>()) ? CallbackResult.SUCCESS : keyValuePair.Value
+            Result = keyValuePair.Equals(new KeyValuePair<string, CallbackResult>()) ? CallbackResult.Success : keyValuePair.Value
           };
           callbackAction(umbrellaCallbackResult);
           return umbrellaCallbackResult;
@@ -236,14 +238,14 @@ namespace Umbrella.PF.Control.LoadFirmware
     public async Task<bool> IsUpdated(DeviceInformation targetDev, Firmware targetFirmware, SnmpConfig snmp)
     {
       DeviceInformation deviceInformation = new DeviceInformation(targetDev.MachineId, targetDev.ModelName, targetDev.ModelType, targetDev.SerialNumber, targetDev.CommunicationType, targetDev.IpAddress, targetDev.Password, new List<Firmware>(), targetDev.DeviceMaker);
-      (CallbackResult callbackResult, DeviceInformation deviceInformation1) = (CallbackResult.FIRMUPDATE_GENERIC_ERROR, deviceInformation);
+      (CallbackResult callbackResult, DeviceInformation deviceInformation1) = (CallbackResult.Failure, deviceInformation);
       switch (deviceInformation.CommunicationType)
       {
-        case CommunicationType.NETWORK:
+        case CommunicationType.Network:
           (callbackResult, deviceInformation1) = await SnmpApplication.GetFirmwareInfoFromDevice(deviceInformation, snmp).ConfigureAwait(false);
           break;
         case CommunicationType.USB:
-          if (deviceInformation.ModelType == ModelType.AdsDevice)
+          if (deviceInformation.ModelType == ModelType.Ads)
           {
             (callbackResult, deviceInformation1) = await ConfirmFirmInfoWithAdsDevice.GetFirmwareInfoFromAds(deviceInformation).ConfigureAwait(false);
             break;
@@ -251,7 +253,7 @@ namespace Umbrella.PF.Control.LoadFirmware
           (callbackResult, deviceInformation1) = await ConfirmFirmInfoWithUsbDevice.GetFirmwareInfoFromDevice(deviceInformation).ConfigureAwait(false);
           break;
       }
-      if (callbackResult != CallbackResult.SUCCESS)
+      if (callbackResult != CallbackResult.Success)
         return false;
       foreach (Firmware firmware in deviceInformation1.Firmwares)
       {
@@ -260,7 +262,7 @@ namespace Umbrella.PF.Control.LoadFirmware
           string version = Regex.IsMatch(firmware.Version, ":") ? firmware.Version.Split(':')[0] : firmware.Version;
           if (version == targetFirmware.UpdateInformation.NewVersion)
           {
-            Logger.Debug(LogCategory.APPLICATION, "Updated Firmware : " + firmware.FirmId + " → " + version + " (" + targetDev.ModelName + ", " + targetDev.SerialNumber + ")");
+            Logger.Debug(LogCategory.Application, "Updated Firmware : " + firmware.FirmId + " → " + version + " (" + targetDev.ModelName + ", " + targetDev.SerialNumber + ")");
             return true;
           }
         }
@@ -284,7 +286,7 @@ namespace Umbrella.PF.Control.LoadFirmware
         sw.Stop();
       }
       while (sw.ElapsedMilliseconds < waitingTime);
-      Logger.Error(LogCategory.APPLICATION, "TimeOut (The device was not updated in the specified time period) : Model Name = " + device.ModelName + " Serial Number = " + device.SerialNumber);
+      Logger.Error(LogCategory.Application, "TimeOut (The device was not updated in the specified time period) : Model Name = " + device.ModelName + " Serial Number = " + device.SerialNumber);
       return false;
     }
 
@@ -294,7 +296,7 @@ namespace Umbrella.PF.Control.LoadFirmware
       {
         firmInfo
       });
-      return await new UpdateChecker(proxy).NotifyLogAsync(deviceInformation, InspectMode.OFF).ConfigureAwait(false);
+      return await new UpdateChecker(proxy).NotifyLogAsync(deviceInformation, InspectMode.Off).ConfigureAwait(false);
     }
 
     public List<string> SortFirmIdList(List<string> firmIdList)
@@ -322,27 +324,27 @@ namespace Umbrella.PF.Control.LoadFirmware
           callbackAction(new UmbrellaCallbackResult()
           {
             MachineId = deviceInformation.MachineId,
-            Result = CallbackResult.FIRMUPDATE_START
+            Result = CallbackResult.Start
           });
           await Task.Delay(1).ConfigureAwait(false);
           if (cancelToken.IsCancellationRequested)
           {
-            callbackResult.Result = CallbackResult.FIRMUPDATE_CANCELED;
+            callbackResult.Result = CallbackResult.Cancelled;
             callbackAction(callbackResult);
-            Logger.Inform(LogCategory.APPLICATION, "Canceled : Model Name = " + deviceInformation.ModelName + " Serial Number = " + deviceInformation.SerialNumber);
-            return new LoadFirmwareResult(CallbackResult.FIRMUPDATE_CANCELED, deviceInformation);
+            Logger.Inform(LogCategory.Application, "Canceled : Model Name = " + deviceInformation.ModelName + " Serial Number = " + deviceInformation.SerialNumber);
+            return new LoadFirmwareResult(CallbackResult.Cancelled, deviceInformation);
           }
           (CallbackResult, DeviceInformation) starFirmwareInfoAndCheckUpdate = await CheckDeviceAndServer(deviceInformation, proxy, snmp).ConfigureAwait(false);
           switch (starFirmwareInfoAndCheckUpdate.Item1)
           {
-            case CallbackResult.FIRMUPDATE_AVAILABLE:
-              Logger.Inform(LogCategory.APPLICATION, "New firmware update is available : Model Name = " + deviceInformation.ModelName + " Serial Number = " + deviceInformation.SerialNumber);
+            case CallbackResult.NeedToUpdate:
+              Logger.Inform(LogCategory.Application, "New firmware update is available : Model Name = " + deviceInformation.ModelName + " Serial Number = " + deviceInformation.SerialNumber);
               break;
-            case CallbackResult.FIRMUPDATE_NOT_AVAILABLE:
-              Logger.Inform(LogCategory.APPLICATION, "Firmware is up to date : Model Name = " + deviceInformation.ModelName + " Serial Number = " + deviceInformation.SerialNumber);
+            case CallbackResult.UpdatedAlready:
+              Logger.Inform(LogCategory.Application, "Firmware is up to date : Model Name = " + deviceInformation.ModelName + " Serial Number = " + deviceInformation.SerialNumber);
               break;
           }
-          if (starFirmwareInfoAndCheckUpdate.Item1 != CallbackResult.FIRMUPDATE_AVAILABLE)
+          if (starFirmwareInfoAndCheckUpdate.Item1 != CallbackResult.NeedToUpdate)
           {
             callbackResult.Result = starFirmwareInfoAndCheckUpdate.Item1;
             callbackAction(callbackResult);
@@ -360,7 +362,7 @@ namespace Umbrella.PF.Control.LoadFirmware
     public async Task<(CallbackResult, DeviceInformation)> GetFirmwareInfoFromServer(DeviceInformation deviceInformation, IWebProxy proxy)
     {
       UpdateChecker checker = new UpdateChecker(proxy);
-      InspectMode inspectMode = ConfigurationManager.AppSettings["InspectMode"] == "ON" ? InspectMode.ON : InspectMode.OFF;
+      InspectMode inspectMode = ConfigurationManager.AppSettings["InspectMode"] == "ON" ? InspectMode.On : InspectMode.Off;
       IList<KeyValuePair<Firmware, UpdateInformation>> checkUpdateAsync1 = await checker.CheckUpdateAsync(deviceInformation, inspectMode).ConfigureAwait(false);
       if (!checkUpdateAsync1.Any())
       {
@@ -371,16 +373,16 @@ namespace Umbrella.PF.Control.LoadFirmware
             break;
           if (i == 2)
           {
-            Logger.Error(LogCategory.APPLICATION, "Failed to get Firmware Information from Server : Model Name = " + deviceInformation.ModelName + " Serial Number = " + deviceInformation.SerialNumber);
-            return (CallbackResult.FIRMUPDATE_DOWNLOAD_FAILED, deviceInformation);
+            Logger.Error(LogCategory.Application, "Failed to get Firmware Information from Server : Model Name = " + deviceInformation.ModelName + " Serial Number = " + deviceInformation.SerialNumber);
+            return (CallbackResult.ServerConnectionError, deviceInformation);
           }
         }
       }
-      CallbackResult item1 = CallbackResult.FIRMUPDATE_NOT_AVAILABLE;
+      CallbackResult item1 = CallbackResult.UpdatedAlready;
       foreach (KeyValuePair<Firmware, UpdateInformation> keyValuePair in checkUpdateAsync1)
       {
-        if (keyValuePair.Value.Result == UpdateCheckResultType.UPDATE)
-          item1 = CallbackResult.FIRMUPDATE_AVAILABLE;
+        if (keyValuePair.Value.Result == UpdateCheckResultType.UpdateExists)
+          item1 = CallbackResult.NeedToUpdate;
         foreach (Firmware firmware in deviceInformation.Firmwares)
         {
           if (firmware.FirmId == keyValuePair.Key.FirmId)
@@ -403,21 +405,21 @@ namespace Umbrella.PF.Control.LoadFirmware
       List<UmbrellaCallbackResult> failedDeviceList = new List<UmbrellaCallbackResult>();
       foreach (DeviceData deviceData in deviceDataList)
       {
-        if (deviceData.DeviceMaker != DeviceMaker.RALVIRIX_SUPPORT_DEVICE)
+        if (deviceData.DeviceMaker != DeviceMaker.Brother)
         {
           UmbrellaCallbackResult umbrellaCallbackResult = new UmbrellaCallbackResult()
           {
             MachineId = deviceData.MachineId,
-            Result = CallbackResult.FIRMUPDATE_NOT_SUPPORTED
+            Result = CallbackResult.NotSupported
           };
           callbackAction(umbrellaCallbackResult);
           failedDeviceList.Add(umbrellaCallbackResult);
-          Logger.Error(LogCategory.APPLICATION, "NotSupported Device : Model Name = " + deviceData.ModelName + " Serial Number = " + deviceData.Serial);
+          Logger.Error(LogCategory.Application, "NotSupported Device : Model Name = " + deviceData.ModelName + " Serial Number = " + deviceData.Serial);
         }
         else
         {
           string ip = deviceData.Ip;
-          if (deviceData.CommunicationType == CommunicationType.NETWORK && bUseNodeName)
+          if (deviceData.CommunicationType == CommunicationType.Network && bUseNodeName)
             ip = IpUtil.GetHostIpv4Address(deviceData);
           deviceInformationList.Add(new DeviceInformation(deviceData.MachineId, deviceData.ModelName, deviceData.ModelType, deviceData.Serial, deviceData.CommunicationType, ip, deviceData.DevicePassword, new List<Firmware>(), deviceData.DeviceMaker));
         }
@@ -437,14 +439,14 @@ namespace Umbrella.PF.Control.LoadFirmware
           callbackAction(new UmbrellaCallbackResult()
           {
             MachineId = deviceInformation.MachineId,
-            Result = CallbackResult.FIRMUPDATE_START
+            Result = CallbackResult.Start
           });
           await Task.Delay(1).ConfigureAwait(false);
           if (cancelToken.IsCancellationRequested)
           {
-            callbackResult.Result = CallbackResult.FIRMUPDATE_CANCELED;
+            callbackResult.Result = CallbackResult.Cancelled;
             callbackAction(callbackResult);
-            Logger.Inform(LogCategory.APPLICATION, "Canceled : Model Name = " + deviceInformation.ModelName + " Serial Number = " + deviceInformation.SerialNumber);
+            Logger.Inform(LogCategory.Application, "Canceled : Model Name = " + deviceInformation.ModelName + " Serial Number = " + deviceInformation.SerialNumber);
             return callbackResult;
           }
           (CallbackResult, DeviceInformation) tuple = await CheckDeviceAndServer(deviceInformation, proxy, snmp).ConfigureAwait(false);
@@ -464,14 +466,14 @@ namespace Umbrella.PF.Control.LoadFirmware
       IWebProxy proxy,
       SnmpConfig snmp)
     {
-      (CallbackResult, DeviceInformation) starFirmwareInfoAndCheckUpdate = (CallbackResult.FIRMUPDATE_GENERIC_ERROR, deviceInformation);
+      (CallbackResult, DeviceInformation) starFirmwareInfoAndCheckUpdate = (CallbackResult.Failure, deviceInformation);
       switch (deviceInformation.CommunicationType)
       {
         case CommunicationType.USB:
-          if (deviceInformation.ModelType == ModelType.AdsDevice)
+          if (deviceInformation.ModelType == ModelType.Ads)
           {
             CallbackResult enableResult = await ConfirmFirmInfoWithAdsDevice.IsFirmwareUpdateEnable(deviceInformation.ModelName, deviceInformation.SerialNumber);
-            if (enableResult != CallbackResult.SUCCESS)
+            if (enableResult != CallbackResult.Success)
               starFirmwareInfoAndCheckUpdate = (enableResult, deviceInformation);
             else
               starFirmwareInfoAndCheckUpdate = await ConfirmFirmInfoWithAdsDevice.GetFirmwareInfoFromAds(deviceInformation).ConfigureAwait(false);
@@ -479,26 +481,26 @@ namespace Umbrella.PF.Control.LoadFirmware
           else
           {
             CallbackResult enableResult = await ConfirmFirmInfoWithUsbDevice.IsFirmwareUpdateEnable(deviceInformation.ModelName, deviceInformation.SerialNumber, "", "");
-            if (enableResult != CallbackResult.SUCCESS)
+            if (enableResult != CallbackResult.Success)
               starFirmwareInfoAndCheckUpdate = (enableResult, deviceInformation);
             else
               starFirmwareInfoAndCheckUpdate = await ConfirmFirmInfoWithUsbDevice.GetFirmwareInfoFromDevice(deviceInformation).ConfigureAwait(false);
           }
           break;
-        case CommunicationType.NETWORK:
+        case CommunicationType.Network:
           starFirmwareInfoAndCheckUpdate = await CheckNetworkDevice(deviceInformation, snmp).ConfigureAwait(false);
           break;
-        case CommunicationType.UNKNOWN:
-          Logger.Error(LogCategory.APPLICATION, " Unknown Device Type Error (It is neither a network device nor a USB device): Model Name = " + deviceInformation.ModelName + " Serial Number = " + deviceInformation.SerialNumber);
-          return (CallbackResult.FIRMUPDATE_UNKNOW_DEVICE, deviceInformation);
+        case CommunicationType.Unknown:
+          Logger.Error(LogCategory.Application, " Unknown Device Type Error (It is neither a network device nor a USB device): Model Name = " + deviceInformation.ModelName + " Serial Number = " + deviceInformation.SerialNumber);
+          return (CallbackResult.CommunicationTypeUnknown, deviceInformation);
       }
-      if (starFirmwareInfoAndCheckUpdate.Item1 != CallbackResult.SUCCESS)
+      if (starFirmwareInfoAndCheckUpdate.Item1 != CallbackResult.Success)
       {
-        Logger.Error(LogCategory.APPLICATION, "Failed to get Firmware Information from Device : Model Name = " + deviceInformation.ModelName + " Serial Number = " + deviceInformation.SerialNumber);
+        Logger.Error(LogCategory.Application, "Failed to get Firmware Information from Device : Model Name = " + deviceInformation.ModelName + " Serial Number = " + deviceInformation.SerialNumber);
         return (starFirmwareInfoAndCheckUpdate.Item1, starFirmwareInfoAndCheckUpdate.Item2);
       }
       foreach (Firmware firmware in deviceInformation.Firmwares)
-        Logger.Debug(LogCategory.APPLICATION, "Current Version : " + firmware.FirmId + " → " + firmware.Version + " (" + deviceInformation.ModelName + ", " + deviceInformation.SerialNumber + ")");
+        Logger.Debug(LogCategory.Application, "Current Version : " + firmware.FirmId + " → " + firmware.Version + " (" + deviceInformation.ModelName + ", " + deviceInformation.SerialNumber + ")");
       return await GetFirmwareInfoFromServer(starFirmwareInfoAndCheckUpdate.Item2, proxy).ConfigureAwait(false);
     }
 
@@ -507,14 +509,14 @@ namespace Umbrella.PF.Control.LoadFirmware
       IWebProxy proxy,
       SnmpConfig snmp)
     {
-      (CallbackResult, DeviceInformation) firmwareInfo = (CallbackResult.FIRMUPDATE_GENERIC_ERROR, deviceInformation);
+      (CallbackResult, DeviceInformation) firmwareInfo = (CallbackResult.Failure, deviceInformation);
       switch (deviceInformation.CommunicationType)
       {
         case CommunicationType.USB:
-          if (deviceInformation.ModelType == ModelType.AdsDevice)
+          if (deviceInformation.ModelType == ModelType.Ads)
           {
             CallbackResult enableResult = await ConfirmFirmInfoWithAdsDevice.IsFirmwareUpdateEnable(deviceInformation.ModelName, deviceInformation.SerialNumber);
-            if (enableResult != CallbackResult.SUCCESS)
+            if (enableResult != CallbackResult.Success)
               firmwareInfo = (enableResult, deviceInformation);
             else
               firmwareInfo = await ConfirmFirmInfoWithAdsDevice.GetFirmwareInfoFromAds(deviceInformation).ConfigureAwait(false);
@@ -522,26 +524,26 @@ namespace Umbrella.PF.Control.LoadFirmware
           else
           {
             CallbackResult enableResult = await ConfirmFirmInfoWithUsbDevice.IsFirmwareUpdateEnable(deviceInformation.ModelName, deviceInformation.SerialNumber, "", "");
-            if (enableResult != CallbackResult.SUCCESS)
+            if (enableResult != CallbackResult.Success)
               firmwareInfo = (enableResult, deviceInformation);
             else
               firmwareInfo = await ConfirmFirmInfoWithUsbDevice.GetFirmwareInfoFromDevice(deviceInformation).ConfigureAwait(false);
           }
           break;
-        case CommunicationType.NETWORK:
+        case CommunicationType.Network:
           firmwareInfo = await CheckNetworkDevice(deviceInformation, snmp).ConfigureAwait(false);
           break;
-        case CommunicationType.UNKNOWN:
-          Logger.Error(LogCategory.APPLICATION, " Unknown Device Type Error (It is neither a network device nor a USB device): Model Name = " + deviceInformation.ModelName + " Serial Number = " + deviceInformation.SerialNumber);
-          return (CallbackResult.FIRMUPDATE_UNKNOW_DEVICE, deviceInformation);
+        case CommunicationType.Unknown:
+          Logger.Error(LogCategory.Application, " Unknown Device Type Error (It is neither a network device nor a USB device): Model Name = " + deviceInformation.ModelName + " Serial Number = " + deviceInformation.SerialNumber);
+          return (CallbackResult.CommunicationTypeUnknown, deviceInformation);
       }
-      if (firmwareInfo.Item1 != CallbackResult.SUCCESS)
+      if (firmwareInfo.Item1 != CallbackResult.Success)
       {
-        Logger.Error(LogCategory.APPLICATION, "Failed to get Firmware Information from Device : Model Name = " + deviceInformation.ModelName + " Serial Number = " + deviceInformation.SerialNumber);
+        Logger.Error(LogCategory.Application, "Failed to get Firmware Information from Device : Model Name = " + deviceInformation.ModelName + " Serial Number = " + deviceInformation.SerialNumber);
         return (firmwareInfo.Item1, firmwareInfo.Item2);
       }
       foreach (Firmware firmware in deviceInformation.Firmwares)
-        Logger.Debug(LogCategory.APPLICATION, "Current Version : " + firmware.FirmId + " → " + firmware.Version + " (" + deviceInformation.ModelName + ", " + deviceInformation.SerialNumber + ")");
+        Logger.Debug(LogCategory.Application, "Current Version : " + firmware.FirmId + " → " + firmware.Version + " (" + deviceInformation.ModelName + ", " + deviceInformation.SerialNumber + ")");
       return (firmwareInfo.Item1, firmwareInfo.Item2);
     }
 
@@ -558,19 +560,19 @@ namespace Umbrella.PF.Control.LoadFirmware
           case -105:
           case -103:
           case -101:
-            Logger.Error(LogCategory.APPLICATION, "SNMPv3 security error : Model Name = " + deviceInformation.ModelName + " Serial Number = " + deviceInformation.SerialNumber);
-            return (CallbackResult.FIRMUPDATE_SNMPV3_SECURITY_ERROR, deviceInformation);
+            Logger.Error(LogCategory.Application, "SNMPv3 security error : Model Name = " + deviceInformation.ModelName + " Serial Number = " + deviceInformation.SerialNumber);
+            return (CallbackResult.SnmpV3SecurityError, deviceInformation);
           case -1:
-            Logger.Error(LogCategory.APPLICATION, "Cannot Connect to Device : Model Name = " + deviceInformation.ModelName + " Serial Number = " + deviceInformation.SerialNumber);
-            return (CallbackResult.FIRMUPDATE_GENERIC_ERROR, deviceInformation);
+            Logger.Error(LogCategory.Application, "Cannot Connect to Device : Model Name = " + deviceInformation.ModelName + " Serial Number = " + deviceInformation.SerialNumber);
+            return (CallbackResult.Failure, deviceInformation);
           case 0:
-            Logger.Error(LogCategory.APPLICATION, "Serial Number Missmatch : Model Name = " + deviceInformation.ModelName + " Serial Number = " + deviceInformation.SerialNumber);
-            return (CallbackResult.FIRMUPDATE_SERIAL_MUTCH, deviceInformation);
+            Logger.Error(LogCategory.Application, "Serial Number Missmatch : Model Name = " + deviceInformation.ModelName + " Serial Number = " + deviceInformation.SerialNumber);
+            return (CallbackResult.SerialNumberMismatch, deviceInformation);
         }
-        Logger.Error(LogCategory.APPLICATION, "Unexpected Error : Model Name = " + deviceInformation.ModelName + " Serial Number = " + deviceInformation.SerialNumber);
-        return (CallbackResult.FIRMUPDATE_UNEXPECTED_ERROR, deviceInformation);
+        Logger.Error(LogCategory.Application, "Unexpected Error : Model Name = " + deviceInformation.ModelName + " Serial Number = " + deviceInformation.SerialNumber);
+        return (CallbackResult.UnexpectedError, deviceInformation);
       }
-      return !await SnmpApplication.IsFirmwareUpdateEnable(deviceInformation.IpAddress, snmp).ConfigureAwait(false) ? (CallbackResult.FIRMUPDATE_SNMP_DISABLED, deviceInformation) : await SnmpApplication.GetFirmwareInfoFromDevice(deviceInformation, snmp).ConfigureAwait(false);
+      return !await SnmpApplication.IsFirmwareUpdateEnable(deviceInformation.IpAddress, snmp).ConfigureAwait(false) ? (CallbackResult.FirmwareUpdateIsDisabled, deviceInformation) : await SnmpApplication.GetFirmwareInfoFromDevice(deviceInformation, snmp).ConfigureAwait(false);
     }
 
     private static async Task<(List<DeviceInformation>, List<DeviceInformation>)> DownloadAllFirmwareFile(string downloadDirectoryPath, List<DeviceInformation> deviceInformationList, IWebProxy proxy)
@@ -581,7 +583,7 @@ namespace Umbrella.PF.Control.LoadFirmware
         {
           foreach (Firmware firmware in deviceInformation.Firmwares)
           {
-            if (firmware.UpdateInformation.Result != UpdateCheckResultType.LATEST)
+            if (firmware.UpdateInformation.Result != UpdateCheckResultType.UpdateDoesnotExist)
             {
               string url = firmware.UpdateInformation.URL;
               string fileName = Path.GetFileName(url);
@@ -596,7 +598,7 @@ namespace Umbrella.PF.Control.LoadFirmware
         }
         catch (Exception ex)
         {
-          Logger.Error(LogCategory.APPLICATION, ex.Message ?? "");
+          Logger.Error(LogCategory.Application, ex.Message ?? "");
           return (false, deviceInformation);
         }
         return (true, deviceInformation);
