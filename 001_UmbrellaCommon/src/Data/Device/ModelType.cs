@@ -36,5 +36,7 @@ namespace Umbrella.Common.Data.Device
         LabelMedia = Label, LargeFormat = A3, Product = Unknown,
         // used by 014
         Linux = 15,
+        // added for 002 issue 6 (firmware update setup: USB printers take no PML set)
+        USBPrinter = 16,
     }
 }

@@ -18,6 +18,11 @@ namespace Umbrella.Common.Data.FirmwareUpdateSetup
         /// <summary>
         /// The automatic update
         /// </summary>
-        AutoUpdate
+        AutoUpdate,
+
+        /// <summary>
+        /// The update in the chosen days and time frame (002 FirmwareUpdateSetup)
+        /// </summary>
+        Manual
     }
 }

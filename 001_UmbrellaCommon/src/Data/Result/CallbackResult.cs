@@ -264,6 +264,8 @@ namespace Umbrella.Common.Data.Result
         FailedToJudgeFirmwareUpdateDisabled,
         FirmwareUpdateUsbPortAccessError,
         UsbWriteError,
+        // added for 002 issue 6 (firmware update setup over USB)
+        AbortSetFailed,
 
         // the installer's (012) import results
         NoError = Success,

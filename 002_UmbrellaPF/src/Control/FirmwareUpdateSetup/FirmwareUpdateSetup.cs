@@ -64,7 +64,7 @@ namespace Umbrella.PF.Control.FirmwareUpdateSetup
 
                         // The reflect-setting key goes last so it follows every value it applies.
                         mibs.Add(new Phoenix.IntMib { Key = KEY_OID_FIRMWARE_UPDATE_REFLECT_SETTING, Value = (int)ReflectSetting.On });
-                        (CallbackResult result, List<Phoenix.MibStatusCode> _) = await PhoenixFunction.MibSetAsync(ipAddress, devicePassword, mibs).ConfigureAwait(false);
+                        (CallbackResult result, List<MibStatusCode> _) = await PhoenixFunction.MibSetAsync(ipAddress, devicePassword, mibs).ConfigureAwait(false);
                         return result;
                     }
                     break;
@@ -99,8 +99,8 @@ namespace Umbrella.PF.Control.FirmwareUpdateSetup
                         // sent.
                         for (int i = 0; i < pairs.Count; i++)
                         {
-                            UsbWrapperResult result = await PmlUtil.SetPmlDataAsync(deviceData.ModelName, deviceData.Serial, deviceData.VendorId, deviceData.ProductId, pjl.DriverName, pjl.PrinterHandler, pairs[i].Key, pairs[i].Value).ConfigureAwait(false);
-                            if (result != UsbWrapperResult.OK)
+                            int result = await PmlUtil.SetPmlDataAsync(deviceData.ModelName, deviceData.Serial, deviceData.VendorId, deviceData.ProductId, pjl.DriverName, pjl.PrinterHandler, pairs[i].Key, pairs[i].Value).ConfigureAwait(false);
+                            if (result != Brlm03aCaller.Success)
                             {
                                 // Any result other than OK, whatever its cause, is reported as
                                 // AbortSetFailed.
