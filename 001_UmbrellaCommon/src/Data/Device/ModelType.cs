@@ -38,5 +38,7 @@ namespace Umbrella.Common.Data.Device
         Linux = 15,
         // added for 002 issue 6 (firmware update setup: USB printers take no PML set)
         USBPrinter = 16,
+        // added for 002 issue 6 (CryptPJL: models that take it without the busy check)
+        HS = 17,
     }
 }

@@ -266,6 +266,8 @@ namespace Umbrella.Common.Data.Result
         UsbWriteError,
         // added for 002 issue 6 (firmware update setup over USB)
         AbortSetFailed,
+        // added for 002 issue 6 (CryptPJL: the device gave no challenge key)
+        CrptErrChallenge,
 
         // the installer's (012) import results
         NoError = Success,

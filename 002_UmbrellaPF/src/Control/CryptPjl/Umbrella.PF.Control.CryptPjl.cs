@@ -154,17 +154,17 @@ namespace Umbrella.PF.Control.CryptPjl
                     //-----[Error]-----
                     // 11 図面ファイルが見つかりません
                     //-----------------
-                    return CallbackResult.ErrBrFndFile;
+                    return CallbackResult.FileNotFound;
             }
 
-            // An empty file is rejected here with ErrDataNotAllowed rather than being passed to
+            // An empty file is rejected here with InternalError rather than being passed to
             // the native check.
             if (File.ReadAllBytes(cryptPjlPath).Length == 0)
             {
                     //-----[Error]-----
                     // 52 不正なデータを検出しました
                     //-----------------
-                    return CallbackResult.ErrDataNotAllowed;
+                    return CallbackResult.InternalError;
             }
 
             // Native codes 0, 21 and 22 match the Success, CpjlExpired and CpjlAndSpidMismatched
@@ -177,19 +177,19 @@ namespace Umbrella.PF.Control.CryptPjl
                     //-----[Error]-----
                     // 25 有効期限切れのcpjl.pjlが使用されています
                     //-----------------
-                    return CallbackResult.CrptErrExpiration;
+                    return CallbackResult.FileExpiredError;
                 case CpjlAndSpidMismatched:
                     //-----[Error]-----
                     // 24 cpjl.pjlの暗号化に使用されたRProvIDと対象機器のSPIDが一致しません
                     //-----------------
-                    return CallbackResult.CrptErrSpid;
+                    return CallbackResult.InvalidSolutionProviderIdError;
                 // Any native code other than 0, 21 or 22 is reported as a format mismatch,
                 // including codes not listed here.
                 default:
                     //-----[Error]-----
                     // 26 印刷データの形式が彩速アドバンスと一致しません
                     //-----------------
-                    return CallbackResult.CrptErrForm;
+                    return CallbackResult.InvalidFileError;
             }
         }
 
@@ -243,7 +243,7 @@ namespace Umbrella.PF.Control.CryptPjl
                 if (response?.Item2 == null || response.Item2.OstringByte.Length != ChallengeLen)
                 {
                     // A null response makes Item1 null, which matches no case and ends in
-                    // ErrNotFndMachine.
+                    // DeviceNotFound.
                     switch (response?.Item1)
                     {
                         // Limited以上のデバイスであり権限エラーであった場合
@@ -257,7 +257,7 @@ namespace Umbrella.PF.Control.CryptPjl
                             return (CallbackResult.CrptErrChallenge, new List<byte[]>());
                     }
                     Logger.Error(LogCategory.Usb, $"ChallengeKey Error:Model Name = {deviceData.ModelName} Serial Number = {deviceData.Serial}");
-                    return (CallbackResult.ErrNotFndMachine, new List<byte[]>());
+                    return (CallbackResult.DeviceNotFound, new List<byte[]>());
                 }
                 challenge = StringUtil.ConvBytes(response.Item2.Ostring);
             }
@@ -300,17 +300,17 @@ namespace Umbrella.PF.Control.CryptPjl
             if (!bConnect && responseData.Length == 0)
             {
                 Logger.Error(LogCategory.Usb, $"Connection Error(ModelCode):Model Name = {deviceData.ModelName} Serial Number = {deviceData.Serial}");
-                return (CallbackResult.ErrNotFndMachine, new List<byte[]>());
+                return (CallbackResult.DeviceNotFound, new List<byte[]>());
             }
 
             // ModelCode確認
             var ConnectedModelLetter = PjlUtil.AnalysisDinquire(Encoding.UTF8.GetString(responseData));
             // The response is decoded as UTF-8 before the model letter is extracted. A mismatch
-            // returns CrptErrForm, the same result as a malformed file.
+            // returns InvalidFileError, the same result as a malformed file.
             if (!CheckModelCode(ConnectedModelLetter))
             {
                 Logger.Error(LogCategory.Usb, $"Device Not Match Error:Model Name = {deviceData.ModelName} Serial Number = {deviceData.Serial}");
-                return (CallbackResult.CrptErrForm, new List<byte[]>());
+                return (CallbackResult.InvalidFileError, new List<byte[]>());
             }
 
             // 再暗号化PJL取得
@@ -322,7 +322,7 @@ namespace Umbrella.PF.Control.CryptPjl
 
             // CPJL の取得に失敗しました
             Logger.Error(LogCategory.Usb, $"Internal Error:Model Name = {deviceData.ModelName} Serial Number = {deviceData.Serial}");
-            return (CallbackResult.ErrDataNotAllowed, new List<byte[]>());
+            return (CallbackResult.InternalError, new List<byte[]>());
         }
 
         /// <summary>
@@ -337,7 +337,7 @@ namespace Umbrella.PF.Control.CryptPjl
             if (result != 0)
             {
                 Logger.Error(LogCategory.Usb, $"Connection Error(ChallengeKey):Model Name = {deviceData.ModelName} Serial Number = {deviceData.Serial}");
-                return (CallbackResult.ErrNotFndMachine, new List<byte[]>());
+                return (CallbackResult.DeviceNotFound, new List<byte[]>());
             }
 
             //ModelCode取得
@@ -345,7 +345,7 @@ namespace Umbrella.PF.Control.CryptPjl
             if (result_M != 0)
             {
                 Logger.Error(LogCategory.Usb, $"Connection Error(ModelCode):Model Name = {deviceData.ModelName} Serial Number = {deviceData.Serial}");
-                return (CallbackResult.ErrNotFndMachine, new List<byte[]>());
+                return (CallbackResult.DeviceNotFound, new List<byte[]>());
             }
 
             //ModelCode確認
@@ -353,7 +353,7 @@ namespace Umbrella.PF.Control.CryptPjl
             if (!CheckModelCode(ConnectedModelLetter))
             {
                 Logger.Error(LogCategory.Usb, $"Device Not Match Error:Model Name = {deviceData.ModelName} Serial Number = {deviceData.Serial}");
-                return (CallbackResult.CrptErrForm, new List<byte[]>());
+                return (CallbackResult.InvalidFileError, new List<byte[]>());
             }
 
             // A WriteStatus failure is only logged at debug level, and recryption still goes
@@ -372,7 +372,7 @@ namespace Umbrella.PF.Control.CryptPjl
             }
             else
             {
-                return (CallbackResult.ErrDataNotAllowed, new List<byte[]>());
+                return (CallbackResult.InternalError, new List<byte[]>());
             }
         }
 
@@ -403,7 +403,7 @@ namespace Umbrella.PF.Control.CryptPjl
                 if (devCChallenge.Length == 0)
                 {
                     Logger.Error(LogCategory.Usb, $"Connection Error(ChallengeKey):Model Name = {modelName} Serial Number = {serialNumber}");
-                    return (CallbackResult.ErrNotFndMachine, new List<byte[]>());
+                    return (CallbackResult.DeviceNotFound, new List<byte[]>());
                 }
 
                 //ModelCode取得 & ModelCode確認
@@ -413,7 +413,7 @@ namespace Umbrella.PF.Control.CryptPjl
                 if (!CheckModelCode(dtaModel))
                 {
                     Logger.Error(LogCategory.Usb, $"Device Not Match Error:Model Name = {modelName} Serial Number = {serialNumber}");
-                    return (CallbackResult.CrptErrForm, new List<byte[]>());
+                    return (CallbackResult.InvalidFileError, new List<byte[]>());
                 }
 
                 // 再暗号化PJL取得
@@ -422,7 +422,7 @@ namespace Umbrella.PF.Control.CryptPjl
                 // filled, which may hold entries produced before the failing index.
                 return _rCpjlFile.ReCryptPjl(StringUtil.ConvBytes(devCChallenge), application)
                     ? (CallbackResult.Success, application)
-                    : (CallbackResult.ErrDataNotAllowed, application);
+                    : (CallbackResult.InternalError, application);
             }
             finally
             {

@@ -13,6 +13,18 @@ namespace Umbrella.PF.Protocol.Snmp
         SNMP_ERR_CODE_DATA_MISMATCH = -3,
     }
 
+    /// <summary>
+    /// Status of a get that carries no value: no response, a read-only error status, or the
+    /// varbind exceptions noSuchInstance / endOfMibView (the codes SnmpManagerWrapper reports).
+    /// </summary>
+    public enum VarBindErrEnum
+    {
+        NORESPONSE = -1,
+        READONLY = 4,
+        NOSUCHINSTANCE = 0x81,
+        ENDOFMIBVIEW = 0x82,
+    }
+
     /// <summary>BER tags of the message structure.</summary>
     public enum ber_tag
     {
