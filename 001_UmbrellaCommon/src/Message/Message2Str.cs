@@ -58,6 +58,17 @@ namespace Umbrella.Common.Message
             return string.IsNullOrEmpty(message) ? english : message;
         }
 
+        /// <summary>
+        /// The first declared name of value: these enums give several names to one value, and
+        /// ToString may return any of them.
+        /// </summary>
+        private static string FirstName<T>(T value) where T : struct
+        {
+            var field = typeof(T).GetFields(System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Static)
+                                 .FirstOrDefault(f => f.GetValue(null).Equals(value));
+            return field?.Name ?? value.ToString();
+        }
+
         /// <summary>Task log status (task log list)</summary>
         public static string GetTaskStatus2String(TaskStatus status, MessageConstants.LanguageId lang)
         {
@@ -75,7 +86,7 @@ namespace Umbrella.Common.Message
         /// <summary>Task name of an instant task, from its main and sub action ids</summary>
         public static string GetActionType2String(DeviceActionScenarioData.ActionType main, int sub, MessageConstants.LanguageId lang)
         {
-            var name = main.ToString();
+            var name = FirstName(main);
             return GetMessage("ACTIONTYPE_" + name + "_" + sub, lang, GetMessage("ACTIONTYPE_" + name, lang, name));
         }
 
@@ -99,13 +110,13 @@ namespace Umbrella.Common.Message
                 case CertificateType.CaCertificate: return GetMessage("CERTTYPE_CA", lang, "CA certificate");
                 case CertificateType.DeviceCertificate: return GetMessage("CERTTYPE_DEVICE", lang, "Device certificate");
                 case CertificateType.AutoConfiguration: return GetMessage("CERTTYPE_AUTOCONFIGURATION", lang, "Auto configuration");
-                default: return GetMessage("CERTTYPE_" + type, lang, type.ToString());
+                default: return GetMessage("CERTTYPE_" + FirstName(type), lang, FirstName(type));
             }
         }
 
         /// <summary>Result of one device</summary>
         public static string GetDetailStatus2String(CallbackResult result, MessageConstants.LanguageId lang)
-            => GetMessage("DETAILSTATUS_" + result, lang, result.ToString());
+            => GetMessage("DETAILSTATUS_" + FirstName(result), lang, FirstName(result));
 
         /// <summary>Sub task of a firmware update check</summary>
         public static string GetAutoCheckFirmwareUpdateString(bool autoCheck, MessageConstants.LanguageId lang)
@@ -133,7 +144,7 @@ namespace Umbrella.Common.Message
                 case DeviceActionScenarioData.SnmpActionSubType.ChangeAdminPassword: return GetMessage("DEVICE_PASSWORD_ADMIN", lang, "Device password");
                 case DeviceActionScenarioData.SnmpActionSubType.SetSnmpGetCommunityString: return GetMessage("DEVICE_PASSWORD_GET_COMMUNITY", lang, "SNMP get community");
                 case DeviceActionScenarioData.SnmpActionSubType.SetSnmpSetCommunityString: return GetMessage("DEVICE_PASSWORD_SET_COMMUNITY", lang, "SNMP set community");
-                default: return GetMessage("DEVICE_PASSWORD_" + subType, lang, subType.ToString());
+                default: return GetMessage("DEVICE_PASSWORD_" + FirstName(subType), lang, FirstName(subType));
             }
         }
     }

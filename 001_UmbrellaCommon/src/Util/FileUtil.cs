@@ -103,9 +103,14 @@ namespace Umbrella.Common.Util
             return Run(() => File.WriteAllText(path, contents, encoding), FileState.FileWriteError);
         }
 
+        /// <summary>
+        /// Unlike FileWrite, throws as File.WriteAllText does: its callers catch the write errors
+        /// (PathTooLongException and others) and report them.
+        /// </summary>
         public static FileState WriteAllText(string path, string contents, Encoding encoding = null)
         {
-            return FileWrite(path, contents, encoding ?? new UTF8Encoding(false));
+            File.WriteAllText(path, contents, encoding ?? new UTF8Encoding(false));
+            return FileState.Success;
         }
 
         public static FileState WriteAllBytes(string path, byte[] bytes)
