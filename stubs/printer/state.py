@@ -31,6 +31,11 @@ FIRMWARE = "1.3.6.1.4.1.2435.2.3.9.4.2.1.5.5.17.0"
 ENGINE_ID = "1.3.6.1.6.3.10.2.1.1.0"
 BUSY = "1.3.6.1.4.1.11.2.3.9.1.1.2.14.0"  # 0: idle (SnmpApplication.IsDeviceBusyAsync)
 PORT9100 = "1.3.6.1.4.1.2435.2.4.3.2435.5.900.150.0"  # 1: raw port 9100 enabled
+# What the deploy engine's device search (DeviceSearcher.CreateNetworkDevice) reads as well.
+FIRMWARE_INFO = "1.3.6.1.4.1.1240.2.3.4.6.5.0"
+JSON_SCHEMA = "1.3.6.1.4.1.2435.2.3.9.4.2.1.5.5.3.3.0"  # setting file schema version
+WEB_API = "1.3.6.1.4.1.2435.2.4.3.2435.5.39.1.0"  # 1: the web API's data control is offered
+RTC = "1.3.6.1.4.1.2435.2.3.9.4.2.1.5.8.1.7.0"  # 1: has a clock
 
 # Value types other than INTEGER (int) and OCTET STRING (str or bytes), by their BER tag.
 OBJECT_ID, IP_ADDRESS, COUNTER, GAUGE, TIMETICKS = 0x06, 0x40, 0x41, 0x42, 0x43
@@ -81,6 +86,10 @@ class State:
         m[FIRMWARE] = "1.00"
         m[BUSY] = 0
         m[PORT9100] = 1
+        m[FIRMWARE_INFO] = "1.00"
+        m[JSON_SCHEMA] = 1
+        m[WEB_API] = 1
+        m[RTC] = 1
         m[ENGINE_ID] = bytes.fromhex("8000086303" + mac.replace(":", ""))
 
     def set(self, oid, value, tag=None):

@@ -4,6 +4,7 @@
 # read back and a password that is set is then required. Python 3.11 standard library only;
 # the HTTPS certificate is made at start with the openssl command-line tool.
 import base64
+import hashlib
 import io
 import json
 import os
@@ -301,7 +302,10 @@ class Handler(BaseHTTPRequestHandler):
             return self._send(403, {"error": "no session"})
         ctype = (self.headers.get("Content-Type") or "").split(";")[0].strip()
         try:
-            doc = self._read_package(ctype, body) if body else {}
+            doc = self._read_package(ctype, body, st.password) if body else {}
+        except subprocess.CalledProcessError:
+            st.dpk_status = 5  # the .edpk does not open with the printer's password
+            return self._send(500, {"code": st.dpk_status})
         except (ValueError, zipfile.BadZipFile):
             st.dpk_status = 3
             return self._send(500, {"code": st.dpk_status})
@@ -320,7 +324,12 @@ class Handler(BaseHTTPRequestHandler):
         return self._send(200, out.getvalue(), "application/zip")
 
     @staticmethod
-    def _read_package(ctype, body):
+    def _read_package(ctype, body, password):
+        if ctype == "application/octet-stream":
+            # An encrypted package (.edpk): AES-256-CBC keyed by the SHA-256 of the printer's
+            # password, with the fixed IV of the code's FilePackager.
+            key = hashlib.sha256(password.encode("utf-8")).hexdigest()
+            body = _openssl("enc", "-d", "-aes-256-cbc", "-K", key, "-iv", b"95C03FD5-5C21-4C".hex(), data=body)
         if ctype == "application/zip" or body[:2] == b"PK":
             with zipfile.ZipFile(io.BytesIO(body)) as z:
                 name = next(n for n in z.namelist() if n.lower().endswith(".json"))

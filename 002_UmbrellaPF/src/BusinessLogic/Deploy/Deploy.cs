@@ -202,6 +202,7 @@ namespace Umbrella.PF.BusinessLogic.Deploy
         public async Task<List<DeployResult>> DeployAsync(Action<DeployResult> callback, List<DeviceSettingProfile> profiles, ConfigurationControl config,
             CancellationToken cancelToken, bool bUseNodeName = true, DeployOptions options = null, DeviceSpecificSettings deviceSpecificSettings = null)
         {
+            Prepare(config);
             options = options ?? new DeployOptions();
             var executor = new ParallelTaskExecutor();
             var results = new Dictionary<Profile, DeployResult>();
@@ -280,6 +281,7 @@ namespace Umbrella.PF.BusinessLogic.Deploy
             ConfigurationControl config, CancellationToken cancelToken, bool bUseNodeName = true, bool fullRetrieveEnabled = false, DeployOptions options = null,
             DeviceSpecificSettings deviceSpecificSettings = null, bool needOutputFile = true)
         {
+            Prepare(config);
             var results = new Dictionary<Guid, UmbrellaCallbackResult>();
             var retrieveProfiles = new List<SettingRetrieveProfile>();
             foreach (var profile in profiles)
@@ -355,6 +357,7 @@ namespace Umbrella.PF.BusinessLogic.Deploy
             FileInfo settingFile, ConfigurationControl config, CancellationToken cancelToken, bool bUseNodeName = true, string edpkPassword = null,
             DeviceSpecificSettings deviceSpecificSettings = null)
         {
+            Prepare(config);
             var results = new Dictionary<Guid, UmbrellaCallbackResult>();
             var fileData = new SettingFileData(settingFile);
             if (deviceSpecificSettings != null && fileData.Exists)
@@ -402,6 +405,13 @@ namespace Umbrella.PF.BusinessLogic.Deploy
             };
             await commander.Execute(profiles, cancelToken, Path.Combine(Path.GetTempPath(), "recovery.log")).ConfigureAwait(false);
             return profiles.Select(p => results.TryGetValue(p.UniqueID, out var r) ? r : new UmbrellaCallbackResult { MachineId = p.Profile.Device.MachineId, Result = CallbackResult.Failure }).ToList();
+        }
+
+        /// <summary>The engine reads SNMP and device search settings from these statics.</summary>
+        private static void Prepare(ConfigurationControl config)
+        {
+            SnmpApplicationSettings.UpdateSnmpConfig(config?.SectionSnmp.ConvertToSnmpConfig() ?? new Common.Data.Snmp.SnmpConfig());
+            DeviceSearchSettings.UpdateDeviceTarget(config ?? new ConfigurationControl());
         }
 
         /// <summary>A setting json naming the items to retrieve (all when items is null).</summary>

@@ -9,5 +9,11 @@ namespace Umbrella.PF.Control.Deploy
     public static class DeviceSearchSettings
     {
         public static ConfigurationControl Config { get; set; } = new ConfigurationControl();
+
+        /// <summary>Takes the configuration a run was started with (MicrosoftUniversalPrint, Deploy).</summary>
+        public static void UpdateDeviceTarget(ConfigurationControl config)
+        {
+            Config = config ?? new ConfigurationControl();
+        }
     }
 }
