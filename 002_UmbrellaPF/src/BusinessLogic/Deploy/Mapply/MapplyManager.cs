@@ -16,7 +16,6 @@ using Umbrella.Common.Deployment;
 using Umbrella.Common.Log;
 using Umbrella.Common.Util;
 using Umbrella.Common.Util.Deploy;
-using Umbrella.PF.BusinessLogic.Deploy.Deploy;
 using Umbrella.PF.BusinessLogic.Util.Deploy;
 
 namespace Umbrella.PF.BusinessLogic.Deploy.Mapply
@@ -161,7 +160,7 @@ namespace Umbrella.PF.BusinessLogic.Deploy.Mapply
             {
                 // Devices found by node name are deployed first and reported back by node name.
                 // The First lookup throws if no profile has that node name.
-                new Umbrella.PF.BusinessLogic.Deploy.Deploy.Deploy().DeployAsync(result =>
+                new Umbrella.PF.BusinessLogic.Deploy.Deploy().DeployAsync(result =>
                 {
                     OnNotify(mapplyProfiles.First(m => m.NodeName == result.Profile.Device.NodeName), result.Result);
                 }, profiles4NodeName, config, tokenSource.Token, true, options).Wait();
@@ -169,7 +168,7 @@ namespace Umbrella.PF.BusinessLogic.Deploy.Mapply
                 // The IP group is matched by parsed address rather than by string, so two
                 // spellings of the same address still match. IPAddress.Parse throws on a profile
                 // with an empty or malformed address.
-                new Umbrella.PF.BusinessLogic.Deploy.Deploy.Deploy().DeployAsync(result =>
+                new Umbrella.PF.BusinessLogic.Deploy.Deploy().DeployAsync(result =>
                 {
                     OnNotify(mapplyProfiles.First(m => IPAddress.Parse(m.IpAddress).Equals(IPAddress.Parse(result.Profile.Device.Ip))), result.Result);
                 }, profiles4IpAddress, config, tokenSource.Token, false, options).Wait();
@@ -236,8 +235,8 @@ namespace Umbrella.PF.BusinessLogic.Deploy.Mapply
                 notFoundResults.Add(new UmbrellaCallbackResult { MachineId = device.MachineId, Result = CallbackResult.NoPasswordSet });
             }
 
-            var deployResults = await new Umbrella.PF.BusinessLogic.Deploy.Deploy.Deploy().DeployAsync(callbackAction, settings, config, cancelToken
-                , bUseNodeName, new Umbrella.PF.BusinessLogic.Deploy.Deploy.DeployOptions(), new Umbrella.PF.BusinessLogic.Deploy.Deploy.Deploy.DeviceSpecificSettings(AppInfo.DeviceSpecificSettingsFilePath)
+            var deployResults = await new Umbrella.PF.BusinessLogic.Deploy.Deploy().DeployAsync(callbackAction, settings, config, cancelToken
+                , bUseNodeName, new Umbrella.PF.BusinessLogic.Deploy.DeployOptions(), new Umbrella.PF.BusinessLogic.Deploy.Deploy.DeviceSpecificSettings(AppInfo.DeviceSpecificSettingsFilePath)
                 ).ConfigureAwait(false);
 
             // Devices that were never sent come first in the combined list, followed by the
@@ -250,7 +249,7 @@ namespace Umbrella.PF.BusinessLogic.Deploy.Mapply
         {
             // A device qualifies only if it uses Phoenix communication, passes the deploy check
             // for this file, and is not of the ODM deployment type.
-            return device.CommunicationType == CommunicationType.Phoenix && Umbrella.PF.BusinessLogic.Deploy.Deploy.Deploy.IsDeploySupported(device, filename) && !device.IsSupportOdmTypeDeployment;
+            return device.CommunicationType == CommunicationType.Phoenix && Umbrella.PF.BusinessLogic.Deploy.Deploy.IsDeploySupported(device, filename) && !device.IsSupportOdmTypeDeployment;
         }
 
         public List<MapplyProfile> RemoveInValidProfiles(IEnumerable<MapplyProfile> mapplyProfiles)
