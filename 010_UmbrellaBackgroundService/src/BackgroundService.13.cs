@@ -244,6 +244,25 @@ namespace Umbrella.BackgroundService
             }
         }
 
+        /// <summary>
+        /// Refreshes the devices of the given results and tells the programs. Client devices
+        /// (isClientDevice) hold their data on their client PCs, so the client data is read
+        /// again instead.
+        /// </summary>
+        private void NotifyDeviceDataRefresh(List<UmbrellaCallbackResult> umbrellaCallbackResultList, bool isClientDevice)
+        {
+            if (isClientDevice)
+            {
+                NotifyClientDataRefreshAsync(_config, _dataBasePath).Wait();
+                return;
+            }
+            using (var deviceManager = new DeviceManager(_dataBasePath))
+            {
+                var deviceDataList = deviceManager.GetDeviceList(umbrellaCallbackResultList.Select(x => x.MachineId).ToList());
+                NotifyDeviceDataRefreshAsync(DeviceActionScenarioData.ActionType.DeviceDataRefresh, umbrellaCallbackResultList, deviceDataList, deviceManager).Wait();
+            }
+        }
+
         // 最終の更新処理で更新対象を取得する
         private IEnumerable<string> SelectTargetDeviceIds(DeviceActionScenarioData.ActionType actionType, List<UmbrellaCallbackResult> callbackResults)
         {

@@ -408,7 +408,7 @@ namespace Umbrella.BackgroundService
             DateTimeOffset startTime,
             int deviceCount,
             Common.Data.TaskLog.TaskStatus result,
-            long? deviceActionScenarioId)
+            long? deviceActionScenarioId = null)
         {
             var taskLogData = new TaskLogData
             {
@@ -457,7 +457,7 @@ namespace Umbrella.BackgroundService
             DateTimeOffset startTime,
             int deviceCount,
             Common.Data.TaskLog.TaskStatus result,
-            long? deviceActionScenarioId)
+            long? deviceActionScenarioId = null)
         {
             var taskLogData = new TaskLogData
             {

@@ -191,10 +191,10 @@ namespace Umbrella.BackgroundService
                     // In ClientAzure mode, results for client devices are sent once with the flag
                     // set to true. The full result list is then sent again below with the flag set
                     // to false, so those client devices appear in both calls.
-                    DoClientTask(clientResults, true);
+                    NotifyDeviceDataRefresh(clientResults, true);
                 }
             }
-            DoClientTask(result, false);
+            NotifyDeviceDataRefresh(result, false);
             Logger.Inform(LogCategory.CertificateAutoProvisioning, $"End manage certificate (Profile Name = {manageCertificateProfile.Name})");
         }
 

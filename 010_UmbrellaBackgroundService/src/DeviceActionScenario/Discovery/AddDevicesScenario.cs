@@ -255,7 +255,7 @@ namespace Umbrella.BackgroundService.DeviceActionScenario.Discovery
         /// Refreshes cloud-relay devices from those already stored, saves them with the master
         /// update, and then runs a client discovery.
         /// </summary>
-        public static async Task<int> AddDeviceAzureAsync(ConfigurationControl config, string dbPath, CancellationToken cancelToken)
+        public static async Task<int> AddDeviceAzureAsync(ConfigurationControl config, string dbPath, CancellationToken cancelToken = default)
         {
             var param =  new AddDevices().CreateDiscoverParam(config, cancelToken);
             using (var mng = new DeviceManager(dbPath))

@@ -36,7 +36,7 @@ namespace Umbrella.BackgroundService.DeviceActionScenario.Discovery
         /// <param name="cancelToken">operation canceled</param>
         /// <param name="target">target: wire/wireless</param>
         /// <returns>refreshed devices</returns>
-        public async Task<List<DeviceData>> RefreshScenarioAsync(ConfigurationControl config, List<DeviceData> devList, string dbPath, CancellationToken cancelToken, CommunicationTarget target = CommunicationTarget.Both)
+        public async Task<List<DeviceData>> RefreshScenarioAsync(ConfigurationControl config, List<DeviceData> devList, string dbPath, CancellationToken cancelToken = default, CommunicationTarget target = CommunicationTarget.Both)
         {
             // Times the whole refresh, including the Azure and supply-link steps, for the
             // end-of-run debug entry.

@@ -1,0 +1,116 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+using Umbrella.BackgroundService.DeviceActionScenario.AutoProvisioning;
+using Umbrella.BackgroundService.DeviceActionScenario.CryptPjl;
+using Umbrella.BackgroundService.DeviceActionScenario.CustomUiDeploy;
+using Umbrella.BackgroundService.DeviceActionScenario.Deploy;
+using Umbrella.BackgroundService.DeviceActionScenario.LightSolution;
+using Umbrella.BackgroundService.DeviceActionScenario.LoadFirmware;
+using Umbrella.BackgroundService.DeviceActionScenario.Send;
+using Umbrella.BackgroundService.DeviceActionScenario.Snmp;
+using Umbrella.BackgroundService.DeviceActionScenario.BrotherOnlineRegistration;
+using Umbrella.Common.ApplicationCommunication.Command;
+using Umbrella.Common.ApplicationCommunication.NamedPipe;
+using Umbrella.Common.Data.Azure.ClientConfigureSettings;
+using Umbrella.Common.Data.ConfigurationControl;
+using Umbrella.Common.Data.Device;
+using Umbrella.Common.Data.DeviceActionScenario;
+using Umbrella.Common.Data.Log;
+using Umbrella.Common.Data.Proxy;
+using Umbrella.Common.Data.Result;
+using Umbrella.Common.Log;
+using Umbrella.Common.Util;
+using Umbrella.DataService.DeviceManager;
+
+namespace Umbrella.BackgroundService.DeviceActionScenarioClassifier
+{
+    /// <summary>
+    /// Sends a device action scenario to the scenario class of its action type, with the
+    /// parameters its action parameter holds, and returns one result per target.
+    /// </summary>
+    public static class ScenarioClassifier
+    {
+        public static async Task<List<UmbrellaCallbackResult>> ClassifyAndDoScenarioAsync(ConfigurationControl config, DeviceActionScenarioData scenario,
+            NamedPipeServerManager servers, List<DeviceData> deviceDataList, List<ClientData> clientDataList, ActionParameter ap, string dbPath)
+        {
+            var devs = deviceDataList ?? new List<DeviceData>();
+            var results = new List<UmbrellaCallbackResult>();
+            var token = scenario.CancellationTokenSource?.Token ?? CancellationToken.None;
+            var id = scenario.DeviceActionScenarioId;
+            var password = ap?.InstantTask?.DevicePassword;
+            var useNodeName = config.SectionDeviceTarget.TargetNetworkDestinationAddressUseNodename;
+            var max = config.SectionPreferences.ConnectionMax;
+            var snmp = config.SectionSnmp.ConvertToSnmpConfig();
+            var network = ap?.InstantTask?.DeviceActionNetwork;
+            var common = ap?.InstantTask?.DeviceActionCommon;
+            Logger.Inform(LogCategory.ServiceDoActionScenario, $"Classify scenario {scenario.ActionTypeMainId} (Id = {id}, devices = {devs.Count})");
+
+            switch (scenario.ActionTypeMainId)
+            {
+                case DeviceActionScenarioData.ActionType.Snmp when network?.ConfigureNetworkSettings != null:
+                    using (var deviceManager = new DeviceManager(dbPath))
+                        return await SnmpFunctionScenario.ConfigureNetworkSettingsAsync(config, scenario, servers, devs, ap, deviceManager);
+                case DeviceActionScenarioData.ActionType.Snmp when network?.SetDevicePassword != null:
+                    return await SnmpFunctionScenario.SetDevicePasswordAsync(devs, password, network.SetDevicePassword.DevicePassword, config, dbPath, results, token, servers, id, useNodeName, max);
+                case DeviceActionScenarioData.ActionType.Snmp when network?.RebootDevice != null:
+                    return await SnmpFunctionScenario.DeviceRebootAsync(devs, password, snmp, results, token, servers, id, useNodeName, max);
+                case DeviceActionScenarioData.ActionType.Snmp when network?.ResetDevice != null:
+                    return await SnmpFunctionScenario.DeviceResetAsync(devs, password, snmp, results, token, servers, id, useNodeName, max);
+                case DeviceActionScenarioData.ActionType.SendFile:
+                case DeviceActionScenarioData.ActionType.Send:
+                case DeviceActionScenarioData.ActionType.SendCryptPjl:
+                    if (common?.Send?.SendCryptPjl != null)
+                        return await CryptPjlScenario.SetCryptPjlDataAsync(devs, common.Send.SendCryptPjl.File, common.Send.SendCryptPjl.SolutionProviderId, password, snmp, results, token, servers, id, useNodeName, max);
+                    if (common?.Send?.ApplyDeviceSettingFile != null)
+                        return await new DeployScenario().DeployAsync(devs, common.Send.ApplyDeviceSettingFile.SettingFile, password, common.Send.ApplyDeviceSettingFile.EdpkPassword, results, config, token, servers, id, useNodeName);
+                    if (common?.Send?.SendFile != null)
+                        return await new SendScenario().SendAsync(devs, common.Send.SendFile.File, password, dbPath, results, config, token, servers, id, useNodeName, max);
+                    break;
+                case DeviceActionScenarioData.ActionType.Deploy:
+                    if (common?.ApplyDeviceSettingFile != null)
+                        return await new DeployScenario().DeployAsync(devs, common.ApplyDeviceSettingFile.SettingFile, password, common.ApplyDeviceSettingFile.EdpkPassword, results, config, token, servers, id, useNodeName);
+                    if (common?.RetrieveDeviceSettingFile != null)
+                        return await RetrieveAsync(common.RetrieveDeviceSettingFile);
+                    if (common?.Mapply != null)
+                        return await new DeployScenario().MapplylocalAsync(devs, common.Mapply.DeploymentProfilePath, common.Mapply.ZipPassword, results, config, token, servers, id, useNodeName);
+                    break;
+                case DeviceActionScenarioData.ActionType.RetrieveDeviceSettings when common?.RetrieveDeviceSettingFile != null:
+                    return await RetrieveAsync(common.RetrieveDeviceSettingFile);
+                case DeviceActionScenarioData.ActionType.Mapply when common?.Mapply != null:
+                    return await new DeployScenario().MapplylocalAsync(devs, common.Mapply.DeploymentProfilePath, common.Mapply.ZipPassword, results, config, token, servers, id, useNodeName);
+                case DeviceActionScenarioData.ActionType.FirmwareUpdate:
+                    if (common?.AutoCheckFirmwareUpdate?.AutoCheck == true)
+                        return await LoadFirmwareScenario.FirmwareUpdateCheckerAsync(devs, dbPath, results, ProxyHelper.CreateWebProxy(config.SectionProxy), snmp, token, servers, id, useNodeName, max);
+                    return await LoadFirmwareScenario.LoadFirmwareAsync(devs, password, dbPath, results, config, token, servers, id, useNodeName, max);
+                case DeviceActionScenarioData.ActionType.CustomUiDeploy when common?.ManageSolution?.DeployCustomUi != null:
+                    var customUi = common.ManageSolution.DeployCustomUi;
+                    return await CustomUiDeployScenario.SetCustomUiDataAsync(devs, customUi.CustomUiFile, password, customUi.WriteLockPassword, snmp, results, token, servers, id, useNodeName, max);
+                case DeviceActionScenarioData.ActionType.CustomUiDeploy when common?.ManageSolution?.WriteLockCustomUi != null:
+                    var writeLock = common.ManageSolution.WriteLockCustomUi;
+                    return await CustomUiDeployScenario.SetCustomUiDataWriteLockAsync(devs, writeLock.WriteLock, password, writeLock.WriteLockPassword, snmp, results, token, servers, id, useNodeName, max);
+                case DeviceActionScenarioData.ActionType.LightSolution when common?.ManageSolution?.ActivateLightSolution != null:
+                    var ls = new LightSolutionScenario(AppInfo.GetProductName(AppInfo.Pro4RegistryPath), AppInfo.GetProductVersion(AppInfo.Pro4RegistryPath));
+                    return await ls.LsActivateAsync(result => servers?.Write(UmbrellaCommand.CreateScenarioIsRunningCommand(id, result).ToJson()),
+                        config, scenario, devs, password, common.ManageSolution.ActivateLightSolution);
+                case DeviceActionScenarioData.ActionType.BrotherOnlineRegistration when common?.BrotherOnlineRegistration != null:
+                    var bor = common.BrotherOnlineRegistration;
+                    return await new BrotherOnlineRegistrationScenario().RegisterDeviceWithBrotherOnlineAsync(devs, password, bor.PinCode, snmp, dbPath, results, token, servers, id,
+                        bor.EditProxySettings ? bor.Proxy : null, useNodeName, max);
+                case DeviceActionScenarioData.ActionType.DeviceMasterSettings when common?.DeviceMasterSettings?.DeviceMasterSettingsEntity != null:
+                    return await new DeviceMasterSettingsScenario().DeviceMasterSettingsAsync(devs, common.DeviceMasterSettings.DeviceMasterSettingsEntity, dbPath, results,
+                        ProxyHelper.CreateWebProxy(config.SectionProxy), config, token, servers, id, useNodeName, max, scenario.ScheduleParameterList.Any());
+            }
+
+            // An action type (or parameter) no scenario class serves: each target is told so.
+            Logger.Warn(LogCategory.ServiceDoActionScenario, $"No scenario for {scenario.ActionTypeMainId} (Id = {id})");
+            results.AddRange(devs.Select(dev => new UmbrellaCallbackResult { MachineId = dev.MachineId, Result = CallbackResult.ScenarioNotFound }));
+            results.AddRange((clientDataList ?? new List<ClientData>()).Select(client => new UmbrellaCallbackResult { ClientId = client.ClientId, Result = CallbackResult.ScenarioNotFound }));
+            return results;
+
+            Task<List<UmbrellaCallbackResult>> RetrieveAsync(RetrieveDeviceSettingFile retrieve) =>
+                new DeployScenario().RetrieveAsync(devs, retrieve.Output, password, retrieve.BackupItems, results, config, token, servers, id, useNodeName, null, retrieve.NeedOutputFile);
+        }
+    }
+}
