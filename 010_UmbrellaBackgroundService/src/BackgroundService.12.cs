@@ -133,7 +133,7 @@ namespace Umbrella.BackgroundService
 
                         var autoConfigurationExecution = new AutoConfigurationExecution(profile, _config, _dataBasePath);
                         var result = await autoConfigurationExecution.ExecuteAsync(deviceDataList, _servers);
-                        autoConfigurationManager.AddAutoConfigurationProfile(new() { result });
+                        autoConfigurationManager.AddAutoConfigurationProfile(new List<AutoConfigurationProfile> { result });
                         var umbrellaCallbackResult = result.AutoConfigurationResultList.Select(x => x.UmbrellaCallbackResult).ToList();
                         umbrellaCallbackResult = (from u in umbrellaCallbackResult
                                                   where !excludeUpdateDevList.Contains(u.MachineId)
@@ -176,7 +176,7 @@ namespace Umbrella.BackgroundService
 
                         var autoConfigurationExecution = new AutoConfigurationExecution(profile, _config, _dataBasePath);
                         var result = await autoConfigurationExecution.ExecuteAsync(deviceDataList, _servers);
-                        autoConfigurationManager.AddAutoConfigurationProfile(new() { result });
+                        autoConfigurationManager.AddAutoConfigurationProfile(new List<AutoConfigurationProfile> { result });
 
                         // Update UI device List after applying the configuration 
                         if (profile.AutoConfigurationResultList.Any(x => x.CompletedDeviceActionScenario.Select(item => item.Item1).Contains(Q.ActionType.AutoUpdateDeviceSettingScenario)))
@@ -235,11 +235,11 @@ namespace Umbrella.BackgroundService
 
         async Task DoCyclicSendBFirstLog()
         {
-            // Results are discarded. Usage data is sent before task log data, and each call is
+            // Usage data is sent before task log data, and each call is
             // awaited in turn.
-            _ = await BFirstSendScenario.SendUsageApplicationDataToBFirstAsync(_dataBasePath);
+            await BFirstSendScenario.SendUsageApplicationDataToBFirstAsync(_dataBasePath);
 
-            _ = await BFirstSendScenario.SendTaskLogDataToBFirstAsync(_dataBasePath, CyclicSendBFirstLogSpan);
+            await BFirstSendScenario.SendTaskLogDataToBFirstAsync(_dataBasePath, CyclicSendBFirstLogSpan);
         }
 
         private async Task PollingAzureTable()
@@ -258,7 +258,7 @@ namespace Umbrella.BackgroundService
                 // or Azure connection is prohibited.
                 var profile = _config.SectionAzureProfile.FirstOrDefault(p => !string.IsNullOrEmpty(p.ModeClientId));
                 if (profile == null || !profile.Active
-                    || _config.SectionAzureConnect.Mode == ModeFilter.Prohibited)
+                    || _config.SectionAzureConnect.Mode == Common.Data.ConfigurationControl.ModeFilter.Prohibited)
                     return; 
                 if (string.IsNullOrEmpty(profile.TableUri) || string.IsNullOrEmpty(profile.BlobUri))
                     return;
@@ -292,7 +292,7 @@ namespace Umbrella.BackgroundService
                 using (var deviceManager = new DeviceManager(_dataBasePath))
                     deviceDataList = deviceManager.GetDeviceList().Where(x => x.IsLocalDevice()).ToList();
 
-                List<Q> scenarioList = await Umbrella.PF.BusinessLogic.Azure.Azure.CreateScenarioFromAzureTableAsync(profile, profile.BlobUri, ProxyHelper.CreateWebProxy(_config.SectionProxy), deviceDataList.Select(x => x.MachineId).ToList(), profile.ModeClientId);
+                List<Q> scenarioList = await Umbrella.PF.BusinessLogic.Azure.Azure.CreateScenarioFromAzureTableAsync(profile.TableUri, profile.BlobUri, ProxyHelper.CreateWebProxy(_config.SectionProxy), deviceDataList.Select(x => x.MachineId).ToList(), profile.ModeClientId);
                                                      
                 Logger.Debug(LogCategory.UserRequest, string.Format("Get {0} instant task(s) from azure table", scenarioList.Count));
                 // With no new tasks, the database and the in-memory scenario list stay as they

@@ -137,7 +137,7 @@ namespace Umbrella.BackgroundService
                     {
                         DeviceActionCommon = new DeviceActionCommon
                         {
-                            AutoConfiguration = new AutoConfiguration
+                            AutoConfiguration = new Common.Data.DeviceActionScenario.AutoConfiguration
                             {
                                 AutoConfigurationProfile = x.ProfileId
                             }

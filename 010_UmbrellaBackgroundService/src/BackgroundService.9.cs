@@ -54,7 +54,7 @@ namespace Umbrella.BackgroundService
             // ActionTypeSubId leaves its status as it was.
             if (scenario.ActionTypeSubId == (int)DeviceActionScenarioData.ActionOption.Cancel)
             {
-                using (var deviceActionScenarioManager = new UmbrellaDataService.DeviceActionScenarioManager.DeviceActionScenarioManager(_dataBasePath))
+                using (var deviceActionScenarioManager = new DataService.DeviceActionScenarioManager.DeviceActionScenarioManager(_dataBasePath))
                 {
                     scenario.Status = DeviceActionScenarioData.TaskStatus.Canceled;
                     deviceActionScenarioManager.UpdateDeviceActionScenario(scenario);
@@ -62,7 +62,7 @@ namespace Umbrella.BackgroundService
             }
             else if (scenario.ActionTypeSubId == (int)DeviceActionScenarioData.ActionOption.Run)
             {
-                using (var deviceActionScenarioManager = new UmbrellaDataService.DeviceActionScenarioManager.DeviceActionScenarioManager(_dataBasePath))
+                using (var deviceActionScenarioManager = new DataService.DeviceActionScenarioManager.DeviceActionScenarioManager(_dataBasePath))
                 {
                     scenario.Status = DeviceActionScenarioData.TaskStatus.Completed;
                     deviceActionScenarioManager.UpdateDeviceActionScenario(scenario);
@@ -256,8 +256,8 @@ namespace Umbrella.BackgroundService
             }
             // The log is written before the scenario is marked Canceled and before clients are
             // notified. A client that reacts to the command can therefore already read the log.
-            scenario.Status = Common.Data.DeviceActionScenarioData.DeviceActionScenarioData.TaskStatus.Canceled;
-            using (var deviceActionScenarioManager = new UmbrellaDataService.DeviceActionScenarioManager.DeviceActionScenarioManager(_dataBasePath))
+            scenario.Status = Common.Data.DeviceActionScenario.DeviceActionScenarioData.TaskStatus.Canceled;
+            using (var deviceActionScenarioManager = new DataService.DeviceActionScenarioManager.DeviceActionScenarioManager(_dataBasePath))
             {
                 deviceActionScenarioManager.UpdateDeviceActionScenario(scenario);
             }
@@ -321,8 +321,8 @@ namespace Umbrella.BackgroundService
                     taskLogManager.AddTaskLog(taskLogData);
                 }
 
-                scenario.Status = Common.Data.DeviceActionScenarioData.DeviceActionScenarioData.TaskStatus.Canceled;
-                using (var deviceActionScenarioManager = new UmbrellaDataService.DeviceActionScenarioManager.DeviceActionScenarioManager(_dataBasePath))
+                scenario.Status = Common.Data.DeviceActionScenario.DeviceActionScenarioData.TaskStatus.Canceled;
+                using (var deviceActionScenarioManager = new DataService.DeviceActionScenarioManager.DeviceActionScenarioManager(_dataBasePath))
                 {
                     deviceActionScenarioManager.UpdateDeviceActionScenario(scenario);
                 }
@@ -423,9 +423,9 @@ namespace Umbrella.BackgroundService
                 UpdateTaskStatus(scenario.ActionTypeMainId, taskStatusManager,
                                 Common.Data.TaskStatus.TaskStatusData.TaskStatus.Failed, scenario.ActionTypeSubId);
             }
-            using (var deviceActionScenarioManager = new UmbrellaDataService.DeviceActionScenarioManager.DeviceActionScenarioManager(dbPath))
+            using (var deviceActionScenarioManager = new DataService.DeviceActionScenarioManager.DeviceActionScenarioManager(dbPath))
             {
-                scenario.Status = Common.Data.DeviceActionScenarioData.DeviceActionScenarioData.TaskStatus.Canceled;
+                scenario.Status = Common.Data.DeviceActionScenario.DeviceActionScenarioData.TaskStatus.Canceled;
                 deviceActionScenarioManager.UpdateDeviceActionScenario(scenario);
             }
             // The null-conditional lets this path run when no pipe servers exist. The log and

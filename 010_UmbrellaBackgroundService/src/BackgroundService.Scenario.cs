@@ -1,4 +1,5 @@
 using System;
+using ActionType = Umbrella.Common.Data.DeviceActionScenario.DeviceActionScenarioData.ActionType;
 using Umbrella.BackgroundService.DeviceActionScenarioClassifier;
 using System.Collections.Generic;
 using System.Linq;

@@ -225,7 +225,7 @@ namespace Umbrella.BackgroundService
                     // discarded. Any database exception ends startup without stopping the service.
                     if (!dbManager.CheckPassword(_dataBasePath, AppInfo.GetDbName()))
                     {
-                        _ = dbManager.ChangePassword(_dataBasePath, AppInfo.GetDbName());
+                        dbManager.ChangePassword(_dataBasePath, AppInfo.GetDbName());
                         Common.Log.Logger.Debug(LogCategory.Service, "DB Name Changed");
                     }
                 }
@@ -294,7 +294,7 @@ namespace Umbrella.BackgroundService
 
                     DiscoveryAutomationManager.UpdateDiscoveryAutomationProfilesName(_config, _dataBasePath);
 
-                    _ = _config?.OutputIniFileToLog();
+                    _config?.OutputIniFileToLog();
 
                     ExecuteFirmwareUpdateCheckNowIfNeed(_dataBasePath);
 
@@ -370,7 +370,7 @@ namespace Umbrella.BackgroundService
                             {
                                 // Scenarios without an id cannot be deleted from the database, but
                                 // returning here still leaves them out of addList.
-                                _ = mng.RemoveDeviceActionScenario((long)scenario.DeviceActionScenarioId);
+                                mng.RemoveDeviceActionScenario((long)scenario.DeviceActionScenarioId);
                                 Common.Log.Logger.Warn(LogCategory.Service, $"remove task : {scenario.ActionTypeMainId}");
                             }
                             return;
@@ -386,7 +386,7 @@ namespace Umbrella.BackgroundService
                 _scenarioList.Clear();
                 _scenarioList.AddRange(addList);
 
-                var confSet = ServiceSettingManager.GetSettingData(AppInfo.GetSettingIniPath(AppInfo.Pro4RegistrySubPath, @"\user"));
+                (ConfigurationControlBase.ParseIniFileError parseIniFileError, List<string> errorKeyList, ConfigurationControl configurationControl) confSet = ServiceSettingManager.GetSettingData(AppInfo.GetSettingIniPath(AppInfo.Pro4RegistrySubPath, @"\user"));
                 if (confSet.parseIniFileError != ConfigurationControlBase.ParseIniFileError.ParseSuccess)
                 {
                     if (confSet.parseIniFileError == ConfigurationControlBase.ParseIniFileError.FileNotFound)
@@ -519,7 +519,7 @@ namespace Umbrella.BackgroundService
             // Only scenarios that have a database id can be deleted; the rest were removed from
             // the list only.
             var deleteIdList = scheduleTaskScenarioList.Where(x => x.DeviceActionScenarioId is not null).Select(y => Convert.ToInt64(y.DeviceActionScenarioId)).ToList();
-            _ = mng.RemoveDeviceActionScenario(deleteIdList);
+            mng.RemoveDeviceActionScenario(deleteIdList);
         }
 
         /// <summary>

@@ -24,3 +24,18 @@ namespace Umbrella.BackgroundService
         Invocation = 1
     }
 }
+
+namespace Umbrella.BackgroundService
+{
+    public partial class BackgroundService
+    {
+        /// <summary>Ends a run that cannot go on: the reason is logged under the run's category.</summary>
+        private void Stop(Common.Data.Log.LogCategory category, string message) => Common.Log.Logger.Error(category, message);
+    }
+
+    internal static class EnumExtensions
+    {
+        /// <summary>The number of an enum value, as a scenario's ActionTypeSubId holds it.</summary>
+        public static int ToInt(this System.Enum value) => System.Convert.ToInt32(value);
+    }
+}

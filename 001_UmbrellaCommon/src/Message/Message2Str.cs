@@ -44,5 +44,11 @@ namespace Umbrella.Common.Message
 
             return string.Empty;
         }
+
+        /// <summary>
+        /// The text telling that a chosen output path cannot be written (message id FilePathPermissionsCheck)
+        /// </summary>
+        public static string GeFilePathPermissionsCheckString(MessageConstants.LanguageId lang)
+            => GetBrotherOnlineStatusString("FilePathPermissionsCheck", lang);
     }
 }

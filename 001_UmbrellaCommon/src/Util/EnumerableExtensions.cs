@@ -13,5 +13,8 @@ namespace Umbrella.Common.Util
                 action(item);
             }
         }
+
+        /// <summary>True when the sequence holds no item.</summary>
+        public static bool IsEmpty<T>(this IEnumerable<T> source) => !System.Linq.Enumerable.Any(source);
     }
 }

@@ -27,7 +27,7 @@ namespace Umbrella.Common.Util
         /// <typeparam name="T">デシリアル対象Class</typeparam>
         /// <param name="json">Json文字列</param>
         /// <returns>デシリアル結果（失敗時はnull）</returns>
-        public static T Deserialize<T>(string json)
+        public static T Deserialize<T>(this string json)
             where T:class
         {
             // Any parse failure gives null, with nothing logged, unlike Serialize.

@@ -99,7 +99,7 @@ namespace Umbrella.BackgroundService.DeviceActionScenarioClassifier
                     return await new BrotherOnlineRegistrationScenario().RegisterDeviceWithBrotherOnlineAsync(devs, password, bor.PinCode, snmp, dbPath, results, token, servers, id,
                         bor.EditProxySettings ? bor.Proxy : null, useNodeName, max);
                 case DeviceActionScenarioData.ActionType.DeviceMasterSettings when common?.DeviceMasterSettings?.DeviceMasterSettingsEntity != null:
-                    return await new DeviceMasterSettingsScenario().DeviceMasterSettingsAsync(devs, common.DeviceMasterSettings.DeviceMasterSettingsEntity, dbPath, results,
+                    return await new DeviceMasterSettingsScenario().DeviceMasterSettingsAsync(devs, common.DeviceMasterSettings.DeviceMasterSettingsEntity.Deserialize<Umbrella.Common.Data.AutoProvisioning.DeviceMasterSettingsProfile>(), dbPath, results,
                         ProxyHelper.CreateWebProxy(config.SectionProxy), config, token, servers, id, useNodeName, max, scenario.ScheduleParameterList.Any());
             }
 

@@ -31,7 +31,7 @@ namespace Umbrella.BackgroundService.DiscoveryAutomation
         /// <param name="configPath">Path of configuration.ini.</param>
         /// <param name="dbPath">Database path.</param>
         /// <param name="password">DiscoveryAutomationData password.</param>
-        public static (List<UmbrellaCallbackResult>, bool) Execute(DiscoveryAutomationData automation, ConfigurationControl config, string configPath, string dbPath, string password = null)
+        public static (List<UmbrellaCallbackResult> umbrellaCallbackResultList, bool IsBackup) Execute(DiscoveryAutomationData automation, ConfigurationControl config, string configPath, string dbPath, string password = null)
         {
             Dictionary<ApplyAction, List<UmbrellaCallbackResult>> results = null;
 

@@ -298,7 +298,7 @@ namespace Umbrella.BackgroundService.DiscoveryAutomation
                     }
                     
                     // Save Setting into ini
-                    if (ServiceSettingManager.SetSettingData(config, iniFileFullPathName).Item1 !=
+                    if ((CallbackResult)ServiceSettingManager.SetSettingData(config, iniFileFullPathName).Item1 !=
                         CallbackResult.Succeeded)
                     {
                         Logger.Error(LogCategory.Service, "Failed to import Profiles into setting.ini");

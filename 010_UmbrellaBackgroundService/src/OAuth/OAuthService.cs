@@ -69,11 +69,11 @@ namespace Umbrella.BackgroundService.OAuth
                     // Request new tokens
                     var result = await oAuthUtil.OAuthCapability.RefreshTokensAsync(data.RefreshToken).ConfigureAwait(false);
 
-                    if (result.Result == RequestTokensResult.Success)
+                    if (result.requestTokensResult == RequestTokensResult.Success)
                     {
                         // Update the OAuth info in Umbrella
-                        data.AccessToken = result.AccessToken;
-                        data.RefreshToken = result.RefreshToken;
+                        data.AccessToken = result.accessToken;
+                        data.RefreshToken = result.refreshToken;
                         // The refresh token is encrypted after the new tokens are assigned and
                         // before the record is saved, so the stored row always holds the encrypted
                         // form of the newest token.
@@ -81,7 +81,7 @@ namespace Umbrella.BackgroundService.OAuth
                         data.LastUpdateDate = DateTimeOffset.Now;
                         manager.UpdateOAuthData(data);
                     }
-                    else if (result.Result == RequestTokensResult.RefreshExpired)
+                    else if (result.requestTokensResult == RequestTokensResult.RefreshExpired)
                     {
                         data.IsExpired = true;
                         data.LastUpdateDate = DateTimeOffset.Now;

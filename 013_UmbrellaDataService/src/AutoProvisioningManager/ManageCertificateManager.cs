@@ -75,7 +75,7 @@ namespace Umbrella.DataService.AutoProvisioningManager
         /// <summary>
         /// プロファイル情報を取得
         /// </summary>
-        public List<ManageCertificateProfile> GetManageCertificateProfileList(List<string> profileIds)
+        public List<ManageCertificateProfile> GetManageCertificateProfileList(List<string> profileIds = null)
         {
             // A null list returns every row. An empty list returns none.
             if (profileIds == null)

@@ -52,7 +52,7 @@ namespace Umbrella.DataService.DeviceActionScenarioManager
                 _db?.Dispose();
             }
         }
-        public List<DeviceActionScenarioData> GetDeviceActionScenario(long scenarioId)
+        public List<DeviceActionScenarioData> GetDeviceActionScenario(long scenarioId = DeviceActionScenarioAllGet)
         {
             // GetAll takes the semaphore itself. The semaphore has a count of 1 and is not
             // re-entrant, so this branch must run before the wait below or it would block forever.

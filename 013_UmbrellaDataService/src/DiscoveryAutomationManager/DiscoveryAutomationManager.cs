@@ -55,7 +55,7 @@ namespace Umbrella.DataService.DiscoveryAutomationManager
 			}
 		}
 
-		public List<DiscoveryAutomationData> GetDiscoveryAutomationDataList(List<long> discoveryAutomationDataIds)
+		public List<DiscoveryAutomationData> GetDiscoveryAutomationDataList(List<long> discoveryAutomationDataIds = null)
 		{
 			if (discoveryAutomationDataIds == null)
 			{

@@ -42,5 +42,8 @@ namespace Umbrella.Common.Data.ConfigurationControl
         [ValidationValue(1, 24)]
         [JsonProperty(PropertyName = "cyclic_hour")]
         public int CyclicHour { get; set; } = 1;
+
+        /// <summary>The weekly weekday as a DayOfWeek (Weekday counts Sun = 1, DayOfWeek Sunday = 0).</summary>
+        public DayOfWeek ConvertWeekday2DayOfWeek() => (DayOfWeek)((int)WeeklyWeekday - (int)Weekday.Sun);
     }
 }

@@ -302,7 +302,7 @@ namespace Umbrella.Common.Data.ConfigurationControl
         Use = Client,
 
         // 010 (the service): its names for the modes above; AllOn is no mode setting.ini can set
-        Disable = None,
+        Disable = None, Prohibited = None,
         MasterPc = Master, ServerAzure = Master, MasterSettings = Master, Advanced = Master, CloudLink = Master, ExportMode = Master, Enable = Master,
         ClientPc = Client, ClientAzure = Client, Umbrella = Client, OnlineMonitoringOnly = Client,
         AllOn = 3,

@@ -81,7 +81,7 @@ namespace Umbrella.Common.Data.DeviceActionScenario
     {
         [JsonProperty("device_master_settings_profile")] public string DeviceMasterSettingsProfile;
         /// <summary>The profile itself, sent with a task a client PC runs for the cloud (010).</summary>
-        [JsonProperty("device_master_settings_entity")] public Umbrella.Common.Data.AutoProvisioning.DeviceMasterSettingsProfile DeviceMasterSettingsEntity;
+        [JsonProperty("device_master_settings_entity")] public string DeviceMasterSettingsEntity;
 
         public enum ExecutionClassification { DirectExecution, CommunicationTaskRequired }
 

@@ -55,6 +55,8 @@ namespace Umbrella.Common.Data.DeviceActionScenario
             LivingWithDevice, AttributionPreset, AutoUpdateConfigurationFileScenario, AutoUpdateDeviceSettingScenario,
             ExecuteAutoConfigAutomationInstantTask, ChangeIpMode, CyclicSendB, DeploySettingsAndPrintDriver,
             DeviceIPAddressConfirmation, Maintenance,
+            // the sub id (ActionTypeSubId, as ToInt()) of a certificate management run by hand; scheduled runs carry 1
+            MngCertificateManual,
             Unknown = Other,
             Discovery = Discover, ActionTypeMainIdScan = Discover,
             AllRefresh = Refresh, DeviceDataRefresh = Refresh, DeviceStatusRefresh = Refresh,

@@ -23,6 +23,8 @@ namespace Umbrella.Common.Util.Azure
         public static readonly string PartitionKeyInstanttask = "instanttask";
         public static readonly string PartitionKeySettings = "settings";
         public static readonly string PartitionKeyClient = "client";
+        public static readonly string PartitionKeyClientProgress = "clientprogress";
+        public static readonly string AppIdClient = "Client";
         public static readonly string PartitionKeyTest = "test";
         public static readonly string RowKeyAzure = "azure";
         public static readonly string NotifyParameterAdd = "add";
