@@ -123,6 +123,81 @@ namespace Umbrella.Common.Util.Azure
             return true;
         }
 
+        /// <summary>Uploads this client's settings under the client partition (the service's form).</summary>
+        public static Task<bool> UpdateTableClientAsync(ConfigurationControl config) => UpdateTableClientAsync(AzureUtil.PartitionKeyClient, config);
+
+        /// <summary>Uploads the devices as the rows the master reads its cloud devices from (the registration partition).</summary>
+        public static Task UpdateTableDeviceDataAsync(ConfigurationSectionAzureProfile profile, ConfigurationSectionProxy proxy, List<DeviceData> devs)
+            => UpdateTableDeviceDataAsync(profile, proxy, AzureUtil.PartitionKeyRegistration, devs);
+
+        /// <summary>
+        /// Uploads the devices a discovery, refresh or addition found (registration partition), each
+        /// row stamped with the upload time; false when the profile has no table or the upload failed.
+        /// </summary>
+        public static async Task<bool> UpdateDateAndUploadDevicesAsync(ConfigurationSectionAzureProfile profile, ConfigurationSectionProxy proxy, List<DeviceData> devs)
+        {
+            if (string.IsNullOrEmpty(profile?.TableUri) || devs == null) return false;
+            var now = DateTimeOffset.Now;
+            devs.ForEach(x => x.LastUpdateDate = now);
+            await UpdateTableDeviceDataAsync(profile, proxy, devs).ConfigureAwait(false);
+            return true;
+        }
+
+        /// <summary>Writes the start time of this client's discovery (or refresh) into its progress row.</summary>
+        public static Task<bool> UpdateStartTimeAsync(ConfigurationSectionAzureProfile profile, ConfigurationSectionProxy proxy, bool isRefresh = false)
+            => UpdateClientProgressAsync(profile, proxy, p => { if (isRefresh) p.RefreshStartTime = DateTimeOffset.Now; else p.DiscoverStartTime = DateTimeOffset.Now; });
+
+        /// <summary>Writes the end time of this client's discovery (or refresh) into its progress row.</summary>
+        public static Task<bool> UpdateEndTimeAsync(ConfigurationSectionAzureProfile profile, ConfigurationSectionProxy proxy, bool isRefresh = false)
+            => UpdateClientProgressAsync(profile, proxy, p => { if (isRefresh) p.RefreshEndTime = DateTimeOffset.Now; else p.DiscoverEndTime = DateTimeOffset.Now; });
+
+        private static async Task<bool> UpdateClientProgressAsync(ConfigurationSectionAzureProfile profile, ConfigurationSectionProxy proxy, Action<ClientProgressData> update)
+        {
+            if (string.IsNullOrEmpty(profile?.TableUri)) return false;
+            try
+            {
+                // The row keeps the other times: it is read, one time is set, and it is written back.
+                var (entity, _) = await AzureCommonBase.GetTableDataSingleAsync(profile.TableUri, proxy, AzureUtil.PartitionKeyClientProgress, profile.ModeClientId, AzureUtil.AppIdEdgeClient).ConfigureAwait(false);
+                var progress = (entity?.Progress == null ? null : JsonUtil.Deserialize<ClientProgressData>(entity.Progress)) ?? new ClientProgressData();
+                update(progress);
+                var row = new BradminTableEntity { PartitionKey = AzureUtil.PartitionKeyClientProgress, RowKey = profile.ModeClientId, Progress = JsonUtil.Serialize(progress), Source = profile.ModeClientName };
+                return await UploadTableAsync(profile, proxy, new List<BradminTableEntity> { row }, AzureUtil.AppIdEdgeClient).ConfigureAwait(false);
+            }
+            catch (Exception ex)
+            {
+                Logger.Error(LogCategory.Azure, ex.Message);
+                return false;
+            }
+        }
+
+        /// <summary>
+        /// Reads the Azure settings row of the profile's table (settings partition). Gives whether the
+        /// read worked, whether the row exists, and the row.
+        /// </summary>
+        public static async Task<(bool isSucceeded, bool isExist, BradminTableEntity entity)> GetTableAzureSettingAsync(ConfigurationSectionAzureProfile profile, ConfigurationSectionProxy proxy, string appId)
+        {
+            if (string.IsNullOrEmpty(profile?.TableUri)) return (false, false, null);
+            var (entity, error) = await AzureCommonBase.GetTableDataSingleAsync(profile.TableUri, proxy, AzureUtil.PartitionKeySettings, AzureUtil.RowKeyAzure, appId).ConfigureAwait(false);
+            return (entity != null || string.IsNullOrEmpty(error), entity != null, entity);
+        }
+
+        /// <summary>Uploads the collected device logs, one row per log, under the log partition keyed by device.</summary>
+        public static Task<bool> UpdateTableDeviceLogAsync(ConfigurationSectionAzureProfile profile, ConfigurationSectionProxy proxy, List<Data.DeviceLog.DeviceLogData> logs)
+            => UploadDeviceRowsAsync(profile, proxy, AzureUtil.PartitionKeyLog, (logs ?? new List<Data.DeviceLog.DeviceLogData>()).Select(x => (x.MachineId, JsonUtil.Serialize(x))));
+
+        /// <summary>Uploads the device status results, one row per device, under the status partition.</summary>
+        public static Task<bool> UpdateTableDeviceNotificationAsync(ConfigurationSectionAzureProfile profile, ConfigurationSectionProxy proxy, List<Data.Notification.DeviceStatusScenarioResult> results)
+            => UploadDeviceRowsAsync(profile, proxy, AzureUtil.PartitionKeyStatus, (results ?? new List<Data.Notification.DeviceStatusScenarioResult>()).Select(x => (x.DeviceId, JsonUtil.Serialize(x))));
+
+        private static async Task<bool> UploadDeviceRowsAsync(ConfigurationSectionAzureProfile profile, ConfigurationSectionProxy proxy, string partitionKey, IEnumerable<(string deviceId, string json)> rows)
+        {
+            if (string.IsNullOrEmpty(profile?.TableUri)) return false;
+            var entities = rows.Where(x => !string.IsNullOrEmpty(x.deviceId))
+                .Select(x => new BradminTableEntity { PartitionKey = partitionKey, RowKey = x.deviceId, DeviceId = x.deviceId, NotifyParameter = x.json, Source = profile.ModeClientName, ClientId = profile.ModeClientId })
+                .ToList();
+            return !entities.Any() || await UploadTableAsync(profile, proxy, entities, AzureUtil.AppIdEdgeClient).ConfigureAwait(false);
+        }
+
         /// <summary>
         /// Update table of device data from edge client
         /// </summary>
@@ -176,8 +251,9 @@ namespace Umbrella.Common.Util.Azure
         /// <param name="proxy">Proxy section</param>
         /// <param name="partitionKey">Partition key</param>
         /// <returns></returns>
-        public static async Task<bool> UpdateTableAzureSettingsAsync(ConfigurationSectionAzureProfile profile, ConfigurationSectionProxy proxy, string partitionKey)
+        public static async Task<bool> UpdateTableAzureSettingsAsync(ConfigurationSectionAzureProfile profile, ConfigurationSectionProxy proxy, string partitionKey = null)
         {
+            partitionKey = partitionKey ?? AzureUtil.PartitionKeySettings;
             try
             {
                 if (profile == null) return false;
