@@ -95,5 +95,10 @@ namespace Umbrella.Common.Util
             });
             dev.AzureProfile = string.Join(",", profileNames);
         }
+
+        /// <summary>Whether the device matches any of the target device filters (smart filters looked up in the given list).</summary>
+        public static bool CalcFilterMatch(DeviceData device, List<Data.DiscoveryAutomation.TargetDeviceFilter> filters, List<ConfigurationSectionSmartFilter> smartFilters = null)
+            => AutoConfiguration.AutoConfigurationUtil.GetTargetFilterMatchedDeviceDataList(new List<DeviceData> { device },
+                filters ?? new List<Data.DiscoveryAutomation.TargetDeviceFilter>(), smartFilters ?? new List<ConfigurationSectionSmartFilter>()).Any();
     }
 }

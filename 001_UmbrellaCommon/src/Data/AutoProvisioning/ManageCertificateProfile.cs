@@ -68,6 +68,18 @@ namespace Umbrella.Common.Data.AutoProvisioning
         [NotMapped]
         public ScheduleParameter ScheduleParameter = new ScheduleParameter();
 
+        /// <summary>The devices the profile manages, stored as JSON text like an auto configuration profile's.</summary>
+        [Db(DbAttribute.DbAttributeType.DbTypeText)]
+        [JsonIgnore]
+        public string TargetDeviceFiltersString
+        {
+            get { return JsonUtil.GetStringFromClassList(TargetDeviceFilters); }
+            set { TargetDeviceFilters = JsonUtil.GetClassListFromString<DiscoveryAutomation.TargetDeviceFilter>(value); }
+        }
+
+        [NotMapped]
+        public List<DiscoveryAutomation.TargetDeviceFilter> TargetDeviceFilters = new List<DiscoveryAutomation.TargetDeviceFilter>();
+
         /// <summary>
         /// JSON text column backing ScheduleParameter; it is excluded from JSON output so the
         /// object is not written twice.
