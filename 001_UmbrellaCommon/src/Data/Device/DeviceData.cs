@@ -1933,6 +1933,33 @@ namespace Umbrella.Common.Data.Device
             return MachineId == other?.MachineId;
         }
 
+        #region "Certificate and Light Solution (the service)"
+
+        /// <summary>Whether a certificate on the device needs updating.</summary>
+        [Db(DbAttribute.DbAttributeType.DbTypeBool)]
+        public bool NeedUpdateCertificateFlag { get; set; }
+
+        /// <summary>The certificates that need updating, stored as JSON text.</summary>
+        [Db(DbAttribute.DbAttributeType.DbTypeText)]
+        [Newtonsoft.Json.JsonIgnore]
+        public string CertificateUpdatesListString
+        {
+            get { return Umbrella.Common.Util.JsonUtil.Serialize(CertificateUpdatesList); }
+            set { CertificateUpdatesList = string.IsNullOrEmpty(value) ? null : Umbrella.Common.Util.JsonUtil.Deserialize<List<Deploy.CertificationData>>(value); }
+        }
+
+        [NotMapped]
+        public List<Deploy.CertificationData> CertificateUpdatesList { get; set; }
+
+        /// <summary>The temporary id and command ids a Light Solution activation got for the device (not stored).</summary>
+        [NotMapped]
+        public string LightSolutionTempId { get; set; } = string.Empty;
+
+        [NotMapped]
+        public List<string> LightSolutionCommandIdList { get; set; } = new List<string>();
+
+        #endregion
+
         #region "SuppliesURL"
 
         // SupplyUrlExits
