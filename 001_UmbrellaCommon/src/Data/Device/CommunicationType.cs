@@ -38,7 +38,11 @@ namespace Umbrella.Common.Data.Device
         Detect = 6,
         // used by 010 (the service)
         Lan = Network, wire = Network, wireless = Network,
+        // used by 014
+        CloudConnection = 7,
+        IPP,
+        Wifi,
         // added for 002 issue 6 (a USB device reached through its scanner (WIA) side)
-        WIA = 7
+        WIA = 10
     }
 }

@@ -27,11 +27,14 @@ namespace Umbrella.Common.Data.Device
         ADSUSB = 10,
         System = 11,
         SecurePrint = 12,
-        NONE = Unknown,
-        // used by 010 (the service)
-        LabelMedia = Label, LargeFormat = A3, Product = Unknown,
         // added for 002 issue 6 (USB discovery)
         ML = 13,
         Mfc = 14,
+        InkJet = Ink,
+        NONE = Unknown,
+        // used by 010 (the service)
+        LabelMedia = Label, LargeFormat = A3, Product = Unknown,
+        // used by 014
+        Linux = 15,
     }
 }

@@ -9,7 +9,11 @@ namespace Umbrella.Common.Data.DeviceActionScenario
         Everyday, Weekly, Monthly, Cycle, OneTime,
         // used by 010 (the service)
         OnStartup, MasterSettingTransaction, Daily = Everyday, ByDay = Everyday, ByWeek = Weekly, ByMonth = Monthly,
-        Cyclic = Cycle, ByMinute = Cycle, Instant = OneTime, InstantTask = OneTime
-
+        Cyclic = Cycle, ByMinute = Cycle, Instant = OneTime, InstantTask = OneTime,
+        // used by 014
+        Day = 7,
+        None,
+        Now,
+        Specific,
     }
 }

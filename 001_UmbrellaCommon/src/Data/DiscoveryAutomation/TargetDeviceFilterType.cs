@@ -12,7 +12,10 @@ namespace Umbrella.Common.Data.DiscoveryAutomation
         /// </summary>
         SmartFilterID = 11,
         // used by 010 (the service)
-        Product = ModelName, SmartFilter = SmartFilterID
-
+        Product = ModelName, SmartFilter = SmartFilterID,
+        // used by 014
+        Model,
+        PrinterFunction,
+        SerialNo,
     }
 }
