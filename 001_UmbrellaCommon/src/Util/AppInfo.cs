@@ -133,7 +133,24 @@ namespace Umbrella.Common.Util
         {
             try
             {
-                return (string)Registry.GetValue(regPath, "CustomerRegistryUuid", null);
+                return (string)Registry.GetValue(regPath, "Customer Registry Uuid", null);
+            }
+            catch (Exception ex)
+            {
+                Logger.Error(LogCategory.Other, MethodBase.GetCurrentMethod().Name + ": " + ex.Message);
+                return null;
+            }
+        }
+
+        /// <summary>
+        /// The installer's silent-start mark ("TRUE" when the program was started by a silent install);
+        /// null when the registry holds none.
+        /// </summary>
+        public static string GetSilentStartedStatus(string regPath)
+        {
+            try
+            {
+                return Registry.GetValue(regPath, "SilentStarted", null) as string;
             }
             catch (Exception ex)
             {

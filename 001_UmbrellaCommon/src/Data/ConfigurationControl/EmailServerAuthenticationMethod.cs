@@ -11,5 +11,11 @@ namespace Umbrella.Common.Data.ConfigurationControl
 
         [EnumKeyValInfo("oauth_method")]
         OAuth,
+        // used by 010 (the service)
+        // used by 014
+        BASIC_AUTH,
+        OAuth2,
+        SMTP,
+        SMTPAuth,
     }
 }

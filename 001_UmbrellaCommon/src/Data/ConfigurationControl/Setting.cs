@@ -28,6 +28,7 @@ namespace Umbrella.Common.Data.ConfigurationControl
         /// </summary>
         [EnumKeyValInfo("custom")]
         Custom,
+        // used by 014
     }
 
     /// <summary>
@@ -106,6 +107,9 @@ namespace Umbrella.Common.Data.ConfigurationControl
         /// </summary>
         [EnumKeyValInfo("cyclic")]
         Cyclic,
+
+        // 010 (the service)
+        // used by 014
     }
 
     /// <summary>
@@ -159,6 +163,7 @@ namespace Umbrella.Common.Data.ConfigurationControl
         /// </summary>
         [EnumKeyValInfo("Sat")]
         Sat,
+        // used by 014
     }
 
     /// <summary>
@@ -293,8 +298,13 @@ namespace Umbrella.Common.Data.ConfigurationControl
         Client,
 
         // the master reads its devices from the cloud tables (002 Discovery/Refresh)
-        CloudOnly = Master,
-        ModeF_Azure = Master,
+        // the installer (012): this PC uses the Azure connection as a client (its table row)
+
+        // 010 (the service): its names for the modes above; AllOn is no mode setting.ini can set
+        AllOn = 3,
+        // used by 014
+        Cloud1018 = 4,
+        Discarding,
     }
 
     /// <summary>
@@ -355,6 +365,7 @@ namespace Umbrella.Common.Data.ConfigurationControl
         /// </summary>
         [EnumKeyValInfo("smtp-auth")]
         SmtpAuth,
+        // used by 014
     }
 
     /// <summary>
@@ -385,5 +396,6 @@ namespace Umbrella.Common.Data.ConfigurationControl
         /// </summary>
         [EnumKeyValInfo("sslIgnoreCertificate")]
         SslIgnoreCertificate,
+        // used by 014
     }
 }

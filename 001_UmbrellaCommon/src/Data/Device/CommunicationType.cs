@@ -33,6 +33,16 @@ namespace Umbrella.Common.Data.Device
         Net = Network,
         NET = Network,
         USB = Usb,
-        None = Unknown
+        None = Unknown,
+        // added for 002 issue 5 (interface still to be detected)
+        Detect = 6,
+        // used by 010 (the service)
+        Lan = Network, wire = Network, wireless = Network,
+        // used by 014
+        CloudConnection = 7,
+        IPP,
+        Wifi,
+        // added for 002 issue 6 (a USB device reached through its scanner (WIA) side)
+        WIA = 10
     }
 }

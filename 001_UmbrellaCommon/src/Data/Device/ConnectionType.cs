@@ -33,6 +33,16 @@ namespace Umbrella.Common.Data.Device
         AzureWithoutWeb = EdgeClient,
         AzureClient = EdgeClient,
         AzureIot = EdgeClient,
-        UsbStandard = Usb
+        UsbStandard = Usb,
+        // added for 002 issue 5 (release connections, never deployed to)
+        PreRelease = 5,
+        GeneralRelease = 6,
+        // used by 010 (the service)
+        WakeUp = 7, WebSocket = 8, Direct = Network, ClientCloud = EdgeClient,
+        // used by 014
+        MasterModeAzure = 9,
+        Mqtt,
+        Network1,
+        Wired,
     }
 }

@@ -24,6 +24,11 @@ namespace Umbrella.Common.Data.Device
         /// <summary>
         /// Without error or warning.
         /// </summary>
-        ReadyColor = 3
+        ReadyColor = 3,
+        // used by 014
+        Green,
+        Red,
+        // added for 002 issue 6 (USB discovery: a warning shown in yellow)
+        Yellow = WarningColor
     }
 }

@@ -22,6 +22,19 @@ namespace Umbrella.Common.Data.Device
         // printers without the standby-state check (002 BusinessLogic SnmpFunction.IsDeviceBusyAsync)
         Printer = 7,
         A3 = 8,
-        Postscript = 9
+        Postscript = 9,
+        // added for 002 issue 5 (device search, deploy checks)
+        ADSUSB = 10,
+        System = 11,
+        SecurePrint = 12,
+        // added for 002 issue 6 (USB discovery)
+        ML = 13,
+        Mfc = 14,
+        InkJet = Ink,
+        NONE = Unknown,
+        // used by 010 (the service)
+        LabelMedia = Label, LargeFormat = A3, Product = Unknown,
+        // used by 014
+        Linux = 15,
     }
 }

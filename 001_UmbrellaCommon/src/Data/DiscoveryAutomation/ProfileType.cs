@@ -9,5 +9,19 @@ namespace Umbrella.Common.Data.DiscoveryAutomation
         DeviceLog = 2,
         Notification = 3,
         DeviceMasterSettings = 4,
+        // used by 010 (the service)
+        LogProfile = DeviceLog, DeviceLogProfile = DeviceLog, NotificationProfile = Notification, DeviceStatus = Notification,
+        DeviceStatusProfile = Notification, DeviceSettingSaver = DeviceMasterSettings,
+        // used by 014
+        AddToGroup,
+        DeviceGroup,
+        DeviceLogAcquisition,
+        GroupProfile,
+        Log,
+        ManageCertificate,
+        NotificationLogProfile,
+        NotificationStatusProfile,
+        SendLog,
+        UserSettings,
     }
 }

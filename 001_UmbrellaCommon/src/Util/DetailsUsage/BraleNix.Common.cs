@@ -61,7 +61,13 @@ namespace Umbrella.Common.Util.Deploy
         /// <summary>The kind of device or file the encryption is for; every kind uses the same key scheme here.</summary>
         public enum Model
         {
-            Other
+            Other,
+            // the name the setting file editor (011) gives it
+            AESCBCPKCS5 = Other,
+            // added for 002 issue 5 (vendor list, ODM scanner packages)
+            Specified,
+            Ads4_Cds3,
+            CDS3
         }
 
         public class EncryptInfo

@@ -16,6 +16,9 @@ namespace Umbrella.PF.Control.Deploy
     {
         public SettingCommunicationMode CommunicationMode { get; set; } = SettingCommunicationMode.PhoenixSessionManagerMode;
 
+        /// <summary>Runs a commander's check, apply and finalize tasks, several devices at a time.</summary>
+        protected SettingTask.ParallelTaskExecutor TaskExcecutor { get; } = new SettingTask.ParallelTaskExecutor();
+
         protected abstract Task<object> CreateExecutionTask(SettingProfile profile, SettingLogger logger, CancellationToken cancelToken);
 
         protected abstract void CompleteExecutionTask(Tuple<SettingProfile, Task<object>> item);
@@ -27,7 +30,7 @@ namespace Umbrella.PF.Control.Deploy
             var running = new List<Tuple<SettingProfile, Task<object>>>();
             while (waiting.Count > 0 || running.Count > 0)
             {
-                while (waiting.Count > 0 && running.Count < ParallelTaskExecutor.PARALLEL_EXECUTION_COUNTS_MAX)
+                while (waiting.Count > 0 && running.Count < SettingTask.ParallelTaskExecutor.PARALLEL_EXECUTION_COUNTS_MAX)
                 {
                     var profile = waiting.Dequeue();
                     running.Add(Tuple.Create(profile, Task.Run(() => CreateExecutionTask(profile, logger, cancelToken))));

@@ -206,7 +206,7 @@ namespace Umbrella.PF.Control.Deploy.SettingTask
                                     _settingData.Settings,
                                     retrieveResult.Setting.Settings,
                                     SettingPjlConvertHelper.LoadPjlTable(this.ApplyOptions.ConvertOptions),
-                                    out errors,
+                                    ref errors,
                                     _settingData.Converter.NoVerifyPaths).AreIdentical)
                         {
                             await WriteDebugLogAsync(SettingLogger.LogLevel.Trace, "[Comparing] Compared result is not same.").ConfigureAwait(false);
@@ -246,7 +246,7 @@ namespace Umbrella.PF.Control.Deploy.SettingTask
                     }
 
                     // リブートリクエスト。失敗してもリカバリーしない、ただしエラーは返却する
-                    if (rebootRequired)
+                    if (rebootRequired && !ApplyOptions.NoReboot)
                     {
                         await WriteDebugLogAsync(SettingLogger.LogLevel.Trace, "[Device DeviceReboot] Start DeviceReboot requesting...").ConfigureAwait(false);
                         var success = await DeviceRebootAsync(token);
@@ -329,7 +329,7 @@ namespace Umbrella.PF.Control.Deploy.SettingTask
         private async Task<bool> DeviceRebootAsync(CancellationToken token)
         {
             bool rebootSuccess = true;
-            if (this._clonedDevice.Interface.Connection == BrInterfaceType.USB)
+            if (this._clonedDevice.Interface.Connection == DeviceInterface.ConnectionType.USB)
             {
                 rebootSuccess = await SettingUtils.RequestDeviceRebootAsync(this._clonedDevice, token, true).ConfigureAwait(false);
             }
@@ -373,7 +373,7 @@ namespace Umbrella.PF.Control.Deploy.SettingTask
                             }
                             await WriteDebugLogAsync(SettingLogger.LogLevel.Trace, "[Verification] SettingData has password. RetriveOptions.RetrivePackagePassword is updated by it.").ConfigureAwait(false);
                             this._clonedDevice.DevicePassword = devicePasswordNew;
-                            var obj3 = await PhoenixPortController.CreatePhoenixPortController(this.ApplyOptions.ApplyID, this._clonedDevice, "admin").ConfigureAwait(false);
+                            var (obj3, _) = await PhoenixPortController.CreatePhoenixPortController(this.ApplyOptions.ApplyID, this._clonedDevice, "admin").ConfigureAwait(false);
                             obj3.Controller.GetConfig().setPassword(devicePasswordNew);
                             obj3.SessionObject.GetConfig().setPassword(devicePasswordNew);
                             try
@@ -403,7 +403,7 @@ namespace Umbrella.PF.Control.Deploy.SettingTask
                     }
                     else
                     {
-                        var obj3 = await PhoenixPortController.CreatePhoenixPortController(this.ApplyOptions.ApplyID, this._clonedDevice, "admin").ConfigureAwait(false);
+                        var (obj3, _) = await PhoenixPortController.CreatePhoenixPortController(this.ApplyOptions.ApplyID, this._clonedDevice, "admin").ConfigureAwait(false);
                         status = await obj3.Controller.ExecuteGetStatus(obj3.SessionObject).ConfigureAwait(false);
                         if (status.Status == BrDPKStatusType.Processing)
                         {
@@ -437,7 +437,7 @@ namespace Umbrella.PF.Control.Deploy.SettingTask
         /// </summary>
         protected override async Task ResolveDelayCauseAsync()
         {
-            if (this.ApplyOptions.CommunicationMode == CommunicationMode.Identify)
+            if (this.ApplyOptions.CommunicationMode == SettingCommunicationMode.Identify)
             {
                 return;
             }
