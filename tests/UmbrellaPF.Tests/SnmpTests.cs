@@ -4,9 +4,11 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using Umbrella.Common.Data.ConfigurationControl;
+using Umbrella.Common.Data.Device;
 using Umbrella.Common.Data.Result;
 using Umbrella.Common.Data.Snmp;
-using Umbrella.PF.Control.Discovery;
+using Umbrella.PF.BusinessLogic.Discovery;
+using Umbrella.PF.BusinessLogic.Contents;
 using Xunit;
 using SnmpFunction = Umbrella.PF.BusinessLogic.SnmpFunction.SnmpFunction;
 
@@ -21,13 +23,22 @@ namespace UmbrellaPF.Tests
         private static SnmpConfig Config(string readCommunity = "public", int port = 161) =>
             new SnmpConfig { ReadCommunity = readCommunity, SnmpPort = port, Timeout = 500, Retransmits = 1 };
 
+        /// <summary>Settings that search 127.0.0.1 by unicast only (no broadcast, no USB).</summary>
+        private static ConfigurationControl LocalSearch()
+        {
+            var config = new ConfigurationControl();
+            config.SectionDeviceTarget.EnableUsb = false;
+            config.SectionDeviceTarget.EnableBroadcast = false;
+            config.SectionDeviceTarget.EnableUnicast = true;
+            config.SectionDeviceTarget.UnicastAddresses.Add(PrinterFixture.Address);
+            return config;
+        }
+
         [Fact]
         public async Task UnicastSearchFindsThePrinterWithModelSerialAndStatus()
         {
-            // As Discovery and Refresh search the configured unicast addresses.
-            var found = await new DiscoverNetwork(500).SearchNetworkMachineUniCast(
-                new List<string> { PrinterFixture.Address }, CancellationToken.None, Config(), null, isDiscovery: true);
-            var devices = found.Item2;
+            // As the service (010) searches: the local search of the configured unicast addresses.
+            var devices = await new Discovery().DiscoverLocalDevice(LocalSearch(), CancellationToken.None);
 
             var device = Assert.Single(devices);
             Assert.Equal("MFC-STANDIN", device.ModelName);
@@ -35,6 +46,22 @@ namespace UmbrellaPF.Tests
             Assert.Equal("Ready", device.PanelString);
             Assert.Equal("00:80:77:00:00:01", device.MacAddress, ignoreCase: true);
             Assert.Equal(PrinterFixture.Address, device.Ip);
+        }
+
+        [Fact]
+        public async Task RefreshBringsAKnownPrinterBackOnline()
+        {
+            // As the service (010) refreshes its device list: the stored copy is offline with an old status.
+            var config = LocalSearch();
+            var known = Assert.Single(await new Discovery().DiscoverLocalDevice(config, CancellationToken.None));
+            known.Connected = false;
+            known.PanelString = "Offline";
+
+            var devices = await new Refresh().RefreshLocalDevices(config, new List<DeviceData> { known }, CancellationToken.None, CommunicationTarget.Network);
+
+            var device = Assert.Single(devices);
+            Assert.True(device.Connected);
+            Assert.Equal("Ready", device.PanelString);
         }
 
         [Fact]
