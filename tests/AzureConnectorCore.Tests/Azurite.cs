@@ -40,9 +40,10 @@ public sealed class Azurite : IDisposable
 
         string certDir = _certDir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "azurite-" + Guid.NewGuid())).FullName;
         string cert = Path.Combine(certDir, "cert.pem"), key = Path.Combine(certDir, "key.pem");
-        Run("openssl", $"req -x509 -newkey rsa:2048 -nodes -days 1 -subj /CN={Account} " +
+        Run("openssl", $"req -x509 -newkey rsa:2048 -nodes -days 1 -subj /CN={Account}/OU={Guid.NewGuid():N} " +
             $"-addext subjectAltName=DNS:{BlobHost},DNS:{TableHost} -keyout \"{key}\" -out \"{cert}\"").WaitForExit();
-        // Mono's TLS reads the user's trusted roots from this folder, one PEM file per subject hash.
+        // Mono's TLS reads the user's trusted roots from this folder, one PEM file per subject hash;
+        // the random OU keeps fixtures of test projects running side by side from replacing each other's.
         var hash = Run("openssl", $"x509 -hash -noout -in \"{cert}\"");
         string trust = Directory.CreateDirectory(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), ".mono", "new-certs", "Trust")).FullName;
         _trusted = Path.Combine(trust, hash.StandardOutput.ReadToEnd().Trim() + ".0");
