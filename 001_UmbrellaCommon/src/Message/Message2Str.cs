@@ -147,5 +147,11 @@ namespace Umbrella.Common.Message
                 default: return GetMessage("DEVICE_PASSWORD_" + FirstName(subType), lang, FirstName(subType));
             }
         }
+
+        /// <summary>
+        /// The text telling that a chosen output path cannot be written (message id FilePathPermissionsCheck)
+        /// </summary>
+        public static string GeFilePathPermissionsCheckString(MessageConstants.LanguageId lang)
+            => GetBrotherOnlineStatusString("FilePathPermissionsCheck", lang);
     }
 }
