@@ -63,7 +63,7 @@ namespace Umbrella.BackgroundService.AutoConfiguration.ScenarioCreator
                     case ActionType.FleetMgtImportResetSomeDeviceSettings:
                     case ActionType.UpdateDevicePeriodically:
                         break;
-                    case ActionType.Printer:
+                    case ActionType.Snmp:
                         // Sub id 7 adds no device task; the password result is marked successful
                         // for every target device instead.
                         if (data.ActionTypeSubId == 7)
