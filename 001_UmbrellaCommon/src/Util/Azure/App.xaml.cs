@@ -24,6 +24,8 @@ namespace Umbrella.Common.Util.Azure
         public static readonly string PartitionKeySettings = "settings";
         public static readonly string PartitionKeyClient = "client";
         public static readonly string PartitionKeyClientProgress = "clientprogress";
+        /// <summary>Pictures of device models, one row per model (UpdateTableDeviceImageAsync).</summary>
+        public static readonly string PartitionKeyDeviceImage = "deviceimage";
         public static readonly string AppIdClient = "Client";
         public static readonly string PartitionKeyTest = "test";
         public static readonly string RowKeyAzure = "azure";

@@ -736,6 +736,73 @@ namespace Umbrella.Common.Util.Azure
         }
 
         /// <summary>
+        /// The service's access check for the programs: with the settings (config) the blob folder is
+        /// checked, without them the table; the failed step comes back as the programs name it.
+        /// </summary>
+        public static async Task<(AccessCheckResult, string)> CheckAccess(string uri, ConfigurationSectionProxy proxy, ConfigurationControl config = null)
+        {
+            if (config != null)
+            {
+                var (blob, blobError) = await CheckAccessToBlob(uri, config).ConfigureAwait(false);
+                switch (blob)
+                {
+                    case CheckAccessToBlobResult.Succeed: return (AccessCheckResult.Success, blobError);
+                    case CheckAccessToBlobResult.CreateError:
+                    case CheckAccessToBlobResult.ListError: return (AccessCheckResult.NG_Directory, blobError);
+                    case CheckAccessToBlobResult.WriteError: return (AccessCheckResult.NG_Upload, blobError);
+                    case CheckAccessToBlobResult.ReadError: return (AccessCheckResult.NG_Download, blobError);
+                    case CheckAccessToBlobResult.DeleteError: return (AccessCheckResult.NG_Delete, blobError);
+                    default: return (AccessCheckResult.Exception, blobError);
+                }
+            }
+            var (table, tableError) = await CheckAccessToTable(uri, proxy).ConfigureAwait(false);
+            switch (table)
+            {
+                case CheckAccessToTableResult.Succeed: return (AccessCheckResult.Success, tableError);
+                case CheckAccessToTableResult.AddError: return (AccessCheckResult.NG_Add, tableError);
+                case CheckAccessToTableResult.ReadError: return (AccessCheckResult.NG_Read, tableError);
+                case CheckAccessToTableResult.UpdateError: return (AccessCheckResult.NG_Update, tableError);
+                case CheckAccessToTableResult.DeleteError: return (AccessCheckResult.NG_Delete, tableError);
+                default: return (AccessCheckResult.Exception, tableError);
+            }
+        }
+
+        /// <summary>
+        /// Uploads the pictures this machine holds of the given models (one row per model, PNG as base64),
+        /// for the master to fetch with the devices.
+        /// </summary>
+        public static Task<bool> UpdateTableDeviceImageAsync(ConfigurationSectionAzureProfile profile, ConfigurationSectionProxy proxy, List<string> modelNames)
+        {
+            var entities = modelNames.Distinct()
+                .Select(model => (model, picture: DevicePictureUtil.ConvertDevicePictureToBinary(model)))
+                .Where(x => x.picture != null)
+                .Select(x => new BradminTableEntity { PartitionKey = AzureUtil.PartitionKeyDeviceImage, RowKey = x.model, NotifyParameter = Convert.ToBase64String(x.picture) })
+                .ToList();
+            return entities.Any() ? UploadTableAsync(profile, proxy, entities, AzureUtil.AppIdEdgeClient) : Task.FromResult(false);
+        }
+
+        /// <summary>
+        /// Writes the register status into each device's row of its Azure profiles; per device, whether
+        /// the write succeeded and the status it now has.
+        /// </summary>
+        public static async Task<Dictionary<string, (bool IsSuccess, RegisterStatus Status)>> UpdateTableDeviceProgressAsync(List<DeviceData> devs, RegisterStatus status, ConfigurationControl config)
+        {
+            var results = new Dictionary<string, (bool IsSuccess, RegisterStatus Status)>();
+            foreach (var dev in devs)
+            {
+                var profiles = config.SectionAzureProfile.Where(p => dev.AzureProfiles.Contains(p.ProfileId) || p.ProfileId == dev.AzureProfile).ToList();
+                var row = new BradminTableEntity { PartitionKey = AzureUtil.PartitionKeyRegistration, RowKey = dev.MachineId, Progress = status.ToString() };
+                var ok = profiles.Any();
+                foreach (var profile in profiles)
+                {
+                    ok &= await UploadTableAsync(profile, config.SectionProxy, new[] { row }).ConfigureAwait(false);
+                }
+                results[dev.MachineId] = (ok, ok ? status : dev.RegisterStatus);
+            }
+            return results;
+        }
+
+        /// <summary>
         /// Result of checking access to a cloud folder, as the programs report it (OK, or the
         /// first step that failed).
         /// </summary>

@@ -14,6 +14,7 @@ using Umbrella.Common.Log;
 using Umbrella.Common.Message;
 using Umbrella.Common.Util;
 using Umbrella.Common.Util.Azure;
+using Umbrella.Common.Data.Proxy;
 using Umbrella.PF.Control.LightSolution;
 
 namespace Umbrella.PF.Control.Discovery
@@ -24,6 +25,42 @@ namespace Umbrella.PF.Control.Discovery
     /// </summary>
     public class DiscoverAzure
     {
+
+        /// <summary>
+        /// The edge clients that wrote their settings into the profile's table (client partition): per
+        /// client id, its settings, name and the time of the row; null when the table can't be read.
+        /// </summary>
+        public static async Task<Dictionary<string, (string SettingString, string ClientName, DateTimeOffset ClientDate)>> SearchClientFromTable(ConfigurationSectionAzureProfile profile, ConfigurationSectionProxy proxy)
+        {
+            try
+            {
+                var entities = await new TableHelper(new Uri(profile.TableUri), ProxyHelper.CreateWebProxy(proxy), "BRAdmin").GetEntityAsync<BradminTableEntity>(AzureUtil.PartitionKeyClient).ConfigureAwait(false);
+                return entities.GroupBy(e => e.RowKey).ToDictionary(g => g.Key, g => (g.First().NotifyParameter, g.First().Source, g.First().Timestamp ?? DateTimeOffset.MinValue));
+            }
+            catch (Exception e)
+            {
+                Logger.Error(LogCategory.AzureControl, "SearchClientFromTable: " + e.Message);
+                return null;
+            }
+        }
+
+        /// <summary>
+        /// The pictures of the given models that a client uploaded to the profile's table, per model name.
+        /// </summary>
+        public static async Task<Dictionary<string, byte[]>> SearchDeviceImageFromTable(List<string> modelNames, ConfigurationSectionAzureProfile profile, ConfigurationSectionProxy proxy)
+        {
+            try
+            {
+                var entities = await new TableHelper(new Uri(profile.TableUri), ProxyHelper.CreateWebProxy(proxy), "BRAdmin").GetEntityAsync<BradminTableEntity>(AzureUtil.PartitionKeyDeviceImage).ConfigureAwait(false);
+                return entities.Where(e => modelNames.Contains(e.RowKey) && !string.IsNullOrEmpty(e.NotifyParameter))
+                    .GroupBy(e => e.RowKey).ToDictionary(g => g.Key, g => Convert.FromBase64String(g.First().NotifyParameter));
+            }
+            catch (Exception e)
+            {
+                Logger.Error(LogCategory.AzureControl, "SearchDeviceImageFromTable: " + e.Message);
+                return new Dictionary<string, byte[]>();
+            }
+        }
 
         /// <summary>Search devices from azure table</summary>
         public async Task<Tuple<int, List<DeviceData>>> SearchDeviceFromTable(ConfigurationSectionAzureProfile profile, System.Net.IWebProxy proxy, CancellationToken token)
