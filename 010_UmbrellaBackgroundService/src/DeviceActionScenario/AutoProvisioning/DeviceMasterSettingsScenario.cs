@@ -267,7 +267,7 @@ namespace Umbrella.BackgroundService.DeviceActionScenario.AutoProvisioning
             {
                 Logger.Debug(LogCategory.AutoProvisioning, "Start Load Firmware in device master settings(cloud connection)");
 
-                var (isUpdated, updateDeviceList) = await Umbrella.PF.BusinessLogic.LoadFirmware.LoadFirmware.UpdateFirmInfoAndFirmUpdateFlag(loadFirmwareDeviceList,
+                var (isUpdated, updateDeviceList) = await Umbrella.PF.BusinessLogic.LoadFirmware.LoadFirmware.UpdateFirmwareUpdateInfoOnDeviceData(loadFirmwareDeviceList,
                     config, config.SectionDeviceTarget.TargetNetworkDestinationAddressUseNodename, config.SectionPreferences.ConnectionMax).ConfigureAwait(false);
                 // The refreshed list is used only when the firmware info was actually updated.
                 // Otherwise the flags already on the caller's objects decide.

@@ -69,7 +69,7 @@ namespace Umbrella.BackgroundService.DeviceActionScenario.Discovery
                     await DevicePicture.GetModelPictures(devices, config, cancelToken).ConfigureAwait(false);
                 }
 
-                (bool result, List<DeviceData> devList) updResult = await LoadFirmware.UpdateFirmInfoAndFirmUpdateFlag(
+                (bool result, List<DeviceData> devList) updResult = await Umbrella.PF.BusinessLogic.LoadFirmware.LoadFirmware.UpdateFirmwareUpdateInfoOnDeviceData(
                     devices,
                     config, config.SectionDeviceTarget.TargetNetworkDestinationAddressUseNodename,
                     config.SectionPreferences.ConnectionMax).ConfigureAwait(false);
@@ -188,7 +188,7 @@ namespace Umbrella.BackgroundService.DeviceActionScenario.Discovery
                     return v;
                 }
 
-                (bool result, List<DeviceData> devList) updResult = await LoadFirmware.UpdateFirmInfoAndFirmUpdateFlag(
+                (bool result, List<DeviceData> devList) updResult = await Umbrella.PF.BusinessLogic.LoadFirmware.LoadFirmware.UpdateFirmwareUpdateInfoOnDeviceData(
                     devices,
                     config, config.SectionDeviceTarget.TargetNetworkDestinationAddressUseNodename,
                     config.SectionPreferences.ConnectionMax).ConfigureAwait(false);
@@ -296,7 +296,7 @@ namespace Umbrella.BackgroundService.DeviceActionScenario.Discovery
                 // because an empty list has nothing to query.
                 if (updateDevices.Any())
                 {
-                    (bool result, List<DeviceData> devList) updResult = await LoadFirmware.UpdateFirmInfoAndFirmUpdateFlag(
+                    (bool result, List<DeviceData> devList) updResult = await Umbrella.PF.BusinessLogic.LoadFirmware.LoadFirmware.UpdateFirmwareUpdateInfoOnDeviceData(
                         updateDevices,
                         config, config.SectionDeviceTarget.TargetNetworkDestinationAddressUseNodename,
                         config.SectionPreferences.ConnectionMax).ConfigureAwait(false);

@@ -85,7 +85,7 @@ namespace Umbrella.BackgroundService.DeviceActionScenario.Discovery
             {
                 // Firmware info is refreshed before the merge with stored devices, so the saved
                 // record carries the new firmware state.
-                var (isUpdated, newDevs) = await LoadFirmware.UpdateFirmInfoAndFirmUpdateFlag(
+                var (isUpdated, newDevs) = await Umbrella.PF.BusinessLogic.LoadFirmware.LoadFirmware.UpdateFirmwareUpdateInfoOnDeviceData(
                     localDevice,
                     config,
                     config.SectionDeviceTarget.TargetNetworkDestinationAddressUseNodename,
@@ -178,7 +178,7 @@ namespace Umbrella.BackgroundService.DeviceActionScenario.Discovery
 
                 if (merged.Any())
                 {
-                    var (isUpdated, newDevs) = await LoadFirmware.UpdateFirmInfoAndFirmUpdateFlag(
+                    var (isUpdated, newDevs) = await Umbrella.PF.BusinessLogic.LoadFirmware.LoadFirmware.UpdateFirmwareUpdateInfoOnDeviceData(
                         merged,
                         config,
                         config.SectionDeviceTarget.TargetNetworkDestinationAddressUseNodename,

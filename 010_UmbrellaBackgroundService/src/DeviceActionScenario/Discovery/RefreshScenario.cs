@@ -147,7 +147,7 @@ namespace Umbrella.BackgroundService.DeviceActionScenario.Discovery
             {
                 // The firmware result replaces the list only when the update reports success;
                 // otherwise the refreshed data is kept.
-                var (result, devList1) = await LoadFirmware.UpdateFirmInfo(local, config, config.SectionDeviceTarget.TargetNetworkDestinationAddressUseNodename, config.SectionPreferences.ConnectionMax);
+                var (result, devList1) = await Umbrella.PF.BusinessLogic.LoadFirmware.LoadFirmware.UpdateFirmwareUpdateInfoOnDeviceData(local, config, config.SectionDeviceTarget.TargetNetworkDestinationAddressUseNodename, config.SectionPreferences.ConnectionMax);
                 if (result)
                 {
                     local = devList1;
@@ -231,7 +231,7 @@ namespace Umbrella.BackgroundService.DeviceActionScenario.Discovery
             }
             if (localAzure.Any())
             {
-                var (result, devList1) = await LoadFirmware.UpdateFirmInfo(localAzure, config, config.SectionDeviceTarget.TargetNetworkDestinationAddressUseNodename, config.SectionPreferences.ConnectionMax);
+                var (result, devList1) = await Umbrella.PF.BusinessLogic.LoadFirmware.LoadFirmware.UpdateFirmwareUpdateInfoOnDeviceData(localAzure, config, config.SectionDeviceTarget.TargetNetworkDestinationAddressUseNodename, config.SectionPreferences.ConnectionMax);
                 if (result)
                 {
                     localAzure = devList1;

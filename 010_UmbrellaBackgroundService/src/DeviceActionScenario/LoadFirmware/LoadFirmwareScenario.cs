@@ -186,7 +186,7 @@ namespace Umbrella.BackgroundService.DeviceActionScenario.LoadFirmware
         {
             // Runs after the install totals are logged, so the refreshed firmware details reflect
             // devices whose update has already finished.
-            var (executed, reserved) = await Umbrella.PF.BusinessLogic.LoadFirmware.LoadFirmware.UpdateFirmInfoAndFirmUpdateFlag(
+            var (executed, reserved) = await Umbrella.PF.BusinessLogic.LoadFirmware.LoadFirmware.UpdateFirmwareUpdateInfoOnDeviceData(
                 deviceDataList, config, bUseNodeName, connectionMax
             ).ConfigureAwait(false);
 
