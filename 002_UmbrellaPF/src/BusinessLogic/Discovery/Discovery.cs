@@ -176,7 +176,7 @@ namespace Umbrella.PF.BusinessLogic.Discovery
         /// <param name="param"></param>
         /// <param name="snmpCfg"></param>
         /// <returns>Returns the number of devices discovered.</returns>
-        private async Task<int> DiscoverDeviceAsync(Action<DeviceData> callbackAction, DiscoverParam<int> param, SnmpConfig snmpCfg)
+        protected async Task<int> DiscoverDeviceAsync(Action<DeviceData> callbackAction, DiscoverParam<int> param, SnmpConfig snmpCfg)
         {
             try
             {
