@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Umbrella.PF.BusinessLogic.NetworkSetting;
 using Umbrella.PF.BusinessLogic.Password;
 using System.Linq;
 using System.Threading;
@@ -55,7 +54,7 @@ namespace Umbrella.BackgroundService.DeviceActionScenario.Snmp
                     }
                     // With the node name option on, the address is resolved from the host name
                     // instead of the stored IP.
-                    var resSet = await ConfigNetworkSetting.SetNetworkSettingAsync(deviceDataList[0], config.SectionDeviceTarget.TargetNetworkDestinationAddressUseNodename ? IpUtil.GetIpAddressByHost(deviceDataList[0], false) : deviceDataList[0].Ip,
+                    var resSet = await PF.BusinessLogic.SnmpFunction.SnmpFunction.SetNetworkSettingAsync(config.SectionDeviceTarget.TargetNetworkDestinationAddressUseNodename ? IpUtil.GetIpAddressByHost(deviceDataList[0], false) : deviceDataList[0].Ip,
                         (setting.ChangeIpAddress) ? setting.IpAddress : null,
                         (setting.ChangeSubnetMask) ? setting.SubnetMask : null,
                         (setting.ChangeGateway) ? setting.Gateway : null,
@@ -63,7 +62,9 @@ namespace Umbrella.BackgroundService.DeviceActionScenario.Snmp
                         (setting.ChangeNodeName) ? setting.NodeName : null,
                         (setting.ChangeLocation) ? setting.Location : null,
                         (setting.ChangeContact) ? setting.Contact : null,
+                        deviceDataList[0].CharsetRfc,
                         ap.InstantTask.DevicePassword,
+                        deviceDataList[0].Serial,
                         config.SectionSnmp.ConvertToSnmpConfig());
 
                     return new List<UmbrellaCallbackResult> { new UmbrellaCallbackResult { MachineId = deviceDataList[0].MachineId, Result = resSet } };
@@ -110,7 +111,7 @@ namespace Umbrella.BackgroundService.DeviceActionScenario.Snmp
             }
             // The batch path only passes location and contact, so address, mask, gateway, boot
             // method and node name changes are ignored for multiple devices.
-            List<UmbrellaCallbackResult> configNetworkResults = await ConfigNetworkSetting.SetNetworkSettingAsync((UmbrellaCallbackResult umbrellaCallbackResult) =>
+            List<UmbrellaCallbackResult> configNetworkResults = await PF.BusinessLogic.SnmpFunction.SnmpFunction.SetNetworkSettingAsync((UmbrellaCallbackResult umbrellaCallbackResult) =>
             {
                 // The callback can run for several devices at once, so additions to the shared
                 // interim result list are serialised.
@@ -193,7 +194,7 @@ namespace Umbrella.BackgroundService.DeviceActionScenario.Snmp
             NamedPipeServerManager pipe, long? scenarioId, bool bUseNodeName = true, int connectionMax = 1000)
         {
             object resultListLock = new object();
-            return await NetworkReset.NetworkResetAsync((UmbrellaCallbackResult umbrellaCallbackResult) =>
+            return await PF.BusinessLogic.SnmpFunction.SnmpFunction.NetworkResetAsync((UmbrellaCallbackResult umbrellaCallbackResult) =>
             {
                 lock (resultListLock)
                 { results.Add(umbrellaCallbackResult); }
@@ -228,7 +229,7 @@ namespace Umbrella.BackgroundService.DeviceActionScenario.Snmp
             {
                 return CallbackResult.NotSupportedModel;
             }
-            int ret = await ConfigNetworkSetting.SetUnConfigureDeviceAsync(macAddress, ipAddress, subnetMask, gateway, ipMethod, config);
+            int ret = await PF.BusinessLogic.SnmpFunction.SnmpFunction.SetUnConfigureDeviceAsync(macAddress, ipAddress, subnetMask, gateway, ipMethod, config);
             // A return equal to Success maps to Success, -1 maps to DeviceNotFound, and any other
             // value maps to SomethingError.
             switch (ret)
