@@ -31,7 +31,7 @@ namespace Umbrella.PF.Control.DeviceLog
         /// </summary>
         public static async Task<(DeviceLogMainResult, List<DeviceLogData>)> GetDeviceLogFromTable(
             ConfigurationSectionAzureProfile azureProfile, List<DeviceData> azureDeviceList,
-            string logProfileId, IWebProxy proxy, CancellationToken token)
+            string logProfileId, IWebProxy proxy, CancellationToken token = default)
         {
             // Filled in the same pass as the data list. Every device marked Success here has
             // exactly one entry added to logDataResult.

@@ -26,7 +26,7 @@ namespace Umbrella.PF.Control.Notification
         /**
          * DeviceStatusMainResult は受信処理のResult 結果は通知プロパティに格納する。
          */
-        public static async Task<(DeviceStatusMainResult result, List<DeviceStatusScenarioResult> devList)> GetNotificationFromTable(ConfigurationSectionAzureProfile profile, List<DeviceData> list, IWebProxy proxy, CancellationToken token)
+        public static async Task<(DeviceStatusMainResult result, List<DeviceStatusScenarioResult> devList)> GetNotificationFromTable(ConfigurationSectionAzureProfile profile, List<DeviceData> list, IWebProxy proxy, CancellationToken token = default)
         {
 
             // 通知結果を作成する
