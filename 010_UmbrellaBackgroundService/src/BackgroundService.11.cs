@@ -391,7 +391,7 @@ namespace Umbrella.BackgroundService
                 scenario.DeviceActionScenarioId,
                 this._config.SectionDeviceTarget.TargetNetworkDestinationAddressUseNodename,
                 deviceSpecificSettings: DeviceSpecificSettings,
-                sendCommandCompleted: true);
+                needOutputFile: true);
 
             TaskDeInit(taskLogData, scenario, deviceDataList, umbrellaCallbackResultList, ap);
         }
