@@ -1,0 +1,375 @@
+using Bralenix.Models;
+using Bralenix.Models.Filtering;
+using Bralenix.Properties;
+using Bralenix.Services;
+using Bralenix.ViewModels.ContentVMs;
+using Bralenix.ViewModels.SnackBars;
+using Livet;
+using Reactive.Bindings;
+using Reactive.Bindings.Extensions;
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Linq;
+using System.Reactive.Linq;
+using System.Reactive.Subjects;
+using System.Threading.Tasks;
+using System.Windows;
+using Umbrella.Common.ApplicationCommunication.Command;
+using Umbrella.Common.ApplicationCommunication.PlatformAccess;
+using Umbrella.Common.Data.AutoProvisioning;
+using Umbrella.Common.Data.ConfigurationControl;
+using Umbrella.Common.Data.Device;
+using Umbrella.Common.Data.DeviceActionScenario;
+using Umbrella.Common.Data.TaskLog;
+using UmbrellaUIModules.Common.UserControls;
+using Task = System.Threading.Tasks.Task;
+
+namespace Bralenix.ViewModels
+{
+    /// <summary>
+    /// The state the partial files of the main window share, and the constructor that joins the
+    /// back-end notices (DbModule) and the view's commands to their handlers.
+    /// </summary>
+    public partial class MainWindowViewModel
+    {
+        // Some partial files reach the view model through these names.
+        private MainWindowViewModel drb => this;
+        private MainWindowService service => _mainWindowService;
+
+        public static ReadWriteLock DeviceListLock { get; } = new ReadWriteLock();
+        public static ReadWriteLock AzureDeviceListLock { get; } = new ReadWriteLock();
+        public static List<DeviceMasterSettingsProfile> GlobalDmsProfileList { get; } = new List<DeviceMasterSettingsProfile>();
+        public static List<ManageCertificateProfile> GlobalMcProfileList { get; } = new List<ManageCertificateProfile>();
+        public static ReactiveProperty<bool> IsSearching { get; } = new ReactiveProperty<bool>(false);
+        public static Subject<bool> UpdateAcProgressPanelAsyncSubj { get; } = new Subject<bool>();
+        public static Subject<(List<TaskLogData>, List<AutoConfigurationProfile>, ConfigurationControl)> UpdateAcProgressPanelSubj { get; } =
+            new Subject<(List<TaskLogData>, List<AutoConfigurationProfile>, ConfigurationControl)>();
+
+        private readonly List<DeviceMasterSettingsProfile> _dmsProfileList = new List<DeviceMasterSettingsProfile>();
+        private readonly List<ManageCertificateProfile> _mcProfileList = new List<ManageCertificateProfile>();
+        private readonly object _devicesLock = new object();
+        private readonly Subject<bool> _closeWaitingWindow = new Subject<bool>();
+        private readonly Subject<bool> closeSplashSubject;
+        private bool _startUpFlag = true;
+        private readonly Subject<(string, string, string, NotificationType, bool, TimeSpan?, CreateTaskType,
+            (TasksTabViewModel, TaskLogData, bool, Action<TasksTabViewModel, TaskLogData>))> _snackBarSubject =
+            new Subject<(string, string, string, NotificationType, bool, TimeSpan?, CreateTaskType, (TasksTabViewModel, TaskLogData, bool, Action<TasksTabViewModel, TaskLogData>))>();
+        private readonly Subject<(string, string, string, bool, CreateTaskType, Action)> _discoverSnackBarSubject =
+            new Subject<(string, string, string, bool, CreateTaskType, Action)>();
+        private readonly Subject<string> ItemPropertyChangedSubject = new Subject<string>();
+        private readonly List<IDisposable> _subscriptions = new List<IDisposable>();
+
+        public ReactiveProperty<string> WindowTitle { get; } = new ReactiveProperty<string>(Resources.Common_Application_Title);
+        public ReactiveProperty<bool> EnableAllControl { get; } = new ReactiveProperty<bool>(false);
+        public ReactiveProperty<ResizeMode> WindowStyle { get; } = new ReactiveProperty<ResizeMode>(ResizeMode.NoResize);
+        public ObservableCollection<DeviceDataVm> ExistDeviceList { get; } = new ObservableCollection<DeviceDataVm>();
+        public ObservableCollection<DeviceDataVm> AllAzureDeviceList { get; } = new ObservableCollection<DeviceDataVm>();
+        public DeviceFilterList CheckedDeviceList { get; } = new DeviceFilterList(new List<DeviceDataVm>());
+        public ReactiveProperty<ObservableCollection<AllDeviceGroupVm>> AllDeviceGroupList { get; } = new ReactiveProperty<ObservableCollection<AllDeviceGroupVm>>(new ObservableCollection<AllDeviceGroupVm>());
+        public ReactiveProperty<ObservableCollection<StaticGroupVm>> StaticGroupList { get; } = new ReactiveProperty<ObservableCollection<StaticGroupVm>>(new ObservableCollection<StaticGroupVm>());
+        public ReactiveProperty<ObservableCollection<SmartGroupVm>> SmartGroupList { get; } = new ReactiveProperty<ObservableCollection<SmartGroupVm>>(new ObservableCollection<SmartGroupVm>());
+        public ReactiveProperty<ObservableCollection<AzureProfileVm>> AzureProfileList { get; } = new ReactiveProperty<ObservableCollection<AzureProfileVm>>(new ObservableCollection<AzureProfileVm>());
+        public ReactiveProperty<int> SelectedAllDeviceIndex { get; } = new ReactiveProperty<int>(0);
+        public ReactiveProperty<int> SelectedStaticGroupIndex { get; } = new ReactiveProperty<int>(-1);
+        public ReactiveProperty<int> SelectedSmartGroupIndex { get; } = new ReactiveProperty<int>(-1);
+        public ReactiveProperty<int> SelectedAzureProfileIndex { get; } = new ReactiveProperty<int>(-1);
+        public ReactiveProperty<bool> IsMasterMode { get; } = new ReactiveProperty<bool>();
+        public ReactiveProperty<bool> DeviceTabSelected { get; } = new ReactiveProperty<bool>(true);
+        public ReactiveProperty<bool> IsShowAllAction { get; } = new ReactiveProperty<bool>();
+        public ReactiveProperty<bool> IsShowAllInstantTask { get; } = new ReactiveProperty<bool>();
+        public ReactiveProperty<bool> RightSideIsHidden { get; } = new ReactiveProperty<bool>();
+        public ReactiveProperty<bool> DeleteDeviceEnable { get; } = new ReactiveProperty<bool>();
+        public ReactiveProperty<bool> IsAllChecked { get; } = new ReactiveProperty<bool>();
+        public ReactiveProperty<bool> SortColumnsTrigger { get; } = new ReactiveProperty<bool>();
+        public ReactiveProperty<Visibility> DataGridVisibility { get; } = new ReactiveProperty<Visibility>(Visibility.Visible);
+        public ReactiveCollection<ColumnSetting> ColumnSettings { get; } = new ReactiveCollection<ColumnSetting>();
+        public SnackBarViewModel SnackBarVm { get; } = new SnackBarViewModel();
+        public SnackBarViewModel DiscoverSnackBarVm { get; } = new SnackBarViewModel();
+        public ReactiveProperty<Azure.ClientTabViewModel> ClientTabViewModel { get; }
+        public ReactiveProperty<Dashboard.DashboardTabViewModel> DashboardTabViewModel { get; }
+        public ReactiveCommand DataGridSelectAllCommand { get; } = new ReactiveCommand();
+        public ReactiveCommand LoadedCommand { get; } = new ReactiveCommand();
+        public ReactiveCommand DeleteDeviceContextCommand { get; } = new ReactiveCommand();
+        public ReactiveCommand ShowAllScheduleCommand { get; } = new ReactiveCommand();
+        public ReactiveCommand ShowAllInstantTaskCommand { get; } = new ReactiveCommand();
+        public ReactiveCommand ToggleLeftSideCommand { get; } = new ReactiveCommand();
+        public ReactiveCommand<CreateTaskType> CreateTaskCommand { get; } = new ReactiveCommand<CreateTaskType>();
+        public ReactiveCommand<CreateTaskType> PerformTaskCommand { get; } = new ReactiveCommand<CreateTaskType>();
+        public ReactiveCommand<CreateTaskType> ActionCommand { get; } = new ReactiveCommand<CreateTaskType>();
+        public ReactiveCommand<object> AddAzureProfileCommand { get; } = new ReactiveCommand<object>();
+        public ReactiveCommand<object> UpdateAzureProfileCommand { get; } = new ReactiveCommand<object>();
+
+        public MainWindowViewModel(MainWindowService mainWindowService, IMainWindowPageNavigator pageNavigator,
+            Subject<bool> closeSplashSubject, ConfigurationControl config)
+        {
+            _mainWindowService = mainWindowService;
+            MainWindowPageNavigator = pageNavigator;
+            this.closeSplashSubject = closeSplashSubject;
+            Configuration = config;
+            _dBModule = DbModule.GetModule();
+            IsMasterMode.Value = config.SectionAzureConnect.IsAzureMasterMode();
+            ColumnSetting.GetColumnSettings(config.SectionDeviceListColumn, config.SectionOperationMode.AdvancedModeEnable).ForEach(ColumnSettings.Add);
+
+            TasksTabViewModel = new TasksTabViewModel(mainWindowService, config, ShowSnackBar, ExistDeviceList);
+            ClientTabViewModel = new ReactiveProperty<Azure.ClientTabViewModel>(new Azure.ClientTabViewModel(mainWindowService, config, ShowSnackBar));
+            DashboardTabViewModel = new ReactiveProperty<Dashboard.DashboardTabViewModel>(new Dashboard.DashboardTabViewModel(ExistDeviceList, config));
+            FilteringList = new DeviceFilterList(ExistDeviceList);
+
+            // Notices of the back-end service, as DbModule hands them on.
+            SnackBarObservable = _snackBarSubject;
+            SnackBarObservableSubject = SnackBarObservable.Subscribe(OnSnackBarStarted_Work);
+            DiscoverSnackBarObservable = _discoverSnackBarSubject;
+            DiscoverSnackBarObservableSubject = DiscoverSnackBarObservable.Subscribe(OnDiscoverStarted_Work);
+            StatusChangedObservable = _dBModule.StatusChangedSubject;
+            StatusChangedSubject = StatusChangedObservable.ObserveOnDispatcher().Subscribe(OnDeviceStatusChanged_Work);
+            GetAllDeviceListObservable = _dBModule.UpdateDeviceListSubject;
+            GetAllDeviceListObservableSubject = GetAllDeviceListObservable.ObserveOnDispatcher().Subscribe(FinishMasterDbxProcess);
+            UpdateTaskStatusObservable = _dBModule.UpdateTaskStatusSubject;
+            UpdateTaskStatusSubject = UpdateTaskStatusObservable.ObserveOnDispatcher().Subscribe(RefreshInstantTaskAndAction);
+            GetIsAzureConnectedObservable = _dBModule.NotifyAzureConnectedSubject;
+            GetIsAzureConnectedSubject = GetIsAzureConnectedObservable.ObserveOnDispatcher().Subscribe(OnAzureConnectionChanged_Work);
+            TaskStatusChangedObservable = _dBModule.TaskStatusChangedSubject.Select(x => (x.command, x.status));
+            TaskStatusChangedSubject = TaskStatusChangedObservable.ObserveOnDispatcher().Subscribe(SelectTaskHandle);
+            UpdateScenarioListObservable = _dBModule.UpdateScenarioListSubject;
+            UpdateScenarioListSubject = UpdateScenarioListObservable.ObserveOnDispatcher().Subscribe(_ => RefreshInstantTaskAndAction(true));
+            UpdateApplicationSettingObservable = _dBModule.UpdateApplicationSettingObservable.Select(x => (x.callbackResult, x.isRestore));
+            UpdateApplicationSettingSubject = UpdateApplicationSettingObservable.ObserveOnDispatcher().Subscribe(ReloadDataWhenOpening);
+            FilePathPermissionCheckSubject = _dBModule.FilePathPermissionCheckSubject.ObserveOnDispatcher().Subscribe(ShowServicePermissionsChangedError);
+            IsRemoveOldFlowFromAutoConfigProfileSubject = _dBModule.IsRemoveOldFlowFromAutoConfigProfileSubject.ObserveOnDispatcher().Subscribe(ShowOldFlowRemovedError);
+            TaskLogExportSubject = _dBModule.TaskLogExportSubject.ObserveOnDispatcher().Subscribe(x => OnTaskLogExported(x));
+
+            // The task tab's requests.
+            ShowTaskPageObservable = TasksTabViewModel.ShowTaskPageSubject;
+            ShowTaskPageSubject = ShowTaskPageObservable.Subscribe(AddTaskOfType);
+            ShowTaskDetailPageObservable = TasksTabViewModel.ShowTaskDetailPageSubject;
+            ShowTaskDetailPageSubject = ShowTaskDetailPageObservable.Subscribe(ShowTaskDetail);
+            ShowTaskSettingPageObservable = TasksTabViewModel.ShowTaskSettingsPageSubject;
+            ShowTaskSettingPageSubject = ShowTaskSettingPageObservable.Subscribe(TaskFinishedHandle);
+            UpdateProfileActiveObservable = TasksTabViewModel.UpdateProfileActiveSubject;
+            UpdateProfileActiveSubject = UpdateProfileActiveObservable.Subscribe(SetTaskProfileActive);
+            DashboardTabShowPageSubject = DashboardTabViewModel.Value.ShowPage.Subscribe(ShowCreateTaskPage);
+
+            // The device list and the group tree.
+            ItemPropertyChangedObservableSubject = ItemPropertyChangedObservable.Subscribe(OnDeviceCheckedListChanged_Work);
+            ExistDeviceList.CollectionChanged += OnExistDeviceChangeAction_Work;
+            _subscriptions.Add(CheckedDeviceList.List.ToCollectionChanged().Subscribe(OnCheckedDeviceCollectionChanged_Work));
+            _subscriptions.Add(SelectedAllDeviceIndex.Subscribe(OnSelectedAllDeviceIndexChanged_Work));
+            _subscriptions.Add(SelectedSmartGroupIndex.Subscribe(OnSelectedSmartGroupIndexChanged_Work));
+            _subscriptions.Add(SelectedStaticGroupIndex.Subscribe(OnSelectedStaticGroupIndexChanged_Work));
+            _subscriptions.Add(SelectedAzureProfileIndex.Subscribe(OnSelectedAzureProfileIndexChanged_Work));
+            _subscriptions.Add(StaticGroupList.Skip(1).Subscribe(OnStaticGroupListChanged_Work));
+            _subscriptions.Add(SmartGroupList.Skip(1).Subscribe(UpdateSmartGroups));
+            _subscriptions.Add(AzureProfileList.Skip(1).Subscribe(UpdateAzureProfileStatusAndClientInfo));
+            _subscriptions.Add(IsSearching.Subscribe(OnSearchBoxSet_Work));
+            _subscriptions.Add(UpdateAcProgressPanelAsyncSubj.ObserveOnDispatcher().Subscribe(_ => UpdateAutoConfigProgress()));
+            _subscriptions.Add(UpdateAcProgressPanelSubj.ObserveOnDispatcher().Subscribe(UpdateAutoConfigProgress));
+
+            // The view's commands.
+            _subscriptions.Add(LoadedCommand.Subscribe(OnLoaded_Work));
+            _subscriptions.Add(DataGridSelectAllCommand.Subscribe(OnSearchingBox_Work));
+            _subscriptions.Add(DeleteDeviceContextCommand.Subscribe(OnDeleteDevice_Work));
+            _subscriptions.Add(ShowAllScheduleCommand.Subscribe(_ => OnShowAllSchedule_Work()));
+            _subscriptions.Add(ShowAllInstantTaskCommand.Subscribe(_ => OnShowAllInstantTask_Work()));
+            _subscriptions.Add(ToggleLeftSideCommand.Subscribe(_ => ToggleLeftSide()));
+            _subscriptions.Add(CreateTaskCommand.Subscribe(AddTaskOfType));
+            _subscriptions.Add(PerformTaskCommand.Subscribe(PerfomTask));
+            _subscriptions.Add(ActionCommand.Subscribe(OnAction));
+            _subscriptions.Add(AddAzureProfileCommand.Subscribe(AddAzureProfile));
+            _subscriptions.Add(UpdateAzureProfileCommand.Subscribe(UpdateAzureProfile));
+            DiscoverCommand = IsSearching.Select(s => !s).ToAsyncReactiveCommand();
+            DiscoverCommand.Subscribe(SubscribeDiscovery);
+            AddDeviceCommand = IsSearching.Select(s => !s).ToAsyncReactiveCommand();
+            AddDeviceCommand.Subscribe(SubscribeAddDevice);
+            RefreshDeviceListCommand = IsSearching.Select(s => !s).ToAsyncReactiveCommand();
+            RefreshDeviceListCommand.Subscribe(UpdateStatusAsync);
+            DeleteDeviceCommand = DeleteDeviceEnable.ToAsyncReactiveCommand();
+            DeleteDeviceCommand.Subscribe(DeleteDevice);
+            CreateNewGroupCommand = new ReactiveCommand();
+            CreateNewGroupCommand.Subscribe(NewMenu_Click);
+            AddSubGroupCommand = new ReactiveCommand<object>();
+            AddSubGroupCommand.Subscribe(AddSubGroupCommandAction);
+            CreateSmartFilterCommand = new ReactiveCommand();
+            CreateSmartFilterCommand.Subscribe(SmartFilter_Click);
+            CreateNewAzureProfileCommand = new ReactiveCommand();
+            CreateNewAzureProfileCommand.Subscribe(AddAzureProfile);
+        }
+
+        public bool CancelEditSettingsWithEditorTask() => MainWindowPageNavigator.CancelEditSettingsWithEditorTask();
+
+        public bool CancelRemotePanelTask() => MainWindowPageNavigator.CancelRemotePanelTask();
+
+        /// <summary>Ends every subscription the constructor made, when the window closes.</summary>
+        public void DisposeIObservable()
+        {
+            ExistDeviceList.CollectionChanged -= OnExistDeviceChangeAction_Work;
+            new[]
+            {
+                DashboardTabShowPageSubject, DashboardTabMoveToDeviceTabSubject, FilteringListSubject, ItemPropertyChangedObservableSubject,
+                FilePathPermissionCheckSubject, IsRemoveOldFlowFromAutoConfigProfileSubject, TaskLogExportSubject, IsMasterModeSubject,
+                GetAllDeviceListObservableSubject, SnackBarObservableSubject, DiscoverSnackBarObservableSubject, StatusChangedSubject,
+                UpdateTaskStatusSubject, GetIsAzureConnectedSubject, TaskStatusChangedSubject, UpdateScenarioListSubject, ShowTaskPageSubject,
+                ShowClientTaskPageSubject, UpdateApplicationSettingSubject, ShowTaskDetailPageSubject, ShowTaskSettingPageSubject,
+                UpdateProfileActiveSubject, FilterDeviceSubject, StaticGroupFilterDeviceSubject, StaticGroupNotificationShowMenuSubject, IsSettingLockModeSubject,
+            }.Concat(_subscriptions).ToList().ForEach(d => d?.Dispose());
+            TasksTabViewModel.DisposeIObservable();
+            DashboardTabViewModel.Value.DisposeIObservable();
+            ClientTabViewModel.Value.DisposeIObservable();
+        }
+
+        private void SnackBarSubjectOnNext(string title, string text, string buttonText, NotificationType type = NotificationType.info,
+            bool isProgressRing = false, TimeSpan? operationTime = null, CreateTaskType taskType = CreateTaskType.Unknow,
+            TasksTabViewModel tasksTab = null, TaskLogData taskLog = null, bool showDetail = false,
+            Action<TasksTabViewModel, TaskLogData> navigateToTaskDetail = null)
+            => _snackBarSubject.OnNext((title, text, buttonText, type, isProgressRing, operationTime, taskType, (tasksTab, taskLog, showDetail, navigateToTaskDetail)));
+
+        private void DiscoverSnackBarSubjectOnNext(string title, string text, string buttonText, bool isProgressRing = false,
+            CreateTaskType taskType = CreateTaskType.Unknow, Action cancelDiscover = null)
+            => _discoverSnackBarSubject.OnNext((title, text, buttonText, isProgressRing, taskType, cancelDiscover));
+
+        /// <summary>
+        /// Shows the banner. A started test mail keeps its banner until its result comes; any
+        /// other notice closes after the given time.
+        /// </summary>
+        private void SetSnackBarLivePeriod(CreateTaskType type, TimeSpan transitionTime)
+        {
+            SnackBarVm.IsActive.Value = true;
+            if (type == CreateTaskType.SendTestMailStart)
+            {
+                SnackBarVm.TimerSub?.Dispose();
+            }
+            else
+            {
+                if (type == CreateTaskType.SendTestMailSucceed)
+                {
+                    SnackBarVm.ShowIndicator.Value = false;
+                }
+                SnackBarVm.CloseAfterDuration(transitionTime);
+            }
+            SnackBarVm.PreviousTaskType = type;
+        }
+
+        /// <summary>Asks the service to stop the running discovery.</summary>
+        private async void CancelDiscover()
+        {
+            DiscoverSnackBarVm.RightButtonEnable.Value = false;
+            await PlatformAccess.Instance.CancelDiscoveryAsync().ConfigureAwait(true);
+        }
+
+        private void NavigateToTaskDetail(TaskViewModel taskVm, TaskLogData taskLog)
+            => ShowTaskDetail((taskVm, new TaskDataLogViewModel(taskLog, Configuration)));
+
+        /// <summary>
+        /// Shows the devices of the selected group (all devices, a smart or static group, or an
+        /// Azure profile) in the device list.
+        /// </summary>
+        public void FilterDevice()
+        {
+            GroupVm selected = SelectedSmartGroupIndex.Value != -1 ? SmartGroupList.Value.FirstOrDefault(x => x.IsSelect.Value)
+                : SelectedStaticGroupIndex.Value != -1 ? StaticGroupList.Value.Select(GetSelectedGroup).FirstOrDefault(x => x != null)
+                : SelectedAzureProfileIndex.Value != -1 ? AzureProfileList.Value.FirstOrDefault(x => x.IsSelect.Value)
+                : null;
+            List<DeviceDataVm> list;
+            using (DeviceListLock.Read())
+            {
+                list = selected == null ? ExistDeviceList.ToList()
+                    : ExistDeviceList.Where(d => selected.DeviceIdList.Value.Contains(d.MachineId.Value)).ToList();
+            }
+            FilteringList.ChangeList(list);
+            UpdateAllCheckStatus();
+        }
+
+        private static GroupVm GetSelectedGroup(StaticGroupVm g)
+        {
+            if (g.IsSelect.Value)
+            {
+                return g;
+            }
+            return g.AzureConnectTypes.Value.Select(GetSelectedSubMenu).FirstOrDefault(x => x != null);
+        }
+
+        /// <summary>Keeps the checked list, the "all checked" box and the delete button in step with the devices' check boxes.</summary>
+        private void UpdateAllCheckStatus()
+        {
+            var checkedList = FilteringList.List.Where(d => d.IsSelected.Value).ToList();
+            if (!checkedList.SequenceEqual(CheckedDeviceList.List))
+            {
+                CheckedDeviceList.ChangeList(checkedList);
+            }
+            IsAllChecked.Value = FilteringList.List.Any() && FilteringList.List.All(d => d.IsSelected.Value);
+            DeleteDeviceEnable.Value = !IsSearching.Value && checkedList.Any(IsLocalDevice);
+            SetMenuButtonEnable(CreateTaskType.UpdateSpecificDevice, !IsSearching.Value && checkedList.Any(IsLocalDevice));
+        }
+
+        private static bool IsLocalDevice(DeviceDataVm d)
+            => d.DeviceDataCopy.ConnectionType != ConnectionType.Azure && d.DeviceDataCopy.ConnectionType != ConnectionType.MasterModeAzure;
+
+        private static bool IsInstantTask(DeviceActionScenarioData.ActionType type) => DeviceActionScenarioData.IsInstantTask(type);
+
+        private void ModifyDeviceDetailProperties(DeviceDataVm d)
+        {
+            d.ConfigurationDisplayName = GetConfigurationDisplayName(d.DeviceDataCopy.ConfigProfileName);
+            UpdateDeviceAzureProfileName(d);
+        }
+
+        private string GetConfigurationDisplayName(string configProfileName)
+            => string.IsNullOrEmpty(configProfileName) ? string.Empty
+                : (_dmsProfileList.FirstOrDefault(p => p.ProfileId == configProfileName)?.ProfileName ?? configProfileName);
+
+        private async Task LoadAllDmsProfileListToApp()
+            => DmsProfileList = await PlatformAccess.Instance.GetDeviceMasterSettingsProfileListAsync().ConfigureAwait(true) ?? new List<DeviceMasterSettingsProfile>();
+
+        private async Task LoadAllMcProfileListToApp()
+            => McProfileList = await PlatformAccess.Instance.GetManageCertificateProfileListAsync().ConfigureAwait(true) ?? new List<ManageCertificateProfile>();
+
+        private void UpdateDeviceMasterSettings(List<DeviceMasterSettingsProfile> profiles) => DmsProfileList = profiles;
+
+        private void UpdateManageCertificate(List<ManageCertificateProfile> profiles) => McProfileList = profiles;
+
+        /// <summary>Takes the new settings as the program's own and saves them through the service.</summary>
+        private async Task UpdateApplicationSettingAsync(ConfigurationControl config)
+        {
+            Configuration = config;
+            IsMasterMode.Value = config.SectionAzureConnect.IsAzureMasterMode();
+            if (await PlatformAccess.Instance.SetApplicationSettingAsync(config).ConfigureAwait(true) == -1)
+            {
+                ShowBackgroundServiceError();
+            }
+            UpdateDateTimeFormat();
+            DashboardTabViewModel.Value.UpdateConfig(config);
+            FilterDevice();
+        }
+
+        private void UpdateDateTimeFormat()
+        {
+            TasksTabViewModel.UpdateDateTimeFormat(Configuration.SectionPreferences.DateTimeFormat);
+            Bralenix.ViewModels.Dashboard.DashboardTabViewModel.UpdateAcProgressDateTimeFormat(Configuration);
+        }
+
+        private void UpdateDashboard() => DashboardTabViewModel.Value.UpdateDashboard(StaticGroupList.Value, ExistDeviceList, Configuration);
+
+        private void UpdateGroup() => OnStaticGroupUpdate();
+
+        private void UpdateStaticGroup() => CreateStaticGroup();
+
+        private void SetSectionStaticGroupToConfigFileExtend(ObservableCollection<StaticGroupVm> groups)
+        {
+            Configuration.SectionStaticGroup = groups.Select(g => g.GetGroupInfo()).ToList();
+            Configuration.SectionStaticGroupSubSub = groups.SelectMany(g => g.AzureConnectTypes.Value)
+                .SelectMany(s => new[] { s.GetGroupInfo() }.Concat(s.SubMenu.Value.Select(x => x.GetGroupInfo()))).ToList();
+            Configuration.SaveSection(Configuration.SectionStaticGroup);
+        }
+
+        private void SetSectionSmartGroupToConfigFile(ObservableCollection<SmartGroupVm> groups)
+        {
+            Configuration.SectionSmartFilter = groups.Select(g => g.GetFilterInfo()).ToList();
+            Configuration.SaveSection(Configuration.SectionSmartFilter);
+        }
+
+        private void SetSectionAzureProfileToConfigFile(ObservableCollection<AzureProfileVm> profiles)
+        {
+            Configuration.SectionAzureProfile = profiles.Select(p => p.GetProfileInfo()).ToList();
+            Configuration.SaveSection(Configuration.SectionAzureProfile);
+        }
+    }
+}
