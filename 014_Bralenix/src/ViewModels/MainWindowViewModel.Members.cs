@@ -1,4 +1,5 @@
 using Bralenix.Models;
+using Bralenix.Models.Configurations;
 using Bralenix.Models.Filtering;
 using Bralenix.Properties;
 using Bralenix.Services;
@@ -118,7 +119,8 @@ namespace Bralenix.ViewModels
 
             // Notices of the back-end service, as DbModule hands them on.
             SnackBarObservable = _snackBarSubject;
-            SnackBarObservableSubject = SnackBarObservable.Subscribe(OnSnackBarStarted_Work);
+            SnackBarObservableSubject = SnackBarObservable.Subscribe(x => OnSnackBarStarted_Work((x.Item1, x.Item2, x.Item3, x.Item4, x.Item5, x.Item6, x.Item7,
+                x.Item8.Item1, x.Item8.Item2, x.Item8.Item3, x.Item8.Item4)));
             DiscoverSnackBarObservable = _discoverSnackBarSubject;
             DiscoverSnackBarObservableSubject = DiscoverSnackBarObservable.Subscribe(OnDiscoverStarted_Work);
             StatusChangedObservable = _dBModule.StatusChangedSubject;
@@ -195,9 +197,19 @@ namespace Bralenix.ViewModels
             CreateNewAzureProfileCommand.Subscribe(AddAzureProfile);
         }
 
-        public bool CancelEditSettingsWithEditorTask() => MainWindowPageNavigator.CancelEditSettingsWithEditorTask();
+        public bool CancelEditSettingsWithEditorTask() => CancelPageTask<EditSettingsWithEditorPageViewModel>(vm => vm.CancelCommand);
 
-        public bool CancelRemotePanelTask() => MainWindowPageNavigator.CancelRemotePanelTask();
+        public bool CancelRemotePanelTask() => CancelPageTask<RemotePanelPageViewModel>(vm => vm.CancelCommand);
+
+        /// <summary>Cancels the task of the page the main frame shows, when it is a page of that kind; the window may then close.</summary>
+        private bool CancelPageTask<T>(Func<T, ReactiveCommand> cancelCommand) where T : class
+        {
+            if (((_mainWindowService.TargetWindow as Views.MainWindow)?.MainFrame.Content as FrameworkElement)?.DataContext is T vm)
+            {
+                cancelCommand(vm).Execute();
+            }
+            return true;
+        }
 
         /// <summary>Ends every subscription the constructor made, when the window closes.</summary>
         public void DisposeIObservable()
@@ -253,7 +265,9 @@ namespace Bralenix.ViewModels
         private async void CancelDiscover()
         {
             DiscoverSnackBarVm.RightButtonEnable.Value = false;
-            await PlatformAccess.Instance.CancelDiscoveryAsync().ConfigureAwait(true);
+            var scenarios = await PlatformAccess.Instance.GetDeviceActionScenarioAsync().ConfigureAwait(true) ?? new List<DeviceActionScenarioData>();
+            scenarios.Where(s => s.ActionTypeMainId == DeviceActionScenarioData.ActionType.Discover || s.ActionTypeMainId == DeviceActionScenarioData.ActionType.Refresh)
+                .ToList().ForEach(s => PlatformAccess.Instance.CancelScenario(s.DeviceActionScenarioId));
         }
 
         private void NavigateToTaskDetail(TaskViewModel taskVm, TaskLogData taskLog)
@@ -314,7 +328,7 @@ namespace Bralenix.ViewModels
 
         private string GetConfigurationDisplayName(string configProfileName)
             => string.IsNullOrEmpty(configProfileName) ? string.Empty
-                : (_dmsProfileList.FirstOrDefault(p => p.ProfileId == configProfileName)?.ProfileName ?? configProfileName);
+                : (_dmsProfileList.FirstOrDefault(p => p.ProfileId == configProfileName)?.Name ?? configProfileName);
 
         private async Task LoadAllDmsProfileListToApp()
             => DmsProfileList = await PlatformAccess.Instance.GetDeviceMasterSettingsProfileListAsync().ConfigureAwait(true) ?? new List<DeviceMasterSettingsProfile>();
@@ -331,10 +345,7 @@ namespace Bralenix.ViewModels
         {
             Configuration = config;
             IsMasterMode.Value = config.SectionAzureConnect.IsAzureMasterMode();
-            if (await PlatformAccess.Instance.SetApplicationSettingAsync(config).ConfigureAwait(true) == -1)
-            {
-                ShowBackgroundServiceError();
-            }
+            await Task.Run(() => new ConfigurationFileSaver().SaveDefaultConfigurationControl(config)).ConfigureAwait(true);
             UpdateDateTimeFormat();
             DashboardTabViewModel.Value.UpdateConfig(config);
             FilterDevice();
@@ -342,7 +353,7 @@ namespace Bralenix.ViewModels
 
         private void UpdateDateTimeFormat()
         {
-            TasksTabViewModel.UpdateDateTimeFormat(Configuration.SectionPreferences.DateTimeFormat);
+            TasksTabViewModel.UpdateDateTimeFormat(Configuration.SectionPreferences.DateFormat);
             Bralenix.ViewModels.Dashboard.DashboardTabViewModel.UpdateAcProgressDateTimeFormat(Configuration);
         }
 
@@ -357,19 +368,19 @@ namespace Bralenix.ViewModels
             Configuration.SectionStaticGroup = groups.Select(g => g.GetGroupInfo()).ToList();
             Configuration.SectionStaticGroupSubSub = groups.SelectMany(g => g.AzureConnectTypes.Value)
                 .SelectMany(s => new[] { s.GetGroupInfo() }.Concat(s.SubMenu.Value.Select(x => x.GetGroupInfo()))).ToList();
-            Configuration.SaveSection(Configuration.SectionStaticGroup);
+            new ConfigurationFileSaver().SaveDefaultConfigurationControl(Configuration);
         }
 
         private void SetSectionSmartGroupToConfigFile(ObservableCollection<SmartGroupVm> groups)
         {
             Configuration.SectionSmartFilter = groups.Select(g => g.GetFilterInfo()).ToList();
-            Configuration.SaveSection(Configuration.SectionSmartFilter);
+            new ConfigurationFileSaver().SaveDefaultConfigurationControl(Configuration);
         }
 
         private void SetSectionAzureProfileToConfigFile(ObservableCollection<AzureProfileVm> profiles)
         {
             Configuration.SectionAzureProfile = profiles.Select(p => p.GetProfileInfo()).ToList();
-            Configuration.SaveSection(Configuration.SectionAzureProfile);
+            new ConfigurationFileSaver().SaveDefaultConfigurationControl(Configuration);
         }
     }
 }

@@ -17,5 +17,8 @@ namespace Umbrella.Common.Data.ConfigurationControl
         [SectionKey("mode", true)]
         [JsonProperty(PropertyName = "mode")]
         public ModeFilter Mode { get; set; }
+
+        /// <summary>Whether this PC is the master of the Azure connection (used by 014).</summary>
+        public bool IsAzureMasterMode() => Mode == ModeFilter.Master;
     }
 }

@@ -20,7 +20,9 @@ namespace Umbrella.Common.Data.TaskLog
         // used by 010 (the service)
         Complete = Completed, Success = Completed, Successful = Completed, OK = Completed, Normal = Completed,
         Warning = Attention, Warning1 = Attention, PartialFailure = Attention, Fail = Error, Failed = Error, Failure = Error,
-        Cancel = Stop, Cancelled = Stop, Interrupt = Stop
+        Cancel = Stop, Cancelled = Stop, Interrupt = Stop,
+        // used by 014: a task that ended with an error
+        Aborted = Error
 
     }
 }
