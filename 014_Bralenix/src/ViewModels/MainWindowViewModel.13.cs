@@ -46,7 +46,7 @@ namespace Bralenix.ViewModels
                 {
                     foreach (var x in list)
                     {
-                        drb.ExistDeviceList.Add(new DeviceDataVm(drb, x)
+                        drb.ExistDeviceList.Add(new DeviceDataVm(x)
                             { ConfigurationDisplayName = drb.GetConfigurationDisplayName(x.ConfigProfileName) });
                     }
                 });

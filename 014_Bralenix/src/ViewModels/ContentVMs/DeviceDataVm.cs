@@ -1,5 +1,12 @@
 using Livet;
+using Reactive.Bindings;
+using System;
+using System.Collections.ObjectModel;
+using System.Linq;
+using System.Reactive.Linq;
+using System.Reactive.Subjects;
 using Umbrella.Common.Data.Device;
+using Umbrella.Common.Data.Phoenix;
 
 namespace Bralenix.ViewModels.ContentVMs
 {
@@ -11,8 +18,135 @@ namespace Bralenix.ViewModels.ContentVMs
         public DeviceDataVm(DeviceData data)
         {
             Data = data;
+            UpdateDeviceData(data);
+            // Every change of a shown value is told to the main window under the property's name.
+            var reactive = GetType().GetProperties().Where(p => typeof(IObservable<object>).IsAssignableFrom(p.PropertyType) && p.Name != nameof(PropertyChangedObservable)).ToList();
+            _changes = reactive.Select(p => ((IObservable<object>)p.GetValue(this)).Skip(1).Subscribe(_ => _propertyChanged.OnNext(p.Name))).ToList();
         }
 
         public DeviceData Data { get; private set; }
+
+        /// <summary>The device data the list was built from (the same object as Data).</summary>
+        public DeviceData DeviceDataCopy => Data;
+
+        private readonly Subject<string> _propertyChanged = new Subject<string>();
+        private readonly System.Collections.Generic.List<IDisposable> _changes;
+        public IObservable<string> PropertyChangedObservable => _propertyChanged;
+        public IDisposable PropertyChangedObservableSubject { get; set; }
+
+        public string ConfigurationDisplayName { get; set; } = string.Empty;
+        public ObservableCollection<string> DeviceLogProfiles { get; } = new ObservableCollection<string>();
+        public ObservableCollection<string> NotificationProfiles { get; } = new ObservableCollection<string>();
+        public ReactiveProperty<bool> IsSelected { get; } = new ReactiveProperty<bool>(false);
+        public ReactiveProperty<DeviceStatus> Status { get; } = new ReactiveProperty<DeviceStatus>();
+        public ReactiveProperty<bool> IsUnConfigured { get; } = new ReactiveProperty<bool>();
+        public ReactiveProperty<bool> IsSupported { get; } = new ReactiveProperty<bool>(true);
+        public ReactiveProperty<string> Support { get; } = new ReactiveProperty<string>(string.Empty);
+        public ReactiveProperty<string> MachineId { get; } = new ReactiveProperty<string>();
+        public ReactiveProperty<string> NodeName { get; } = new ReactiveProperty<string>();
+        public ReactiveProperty<string> ModelName { get; } = new ReactiveProperty<string>();
+        public ReactiveProperty<string> SerialNumber { get; } = new ReactiveProperty<string>();
+        public ReactiveProperty<string> IpAddress { get; } = new ReactiveProperty<string>();
+        public ReactiveProperty<string> MacAddress { get; } = new ReactiveProperty<string>();
+        public ReactiveProperty<string> Location { get; } = new ReactiveProperty<string>();
+        public ReactiveProperty<string> Contact { get; } = new ReactiveProperty<string>();
+        public ReactiveProperty<string> SubnetMask { get; } = new ReactiveProperty<string>();
+        public ReactiveProperty<string> Gateway { get; } = new ReactiveProperty<string>();
+        public ReactiveProperty<string> MainFirmwareVersion { get; } = new ReactiveProperty<string>();
+        public ReactiveProperty<string> SubFirmwareVersion { get; } = new ReactiveProperty<string>();
+        public ReactiveProperty<CommunicationType> CommunicationType { get; } = new ReactiveProperty<CommunicationType>();
+        public ReactiveProperty<DeviceMaker> DeviceMaker { get; } = new ReactiveProperty<DeviceMaker>();
+        public ReactiveProperty<ModelType> ModelType { get; } = new ReactiveProperty<ModelType>();
+        public ReactiveProperty<BootMethod> BootMethod { get; } = new ReactiveProperty<BootMethod>();
+        public ReactiveProperty<int?> SchemaVersion { get; } = new ReactiveProperty<int?>();
+        public ReactiveProperty<int?> CustomUiLockState { get; } = new ReactiveProperty<int?>();
+        public ReactiveProperty<bool> IsPasswordLock { get; } = new ReactiveProperty<bool>();
+        public ReactiveProperty<bool> CryptPjlSupport { get; } = new ReactiveProperty<bool>();
+        public ReactiveProperty<bool> LightSolutionSupport { get; } = new ReactiveProperty<bool>();
+        public ReactiveProperty<bool> LightSolutionNeedRecovery { get; } = new ReactiveProperty<bool>();
+        public ReactiveProperty<bool?> NewFirmwareIsAvailableFlag { get; } = new ReactiveProperty<bool?>();
+        public ReactiveProperty<bool> IsSupportOdmTypeDeployment { get; } = new ReactiveProperty<bool>();
+        public ReactiveProperty<PhoenixCapability> PhoenixCapability { get; } = new ReactiveProperty<PhoenixCapability>();
+        public ReactiveProperty<string> DeviceMasterSettingsProfileId { get; } = new ReactiveProperty<string>();
+        public ReactiveProperty<string> DeviceMasterSettingsProfileString { get; } = new ReactiveProperty<string>();
+        public ReactiveProperty<string> ManageCertificateProfileId { get; } = new ReactiveProperty<string>();
+        public ReactiveProperty<string> ManageCertificateProfileString { get; } = new ReactiveProperty<string>();
+        public ReactiveProperty<string> SupplyCartridgeNumberC { get; } = new ReactiveProperty<string>();
+        public ReactiveProperty<string> SupplyCartridgeNumberM { get; } = new ReactiveProperty<string>();
+        public ReactiveProperty<string> SupplyCartridgeNumberY { get; } = new ReactiveProperty<string>();
+        public ReactiveProperty<string> SupplyCartridgeNumberK { get; } = new ReactiveProperty<string>();
+        public ReactiveProperty<string> AzureProfile { get; } = new ReactiveProperty<string>();
+
+        /// <summary>Takes the values of the device data into the shown properties.</summary>
+        public void UpdateDeviceData(DeviceData d)
+        {
+            Data = d;
+            MachineId.Value = d.MachineId;
+            NodeName.Value = d.NodeName;
+            ModelName.Value = d.ModelName;
+            SerialNumber.Value = d.Serial;
+            IpAddress.Value = d.Ip;
+            MacAddress.Value = d.MacAddress;
+            Location.Value = d.Location;
+            Contact.Value = d.Contact;
+            SubnetMask.Value = d.SubnetMask;
+            Gateway.Value = d.Gateway;
+            MainFirmwareVersion.Value = d.MainFirmwareVersion;
+            SubFirmwareVersion.Value = d.SubFirmwareVersion;
+            CommunicationType.Value = d.CommunicationType;
+            DeviceMaker.Value = d.DeviceMaker;
+            ModelType.Value = d.ModelType;
+            BootMethod.Value = d.BootMethod;
+            SchemaVersion.Value = d.SchemaVersion;
+            CustomUiLockState.Value = d.CustomUiLockState;
+            IsPasswordLock.Value = d.IsPasswordLock;
+            CryptPjlSupport.Value = d.CryptPjlSupport;
+            LightSolutionSupport.Value = d.LightSolutionSupport;
+            LightSolutionNeedRecovery.Value = d.LightSolutionNeedRecovery;
+            NewFirmwareIsAvailableFlag.Value = d.NewFirmwareIsAvailableFlag;
+            IsSupportOdmTypeDeployment.Value = d.IsSupportOdmTypeDeployment;
+            PhoenixCapability.Value = d.PhoenixCapability;
+            DeviceMasterSettingsProfileId.Value = d.DeviceMasterSettingsProfileId;
+            DeviceMasterSettingsProfileString.Value = d.DeviceMasterSettingsProfileString;
+            ManageCertificateProfileId.Value = d.ManageCertificateProfileId;
+            ManageCertificateProfileString.Value = d.ManageCertificateProfileString;
+            SupplyCartridgeNumberC.Value = d.SupplyCartridgeNumberC;
+            SupplyCartridgeNumberM.Value = d.SupplyCartridgeNumberM;
+            SupplyCartridgeNumberY.Value = d.SupplyCartridgeNumberY;
+            SupplyCartridgeNumberK.Value = d.SupplyCartridgeNumberK;
+            AzureProfile.Value = d.AzureProfile;
+            DeviceLogProfiles.Clear();
+            d.DeviceLogProfiles.ForEach(DeviceLogProfiles.Add);
+            NotificationProfiles.Clear();
+            d.NotificationProfiles.ForEach(NotificationProfiles.Add);
+            ChangeStatus(ToStatus(d));
+        }
+
+        /// <summary>The list's status of a device, from its connection and status color.</summary>
+        public static DeviceStatus ToStatus(DeviceData d)
+        {
+            if (!d.Connected)
+            {
+                return DeviceStatus.ConnectionError;
+            }
+            switch (d.DeviceStatusColor)
+            {
+                case DeviceStatusColor.ErrorColor: return DeviceStatus.Error;
+                case DeviceStatusColor.WarningColor: return DeviceStatus.Warning;
+                default: return DeviceStatus.Ready;
+            }
+        }
+
+        public void ChangeStatus(DeviceStatus status)
+        {
+            Status.Value = status;
+            IsUnConfigured.Value = status == DeviceStatus.UnConfigured;
+        }
+
+        public void DisposeIObservable()
+        {
+            _changes.ForEach(d => d.Dispose());
+            PropertyChangedObservableSubject?.Dispose();
+        }
     }
 }
