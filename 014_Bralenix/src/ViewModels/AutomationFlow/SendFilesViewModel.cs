@@ -29,6 +29,9 @@ using Bralenix.Models.Configurations;
 
 namespace Bralenix.ViewModels.AutomationFlow
 {
+    // The scenario's action types, not the view's own ActionType of Bralenix.ViewModels.
+    using ActionType = Umbrella.Common.Data.DeviceActionScenario.DeviceActionScenarioData.ActionType;
+
     public class SendFilesViewModel : ViewModel, IAutomationFlowBase
     {
         private readonly AutomationFlowService _automationFlowService;
