@@ -4,6 +4,7 @@
 # read back and a password that is set is then required. Python 3.11 standard library only;
 # the HTTPS certificate is made at start with the openssl command-line tool.
 import base64
+import datetime
 import hashlib
 import io
 import json
@@ -95,7 +96,8 @@ def _cert_facts(pem):
     facts = dict(line.split("=", 1) for line in out.splitlines() if "=" in line)
     cn = facts.get("subject", "")
     cn = cn.split("CN=", 1)[1].split(",")[0] if "CN=" in cn else cn
-    return cn, facts.get("notAfter", "")
+    expire = datetime.datetime.strptime(facts.get("notAfter", ""), "%b %d %H:%M:%S %Y %Z")
+    return cn, expire.strftime("%Y-%m-%dT%H:%M:%SZ")
 
 
 class Handler(BaseHTTPRequestHandler):
@@ -355,8 +357,6 @@ class Handler(BaseHTTPRequestHandler):
                            "-subj", "/CN=" + (cn or "printer")).decode()
             return self._send(200, {"status": 0, "body": csr})
         if job in ("create_self_signed_cert", "install_cert"):
-            if not free:
-                return self._send(200, {"status": 9})
             if job == "install_cert":
                 pem = str(req.get("body", ""))
                 try:
@@ -367,8 +367,15 @@ class Handler(BaseHTTPRequestHandler):
                 cn = str(req.get("common_name", ""))
                 pem = _make_cert(cn or "printer")
                 expire = str(req.get("valid_date", ""))
-            st.certs.append({"id": free[0], "common_name": cn, "expire_date": expire, "pem": pem})
-            return self._send(200, {"status": 0, "id": free[0]})
+            # A certificate of the same common name is replaced (renewed) in its entry.
+            same = next((c for c in st.certs if c["common_name"] == cn), None)
+            if same is None and not free:
+                return self._send(200, {"status": 9})
+            if same is not None:
+                st.certs.remove(same)
+            idx = same["id"] if same is not None else free[0]
+            st.certs.append({"id": idx, "common_name": cn, "expire_date": expire, "pem": pem})
+            return self._send(200, {"status": 0, "id": idx})
         return self._send(404, {"status": 6})
 
 

@@ -44,8 +44,8 @@ namespace Umbrella.PF.BusinessLogic.CertificationInfo
                     var result = await CertificationInfoTask.GetCertInfoAsync(deviceData.Ip, devicePassword, certificateType: certificateType).ConfigureAwait(false);
                     jString = result.jString;
                     var warningInfoList = result.settingErrorInfoList;
-                    // Only the first warning decides the result; when there are no warnings, or
-                    // the type is not listed, the result stays NG.
+                    // Only the first warning decides the result; a type not listed stays NG, and
+                    // no warning at all is a success.
                     if((warningInfoList != null) && (warningInfoList.Count != 0) && ( warningInfoList.First() != null))
                     {
                         switch (warningInfoList.First().Type)
@@ -58,6 +58,10 @@ namespace Umbrella.PF.BusinessLogic.CertificationInfo
                             case SettingErrorInfo.ErrorType.DeviceInternalError: callbackResult = CallbackResult.DeviceInternalError; break;
                             default: break;
                         }
+                    }
+                    else
+                    {
+                        callbackResult = CallbackResult.Success;
                     }
                 }
                 catch (Exception)

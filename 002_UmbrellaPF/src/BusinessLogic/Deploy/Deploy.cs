@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Security.Cryptography.X509Certificates;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
@@ -13,8 +14,12 @@ using Umbrella.Common.Data.Deploy;
 using Umbrella.Common.Data.Device;
 using Umbrella.Common.Data.Log;
 using Umbrella.Common.Data.Result;
+using Umbrella.Common.Log;
+using Umbrella.Common.Deployment;
 using Umbrella.Common.Util;
 using Umbrella.Common.Util.Deploy;
+using Umbrella.PF.BusinessLogic.CertificationInfo;
+using Umbrella.PF.Control.CertJob;
 using Umbrella.PF.Control.Deploy;
 using Umbrella.PF.Control.Deploy.Extensions;
 using Umbrella.PF.Control.Deploy.SettingTask;
@@ -405,6 +410,91 @@ namespace Umbrella.PF.BusinessLogic.Deploy
             };
             await commander.Execute(profiles, cancelToken, Path.Combine(Path.GetTempPath(), "recovery.log")).ConfigureAwait(false);
             return profiles.Select(p => results.TryGetValue(p.UniqueID, out var r) ? r : new UmbrellaCallbackResult { MachineId = p.Profile.Device.MachineId, Result = CallbackResult.Failure }).ToList();
+        }
+
+        /// <summary>
+        /// Renews device certificates: each certificate file (PEM) in options.InputDir whose common
+        /// name is that of a device certificate due for renewal (expired, or within options.Period
+        /// days) and that expires later is installed through CertJob; with AddNewCertificate every
+        /// file is installed. listedResults holds the devices' certificate lists
+        /// (ListCertInfoManager); when it is empty the devices are listed first. Each device's list
+        /// comes back with the new expiry dates and what is still to be done.
+        /// </summary>
+        public async Task<List<ManageCertCallbackResult>> ManageCertificateAsync(Action<ManageCertCallbackResult> callback, List<DeviceData> devices,
+            ManageCertificateCommandOptions options, ConfigurationControl config, List<ManageCertCallbackResult> listedResults, CancellationToken cancelToken,
+            CertificateType certificateType = CertificateType.Client)
+        {
+            var listed = listedResults.Count != 0 ? listedResults
+                : await ListCertInfoManager.ListCertInfoAsync(config, devices, options.Password, options.Period, certificateType).ConfigureAwait(false);
+            var files = ReadCertificateFiles(options.InputDir);
+            var snmpConfig = config.SectionSnmp.ConvertToSnmpConfig();
+            var results = new List<ManageCertCallbackResult>();
+            foreach (var entry in listed)
+            {
+                if (entry.Result == CallbackResult.Success)
+                {
+                    var device = entry.DeviceData;
+                    device.DevicePassword = options.Password ?? device.DevicePassword;
+                    var certs = entry.CertInfoToDeployList ?? new List<CertificationInfoToDeploy>();
+                    foreach (var file in files.Where(f => options.AddNewCertificate || certs.Any(c => c.ExpireDateStatus != ExpireDateStatus.Ok
+                        && string.Equals(c.CommonName, f.CommonName, StringComparison.OrdinalIgnoreCase) && f.ExpireDate > c.ExpireDate)))
+                    {
+                        var (jobResult, _) = (await new CertJob().CertJobAsync(null, new[] { new KeyValuePair<DeviceData, string>(device, file.FilePath) },
+                            snmpConfig, cancelToken, CertJobType.InstallCert, config.SectionDeviceTarget.TargetNetworkDestinationAddressUseNodename).ConfigureAwait(false))[0];
+                        var renewed = certs.Where(c => string.Equals(c.CommonName, file.CommonName, StringComparison.OrdinalIgnoreCase)).ToList();
+                        if (renewed.Count == 0)
+                        {
+                            renewed.Add(new CertificationInfoToDeploy { IpAddress = device.Ip, NodeName = device.NodeName, CommonName = file.CommonName });
+                            certs.Add(renewed[0]);
+                        }
+                        renewed.ForEach(c =>
+                        {
+                            c.NewExpireDate = file.ExpireDate;
+                            c.WillUpdateBy = file.FilePath;
+                            c.Result = jobResult.Result;
+                        });
+                        entry.Result = entry.Result == CallbackResult.Success ? jobResult.Result : entry.Result;
+                    }
+                    certs.ForEach(c => c.CheckExpireDateStatus(options.Period, true));
+                    entry.CertInfoToDeployList = certs;
+                }
+                results.Add(entry);
+                callback?.Invoke(entry);
+            }
+            return results;
+        }
+
+        /// <summary>The certificates (PEM) in a folder, with their common names and expiry dates; other files are passed over.</summary>
+        private static List<CertificationInfoForFile> ReadCertificateFiles(string folder)
+        {
+            const string begin = "-----BEGIN CERTIFICATE-----", end = "-----END CERTIFICATE-----";
+            var files = new List<CertificationInfoForFile>();
+            foreach (var path in string.IsNullOrEmpty(folder) || !Directory.Exists(folder) ? new string[0] : Directory.GetFiles(folder))
+            {
+                var text = File.ReadAllText(path);
+                var start = text.IndexOf(begin, StringComparison.Ordinal);
+                var stop = start < 0 ? -1 : text.IndexOf(end, start, StringComparison.Ordinal);
+                if (stop < 0)
+                {
+                    continue;
+                }
+                try
+                {
+                    var cert = new X509Certificate2(Convert.FromBase64String(text.Substring(start + begin.Length, stop - start - begin.Length)));
+                    files.Add(new CertificationInfoForFile
+                    {
+                        FilePath = path,
+                        CommonName = cert.GetNameInfo(X509NameType.SimpleName, false),
+                        ExpireDate = new DateTimeOffset(cert.NotAfter),
+                        PasswordError = false,
+                    });
+                }
+                catch (Exception ex) when (ex is FormatException || ex is System.Security.Cryptography.CryptographicException)
+                {
+                    Logger.Error(LogCategory.CertJob, "Not a certificate: " + path);
+                }
+            }
+            return files;
         }
 
         /// <summary>The engine reads SNMP and device search settings from these statics.</summary>
