@@ -35,6 +35,8 @@ namespace Umbrella.Common.Deployment
         FailedToDecryptDkeyFile = 70015,
         FailedToDecryptProfile = 70016,
         InvalidPasswordProhibited = 70017,
+        // used by 002 (Mcommon: the same device twice in a profile)
+        PF_DEVICE_DUPLICATED = 70018,
     }
 
 }

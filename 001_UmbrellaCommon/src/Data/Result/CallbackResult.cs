@@ -400,5 +400,8 @@ namespace Umbrella.Common.Data.Result
         WriteLock,
         WriteLockPassword,
         ZipFileNotExist,
+        // used by 002 (Mapply: the device is not in administrator mode; no profile gives the device a password)
+        Fail_NotAdminMode = 900,
+        NoPasswordSet,
     }
 }

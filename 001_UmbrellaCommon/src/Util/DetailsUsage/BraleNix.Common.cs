@@ -67,7 +67,10 @@ namespace Umbrella.Common.Util.Deploy
             // added for 002 issue 5 (vendor list, ODM scanner packages)
             Specified,
             Ads4_Cds3,
-            CDS3
+            CDS3,
+            // the names 002's Mapply (.edpk) and MUP registration give the AES kind
+            FileFormat = Other,
+            AESCrypto = Other
         }
 
         public class EncryptInfo

@@ -6,18 +6,13 @@ using System.Linq;
 using System;
 using Umbrella.Common.Data.Result;
 using System.Net.NetworkInformation;
-using Umbrella.Common.Utilities;
 using Umbrella.Common.Util;
-using Umbrella.Common.Setting;
 using Umbrella.Common.Data.Snmp;
 using Umbrella.Common.Data.ConfigurationControl;
-using Umbrella.Common.Print;
 using Umbrella.PF.Control.Deploy.Extensions;
-using Umbrella.Common.Command.Data;
 using Umbrella.Common.Log;
 using Umbrella.Common.Data.Log;
 using Umbrella.Common.Data.Device;
-using Umbrella.Common.Log.Schema;
 using static Umbrella.PF.Control.Deploy.MupRegisterCommander;
 
 namespace Umbrella.PF.BusinessLogic.Deploy

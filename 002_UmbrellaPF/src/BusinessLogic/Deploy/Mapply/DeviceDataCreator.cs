@@ -8,7 +8,6 @@ using Umbrella.Common.Data.Device;
 using Umbrella.Common.Deployment;
 using Umbrella.Common.Util;
 using Umbrella.PF.BusinessLogic.Discovery;
-using Umbrella.PF.Data.Protocol;
 
 namespace Umbrella.PF.BusinessLogic.Deploy.Mapply
 {

@@ -16,7 +16,6 @@ using Umbrella.Common.Deployment;
 using Umbrella.Common.Log;
 using Umbrella.Common.Util;
 using Umbrella.Common.Util.Deploy;
-using Umbrella.PF.BusinessLogic.Util.Deploy;
 
 namespace Umbrella.PF.BusinessLogic.Deploy.Mapply
 {
@@ -34,7 +33,7 @@ namespace Umbrella.PF.BusinessLogic.Deploy.Mapply
             // The cast selects the base-class check, so shared option errors are reported before
             // the mapply-specific rule below.
             var optionsCheck = ((MultiCommonOption)mapplyCommandOptions).IsValid();
-            if (!optionsCheck.success)
+            if (!optionsCheck.result)
             {
                 return optionsCheck;
             }
@@ -44,7 +43,7 @@ namespace Umbrella.PF.BusinessLogic.Deploy.Mapply
             if (mapplyCommandOptions.CreateFileOnly && mapplyCommandOptions.OutputDirPath == null)
             {
                 return (false, $"You must specify an output path by --outputdir in the case you use --createfileonly.", 
-                    AppLayerResult.NoneRelevantMatchingOptionSpecified);
+                    AppLayerResult.InvalidParameter);
             }
 
             // Zero stands for the default result code that accompanies a successful check.
@@ -187,7 +186,7 @@ namespace Umbrella.PF.BusinessLogic.Deploy.Mapply
             if (readResult != 0)
             {
                 Logger.Error(LogCategory.Application, "Can't read Deployment Profile(file = " + deploymentProfilePath + "), error = " + Enum.GetName(typeof(ValidateDeploymentProfileResult), readResult) + ")");
-                return deviceDataList.Select(device => new UmbrellaCallbackResult { MachineId = device.MachineId, Result = CallbackResult.InvalidDeploymentProfileFileValue }).ToList();
+                return deviceDataList.Select(device => new UmbrellaCallbackResult { MachineId = device.MachineId, Result = CallbackResult.InvalidDeployFile }).ToList();
             }
 
             return await ExecuteByMapplyProfilesAsync(deviceDataList, profiles, config, bUseNodeName, callbackAction, delimiter, cancelToken).ConfigureAwait(false);
@@ -215,12 +214,12 @@ namespace Umbrella.PF.BusinessLogic.Deploy.Mapply
                 // later ones are ignored for it.
                 MapplyProfile profile = mapplyProfiles.FirstOrDefault(profile => profile.IsMatch(device));
                 // The support check runs before the null check. When no profile matches, the file
-                // name is null and the device can still be reported as OtherModel rather than
+                // name is null and the device can still be reported as NotSupportedModel rather than
                 // NoPasswordSet.
                 if (!IsMapplySupported(device, profile?.SettingFileData.FullName))
                 {
-                    callbackAction.Invoke(new DeployResult(device.MachineId, CallbackResult.OtherModel, null, null));
-                    notFoundResults.Add(new UmbrellaCallbackResult { MachineId = device.MachineId, Result = CallbackResult.OtherModel });
+                    callbackAction.Invoke(new DeployResult(device.MachineId, CallbackResult.NotSupportedModel, null, null));
+                    notFoundResults.Add(new UmbrellaCallbackResult { MachineId = device.MachineId, Result = CallbackResult.NotSupportedModel });
                     continue;
                 }
 
@@ -247,9 +246,9 @@ namespace Umbrella.PF.BusinessLogic.Deploy.Mapply
 
         private static bool IsMapplySupported(DeviceData device, string filename)
         {
-            // A device qualifies only if it uses Phoenix communication, passes the deploy check
+            // A device qualifies only if it is on the network, passes the deploy check
             // for this file, and is not of the ODM deployment type.
-            return device.CommunicationType == CommunicationType.Phoenix && Umbrella.PF.BusinessLogic.Deploy.Deploy.IsDeploySupported(device, filename) && !device.IsSupportOdmTypeDeployment;
+            return device.CommunicationType == CommunicationType.Network && Umbrella.PF.BusinessLogic.Deploy.Deploy.IsDeploySupported(device, filename) && !device.IsSupportOdmTypeDeployment;
         }
 
         public List<MapplyProfile> RemoveInValidProfiles(IEnumerable<MapplyProfile> mapplyProfiles)
@@ -291,12 +290,12 @@ namespace Umbrella.PF.BusinessLogic.Deploy.Mapply
         {
             if (!File.Exists(filePath))
             {
-                return (ValidateDeploymentProfileResult.FileNotFound, null);
+                return (ValidateDeploymentProfileResult.NotExist, null);
             }
 
             if (!IsFileAccesible(filePath))
             {
-                return (ValidateDeploymentProfileResult.FileIsInUse, null);
+                return (ValidateDeploymentProfileResult.CanNotAccess, null);
             }
 
             MapplyProfileManager mapplyProfileManager;
@@ -311,11 +310,11 @@ namespace Umbrella.PF.BusinessLogic.Deploy.Mapply
             }
             catch (ZipException)
             {
-                return (ValidateDeploymentProfileResult.InvalidPassword, null);
+                return (ValidateDeploymentProfileResult.InvalidZipPassword, null);
             }
             catch (Exception)
             {
-                return (ValidateDeploymentProfileResult.InvalidProfileFormat, null);
+                return (ValidateDeploymentProfileResult.InvalidFormat, null);
             }
             return (ValidateDeploymentProfileResult.Valid, mapplyProfileManager);
         }
@@ -324,14 +323,14 @@ namespace Umbrella.PF.BusinessLogic.Deploy.Mapply
         {
             if (!mapplyProfileManager.IsValidProfile())
             {
-                return (ValidateDeploymentProfileResult.InvalidProfileFormat, null);
+                return (ValidateDeploymentProfileResult.InvalidFormat, null);
             }
 
             (List<McommonProfile> profiles, string errorMessage) = mapplyProfileManager.CreateProfiles(true);
             if (profiles == null)
             {
                 Logger.Error(LogCategory.Application, errorMessage);
-                return (ValidateDeploymentProfileResult.InvalidProfileFormat, null);
+                return (ValidateDeploymentProfileResult.InvalidFormat, null);
             }
 
             var mapplyProfiles = profiles.Select(p => p as MapplyProfile).ToList();
@@ -342,15 +341,15 @@ namespace Umbrella.PF.BusinessLogic.Deploy.Mapply
 
             if (distinctMapplyProfiles.Any(profile => !IsValidFilePathValue(profile)))
             {
-                return (ValidateDeploymentProfileResult.InvalidValueInProfile, null);
+                return (ValidateDeploymentProfileResult.ContainsInvalidEdpkPath, null);
             }
             if (distinctMapplyProfiles.Any(profile => !IsFileAccesible(profile.OriginalFilePath)))
             {
-                return (ValidateDeploymentProfileResult.SettingFileIsInUse, null);
+                return (ValidateDeploymentProfileResult.ContainsNotAccesibleEdpkPath, null);
             }
             if (distinctMapplyProfiles.Any(profile => Path.GetExtension(profile.OriginalFilePath).ToLower() == ".edpk" && !FilePackager.CheckEdpkPassword(profile.OriginalFilePath, profile.PackagePassword)))
             {
-                return (ValidateDeploymentProfileResult.InvalidPasswordEdpk, null);
+                return (ValidateDeploymentProfileResult.ContainsInvalidEdpkPassword, null);
             }
 
             // The full list is returned, duplicates included, because each entry still stands for

@@ -84,7 +84,7 @@ namespace Umbrella.PF.BusinessLogic.Deploy.Mapply
                 if (targetParam.Item1 != null &&
                     (
                       string.IsNullOrEmpty(profileIndex.NodeName) ||
-                      targetParam.Item1.BootMethod != Umbrella.Common.Data.Device.BootMethod.STATIC ||
+                      targetParam.Item1.BootMethod != Umbrella.Common.Data.Device.BootMethod.Static ||
                       string.IsNullOrEmpty(profile.IpAddress) ||
                       Equals(System.Net.IPAddress.Parse(targetParam.Item1.Ip), System.Net.IPAddress.Parse(profile.IpAddress))))
                 {
@@ -93,20 +93,20 @@ namespace Umbrella.PF.BusinessLogic.Deploy.Mapply
             }
             if (targetParam.Item1 is null)
             {
-                OnNotify(profile, CallbackResult.DEVICE_NOT_FOUND, false);
+                OnNotify(profile, CallbackResult.DeviceNotFound, false);
                 return (false, targetParam);
             }
             // A serial number in the profile must match exactly; an empty one skips this check.
             if (!string.IsNullOrEmpty(profile.SerialNumber) &&
                 profile.SerialNumber != targetParam.Item1.Serial)
             {
-                OnNotify(profile, CallbackResult.Fail_DeviceMismatch, false);
+                OnNotify(profile, CallbackResult.SerialNumberMismatch, false);
                 return (false, targetParam);
             }
             // Devices that support ODM-type deployment are refused here.
             if (targetParam.Item1.IsSupportOdmTypeDeployment)
             {
-                OnNotify(profile, CallbackResult.NoSupport_OperationNotPermitted, false);
+                OnNotify(profile, CallbackResult.OperationNotPermitted, false);
                 return (false, targetParam);
             }
             return (true, targetParam);
@@ -114,7 +114,7 @@ namespace Umbrella.PF.BusinessLogic.Deploy.Mapply
 
         /// <summary>
         /// Updates the profile, echoes the state for the command-line tool, and writes a result row
-        /// for every outcome except StartProcess.
+        /// for every outcome except Running (the start).
         /// </summary>
         protected void OnNotify(McommonProfile profile, CallbackResult result, bool isRecordTime = true, string logPath = null)
         {
@@ -128,9 +128,9 @@ namespace Umbrella.PF.BusinessLogic.Deploy.Mapply
             profile.OnNotify(result, isRecordTime);
             switch (result)
             {
-                case CallbackResult.StartProcess: return;
+                case CallbackResult.Running: return;
                 case CallbackResult.Success:
-                case CallbackResult.Warning_AlreadyLatestFirmware:
+                case CallbackResult.FirmwareIsUpToDate:
                     break;
                 default:
                     HasError = true;
@@ -171,7 +171,7 @@ namespace Umbrella.PF.BusinessLogic.Deploy.Mapply
         private static readonly object LockObj = new object();
         private static void WriteLine(string msg, string logPath)
         {
-            Logger.Debug(LogCategory.ComponentTest, msg);
+            Logger.Debug(LogCategory.Test, msg);
             Console.WriteLine(msg);
             if (logPath == null) { return; }
             var file = new FileInfo(logPath);

@@ -1,7 +1,9 @@
+extern alias Ix;
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using static Ix::System.Linq.EnumerableEx;
 using System.Net;
 using System.Reflection;
 using System.Text;
@@ -75,7 +77,7 @@ namespace Umbrella.PF.BusinessLogic.Deploy.Mapply
                                     // The size cast to int limits an entry to 2 GB.
                                     if (zis.Read(buf, 0, (int)fileSize) != (int)fileSize)
                                     {
-                                        Logger.Error(LogCategory.ComponentTest, "Failed to read the entire file.");
+                                        Logger.Error(LogCategory.Test, "Failed to read the entire file.");
                                         return null;
                                     }
                                     reader = new StringReader(Encoding.UTF8.GetString(buf));

@@ -4,8 +4,6 @@ namespace Umbrella.PF.BusinessLogic.Deploy.Mapply
     using System.Collections.Generic;
     using System.Linq;
     using Umbrella.Common;
-    using Umbrella.Common.Deployment.DeployProfile;
-    using Umbrella.Common.Util.Csv;
 
     public class ResultFileWriter : IDisposable
     {

@@ -9,7 +9,6 @@ namespace Umbrella.PF.BusinessLogic.Deploy.Mapply
     using Umbrella.Common.Util;
     using static Umbrella.Common.Util.Deploy.FilePackager;
     using Umbrella.Common.Util.Deploy;
-    using Umbrella.Common.Data.Error;
 
 
     /// <summary>
@@ -78,7 +77,7 @@ namespace Umbrella.PF.BusinessLogic.Deploy.Mapply
                     // source can match text put in by an earlier target.
                     mapplyProfile.UniqueValues.ForEach(uniqueValue =>
                     {
-                        srcText = srcText.Replace(uniqueValue.source, uniqueValue.target);
+                        srcText = srcText.Replace(uniqueValue.key, uniqueValue.value);
                     });
 
                     settingFileData.SetStringData(srcText);

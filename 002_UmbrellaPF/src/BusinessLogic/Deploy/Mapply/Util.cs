@@ -2,7 +2,6 @@ namespace Umbrella.PF.BusinessLogic.Deploy.Mapply
 {
     using System.IO;
 
-    using Umbrella.Utility.IO;
 
 
     /// <summary>
