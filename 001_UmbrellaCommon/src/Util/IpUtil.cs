@@ -373,7 +373,8 @@ namespace Umbrella.Common.Util
         /// </summary>
         public static bool IsValidIpAddress(string ipaddress, bool useIpv6 = false)
         {
-            return useIpv6 ? IsValidIpv6Address(ipaddress) : !string.IsNullOrEmpty(ipaddress) && IPv4Address_ValidCheck(ipaddress);
+            // useIpv6 allows an IPv6 address beside an IPv4 one
+            return (useIpv6 && IsValidIpv6Address(ipaddress)) || (!string.IsNullOrEmpty(ipaddress) && IPv4Address_ValidCheck(ipaddress));
         }
 
         public static bool IsValidIpv6Address(string ipaddress)

@@ -17,7 +17,7 @@ namespace Umbrella.Common.Data.Phoenix
             Supported = Enabled,
             IsSupport = Enabled,
             // used by 014
-            Avaliable
+            Avaliable = Enabled
         }
 
         /// <summary>
