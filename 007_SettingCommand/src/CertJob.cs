@@ -101,7 +101,7 @@ namespace SettingCommand
 
 				if (!System.IO.File.Exists(option.FilePath))
 				{
-					System.Console.WriteLine(Resources.SPECIFIED_FILE_DOES_NOT_EXIST);
+					System.Console.WriteLine(Resources.Resources.SPECIFIED_FILE_DOES_NOT_EXIST);
 					return ExitCode.ToExitCode(CallbackResult.InvalidSettingData);
 				}
 				

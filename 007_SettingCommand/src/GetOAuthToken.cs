@@ -195,7 +195,7 @@ namespace SettingCommand
             if (string.IsNullOrEmpty(OAuthData.RefreshToken))
             {
                 // Without a refresh token there is nothing to exchange, so a new sign-in follows.
-                LogTokenError(Resources.OAUTH_SETTINGS_TOKEN_INVAILD);
+                LogTokenError(Resources.Resources.OAUTH_SETTINGS_TOKEN_INVAILD);
                 return false;
             }
 
@@ -225,11 +225,11 @@ namespace SettingCommand
                 // An expired or revoked refresh token gets its own message. Every other
                 // non-success result is reported as invalid. Both cases fall through to a new
                 // sign-in.
-                LogTokenError(Resources.OAUTH_SETTINGS_TOKEN_EXPIRED);
+                LogTokenError(Resources.Resources.OAUTH_SETTINGS_TOKEN_EXPIRED);
             }
             else
             {
-                LogTokenError(Resources.OAUTH_SETTINGS_TOKEN_INVAILD);
+                LogTokenError(Resources.Resources.OAUTH_SETTINGS_TOKEN_INVAILD);
             }
 
             // Refresh failed, need new authentication

@@ -152,7 +152,7 @@ namespace SettingCommand
 
             using (CancellationTokenSource cancellationTokenSource = new CancellationTokenSource())
             {
-                Console.Write(Resources.DISCOVERING);
+                Console.Write(Resources.Resources.DISCOVERING);
                 new Discovery()
                     .DiscoverDeviceAsync(
                         deviceData =>
@@ -312,7 +312,7 @@ namespace SettingCommand
                 }));
 
                 Console.WriteLine(String.Empty);
-                Console.WriteLine(Resources.WRITING_RESULT_FILE);
+                Console.WriteLine(Resources.Resources.WRITING_RESULT_FILE);
 
                 try
                 {
@@ -334,7 +334,7 @@ namespace SettingCommand
 
                 if (manageCertificateCommandOptions.EmailResult)
                 {
-                    Console.WriteLine(Resources.SENDING_EMAIL);
+                    Console.WriteLine(Resources.Resources.SENDING_EMAIL);
 
                     var needActionRequired = false;
 

@@ -86,7 +86,7 @@ namespace SettingCommand
                 var profile = pairs.First(pair => device.MachineId == pair.Item2.MachineId).Item1;
                 // A device with no activated functions gets the fixed message instead of an empty
                 // detail.
-                profile.ResultObject.ResultDetail = device.ActivatedFunctions ?? Resources.NO_FUNCTIONS_ACTIVATED;
+                profile.ResultObject.ResultDetail = device.ActivatedFunctions ?? Resources.Resources.NO_FUNCTIONS_ACTIVATED;
                 OnNotify(profile, device.ActivatedFunctionsUpdated ? CallbackResult.Result : CallbackResult.LongError);
             });
 

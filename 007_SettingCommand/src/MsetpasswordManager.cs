@@ -49,17 +49,17 @@ namespace SettingCommand
                 // Accepted lengths run from 8 to 32 characters inclusive; 7 or 33 fail here.
                 if (profile.NewPassword.Length < 8 || 32 < profile.NewPassword.Length)
                 {
-                    WriteResultAction(profile, Resources.PASSWORD_LENGTH_ERROR);
+                    WriteResultAction(profile, Resources.Resources.PASSWORD_LENGTH_ERROR);
                     return;
                 }
                 if (StringUtil.IsMatchWithWeakPassword(profile.NewPassword))
                 {
-                    WriteResultAction(profile, Resources.PASSWORD_WEAK_ERROR);
+                    WriteResultAction(profile, Resources.Resources.PASSWORD_WEAK_ERROR);
                     return;
                 }
                 if (StringUtil.IsProhibitedPassword(profile.NewPassword))
                 {
-                    WriteResultAction(profile, Resources.PASSWORD_PROHIBITED_ERROR);
+                    WriteResultAction(profile, Resources.Resources.PASSWORD_PROHIBITED_ERROR);
                     return;
                 }
                 // The device is looked up only after the password checks pass, so rejected rows

@@ -1,6 +1,6 @@
 #pragma warning disable 1591
 
-namespace SettingCommand {
+namespace SettingCommand.Resources {
     
     
     /// <summary>

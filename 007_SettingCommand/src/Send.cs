@@ -68,7 +68,7 @@ namespace SettingCommand {
             // Only the single-device path checks the file here; profile rows are not checked in
             // this method.
             if(!File.Exists(option.FilePath)) {
-                Console.WriteLine(Resources.SPECIFIED_FILE_DOES_NOT_EXIST);
+                Console.WriteLine(Resources.Resources.SPECIFIED_FILE_DOES_NOT_EXIST);
                 return ExitCode.ToExitCode(CallbackResult.FileNotFound);
             }
             DeployKey deployKey = DeployKey.Open(option);

@@ -55,5 +55,8 @@ namespace Umbrella.Common.Data.Log
         Other,
         OAuth,
         TransferredFilesExport,
+
+        // added for 007 (SettingCommand)
+        SettingCommand,
     }
 }

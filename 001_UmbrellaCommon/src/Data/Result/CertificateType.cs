@@ -8,5 +8,12 @@ namespace Umbrella.Common.Data.Result
         Other = 0,
         Ca = 1,
         Dev = 2,
+        // The names 007 (SettingCommand) passes; the web API takes the name itself, lower-cased.
+        Device,
+        CaSigned,
+        SSL,
+        Trust,
+        MACHINE,
+        DEVICE,
     }
 }
