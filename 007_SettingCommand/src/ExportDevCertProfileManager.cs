@@ -25,20 +25,20 @@ namespace SettingCommand
         // --serialnumber are supported target selectors. EntryIdx is optional.
         protected override List<DeployProfileHeader> RequiredHeaders => new List<DeployProfileHeader>
         {
-            DeployProfileHeader.DeviceCredentialPassword,
+            DeployProfileHeader.DevicePassword,
         };
 
         protected override List<McommonProfile> CreateProfiles(List<string[]> csvs, string profilePath)
         {
             var targetProfile = csvs.First();
-            var ipAddressIdx = Array.IndexOf(targetProfile, DeployProfileHeader.DeviceIp.GetString());
-            var nodeNameIdx = Array.IndexOf(targetProfile, DeployProfileHeader.DeviceNodeName.GetString());
+            var ipAddressIdx = Array.IndexOf(targetProfile, DeployProfileHeader.IPAddress.GetString());
+            var nodeNameIdx = Array.IndexOf(targetProfile, DeployProfileHeader.NodeName.GetString());
             if (nodeNameIdx == -1)
             {
-                nodeNameIdx = Array.IndexOf(targetProfile, DeployProfileHeader.DeviceHostName.GetString());
+                nodeNameIdx = Array.IndexOf(targetProfile, DeployProfileHeader.NodeNameOrProductID.GetString());
             }
-            var serialNumberIdx = Array.IndexOf(targetProfile, DeployProfileHeader.DeviceSerialNumber.GetString());
-            var passwordIdx = Array.IndexOf(targetProfile, DeployProfileHeader.DeviceCredentialPassword.GetString());
+            var serialNumberIdx = Array.IndexOf(targetProfile, DeployProfileHeader.SerialNumber.GetString());
+            var passwordIdx = Array.IndexOf(targetProfile, DeployProfileHeader.DevicePassword.GetString());
             var entryIdxIdx = Array.IndexOf(targetProfile, EntryIdxColumnName);
 
             // Use an encrypted deploy key file when --dkeyfile is supplied on the CLI. The deploy key

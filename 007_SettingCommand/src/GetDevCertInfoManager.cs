@@ -7,7 +7,6 @@ using Umbrella.Common.Data.Device;
 using Umbrella.Common.Data.Phoenix;
 using Umbrella.Common.Data.Result;
 using Umbrella.Common.Deployment;
-using Umbrella.Common.Utility;
 using Umbrella.PF.BusinessLogic.Deploy.Mapply;
 using Umbrella.PF.Control.CertificationInfo;
 using Umbrella.PF.Control.Deploy;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Umbrella.Common.Data.Result;
 using Umbrella.Common.Deployment;
-using Umbrella.Common.Utility;
 using Umbrella.PF.BusinessLogic.Deploy.Mapply;
 
 namespace SettingCommand
@@ -29,7 +28,7 @@ namespace SettingCommand
         // Properties and Indexers
         protected override List<DeployProfileHeader> RequiredHeaders =>
             [
-                DeployProfileHeader.PASSWORD, // Only password is required.
+                DeployProfileHeader.DevicePassword, // Only password is required.
             ];
 
         // Methods
@@ -41,17 +40,17 @@ namespace SettingCommand
             // Get all header from the first element.
             string[] header = csvs.First();
 
-            int ipAddressIdx = Array.IndexOf(header, DeployProfileHeader.IP_ADDRESS.GetString());
-            int nodeNameIdx = Array.IndexOf(header, DeployProfileHeader.DEVICE_NAME.GetString());
+            int ipAddressIdx = Array.IndexOf(header, DeployProfileHeader.IPAddress.GetString());
+            int nodeNameIdx = Array.IndexOf(header, DeployProfileHeader.NodeName.GetString());
 
-            // A DEVICE_NAME column takes precedence; NODE_NAME is read only when DEVICE_NAME is
-            // absent.
+            // A "Node Name" column takes precedence; "Node Name/Product ID" is read only when
+            // "Node Name" is absent.
             if (nodeNameIdx == -1)
             {
-                nodeNameIdx = Array.IndexOf(header, DeployProfileHeader.NODE_NAME.GetString());
+                nodeNameIdx = Array.IndexOf(header, DeployProfileHeader.NodeNameOrProductID.GetString());
             }
-            int serialNumberIdx = Array.IndexOf(header, DeployProfileHeader.SERIAL_NUMBER.GetString());
-            int passwordIdx = Array.IndexOf(header, DeployProfileHeader.PASSWORD.GetString());
+            int serialNumberIdx = Array.IndexOf(header, DeployProfileHeader.SerialNumber.GetString());
+            int passwordIdx = Array.IndexOf(header, DeployProfileHeader.DevicePassword.GetString());
 
             // When a deploy key opens and carries a device password, that password overrides the
             // per-row password column for every profile.

@@ -42,12 +42,12 @@ namespace SettingCommand
                 }
 
                 var isValidFileContents = profileManager.IsValidProfile(option);
-                if (!isValidFileContents.result)
+                if (!isValidFileContents.IsValid)
                 {
-                    Program.logger.WriteLine(isValidFileContents.errorMessage, true);
+                    Program.logger.WriteLine(isValidFileContents.ErrorMessage, true);
                     return ExitCode.ToExitCode(AppLayerResult.ErrorDpkNotFound);
                 }
-                (List<McommonProfile> profiles, string createErrorMessage) = profileManager.CreateProfiles(useLabels: false);
+                (List<McommonProfile> profiles, string createErrorMessage) = profileManager.CreateProfiles(allowAddressDuplication: false);
                 if (profiles == null)
                 {
                     Program.logger.WriteLine(createErrorMessage, true);

@@ -3,8 +3,6 @@ namespace SettingCommand
 	using Newtonsoft.Json;
 	using Newtonsoft.Json.Converters;
 	using Umbrella.Common.Data.Result;
-	using Umbrella.Common.DataAccess;
-	using Umbrella.Common.Utils;
 	using Umbrella.PF.BusinessLogic.Deploy.Mapply;
 
 	internal class McertIdsProfile : McommonProfile

@@ -34,9 +34,9 @@ namespace SettingCommand {
             get {
                 return new List<DeployProfileHeader> {
                     // CertPassword
-                    DeployProfileHeader.FileFormatCertPassword,
+                    DeployProfileHeader.DevicePassword,
                     // CertFilePath
-                    DeployProfileHeader.FileFormatFilePath,
+                    DeployProfileHeader.SettingFilePath,
                 };
             }
         }
@@ -51,20 +51,20 @@ namespace SettingCommand {
             // ヘッダー行
             string[] headers = csvs.First();
             // ヘッダー配列から目的のヘッダー文字列のインデックスを取得する。
-            int ipAddressIdx = Array.IndexOf(headers, DeployProfileHeader.FileFormatIpAddress.GetString());
-            // The machine-name column wins; the node-name column is used only when no machine-name
+            int ipAddressIdx = Array.IndexOf(headers, DeployProfileHeader.IPAddress.GetString());
+            // The "Node Name" column wins; "Node Name/Product ID" is used only when no "Node Name"
             // header exists.
-            int nodeNameIdx = Array.IndexOf(headers, DeployProfileHeader.FileFormatMachineName.GetString());
+            int nodeNameIdx = Array.IndexOf(headers, DeployProfileHeader.NodeName.GetString());
             if(nodeNameIdx == -1) {
-                nodeNameIdx = Array.IndexOf(headers, DeployProfileHeader.FileFormatNodeName.GetString());
+                nodeNameIdx = Array.IndexOf(headers, DeployProfileHeader.NodeNameOrProductID.GetString());
             }
             // A missing column gives index -1, and every row then gets the empty default for that
             // field.
-            int serialNumberIdx = Array.IndexOf(headers, DeployProfileHeader.FileFormatSerialNumber.GetString());
-            int filePathIdx = Array.IndexOf(headers, DeployProfileHeader.FileFormatFilePath.GetString());
+            int serialNumberIdx = Array.IndexOf(headers, DeployProfileHeader.SerialNumber.GetString());
+            int filePathIdx = Array.IndexOf(headers, DeployProfileHeader.SettingFilePath.GetString());
             // The password column is also read into the profile, but a deploy key password
             // replaces it on every row.
-            int passwordIdx = Array.IndexOf(headers, DeployProfileHeader.FileFormatCertPassword.GetString());
+            int passwordIdx = Array.IndexOf(headers, DeployProfileHeader.DevicePassword.GetString());
             // 配置プロファイルに記載されているパスワード列の値を使用がデフォルト
             // ディプロイキーに記載されているパスワード列の値が指定されている場合はこちらにする
             DeployKey deployKey = DeployKey.Open(_option);

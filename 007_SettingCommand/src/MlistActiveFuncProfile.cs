@@ -1,9 +1,7 @@
 using CommandLine;
 using System.Runtime.CompilerServices;
 using Umbrella.Common.Data.Log;
-using Umbrella.Common.Data.Notify;
 using Umbrella.Common.Data.Result;
-using Umbrella.Common.Data.Security;
 using Umbrella.Common.Deployment;
 using Umbrella.Common.Log;
 using Umbrella.Common.Util;

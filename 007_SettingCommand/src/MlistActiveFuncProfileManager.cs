@@ -33,12 +33,12 @@ namespace SettingCommand
         {
             // The first row is taken as the header and is skipped when rows are built.
             var header = csvs.First();
-            var ipAddressIdx = System.Array.IndexOf(header, DeployProfileHeader.IpAddress.GetString());
+            var ipAddressIdx = System.Array.IndexOf(header, DeployProfileHeader.IPAddress.GetString());
             var nodeNameIdx = System.Array.IndexOf(header, DeployProfileHeader.NodeName.GetString());
-            // Without a node name column, the model column fills NodeName instead.
+            // Without a node name column, the "Node Name/Product ID" column fills NodeName instead.
             if (nodeNameIdx == -1)
             {
-                nodeNameIdx = System.Array.IndexOf(header, DeployProfileHeader.Model.GetString());
+                nodeNameIdx = System.Array.IndexOf(header, DeployProfileHeader.NodeNameOrProductID.GetString());
             }
             var serialNumberIdx = System.Array.IndexOf(header, DeployProfileHeader.SerialNumber.GetString());
 

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using Umbrella.Common.Data.Device;
+using Umbrella.Common.Deployment;
 using Umbrella.PF.BusinessLogic.Deploy.Mapply;
 using static SettingCommand.Program;
 

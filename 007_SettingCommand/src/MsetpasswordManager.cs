@@ -6,17 +6,12 @@ using System.Threading;
 using Umbrella.Common.Data.Device;
 using Umbrella.Common.Data.Log;
 using Umbrella.Common.Data.OAuth;
-using Umbrella.Common.Data.RestApi;
 using Umbrella.Common.Data.Result;
-using Umbrella.Common.Data.Security;
-using Umbrella.Common.Data.User;
 using Umbrella.Common.Deployment;
 using Umbrella.Common.Log;
 using Umbrella.Common.Util;
 using Umbrella.PF.BusinessLogic.Deploy.Mapply;
-using Umbrella.PF.BusinessLogic.OAuth;
 using Umbrella.PF.BusinessLogic.Password;
-using Umbrella.PF.BusinessLogic.RestApi;
 using Umbrella.PF.Control.Deploy;
 
 namespace SettingCommand

@@ -40,12 +40,12 @@ namespace SettingCommand
         protected override List<McommonProfile> CreateProfiles(List<string[]> csvs, string profilePath)
         {
             var header = csvs.First();
-            var ipAddressIdx = System.Array.IndexOf(header, DeployProfileHeader.IpAddress.GetString());
-            // Without a node name column, the model column fills NodeName instead.
+            var ipAddressIdx = System.Array.IndexOf(header, DeployProfileHeader.IPAddress.GetString());
+            // Without a node name column, the "Node Name/Product ID" column fills NodeName instead.
             var nodeNameIdx = System.Array.IndexOf(header, DeployProfileHeader.NodeName.GetString());
             if (nodeNameIdx == -1)
             {
-                nodeNameIdx = System.Array.IndexOf(header, DeployProfileHeader.Model.GetString());
+                nodeNameIdx = System.Array.IndexOf(header, DeployProfileHeader.NodeNameOrProductID.GetString());
             }
             var serialNumberIdx = System.Array.IndexOf(header, DeployProfileHeader.SerialNumber.GetString());
             var newPasswordIdx = System.Array.IndexOf(header, DeployProfileHeader.NewPassword.GetString());

@@ -4,22 +4,16 @@ using System.IO;
 using System.Linq;
 using System.Runtime.CompilerServices;
 
-using Umbrella.Common.Data.Configuration;
 using Umbrella.Common.Data.ConfigurationControl;
 using Umbrella.Common.Data.Device;
-using Umbrella.Common.Data.License;
 using Umbrella.Common.Data.Result;
-using Umbrella.Common.Data.Tools;
 
 using Umbrella.Common.Deployment;
 
 using Umbrella.PF.BusinessLogic.Deploy.Mapply;
-using Umbrella.PF.BusinessLogic.LicenseInformation;
 using Umbrella.PF.Control.Deploy;
 using static Umbrella.Common.Deployment.EnumExtensions;
-using Umbrella.Common.Utils;
 using Umbrella.PF.BusinessLogic.LightSolution;
-using Umbrella.PF.Control.Resource;
 
 namespace SettingCommand
 {
@@ -47,22 +41,22 @@ namespace SettingCommand
             }
 
             protected override List<DeployProfileHeader> RequiredHeaders
-                => new List<DeployProfileHeader>() { DeployProfileHeader.Password, DeployProfileHeader.FilePath };
+                => new List<DeployProfileHeader>() { DeployProfileHeader.DevicePassword, DeployProfileHeader.SettingFilePath };
 
             protected override List<McommonProfile> CreateProfiles(List<string[]> csvs, string profilePath)
             {
                 var header = csvs.First();
-                var ipAddressIdx = Array.IndexOf(header, DeployProfileHeader.IpAddress.GetString());
-                var nodeNameIdx = Array.IndexOf(header, DeployProfileHeader.ProfileName.GetString());
-                // When the profile has no profile-name column, the scope-id column fills the node
+                var ipAddressIdx = Array.IndexOf(header, DeployProfileHeader.IPAddress.GetString());
+                var nodeNameIdx = Array.IndexOf(header, DeployProfileHeader.NodeName.GetString());
+                // When the profile has no "Node Name" column, "Node Name/Product ID" fills the node
                 // name; if neither exists the name stays empty.
                 if (nodeNameIdx == -1)
                 {
-                    nodeNameIdx = Array.IndexOf(header, DeployProfileHeader.IpScopeId.GetString());
+                    nodeNameIdx = Array.IndexOf(header, DeployProfileHeader.NodeNameOrProductID.GetString());
                 }
                 var serialNumberIdx = Array.IndexOf(header, DeployProfileHeader.SerialNumber.GetString());
-                var passwordIdx = Array.IndexOf(header, DeployProfileHeader.Password.GetString());
-                var filePathIdx = Array.IndexOf(header, DeployProfileHeader.FilePath.GetString());
+                var passwordIdx = Array.IndexOf(header, DeployProfileHeader.DevicePassword.GetString());
+                var filePathIdx = Array.IndexOf(header, DeployProfileHeader.SettingFilePath.GetString());
 
                 // A key file, when one was given, overrides every row's password column with its
                 // single device password.

@@ -2,14 +2,12 @@ using System;
 using System.Linq;
 using System.IO;
 using Umbrella.Common.Data.Device;
-using Umbrella.Common.Data.LicenseVendorDto;
 using Umbrella.Common.Data.Result;
 using Umbrella.Common.Deployment;
 using Umbrella.PF.BusinessLogic.Deploy.Mapply;
 using Umbrella.PF.Control.CertificationInfo;
 using Umbrella.PF.Control.Deploy;
 using static Umbrella.Common.Deployment.EnumExtensions;
-using Umbrella.Common.Data.Configuration;
 
 
 namespace SettingCommand

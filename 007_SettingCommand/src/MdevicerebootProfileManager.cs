@@ -1,0 +1,50 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Umbrella.Common.Deployment;
+using Umbrella.PF.BusinessLogic.Deploy.Mapply;
+
+namespace SettingCommand
+{
+    /// <summary>
+    /// Reads the profile rows of the devicereboot command; a deploy key, when given, supplies the
+    /// device password of every row.
+    /// </summary>
+    public class MdevicerebootProfileManager : McommonProfileManager
+    {
+        private readonly DeviceRebootCommandOptions _option;
+
+        public MdevicerebootProfileManager(DeviceRebootCommandOptions option, string delim)
+            : base(option?.ProfileFilePath, option?.ProfilePassword, delim)
+        {
+            _option = option;
+        }
+
+        protected override List<DeployProfileHeader> RequiredHeaders
+            => new List<DeployProfileHeader>() { DeployProfileHeader.DevicePassword };
+
+        protected override List<McommonProfile> CreateProfiles(List<string[]> csvs, string profilePath)
+        {
+            var header = csvs.First();
+            var ipAddressIdx = Array.IndexOf(header, DeployProfileHeader.IPAddress.GetString());
+            var nodeNameIdx = Array.IndexOf(header, DeployProfileHeader.NodeName.GetString());
+            if (nodeNameIdx == -1)
+            {
+                nodeNameIdx = Array.IndexOf(header, DeployProfileHeader.NodeNameOrProductID.GetString());
+            }
+            var serialNumberIdx = Array.IndexOf(header, DeployProfileHeader.SerialNumber.GetString());
+            var passwordIdx = Array.IndexOf(header, DeployProfileHeader.DevicePassword.GetString());
+
+            var deployKey = DeployKey.Open(_option);
+
+            return csvs.Skip(1).Select(values => new MdevicerebootProfile(values)
+            {
+                IpAddress = ipAddressIdx == -1 ? "" : values[ipAddressIdx],
+                NodeName = nodeNameIdx == -1 ? "" : values[nodeNameIdx],
+                SerialNumber = serialNumberIdx == -1 ? "" : values[serialNumberIdx],
+                Password = deployKey?.DevicePassword ?? (passwordIdx == -1 ? "" : values[passwordIdx]),
+                ResultObject = new MdevicerebootResultObject()
+            }).Select(p => (McommonProfile)p).ToList();
+        }
+    }
+}

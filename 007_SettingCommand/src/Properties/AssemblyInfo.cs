@@ -1,0 +1,9 @@
+using System.Reflection;
+
+// The product name and version identify this tool to the light solution service (Program.GetLightSolutionMain).
+[assembly: AssemblyTitle("SettingCommand")]
+[assembly: AssemblyProduct("SettingCommand")]
+[assembly: AssemblyVersion("1.0.0.0")]
+[assembly: AssemblyFileVersion("1.0.0.0")]
+// log4net reads its appenders from the <log4net> section of SettingCommand.exe.config.
+[assembly: log4net.Config.XmlConfigurator]
