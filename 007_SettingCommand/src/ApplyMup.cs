@@ -131,16 +131,12 @@ namespace SettingCommand
             }
 
             /// <summary>
-            /// Confirms each row: its device is found and is one that Universal Print registration
-            /// supports (the maker's own, managed model).
+            /// Confirms each row: its device is found and answers (SearchDevice writes the rows
+            /// whose device is not found).
             /// </summary>
             internal void Confirm(List<MmupProfile> profiles)
             {
-                SearchDevices(profiles).ForEach(t =>
-                {
-                    bool supported = t.device.DeviceMaker == DeviceMaker.Own && t.device.ModelType != ModelType.Unmanaged;
-                    OnNotify(t.profile, supported ? CallbackResult.Success : CallbackResult.NotSupported);
-                });
+                SearchDevices(profiles).ForEach(t => OnNotify(t.profile, CallbackResult.Success));
             }
         }
 
@@ -211,7 +207,7 @@ namespace SettingCommand
 
     /// <summary>
     /// Entry point of the confirmup command: checks the devices of the profile for Universal Print
-    /// registration (found and supported), writing one result row each.
+    /// registration (found and answering), writing one result row each.
     /// </summary>
     internal static class ConfirmMup
     {

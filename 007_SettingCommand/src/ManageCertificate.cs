@@ -412,7 +412,7 @@ namespace SettingCommand
                             {
                                 ServerName = configurationControl.SectionSmtpSettings.ServerName,
                                 ServerPort = configurationControl.SectionSmtpSettings.ServerPort,
-                                Auth = configurationControl.SectionSmtpSettings.Auth == SmtpSettingAuth.On ? SmtpConfig.SettingAuth.On : SmtpConfig.SettingAuth.Off,
+                                Auth = configurationControl.SectionSmtpSettings.Auth == SmtpSettingAuth.SmtpAuth ? SmtpConfig.SettingAuth.On : SmtpConfig.SettingAuth.Off,
                                 AuthUsername = configurationControl.SectionSmtpSettings.AuthUsername,
                                 AuthPassword = configurationControl.SectionSmtpSettings.AuthPassword,
                                 Ssl = ((Func<SmtpConfig.SettingSsl>)(() =>

@@ -17,6 +17,8 @@ namespace Umbrella.Common.Data.Device
         Ads = 3,
         Cds = 4,
         Label = 5,
-        Unknown = 6
+        Unknown = 6,
+        // Read by 007 (SettingCommand): a paper model that only allows read-only deployment.
+        OdmPaper = 7
     }
 }

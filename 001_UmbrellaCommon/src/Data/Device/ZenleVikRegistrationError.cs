@@ -21,6 +21,16 @@ namespace Umbrella.Common.Data.Device
 
         Proxy = 7,
 
-        Client = 8
+        Client = 8,
+
+        // The names 007's MupResultObject reads, in the same order.
+        InternalError = Internal,
+        NoUserCodeEntered = TimeoutUserCode,
+        RegistrationTimedOut = TimeoutConnection,
+        ServiceTemporarilyUnavailable = Service,
+        ClockNotInSync = DateTime,
+        ResolveNameFailed = Dns,
+        ConnectionToServerFailed = Proxy,
+        RegistrationFailed = Client,
     }
 }

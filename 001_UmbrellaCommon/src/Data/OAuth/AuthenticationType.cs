@@ -7,5 +7,8 @@ namespace Umbrella.Common.Data.OAuth
     {
         Unknown = 0,
         OutLook = 1,
+        // The names 007 (SettingCommand) passes.
+        Outlook = OutLook,
+        Google = 2,
     }
 }

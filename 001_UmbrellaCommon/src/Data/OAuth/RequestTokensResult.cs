@@ -7,6 +7,8 @@ namespace Umbrella.Common.Data.OAuth
     {
         Success = 0,
         Failure = 1,
-        Expired = 2
+        Expired = 2,
+        // The name 007 (SettingCommand) reads.
+        RefreshTokenExpiredOrInvalid = Expired
     }
 }

@@ -8,5 +8,10 @@ namespace Umbrella.Common.Data.Result
         CreateCsr = 0,
         InstallCsrCert = 1,
         CreateSelfSignedCert = 2,
+
+        // The names 007 (SettingCommand) passes.
+        Csr = CreateCsr,
+        SelfSignedCert = CreateSelfSignedCert,
+        IssueSignedCertificate = CreateCsr,
     }
 }
