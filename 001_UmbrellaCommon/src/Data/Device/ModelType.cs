@@ -19,6 +19,6 @@ namespace Umbrella.Common.Data.Device
         Label = 5,
         Unknown = 6,
         // Read by 007 (SettingCommand): a paper model that only allows read-only deployment.
-        OdmPaper = 7
+        OdmPaper = 20
     }
 }
