@@ -1,4 +1,4 @@
-using CsvDelims = ConvertSettingLib.CsvDelims;
+using CsvDelims = Umbrella.Common.Deployment.CsvDelims;
 using Newtonsoft.Json.Linq;
 using System;
 using System.Collections.Generic;
@@ -56,7 +56,7 @@ namespace SettingCommand
                 }
                 .ToList().ForEach(Program.VerifyOptionsAndExitIfNotEnough);
 
-            var deviceData = Program.SearchDeviceAndExitIfFailed(option, Program.configuration).deviceData;
+            var deviceData = Program.SearchDeviceAndExitIfFailed(option, Program.configuration).matchedDevice;
 
             if (deviceData.PhoenixCapability.ExportDevCert != Umbrella.Common.Data.Phoenix.PhoenixCapability.CapabilityStatus.DEVICE_FUNC_YES)
             {
@@ -211,9 +211,9 @@ namespace SettingCommand
             }
 
             var valid = manager.IsValidProfile(option);
-            if (!valid.isValid)
+            if (!valid.IsValid)
             {
-                Program.logger.WriteLine(valid.message, true);
+                Program.logger.WriteLine(valid.ErrorMessage, true);
                 return ExitCode.ToExitCode(AppLayerResult.InvalidProfileFile);
             }
 

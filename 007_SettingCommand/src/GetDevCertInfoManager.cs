@@ -188,12 +188,12 @@ namespace SettingCommand
                 // written out.
                 case CallbackResult.STARTED:
                     Program.logger.WriteLine($"State: {result} - {profile}");
-                    profile.OnNotify(result, isRecordTime: isRecordTime);
+                    profile.OnNotify(result, isRecordTime);
                     return;
 
                 case CallbackResult.OK:
                     Program.logger.WriteLine($"State: {result} - {profile}");
-                    profile.OnNotify(result, isRecordTime: isRecordTime);
+                    profile.OnNotify(result, isRecordTime);
 
                     // For OK, the detail is replaced only when a caller passes one explicitly.
                     if (resultDetail is not null)
@@ -205,7 +205,7 @@ namespace SettingCommand
 
                 default:
                     Program.logger.WriteLine($"State: {result} - {profile}");
-                    profile.OnNotify(result, isRecordTime: isRecordTime);
+                    profile.OnNotify(result, isRecordTime);
 
                     if (!string.IsNullOrEmpty(tmpResultDetail))
                     {

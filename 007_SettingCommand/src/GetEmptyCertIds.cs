@@ -119,8 +119,8 @@ namespace SettingCommand
                         snmpConfig,
                         cts.Token,
                         certificateType,
-                        blnIsSpecifiedNodeName: isSpecifiedNodeName,
-                        option.UseIpv6);
+                        bUseNodeName: isSpecifiedNodeName,
+                        useIpv6: option.UseIpv6);
 
                     // Post-Process
                     Program.PostProcess(task.Result[0].Item1);

@@ -80,7 +80,7 @@ namespace SettingCommand
 					Program.configuration.SectionSnmp.ConvertToSnmpConfig();
 
 				var cert =
-					new GetEmptyCertIds();
+					new Umbrella.PF.Control.GetEmptyCertIds.GetEmptyCertIds();
 
 				var tasks =
 					new List<Task>();

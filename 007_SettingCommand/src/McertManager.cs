@@ -70,7 +70,7 @@ namespace SettingCommand
             using (var cts = new CancellationTokenSource())
             {
                 var snmpConfig = Program.configuration.SectionSnmp.ConvertToSnmpConfig();
-                var cert = new CertJob();
+                var cert = new Umbrella.PF.Control.CertJob.CertJob();
                 var tasks = new List<Task>();
 
 
@@ -208,7 +208,7 @@ namespace SettingCommand
                     }
                     else
                     {
-                        Program.logger.WriteLine("State: " + CertJob.ConvertCertJobResultToResultDetail(result) + " - " + profile, true);
+                        Program.logger.WriteLine("State: " + Umbrella.PF.Control.CertJob.CertJob.ConvertCertJobResultToResultDetail(result) + " - " + profile, true);
                     }
                     profile.OnNotify(result, isRecordTime);
                     HasError = true;

@@ -53,7 +53,7 @@ namespace SettingCommand {
                 Task.WaitAll(
                     sendSvc.SendFile(result => {
                         // First throws if no queued entry has the callback's MachineId.
-                        OnNotify(list4NodeName.First(p => result.MachineId == p.Item2.Key.MachineId).Item1, result.Result, nodeName: true);
+                        OnNotify(list4NodeName.First(p => result.MachineId == p.Item2.Key.MachineId).Item1, result.Result);
                     },
                     list4NodeName.Select(p => p.Item2).ToList(),
                     snmp,
@@ -62,7 +62,7 @@ namespace SettingCommand {
                     1000,
                     useIpv6),
                     sendSvc.SendFile(res => {
-                        OnNotify(list4IpAddress.First(p => res.MachineId == p.Item2.Key.MachineId).Item1, res.Result, nodeName: true);
+                        OnNotify(list4IpAddress.First(p => res.MachineId == p.Item2.Key.MachineId).Item1, res.Result);
                     },
                     list4IpAddress.Select(p => p.Item2).ToList(),
                     snmp,

@@ -11,7 +11,12 @@ namespace Umbrella.Common.Data.Phoenix
         {
             Unsupported = 0,
             Enabled = 1,
-            Disabled = 2
+            Disabled = 2,
+
+            // Names 007 (SettingCommand) reads for an enabled capability.
+            DEVICE_FUNC_YES = Enabled,
+            Yes = Enabled,
+            AVAILABLE = Enabled,
         }
 
         /// <summary>
