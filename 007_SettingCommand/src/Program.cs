@@ -1350,7 +1350,7 @@ namespace SettingCommand
                 return ExitCode.ToExitCode(AppLayerResult.CsvParseError);
             }
 
-            var (isValidProfile, profileValidationErrorMessage) = profileManager.IsValidProfile();
+            var (isValidProfile, profileValidationErrorMessage) = profileManager.IsValidProfile(null);
             if (!isValidProfile)
             {
                 logger.WriteLine(profileValidationErrorMessage);
