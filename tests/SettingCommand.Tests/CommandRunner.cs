@@ -1,0 +1,117 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net.Sockets;
+using System.Threading;
+
+namespace SettingCommand.Tests
+{
+    /// <summary>
+    /// Runs the built SettingCommand.exe under Mono, as the README starts it, with a HOME of its own
+    /// so that the EULA marker and the per-user folders start empty; and, for the device jobs, the
+    /// stand-in printer (stubs/printer) on 127.0.0.1.
+    /// </summary>
+    public sealed class CommandRunner : IDisposable
+    {
+        public static readonly string RepoRoot = FindRepoRoot();
+        public readonly string Home = Path.Combine(Path.GetTempPath(), "settingcmd-tests-" + Guid.NewGuid().ToString("N"));
+        Process _printer;
+
+        public CommandRunner()
+        {
+            Directory.CreateDirectory(Home);
+        }
+
+        static string FindRepoRoot()
+        {
+            var dir = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
+            while (dir != null && !File.Exists(Path.Combine(dir.FullName, "Directory.Build.props")))
+            {
+                dir = dir.Parent;
+            }
+            return dir?.FullName ?? throw new InvalidOperationException("repository root not found");
+        }
+
+        public static string ExePath
+        {
+            get
+            {
+                // Same configuration as this test assembly (bin/<Configuration>/net48).
+                string configuration = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory).Parent.Name;
+                return Path.Combine(RepoRoot, "007_SettingCommand", "bin", configuration, "net48", "SettingCommand.exe");
+            }
+        }
+
+        public (int ExitCode, string Output) Run(params string[] args)
+        {
+            var info = new ProcessStartInfo("mono", "\"" + ExePath + "\" " + string.Join(" ", args.Select(Quote)))
+            {
+                UseShellExecute = false,
+                RedirectStandardOutput = true,
+                RedirectStandardError = true,
+                RedirectStandardInput = true,
+                WorkingDirectory = Home,
+            };
+            info.EnvironmentVariables["HOME"] = Home;
+            info.EnvironmentVariables["XDG_DATA_HOME"] = Path.Combine(Home, ".local", "share");
+            info.EnvironmentVariables["XDG_CONFIG_HOME"] = Path.Combine(Home, ".config");
+            info.EnvironmentVariables["MONO_IOMAP"] = "all";
+            using (var process = Process.Start(info))
+            {
+                process.StandardInput.Close();
+                var stderr = process.StandardError.ReadToEndAsync();
+                string output = process.StandardOutput.ReadToEnd();
+                process.WaitForExit();
+                return (process.ExitCode, output + stderr.Result);
+            }
+        }
+
+        static string Quote(string arg) => arg.Length > 0 && arg.IndexOfAny(new[] { ' ', '"' }) < 0 ? arg : "\"" + arg.Replace("\"", "\\\"") + "\"";
+
+        public void AgreeEula() => Run("eula", "--agree");
+
+        /// <summary>
+        /// Starts the stand-in printer on 127.0.0.1 (SNMP on UDP 161, its web API on 80/443) and
+        /// waits until it answers.
+        /// </summary>
+        public void StartPrinter()
+        {
+            string script = Path.Combine(RepoRoot, "stubs", "printer", "printer.py");
+            _printer = Process.Start(new ProcessStartInfo("python3", "\"" + script + "\" --host 127.0.0.1")
+            {
+                UseShellExecute = false,
+                RedirectStandardOutput = true,
+                RedirectStandardError = true,
+            });
+            for (int i = 0; i < 50; i++)
+            {
+                try
+                {
+                    using (new TcpClient("127.0.0.1", 80)) { return; }
+                }
+                catch (SocketException)
+                {
+                    Thread.Sleep(100);
+                }
+            }
+        }
+
+        public string Write(string name, string content)
+        {
+            string path = Path.Combine(Home, name);
+            File.WriteAllText(path, content);
+            return path;
+        }
+
+        public void Dispose()
+        {
+            if (_printer != null && !_printer.HasExited)
+            {
+                _printer.Kill();
+                _printer.WaitForExit();
+            }
+            try { Directory.Delete(Home, true); } catch (IOException) { }
+        }
+    }
+}

@@ -1,0 +1,150 @@
+using System.IO;
+using Xunit;
+
+namespace SettingCommand.Tests
+{
+    /// <summary>
+    /// Each test runs SettingCommand.exe as the program starts it. A Linux process exit status
+    /// keeps only the low 8 bits, so the program's codes (70009, 80000 + result, ...) are compared
+    /// that way.
+    /// </summary>
+    public class CommandTests
+    {
+        const int InvalidArgs = 70009;
+        const int EulaAgreeRequired = 70001;
+
+        static int Status(int code) => code & 0xFF;
+
+        [Fact]
+        public void NoVerbIsInvalidArgs_VersionIsSuccess()
+        {
+            using (var runner = new CommandRunner())
+            {
+                Assert.Equal(Status(InvalidArgs), runner.Run().ExitCode);
+                Assert.Equal(0, runner.Run("--version").ExitCode);
+            }
+        }
+
+        [Fact]
+        public void EulaGateStopsVerbsUntilAgreed()
+        {
+            using (var runner = new CommandRunner())
+            {
+                var (code, output) = runner.Run("mergeschema", "--mainschema", "a.json", "--subschema", "b.json", "-o", "c.json");
+                Assert.Equal(Status(EulaAgreeRequired), code);
+                Assert.Contains("you must agree to EULA", output);
+
+                Assert.Equal(0, runner.Run("eula", "--agree").ExitCode);
+                Assert.NotEqual(Status(EulaAgreeRequired), runner.Run("mergeschema", "--mainschema", "a.json", "--subschema", "b.json", "-o", "c.json").ExitCode);
+            }
+        }
+
+        static string Schema(string revisionKey, int revision, string item) =>
+            "{\"properties\":{\"attributes\":{\"properties\":{" + revisionKey.Replace("@", revision.ToString()) + "}}," + item + "}}";
+
+        [Fact]
+        public void MergeSchemaMergesSubSchemasUpToTheMainRevision()
+        {
+            using (var runner = new CommandRunner())
+            {
+                runner.AgreeEula();
+                string main = runner.Write("main.json", Schema("\"schema_revision\":{\"default\":@}", 5, "\"a\":{\"type\":\"string\"}"));
+                string subKey = "\"sub_schema_infomation\":{\"items\":[{\"properties\":{\"minimum_revision\":{\"default\":@}}}]}";
+                string merged = runner.Write("sub5.json", Schema(subKey, 5, "\"b\":{\"type\":\"integer\"}"));
+                string skipped = runner.Write("sub6.json", Schema(subKey, 6, "\"c\":{\"type\":\"integer\"}"));
+                string output = Path.Combine(runner.Home, "out", "merged.json");
+
+                var (code, text) = runner.Run("mergeschema", "--mainschema", main, "--subschema", merged + "," + skipped, "-o", output);
+
+                Assert.True(code == 0, text);
+                string result = File.ReadAllText(output);
+                Assert.Contains("\"b\"", result);
+                Assert.DoesNotContain("\"c\"", result);
+                Assert.DoesNotContain("minimum_revision", result);
+            }
+        }
+
+        [Fact]
+        public void MergeSchemaOptionRules()
+        {
+            using (var runner = new CommandRunner())
+            {
+                runner.AgreeEula();
+                string main = runner.Write("main.json", "{}");
+                string text = runner.Write("sub.txt", "{}");
+
+                Assert.Equal(Status(InvalidArgs), runner.Run("mergeschema", "--subschema", main, "-o", "x.json").ExitCode);
+                Assert.Equal(Status(InvalidArgs), runner.Run("mergeschema", "--mainschema", main, "--subschema", text, "-o", "x.json").ExitCode);
+                Assert.NotEqual(0, runner.Run("mergeschema", "--mainschema", Path.Combine(runner.Home, "missing.json"), "--subschema", main, "-o", "x.json").ExitCode);
+            }
+        }
+
+        [Fact]
+        public void PackThenUnpackGivesTheFilesBack_WithAndWithoutPassword()
+        {
+            using (var runner = new CommandRunner())
+            {
+                runner.AgreeEula();
+                string setting = runner.Write("setting.json", "{\"revision\":1}");
+
+                foreach (var (password, extension) in new[] { ((string)null, ".dpk"), ("secret12", ".edpk") })
+                {
+                    string package = Path.Combine(runner.Home, "package" + extension);
+                    string dir = Path.Combine(runner.Home, "out" + extension.TrimStart('.'));
+                    var pack = password == null
+                        ? runner.Run("pack", "-o", package, "--packfiles", setting)
+                        : runner.Run("pack", "-o", package, "--packfiles", setting, "--password", password);
+                    Assert.True(pack.ExitCode == 0, pack.Output);
+                    Assert.True(File.Exists(package), pack.Output);
+
+                    var unpack = password == null
+                        ? runner.Run("unpack", "--file", package, "--unpackdir", dir)
+                        : runner.Run("unpack", "--file", package, "--unpackdir", dir, "--password", password);
+                    Assert.True(unpack.ExitCode == 0, unpack.Output);
+                    Assert.Equal("{\"revision\":1}", File.ReadAllText(Path.Combine(dir, "setting.json")));
+                }
+
+                Assert.NotEqual(0, runner.Run("unpack", "--file", Path.Combine(runner.Home, "package.edpk"), "--unpackdir", Path.Combine(runner.Home, "bad"), "--password", "wrong").ExitCode);
+            }
+        }
+
+        [Fact]
+        public void OptionValueTakenByTheNextOptionIsInvalidArgs()
+        {
+            using (var runner = new CommandRunner())
+            {
+                runner.AgreeEula();
+                var (code, output) = runner.Run("setpassword", "--ip", "127.0.0.1", "--password", "--newpassword", "abcdefgh1!");
+                Assert.Equal(Status(InvalidArgs), code);
+                Assert.Contains("--password option specified but value is missing", output);
+            }
+        }
+
+        [Fact]
+        public void ShortModelNameIsInvalidArgs()
+        {
+            using (var runner = new CommandRunner())
+            {
+                runner.AgreeEula();
+                var (code, output) = runner.Run("retrieve", "--model", "ab", "-o", "x.json");
+                Assert.Equal(Status(InvalidArgs), code);
+                Assert.Contains("do not match", output);
+            }
+        }
+
+        [Fact]
+        public void LogFileHidesPasswords()
+        {
+            using (var runner = new CommandRunner())
+            {
+                runner.AgreeEula();
+                string log = Path.Combine(runner.Home, "logs", "run.log");
+                runner.Run("dkeycreate", "-o", Path.Combine(runner.Home, "k.dkey"), "--devicepassword", "devsecret1", "--dkeypassword", "keysecret1", "--log", log);
+                string text = File.ReadAllText(log);
+                Assert.Contains("dkeycreate", text);
+                Assert.DoesNotContain("devsecret1", text);
+                Assert.DoesNotContain("keysecret1", text);
+            }
+        }
+    }
+}
