@@ -73,7 +73,7 @@ namespace Umbrella.Common.UpdateSchema
             Console.WriteLine("Start: update-schema");
 
             // Build the update_config URL from the application's update base URL.
-            const string updateBaseUrl = "https://updates.vendor.example/mass-deployment-tool/";
+            string updateBaseUrl = System.Configuration.ConfigurationManager.AppSettings["UpdateSchemaBaseUrl"] ?? "https://updates.vendor.example/mass-deployment-tool/";
             var updateConfigUrl = updateBaseUrl.EndsWith("/")
                 ? updateBaseUrl + "update_config.txt"
                 : updateBaseUrl + "/update_config.txt";
@@ -332,7 +332,7 @@ namespace Umbrella.Common.UpdateSchema
             installedVersion = System.Reflection.Assembly.GetEntryAssembly()?.GetName().Version ?? System.Reflection.Assembly.GetExecutingAssembly().GetName().Version!;
 
             var mdt = UpdateConfig.DependencyPackage.Mdt;
-            bool outdated = updateConfig.IsUpdateRequired(mdt, installedVersion, showDetail: false);
+            bool outdated = updateConfig.IsUpdateRequired(mdt, installedVersion);
 
             // Dependencies are keyed by the enum member's name. minVersion is used only for
             // logging.

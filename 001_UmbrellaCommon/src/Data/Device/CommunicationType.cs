@@ -18,6 +18,21 @@ namespace Umbrella.Common.Data.Device
         /// <summary>
         /// Unknown
         /// </summary>
-        Unknown = 2
+        Unknown = 2,
+
+        UDP = 3,
+
+        HTTP = 5,
+
+        /// <summary>
+        /// Network, as DiscoverAzure names it
+        /// </summary>
+        Tcp = Network,
+        // network devices are reached over SNMP: 002's SNMP functions and 013's error counts name them so
+        SNMP = Network,
+        Net = Network,
+        NET = Network,
+        USB = Usb,
+        None = Unknown
     }
 }

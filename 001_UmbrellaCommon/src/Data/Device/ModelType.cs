@@ -18,6 +18,11 @@ namespace Umbrella.Common.Data.Device
         Cds = 4,
         Label = 5,
         Unknown = 6,
+        LabelPrinter = Label,
+        // printers without the standby-state check (002 BusinessLogic SnmpFunction.IsDeviceBusyAsync)
+        Printer = 7,
+        A3 = 8,
+        Postscript = 9,
         // Read by 007 (SettingCommand): a paper model that only allows read-only deployment.
         OdmPaper = 20
     }

@@ -13,6 +13,9 @@ namespace Umbrella.Common.Data.Phoenix
             Enabled = 1,
             Disabled = 2,
 
+            // Names the 002 code uses for an enabled capability.
+            Supported = Enabled,
+            IsSupport = Enabled,
             // Names 007 (SettingCommand) reads for an enabled capability.
             DEVICE_FUNC_YES = Enabled,
             Yes = Enabled,

@@ -9,6 +9,8 @@ namespace Umbrella.Common.Data.Result
         InstallCsrCert = 1,
         CreateSelfSignedCert = 2,
 
+        // added for 002 issue 5 (web API, certificates, send)
+        InstallCert,
         // The names 007 (SettingCommand) passes.
         Csr = CreateCsr,
         SelfSignedCert = CreateSelfSignedCert,

@@ -8,6 +8,16 @@ namespace Umbrella.Common.Data.Result
         Other = 0,
         Ca = 1,
         Dev = 2,
+        Client,
+        RootCertificate,
+        RawData,
+        DevCert,
+        preinstall,
+
+        // added for 002 issue 6 (task log export of certificate tasks)
+        CaCertificate,
+        DeviceCertificate,
+        AutoConfiguration,
         // The names 007 (SettingCommand) passes; the web API takes the name itself, lower-cased.
         Device,
         CaSigned,
