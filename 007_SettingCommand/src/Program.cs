@@ -36,7 +36,7 @@ using Umbrella.PF.BusinessLogic.Password;
 using Umbrella.PF.BusinessLogic.Reboot;
 using Umbrella.PF.BusinessLogic.Send;
 using Umbrella.PF.Control.Deploy;
-using Umbrella.PF.Control.Deploy.PhoenixSessionManager;
+using static Umbrella.PF.Control.Deploy.PhoenixSessionManager;
 using Umbrella.PF.Control.NetworkControl;
 
 namespace SettingCommand
