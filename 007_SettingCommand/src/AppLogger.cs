@@ -1,5 +1,8 @@
 using System;
 using System.IO;
+using System.Reflection;
+using log4net;
+using log4net.Config;
 using Umbrella.Common.Data.Log;
 using Umbrella.Common.Log;
 
@@ -12,6 +15,15 @@ namespace SettingCommand
     class AppLogger
     {
         private FileInfo _fileInfo;
+
+        /// <summary>
+        /// Program creates its logger before Main runs, so log4net is set up here, first: from the
+        /// log4net section of SettingCommand.exe.config, before the common Logger writes.
+        /// </summary>
+        static AppLogger()
+        {
+            XmlConfigurator.Configure(LogManager.GetRepository(Assembly.GetExecutingAssembly()));
+        }
 
         public string LogPath
         {

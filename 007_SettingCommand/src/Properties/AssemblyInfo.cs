@@ -5,5 +5,3 @@ using System.Reflection;
 [assembly: AssemblyProduct("SettingCommand")]
 [assembly: AssemblyVersion("1.0.0.0")]
 [assembly: AssemblyFileVersion("1.0.0.0")]
-// log4net reads its appenders from the <log4net> section of SettingCommand.exe.config.
-[assembly: log4net.Config.XmlConfigurator]
