@@ -1,8 +1,5 @@
 using Bralenix.ViewModels.ContentVMs;
-using BraleNix.Common;
-using BraleNix.Common.Util;
 using Livet;
-using Microsoft.WindowsAPICodePack.Taskbar;
 using Microsoft.Xaml.Behaviors;
 using Reactive.Bindings;
 using System.Collections.Concurrent;
@@ -14,17 +11,12 @@ using System.Runtime.CompilerServices;
 using System.Runtime.Remoting.Contexts;
 using System.Security.Cryptography;
 using System.Xml.Linq;
-using UIModules;
-using Umbrella.Client;
 using Umbrella.Common;
-using Umbrella.Common.Context;
 using Umbrella.Common.Data;
 using Umbrella.Common.Data.ConfigurationControl;
 using Umbrella.Common.Data.Device;
-using Umbrella.Common.Data.Installer;
 using Umbrella.Common.Log;
 using Umbrella.Common.Util;
-using static Bralenix.ViewModels.ContentVMs.ContentWindowViewModel;
 
 namespace Bralenix.ViewModels
 {

@@ -1,14 +1,8 @@
-using Bralenix.Events;
-using Bralenix.Helpers;
 using Bralenix.Models;
 using Bralenix.Models.Configurations;
 using Bralenix.Properties;
 using Bralenix.Services;
-using Bralenix.Utils;
-using BraleNix.PF;
 using Livet;
-using Livet.Messaging;
-using Livet.Messaging.IO;
 using LiveCharts.Wpf;
 using Microsoft.WindowsAPICodePack.Dialogs;
 using Reactive.Bindings;
@@ -22,19 +16,11 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Forms;
 using Umbrella.Common;
-using Umbrella.Common.ApplicationCommunication.ClientConnection;
-using Umbrella.Common.ApplicationCommunication.ClientConnection.ClientFolderPath;
 using Umbrella.Common.ApplicationCommunication.PlatformAccess;
-using Umbrella.Common.ApplicationCommunication.ServerProcess;
 using Umbrella.Common.Data;
-using Umbrella.Common.Data.Client;
 using Umbrella.Common.Data.ConfigurationControl;
-using Umbrella.Common.Data.Dashboard;
-using Umbrella.Common.Data.TableService;
-using Umbrella.Common.Data.TableService.ClientSetting;
 using Umbrella.Common.Data.TaskLog;
 using Umbrella.Common.Util;
-using DialogService = Bralenix.Services.DialogService;
 using Point = System.Drawing.Point;
 
 namespace Bralenix.ViewModels

@@ -1,12 +1,8 @@
 using Bralenix.Models.Configurations;
-using Bralenix.Models.DiscoveryAndAssignment;
 using Bralenix.Properties;
 using Bralenix.Services;
 using Bralenix.ViewModels.ContentVMs;
-using Bralenix.ViewModels.ContentVMs.DevicesView;
 using Livet;
-using Livet.Messaging.Windows;
-using ReactivePropertyHelper;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -15,12 +11,10 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using Umbrella.Common.ApplicationCommunication.PlatformAccess;
-using Umbrella.Common.Azure;
 using Umbrella.Common.Data.ConfigurationControl;
 using Umbrella.Common.Data.Device;
 using Umbrella.Common.Log;
 using Umbrella.Common.SmartFilter;
-using DevicesDTO = Umbrella.Common.ApplicationCommunication.PlatformAccess.DevicesDto;
 using Timer = System.Timers.Timer;
 
 namespace Bralenix.ViewModels

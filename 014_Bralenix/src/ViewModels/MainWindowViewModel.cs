@@ -1,20 +1,8 @@
 using Bralenix.Models;
-using Bralenix.Models.DataAccess;
-using Bralenix.Models.Devices;
-using Bralenix.Models.Document;
 using Bralenix.Models.Filtering;
-using Bralenix.Models.SaveSettings.Dashboard;
 using Bralenix.Services;
-using Bralenix.Services.Apis;
-using Bradmin.UserControls;
 using Bralenix.ViewModels.ContentVMs;
-using Bralenix.ViewModels.ContentVMs.DashBoard;
-using Bralenix.ViewModels.DialogVMs.CreateNewGroupDialog;
-using BRAdmin.PF;
-using CompoundContentContainerViewModel;
 using Livet;
-using Livet.Messaging;
-using Livet.Messaging.IO;
 using Microsoft.Win32;
 using Microsoft.WindowsAPICodePack.Dialogs;
 using Reactive.Bindings;
@@ -34,9 +22,7 @@ using System.Windows.Controls;
 using System.Windows.Forms;
 using Umbrella.Common.ApplicationCommunication;
 using Umbrella.Common.ApplicationCommunication.Command;
-using Umbrella.Common.Authentication;
 using Umbrella.Common.Data;
-using Umbrella.Common.Data.Authentication;
 using Umbrella.Common.Data.AutoProvisioning;
 using Umbrella.Common.Data.ConfigurationControl;
 using Umbrella.Common.Data.Device;
@@ -45,7 +31,7 @@ using Umbrella.Common.Data.Result;
 using Umbrella.Common.Data.TaskLog;
 using UmbrellaUIModules.Common.UserControls;
 using Task = System.Threading.Tasks.Task;
-using DeviceListDataGrid = Bradmin.UserControls.DeviceListDataGrid;
+using DeviceListDataGrid = Bralenix.Views.UserControls.DeviceListDataGrid;
 
 namespace Bralenix.ViewModels
 {

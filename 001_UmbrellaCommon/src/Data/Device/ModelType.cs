@@ -23,6 +23,15 @@ namespace Umbrella.Common.Data.Device
         Printer = 7,
         A3 = 8,
         Postscript = 9,
+        // added for 002 issue 5 (device search, deploy checks)
+        ADSUSB = 10,
+        System = 11,
+        SecurePrint = 12,
+        NONE = Unknown,
+        // used by 010 (the service)
+        LabelMedia = Label, LargeFormat = A3, Product = Unknown,
+        // used by 014
+        Linux = 13,
         // Read by 007 (SettingCommand): a paper model that only allows read-only deployment.
         OdmPaper = 20
     }

@@ -7,6 +7,8 @@ namespace Umbrella.Common.Data.Log
     /// </summary>
     public enum LogCategory
     {
+        // the installer (012) logs its start failure under it
+        None = -1,
         BasicInfo,
         Config,
         CryptPjl,
@@ -106,6 +108,36 @@ namespace Umbrella.Common.Data.Log
         Server,
         BrotherOnline,
 
+        // added for 002 issue 5 (deploy engine)
+        NetCommon,
+            // used by 010 (the service)
+        ApplicationLog, AutoProvisioning, AzureContainerService, AzureDiscovery, AzureSystem, BackgroundService, BackgroundServiceLog,
+        Backup, CertificateAutoProvisioning, CertificateManagement, ClientRefreshDeviceSetting, Communication, ConnectingAzure, Core,
+        DISCOVERYAUTOMATION, Data, Database, DeviceAction, DeviceActionScenario, DiscoverProcessing, JsonRPCPipe, Reserve, Run,
+        Schedule, ServiceDoActionScenario, Setting, UserRequest,
+        // used by 014
+        Action,
+        AllSection,
+        ApplicationError,
+        BradminUIInformation,
+        CatchError,
+        CommonConfig,
+        Exception,
+        File,
+        Function,
+        Info,
+        NoHandling,
+        Permit,
+        ProcessingControl,
+        ProgramStart,
+        SecurityAccess,
+        Settings,
+        SnmpLog,
+        Started,
+        TaskArrangementUnit,
+        TaskExecutionUnit,
+        TaskManager,
+        User,
         // added for 002 issue 5 (deploy engine),
         // added for 007 (SettingCommand)
         SettingCommand,

@@ -7,8 +7,12 @@ namespace Umbrella.Common.Data.OAuth
     {
         Unknown = 0,
         OutLook = 1,
+        // used by 010 (the service)
+        Imprivata = 2,
+        // used by 014
+        OAuth,
         // The names 007 (SettingCommand) passes.
         Outlook = OutLook,
-        Google = 2,
+        Google = 20,
     }
 }

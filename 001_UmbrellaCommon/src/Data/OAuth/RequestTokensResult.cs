@@ -8,6 +8,8 @@ namespace Umbrella.Common.Data.OAuth
         Success = 0,
         Failure = 1,
         Expired = 2,
+        // used by 010 (the service)
+        RefreshExpired = Expired,
         // The name 007 (SettingCommand) reads.
         RefreshTokenExpiredOrInvalid = Expired
     }

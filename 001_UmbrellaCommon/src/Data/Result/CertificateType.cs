@@ -18,8 +18,9 @@ namespace Umbrella.Common.Data.Result
         CaCertificate,
         DeviceCertificate,
         AutoConfiguration,
-        // The names 007 (SettingCommand) passes; the web API takes the name itself, lower-cased.
+        // used by 014
         Device,
+        // The names 007 (SettingCommand) passes; the web API takes the name itself, lower-cased.
         CaSigned,
         SSL,
         Trust,
