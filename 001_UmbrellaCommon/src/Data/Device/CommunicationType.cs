@@ -42,5 +42,7 @@ namespace Umbrella.Common.Data.Device
         CloudConnection = 7,
         IPP,
         Wifi,
+        // added for 002 issue 6 (a USB device reached through its scanner (WIA) side)
+        WIA = 10
     }
 }

@@ -110,6 +110,16 @@ namespace Umbrella.Common.Data.Log
 
         // added for 002 issue 5 (deploy engine)
         NetCommon,
+
+        // added for 002 issue 6 (USB layer)
+        Pml,
+        Pjl,
+        Ads,
+        Print,
+        DiscoverUsb,
+        FirmwareUpdate,
+        UsbPortFirm,
+        UsbPort,
             // used by 010 (the service)
         ApplicationLog, AutoProvisioning, AzureContainerService, AzureDiscovery, AzureSystem, BackgroundService, BackgroundServiceLog,
         Backup, CertificateAutoProvisioning, CertificateManagement, ClientRefreshDeviceSetting, Communication, ConnectingAzure, Core,
