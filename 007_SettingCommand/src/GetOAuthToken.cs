@@ -137,7 +137,7 @@ namespace SettingCommand
             // The match is exact and case-sensitive: any other validated value becomes Google. For
             // example, "outlook" in lower case would map to Google unless IsValidOAuthProviders
             // rejects it.
-            return provider == "Outlook" ? AuthenticationType.Outlook : AuthenticationType.Google;
+            return provider == "Outlook" ? AuthenticationType.OutLook : AuthenticationType.Google;
         }
 
         /// <summary>

@@ -12,7 +12,6 @@ namespace Umbrella.Common.Data.OAuth
         // used by 014
         OAuth,
         // The names 007 (SettingCommand) passes.
-        Outlook = OutLook,
         Google = 20,
     }
 }
