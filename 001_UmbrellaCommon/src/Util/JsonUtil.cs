@@ -104,6 +104,16 @@ namespace Umbrella.Common.Util
             }
         }
 
-
+        /// <summary>
+        /// Parses a JSON object without turning date-like strings into dates, so they keep their
+        /// original text (no time zone conversion). Throws JsonReaderException on bad JSON.
+        /// </summary>
+        public static Newtonsoft.Json.Linq.JObject ParseToJObjectWoTimeZoneConversion(string json)
+        {
+            using (var reader = new JsonTextReader(new System.IO.StringReader(json)) { DateParseHandling = DateParseHandling.None })
+            {
+                return Newtonsoft.Json.Linq.JObject.Load(reader);
+            }
+        }
     }
 }

@@ -107,5 +107,13 @@ namespace Umbrella.Common.Data.Log
         BrotherOnline,
 
         // added for 002 issue 5 (deploy engine)
+
+        // added for 004 and 015 (remote deployment, setting converter); 004 combines CORE, APP
+        // and PROCESSOR with '|': the logger only prints the value ("{0:G}"), so that is a label.
+        App,
+        CORE,
+        APP,
+        PROCESSOR,
+        Process,
     }
 }
