@@ -25,7 +25,7 @@ using Umbrella.PF.BusinessLogic.Deploy;
 using Umbrella.PF.BusinessLogic.Deploy.Mapply;
 using Umbrella.PF.BusinessLogic.UsbControl;
 using Umbrella.PF.Control.Deploy;
-using Umbrella.PF.Control.Deploy.PhoenixSessionManager;
+using static Umbrella.PF.Control.Deploy.PhoenixSessionManager;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Umbrella.Common.Util;

@@ -33,6 +33,8 @@ namespace Umbrella.Common.Data.Device
         Net = Network,
         NET = Network,
         USB = Usb,
-        None = Unknown
+        None = Unknown,
+        // 004 (remote deployment) names a network device by its IP
+        IP = Network
     }
 }

@@ -22,6 +22,8 @@ namespace Umbrella.Common.Data.Device
         // printers without the standby-state check (002 BusinessLogic SnmpFunction.IsDeviceBusyAsync)
         Printer = 7,
         A3 = 8,
-        Postscript = 9
+        Postscript = 9,
+        // read by 004 (remote deployment): a model it does not deploy to
+        Workplace = 21
     }
 }

@@ -61,7 +61,9 @@ namespace Umbrella.Common.Util.Deploy
         /// <summary>The kind of device or file the encryption is for; every kind uses the same key scheme here.</summary>
         public enum Model
         {
-            Other
+            Other,
+            // the name 004 (remote deployment) gives it
+            AES = Other
         }
 
         public class EncryptInfo

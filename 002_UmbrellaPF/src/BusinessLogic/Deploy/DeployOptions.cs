@@ -34,7 +34,9 @@ namespace Umbrella.PF.BusinessLogic.Deploy
             {
                 Any,
                 Native,
-                Pjl
+                Pjl,
+                // 004 and 007 ask for the JSON setting file: the native format
+                Json = Native
             }
         }
 
@@ -42,6 +44,8 @@ namespace Umbrella.PF.BusinessLogic.Deploy
         {
             Any,
             Https,
+            // 004 and 007: HTTPS not forced (port 80), as Any
+            Http = Any,
         }
     }
 }
