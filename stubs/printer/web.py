@@ -1,5 +1,5 @@
 # Stand-in printer, web side: a plain local replacement for a networked printer's HTTP/HTTPS web
-# API ("phoenix") and its raw port 9100 (PJL), as the 002_UmbrellaPF code calls them. It keeps
+# API ("phoenix"), its web browser API (/rws/sop/webbrowsernx: shortcuts, settings) and its raw port 9100 (PJL), as
 # its state in the shared state object (stubs/printer/state.py) so that what is applied can be
 # read back and a password that is set is then required. Python 3.11 standard library only;
 # the HTTPS certificate is made at start with the openssl command-line tool.
@@ -21,6 +21,10 @@ PASSWORD_OID = "1.3.6.1.4.1.2435.2.3.9.4.2.1.5.8.2.1.0"
 REBOOT_OID = "1.3.6.1.4.1.1240.2.3.4.2.3.0"
 REBOOT_VALUE = 21930
 CERT_ENTRY_MAX = 5
+# The web browser's API (shortcuts, settings) and the settings it takes by POST.
+BROWSER = "/rws/sop/webbrowsernx"
+BROWSER_SETTINGS = ["initialPage", "savePassword", "saveFormData", "saveCookie", "storeApplicationCache",
+                    "restrictUsageforUsers", "checkSSLError"]
 # The XML namespace of the capability document's parts, as the code's model names it.
 BDI = "http://schemas.brother.info/mfc/controller/phx/2013/04/deviceinfoschemakeywords"
 
@@ -29,7 +33,8 @@ def _defaults(state):
     """Adds the web side's fields to the shared state when its owner has not."""
     for name, value in (("password", "initpass"), ("model", "MFC-STANDIN"), ("serial", "E00000001"),
                         ("mib", {}), ("settings", {}), ("pjl", {}), ("certs", []), ("jobs", []),
-                        ("reboots", 0), ("sessions", {}), ("dpk_status", 0)):
+                        ("reboots", 0), ("sessions", {}), ("dpk_status", 0),
+                        ("shortcuts", []), ("browser", {})):
         if not hasattr(state, name):
             setattr(state, name, value)
     if not hasattr(state, "lock"):
@@ -160,10 +165,13 @@ class Handler(BaseHTTPRequestHandler):
             return self._capabilities()
         if path == "/phoenix/init_admin" and verb == "POST":
             return self._init_admin(body)
-        if not path.startswith("/phoenix/"):
+        if not path.startswith("/phoenix/") and not path.startswith(BROWSER):
             return self._send(404, {"error": "not found"})
         if not self._authorized():
             return self._send(401, {"error": "unauthorized"})
+        if path.startswith(BROWSER):
+            with state.lock:
+                return self._browser(path[len(BROWSER):], method, query, body)
         with state.lock:
             name = path[len("/phoenix/"):]
             if name == "device_info":
@@ -199,6 +207,39 @@ class Handler(BaseHTTPRequestHandler):
         return self._send(404, {"error": "not found"})
 
     # --- pages -------------------------------------------------------------------------------
+    def _browser(self, name, method, query, body):
+        """The web browser's shortcuts and settings (Ralvirix deployment, 005)."""
+        state = self.state
+        if name == "/shortcuts" and method == "GET":
+            url = query.get("url")
+            return self._send(200, {"shortcuts": [s for s in state.shortcuts if url is None or s.get("url") == url]})
+        if name == "/settings/capability":
+            return self._send(200, {"method": query.get("method", "GET"), "settings": BROWSER_SETTINGS})
+        try:
+            data = json.loads(body or b"{}")
+        except ValueError:
+            return self._send(400, {"error": "bad json"})
+        if name == "/shortcuts" and method == "POST":
+            if not data.get("name") or "url" not in data:
+                return self._send(400, {"error": "name and url are required"})
+            state.shortcuts[:] = [s for s in state.shortcuts if s.get("name") != data["name"]] + [data]
+            return self._send(200, {})
+        if name == "/shortcuts" and method == "DELETE":
+            kept = [s for s in state.shortcuts if s.get("name") != data.get("name")]
+            if len(kept) == len(state.shortcuts):
+                return self._send(404, {"error": "no such shortcut"})
+            state.shortcuts[:] = kept
+            return self._send(200, {})
+        if name == "/settings" and method == "POST":
+            unknown = [k for k in data if k not in BROWSER_SETTINGS]
+            if unknown:
+                return self._send(400, {"error": "unknown settings: " + ", ".join(unknown)})
+            state.browser.update(data)
+            return self._send(200, {})
+        if name == "/settings" and method == "GET":
+            return self._send(200, state.browser)
+        return self._send(404, {"error": "not found"})
+
     def _capabilities(self):
         """The capability document: its General part names the web-API functions offered."""
         xml = ('<?xml version="1.0" encoding="UTF-8"?>\n'
