@@ -34,6 +34,10 @@ namespace Umbrella.Common.Data.Device
         NET = Network,
         USB = Usb,
         None = Unknown,
+        // added for 002 issue 5 (interface still to be detected)
+        Detect = 6,
+        // used by 010 (the service)
+        Lan = Network, wire = Network, wireless = Network,
         // 004 (remote deployment) names a network device by its IP
         IP = Network
     }

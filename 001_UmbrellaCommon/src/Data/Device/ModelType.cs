@@ -23,6 +23,13 @@ namespace Umbrella.Common.Data.Device
         Printer = 7,
         A3 = 8,
         Postscript = 9,
+        // added for 002 issue 5 (device search, deploy checks)
+        ADSUSB = 10,
+        System = 11,
+        SecurePrint = 12,
+        NONE = Unknown,
+        // used by 010 (the service)
+        LabelMedia = Label, LargeFormat = A3, Product = Unknown,
         // read by 004 (remote deployment): a model it does not deploy to
         Workplace = 21
     }

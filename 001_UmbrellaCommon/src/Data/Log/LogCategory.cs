@@ -7,6 +7,8 @@ namespace Umbrella.Common.Data.Log
     /// </summary>
     public enum LogCategory
     {
+        // the installer (012) logs its start failure under it
+        None = -1,
         BasicInfo,
         Config,
         CryptPjl,
@@ -107,7 +109,12 @@ namespace Umbrella.Common.Data.Log
         BrotherOnline,
 
         // added for 002 issue 5 (deploy engine)
-
+        NetCommon,
+            // used by 010 (the service)
+        ApplicationLog, AutoProvisioning, AzureContainerService, AzureDiscovery, AzureSystem, BackgroundService, BackgroundServiceLog,
+        Backup, CertificateAutoProvisioning, CertificateManagement, ClientRefreshDeviceSetting, Communication, ConnectingAzure, Core,
+        DISCOVERYAUTOMATION, Data, Database, DeviceAction, DeviceActionScenario, DiscoverProcessing, JsonRPCPipe, Reserve, Run,
+        Schedule, ServiceDoActionScenario, Setting, UserRequest,
         // added for 004 and 015 (remote deployment, setting converter); 004 combines CORE, APP
         // and PROCESSOR with '|': the logger only prints the value ("{0:G}"), so that is a label.
         App,
