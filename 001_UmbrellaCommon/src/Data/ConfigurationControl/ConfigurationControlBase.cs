@@ -1199,8 +1199,19 @@ namespace Umbrella.Common.Data.ConfigurationControl
             ParseIniFileErrorDataFormat = 100,
             InvalidPath,
             // used by 010 (the service)
-            ParseSuccess = Normal
-
+            ParseSuccess = Normal,
+            // used by 014
+            DuplicatedKey = 200,
+            DuplicatedSection,
+            Incorrect8CharacterKey,
+            IncorrectIpRange,
+            IncorrectKey,
+            IncorrectKeyUnderSection,
+            IncorrectSection,
+            IniFileNotFound,
+            InternalError,
+            MultipleDeviceLogKey,
+            SectionNameNotMatch,
         }
     }
 }

@@ -28,6 +28,7 @@ namespace Umbrella.Common.Data.ConfigurationControl
         /// </summary>
         [EnumKeyValInfo("custom")]
         Custom,
+        // used by 014
     }
 
     /// <summary>
@@ -108,7 +109,7 @@ namespace Umbrella.Common.Data.ConfigurationControl
         Cyclic,
 
         // 010 (the service)
-        ScheduleDaily = Daily, ScheduleWeekly = Weekly, ScheduleMonthly = Monthly, ScheduleCyclic = Cyclic,
+        // used by 014
     }
 
     /// <summary>
@@ -162,6 +163,7 @@ namespace Umbrella.Common.Data.ConfigurationControl
         /// </summary>
         [EnumKeyValInfo("Sat")]
         Sat,
+        // used by 014
     }
 
     /// <summary>
@@ -296,16 +298,13 @@ namespace Umbrella.Common.Data.ConfigurationControl
         Client,
 
         // the master reads its devices from the cloud tables (002 Discovery/Refresh)
-        CloudOnly = Master,
-        ModeF_Azure = Master,
         // the installer (012): this PC uses the Azure connection as a client (its table row)
-        Use = Client,
 
         // 010 (the service): its names for the modes above; AllOn is no mode setting.ini can set
-        Disable = None,
-        MasterPc = Master, ServerAzure = Master, MasterSettings = Master, Advanced = Master, CloudLink = Master, ExportMode = Master, Enable = Master,
-        ClientPc = Client, ClientAzure = Client, Umbrella = Client, OnlineMonitoringOnly = Client,
         AllOn = 3,
+        // used by 014
+        Cloud1018 = 4,
+        Discarding,
     }
 
     /// <summary>
@@ -366,6 +365,7 @@ namespace Umbrella.Common.Data.ConfigurationControl
         /// </summary>
         [EnumKeyValInfo("smtp-auth")]
         SmtpAuth,
+        // used by 014
     }
 
     /// <summary>
@@ -396,5 +396,6 @@ namespace Umbrella.Common.Data.ConfigurationControl
         /// </summary>
         [EnumKeyValInfo("sslIgnoreCertificate")]
         SslIgnoreCertificate,
+        // used by 014
     }
 }

@@ -39,6 +39,12 @@ namespace Umbrella.Common.Data.Device
         // used by 010 (the service)
         Lan = Network, wire = Network, wireless = Network,
         // 004 (remote deployment) names a network device by its IP
-        IP = Network
+        IP = Network,
+        // used by 014
+        CloudConnection = 7,
+        IPP,
+        Wifi,
+        // added for 002 issue 6 (a USB device reached through its scanner (WIA) side)
+        WIA = 10
     }
 }

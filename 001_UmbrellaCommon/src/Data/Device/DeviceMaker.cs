@@ -29,6 +29,11 @@ namespace Umbrella.Common.Data.Device
         // added for 002 issue 5 (device profiles)
         CompanyBrother = Brother,
         Others = Other,
-        OTHER = Other
+        OTHER = Other,
+        // used by 014
+        BrotherMfp = 13,
+        Panasonic,
+        SHARP,
+        WebVisionary
     }
 }

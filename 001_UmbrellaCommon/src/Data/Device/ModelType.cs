@@ -27,10 +27,16 @@ namespace Umbrella.Common.Data.Device
         ADSUSB = 10,
         System = 11,
         SecurePrint = 12,
+        // added for 002 issue 6 (USB discovery)
+        ML = 13,
+        Mfc = 14,
+        InkJet = Ink,
         NONE = Unknown,
         // used by 010 (the service)
         LabelMedia = Label, LargeFormat = A3, Product = Unknown,
         // read by 004 (remote deployment): a model it does not deploy to
-        Workplace = 21
+        Workplace = 21,
+        // used by 014
+        Linux = 15,
     }
 }

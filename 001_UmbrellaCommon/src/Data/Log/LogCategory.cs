@@ -110,6 +110,16 @@ namespace Umbrella.Common.Data.Log
 
         // added for 002 issue 5 (deploy engine)
         NetCommon,
+
+        // added for 002 issue 6 (USB layer)
+        Pml,
+        Pjl,
+        Ads,
+        Print,
+        DiscoverUsb,
+        FirmwareUpdate,
+        UsbPortFirm,
+        UsbPort,
             // used by 010 (the service)
         ApplicationLog, AutoProvisioning, AzureContainerService, AzureDiscovery, AzureSystem, BackgroundService, BackgroundServiceLog,
         Backup, CertificateAutoProvisioning, CertificateManagement, ClientRefreshDeviceSetting, Communication, ConnectingAzure, Core,
@@ -122,5 +132,28 @@ namespace Umbrella.Common.Data.Log
         APP,
         PROCESSOR,
         Process,
+        // used by 014
+        Action,
+        AllSection,
+        ApplicationError,
+        BradminUIInformation,
+        CatchError,
+        CommonConfig,
+        Exception,
+        File,
+        Function,
+        Info,
+        NoHandling,
+        Permit,
+        ProcessingControl,
+        ProgramStart,
+        SecurityAccess,
+        Settings,
+        SnmpLog,
+        Started,
+        TaskArrangementUnit,
+        TaskExecutionUnit,
+        TaskManager,
+        User,
     }
 }
