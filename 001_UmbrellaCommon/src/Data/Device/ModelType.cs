@@ -34,6 +34,8 @@ namespace Umbrella.Common.Data.Device
         NONE = Unknown,
         // used by 010 (the service)
         LabelMedia = Label, LargeFormat = A3, Product = Unknown,
+        // read by 004 (remote deployment): a model it does not deploy to
+        Workplace = 21,
         // used by 014
         Linux = 15,
         // Read by 007 (SettingCommand): a paper model that only allows read-only deployment.

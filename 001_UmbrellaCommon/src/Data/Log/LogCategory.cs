@@ -125,6 +125,13 @@ namespace Umbrella.Common.Data.Log
         Backup, CertificateAutoProvisioning, CertificateManagement, ClientRefreshDeviceSetting, Communication, ConnectingAzure, Core,
         DISCOVERYAUTOMATION, Data, Database, DeviceAction, DeviceActionScenario, DiscoverProcessing, JsonRPCPipe, Reserve, Run,
         Schedule, ServiceDoActionScenario, Setting, UserRequest,
+        // added for 004 and 015 (remote deployment, setting converter); 004 combines CORE, APP
+        // and PROCESSOR with '|': the logger only prints the value ("{0:G}"), so that is a label.
+        App,
+        CORE,
+        APP,
+        PROCESSOR,
+        Process,
         // used by 014
         Action,
         AllSection,

@@ -67,7 +67,9 @@ namespace Umbrella.Common.Util.Deploy
             // added for 002 issue 5 (vendor list, ODM scanner packages)
             Specified,
             Ads4_Cds3,
-            CDS3
+            CDS3,
+            // the name 004 (remote deployment) gives it
+            AES = Other
         }
 
         public class EncryptInfo
