@@ -1,4 +1,6 @@
 using System.IO;
+using Umbrella.Common.Data.Result;
+using Umbrella.Common.Deployment;
 using Xunit;
 
 namespace SettingCommand.Tests
@@ -10,8 +12,8 @@ namespace SettingCommand.Tests
     /// </summary>
     public class CommandTests
     {
-        const int InvalidArgs = 70009;
-        const int EulaAgreeRequired = 70001;
+        static readonly int InvalidArgs = AppLayerResult.InvalidArgs.ToExitCode();
+        static readonly int EulaAgreeRequired = AppLayerResult.NoEulaAgreement.ToExitCode();
 
         static int Status(int code) => code & 0xFF;
 
@@ -144,6 +146,40 @@ namespace SettingCommand.Tests
                 Assert.Contains("dkeycreate", text);
                 Assert.DoesNotContain("devsecret1", text);
                 Assert.DoesNotContain("keysecret1", text);
+            }
+        }
+
+        [Fact]
+        public void RetrieveThenApplyOnTheStandInPrinter()
+        {
+            using (var runner = new CommandRunner())
+            {
+                runner.AgreeEula();
+                runner.StartPrinter();
+                string package = Path.Combine(runner.Home, "device.dpk");
+
+                var retrieve = runner.Run("retrieve", "--ip", "127.0.0.1", "--password", "initpass", "-o", package);
+                Assert.True(retrieve.ExitCode == 0, retrieve.Output);
+                Assert.True(File.Exists(package), retrieve.Output);
+
+                var apply = runner.Run("apply", "--ip", "127.0.0.1", "--password", "initpass", "--file", package);
+                Assert.True(apply.ExitCode == 0, apply.Output);
+            }
+        }
+
+        [Fact]
+        public void RebootOfTheStandInPrinter_AndADeviceThatDoesNotAnswer()
+        {
+            using (var runner = new CommandRunner())
+            {
+                runner.AgreeEula();
+                runner.StartPrinter();
+
+                var reboot = runner.Run("devicereboot", "--ip", "127.0.0.1", "--password", "initpass");
+                Assert.True(reboot.ExitCode == 0, reboot.Output);
+
+                var missing = runner.Run("devicereboot", "--ip", "127.0.0.2", "--password", "initpass");
+                Assert.Equal(Status(CallbackResult.PrinterNotFound.ToExitCode()), missing.ExitCode);
             }
         }
     }
