@@ -6,6 +6,7 @@ using System.Threading;
 using Umbrella.Common.Data.Device;
 using Umbrella.Common.Data.Result;
 using Umbrella.Common.Deployment;
+using Umbrella.PF.BusinessLogic.Deploy.Mapply;
 
 namespace SettingCommand
 {
