@@ -348,17 +348,17 @@ namespace SettingCommand
         {
             switch (state)
             {
-                case OAuthState.Ok:
+                case OAuthState.Success:
                     // Only this branch saves a token. Timeout, failure and cancel leave any
                     // existing file untouched.
                     HandleAuthenticationSuccess(oAuthData, tokenPath);
                     break;
 
-                case OAuthState.Timeout:
+                case OAuthState.TimeOut:
                     HandleAuthenticationTimeout();
                     break;
 
-                case OAuthState.Failure:
+                case OAuthState.Failed:
                     HandleAuthenticationFailure();
                     break;
 
