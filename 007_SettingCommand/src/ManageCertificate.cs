@@ -430,13 +430,13 @@ namespace SettingCommand
                             };
 
                             var emailCallbackResult = SendEmail.Send(
-                                subject: manageCertificateCommandOptions.EmailTitle,
-                                body: String.Empty,
-                                from: manageCertificateCommandOptions.EmailFrom,
-                                to: toAddress,
-                                encoding: Umbrella.PF.Protocol.Smtp.SmtpWrapper.BrSmtpEncoding.Base64,
+                                title: manageCertificateCommandOptions.EmailTitle,
+                                message: String.Empty,
+                                fromAddress: manageCertificateCommandOptions.EmailFrom,
+                                toAddress: toAddress,
+                                lang: Umbrella.PF.Protocol.Smtp.SmtpWrapper.BrSmtpEncoding.Base64,
                                 smtpConfig: smtpConfig,
-                                fileName: fileName,
+                                attachedFilePath: fileName,
                                 timeout: 30,
                                 fileContent: fileContent
                             ).Result;
@@ -611,16 +611,14 @@ namespace SettingCommand
                     var sendResult = await oauthCapability.DoSend(
                         accessToken: newAccessToken,
                         title: title,
-                        body: String.Empty,
+                        messageBody: String.Empty,
                         fromAddress: oauthData.AccountName,  // Use OAuth account as sender
                         toAddress: toAddress,
                         fileName: fileName,
-                        fileContent: fileContent,
-                        smptHostName: "",  // Not used for Outlook OAuth
-                        smptPort: ""      // Not used for Outlook OAuth
+                        fileContent: fileContent
                     ).ConfigureAwait(false);
 
-                    if (sendResult.ok)
+                    if (sendResult.Success)
                     {
                         Logger.Inform(LogCategory.Application, $"Send mail succeeded (OAuth). To Address: {toAddress}");
                     }
