@@ -99,9 +99,9 @@ namespace SettingCommand
                             snmpConfig,
                             cts.Token,
                             certJobType,
-                            useClientCert: true,
-                            useOverWriteFilterSetting: false,
-                            timeoutIntervalMilliseconds: 1000,
+                            bUseNodeName: true,
+                            needStartNotification: false,
+                            connectionMax: 1000,
                             useIpv6: useIpv6)
                             .ConfigureAwait(false);
 
@@ -141,9 +141,9 @@ namespace SettingCommand
                             snmpConfig,
                             cts.Token,
                             certJobType,
-                            useClientCert: false,
-                            useOverWriteFilterSetting: false,
-                            timeoutIntervalMilliseconds: 1000,
+                            bUseNodeName: false,
+                            needStartNotification: false,
+                            connectionMax: 1000,
                             useIpv6: useIpv6)
                             .ConfigureAwait(false);
 
