@@ -1221,7 +1221,7 @@ namespace SettingCommand
                     PostProcess(deploy.RetrieveAsync(
                         (umbrellaCallbackResult) =>
                         {
-                            logger.WriteLine("State: " + umbrellaCallbackResult.Result.ToString());
+                            logger.WriteLine("State: " + umbrellaCallbackResult.Item1.Result.ToString());
                         },
                         new List<DeviceData>() { deviceData },
                         DeviceRetrieveProfile.OutputFileInfo.DestinationType.File,
