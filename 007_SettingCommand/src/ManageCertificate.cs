@@ -624,7 +624,7 @@ namespace SettingCommand
                     }
                     else
                     {
-                        Logger.Error(LogCategory.Application, $"Send mail failed (OAuth). To Address: {toAddress}, Message: {sendResult.ResultMessage}");
+                        Logger.Error(LogCategory.Application, $"Send mail failed (OAuth). To Address: {toAddress}, Message: {sendResult.id}");
                         failedAddresses.Add(toAddress);
                     }
                 }
