@@ -1200,7 +1200,7 @@ namespace SettingCommand
 
                 if (retrieveOption.FilePath != null)
                 {
-                    var outputFileInfo = new DeviceRetrieveProfile.OutputFileInfo(DeviceRetrieveProfile.OutputFileInfo.DestinationType.File, Path.GetFullPath(packageFilePath));
+                    var outputFileInfo = new DeviceRetrieveProfile.OutputFileInfo(DeviceRetrieveProfile.OutputFileInfo.DestinationType.FilePath, Path.GetFullPath(packageFilePath));
                     var retrieveProfile = new DeviceRetrieveProfile(deviceData, new SettingFileData(new FileInfo(retrieveOption.FilePath)), outputFileInfo, retrieveOption.Password);
                     // An existing output file is deleted before retrieving.
                     if (File.Exists(packageFilePath))
@@ -1224,7 +1224,7 @@ namespace SettingCommand
                             logger.WriteLine("State: " + umbrellaCallbackResult.Item1.Result.ToString());
                         },
                         new List<DeviceData>() { deviceData },
-                        DeviceRetrieveProfile.OutputFileInfo.DestinationType.File,
+                        DeviceRetrieveProfile.OutputFileInfo.DestinationType.FilePath,
                         packageFilePath,
                         configuration,
                         cancellation.Token,
