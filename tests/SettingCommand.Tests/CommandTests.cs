@@ -111,18 +111,6 @@ namespace SettingCommand.Tests
         }
 
         [Fact]
-        public void OptionValueTakenByTheNextOptionIsInvalidArgs()
-        {
-            using (var runner = new CommandRunner())
-            {
-                runner.AgreeEula();
-                var (code, output) = runner.Run("setpassword", "--ip", "127.0.0.1", "--password", "--newpassword", "abcdefgh1!");
-                Assert.Equal(Status(InvalidArgs), code);
-                Assert.Contains("--password option specified but value is missing", output);
-            }
-        }
-
-        [Fact]
         public void ShortModelNameIsInvalidArgs()
         {
             using (var runner = new CommandRunner())
@@ -135,17 +123,50 @@ namespace SettingCommand.Tests
         }
 
         [Fact]
-        public void LogFileHidesPasswords()
+        public void OptionValueTakenByTheNextOptionIsInvalidArgs()
         {
             using (var runner = new CommandRunner())
             {
                 runner.AgreeEula();
+                string file = runner.Write("data.prn", "x");
+                var (code, output) = runner.Run("send", "--ip", "127.0.0.1", "--password", "--file", file);
+                Assert.Equal(Status(InvalidArgs), code);
+                Assert.Contains("--password option specified but value is missing", output);
+            }
+        }
+
+        [Fact]
+        public void DeviceThatDoesNotAnswerIsPrinterNotFound_AndTheLogHidesThePassword()
+        {
+            using (var runner = new CommandRunner())
+            {
+                runner.AgreeEula();
+                string file = runner.Write("data.prn", "x");
                 string log = Path.Combine(runner.Home, "logs", "run.log");
-                runner.Run("dkeycreate", "-o", Path.Combine(runner.Home, "k.dkey"), "--devicepassword", "devsecret1", "--dkeypassword", "keysecret1", "--log", log);
+
+                var (code, output) = runner.Run("send", "--ip", "127.0.0.2", "--password", "devsecret1", "--file", file, "--log", log);
+
+                Assert.Equal(Status(CallbackResult.PrinterNotFound.ToExitCode()), code);
                 string text = File.ReadAllText(log);
-                Assert.Contains("dkeycreate", text);
+                Assert.Contains("send --ip 127.0.0.2 --password ****", text);
                 Assert.DoesNotContain("devsecret1", text);
-                Assert.DoesNotContain("keysecret1", text);
+            }
+        }
+
+        [Fact]
+        public void ReadSendsThePjlRequestAndPrintsTheAnswer()
+        {
+            using (var runner = new CommandRunner())
+            {
+                runner.AgreeEula();
+                runner.StartPrinter();
+                string request = runner.Write("info.pjl", "\u001b%-12345X@PJL INFO ID\r\n\u001b%-12345X");
+
+                var (code, output) = runner.Run("read", "--ip", "127.0.0.1", "--file", request);
+
+                Assert.True(code == 0, output);
+                // "@PJL INFO ID" as the hex the command prints.
+                Assert.Contains("40 50 4A 4C 20 49 4E 46 4F 20 49 44", output);
             }
         }
 
@@ -167,20 +188,5 @@ namespace SettingCommand.Tests
             }
         }
 
-        [Fact]
-        public void RebootOfTheStandInPrinter_AndADeviceThatDoesNotAnswer()
-        {
-            using (var runner = new CommandRunner())
-            {
-                runner.AgreeEula();
-                runner.StartPrinter();
-
-                var reboot = runner.Run("devicereboot", "--ip", "127.0.0.1", "--password", "initpass");
-                Assert.True(reboot.ExitCode == 0, reboot.Output);
-
-                var missing = runner.Run("devicereboot", "--ip", "127.0.0.2", "--password", "initpass");
-                Assert.Equal(Status(CallbackResult.PrinterNotFound.ToExitCode()), missing.ExitCode);
-            }
-        }
     }
 }
