@@ -110,23 +110,23 @@ namespace SettingCommand
 
                 using (var cancellation = new CancellationTokenSource())
                 {
-                    new MicrosoftUniversalPrint().RegisterAsync(
-                        result =>
+                    // The returned pairs hold each device's final result (the callback also
+                    // reports progress).
+                    var results = new MicrosoftUniversalPrint().RegisterAsync(
+                        null, mupProfiles.Select(m => m.Item2), Program.configuration, cancellation.Token).Result;
+                    foreach (var (machineId, result) in results)
+                    {
+                        var profile = targets.First(t => t.device.MachineId == machineId).profile;
+                        var resultObject = (MupResultObject)profile.ResultObject;
+                        resultObject.Error = result.Error;
+                        if (result.Error != ZenleVikRegistrationError.NoError)
                         {
-                            var profile = targets.First(t => t.device.MachineId == result.machineId).profile;
-                            var resultObject = (MupResultObject)profile.ResultObject;
-                            resultObject.Error = result.result.Error;
-                            if (result.result.Error != ZenleVikRegistrationError.NoError)
-                            {
-                                WriteResultAction(profile, resultObject.GetErrorString());
-                                return;
-                            }
+                            WriteResultAction(profile, resultObject.GetErrorString());
+                            continue;
+                        }
 
-                            OnNotify(profile, result.result.Result);
-                        },
-                        mupProfiles.Select(m => m.Item2),
-                        Program.configuration,
-                        cancellation.Token).Wait();
+                        OnNotify(profile, result.Result);
+                    }
                 }
             }
 

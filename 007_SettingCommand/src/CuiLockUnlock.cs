@@ -96,12 +96,13 @@ namespace SettingCommand
 
                 using (var cancellation = new CancellationTokenSource())
                 {
-                    // One call for each device, as each row has its own CUI lock password.
+                    // One call for each device, as each row has its own CUI lock password; the row
+                    // gets the final result.
                     pairs.ForEach(pair =>
                     {
-                        CustomUiDeploy.SetCustomUiDataWriteLock(
-                            result => OnNotify(pair.Item1, result.Result),
-                            new List<DeviceData> { pair.Item2 }, lockOn, pair.Item3, true, snmpConfig, cancellation.Token, pair.Item4).Wait();
+                        var results = CustomUiDeploy.SetCustomUiDataWriteLock(
+                            null, new List<DeviceData> { pair.Item2 }, lockOn, pair.Item3, true, snmpConfig, cancellation.Token, pair.Item4).Result;
+                        OnNotify(pair.Item1, results[0].Result);
                     });
                 }
             }

@@ -35,12 +35,13 @@ namespace SettingCommand
             var snmpConfig = Program.configuration.SectionSnmp.ConvertToSnmpConfig();
             using (var cancellation = new CancellationTokenSource())
             {
-                // One call for each row, as each row carries its own password.
+                // One call for each row, as each row carries its own password; the row gets the
+                // final result (the callback also reports progress).
                 pairs.ForEach(pair =>
                 {
-                    Reboot.DeviceRebootAsync(
-                        result => OnNotify(pair.profile, result.Result),
-                        new List<DeviceData> { pair.device }, pair.profile.Password, snmpConfig, cancellation.Token, pair.useNodeName).Wait();
+                    var results = Reboot.DeviceRebootAsync(
+                        null, new List<DeviceData> { pair.device }, pair.profile.Password, snmpConfig, cancellation.Token, pair.useNodeName).Result;
+                    OnNotify(pair.profile, results[0].Result);
                 });
             }
         }
