@@ -35,6 +35,8 @@ namespace Umbrella.Common.Deployment
         FailedToDecryptDkeyFile = 70015,
         FailedToDecryptProfile = 70016,
         InvalidPasswordProhibited = 70017,
+        // used by 002 (Mcommon: the same device twice in a profile)
+        PF_DEVICE_DUPLICATED = 70018,
 
         // The names 007 (SettingCommand) returns, joined to the codes above that mean the same.
         Ok = Success,
@@ -71,7 +73,7 @@ namespace Umbrella.Common.Deployment
         DetectedDeprecatedPassword = InvalidPasswordProhibited,
         DecryptProfileFileError = FailedToDecryptProfile,
         ErrorDpkDecrypt = FailedToDecryptProfile,
-        NotSupported = 70018,
+        NotSupported = 70019,
     }
 
 }

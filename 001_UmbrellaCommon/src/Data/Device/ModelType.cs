@@ -38,6 +38,10 @@ namespace Umbrella.Common.Data.Device
         Workplace = 21,
         // used by 014
         Linux = 15,
+        // added for 002 issue 6 (firmware update setup: USB printers take no PML set)
+        USBPrinter = 16,
+        // added for 002 issue 6 (CryptPJL: models that take it without the busy check)
+        HS = 17,
         // Read by 007 (SettingCommand): a paper model that only allows read-only deployment.
         OdmPaper = 20
     }

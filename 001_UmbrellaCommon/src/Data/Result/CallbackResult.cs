@@ -264,6 +264,10 @@ namespace Umbrella.Common.Data.Result
         FailedToJudgeFirmwareUpdateDisabled,
         FirmwareUpdateUsbPortAccessError,
         UsbWriteError,
+        // added for 002 issue 6 (firmware update setup over USB)
+        AbortSetFailed,
+        // added for 002 issue 6 (CryptPJL: the device gave no challenge key)
+        CrptErrChallenge,
 
         // the installer's (012) import results
         NoError = Success,
@@ -400,6 +404,9 @@ namespace Umbrella.Common.Data.Result
         WriteLock,
         WriteLockPassword,
         ZipFileNotExist,
+        // used by 002 (Mapply: the device is not in administrator mode; no profile gives the device a password)
+        Fail_NotAdminMode = 900,
+        NoPasswordSet,
         // The names 007 (SettingCommand) reads and returns: the first ones are the results above
         // under another name, the others its own, from 500 on.
         OK = Success,

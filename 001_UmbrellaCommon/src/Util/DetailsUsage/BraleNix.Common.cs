@@ -68,8 +68,13 @@ namespace Umbrella.Common.Util.Deploy
             Specified,
             Ads4_Cds3,
             CDS3,
+            // the names 002's Mapply (.edpk) and MUP registration give the AES kind
+            FileFormat = Other,
+            AESCrypto = Other,
             // the name 004 (remote deployment) gives it
-            AES = Other
+            AES = Other,
+            // the name 007 (SettingCommand) gives it for .edpk packages
+            DkeyPassword = Other
         }
 
         public class EncryptInfo
