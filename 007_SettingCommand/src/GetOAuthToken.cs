@@ -137,7 +137,7 @@ namespace SettingCommand
             // The match is exact and case-sensitive: any other validated value becomes Google. For
             // example, "outlook" in lower case would map to Google unless IsValidOAuthProviders
             // rejects it.
-            return provider == "Outlook" ? AuthenticationType.Outlook : AuthenticationType.Google;
+            return provider == "Outlook" ? AuthenticationType.OutLook : AuthenticationType.Google;
         }
 
         /// <summary>
@@ -195,7 +195,7 @@ namespace SettingCommand
             if (string.IsNullOrEmpty(OAuthData.RefreshToken))
             {
                 // Without a refresh token there is nothing to exchange, so a new sign-in follows.
-                LogTokenError(Resources.OAUTH_SETTINGS_TOKEN_INVAILD);
+                LogTokenError(Resources.Resources.OAUTH_SETTINGS_TOKEN_INVAILD);
                 return false;
             }
 
@@ -225,11 +225,11 @@ namespace SettingCommand
                 // An expired or revoked refresh token gets its own message. Every other
                 // non-success result is reported as invalid. Both cases fall through to a new
                 // sign-in.
-                LogTokenError(Resources.OAUTH_SETTINGS_TOKEN_EXPIRED);
+                LogTokenError(Resources.Resources.OAUTH_SETTINGS_TOKEN_EXPIRED);
             }
             else
             {
-                LogTokenError(Resources.OAUTH_SETTINGS_TOKEN_INVAILD);
+                LogTokenError(Resources.Resources.OAUTH_SETTINGS_TOKEN_INVAILD);
             }
 
             // Refresh failed, need new authentication
@@ -348,17 +348,17 @@ namespace SettingCommand
         {
             switch (state)
             {
-                case OAuthState.Ok:
+                case OAuthState.Success:
                     // Only this branch saves a token. Timeout, failure and cancel leave any
                     // existing file untouched.
                     HandleAuthenticationSuccess(oAuthData, tokenPath);
                     break;
 
-                case OAuthState.Timeout:
+                case OAuthState.TimeOut:
                     HandleAuthenticationTimeout();
                     break;
 
-                case OAuthState.Failure:
+                case OAuthState.Failed:
                     HandleAuthenticationFailure();
                     break;
 

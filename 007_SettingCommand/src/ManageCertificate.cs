@@ -152,7 +152,7 @@ namespace SettingCommand
 
             using (CancellationTokenSource cancellationTokenSource = new CancellationTokenSource())
             {
-                Console.Write(Resources.DISCOVERING);
+                Console.Write(Resources.Resources.DISCOVERING);
                 new Discovery()
                     .DiscoverDeviceAsync(
                         deviceData =>
@@ -312,7 +312,7 @@ namespace SettingCommand
                 }));
 
                 Console.WriteLine(String.Empty);
-                Console.WriteLine(Resources.WRITING_RESULT_FILE);
+                Console.WriteLine(Resources.Resources.WRITING_RESULT_FILE);
 
                 try
                 {
@@ -334,7 +334,7 @@ namespace SettingCommand
 
                 if (manageCertificateCommandOptions.EmailResult)
                 {
-                    Console.WriteLine(Resources.SENDING_EMAIL);
+                    Console.WriteLine(Resources.Resources.SENDING_EMAIL);
 
                     var needActionRequired = false;
 
@@ -430,13 +430,13 @@ namespace SettingCommand
                             };
 
                             var emailCallbackResult = SendEmail.Send(
-                                subject: manageCertificateCommandOptions.EmailTitle,
-                                body: String.Empty,
-                                from: manageCertificateCommandOptions.EmailFrom,
-                                to: toAddress,
-                                encoding: Umbrella.PF.Protocol.Smtp.SmtpWrapper.BrSmtpEncoding.Base64,
+                                title: manageCertificateCommandOptions.EmailTitle,
+                                message: String.Empty,
+                                fromAddress: manageCertificateCommandOptions.EmailFrom,
+                                toAddress: toAddress,
+                                lang: Umbrella.PF.Protocol.Smtp.SmtpWrapper.BrSmtpEncoding.Base64,
                                 smtpConfig: smtpConfig,
-                                fileName: fileName,
+                                attachedFilePath: fileName,
                                 timeout: 30,
                                 fileContent: fileContent
                             ).Result;
@@ -611,22 +611,20 @@ namespace SettingCommand
                     var sendResult = await oauthCapability.DoSend(
                         accessToken: newAccessToken,
                         title: title,
-                        body: String.Empty,
+                        messageBody: String.Empty,
                         fromAddress: oauthData.AccountName,  // Use OAuth account as sender
                         toAddress: toAddress,
                         fileName: fileName,
-                        fileContent: fileContent,
-                        smptHostName: "",  // Not used for Outlook OAuth
-                        smptPort: ""      // Not used for Outlook OAuth
+                        fileContent: fileContent
                     ).ConfigureAwait(false);
 
-                    if (sendResult.ok)
+                    if (sendResult.Success)
                     {
                         Logger.Inform(LogCategory.Application, $"Send mail succeeded (OAuth). To Address: {toAddress}");
                     }
                     else
                     {
-                        Logger.Error(LogCategory.Application, $"Send mail failed (OAuth). To Address: {toAddress}, Message: {sendResult.ResultMessage}");
+                        Logger.Error(LogCategory.Application, $"Send mail failed (OAuth). To Address: {toAddress}, Message: {sendResult.id}");
                         failedAddresses.Add(toAddress);
                     }
                 }

@@ -70,7 +70,7 @@ namespace SettingCommand
             using (var cts = new CancellationTokenSource())
             {
                 var snmpConfig = Program.configuration.SectionSnmp.ConvertToSnmpConfig();
-                var cert = new CertJob();
+                var cert = new Umbrella.PF.Control.CertJob.CertJob();
                 var tasks = new List<Task>();
 
 
@@ -99,9 +99,9 @@ namespace SettingCommand
                             snmpConfig,
                             cts.Token,
                             certJobType,
-                            useClientCert: true,
-                            useOverWriteFilterSetting: false,
-                            timeoutIntervalMilliseconds: 1000,
+                            bUseNodeName: true,
+                            needStartNotification: false,
+                            connectionMax: 1000,
                             useIpv6: useIpv6)
                             .ConfigureAwait(false);
 
@@ -141,9 +141,9 @@ namespace SettingCommand
                             snmpConfig,
                             cts.Token,
                             certJobType,
-                            useClientCert: false,
-                            useOverWriteFilterSetting: false,
-                            timeoutIntervalMilliseconds: 1000,
+                            bUseNodeName: false,
+                            needStartNotification: false,
+                            connectionMax: 1000,
                             useIpv6: useIpv6)
                             .ConfigureAwait(false);
 
@@ -208,7 +208,7 @@ namespace SettingCommand
                     }
                     else
                     {
-                        Program.logger.WriteLine("State: " + CertJob.ConvertCertJobResultToResultDetail(result) + " - " + profile, true);
+                        Program.logger.WriteLine("State: " + Umbrella.PF.Control.CertJob.CertJob.ConvertCertJobResultToResultDetail(result) + " - " + profile, true);
                     }
                     profile.OnNotify(result, isRecordTime);
                     HasError = true;

@@ -36,7 +36,7 @@ using Umbrella.PF.BusinessLogic.Password;
 using Umbrella.PF.BusinessLogic.Reboot;
 using Umbrella.PF.BusinessLogic.Send;
 using Umbrella.PF.Control.Deploy;
-using Umbrella.PF.Control.Deploy.PhoenixSessionManager;
+using static Umbrella.PF.Control.Deploy.PhoenixSessionManager;
 using Umbrella.PF.Control.NetworkControl;
 
 namespace SettingCommand
@@ -1200,7 +1200,7 @@ namespace SettingCommand
 
                 if (retrieveOption.FilePath != null)
                 {
-                    var outputFileInfo = new DeviceRetrieveProfile.OutputFileInfo(DeviceRetrieveProfile.OutputFileInfo.DestinationType.File, Path.GetFullPath(packageFilePath));
+                    var outputFileInfo = new DeviceRetrieveProfile.OutputFileInfo(DeviceRetrieveProfile.OutputFileInfo.DestinationType.FilePath, Path.GetFullPath(packageFilePath));
                     var retrieveProfile = new DeviceRetrieveProfile(deviceData, new SettingFileData(new FileInfo(retrieveOption.FilePath)), outputFileInfo, retrieveOption.Password);
                     // An existing output file is deleted before retrieving.
                     if (File.Exists(packageFilePath))
@@ -1221,10 +1221,10 @@ namespace SettingCommand
                     PostProcess(deploy.RetrieveAsync(
                         (umbrellaCallbackResult) =>
                         {
-                            logger.WriteLine("State: " + umbrellaCallbackResult.Result.ToString());
+                            logger.WriteLine("State: " + umbrellaCallbackResult.Item1.Result.ToString());
                         },
                         new List<DeviceData>() { deviceData },
-                        DeviceRetrieveProfile.OutputFileInfo.DestinationType.File,
+                        DeviceRetrieveProfile.OutputFileInfo.DestinationType.FilePath,
                         packageFilePath,
                         configuration,
                         cancellation.Token,
@@ -1350,7 +1350,7 @@ namespace SettingCommand
                 return ExitCode.ToExitCode(AppLayerResult.CsvParseError);
             }
 
-            var (isValidProfile, profileValidationErrorMessage) = profileManager.IsValidProfile();
+            var (isValidProfile, profileValidationErrorMessage) = profileManager.IsValidProfile(null);
             if (!isValidProfile)
             {
                 logger.WriteLine(profileValidationErrorMessage);

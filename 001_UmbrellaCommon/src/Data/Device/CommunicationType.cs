@@ -38,6 +38,8 @@ namespace Umbrella.Common.Data.Device
         Detect = 6,
         // used by 010 (the service)
         Lan = Network, wire = Network, wireless = Network,
+        // 004 (remote deployment) names a network device by its IP
+        IP = Network,
         // used by 014
         CloudConnection = 7,
         IPP,

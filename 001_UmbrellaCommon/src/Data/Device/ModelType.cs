@@ -34,11 +34,15 @@ namespace Umbrella.Common.Data.Device
         NONE = Unknown,
         // used by 010 (the service)
         LabelMedia = Label, LargeFormat = A3, Product = Unknown,
+        // read by 004 (remote deployment): a model it does not deploy to
+        Workplace = 21,
         // used by 014
         Linux = 15,
         // added for 002 issue 6 (firmware update setup: USB printers take no PML set)
         USBPrinter = 16,
         // added for 002 issue 6 (CryptPJL: models that take it without the busy check)
         HS = 17,
+        // Read by 007 (SettingCommand): a paper model that only allows read-only deployment.
+        OdmPaper = 20
     }
 }

@@ -17,7 +17,11 @@ namespace Umbrella.Common.Data.Phoenix
             Supported = Enabled,
             IsSupport = Enabled,
             // used by 014
-            Avaliable = Enabled
+            Avaliable = Enabled,
+            // Names 007 (SettingCommand) reads for an enabled capability.
+            DEVICE_FUNC_YES = Enabled,
+            Yes = Enabled,
+            AVAILABLE = Enabled,
         }
 
         /// <summary>

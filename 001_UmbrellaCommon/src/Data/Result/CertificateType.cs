@@ -19,6 +19,12 @@ namespace Umbrella.Common.Data.Result
         DeviceCertificate,
         AutoConfiguration,
         // used by 014
-        Device
+        Device,
+        // The names 007 (SettingCommand) passes; the web API takes the name itself, lower-cased.
+        CaSigned,
+        SSL,
+        Trust,
+        MACHINE,
+        DEVICE,
     }
 }

@@ -70,7 +70,11 @@ namespace Umbrella.Common.Util.Deploy
             CDS3,
             // the names 002's Mapply (.edpk) and MUP registration give the AES kind
             FileFormat = Other,
-            AESCrypto = Other
+            AESCrypto = Other,
+            // the name 004 (remote deployment) gives it
+            AES = Other,
+            // the name 007 (SettingCommand) gives it for .edpk packages
+            DkeyPassword = Other
         }
 
         public class EncryptInfo

@@ -36,7 +36,9 @@ namespace Umbrella.PF.BusinessLogic.Deploy
             {
                 Any,
                 Native,
-                Pjl
+                Pjl,
+                // 004 and 007 ask for the JSON setting file: the native format
+                Json = Native
             }
         }
 
