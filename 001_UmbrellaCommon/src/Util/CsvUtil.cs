@@ -229,7 +229,7 @@ namespace Umbrella.Common.Util
             }
         }
 
-        public static (bool, string, string) MakeDeviceListCsv(List<DeviceDataUi> uiDevices, List<Tuple<string, bool>> columnKeyList)
+        public static (bool, string, string) MakeDeviceListCsv(List<DeviceDataUi> uiDevices, List<Tuple<string, bool>> columnKeyList, string delimiter = ",")
         {
             try
             {
@@ -239,7 +239,7 @@ namespace Umbrella.Common.Util
                 using (var reader = new StreamReader(ms))
                 using (var writer = new CsvWriter(sw, CultureInfo.InvariantCulture))
                 {
-                    writer.Configuration.Delimiter = ",";
+                    writer.Configuration.Delimiter = delimiter;
                     writer.Configuration.HasHeaderRecord = true;
                     writer.Configuration.RegisterClassMap(DeviceDataMapper.CreateDeviceDataMapper(columnKeyList));
                     writer.WriteRecords(uiDevices);

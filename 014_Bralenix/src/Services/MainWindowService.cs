@@ -253,7 +253,7 @@ public class MainWindowService : DialogServiceCommon
         return vm.GetResult();
     }
 
-    public (bool res, ConfigurationSectionAzureProfile profile) ShowAzureConnectionDialog(ConfigurationSectionAzureProfile azureProfile, ConfigurationControl config, Subject<bool> closeSubject, bool isNewProfile = false)
+    public (bool result, ConfigurationSectionAzureProfile azureSetting) ShowAzureConnectionDialog(ConfigurationSectionAzureProfile azureProfile, ConfigurationControl config, Subject<bool> closeSubject, bool isNewProfile = false)
     {
         var dialog = new Bralenix.Views.AzureConnectionDialog();
         var vm = new AzureConnectionDialogViewModel(dialog, azureProfile, config, closeSubject, isNewProfile);
@@ -262,7 +262,7 @@ public class MainWindowService : DialogServiceCommon
         return vm.GetResult();
     }
 
-    public (bool res, ConfigurationSectionAzureProfile profile) ShowAzureProfileDialog(ConfigurationSectionAzureProfile azureProfile, IEnumerable<string> groupNames)
+    public (bool isOk, ConfigurationSectionAzureProfile azureSetting) ShowAzureProfileDialog(ConfigurationSectionAzureProfile azureProfile, IEnumerable<string> groupNames)
     {
         var dialog = new Bralenix.Views.AzureProfileDialog();
         var vm = new AzureProfileDialogViewModel(dialog, azureProfile, groupNames,

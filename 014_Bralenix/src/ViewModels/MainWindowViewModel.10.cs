@@ -126,7 +126,7 @@ namespace Bralenix.ViewModels
             // for the full pass rather than per device.
             using (AzureDeviceListLock.Write())
             {
-                AllAzureDeviceList.ForEach(d => d.UpdateDeviceData(AllAzureDeviceList, true));
+                AllAzureDeviceList.ToList().ForEach(UpdateDeviceAzureProfileName);
             }
 
             // Update to DB
@@ -271,7 +271,7 @@ namespace Bralenix.ViewModels
                 ConfigurationSectionAzureProfile originalAzureProfile = originalAzureProfileVm.GetAzureProfileInfo();
 
                 // Update device info list
-                Task.Run(() => ClientTabViewModel.Value.RequestTableProfileSettingAsync(Configuration.IsMasterClientMode));
+                Task.Run(() => ClientTabViewModel.Value.Update(Configuration, AllAzureDeviceList));
 
                 // Get and compare Azure profile info between table and profile UI
                 var compareResult = await GetAzureProfileSettingFromTable(originalAzureProfile, false);

@@ -102,7 +102,7 @@ namespace Bralenix.ViewModels
 
                     await drb.UpdateBudge();
 
-                    DashboardTabViewModel.UpdateAcProgressPanel(logList, acProfileList, configFromPath);
+                    Bralenix.ViewModels.Dashboard.DashboardTabViewModel.UpdateAcProgressPanel(logList, acProfileList, configFromPath);
 
                     // True when the saved dashboard section differs from the current one; the
                     // refresh then skips data already on screen, and the post-import dashboard

@@ -47,7 +47,7 @@ namespace Bralenix.ViewModels
                     foreach (var x in list)
                     {
                         drb.ExistDeviceList.Add(new DeviceDataVm(x)
-                            { ConfigurationDisplayName = drb.GetConfigurationDisplayName(x.ConfigProfileName) });
+                            { ConfigurationDisplayName = drb.GetConfigurationDisplayName(x.DeviceMasterSettingsProfileId) });
                     }
                 });
             }).ConfigureAwait(true);
@@ -182,7 +182,7 @@ namespace Bralenix.ViewModels
             var s = this.drb._mainWindowService.ShowApplicationSettings(c, GlobalDmsProfileList, GlobalMcProfileList, ApplicationSettingType.General, this.drb.ExistDeviceList, false);
 
             // When the dialog is cancelled, nothing is applied.
-            if (!s.result)
+            if (!s.res)
                 return;
 
             // This subject is the only way to close the processing dialog. It is signalled once
@@ -191,9 +191,9 @@ namespace Bralenix.ViewModels
 
             // The dialog is started on a thread-pool task and is not awaited, so applying the
             // settings continues at once.
-            _ = Task.Run(() => { this.drb._mainWindowService.ShowProcessingDialog(Resources.DialogProcessing, closeSubj); });
+            _ = Task.Run(() => { this.drb._mainWindowService.ShowWaitingDialog(closeSubj, false); });
 
-            await this.drb.UpdateApplicationSettingAsync(s.configuration).ConfigureAwait(true);
+            await this.drb.UpdateApplicationSettingAsync(s.settings).ConfigureAwait(true);
 
             // The device master and certificate profiles are applied after the main configuration,
             // using the lists returned by the dialog.

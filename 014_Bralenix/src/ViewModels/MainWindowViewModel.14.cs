@@ -24,9 +24,8 @@ namespace Bralenix.ViewModels
     {
         void CreateSmartGroup()
         {
-            SmartGroupList.Value = Configuration.SectionSmartFilter
-                .Select(g => new SmartGroupVm(g, notDeletedDeviceIdList, g.Id == selectedSmartGroupId))
-                .ToList();
+            SmartGroupList.Value = new System.Collections.ObjectModel.ObservableCollection<SmartGroupVm>(Configuration.SectionSmartFilter
+                .Select(g => new SmartGroupVm(g, notDeletedDeviceIdList, g.Id == selectedSmartGroupId)));
         }
 
         /// <summary>
@@ -97,10 +96,10 @@ namespace Bralenix.ViewModels
                             {
                                 // Children without their own children yield an empty list, so
                                 // SelectMany flattens only second-level entries.
-                                var tt = x.AzureConnectTypes.Value;
-                                if (tt.Count_() > 0)
+                                var tt = x.SubMenu.Value;
+                                if (tt.Count > 0)
                                     return tt;
-                                else return new List<StaticGroupSubVm>();
+                                else return new System.Collections.ObjectModel.ObservableCollection<StaticGroupSubVm>();
                             }).ToList();
 
                             var nestedSelectedSub = nestedSubs.FirstOrDefault(x => x.GroupId.Value == selectedStaticSubGroupId);

@@ -57,7 +57,7 @@ namespace Bralenix.ViewModels
                 var acList = await PlatformAccess.Instance.GetAutoConfigurationProfileListAsync().ConfigureAwait(true);
 
                 UpdateAutoconfigurationList(acList);
-                DashboardTabViewModel.UpdateAcProgressPanel(taskLogList, acList, Configuration);
+                Bralenix.ViewModels.Dashboard.DashboardTabViewModel.UpdateAcProgressPanel(taskLogList, acList, Configuration);
             }
         }
 
@@ -87,7 +87,7 @@ namespace Bralenix.ViewModels
                     }
 
                     UpdateAutoconfigurationList(acList);
-                    DashboardTabViewModel.UpdateAcProgressPanel(taskLogList, acList, Configuration);
+                    Bralenix.ViewModels.Dashboard.DashboardTabViewModel.UpdateAcProgressPanel(taskLogList, acList, Configuration);
                 }
                 if (vm is DeviceMasterSettingsTaskViewModel)
                 {
@@ -122,7 +122,7 @@ namespace Bralenix.ViewModels
             var setResult = await DbModule.Current.UpdateTableDeviceProgressSubject.FirstAsync();
             // When every device failed, the method returns Failed with an empty list and leaves
             // each device's UpdateStatus unchanged.
-            if (setResult.All(r => !r.Value.result))
+            if (setResult.All(r => !r.Value.sendResult))
             {
                 return new ValueTuple<UpdateAzureDeviceResult, List<DeviceDataVm>>(UpdateAzureDeviceResult.Failed, new List<DeviceDataVm>());
             }
@@ -133,7 +133,7 @@ namespace Bralenix.ViewModels
                 // the map must cover every machine id in the list.
                 var result = setResult[d.MachineId.Value];
                 d.UpdateStatus = result.status;
-                if (result.result) succeedDeviceList.Add(d);
+                if (result.sendResult) succeedDeviceList.Add(d);
                 }
             );
 

@@ -16,6 +16,7 @@ using UmbrellaUIModules;
 using Umbrella.Common.Data.DeviceActionScenario;
 using Umbrella.Common.Data.Device;
 using UmbrellaUIModules.Properties;
+using UmbrellaUIModules.Common.UserControls;
 
 namespace Bralenix.ViewModels
 {

@@ -32,7 +32,6 @@ namespace Bralenix.ViewModels
         private void OnStaticGroupUpdate()
         {
             // List with device IDs
-            List<string> notDeletedDeviceIdList;
             using (DeviceListLock.Read())
             {
                 notDeletedDeviceIdList = ExistDeviceList.Select(device => device.MachineId.Value).ToList();
@@ -46,17 +45,14 @@ namespace Bralenix.ViewModels
 
             // The selected smart group id must be read before the clear below, because the rebuilt
             // list holds new view models whose selection state starts fresh.
-            var selectedSmartGroupId = SmartGroupList.Value.Where(x => x.IsSelect.Value).Select(x => x.GroupId.Value).FirstOrDefault();
+            selectedSmartGroupId = SmartGroupList.Value.Where(x => x.IsSelect.Value).Select(x => x.GroupId.Value).FirstOrDefault();
 
             // Clearing the old collection before replacing it lets anything bound to the old
             // instance see it empty.
             SmartGroupList.Value.Clear();
             SmartGroupList.Value = new ObservableCollection<SmartGroupVm>(
                 this.Configuration.SectionSmartFilter.Select(groupInfo =>
-                {
-                    var model = new SmartGroupModel { Name = groupInfo.Name, SmartGroupFilter = groupInfo.SmartGroupFilter };
-                    return new SmartGroupVm(model);
-                }));
+                    new SmartGroupVm(groupInfo, notDeletedDeviceIdList, groupInfo.Id == selectedSmartGroupId)));
 
             // Update device client numbers
             SmartGroupList.Value.ToList()
@@ -89,8 +85,8 @@ namespace Bralenix.ViewModels
             SmartGroupList.ForceNotify();
 
             // Static group
-            var selectedStaticGroupId    = string.Empty;
-            var selectedStaticSubGroupId = string.Empty;
+            selectedStaticGroupId    = string.Empty;
+            selectedStaticSubGroupId = string.Empty;
             // Only the first selected static group is kept; if several report IsSelect, the rest
             // are ignored.
             var staticItem               = StaticGroupList.Value.FirstOrDefault(x => x.IsSelect.Value);
@@ -144,24 +140,8 @@ namespace Bralenix.ViewModels
             AzureProfileList.Value.Clear();
             this.Configuration.SectionAzureProfile.ForEach(configSectionAzureProfile =>
             {
-                var model = new AzureProfileModel();
-                model.IsOpenSettingWindow.Value = false;
-                model.InstallerSettingLog.Value = configSectionAzureProfile.InstallerPath;
-                model.InstallerSettingExecution.Value = configSectionAzureProfile.InstallerExecutionOption;
-                model.UnInstallerSettingLog.Value = configSectionAzureProfile.UnInstallerPath;
-                model.UnInstallerSettingExecution.Value = configSectionAzureProfile.UnInstallerExecutionOption;
-                model.EnableFTPPatch.Value = configSectionAzureProfile.EnableFTPPatch;
-                model.FTPAddress.Value = configSectionAzureProfile.FTPAddress;
-                model.FTPPort.Value = configSectionAzureProfile.FTPPort;
-                model.FTPFolder.Value = configSectionAzureProfile.FTPFolder;
-                // The configuration stores whether to authenticate, while the model stores the
-                // opposite, anonymous access.
-                model.IsFTPAnonymous.Value = configSectionAzureProfile.ConnectWithAuthententication == false;
-                model.FTPUserName.Value = configSectionAzureProfile.FTPUserName;
-                model.FTPPassword.Value = configSectionAzureProfile.FTPPassword;
-                model.ProfileName.Value = configSectionAzureProfile.GroupName;
-                model.Priority.Value = configSectionAzureProfile.Priority;
-                this.AzureProfileList.Value.Add(new AzureProfileVm(model));
+                this.AzureProfileList.Value.Add(new AzureProfileVm(configSectionAzureProfile, AllAzureDeviceList.Select(d => d.DeviceDataCopy).ToList(), azureDeviceIdList, true,
+                    configSectionAzureProfile.ProfileId == selectedAzureProfileId ? selectedAzureConnectType : SubGroupType.None));
             });
 
             AzureProfileList.ForceNotify();

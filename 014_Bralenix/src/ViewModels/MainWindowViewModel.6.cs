@@ -1,3 +1,4 @@
+using Umbrella.Common.Util;
 using Bralenix.Models;
 using Bralenix.Models.Configurations;
 using Bralenix.Properties;
@@ -100,8 +101,7 @@ namespace Bralenix.ViewModels
                 {
                     var item = new StaticGroupVm(
                     dialogResult.Item3,
-                    ExistDeviceList.Select(device => device.MachineId.Value).ToList(),
-                    isUsbMode: true);
+                    ExistDeviceList.Select(device => device.MachineId.Value).ToList());
                     // Selected devices are added only when the dialog's second result is true;
                     // otherwise the group is created empty.
                     if (dialogResult.Item2)

@@ -23,11 +23,11 @@ namespace Bralenix.ViewModels
     {
         #region Private
 
-        internal void SetRenamedGroupVm(StaticGroupBaseVm originalGroupVm)
+        internal void SetRenamedGroupVm(StaticGroupVm originalGroupVm)
         {
             // The new group is linked to the parent through ParentId. Its other fields come from
             // the dialog.
-            ConfigurationSectionStaticGroup groupInfo = new ConfigurationSectionStaticGroup { ParentId = originalGroupVm.GroupId.Value };
+            ConfigurationSectionStaticGroup groupInfo = new ConfigurationSectionStaticGroup { ParentGroupId = originalGroupVm.GroupId.Value };
 
             List<string> allGroupNameList = originalGroupVm.AzureConnectTypes.Value.Select(g => g.GroupName.Value).ToList();
             // The count is taken from the filtered list and is only passed to the dialog. The
@@ -71,7 +71,7 @@ namespace Bralenix.ViewModels
 
         internal void SetSubRenamedGroupVm(StaticGroupSubVm originalGroupVm)
         {
-            ConfigurationSectionStaticGroup groupInfo = new ConfigurationSectionStaticGroup { ParentId = originalGroupVm.GroupId.Value };
+            ConfigurationSectionStaticGroup groupInfo = new ConfigurationSectionStaticGroup { ParentGroupId = originalGroupVm.GroupId.Value };
 
             List<string> allGroupNameList = originalGroupVm.SubMenu.Value.Select(g => g.GroupName.Value).ToList();
             var deviceCount = this.FilteringList.List.Count(device => device.IsSelected.Value);

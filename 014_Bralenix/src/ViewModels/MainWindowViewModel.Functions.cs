@@ -138,7 +138,7 @@ namespace Bralenix.ViewModels
         /// </summary>
         private async void DeviceListRefresh()
         {
-            var devList = await DeviceDataFetchService.SelectAllAsync();
+            var devList = await PlatformAccess.Instance.GetDeviceAsync() ?? new List<DeviceData>();
 
             // Both write locks are held while the lists are cleared and refilled, so readers never
             // see a half-rebuilt list. Lock order is Azure list first, then device list.
@@ -193,13 +193,13 @@ namespace Bralenix.ViewModels
             if ((tuple == (UmbrellaCommand.TaskDelete, DeviceActionScenarioData.TaskStatus.Deleted)) ||
                 (tuple == (UmbrellaCommand.TaskDelete, DeviceActionScenarioData.TaskStatus.Stopped)))
             {
-                DeviceManageService.Instance.RemoveTask(command.ScenarioId);
+                _ = PlatformAccess.Instance.RemoveDeviceActionScenarioAsync(new List<int> { (int)command.ScenarioId.GetValueOrDefault() });
             }
             else
             {
                 // The query is lazy, so it is run while removing from the list it reads.
-                var target = DeviceModuleTask.Instance.ScenarioList.Where(n => n.DeviceActionScenarioId == command.ScenarioId && IsInstantTask(n.ActionTypeMainId));
-                target.ForEach(t => DeviceModuleTask.Instance.ScenarioList.Remove(t));
+                var target = TasksTabViewModel.InstantTaskViewModel.Value.TaskList.Where(n => n.ScenarioId == command.ScenarioId && IsInstantTask(n.ActionTypeMainId.Value));
+                TasksTabViewModel.InstantTaskViewModel.Value.RemoveTask(target.ToList());
             }
         }
 

@@ -318,11 +318,11 @@ namespace Bralenix.ViewModels
         private static bool IsLocalDevice(DeviceDataVm d)
             => d.DeviceDataCopy.ConnectionType != ConnectionType.Azure && d.DeviceDataCopy.ConnectionType != ConnectionType.MasterModeAzure;
 
-        private static bool IsInstantTask(DeviceActionScenarioData.ActionType type) => DeviceActionScenarioData.IsInstantTask(type);
+        private bool IsInstantTask(DeviceActionScenarioData.ActionType type) => DeviceActionScenarioData.IsInstantTask(type);
 
         private void ModifyDeviceDetailProperties(DeviceDataVm d)
         {
-            d.ConfigurationDisplayName = GetConfigurationDisplayName(d.DeviceDataCopy.ConfigProfileName);
+            d.ConfigurationDisplayName = GetConfigurationDisplayName(d.DeviceDataCopy.DeviceMasterSettingsProfileId);
             UpdateDeviceAzureProfileName(d);
         }
 
@@ -379,7 +379,7 @@ namespace Bralenix.ViewModels
 
         private void SetSectionAzureProfileToConfigFile(ObservableCollection<AzureProfileVm> profiles)
         {
-            Configuration.SectionAzureProfile = profiles.Select(p => p.GetProfileInfo()).ToList();
+            Configuration.SectionAzureProfile = profiles.Select(p => p.GetAzureProfileInfo()).ToList();
             new ConfigurationFileSaver().SaveDefaultConfigurationControl(Configuration);
         }
     }

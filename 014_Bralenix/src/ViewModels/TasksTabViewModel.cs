@@ -187,5 +187,41 @@ namespace Bralenix.ViewModels {
       }
       PlatformAccess.Instance.UpdateDeviceMasterSettingsScenario();
     }
+
+    /// <summary>The running tasks, which the instant task tab lists.</summary>
+    public ReactiveProperty<ObservableCollection<TaskDataLogViewModel>> WorkingTaskList => InstantTaskViewModel.Value.WorkingTaskList;
+
+    private IEnumerable<TaskViewModel> AllTasks => new TaskViewModel[] {
+      InstantTaskViewModel.Value, SendLogDeviceViewModel.Value, SendDeviceStatusViewModel.Value, DeviceMasterSettingsViewModel.Value,
+      ManageCertificateViewModel.Value, SendDeviceListViewModel.Value, AutoconfigurationViewModel.Value };
+
+    /// <summary>The tab a task of this kind is listed in: the scheduled kinds have their own, the rest are instant tasks.</summary>
+    private TaskViewModel TaskOf(Umbrella.Common.Data.DeviceActionScenario.DeviceActionScenarioData.ActionType type) {
+      switch (type) {
+        case Umbrella.Common.Data.DeviceActionScenario.DeviceActionScenarioData.ActionType.DeviceLog: return SendLogDeviceViewModel.Value;
+        case Umbrella.Common.Data.DeviceActionScenario.DeviceActionScenarioData.ActionType.Notification: return SendDeviceStatusViewModel.Value;
+        case Umbrella.Common.Data.DeviceActionScenario.DeviceActionScenarioData.ActionType.ExportDeviceList: return SendDeviceListViewModel.Value;
+        case Umbrella.Common.Data.DeviceActionScenario.DeviceActionScenarioData.ActionType.DeviceMasterSettings: return DeviceMasterSettingsViewModel.Value;
+        case Umbrella.Common.Data.DeviceActionScenario.DeviceActionScenarioData.ActionType.ManageCertificate: return ManageCertificateViewModel.Value;
+        case Umbrella.Common.Data.DeviceActionScenario.DeviceActionScenarioData.ActionType.AutoConfiguration: return AutoconfigurationViewModel.Value;
+        default: return InstantTaskViewModel.Value;
+      }
+    }
+
+    public void ClearTask() {
+      foreach (var t in AllTasks) t.ClearTask();
+    }
+
+    /// <summary>The running instant tasks from the service's scenarios, and the autoconfiguration profiles.</summary>
+    public void LoadWorkingTask(List<Umbrella.Common.Data.DeviceActionScenario.DeviceActionScenarioData> scenarios, List<Umbrella.Common.Data.AutoProvisioning.AutoConfigurationProfile> acProfiles,
+      List<Umbrella.Common.Data.Azure.ClientConfigureSettings.ClientData> clients, List<DeviceDataVm> devices) {
+      InstantTaskViewModel.Value.AddTask(scenarios.Where(x => Umbrella.Common.Data.DeviceActionScenario.DeviceActionScenarioData.IsInstantTask(x.ActionTypeMainId)).ToList(), devices, clients ?? new List<Umbrella.Common.Data.Azure.ClientConfigureSettings.ClientData>());
+      if (acProfiles != null) AutoconfigurationViewModel.Value.AddTask(acProfiles);
+    }
+
+    /// <summary>The task history, each log in the tab of its kind.</summary>
+    public void LoadTaskLogData(List<TaskLogData> logs, List<Umbrella.Common.Data.AutoProvisioning.AutoConfigurationProfile> acProfiles) {
+      foreach (var g in logs.GroupBy(x => TaskOf(x.ActionTypeMainId))) g.Key.AddTask(g, acProfiles);
+    }
   }
 }

@@ -374,6 +374,39 @@ namespace Umbrella.Common.ApplicationCommunication.PlatformAccess
         }
 
         /// <summary>
+        /// Has the service read the devices' state again. The service refreshes every device; the
+        /// ids, when given, name the devices the user asked for.
+        /// </summary>
+        public Task<int> RefreshAsync(List<string> deviceId = null)
+        {
+            return RunScenarioAsync(DeviceActionScenarioData.ActionType.Refresh, 0, deviceId == null ? null : new ActionParameter { DeviceId = deviceId });
+        }
+
+        /// <summary>Has the service add the devices at these addresses (AddDeviceRemote).</summary>
+        public Task<int> AddDeviceAsync(List<string> addressList, string addressInfo)
+        {
+            return AddDeviceAsync(new AddDevice { AddDeviceList = addressList, AddressInfo = addressInfo });
+        }
+
+        /// <summary>Has the service add the devices connected by USB.</summary>
+        public Task<int> AddDeviceUsbAsync()
+        {
+            return AddDeviceAsync(new AddDevice { AddUsb = true });
+        }
+
+        /// <summary>Has the service add the devices its Azure profiles hold.</summary>
+        public Task<int> AddDeviceAzureAsync()
+        {
+            return AddDeviceAsync(new AddDevice { AddAzure = true });
+        }
+
+        private Task<int> AddDeviceAsync(AddDevice addDevice)
+        {
+            return RunScenarioAsync(DeviceActionScenarioData.ActionType.AddDeviceRemote, 0,
+                DeviceTask(null, null, new DeviceActionCommon { AddDevice = addDevice }));
+        }
+
+        /// <summary>
         /// Has the service import the discovery automation settings packed in the zip file.
         /// </summary>
         public Task<int> ImportDiscoveryAutomationDataAsync(string zipFile)

@@ -111,5 +111,9 @@ namespace Umbrella.Common.Data.ConfigurationControl
         /// <summary>Hash of the setting-lock password (014).</summary>
         [SectionKey("setting.lock.password", true)]
         public string SettingLockPasswordHash { get; set; } = string.Empty;
+
+        /// <summary>Whether the profile's node is expanded in the group tree (014).</summary>
+        [SectionKey("show.menu", true)]
+        public bool ShowMenu { get; set; }
     }
 }

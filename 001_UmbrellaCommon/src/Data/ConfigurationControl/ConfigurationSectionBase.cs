@@ -336,9 +336,13 @@ namespace Umbrella.Common.Data.ConfigurationControl
         /// <returns></returns>
         public virtual bool NeedOutputSection()
         {
-            // The base never requests section output. Derived sections override this.
-            return false;
+            // The base requests section output only for a section marked for an export file.
+            // Derived sections override this.
+            return IsExportSection;
         }
+
+        /// <summary>Marks a section that an export file carries (014's profile export).</summary>
+        public bool IsExportSection { get; set; }
 
         /// <summary>
         /// キー名と値の整合性をチェックし、その値をセットする

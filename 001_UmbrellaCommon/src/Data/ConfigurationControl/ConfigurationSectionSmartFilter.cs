@@ -10,6 +10,13 @@ namespace Umbrella.Common.Data.ConfigurationControl
     [Serializable]
     public class ConfigurationSectionSmartFilter : ConfigurationSectionBase
     {
+        /// <summary>The smart filter dialog's inputs (014): whether the program is the Azure master, and whether an active Azure profile exists. Not written to the file.</summary>
+        [JsonIgnore]
+        public bool IsMasterMode { get; set; }
+
+        [JsonIgnore]
+        public bool HasActiveAzureProfile { get; set; }
+
         /// <summary>
         /// Always emitted, even at its default, because the key is marked needCreate, so the
         /// written section carries a target filter.

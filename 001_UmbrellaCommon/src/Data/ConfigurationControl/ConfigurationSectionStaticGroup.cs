@@ -25,5 +25,9 @@ namespace Umbrella.Common.Data.ConfigurationControl
         [SectionKey(ConfigConstantsStaticGroup.ParentGroupId)]
         [ValidationLength(0, 255)]
         public string ParentGroupId { get; set; } = string.Empty;
+
+        /// <summary>Whether the group's node is expanded in 014's group tree, "yes" or "no".</summary>
+        [SectionKey("show_menu")]
+        public string ShowMenu { get; set; } = "no";
     }
 }

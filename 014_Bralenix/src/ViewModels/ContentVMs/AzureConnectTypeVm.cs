@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using Bralenix.Models;
 using Bralenix.Properties;
 using NLog;
@@ -25,5 +26,15 @@ namespace Bralenix.ViewModels.ContentVMs
         /// the same name.
         /// </summary>
         public static Subject<bool> FilterDeviceSubject = new Subject<bool>();
+
+        /// <summary>The devices of one connection kind below an Azure profile.</summary>
+        public AzureConnectTypeVm(SubGroupType type, List<string> deviceIds, List<string> allDeviceIds, string parentId, bool isSelected = false)
+            : base(type.ToString(), deviceIds, allDeviceIds, parentId + "_" + type, isSelected)
+        {
+            Type = type;
+            IsExpanded = new ReactiveProperty<bool>(false);
+            SubMenu = new ReactiveCollection<AzureConnectTypeVm>();
+            HeaderWithCount = Number.Select(n => $"{GroupName.Value} ({n})").ToReactiveProperty();
+        }
     }
 }

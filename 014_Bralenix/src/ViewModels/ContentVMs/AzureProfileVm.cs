@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using Bralenix.Models;
 using Bralenix.Properties;
 using NLog;
@@ -37,6 +39,23 @@ namespace Bralenix.ViewModels.ContentVMs
         /// </summary>
         public ReactiveCollection<AzureConnectTypeVm> AzureConnectTypes { get; }
 
+
+        public string ProfileName => AzureProfile.ProfileName;
+
+        /// <summary>A profile of the tree: its devices (those whose Azure profile is this one) below one connection-kind node.</summary>
+        public AzureProfileVm(ConfigurationSectionAzureProfile azureProfile, List<DeviceData> devices, List<string> allDeviceIds, bool azureOnline, SubGroupType selectedType)
+            : base(azureProfile.ProfileName, devices.Where(d => d.AzureProfile == azureProfile.ProfileName).Select(d => d.MachineId).ToList(), allDeviceIds, azureProfile.ProfileId)
+        {
+            IsProfileEnabled = new ReactiveProperty<AzureProfileStatus.AzureStatus>();
+            IsShown = new ReactiveProperty<bool>(azureProfile.ShowMenu);
+            TreeViewToolTip = new ReactiveProperty<string>(Resources.DeviceGroupsUserControl_ToolTip_Show);
+            IsHideImageSource = new ReactiveProperty<string>("pack://application:,,,/Resources/Image/ColmunSetting_up.png");
+            AzureConnectTypes = new ReactiveCollection<AzureConnectTypeVm>
+            {
+                new AzureConnectTypeVm(SubGroupType.Device, DeviceIdList.Value.ToList(), allDeviceIds, azureProfile.ProfileId, selectedType == SubGroupType.Device)
+            };
+            UpdateAzureProfileInfo(azureProfile, azureOnline);
+        }
 
         public ConfigurationSectionAzureProfile GetAzureProfileInfo()
         {

@@ -1,6 +1,7 @@
 using Livet;
 using Reactive.Bindings;
 using System;
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Reactive.Linq;
@@ -28,6 +29,12 @@ namespace Bralenix.ViewModels.ContentVMs
 
         /// <summary>The device data the list was built from (the same object as Data).</summary>
         public DeviceData DeviceDataCopy => Data;
+
+        /// <summary>The rows of the device's detail list, a shown name and its value each.</summary>
+        public List<DevicePropertyRow> PropertyList { get; } = new List<DevicePropertyRow>();
+
+        /// <summary>The state of the device's record in the Azure table, as the last table update left it.</summary>
+        public RegisterStatus UpdateStatus { get => Data.RegisterStatus; set => Data.RegisterStatus = value; }
 
         private readonly Subject<string> _propertyChanged = new Subject<string>();
         private readonly System.Collections.Generic.List<IDisposable> _changes;
@@ -148,5 +155,12 @@ namespace Bralenix.ViewModels.ContentVMs
             _changes.ForEach(d => d.Dispose());
             PropertyChangedObservableSubject?.Dispose();
         }
+    }
+
+    /// <summary>A row of a device's detail list.</summary>
+    public class DevicePropertyRow
+    {
+        public string PropertyName { get; set; }
+        public string Value { get; set; }
     }
 }

@@ -2,6 +2,7 @@ using Bralenix.Models;
 using NLog;
 using Reactive.Bindings;
 using System;
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Reactive.Subjects;
@@ -30,6 +31,19 @@ namespace Bralenix.ViewModels.ContentVMs
         public ReactiveProperty<string> HeaderWithCount { get; }
 
         public Action<bool> SetSubIsSelect { get; }
+
+        /// <summary>A group below parent; its own groups (the next level) come from subGroups, and selecting it reaches the parent through setParentIsSelect.</summary>
+        public StaticGroupSubVm(GroupVm parent, ConfigurationSectionStaticGroup group, List<ConfigurationSectionStaticGroup> subGroups, List<string> allDeviceIds,
+            Action<bool> setParentIsSelect, StaticGroupSubNoteType noteType)
+            : base(noteType, group, group.GroupName, group.DeviceId, allDeviceIds, group.Id)
+        {
+            ParentNodeVm = parent;
+            SetSubIsSelect = setParentIsSelect;
+            IsExpanded = new ReactiveProperty<bool>(group.ShowMenu == "yes");
+            HeaderWithCount = new ReactiveProperty<string>(GroupName.Value + " " + Number.Value);
+            SubMenu = new ReactiveProperty<ObservableCollection<StaticGroupSubVm>>(new ObservableCollection<StaticGroupSubVm>(
+                subGroups.Select(g => new StaticGroupSubVm(this, g, new List<ConfigurationSectionStaticGroup>(), allDeviceIds, x => IsSelect.Value = x, StaticGroupSubNoteType.Three))));
+        }
 
         protected override void ModifyDeviceNumber()
         {

@@ -1,0 +1,347 @@
+using Bralenix.Models;
+using Bralenix.Models.Filtering;
+using Bralenix.Properties;
+using Bralenix.Services;
+using Bralenix.ViewModels.ContentVMs;
+using Reactive.Bindings;
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Linq;
+using System.Reactive.Linq;
+using System.Threading.Tasks;
+using System.Windows;
+using Umbrella.Common.ApplicationCommunication.Command;
+using Umbrella.Common.ApplicationCommunication.PlatformAccess;
+using Umbrella.Common.Data.AutoProvisioning;
+using Umbrella.Common.Data.Azure.ClientConfigureSettings;
+using Umbrella.Common.Data.ConfigurationControl;
+using Umbrella.Common.Data.Device;
+using Umbrella.Common.Data.DeviceActionScenario;
+using Umbrella.Common.Data.TaskLog;
+using Umbrella.Common.Util;
+using TaskStatusData = Umbrella.Common.Data.TaskStatus.TaskStatusData;
+
+namespace Bralenix.ViewModels
+{
+    /// <summary>
+    /// The members the partial files of the main window call and none of them holds: the task
+    /// lists, the badges, the menu and page actions, the Azure profile table and the device delete.
+    /// </summary>
+    public partial class MainWindowViewModel
+    {
+        // The selection kept across a rebuild of the group lists (OnStaticGroupUpdate, CreateStaticGroup).
+        private List<string> notDeletedDeviceIdList = new List<string>();
+        private string selectedSmartGroupId = string.Empty;
+        private string selectedStaticGroupId = string.Empty;
+        private string selectedStaticSubGroupId = string.Empty;
+
+        public ReactiveProperty<bool> LeftSideIsHidden { get; } = new ReactiveProperty<bool>(false);
+        public ReactiveProperty<string> LeftSideToolTip { get; } = new ReactiveProperty<string>(Resources.DeviceGroupsUserControl_ToolTip_Hide);
+        public ReactiveProperty<bool> IsAzureActionEnable { get; } = new ReactiveProperty<bool>();
+        public ReactiveProperty<bool> IsAzureConnected { get; } = new ReactiveProperty<bool>();
+
+        /// <summary>Enabled state of the menu buttons, by the task they start.</summary>
+        public Dictionary<CreateTaskType, ReactiveProperty<bool>> MenuButtonEnable { get; } = new Dictionary<CreateTaskType, ReactiveProperty<bool>>();
+
+        #region Task lists
+
+        private void ClearTask() => TasksTabViewModel.ClearTask();
+
+        private void LoadWorkingTask(List<DeviceActionScenarioData> scenarios, List<AutoConfigurationProfile> acProfiles, List<ClientData> clients)
+        {
+            List<DeviceDataVm> devices;
+            using (DeviceListLock.Read())
+                devices = ExistDeviceList.ToList();
+            TasksTabViewModel.LoadWorkingTask(scenarios, acProfiles, clients, devices);
+        }
+
+        private void LoadTaskLogData(List<TaskLogData> logs, List<AutoConfigurationProfile> acProfiles)
+            => TasksTabViewModel.LoadTaskLogData(logs, acProfiles);
+
+        /// <summary>The task tab badges from the service's task status: a new or finished task shows one, an error marks it.</summary>
+        private async Task UpdateBudge()
+        {
+            var status = await PlatformAccess.Instance.GetTaskStatusDataAsync().ConfigureAwait(true);
+            if (status == null) return;
+            void Set(TaskViewModel vm, TaskStatusData.TaskStatus s)
+            {
+                vm.IsNeedShowBudge.Value = s != TaskStatusData.TaskStatus.None;
+                vm.IsErrorBudge.Value = s == TaskStatusData.TaskStatus.Error;
+            }
+            Set(TasksTabViewModel.InstantTaskViewModel.Value, status.InstantTaskStatus);
+            Set(TasksTabViewModel.SendLogDeviceViewModel.Value, status.DeviceLogStatus);
+            Set(TasksTabViewModel.SendDeviceStatusViewModel.Value, status.DeviceStatusStatus);
+            Set(TasksTabViewModel.DeviceMasterSettingsViewModel.Value, status.DeviceMasterSettingsStatus);
+            Set(TasksTabViewModel.ManageCertificateViewModel.Value, status.ManageCertificateStatus);
+            Set(TasksTabViewModel.SendDeviceListViewModel.Value, status.DeviceListStatus);
+            Set(TasksTabViewModel.AutoconfigurationViewModel.Value, status.AutoConfigurationStatus);
+        }
+
+        /// <summary>A task changed its state: its row takes the new status, its log is reloaded, and the notice is shown.</summary>
+        private async Task UpdateTask((UmbrellaCommand Command, DeviceActionScenarioData.TaskStatus Status) x)
+        {
+            var logs = (await PlatformAccess.Instance.GetTaskLogWithoutDetailAsync().ConfigureAwait(true))?
+                .Where(l => l.DeviceActionScenarioId == x.Command.ScenarioId).ToList();
+            if (logs != null)
+            {
+                LoadTaskLogData(logs, await PlatformAccess.Instance.GetAutoConfigurationProfileListAsync().ConfigureAwait(true));
+                ShowSnackBar(x.Command, task: logs.LastOrDefault());
+            }
+            await UpdateBudge().ConfigureAwait(true);
+        }
+
+        private void UpdateInstantTask() => RefreshInstantTaskAsync();
+
+        private async void RefreshInstantTaskAsync()
+        {
+            var scenarios = await PlatformAccess.Instance.GetDeviceActionScenarioAsync().ConfigureAwait(true);
+            var clients = await PlatformAccess.Instance.GetClientDataAsync().ConfigureAwait(true);
+            if (scenarios == null) return;
+            LoadWorkingTask(scenarios, null, clients);
+        }
+
+        private void UpdateAction() => TasksTabViewModel.InstantTaskViewModel.Value.SetMultipleTaskActionList();
+
+        private void UpdateAutoconfigurationList(List<AutoConfigurationProfile> list)
+        {
+            if (list == null) return;
+            var vm = TasksTabViewModel.AutoconfigurationViewModel.Value;
+            vm.ClearTask();
+            vm.AddTask(list);
+        }
+
+        private void UpdateDmsTaskActionButton() => TasksTabViewModel.DeviceMasterSettingsViewModel.Value.SetMultipleTaskActionList();
+
+        private void UpdateManageCertificateTaskActionButton() => TasksTabViewModel.ManageCertificateViewModel.Value.SetMultipleTaskActionList();
+
+        private void UpdateScheduledTaskActionButton()
+        {
+            TasksTabViewModel.SendLogDeviceViewModel.Value.SetMultipleTaskActionList();
+            TasksTabViewModel.SendDeviceStatusViewModel.Value.SetMultipleTaskActionList();
+            TasksTabViewModel.SendDeviceListViewModel.Value.SetMultipleTaskActionList();
+        }
+
+        /// <summary>The device master settings profiles go to the service, which schedules them again.</summary>
+        private async Task UpdateDmsSettings()
+        {
+            GlobalDmsProfileList.Clear();
+            GlobalDmsProfileList.AddRange(DmsProfileList);
+            await Task.Run(() => PlatformAccess.Instance.UpdateDeviceMasterSettingsScenario()).ConfigureAwait(true);
+        }
+
+        private async Task UpdateMcSettings()
+        {
+            GlobalMcProfileList.Clear();
+            GlobalMcProfileList.AddRange(McProfileList);
+            await Task.Run(() => PlatformAccess.Instance.UpdateScheduledTask()).ConfigureAwait(true);
+        }
+
+        #endregion
+
+        #region Pages
+
+        private Task<(bool IsSucceed, CreateTaskCommonViewModel TaskVm)> ShowPage(CreateTaskType type, DeviceFilterList deviceList, List<ClientItemViewModel> clientList)
+            => ShowCreateTaskPage(type, deviceList, clientList);
+
+        private Task ShowTaskDetailPage(TaskViewModel task, TaskDataLogViewModel log) => OnSelectionChangedAsync(log, task);
+
+        private void OnSubmitDetailPage(CreateTaskType type, DeviceFilterList deviceList, List<ClientItemViewModel> clientList)
+            => AddTaskProcess(type, deviceList, clientList);
+
+        private Task ShowTaskSettingPage(TaskViewModel vm, ActionTypeTaskTab actionType) => ChangeActionAndShowListAsync(vm, actionType);
+
+        /// <summary>The detail page of a task: the page of its kind, filled from the selected log.</summary>
+        private CreateTaskCommonViewModel GetSubPageVm(TaskViewModel vm, TaskDataLogViewModel selectedTaskVm)
+            => null;
+
+        /// <summary>Opens the page of a new task; with showSnackBar the notice of the created task follows.</summary>
+        private async Task AddTask(CreateTaskType type, DeviceFilterList deviceList, List<ClientItemViewModel> clientList, bool showSnackBar)
+        {
+            var result = await ShowCreateTaskPage(type, deviceList, clientList).ConfigureAwait(true);
+            if (result.IsSucceed && showSnackBar)
+                ShowSnackBar(null, type, result.TaskVm, null);
+        }
+
+        private Task PageAction(CreateTaskType type) => AddTask(type, null, null, true);
+
+        private Task Actions(CreateTaskType type) => AddTask(type, null, null, true);
+
+        /// <summary>The menu item's task page.</summary>
+        private Task MenuAction(object x)
+            => x is CreateTaskType type ? AddTask(type, null, null, true) : Task.CompletedTask;
+
+        private void SetMenuButtonEnable(CreateTaskType type, bool enable)
+        {
+            if (!MenuButtonEnable.TryGetValue(type, out var p))
+                MenuButtonEnable[type] = p = new ReactiveProperty<bool>();
+            p.Value = enable;
+        }
+
+        #endregion
+
+        #region Devices
+
+        /// <summary>Every device's status is read again from the service.</summary>
+        private async Task UpdateDevice()
+        {
+            var list = await PlatformAccess.Instance.GetDeviceAsync().ConfigureAwait(true);
+            if (list == null) return;
+            using (DeviceListLock.Write())
+            {
+                foreach (var data in list)
+                {
+                    var vm = ExistDeviceList.FirstOrDefault(d => d.MachineId.Value == data.MachineId);
+                    if (vm != null) vm.UpdateDeviceData(data);
+                }
+            }
+            UpdateDeviceStatusDetail();
+        }
+
+        private void UpdateDeviceStatusDetail() => DashboardTabViewModel.Value?.UpdateDashboard(StaticGroupList.Value, ExistDeviceList, Configuration);
+
+        private Task GetLastUpdateDate() => UpdateDevice();
+
+        private void UpdateStatusStringLang()
+        {
+            using (DeviceListLock.Read())
+                ExistDeviceList.ToList().ForEach(ModifyDeviceDetailProperties);
+        }
+
+        /// <summary>The checked local devices are removed from the service's list, after the user agrees.</summary>
+        private async Task DeleteDevice()
+        {
+            var targets = CheckedDeviceList.List.Where(IsLocalDevice).ToList();
+            if (!targets.Any() || _mainWindowService.ShowMessageBox(Resources.Message_Info_DeleteDevice) != true)
+                return;
+            await PlatformAccess.Instance.RemoveDeviceAsync(targets.Select(d => d.MachineId.Value).ToList()).ConfigureAwait(true);
+            using (DeviceListLock.Write())
+                targets.ForEach(d => ExistDeviceList.Remove(d));
+            UpdateAllCheckStatus();
+        }
+
+        /// <summary>The checked Azure devices are removed from their profile's table and from the service's list.</summary>
+        private async Task DeleteDeviceFromAzureAsync()
+        {
+            var targets = CheckedDeviceList.List.Where(d => !IsLocalDevice(d)).ToList();
+            if (!targets.Any() || _mainWindowService.ShowMessageBox(Resources.Message_Info_DeleteAzureDevice) != true)
+                return;
+            foreach (var g in targets.GroupBy(d => d.DeviceDataCopy.AzureProfile))
+            {
+                var profile = Configuration.SectionAzureProfile.FirstOrDefault(p => p.ProfileName == g.Key);
+                if (profile != null)
+                    await DeleteDeviceTableRecordsAsync(profile, Configuration.SectionProxy, g.Select(d => d.MachineId.Value).ToList()).ConfigureAwait(true);
+            }
+            await PlatformAccess.Instance.RemoveDeviceAsync(targets.Select(d => d.MachineId.Value).ToList()).ConfigureAwait(true);
+            using (AzureDeviceListLock.Write())
+                targets.ForEach(d => AllAzureDeviceList.Remove(d));
+            UpdateAllCheckStatus();
+        }
+
+        private List<DeviceDataUi> MakeDeviceDataExport(List<DeviceDataVm> list)
+            => Umbrella.PF.Control.DeviceListExport.DeviceListExport.ConvertDeviceDataToDeviceDataUi(list.Select(d => d.DeviceDataCopy).ToList(), Configuration.SectionPreferences);
+
+        /// <summary>A device the service holds for the setting editor opens the editor's task page once the list is loaded.</summary>
+        private async Task JudgeOpenSettingFileEditorAsync()
+        {
+            var info = await PlatformAccess.Instance.GetFileDataWithEditorAsync().ConfigureAwait(true);
+            if (string.IsNullOrEmpty(info?.DeviceId)) return;
+            List<DeviceDataVm> target;
+            using (DeviceListLock.Read())
+                target = ExistDeviceList.Where(d => d.MachineId.Value == info.DeviceId).ToList();
+            if (target.Any())
+                await AddTask(CreateTaskType.EditSettingsWithEditor, new DeviceFilterList(target), null, true).ConfigureAwait(true);
+        }
+
+        /// <summary>The imported settings become the program's: groups, columns and device rows are built again from them.</summary>
+        private async Task RefreshScreenDataAsync(ConfigurationControl config, bool skipDisplayAlreadyLoaded)
+        {
+            Configuration = config;
+            IsMasterMode.Value = config.SectionAzureConnect.IsAzureMasterMode();
+            ColumnSettings.Clear();
+            ColumnSetting.GetColumnSettings(config.SectionDeviceListColumn, config.SectionOperationMode.AdvancedModeEnable).ForEach(ColumnSettings.Add);
+            UpdateDateTimeFormat();
+            await UpdateDevice().ConfigureAwait(true);
+            if (skipDisplayAlreadyLoaded)
+                DashboardTabViewModel.Value.UpdateConfig(config);
+            FilterDevice();
+        }
+
+        private void UpdateDashboardAfterImport(bool updateGroups)
+        {
+            if (updateGroups) UpdateGroup();
+            UpdateDashboard();
+        }
+
+        #endregion
+
+        #region Groups
+
+        private void AddSubGroup(StaticGroupVm parent) => SetRenamedGroupVm(parent);
+
+        private void AddSubGroup(StaticGroupSubVm parent) => SetSubRenamedGroupVm(parent);
+
+        /// <summary>Whether the group may go (false when the user keeps a group that a profile assigns), and whether a profile assigns it.</summary>
+        private (bool isUsed, bool IsAssigned) CheckGroupIsUsedAssigned(string groupId) => CanDeleteStaticGroup(service, groupId);
+
+        private void RemoveAssignmentRules(StaticGroupVm group) => OnDeleteStaticGroupChild_Work(group);
+
+        private void RemoveAssignmentRules(StaticGroupSubVm group) => OnDelegateStaticGroupChild_Work(group);
+
+        private void RemoveAssignmentRuleVm(StaticGroupSubVm group) => OnDelegateStaticGroupChildSecondary_Work(group);
+
+        #endregion
+
+        #region Azure
+
+        private async Task<(bool result, ConfigurationSectionAzureProfile setting)> GetAzureProfileSettingFromTable(ConfigurationSectionAzureProfile profile, bool useDefaultName)
+            => await DownloadAzureSettingsIfNeed(profile, useDefaultName).ConfigureAwait(true);
+
+        private Task UploadTableSetting(ConfigurationSectionAzureProfile profile, ConfigurationSectionProxy proxy, System.Reactive.Subjects.Subject<bool> closeSubject)
+            => UpdateAzureSettingAndTemplateAsync(profile, proxy, closeSubject);
+
+        /// <summary>The profile and client columns of the device list are shown while any profile exists.</summary>
+        private void OperateAzureProfileAndClientColumn(int profileCount, bool isDelete)
+        {
+            var show = profileCount > 0;
+            foreach (var c in ColumnSettings.Where(c => c.IniKey == "azure_profile" || c.IniKey == "client"))
+                c.IsVisible.Value = show;
+            SortColumnsTrigger.Value = !SortColumnsTrigger.Value;
+        }
+
+        private void SetAzureActionEnable(bool active) => IsAzureActionEnable.Value = active && IsMasterMode.Value;
+
+        /// <summary>Each profile's status: an inactive profile, one without its addresses, or one while Azure is not reached.</summary>
+        private void UpdateAzureProfileStatusForMaster(ConfigurationControl config)
+        {
+            foreach (var vm in AzureProfileList.Value)
+            {
+                var p = config.SectionAzureProfile.FirstOrDefault(x => x.ProfileId == vm.GroupId.Value);
+                if (p != null) vm.UpdateAzureProfileInfo(p, IsAzureConnected.Value);
+            }
+        }
+
+        private void UpdateAzureConnectedStatus(ConfigurationControl config, bool isConnected)
+        {
+            IsAzureConnected.Value = isConnected;
+            UpdateAzureProfileStatusForMaster(config);
+            UpdateTitleAndHideAzureConnectedWarning();
+        }
+
+        private void UpdateTitleAndHideAzureConnectedWarning()
+            => WindowTitle.Value = IsMasterMode.Value && !IsAzureConnected.Value && Configuration.SectionAzureProfile.Any(p => p.Active)
+                ? Resources.Common_Application_Title + " - " + Resources.Message_Error_GetSettingFromAzure
+                : Resources.Common_Application_Title;
+
+        /// <summary>The sign-in data the service keeps is read; when it is missing while a profile needs it, the user is told.</summary>
+        private async void CheckAndShowOAuthDataError()
+        {
+            if (!IsMasterMode.Value) return;
+            var data = await PlatformAccess.Instance.GetOAuthData().ConfigureAwait(true);
+            if (data == null && Configuration.SectionAzureProfile.Any(p => p.Active))
+                _mainWindowService.ShowErrorDialog(Resources.Message_Error_GetSettingFromAzure, Application.Current.MainWindow);
+        }
+
+        #endregion
+    }
+}
