@@ -1,3 +1,4 @@
+using Umbrella.Common.Util;
 using Bralenix.Models;
 using Bralenix.Models.Azure;
 using Bralenix.Services;

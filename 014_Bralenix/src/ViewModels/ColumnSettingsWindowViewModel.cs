@@ -1,3 +1,4 @@
+using Umbrella.Common.Util;
 using System;
 using System.Collections.Generic;
 using System.Drawing.Design;

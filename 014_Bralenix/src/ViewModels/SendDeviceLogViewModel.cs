@@ -1,3 +1,4 @@
+using Umbrella.Common.Util;
 using Bralenix.Models.Settings;
 using Bralenix.Properties;
 using Bralenix.Services;

@@ -1,3 +1,4 @@
+using Umbrella.Common.Util;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;

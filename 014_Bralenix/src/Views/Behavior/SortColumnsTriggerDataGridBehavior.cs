@@ -1,3 +1,4 @@
+using Umbrella.Common.Util;
 using Bralenix.ViewModels;
 using Microsoft.Xaml.Behaviors;
 using Reactive.Bindings;
