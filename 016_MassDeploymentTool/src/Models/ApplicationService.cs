@@ -8,7 +8,7 @@ using System.Windows;
 using MassDeploymentTool.Properties;
 using MassDeploymentTool.Services;
 using MassDeploymentTool.ViewModels;
-using Microsoft.Practices.Unity;
+using Unity;
 using Umbrella.Common.ApplicationCommunication.PlatformAccess;
 using Umbrella.Common.Data.ConfigurationControl;
 using Umbrella.Common.Data.Log;

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using UmbrellaUIModules.Models;
 
 namespace MassDeploymentTool.Models
 {

@@ -12,10 +12,8 @@ using Umbrella.Common.Data;
 using Umbrella.Common.Data.ConfigurationControl;
 using Umbrella.Common.Data.Device;
 using Umbrella.Common.Data.Result;
-using Umbrella.Common.Utility;
 using Umbrella.PF.BusinessLogic.CustomUiDeploy;
 using Umbrella.PF.Control.Deploy;
-using Umbrella.PF.Control.Deploy.Configurations;
 using Umbrella.PF.Control.Deploy.Extensions;
 
 namespace MassDeploymentTool.Models

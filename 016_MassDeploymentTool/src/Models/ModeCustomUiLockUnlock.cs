@@ -11,7 +11,6 @@ using Umbrella.Common.Data;
 using Umbrella.Common.Data.ConfigurationControl;
 using Umbrella.Common.Data.Device;
 using Umbrella.Common.Data.Result;
-using Umbrella.Common.Utility;
 using Umbrella.PF.BusinessLogic.CustomUiDeploy;
 using Umbrella.PF.Control.Deploy;
 using Umbrella.PF.Control.Deploy.Extensions;

@@ -49,7 +49,7 @@ namespace MassDeploymentTool.Models
         /// short password that also mismatches reports only the length error. CanExecute has
         /// already ensured both fields are non-empty.
         /// </summary>
-        public (bool success, string errorMessage) PreExecute(IEnumerable<SettingProfile> settingProfileExs)
+        public (bool, string) PreExecute(IEnumerable<SettingProfile> settingProfileExs)
         {
             if (NewPassword.Value.Length < 8)
             {
@@ -71,7 +71,7 @@ namespace MassDeploymentTool.Models
             return (true, null);
         }
 
-        public (bool success, string errorMessage) Execute(IEnumerable<SettingProfile> profiles)
+        public (bool, string) Execute(IEnumerable<SettingProfile> profiles)
         {
             // Profiles without a Profile are skipped, and only devices valid for this tool are
             // sent. The query is lazy and runs inside the dialog's work.

@@ -1,6 +1,6 @@
 using Umbrella.Common.Data.Result;
-using Umbrella.PF.Control.Deploy.ApplyProgress;
-using Umbrella.PF.Control.Deploy.RetrieveProgress;
+using static Umbrella.PF.Control.Deploy.ApplyProgress;
+using static Umbrella.PF.Control.Deploy.RetrieveProgress;
 
 namespace MassDeploymentTool.Models
 {

@@ -1,6 +1,6 @@
 using MassDeploymentTool.Models;
 using MassDeploymentTool.View.AddDevice;
-using MassDeploymentTool.ViewModel.AddDevice;
+using MassDeploymentTool.ViewModels.AddDevice;
 using System.Collections.Generic;
 using System.Windows;
 using Umbrella.Common.Data.Device;

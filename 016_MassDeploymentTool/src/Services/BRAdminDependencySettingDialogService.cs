@@ -22,14 +22,14 @@ namespace MassDeploymentTool.Services
             window = new BRAdminDependencySettingDialog
             {
                 WindowStartupLocation = WindowStartupLocation.CenterScreen,
-                DataContext = new BRAdminDependencySettingDialogViewModel(
+                DataContext = new BraleNixDependencySettingDialogViewModel(
                     (isBRAdminDependency, password) =>
                     {
                         // A password is required only when the dependency is turned on and
                         // needPassword is set.
                         if (isBRAdminDependency & needPassword)
                         {
-                            var success = !(password == null || !ServiceSettingManager.CheckPassword(password, fromEncrypt: true));
+                            var success = !(password == null || !ServiceSettingManager.CheckPassword(password, forMdt: true));
 
                             // On a wrong or missing password the dialog stays open, so the user
                             // can retry.

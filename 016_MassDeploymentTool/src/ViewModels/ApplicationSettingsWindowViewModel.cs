@@ -2,7 +2,7 @@ using Livet;
 using MassDeploymentTool.Models;
 using MassDeploymentTool.Properties;
 using MassDeploymentTool.Services;
-using MassDeploymentTool.ViewModel.AddDevice.DeviceSearchSetting;
+using MassDeploymentTool.ViewModels.AddDevice.DeviceSearchSetting;
 using MassDeploymentTool.Views.Helper;
 using Reactive.Bindings;
 using System;
@@ -29,7 +29,7 @@ namespace MassDeploymentTool.ViewModels
 		public bool IsSolutionProviderIDSettingEnabled { get; }
 		public DeviceSearchSettingWindowViewModel DeviceSearchSettingVM { get;  }
 		public NetworkSettingsViewModel NetworkSettingsVM { get; }
-		public BRAdminDependencySettingViewModel BRAdminDependencySettingVM { get; }
+		public BraleNixDependencySettingViewModel BRAdminDependencySettingVM { get; }
 		public ReactiveProperty<string> SolutionProviderId { get; }
 		public InformationUserControlViewModel InformationVM { get; }
 		public ReactiveProperty<bool> IsFocusSolutionProviderIdSetting { get; }
@@ -76,7 +76,7 @@ namespace MassDeploymentTool.ViewModels
 				true);
 
 			// 「BRAdmin依存設定」タブ内の設定画面VMを作成する。
-			BRAdminDependencySettingVM = new BRAdminDependencySettingViewModel(Settings.Default.IsNextBRAdminDependency.GetValueOrDefault(), false);
+			BRAdminDependencySettingVM = new BraleNixDependencySettingViewModel(Settings.Default.IsNextBRAdminDependency.GetValueOrDefault(), false);
 
 			SolutionProviderId = RpForConfigurationSectionBaseHelper.CreateReactiveErrorCheckedProperty(
 				settings?.SectionSolution,
@@ -105,7 +105,7 @@ namespace MassDeploymentTool.ViewModels
 				// stored next value stays as it was.
 				if (IsNowBRAdminServiceActive)
 				{
-					var next = BRAdminDependencySettingVM.IsBRAdminDependency.Value;
+					var next = BRAdminDependencySettingVM.IsBraleNixDependency.Value;
 					// Compares the nullable stored value, so a first-time choice when it was null
 					// also counts as a change and triggers a restart.
 					if (Settings.Default.IsNextBRAdminDependency != next) { isChangingBRAdminDependency = true; }

@@ -1,4 +1,3 @@
-using Livet.Messaging.IO;
 using MassDeploymentTool.Models;
 using MassDeploymentTool.ViewModels;
 using Reactive.Bindings;

@@ -1,4 +1,3 @@
-using Livet.Messaging.IO;
 using MassDeploymentTool.Models;
 using MassDeploymentTool.Properties;
 using MassDeploymentTool.ViewModels;

@@ -1,9 +1,6 @@
 using Livet;
 using System.Windows;
 using Umbrella.PF.Control.Deploy;
-using Umbrella.PF.Control.Plugin;
-using Umbrella.PF.Utils;
-using MassDeploymentTool.Common;
 using MassDeploymentTool.Extensions;
 using MassDeploymentTool.Models;
 using Reactive.Bindings;

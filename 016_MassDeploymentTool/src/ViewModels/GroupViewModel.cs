@@ -1,5 +1,5 @@
 using MassDeploymentTool.Models;
-using MassDeploymentTool.ViewModel.AddDevice;
+using MassDeploymentTool.ViewModels.AddDevice;
 using Reactive.Bindings;
 using System;
 using System.Globalization;

@@ -1,5 +1,3 @@
-using MassDeploymentTool.Extensions.Deploy;
-using MassDeploymentTool.Extensions.Resources;
 using MassDeploymentTool.Models;
 using MassDeploymentTool.Properties;
 using Reactive.Bindings;

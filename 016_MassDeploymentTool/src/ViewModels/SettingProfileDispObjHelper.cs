@@ -1,6 +1,5 @@
 using System.Reactive.Linq;
 using Umbrella.PF.Control.Deploy;
-using Umbrella.PF.Utils;
 using MassDeploymentTool.Extensions;
 using Reactive.Bindings;
 

@@ -6,7 +6,6 @@ using System.Reactive.Subjects;
 using MassDeploymentTool.Extensions;
 using Reactive.Bindings;
 using Reactive.Bindings.Extensions;
-using Reactive.Bindings.ObjectExtensions;
 
 namespace MassDeploymentTool.ViewModels;
 

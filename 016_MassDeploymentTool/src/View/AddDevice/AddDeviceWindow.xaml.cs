@@ -5,7 +5,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
-using MassDeploymentTool.ViewModel.AddDevice;
+using MassDeploymentTool.ViewModels.AddDevice;
 using MassDeploymentTool.Properties;
 using UmbrellaUIModules.Views.Helper;
 using System.ComponentModel;

@@ -9,7 +9,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using Umbrella.Common.Data.Device;
 
-namespace MassDeploymentTool.ViewModel.AddDevice
+namespace MassDeploymentTool.ViewModels.AddDevice
 {
     /// <summary>
     /// Lists devices of the selected group for picking; the group source is fixed at construction
@@ -48,13 +48,13 @@ namespace MassDeploymentTool.ViewModel.AddDevice
 
             // Read once from user settings; later changes to the setting do not affect an open
             // window.
-            this.IsNowBraleNixDependency = new ReactiveProperty<bool>(Properties.Settings.Default.IsNowBraleNixDependency);
+            this.IsNowBraleNixDependency = new ReactiveProperty<bool>(Properties.Settings.Default.IsNowBRAdminDependency);
 
             LeftSideButtonCommand.Subscribe(_ => LeftSideIsHidden.Value = !LeftSideIsHidden.Value);
 
             if (IsNowBraleNixDependency.Value)
             {
-                this._model = new GroupGetterViaBraleNix();
+                this._model = new GroupGetterViaBRAdmin();
             }
             else
             {

@@ -4,7 +4,7 @@ using Reactive.Bindings;
 using System;
 using Umbrella.Common.Data.Device;
 
-namespace MassDeploymentTool.ViewModel.AddDevice
+namespace MassDeploymentTool.ViewModels.AddDevice
 {
     /// <summary>
     /// Wraps one DeviceData for display, filtering and selection in the add-device list.

@@ -3,7 +3,7 @@ using Umbrella.Common.Data.ConfigurationControl;
 using UmbrellaUIModules.Models;
 using UmbrellaUIModules.ViewModels;
 
-namespace MassDeploymentTool.ViewModel.AddDevice.DeviceSearchSetting
+namespace MassDeploymentTool.ViewModels.AddDevice.DeviceSearchSetting
 {
     /// <summary>
     /// Thin wrapper that exposes the discovery-method view model's settings and error checks to the
@@ -28,7 +28,7 @@ namespace MassDeploymentTool.ViewModel.AddDevice.DeviceSearchSetting
         /// <summary>
         /// Explicit interface implementation, so it is callable only through ISettingErrorCheck.
         /// </summary>
-        IEnumerable<(SettingErrorErrorType ErrorType, string Message)> ISettingErrorCheck.CheckSettins()
+        IEnumerable<(SettingErrorErrorType errorType, string message)> ISettingErrorCheck.CheckSettins()
         {
             return DeviceDiscoveryMethodVM.CheckSettins();
         }
@@ -37,7 +37,7 @@ namespace MassDeploymentTool.ViewModel.AddDevice.DeviceSearchSetting
         /// エラー項目取得
         /// </summary>
         /// <returns>ErrorType, PropertyName, Message1, Message2</returns>
-        public IEnumerable<(SettingErrorErrorType ErrorType, string PropertyName, string Message1, string Message2)> GetErrors()
+        public IEnumerable<(SettingErrorErrorType errorType, string settingCategory, string tabName, string message)> GetErrors()
         {
             return DeviceDiscoveryMethodVM.GetErrors();
         }
