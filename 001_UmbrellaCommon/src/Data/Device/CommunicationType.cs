@@ -29,6 +29,9 @@ namespace Umbrella.Common.Data.Device
         /// <summary>
         /// Network, as DiscoverAzure names it
         /// </summary>
-        Tcp = Network
+        Tcp = Network,
+        Net = Network,
+        USB = Usb,
+        None = Unknown
     }
 }
