@@ -35,7 +35,7 @@ namespace MassDeploymentTool.Models
         void Commander_CommandProcessed(object sender, SettingRetrieveCommander.SettingRetrieveCommandProcessedEventArgs e)
         {
             // Completion always maps to Finished, whatever the command's own state.
-            subject.OnNext(new SettingState() { UIState = UIState.Finished, ResultType = e.Detail.Result, SettingProfile = e.Profile, CommandState = e.Detail});
+            subject.OnNext(new SettingState() { UIState = UIState.Finished, ResultType = e.Detail.Result.ToResultType(), SettingProfile = e.Profile, CommandState = e.Detail});
         }
 
         /// <summary>

@@ -1,6 +1,7 @@
 using Umbrella.Common.Data.Result;
 using static Umbrella.PF.Control.Deploy.ApplyProgress;
 using static Umbrella.PF.Control.Deploy.RetrieveProgress;
+using Umbrella.PF.Control.Deploy;
 
 namespace MassDeploymentTool.Models
 {
@@ -73,5 +74,14 @@ namespace MassDeploymentTool.Models
                     return ResultType.Error;
             }
         }
+
+        /// <summary>
+        /// A read-back that is done counts as done; a cancelled one as cancelled; anything else as
+        /// an error.
+        /// </summary>
+        public static ResultType ToResultType(this RetrieveResult.ResultType result)
+            => result == RetrieveResult.ResultType.Done ? ResultType.Done
+            : result == RetrieveResult.ResultType.Canceled ? ResultType.Canceled
+            : ResultType.Error;
     }
 }

@@ -1,4 +1,5 @@
 using Livet;
+using SettingFileCreaterResultEnum = MassDeploymentTool.Models.SettingFileCreaterResult.ResultType;
 using MassDeploymentTool.Models;
 using MassDeploymentTool.Models.LanguageTest;
 using MassDeploymentTool.Properties;
@@ -564,7 +565,7 @@ namespace MassDeploymentTool.ViewModels
                 // is set, so the finally block only resets a flag that is already false.
                 if (Path.GetExtension(loadfilePath).ToUpperInvariant().Contains(EnumExtensions.GetString(ExtType.Zip).ToUpperInvariant()))
                 {
-                    ResultInfo<string> result = new InputPasswordWindowService().Show(checkEmpty: false);
+                    ResultInfo<string> result = new InputPasswordWindowService().Show(isAllowEmpty: true);
                     if (!result.IsSuccess)
                     {
                         return;
@@ -692,7 +693,7 @@ namespace MassDeploymentTool.ViewModels
                 {
                     // An empty ZIP password is accepted here. Cancelling the prompt writes no
                     // file.
-                    ResultInfo<string> result = new InputPasswordWindowService().Show(checkEmpty: false);
+                    ResultInfo<string> result = new InputPasswordWindowService().Show(isAllowEmpty: true);
                     if (!result.IsSuccess)
                     {
                         return;
@@ -810,7 +811,7 @@ namespace MassDeploymentTool.ViewModels
 
         private async Task<bool> AddEdpkFileToDeviceAsync(string filePath)
         {
-            ResultInfo<string> result = new InputPasswordWindowService().Show(checkEmpty: true, isEncryptPassword: true);
+            ResultInfo<string> result = new InputPasswordWindowService().Show(isAllowEmpty: false, isAllowMultiByte: false);
             if (!result.IsSuccess)
             {
                 return false;

@@ -244,5 +244,18 @@ namespace Umbrella.Common.Data.Result
         TargetNotFound,
         UnexpectedError,
         Port9100Disable,
+        // added for 016 (mass deployment): the names its callers use for the results above
+        Processing = Start,
+        Canceled = Cancelled,
+        Error = ErrorOccured,
+        FailToInvalidUserInfo = PasswordIncorrect,
+        WriteFileFailed = FileWriteError,
+        AlreadyActivatedError = LsAlreadyActivated,
+        PartiallyCompleteError = LsPartiallyComplete,
+        SolutionNotSupportedError = LsSolutionNotSupported,
+        SolutionNotSupportedOrAlreadyActivatedError = LsSolutionNotSupportedAlreadyActivated,
+        // and the results it adds: done, with warnings or with the safety lock to heed
+        Warning = 320,
+        SafetyLockWarning,
     }
 }
