@@ -12,9 +12,8 @@ using Livet;
 using Reactive.Bindings;
 using Umbrella.Common.ApplicationCommunication.PlatformAccess;
 using Umbrella.Common.Data.Device;
-using Umbrella.Common.Data.Deploy.DeployData;
+using static Umbrella.Common.Data.Deploy.DeployData;
 using Umbrella.Common.Log;
-using Umbrella.Common.PackageCore.Systems.Settings;
 
 namespace Bralenix.ViewModels
 {

@@ -22,16 +22,22 @@ namespace Umbrella.Common.Data.Device
 
         UDP = 3,
 
-        SNMP = 4,
-
         HTTP = 5,
 
         /// <summary>
         /// Network, as DiscoverAzure names it
         /// </summary>
         Tcp = Network,
+        // network devices are reached over SNMP: 002's SNMP functions and 013's error counts name them so
+        SNMP = Network,
         Net = Network,
+        NET = Network,
         USB = Usb,
-        None = Unknown
+        None = Unknown,
+        // added for 002 issue 5 (interface still to be detected)
+        Detect = 6,
+        // used by 010 (the service)
+        Lan = Network, wire = Network, wireless = Network
+
     }
 }

@@ -7,6 +7,8 @@ namespace Umbrella.Common.Data.Log
     /// </summary>
     public enum LogCategory
     {
+        // the installer (012) logs its start failure under it
+        None = -1,
         BasicInfo,
         Config,
         CryptPjl,
@@ -71,6 +73,7 @@ namespace Umbrella.Common.Data.Log
         // 008
         UIModules_OAuth,
         UIModules_OAuthSettings,
+
         // added for 002 issue 4 (SNMP, device search)
         Snmp,
         NetWork,
@@ -90,5 +93,27 @@ namespace Umbrella.Common.Data.Log
         RecoveryCommand,
         RecoveryOperation,
         PortControl,
+        // added for 002 issue 6 (notifications, logs, exports, Azure, USB)
+        ActionSchedule,
+        AzurePostLog,
+        AzureUtil,
+        Device,
+        Line,
+        PfControl,
+        Syslog,
+        PjlUsbUtil,
+        Usb,
+        Threads,
+        FILE,
+        Server,
+        BrotherOnline,
+
+        // added for 002 issue 5 (deploy engine)
+        NetCommon,
+            // used by 010 (the service)
+        ApplicationLog, AutoProvisioning, AzureContainerService, AzureDiscovery, AzureSystem, BackgroundService, BackgroundServiceLog,
+        Backup, CertificateAutoProvisioning, CertificateManagement, ClientRefreshDeviceSetting, Communication, ConnectingAzure, Core,
+        DISCOVERYAUTOMATION, Data, Database, DeviceAction, DeviceActionScenario, DiscoverProcessing, JsonRPCPipe, Reserve, Run,
+        Schedule, ServiceDoActionScenario, Setting, UserRequest,
     }
 }

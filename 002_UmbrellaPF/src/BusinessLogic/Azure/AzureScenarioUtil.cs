@@ -11,6 +11,7 @@ using Umbrella.Common.Data.Log;
 using Umbrella.Common.Data.Proxy;
 using Umbrella.Common.Data.Result;
 using Umbrella.Common.Log;
+using Umbrella.Common.Util;
 using Umbrella.Common.Util.Azure;
 
 namespace Umbrella.PF.BusinessLogic.Azure
@@ -35,12 +36,12 @@ namespace Umbrella.PF.BusinessLogic.Azure
             return scenario;
         }
 
-        public static List<BralenixTableEntity> CreateScenarioEntities(DeviceActionScenarioData scenario, ConfigurationSectionAzureMaster master, List<string> deviceIds, string clientId)
+        public static List<BradminTableEntity> CreateScenarioEntities(DeviceActionScenarioData scenario, ConfigurationSectionAzureMaster master, List<string> deviceIds, string clientId)
         {
             // One record per device, all in the same partition with a fresh GUID row key. Each
             // carries the same serialized scenario. Empty deviceIds give an empty list.
             return deviceIds
-                .Select(x => new BralenixTableEntity()
+                .Select(x => new BradminTableEntity()
                 {
                     PartitionKey = AzureUtil.PartitionKeyInstanttask,
                     RowKey = Guid.NewGuid().ToString("D"),
@@ -62,14 +63,14 @@ namespace Umbrella.PF.BusinessLogic.Azure
         /// <summary>
         /// Get all setting instant task results from azure
         /// </summary>
-        public static async Task<(List<UmbrellaCallbackResult> resultList, List<EdgeClientApplicationLog> clientLogs)> GetInstantTaskResultFromAzureAsync(List<ConfigurationSectionAzureProfile> profileList, ConfigurationControl config, Dictionary<string, List<string>> allProfileDeviceIds, Dictionary<string, List<string>> allProfileTransIds, CancellationToken cancelToken)
+        public static async Task<(List<UmbrellaCallbackResult> resultList, List<ClientApplicationLog> clientLogs)> GetInstantTaskResultFromAzureAsync(List<ConfigurationSectionAzureProfile> profileList, ConfigurationControl config, Dictionary<string, List<string>> allProfileDeviceIds, Dictionary<string, List<string>> allProfileTransIds, CancellationToken cancelToken)
         {
             var allProfileResult = new List<(string deviceId,
                                                 AzureUtil.AzureResult azureResult,
                                                 CallbackResult result,
-                                                EdgeClientApplicationLog clientLog)>();
+                                                ClientApplicationLog clientLog)>();
             var resultList = new List<UmbrellaCallbackResult>();
-            var clientLogs = new List<EdgeClientApplicationLog>();
+            var clientLogs = new List<ClientApplicationLog>();
             string logString = null;
             // Up to 100 rounds with a device still Processing, 5 s apart, give a timeout of about
             // 100 × 5 s = 500 s plus query time.
@@ -126,12 +127,12 @@ namespace Umbrella.PF.BusinessLogic.Azure
                     .GroupBy(r => r.deviceId)
                     .ForEach(oneDeviceResults =>
                     {
-                        // A device counts as Processing unless one of its rows is None or
-                        // Processing. Then the first such row's result is used and rows with other
-                        // states are ignored. Devices with no rows get no entry at all.
+                        // A device counts as Processing unless one of its rows is finished (Success
+                        // or Error). Then the first such row's result is used and waiting rows are
+                        // ignored. Devices with no rows get no entry at all.
                         var results = oneDeviceResults
-                            .Where(r => r.azureResult == AzureUtil.AzureResult.None ||
-                                        r.azureResult == AzureUtil.AzureResult.Processing)
+                            .Where(r => r.azureResult == AzureUtil.AzureResult.Success ||
+                                        r.azureResult == AzureUtil.AzureResult.Error)
                             .ToList();
 
                         resultList.Add(new UmbrellaCallbackResult()
@@ -171,7 +172,7 @@ namespace Umbrella.PF.BusinessLogic.Azure
                         {
                             if (r.Result == CallbackResult.Processing)
                             {
-                                r.Result = CallbackResult.Fail;
+                                r.Result = CallbackResult.Failure;
                             }
                         });
 
@@ -218,7 +219,7 @@ namespace Umbrella.PF.BusinessLogic.Azure
             return scenario;
         }
 
-        public static async Task<List<DeviceActionScenarioData>> CreateScenarioFromAzureEntitiesAsync(List<BralenixTableEntity> entities, string blobUri, IWebProxy proxy)
+        public static async Task<List<DeviceActionScenarioData>> CreateScenarioFromAzureEntitiesAsync(List<BradminTableEntity> entities, string blobUri, IWebProxy proxy)
         {
             var scenarioAndAp = new List<(DeviceActionScenarioData scenario, ActionParameter ap, string deviceId, string transId)>();
             entities.ForEach(x =>
