@@ -87,7 +87,7 @@ namespace MassDeploymentTool {
         }
 
         private static void ShowUnhandledExceptionError() {
-            ErrorWindowManager.ShowError(Properties.Resources.ERROR_UNEXPECTED);
+            ErrorWindowManager.ShowError(MassDeploymentTool.Properties.Resources.ERROR_UNEXPECTED);
         }
 
         /// <summary>

@@ -24,5 +24,9 @@ namespace Umbrella.Common.Update
         /// 内部エラー
         /// </summary>
         InternalError,
+
+        // the names the mass deployment tool (016) gives them
+        Update = UpdateExist,
+        NotUpdate = UpdateNotExist,
     }
 }

@@ -59,5 +59,12 @@ namespace UmbrellaUIModules.Models
         /// </summary>
         [StringValue("txt")]
         Txt,
+
+        // added for 016 (mass deployment): encrypted PJL and licence files
+        [StringValue("cpjl")]
+        Cpjl,
+
+        [StringValue("lic")]
+        Lic,
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using UmbrellaUIModules.Models;
 
 namespace MassDeploymentTool.Models
 {

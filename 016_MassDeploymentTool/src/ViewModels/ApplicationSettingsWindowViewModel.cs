@@ -159,7 +159,7 @@ namespace MassDeploymentTool.ViewModels
                 solutionID);
 
             var warningSolutionID = Resources.PROPERTY_SOLUTION_PROVIDER_ID;
-            return result == ConfigurationPropertySetResultType.Success ? (true, string.Empty) : (false, InputErrorMessageHelper.GetMessage(warningSolutionID));
+            return result == 0 ? (true, string.Empty) : (false, InputErrorMessageHelper.GetMessage(warningSolutionID));
         }
 
         private bool CheckValidSettings(ApplicationSettingsWindowService service)
@@ -175,7 +175,7 @@ namespace MassDeploymentTool.ViewModels
 						.Where(e => e.ErrorType == SettingErrorErrorType.Error)
 						.Aggregate(
 							Resources.GENERIC_ERROR_MESSAGE + Environment.NewLine,
-							(p, q) => p + Environment.NewLine + q.SettingName + ": " + q.SummaryMessage);
+							(p, q) => p + Environment.NewLine + q.SettingName + ": " + q.ErrorMessage);
 
 				service.ShowMessageBox(
 					message: summaryMessages,

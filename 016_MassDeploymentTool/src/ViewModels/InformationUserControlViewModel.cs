@@ -2,6 +2,7 @@ using Livet;
 using MassDeploymentTool.Models;
 using MassDeploymentTool.Services;
 using Reactive.Bindings;
+using System;
 
 namespace MassDeploymentTool.ViewModels
 {

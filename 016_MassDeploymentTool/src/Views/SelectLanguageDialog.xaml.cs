@@ -34,7 +34,7 @@ namespace MassDeploymentTool.Views {
 
     private void button_Click(object sender, RoutedEventArgs e) {
       var culture = (CultureInfo)this.LangList.SelectedItem;
-      Resources.Culture = culture;
+      MassDeploymentTool.Properties.Resources.Culture = culture;
       Settings.Default.DebugCultureLCID = culture.LCID;
       Settings.Default.Save();
 

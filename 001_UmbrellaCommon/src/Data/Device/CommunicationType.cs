@@ -31,6 +31,8 @@ namespace Umbrella.Common.Data.Device
         // network devices are reached over SNMP: 002's SNMP functions and 013's error counts name them so
         SNMP = Network,
         Net = Network,
+        // the name the mass deployment tool (016) gives it
+        Ip = Network,
         NET = Network,
         USB = Usb,
         None = Unknown,

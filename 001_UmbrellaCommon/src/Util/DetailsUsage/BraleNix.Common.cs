@@ -67,7 +67,9 @@ namespace Umbrella.Common.Util.Deploy
             // added for 002 issue 5 (vendor list, ODM scanner packages)
             Specified,
             Ads4_Cds3,
-            CDS3
+            CDS3,
+            // the name the mass deployment tool (016) gives it
+            NHSO2 = Other
         }
 
         public class EncryptInfo

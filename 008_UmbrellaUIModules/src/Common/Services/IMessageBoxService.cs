@@ -10,7 +10,10 @@ public enum ButtonType
     OK,
     OKCancel,
     YesNo,
-    YesNoCancel
+    YesNoCancel,
+    // the names the mass deployment tool (016) gives the plain OK button
+    Ok = OK,
+    None = OK
 }
 
 /// <summary>

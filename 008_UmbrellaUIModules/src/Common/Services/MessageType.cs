@@ -13,5 +13,7 @@ public enum MessageType
     Confirm, //! 確認
     Caution, //! 注意
     Progress, //! 処理中
-    Complete //! 終了
+    Complete, //! 終了
+    // the name the mass deployment tool (016) gives the caution shown for errors
+    Error = Caution
 }

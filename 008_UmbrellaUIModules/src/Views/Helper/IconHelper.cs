@@ -18,7 +18,7 @@ public static class IconHelper
     /// <summary>
     /// Removes the title-bar icon; the window handle must exist (call from OnSourceInitialized).
     /// </summary>
-    public static void RemoveIcon(Window window)
+    public static void RemoveIcon(this Window window)
     {
         var handle = new WindowInteropHelper(window).Handle;
         var exStyle = NativeMethods.GetWindowLong(handle, GwlExStyle);
