@@ -183,7 +183,7 @@ namespace MassDeploymentTool.Models
                 (callbackAction, cancellationToken) => SolutionLicenseManagementAsync(callbackAction, deviceData, config, cancellationToken).ConfigureAwait(true),
                 ModeName,
                 ProgressMessages.ForActivate,
-                isInitialFailuersShow: false);
+                isVisibleSettingFileRow: false);
 
             if (applyResult.IsSuccess)
             {
