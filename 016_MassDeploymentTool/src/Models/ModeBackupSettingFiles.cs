@@ -144,7 +144,7 @@ namespace MassDeploymentTool.Models
                 await new Deploy().RetrieveAsync(
                     r => callbackAction(r.Item1),
                     devices.ToList(),
-                    DeviceRetrieveProfile.OutputFileInfo.DestinationType.LocalPath,
+                    DeviceRetrieveProfile.OutputFileInfo.DestinationType.DirectoryPath,
                     outputFolder,
                     config,
                     cancellationToken,

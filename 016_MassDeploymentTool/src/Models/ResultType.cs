@@ -6,6 +6,8 @@ namespace MassDeploymentTool.Models
     public enum ResultType
     {
         Done,
+        // the name the apply window checks for done
+        Success = Done,
         DoneWithWarnings,
         DoneWithAttention,
         PartiallyComplete,

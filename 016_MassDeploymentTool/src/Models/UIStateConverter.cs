@@ -8,13 +8,13 @@ namespace MassDeploymentTool.Models
     public static class UIStateConverter
     {
         /// <summary>
-        /// Only Completed counts as finished; every other apply state is shown as still processing.
+        /// Only Finished counts as finished; every other apply state is shown as still processing.
         /// </summary>
         public static UIState ToUIState(this ApplyState state)
         {
             switch (state)
             {
-                case ApplyState.Completed:
+                case ApplyState.Finished:
                     return UIState.Finished;
                 default:
                     return UIState.Processing;
@@ -25,7 +25,7 @@ namespace MassDeploymentTool.Models
         {
             switch (state)
             {
-                case RetrieveState.Completed:
+                case RetrieveState.Finished:
                     return UIState.Finished;
                 default:
                     return UIState.Processing;

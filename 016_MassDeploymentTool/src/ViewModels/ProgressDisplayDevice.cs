@@ -71,22 +71,22 @@ namespace MassDeploymentTool.ViewModels
 				case UIState.Finished:
 					switch (this.ResultType.Value)
 					{
-						case ResultType.Canceled:
+						case Models.ResultType.Canceled:
 							return Resources.APPLY_SETTING_APPLYING_STATUS_CANCELED;
-						case ResultType.Done:
+						case Models.ResultType.Done:
 							return Resources.APPLY_SETTING_APPLYING_STATUS_COMPLETED;
-						case ResultType.DoneWithAttention:
+						case Models.ResultType.DoneWithAttention:
 							return Resources.Common_DeviceResult_Error_AlreadySet;
-						case ResultType.AlreadyActivated:
+						case Models.ResultType.AlreadyActivated:
 							return Resources.Common_DeviceResult_Info_Activated;
-						case ResultType.SolutionNotSupported:
+						case Models.ResultType.SolutionNotSupported:
 							return Resources.Common_DeviceResult_Error_SolutionUnsupported;
-						case ResultType.SolutionNotSupportedOrAlreadyActivated:
+						case Models.ResultType.SolutionNotSupportedOrAlreadyActivated:
 							return Resources.Common_DeviceResult_Error_SolutionUnsupportedOrActivated;
-						case ResultType.PartiallyComplete:
+						case Models.ResultType.PartiallyComplete:
 							return Resources.Common_DeviceResult_Info_PartiallyComplete;
-						case ResultType.DoneWithWarnings:
-						case ResultType.Error:
+						case Models.ResultType.DoneWithWarnings:
+						case Models.ResultType.Error:
 							// Warnings and errors show the callback's own message when one is
 							// present, otherwise a generic error text.
 							if (this.ResultDescription.Value.HasValue)

@@ -33,6 +33,8 @@ namespace Umbrella.Common.Data.Device
         Net = Network,
         // the name the mass deployment tool (016) gives it
         Ip = Network,
+        Snmp = Network,
+        Http = HTTP,
         NET = Network,
         USB = Usb,
         None = Unknown,

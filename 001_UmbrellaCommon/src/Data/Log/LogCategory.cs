@@ -124,5 +124,7 @@ namespace Umbrella.Common.Data.Log
         DiscoverUsb,
         FirmwareUpdate,
         UsbPortFirm,
+        // used by 016 (mass deployment): its developer log
+        Internal,
     }
 }

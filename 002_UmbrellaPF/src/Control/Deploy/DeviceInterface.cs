@@ -36,7 +36,14 @@ namespace Umbrella.PF.Control.Deploy
             /// <summary>
             /// Unknown interface
             /// </summary>
-            Unknown
+            Unknown,
+
+            // the names the mass deployment tool (016) gives a network device: by its address,
+            // wired, watched by the native status monitor; and one reached by its NetBIOS name
+            IP = Network_IPv4,
+            Wired = Network_IPv4,
+            NativeStateMonitor = Network_IPv4,
+            Netbios = 5
         };
 
         public ConnectionType Connection { get; set; }

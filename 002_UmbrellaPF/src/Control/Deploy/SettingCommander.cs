@@ -19,6 +19,9 @@ namespace Umbrella.PF.Control.Deploy
         /// <summary>Runs a commander's check, apply and finalize tasks, several devices at a time.</summary>
         protected SettingTask.ParallelTaskExecutor TaskExcecutor { get; } = new SettingTask.ParallelTaskExecutor();
 
+        /// <summary>How many devices its executor runs at once (the mass deployment tool sets it).</summary>
+        public int ParallelExecutionCounts { get => TaskExcecutor.ParallelExecutionCounts; set => TaskExcecutor.ParallelExecutionCounts = value; }
+
         protected abstract Task<object> CreateExecutionTask(SettingProfile profile, SettingLogger logger, CancellationToken cancelToken);
 
         protected abstract void CompleteExecutionTask(Tuple<SettingProfile, Task<object>> item);

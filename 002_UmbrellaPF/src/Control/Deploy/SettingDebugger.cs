@@ -86,6 +86,18 @@ namespace Umbrella.PF.Control.Deploy
             }
         }
 
+        /// <summary>
+        /// Takes the debug option from app_settings.json beside the program (the mass deployment
+        /// tool's form); the task answers whether the file was read.
+        /// </summary>
+        public static async Task<bool> Setup()
+        {
+            var appSettingsManager = new AppSettingsManager();
+            var loaded = await appSettingsManager.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "app_settings.json")).ConfigureAwait(false);
+            Setup(appSettingsManager.AppSettings.Debug, LogCategory.ToolApp);
+            return loaded;
+        }
+
         public static void Setup(DebugOption option, LogCategory logCategory)
         {
             _option = option;

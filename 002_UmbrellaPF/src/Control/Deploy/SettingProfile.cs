@@ -19,6 +19,9 @@ namespace Umbrella.PF.Control.Deploy
         public string SettingPassword { get; set; } = string.Empty;
 
         public BusinessLogic.Deploy.Profile Profile { get; set; }
+
+        /// <summary>The node names, contact and location that override the setting file's (016).</summary>
+        public ExtraSettingProfile ExtraSettings { get; set; }
     }
 
     /// <summary>
