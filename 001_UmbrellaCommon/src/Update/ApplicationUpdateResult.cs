@@ -25,8 +25,9 @@ namespace Umbrella.Common.Update
         /// </summary>
         InternalError,
 
-        // the names the mass deployment tool (016) gives them
+        // the names 014 and the mass deployment tool (016) give them
         Update = UpdateExist,
         NotUpdate = UpdateNotExist,
+        NoLatest = UpdateNotExist,
     }
 }

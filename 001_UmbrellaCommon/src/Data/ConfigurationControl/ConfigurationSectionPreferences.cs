@@ -91,9 +91,11 @@ namespace Umbrella.Common.Data.ConfigurationControl
             ///     The swedish
             /// </summary>
             [EnumKeyValInfo("Swedish")] Swedish,
+            // used by 014
+            VIETNAMESE,
+            日本語,
             // used by 010 (the service)
-            Unspecified = -1
-
+            Unspecified = -1,
         }
 
         /// <summary>

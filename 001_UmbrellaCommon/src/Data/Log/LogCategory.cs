@@ -110,11 +110,6 @@ namespace Umbrella.Common.Data.Log
 
         // added for 002 issue 5 (deploy engine)
         NetCommon,
-            // used by 010 (the service)
-        ApplicationLog, AutoProvisioning, AzureContainerService, AzureDiscovery, AzureSystem, BackgroundService, BackgroundServiceLog,
-        Backup, CertificateAutoProvisioning, CertificateManagement, ClientRefreshDeviceSetting, Communication, ConnectingAzure, Core,
-        DISCOVERYAUTOMATION, Data, Database, DeviceAction, DeviceActionScenario, DiscoverProcessing, JsonRPCPipe, Reserve, Run,
-        Schedule, ServiceDoActionScenario, Setting, UserRequest,
 
         // added for 002 issue 6 (USB layer)
         Pml,
@@ -126,5 +121,34 @@ namespace Umbrella.Common.Data.Log
         UsbPortFirm,
         // used by 016 (mass deployment): its developer log
         Internal,
+        UsbPort,
+            // used by 010 (the service)
+        ApplicationLog, AutoProvisioning, AzureContainerService, AzureDiscovery, AzureSystem, BackgroundService, BackgroundServiceLog,
+        Backup, CertificateAutoProvisioning, CertificateManagement, ClientRefreshDeviceSetting, Communication, ConnectingAzure, Core,
+        DISCOVERYAUTOMATION, Data, Database, DeviceAction, DeviceActionScenario, DiscoverProcessing, JsonRPCPipe, Reserve, Run,
+        Schedule, ServiceDoActionScenario, Setting, UserRequest,
+        // used by 014
+        Action,
+        AllSection,
+        ApplicationError,
+        BradminUIInformation,
+        CatchError,
+        CommonConfig,
+        Exception,
+        File,
+        Function,
+        Info,
+        NoHandling,
+        Permit,
+        ProcessingControl,
+        ProgramStart,
+        SecurityAccess,
+        Settings,
+        SnmpLog,
+        Started,
+        TaskArrangementUnit,
+        TaskExecutionUnit,
+        TaskManager,
+        User,
     }
 }

@@ -22,7 +22,8 @@ namespace Umbrella.PF.Control.UsbControl
             /// ParseError means an exception was thrown; properties set before it keep their new
             /// values.
             /// </summary>
-            Success, ParseError, NotSupport
+            Success, ParseError, NotSupport,
+            OK = Success
         }
 
         /// <summary>
