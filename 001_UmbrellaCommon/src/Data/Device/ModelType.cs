@@ -36,5 +36,7 @@ namespace Umbrella.Common.Data.Device
         LabelMedia = Label, LargeFormat = A3, Product = Unknown,
         // used by 014
         Linux = 15,
+        // added for 002's encrypted PJL: models that skip the busy check before the challenge
+        HS = 16,
     }
 }

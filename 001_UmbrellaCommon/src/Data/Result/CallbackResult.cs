@@ -411,5 +411,10 @@ namespace Umbrella.Common.Data.Result
         WriteLock,
         WriteLockPassword,
         ZipFileNotExist,
+        // the encrypted PJL check's (002 Control.CryptPjl) names, by the numbers its comments give
+        ErrBrFndFile = FileNotFound, ErrDataNotAllowed = InternalError, CrptErrSpid = InvalidSolutionProviderIdError,
+        CrptErrExpiration = FileExpiredError, CrptErrForm = InvalidFileError, ErrNotFndMachine = NotFound,
+        // the device's challenge could not be read (limited access)
+        CrptErrChallenge = PermissionError,
     }
 }

@@ -41,6 +41,18 @@ namespace Umbrella.PF.Protocol.Snmp
         SYNTAX_ENDOFMIBVIEW = 0x82,
     }
 
+    /// <summary>
+    /// Why a get came back without a value, as the code (Item1) of SnmpManagerWrapper.Get or the
+    /// varbind's syntax tells it (the encrypted PJL challenge read tells these apart).
+    /// </summary>
+    public enum VarBindErrEnum
+    {
+        NORESPONSE = -1,
+        READONLY = 4,
+        NOSUCHINSTANCE = ber_syntax.SYNTAX_NOSUCHINSTANCE,
+        ENDOFMIBVIEW = ber_syntax.SYNTAX_ENDOFMIBVIEW,
+    }
+
     /// <summary>Version numbers as they go on the wire.</summary>
     public enum snmp_ver
     {
