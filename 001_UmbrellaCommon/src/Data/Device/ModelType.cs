@@ -36,7 +36,9 @@ namespace Umbrella.Common.Data.Device
         LabelMedia = Label, LargeFormat = A3, Product = Unknown,
         // used by 014
         Linux = 15,
-        // added for 002's encrypted PJL: models that skip the busy check before the challenge
-        HS = 16,
+        // added for 002 issue 6 (firmware update setup: USB printers take no PML set)
+        USBPrinter = 16,
+        // added for 002 issue 6 (CryptPJL: models that take it without the busy check)
+        HS = 17,
     }
 }

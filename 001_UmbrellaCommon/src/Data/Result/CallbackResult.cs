@@ -275,6 +275,10 @@ namespace Umbrella.Common.Data.Result
         FailedToJudgeFirmwareUpdateDisabled,
         FirmwareUpdateUsbPortAccessError,
         UsbWriteError,
+        // added for 002 issue 6 (firmware update setup over USB)
+        AbortSetFailed,
+        // added for 002 issue 6 (CryptPJL: the device gave no challenge key)
+        CrptErrChallenge,
 
         // the installer's (012) import results
         NoError = Success,
@@ -411,10 +415,8 @@ namespace Umbrella.Common.Data.Result
         WriteLock,
         WriteLockPassword,
         ZipFileNotExist,
-        // the encrypted PJL check's (002 Control.CryptPjl) names, by the numbers its comments give
-        ErrBrFndFile = FileNotFound, ErrDataNotAllowed = InternalError, CrptErrSpid = InvalidSolutionProviderIdError,
-        CrptErrExpiration = FileExpiredError, CrptErrForm = InvalidFileError, ErrNotFndMachine = NotFound,
-        // the device's challenge could not be read (limited access)
-        CrptErrChallenge = PermissionError,
+        // used by 002 (Mapply: the device is not in administrator mode; no profile gives the device a password)
+        Fail_NotAdminMode = 900,
+        NoPasswordSet,
     }
 }

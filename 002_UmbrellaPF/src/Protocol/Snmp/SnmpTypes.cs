@@ -13,6 +13,18 @@ namespace Umbrella.PF.Protocol.Snmp
         SNMP_ERR_CODE_DATA_MISMATCH = -3,
     }
 
+    /// <summary>
+    /// Status of a get that carries no value: no response, a read-only error status, or the
+    /// varbind exceptions noSuchInstance / endOfMibView (the codes SnmpManagerWrapper reports).
+    /// </summary>
+    public enum VarBindErrEnum
+    {
+        NORESPONSE = -1,
+        READONLY = 4,
+        NOSUCHINSTANCE = 0x81,
+        ENDOFMIBVIEW = 0x82,
+    }
+
     /// <summary>BER tags of the message structure.</summary>
     public enum ber_tag
     {
@@ -39,18 +51,6 @@ namespace Umbrella.PF.Protocol.Snmp
         SYNTAX_NOSUCHOBJECT = 0x80,
         SYNTAX_NOSUCHINSTANCE = 0x81,
         SYNTAX_ENDOFMIBVIEW = 0x82,
-    }
-
-    /// <summary>
-    /// Why a get came back without a value, as the code (Item1) of SnmpManagerWrapper.Get or the
-    /// varbind's syntax tells it (the encrypted PJL challenge read tells these apart).
-    /// </summary>
-    public enum VarBindErrEnum
-    {
-        NORESPONSE = -1,
-        READONLY = 4,
-        NOSUCHINSTANCE = ber_syntax.SYNTAX_NOSUCHINSTANCE,
-        ENDOFMIBVIEW = ber_syntax.SYNTAX_ENDOFMIBVIEW,
     }
 
     /// <summary>Version numbers as they go on the wire.</summary>
