@@ -11,5 +11,7 @@ namespace Umbrella.Common.Data.OAuth
         Imprivata = 2,
         // used by 014
         OAuth,
+        // The names 007 (SettingCommand) passes.
+        Google = 20,
     }
 }

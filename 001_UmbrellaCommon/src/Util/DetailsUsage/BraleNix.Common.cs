@@ -71,6 +71,10 @@ namespace Umbrella.Common.Util.Deploy
             // the names 002's Mapply (.edpk) and MUP registration give the AES kind
             FileFormat = Other,
             AESCrypto = Other,
+            // the name 004 (remote deployment) gives it
+            AES = Other,
+            // the name 007 (SettingCommand) gives it for .edpk packages
+            DkeyPassword = Other,
             // the name the mass deployment tool (016) gives it
             NHSO2 = Other
         }
