@@ -161,6 +161,7 @@ class Agent:
                     out.append((nxt,) + st.get(nxt))
                     cursor = nxt
         else:
+            handled = set()
             for i, (oid, tag, raw) in enumerate(varbinds, 1):
                 if op == 0:
                     found = st.get(oid)
@@ -170,7 +171,11 @@ class Agent:
                     found = st.get(target) if target else None
                 else:
                     target, found = oid, st.get(oid)
-                    err = (NO_SUCH_NAME if version == 0 else NO_CREATION) if found is None else \
+                    special = st.on_set(oid, dec_value(tag, raw)) if hasattr(st, "on_set") else None
+                    if special is not None:
+                        handled.add(oid)
+                    err = special if special is not None else \
+                          (NO_SUCH_NAME if version == 0 else NO_CREATION) if found is None else \
                           (NO_SUCH_NAME if version == 0 else NOT_WRITABLE) if oid in READ_ONLY else \
                           BAD_VALUE if tag != found[0] else 0
                     if err and not status:
@@ -187,7 +192,8 @@ class Agent:
                 out.append((target,) + found)
             if op == 3 and not status:
                 for oid, tag, value in out:
-                    st.set(oid, value, None if tag in (0x02, 0x04) else tag)
+                    if oid not in handled:
+                        st.set(oid, value, None if tag in (0x02, 0x04) else tag)
             if status:
                 out = [(oid, tag, dec_value(tag, raw)) for oid, tag, raw in varbinds]
         body = b"".join(tlv(0x30, enc_oid(oid) + enc_value(tag, value)) for oid, tag, value in out)

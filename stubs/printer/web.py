@@ -23,6 +23,14 @@ PASSWORD_OID = "1.3.6.1.4.1.2435.2.3.9.4.2.1.5.8.2.1.0"
 REBOOT_OID = "1.3.6.1.4.1.1240.2.3.4.2.3.0"
 REBOOT_VALUE = 21930
 CERT_ENTRY_MAX = 5
+# The custom UI data's SNMP objects (BusinessLogic/CustomUiDeploy): ready, write lock state (0/1),
+# lock on and lock off (both set with the write-lock password).
+UI_READY, UI_LOCK = "1.3.6.1.4.1.2435.2.4.3.2435.5.55.2.0", "1.3.6.1.4.1.2435.2.4.3.2435.5.55.3.0"
+# The SNMP password check (SnmpApplication.ValidatePasswordAsync): method 0 (plain text, set to
+# PW_CHECK), account lock state (0: not locked).
+PW_METHOD, PW_LOCKED = "1.3.6.1.4.1.2435.2.4.3.2435.5.100.1.1.0", "1.3.6.1.4.1.2435.2.4.3.2435.5.100.1.4.0"
+PW_CHECK = "1.3.6.1.4.1.2435.2.4.3.1240.1.6.0"
+UI_LOCK_ON, UI_LOCK_OFF = "1.3.6.1.4.1.2435.2.4.3.2435.5.55.4.0", "1.3.6.1.4.1.2435.2.4.3.2435.5.55.5.0"
 # The XML namespace of the capability document's parts, as the code's model names it.
 BDI = "http://schemas.brother.info/mfc/controller/phx/2013/04/deviceinfoschemakeywords"
 
@@ -37,6 +45,11 @@ def _defaults(state):
     if not hasattr(state, "lock"):
         state.lock = threading.RLock()
     state.pjl.setdefault("PASSWORD", "0")
+    state.mib.setdefault(UI_READY, 1)
+    state.mib.setdefault(PW_METHOD, 0)
+    state.mib.setdefault(PW_LOCKED, 0)
+    state.mib.setdefault(UI_LOCK, 0)
+    state.on_set = lambda oid, value: snmp_set(state, oid, value)
     state.pjl.setdefault("COPIES", "1")
 
 
@@ -75,6 +88,26 @@ def pjl_answer(state, data):
         elif verb == "ECHO":
             out.append("@PJL ECHO %s\r\n\x0c" % rest)
     return "".join(out).encode("latin-1", "replace")
+
+
+def snmp_set(state, oid, value):
+    """An SNMP set with an effect beyond storing the value: its error status (0 when done), or
+    None when the OID is an ordinary one. Such values are not stored."""
+    if oid == PW_CHECK:
+        return 0 if value == state.password else 10  # wrongValue
+    if oid == UI_LOCK_ON:
+        state.ui_lock_password = value
+        state.mib[UI_LOCK] = 1
+    elif oid == UI_LOCK_OFF:
+        if value != getattr(state, "ui_lock_password", None):
+            return 3  # badValue: the write-lock password does not match
+        state.mib[UI_LOCK] = 0
+    elif oid == REBOOT_OID and value == REBOOT_VALUE:
+        state.reboots += 1
+        state.sessions.clear()
+    else:
+        return None
+    return 0
 
 
 def _openssl(*args, data=None):

@@ -40,5 +40,7 @@ namespace Umbrella.Common.Data.Device
         USBPrinter = 16,
         // added for 002 issue 6 (CryptPJL: models that take it without the busy check)
         HS = 17,
+        // added for 002 issue 5 (CustomUiDeploy: models reached through the ADS USB device)
+        System17 = 18,
     }
 }

@@ -407,5 +407,7 @@ namespace Umbrella.Common.Data.Result
         // used by 002 (Mapply: the device is not in administrator mode; no profile gives the device a password)
         Fail_NotAdminMode = 900,
         NoPasswordSet,
+        // used by 002 (CustomUiDeploy: no custom UI support, write-lock SNMP failure, device offline)
+        UiFailureFirmware, WriteLockFailure, NetworkErrorOffline,
     }
 }

@@ -58,23 +58,23 @@ namespace Umbrella.PF.BusinessLogic.CustomUiDeploy
                     await Task.Delay(1).ConfigureAwait(false);
                     if (cancelToken.IsCancellationRequested)
                     {
-                        Logger.Inform(LogCategory.Method, "SetCustomUiData:Cancelled.");
+                        Logger.Inform(LogCategory.CustomUiDeploy, "SetCustomUiData:Cancelled.");
                         return ReturnCustomUiCallBack(callbackAction, machineIdAndResult, CallbackResult.Cancel);
                     }
 
                     // Check Custom UI support.
                     if (!deviceData.CustomUiSupport)
                     {
-                        // Unsupported devices get only the final callback, with no InProgress
+                        // Unsupported devices get only the final callback, with no Proceeding
                         // before it.
                         machineIdAndResult.Result = CallbackResult.UiFailureFirmware;
                         callbackAction?.Invoke(machineIdAndResult);
-                        Logger.Debug(LogCategory.Method, "Not support.(Model Name = " + deviceData.ModelName + ", Serial = " + deviceData.Serial + ", Device Id = " + deviceData.MachineId + ")");
+                        Logger.Debug(LogCategory.CustomUiDeploy, "Not support.(Model Name = " + deviceData.ModelName + ", Serial = " + deviceData.Serial + ", Device Id = " + deviceData.MachineId + ")");
                         return machineIdAndResult;
                     }
-                    // InProgress is sent only after the support check. Every return path after
+                    // Proceeding is sent only after the support check. Every return path after
                     // this reports exactly one final result through the callback.
-                    callbackAction?.Invoke(new UmbrellaCallbackResult { MachineId = deviceData.MachineId, Result = CallbackResult.InProgress });
+                    callbackAction?.Invoke(new UmbrellaCallbackResult { MachineId = deviceData.MachineId, Result = CallbackResult.Proceeding });
 
                     // USB devices keep deviceData.Ip, but only the network branches use the
                     // address.
@@ -111,17 +111,17 @@ namespace Umbrella.PF.BusinessLogic.CustomUiDeploy
                     }
                     catch (Exception ex) when (ex is FileNotFoundException || ex is DirectoryNotFoundException)
                     {
-                        Logger.Error(LogCategory.Method, ex.Message);
-                        return ReturnCustomUiCallBack(callbackAction, machineIdAndResult, CallbackResult.NoFile);
+                        Logger.Error(LogCategory.CustomUiDeploy, ex.Message);
+                        return ReturnCustomUiCallBack(callbackAction, machineIdAndResult, CallbackResult.FileNotFound);
                     }
                     catch (UnauthorizedAccessException)
                     {
-                        return ReturnCustomUiCallBack(callbackAction, machineIdAndResult, CallbackResult.NoPermission);
+                        return ReturnCustomUiCallBack(callbackAction, machineIdAndResult, CallbackResult.Permission);
                     }
                     catch (Exception ex)
                     {
-                        Logger.Error(LogCategory.Method, "SetCustomUiData:" + ex.Message);
-                        return ReturnCustomUiCallBack(callbackAction, machineIdAndResult, CallbackResult.Error);
+                        Logger.Error(LogCategory.CustomUiDeploy, "SetCustomUiData:" + ex.Message);
+                        return ReturnCustomUiCallBack(callbackAction, machineIdAndResult, CallbackResult.Failure);
                     }
 
                     byte[] dataBytes = new byte[fs.Length];
@@ -129,12 +129,12 @@ namespace Umbrella.PF.BusinessLogic.CustomUiDeploy
                     fs.Close();
 
                     // Send Custom UI data.
-                    Send sendApp = new Send();
+                    Control.Send.Send sendApp = new Control.Send.Send();
                     // Any non-Success result is passed through unchanged as the device result.
                     CallbackResult result2 = await sendApp.SendFileToDevice(deviceData, dataBytes, DataType.Firmware, config, bUseNodeName, false).ConfigureAwait(false);
                     if (result2 != CallbackResult.Success)
                     {
-                        Logger.Error(LogCategory.Method, "SetCustomUiData:Port9100 Failed.");
+                        Logger.Error(LogCategory.CustomUiDeploy, "SetCustomUiData:Port9100 Failed.");
                         return ReturnCustomUiCallBack(callbackAction, machineIdAndResult, result2);
                     }
 
@@ -143,7 +143,7 @@ namespace Umbrella.PF.BusinessLogic.CustomUiDeploy
                     // maxWaitTime.
                     if (!await DeviceUtil.IsDeviceShutdown(deviceData, ShutdownWaitTime, bUseNodeName))
                     {
-                        Logger.Warn(LogCategory.Method, "SetCustomUiData:No device shutdown.");
+                        Logger.Warn(LogCategory.CustomUiDeploy, "SetCustomUiData:No device shutdown.");
                     }
 
                     if (deviceData.CommunicationType == CommunicationType.Network)
@@ -153,7 +153,7 @@ namespace Umbrella.PF.BusinessLogic.CustomUiDeploy
 
                         if (snmpResult != (int)CallbackResult.Success)
                         {
-                            Logger.Error(LogCategory.Method, string.Format("SetCustomUiData:SNMP Error SnmpWait:{0}", snmpResult));
+                            Logger.Error(LogCategory.CustomUiDeploy, string.Format("SetCustomUiData:SNMP Error SnmpWait:{0}", snmpResult));
                             return ReturnCustomUiSnmpResult(callbackAction, machineIdAndResult, snmpResult);
                         }
 
@@ -162,7 +162,7 @@ namespace Umbrella.PF.BusinessLogic.CustomUiDeploy
 
                         if (snmpResult != (int)CallbackResult.Success)
                         {
-                            Logger.Error(LogCategory.Method, string.Format("SetCustomUiData:SNMP Error SetRemixUiDataWriteLock:{0}", snmpResult));
+                            Logger.Error(LogCategory.CustomUiDeploy, string.Format("SetCustomUiData:SNMP Error SetRemixUiDataWriteLock:{0}", snmpResult));
                             return ReturnCustomUiSnmpResult(callbackAction, machineIdAndResult, snmpResult);
                         }
 
@@ -176,7 +176,7 @@ namespace Umbrella.PF.BusinessLogic.CustomUiDeploy
                     {
                         if (!PjlUtil.WaitBootDeviceForUsb(deviceData, maxWaitTime, 10))
                         {
-                            Logger.Error(LogCategory.Method, "SetCustomUiData:Failed to reboot.");
+                            Logger.Error(LogCategory.CustomUiDeploy, "SetCustomUiData:Failed to reboot.");
                             return ReturnCustomUiCallBack(callbackAction, machineIdAndResult, CallbackResult.UsbWriteError);
                         }
 
@@ -188,7 +188,7 @@ namespace Umbrella.PF.BusinessLogic.CustomUiDeploy
                             using USBDevice adsDevice = AdsPjl.GetAdsDevice(deviceData.ModelName, deviceData.Serial, out CallbackResult status);
                             if (adsDevice == null)
                             {
-                                Logger.Error(LogCategory.Method, "SetCustomUiData:ADS Open Error.");
+                                Logger.Error(LogCategory.CustomUiDeploy, "SetCustomUiData:ADS Open Error.");
                                 return ReturnCustomUiCallBack(callbackAction, machineIdAndResult, status);
                             }
 
@@ -244,7 +244,7 @@ namespace Umbrella.PF.BusinessLogic.CustomUiDeploy
                                 // reboot request on the previous line.
                                 if (!PjlUtil.WriteStatus(pjl))
                                 {
-                                    Logger.Debug(LogCategory.Method, "WriteStatus error:(ModelName:" + deviceData.ModelName + ", Serial Number:" + deviceData.Serial + ")");
+                                    Logger.Debug(LogCategory.CustomUiDeploy, "WriteStatus error:(ModelName:" + deviceData.ModelName + ", Serial Number:" + deviceData.Serial + ")");
                                 }
 
                                 machineIdAndResult.Result = result == (int)CallbackResult.Success ? CallbackResult.Success : CallbackResult.UsbWriteError;
@@ -311,13 +311,13 @@ namespace Umbrella.PF.BusinessLogic.CustomUiDeploy
                     Regex pattern = new Regex(patternString);
                     if (writeLockPassword.Length < 8 || writeLockPassword.Length > 32 || !pattern.IsMatch(writeLockPassword))
                     {
-                        return ReturnCustomUiCallBack(callbackAction, machineIdAndResult, CallbackResult.InvalidParameter);
+                        return ReturnCustomUiCallBack(callbackAction, machineIdAndResult, CallbackResult.InvalidParam);
                     }
 
                     await Task.Delay(1).ConfigureAwait(false);
                     if (cancelToken.IsCancellationRequested)
                     {
-                        Logger.Inform(LogCategory.Method, "SetCustomUiDataWriteLock:Cancelled.");
+                        Logger.Inform(LogCategory.CustomUiDeploy, "SetCustomUiDataWriteLock:Cancelled.");
                         return ReturnCustomUiCallBack(callbackAction, machineIdAndResult, CallbackResult.Cancel);
                     }
 
@@ -328,7 +328,7 @@ namespace Umbrella.PF.BusinessLogic.CustomUiDeploy
                         callbackAction?.Invoke(machineIdAndResult);
                         return machineIdAndResult;
                     }
-                    callbackAction?.Invoke(new UmbrellaCallbackResult { MachineId = deviceData.MachineId, Result = CallbackResult.InProgress });
+                    callbackAction?.Invoke(new UmbrellaCallbackResult { MachineId = deviceData.MachineId, Result = CallbackResult.Proceeding });
 
                     if (deviceData.CommunicationType == CommunicationType.Network)
                     {
@@ -411,7 +411,7 @@ namespace Umbrella.PF.BusinessLogic.CustomUiDeploy
                             using USBDevice adsDevice = AdsPjl.GetAdsDevice(deviceData.ModelName, deviceData.Serial, out CallbackResult status);
                             if (adsDevice == null)
                             {
-                                Logger.Error(LogCategory.Method, "SetCustomUiDataWriteLock:ADS Open Error.");
+                                Logger.Error(LogCategory.CustomUiDeploy, "SetCustomUiDataWriteLock:ADS Open Error.");
                                 return ReturnCustomUiCallBack(callbackAction, machineIdAndResult, status);
                             }
 
@@ -449,7 +449,7 @@ namespace Umbrella.PF.BusinessLogic.CustomUiDeploy
 
                                 if (!PjlUtil.WriteStatus(pjl))
                                 {
-                                    Logger.Debug(LogCategory.Method, "WriteStatus error:(ModelName:" + deviceData.ModelName + ", Serial Number:" + deviceData.Serial + ")");
+                                    Logger.Debug(LogCategory.CustomUiDeploy, "WriteStatus error:(ModelName:" + deviceData.ModelName + ", Serial Number:" + deviceData.Serial + ")");
                                 }
 
                                 machineIdAndResult.Result = result == (int)CallbackResult.Success ? CallbackResult.Success : CallbackResult.UsbWriteError;
@@ -491,7 +491,7 @@ namespace Umbrella.PF.BusinessLogic.CustomUiDeploy
 
                     if (snmpResult != (int)CallbackResult.Success)
                     {
-                        Logger.Error(LogCategory.Method, oidData != null ? string.Format("SetCustomUiData:SNMP Error {0}:{1}", oidData.Oid, snmpResult) : string.Format("SetCustomUiData:SNMP Error {0}", snmpResult));
+                        Logger.Error(LogCategory.CustomUiDeploy, oidData != null ? string.Format("SetCustomUiData:SNMP Error {0}:{1}", oidData.Oid, snmpResult) : string.Format("SetCustomUiData:SNMP Error {0}", snmpResult));
                         return ReturnCustomUiSnmpResult(callbackAction, machineIdAndResult, snmpResult);
                     }
 
@@ -501,12 +501,12 @@ namespace Umbrella.PF.BusinessLogic.CustomUiDeploy
                         writeLock = 0;
                     }
                     // With checkWriteLockOn the device must report 0, otherwise 1. Any other value
-                    // ends as WriteLocked. This relies on oidData being non-null whenever the get
+                    // ends as WriteLock. This relies on oidData being non-null whenever the get
                     // succeeded.
                     if ((int)oidData.IntValue != writeLock)
                     {
-                        Logger.Error(LogCategory.Method, "SetCustomUiData:Write Locked by Network.");
-                        return ReturnCustomUiCallBack(callbackAction, machineIdAndResult, CallbackResult.WriteLocked);
+                        Logger.Error(LogCategory.CustomUiDeploy, "SetCustomUiData:Write Locked by Network.");
+                        return ReturnCustomUiCallBack(callbackAction, machineIdAndResult, CallbackResult.WriteLock);
                     }
                 }
 
@@ -524,12 +524,12 @@ namespace Umbrella.PF.BusinessLogic.CustomUiDeploy
                     using USBDevice adsDevice = AdsPjl.GetAdsDevice(deviceData.ModelName, deviceData.Serial, out CallbackResult status);
                     if (adsDevice == null)
                     {
-                        Logger.Error(LogCategory.Method, "SetCustomUiData:ADS Open Error.");
+                        Logger.Error(LogCategory.CustomUiDeploy, "SetCustomUiData:ADS Open Error.");
                         return ReturnCustomUiCallBack(callbackAction, machineIdAndResult, status);
                     }
 
                     // The USB paths compare strings: "30" when checkWriteLockOn, "31" otherwise. A
-                    // missing key is reported as UsbWriteError, not as WriteLocked.
+                    // missing key is reported as UsbWriteError, not as WriteLock.
                     string writeLock = "31";
                     if (checkWriteLockOn)
                     {
@@ -541,13 +541,13 @@ namespace Umbrella.PF.BusinessLogic.CustomUiDeploy
                                                            });
                     if (!response.ContainsKey("1.3.6.1.4.1.2435.2.4.3.2435.5.55.3.0"))
                     {
-                        Logger.Error(LogCategory.Method, "SetCustomUiData:RemixUiDataWriteLock No Get by ADS USB.");
+                        Logger.Error(LogCategory.CustomUiDeploy, "SetCustomUiData:RemixUiDataWriteLock No Get by ADS USB.");
                         return ReturnCustomUiCallBack(callbackAction, machineIdAndResult, CallbackResult.UsbWriteError);
                     }
                     else if (response["1.3.6.1.4.1.2435.2.4.3.2435.5.55.3.0"] != writeLock)
                     {
-                        Logger.Error(LogCategory.Method, "SetCustomUiData:Write Locked by ADS USB.");
-                        return ReturnCustomUiCallBack(callbackAction, machineIdAndResult, CallbackResult.WriteLocked);
+                        Logger.Error(LogCategory.CustomUiDeploy, "SetCustomUiData:Write Locked by ADS USB.");
+                        return ReturnCustomUiCallBack(callbackAction, machineIdAndResult, CallbackResult.WriteLock);
                     }
                 }
                 else
@@ -569,13 +569,13 @@ namespace Umbrella.PF.BusinessLogic.CustomUiDeploy
                     // the same completed task, so the device is queried only once.
                     if (!pmlResult.Result.Item2.ContainsKey("1.3.6.1.4.1.2435.2.4.3.2435.5.55.3.0"))
                     {
-                        Logger.Error(LogCategory.Method, "SetCustomUiData:RemixUiDataWriteLock No Get by USB.");
+                        Logger.Error(LogCategory.CustomUiDeploy, "SetCustomUiData:RemixUiDataWriteLock No Get by USB.");
                         return ReturnCustomUiCallBack(callbackAction, machineIdAndResult, CallbackResult.UsbWriteError);
                     }
                     else if (pmlResult.Result.Item2["1.3.6.1.4.1.2435.2.4.3.2435.5.55.3.0"] != writeLock)
                     {
-                        Logger.Error(LogCategory.Method, "SetCustomUiData:Write Locked by USB.");
-                        return ReturnCustomUiCallBack(callbackAction, machineIdAndResult, CallbackResult.WriteLocked);
+                        Logger.Error(LogCategory.CustomUiDeploy, "SetCustomUiData:Write Locked by USB.");
+                        return ReturnCustomUiCallBack(callbackAction, machineIdAndResult, CallbackResult.WriteLock);
                     }
                 }
             }
