@@ -43,6 +43,8 @@ namespace Umbrella.Common.Data.Device
         // added for 002 issue 6 (CryptPJL: models that take it without the busy check)
         HS = 17,
         // Read by 007 (SettingCommand): a paper model that only allows read-only deployment.
-        OdmPaper = 20
+        OdmPaper = 20,
+        // added for 002 issue 5 (CustomUiDeploy: models reached through the ADS USB device)
+        System17 = 18,
     }
 }

@@ -245,7 +245,6 @@ namespace Umbrella.Common.Data.Result
         UnexpectedError,
         Port9100Disable,
         // added for 016 (mass deployment): the names its callers use for the results above
-        Error = ErrorOccured,
         FailToInvalidUserInfo = PasswordIncorrect,
         WriteFileFailed = FileWriteError,
         AlreadyActivatedError = LsAlreadyActivated,
@@ -462,5 +461,7 @@ namespace Umbrella.Common.Data.Result
         UmbrellaCertificateRequired,
         UmbrellaRequestFailed,
         WebPageUnavailable,
+        // used by 002 (CustomUiDeploy: no custom UI support, write-lock SNMP failure, device offline)
+        UiFailureFirmware, WriteLockFailure, NetworkErrorOffline,
     }
 }
