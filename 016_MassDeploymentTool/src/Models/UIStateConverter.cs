@@ -1,19 +1,20 @@
 using Umbrella.Common.Data.Result;
-using Umbrella.PF.Control.Deploy.ApplyProgress;
-using Umbrella.PF.Control.Deploy.RetrieveProgress;
+using static Umbrella.PF.Control.Deploy.ApplyProgress;
+using static Umbrella.PF.Control.Deploy.RetrieveProgress;
+using Umbrella.PF.Control.Deploy;
 
 namespace MassDeploymentTool.Models
 {
     public static class UIStateConverter
     {
         /// <summary>
-        /// Only Completed counts as finished; every other apply state is shown as still processing.
+        /// Only Finished counts as finished; every other apply state is shown as still processing.
         /// </summary>
         public static UIState ToUIState(this ApplyState state)
         {
             switch (state)
             {
-                case ApplyState.Completed:
+                case ApplyState.Finished:
                     return UIState.Finished;
                 default:
                     return UIState.Processing;
@@ -24,7 +25,7 @@ namespace MassDeploymentTool.Models
         {
             switch (state)
             {
-                case RetrieveState.Completed:
+                case RetrieveState.Finished:
                     return UIState.Finished;
                 default:
                     return UIState.Processing;
@@ -73,5 +74,14 @@ namespace MassDeploymentTool.Models
                     return ResultType.Error;
             }
         }
+
+        /// <summary>
+        /// A read-back that is done counts as done; a cancelled one as cancelled; anything else as
+        /// an error.
+        /// </summary>
+        public static ResultType ToResultType(this RetrieveResult.ResultType result)
+            => result == RetrieveResult.ResultType.Done ? ResultType.Done
+            : result == RetrieveResult.ResultType.Canceled ? ResultType.Canceled
+            : ResultType.Error;
     }
 }

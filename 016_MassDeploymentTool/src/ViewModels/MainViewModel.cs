@@ -1,10 +1,9 @@
 using Livet;
+using SettingFileCreaterResultEnum = MassDeploymentTool.Models.SettingFileCreaterResult.ResultType;
 using MassDeploymentTool.Models;
-using MassDeploymentTool.Models.DioTrayValue;
 using MassDeploymentTool.Models.LanguageTest;
 using MassDeploymentTool.Properties;
 using MassDeploymentTool.Services;
-using MassDeploymentTool.ViewModels.FieldOfMassDeployMode;
 using Microsoft.VisualStudio.Threading;
 using Reactive.Bindings;
 using System;
@@ -22,8 +21,6 @@ using Umbrella.Common.Data.Deploy;
 using Umbrella.Common.Data.Device;
 using Umbrella.Common.Data.Notification;
 using Umbrella.Common.Deployment;
-using Umbrella.Common.Extensions.Deployment;
-using Umbrella.Common.Models;
 using Umbrella.Common.Util;
 using Umbrella.PF.BusinessLogic.Deploy;
 using Umbrella.PF.Control.Deploy;
@@ -568,7 +565,7 @@ namespace MassDeploymentTool.ViewModels
                 // is set, so the finally block only resets a flag that is already false.
                 if (Path.GetExtension(loadfilePath).ToUpperInvariant().Contains(EnumExtensions.GetString(ExtType.Zip).ToUpperInvariant()))
                 {
-                    ResultInfo<string> result = new InputPasswordWindowService().Show(checkEmpty: false);
+                    ResultInfo<string> result = new InputPasswordWindowService().Show(isAllowEmpty: true);
                     if (!result.IsSuccess)
                     {
                         return;
@@ -696,7 +693,7 @@ namespace MassDeploymentTool.ViewModels
                 {
                     // An empty ZIP password is accepted here. Cancelling the prompt writes no
                     // file.
-                    ResultInfo<string> result = new InputPasswordWindowService().Show(checkEmpty: false);
+                    ResultInfo<string> result = new InputPasswordWindowService().Show(isAllowEmpty: true);
                     if (!result.IsSuccess)
                     {
                         return;
@@ -814,7 +811,7 @@ namespace MassDeploymentTool.ViewModels
 
         private async Task<bool> AddEdpkFileToDeviceAsync(string filePath)
         {
-            ResultInfo<string> result = new InputPasswordWindowService().Show(checkEmpty: true, isEncryptPassword: true);
+            ResultInfo<string> result = new InputPasswordWindowService().Show(isAllowEmpty: false, isAllowMultiByte: false);
             if (!result.IsSuccess)
             {
                 return false;

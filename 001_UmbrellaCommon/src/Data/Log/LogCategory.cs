@@ -119,6 +119,8 @@ namespace Umbrella.Common.Data.Log
         DiscoverUsb,
         FirmwareUpdate,
         UsbPortFirm,
+        // used by 016 (mass deployment): its developer log
+        Internal,
         UsbPort,
             // used by 010 (the service)
         ApplicationLog, AutoProvisioning, AzureContainerService, AzureDiscovery, AzureSystem, BackgroundService, BackgroundServiceLog,

@@ -244,6 +244,16 @@ namespace Umbrella.Common.Data.Result
         TargetNotFound,
         UnexpectedError,
         Port9100Disable,
+        // added for 016 (mass deployment): the names its callers use for the results above
+        FailToInvalidUserInfo = PasswordIncorrect,
+        WriteFileFailed = FileWriteError,
+        AlreadyActivatedError = LsAlreadyActivated,
+        PartiallyCompleteError = LsPartiallyComplete,
+        SolutionNotSupportedError = LsSolutionNotSupported,
+        SolutionNotSupportedOrAlreadyActivatedError = LsSolutionNotSupportedAlreadyActivated,
+        // and the results it adds: done, with warnings or with the safety lock to heed
+        Warning = 320,
+        SafetyLockWarning,
 
         // added for 002 issue 6 (mail, firmware check, Azure tasks)
         NeedToUpdate = 400,
@@ -451,5 +461,7 @@ namespace Umbrella.Common.Data.Result
         UmbrellaCertificateRequired,
         UmbrellaRequestFailed,
         WebPageUnavailable,
+        // used by 002 (CustomUiDeploy: no custom UI support, write-lock SNMP failure, device offline)
+        UiFailureFirmware, WriteLockFailure, NetworkErrorOffline,
     }
 }
