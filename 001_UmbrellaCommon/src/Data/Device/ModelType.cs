@@ -42,5 +42,7 @@ namespace Umbrella.Common.Data.Device
         HS = 17,
         // added for 002 issue 5 (CustomUiDeploy: models reached through the ADS USB device)
         System17 = 18,
+        // added for 002 issue 5 (Light Solution over USB: models read through the ADS PJL path)
+        IPDS = 19,
     }
 }

@@ -122,7 +122,7 @@ namespace Umbrella.PF.Control.LightSolution
 
             System.Threading.Tasks.Parallel.ForEach(deviceList, options, x =>
             {
-                Logger.Trace(LogCategory.ProcessFlow, "CheckDeviceAlive start (" + x.ModelName + ", " + x.Serial + ")");
+                Logger.Trace(LogCategory.LightSolution, "CheckDeviceAlive start (" + x.ModelName + ", " + x.Serial + ")");
 
                 var orgAllStatus = x.SolutionSwitchAllStatus;
 
@@ -154,7 +154,7 @@ namespace Umbrella.PF.Control.LightSolution
                     x.SolutionSwitchAllStatus = allStatus.Result;
                 }
 
-                Logger.Trace(LogCategory.ProcessFlow, "CheckDeviceAlive end (" + x.ModelName + ", " + x.Serial + ")");
+                Logger.Trace(LogCategory.LightSolution, "CheckDeviceAlive end (" + x.ModelName + ", " + x.Serial + ")");
             });
         }
     }

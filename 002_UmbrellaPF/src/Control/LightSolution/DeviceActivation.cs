@@ -77,7 +77,7 @@ namespace Umbrella.PF.Control.LightSolution
                     // stop the loop. A later command id can still overwrite this result.
                     if (ret != ServerControllerStatus.Success || pjl == null)
                     {
-                        dev.UmbrellaResult = CallbackResult.ServerError;
+                        dev.UmbrellaResult = CallbackResult.ServerConnectionError;
                         status = ret;
                         message = message1;
                     } else
@@ -193,14 +193,14 @@ namespace Umbrella.PF.Control.LightSolution
                 {
                     devices.ForEach(x =>
                     {
-                        x.UmbrellaResult = CallbackResult.ServerError;
+                        x.UmbrellaResult = CallbackResult.ServerConnectionError;
                     });
                 }
                 else
                 {
                     devices.ForEach(x =>
                     {
-                        x.UmbrellaResult = CallbackResult.DownloadedPatchError;
+                        x.UmbrellaResult = CallbackResult.ServerProcesssingError;
                     });
                 }
                 Logger.Trace(LogCategory.LightSolution, $"SendActivateFinish Error:{result.Item2}:{result.Item1.Message}");

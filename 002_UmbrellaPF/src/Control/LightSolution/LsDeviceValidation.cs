@@ -8,7 +8,6 @@ using Umbrella.Common.Data.Device;
 using Umbrella.Common.Data.LightSolutionData;
 using Umbrella.Common.Data.Result;
 using Umbrella.Common.Util;
-using Umbrella.Common.Util.Snmp;
 using Umbrella.PF.Control.Snmp;
 
 namespace Umbrella.PF.Control.LightSolution
@@ -26,20 +25,20 @@ namespace Umbrella.PF.Control.LightSolution
                 // Check if Activity-solutions Supports
                 if (!DeviceDataSupported.IsActivateSolutionsSupport(device))
                 {
-                    var lsSupportCallbackResult = new UmbrellaCallbackResult { MachineId = device.MachineId, Result = CallbackResult.LsNotSupport };
+                    var lsSupportCallbackResult = new UmbrellaCallbackResult { MachineId = device.MachineId, Result = CallbackResult.LsSolutionNotSupported };
                     var reportItem = new LsFunctionReport
                     {
                         DeviceId = device.MachineId,
                         ModelName = device.ModelName,
                         Serial = device.Serial,
                         Ip = IpUtil.IsValidIpAddress(device.Ip) ? device.Ip : string.Empty,
-                        LsSupport = LsSupport.NotSupport
+                        LsSupport = LsSupport.NotSupported
                     };
                     // On an unsupported device with a default serial, the single result is changed
                     // to DefaultSnError, so it is reported once instead of twice.
                     if (device.Serial == SearchLsDevice.DefaultSerialNumber)
                     {
-                        lsSupportCallbackResult.Result = CallbackResult.DefaultSnError;
+                        lsSupportCallbackResult.Result = CallbackResult.DefaultSerialNumberError;
                         reportItem.Status = "DefaultSerialNumberError";
                     }
                     callbackAction?.Invoke(lsSupportCallbackResult);
@@ -55,13 +54,13 @@ namespace Umbrella.PF.Control.LightSolution
                         ModelName = device.ModelName,
                         Serial = device.Serial,
                         Ip = IpUtil.IsValidIpAddress(device.Ip) ? device.Ip : string.Empty,
-                        LsSupport = LsSupport.Support
+                        LsSupport = LsSupport.Supported
                     });
 
                     // 「Light Solution」Check Default S/N
                     if (device.Serial == SearchLsDevice.DefaultSerialNumber)
                     {
-                        var defaultSnCallbackResult = new UmbrellaCallbackResult { MachineId = device.MachineId, Result = CallbackResult.DefaultSnError };
+                        var defaultSnCallbackResult = new UmbrellaCallbackResult { MachineId = device.MachineId, Result = CallbackResult.DefaultSerialNumberError };
 
                         callbackAction?.Invoke(defaultSnCallbackResult);
                         callbackResultList.Add(defaultSnCallbackResult);
@@ -98,7 +97,7 @@ namespace Umbrella.PF.Control.LightSolution
 
             // Only local LAN devices are checked; every other device keeps whatever report status
             // it already had.
-            await Task.WhenAll(targetDevs.Where(x => x.IsLocalDevice() && x.CommunicationType == CommunicationType.LAN).Select(async device =>
+            await Task.WhenAll(targetDevs.Where(x => x.IsLocalDevice() && x.CommunicationType == CommunicationType.Network).Select(async device =>
             {
                 try
                 {

@@ -5,7 +5,7 @@ using Umbrella.Common.Data.Device;
 using Umbrella.Common.Data.LightSolutionDeviceData;
 using Umbrella.Common.Data.Log;
 using Umbrella.Common.Log;
-using Umbrella.PF.Control.Contents.PjlIdContents;
+using static Umbrella.PF.Control.Contents.PjlIdContents;
 using Umbrella.PF.Control.UsbControl;
 using Umbrella.PF.Protocol.UsbPort;
 
@@ -43,7 +43,7 @@ namespace Umbrella.PF.Control.LightSolution
                 // returned.
                 if (!PjlUtil.WriteStatus(pjlHandler))
                 {
-                    Logger.Debug(LogCategory.ProcessFlow, "WriteStatus error:(ModelName:" + dev.ModelName + ", Serial Number:" + dev.Serial + ")");
+                    Logger.Debug(LogCategory.LightSolution, "WriteStatus error:(ModelName:" + dev.ModelName + ", Serial Number:" + dev.Serial + ")");
                 }
 
                 if (result.Item2.Any())
@@ -105,7 +105,7 @@ namespace Umbrella.PF.Control.LightSolution
 
                 if (!PjlUtil.WriteStatus(pjlHandler))
                 {
-                    Logger.Debug(LogCategory.ProcessFlow, "WriteStatus error:(ModelName:" + dev.ModelName + ", Serial Number:" + dev.Serial + ")");
+                    Logger.Debug(LogCategory.LightSolution, "WriteStatus error:(ModelName:" + dev.ModelName + ", Serial Number:" + dev.Serial + ")");
                 }
 
                 if (result.Item2.Any())
@@ -170,7 +170,7 @@ namespace Umbrella.PF.Control.LightSolution
 
                             if (!PjlUtil.WriteStatus(pjlHandler))
                             {
-                                Logger.Debug(LogCategory.ProcessFlow, "WriteStatus error:(ModelName:" + data.ModelName + ", Serial Number:" + data.Serial + ")");
+                                Logger.Debug(LogCategory.LightSolution, "WriteStatus error:(ModelName:" + data.ModelName + ", Serial Number:" + data.Serial + ")");
                             }
 
                             if (res.Item2.Any() && data.Serial == PjlUtil.AnalysisDinquire(res.Item2.First().ResultData))

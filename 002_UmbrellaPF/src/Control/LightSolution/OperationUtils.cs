@@ -2,14 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using Umbrella.Common.Bridge;
 using Umbrella.Common.Data.Device;
 using Umbrella.Common.Data.LightSolutionData;
 using Umbrella.Common.Data.LightSolutionDeviceData;
 using Umbrella.Common.Data.Log;
 using Umbrella.Common.Data.Result;
 using Umbrella.Common.Data.Snmp;
-using Umbrella.Common.Data.UmbrellaService;
 using Umbrella.Common.Util;
 using Umbrella.PF.BusinessLogic.SnmpFunction;
 using Umbrella.PF.Control.Contents;
@@ -53,7 +51,7 @@ namespace Umbrella.PF.Control.LightSolution
                 if (select.ConnectIf == CommunicationType.Net)
                 {
                     // Any nonzero SNMP result counts as a connection error.
-                    var ret = await SnmpFunction.DeviceRebootAsync(
+                    var ret = await BusinessLogic.SnmpFunction.SnmpFunction.DeviceRebootAsync(
                         useNodeName ? select.NodeName : select.IpAddress,
                         cfg
                     ).ConfigureAwait(false);
@@ -71,7 +69,7 @@ namespace Umbrella.PF.Control.LightSolution
                         ModelName = select.ModelName,
                         Serial = select.Serial,
                         ModelType = select.ModelType,
-                        CommunicationType = CommunicationType.UsbDevice,
+                        CommunicationType = CommunicationType.Usb,
                         VendorId = select.VendorId,
                         ProductId = select.ProductId
                     };
@@ -177,7 +175,7 @@ namespace Umbrella.PF.Control.LightSolution
                                     ModelName = sel.ModelName,
                                     Serial = sel.Serial,
                                     ModelType = sel.ModelType,
-                                    CommunicationType = CommunicationType.UsbDevice,
+                                    CommunicationType = CommunicationType.Usb,
                                     ProductId = sel.ProductId,
                                     VendorId = sel.VendorId
                                 };

@@ -1,5 +1,3 @@
-using BraleNix.Common;
-
 namespace Umbrella.PF.Control.LightSolution
 {
     /// <summary>

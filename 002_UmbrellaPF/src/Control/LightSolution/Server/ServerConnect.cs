@@ -122,7 +122,7 @@ namespace Umbrella.PF.Control.LightSolution.Server
             // status 0.
             if (string.IsNullOrEmpty(url))
             {
-                Logger.Debug(LogCategory.LightSolutionServerCommunocation, "post url is null or empty.");
+                Logger.Debug(LogCategory.LightSolution, "post url is null or empty.");
                 return new Tuple<string, int>(string.Empty, 0);
             }
 
@@ -140,10 +140,10 @@ namespace Umbrella.PF.Control.LightSolution.Server
             // the body.
             var (success, resultData) = await new ServerCommunicator(null).PostAsync(url + query, jObject.ToString(), proxy, default(CancellationToken?)).ConfigureAwait(false);
 
-            Logger.Debug(LogCategory.LightSolutionServerCommunocation, "post:" + url + query);
-            Logger.Debug(LogCategory.LightSolutionServerCommunocation, $"data:{ jObject }");
+            Logger.Debug(LogCategory.LightSolution, "post:" + url + query);
+            Logger.Debug(LogCategory.LightSolution, $"data:{ jObject }");
             // The response body is logged only on success.
-            Logger.Debug(LogCategory.LightSolutionServerCommunocation, "response:" + (success ? resultData : "Server connection error"));
+            Logger.Debug(LogCategory.LightSolution, "response:" + (success ? resultData : "Server connection error"));
 
             // The hash code of an enum is its numeric value, so a success yields 200. Any failure
             // yields 0, which means callers cannot tell HTTP error codes apart. The response text

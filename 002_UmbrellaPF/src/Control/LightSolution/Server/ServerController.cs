@@ -221,7 +221,7 @@ namespace Umbrella.PF.Control.LightSolution.Server
             {
                 case ServerControllerStatus.Success:
                     // Success messages are logged at Inform level and the check passes.
-                    messageList.ForEach(x => Umbrella.Common.Log.Logger.Inform(LogCategory.ProcessFlow, $"{sendingServerStatus}: {x}"));
+                    messageList.ForEach(x => Umbrella.Common.Log.Logger.Inform(LogCategory.LightSolution, $"{sendingServerStatus}: {x}"));
                     return true;
 
                 case ServerControllerStatus.NeedRecovery:
@@ -229,18 +229,18 @@ namespace Umbrella.PF.Control.LightSolution.Server
                     // messages are logged as errors and false is returned.
                     if(!needRecoveryErrorOk)
                     {
-                        messageList.ForEach(x => Umbrella.Common.Log.Logger.Error(LogCategory.ProcessFlow, $"{sendingServerStatus}: {x}"));
+                        messageList.ForEach(x => Umbrella.Common.Log.Logger.Error(LogCategory.LightSolution, $"{sendingServerStatus}: {x}"));
                     }
 
                     return needRecoveryErrorOk;
 
                 case ServerControllerStatus.ConnectionError:
                     // Connection errors log one fixed line and ignore the content.
-                    Umbrella.Common.Log.Logger.Error(LogCategory.ProcessFlow, "Activation server connection error.");
+                    Umbrella.Common.Log.Logger.Error(LogCategory.LightSolution, "Activation server connection error.");
                     return false;
 
                 default:
-                    messageList.ForEach(x => Umbrella.Common.Log.Logger.Error(LogCategory.ProcessFlow, $"{sendingServerStatus}: {x}"));
+                    messageList.ForEach(x => Umbrella.Common.Log.Logger.Error(LogCategory.LightSolution, $"{sendingServerStatus}: {x}"));
                     return false;
             }
         }
@@ -256,7 +256,7 @@ namespace Umbrella.PF.Control.LightSolution.Server
         {
             // Only Success and Faile are remapped. Any more specific result already set is
             // returned unchanged, so the server status does not overwrite it.
-            if(inputResult != CallbackResult.Success && inputResult != CallbackResult.Faile)
+            if(inputResult != CallbackResult.Success && inputResult != CallbackResult.Failure)
             {
                 return inputResult;
             }
@@ -272,24 +272,24 @@ namespace Umbrella.PF.Control.LightSolution.Server
                     return needRecoveryErrorOk ? inputResult : CallbackResult.NotSupported;
 
                 case ServerControllerStatus.TempIdError:
-                    return CallbackResult.LightSolutionTempIdError;
+                    return CallbackResult.LsSessionTimeout;
 
                 case ServerControllerStatus.CodeMissing:
-                    return CallbackResult.LightSolutionCodeMissing;
+                    return CallbackResult.LsLicenseError;
 
                 case ServerControllerStatus.NoActivateDevices:
                     return CallbackResult.NotSupported;
 
                 case ServerControllerStatus.ConnectionError:
-                    return CallbackResult.Connection;
+                    return CallbackResult.ServerConnectionError;
 
                 case ServerControllerStatus.UnauthorizedAccessError:
-                    return CallbackResult.LightSolutionAuthError;
+                    return CallbackResult.LsUnauthorizedAccessError;
 
                 // Both invalid-code statuses reach the caller the same way as a missing code.
                 case ServerControllerStatus.InvalidCodeError:
                 case ServerControllerStatus.InvalidCodeHighError:
-                    return CallbackResult.LightSolutionCodeMissing;
+                    return CallbackResult.LsLicenseError;
 
                 // ProxyError, InternalError and any other unlisted status become NotSupported.
                 default:
