@@ -47,6 +47,15 @@ def _defaults(state):
     state.pjl.setdefault("PASSWORD", "0")
     state.mib.setdefault(UI_READY, 1)
     state.mib.setdefault(PW_METHOD, 0)
+    # Light Solution (LightSolutionMib): validation id, activation version/enable/model name,
+    # solution switch status and capability, PJL challenge key.
+    for oid, value in (("1.3.6.1.4.1.2435.2.4.3.2435.5.100.12.0", "VID" + state.serial),
+                       ("1.3.6.1.4.1.2435.2.4.3.2435.5.102.1.0", "1"), ("1.3.6.1.4.1.2435.2.4.3.2435.5.102.2.0", "1"),
+                       ("1.3.6.1.4.1.2435.2.4.3.2435.5.102.3.0", state.model),
+                       ("1.3.6.1.4.1.2435.2.3.9.4.2.1.5.5.82.4.0", "0000000000"),
+                       ("1.3.6.1.4.1.2435.2.3.9.4.2.1.5.5.82.5.0", "FFFFFFFFFF"),
+                       ("1.3.6.1.4.1.2435.2.4.3.2435.5.100.11.0", "0123456789ABCDEF")):
+        state.mib.setdefault(oid, value)
     state.mib.setdefault(PW_LOCKED, 0)
     state.mib.setdefault(UI_LOCK, 0)
     state.on_set = lambda oid, value: snmp_set(state, oid, value)

@@ -195,6 +195,7 @@ namespace Umbrella.PF.BusinessLogic.LightSolution
             var folder = resultPath;
             if (!string.IsNullOrEmpty(folder) && (!createDateFolder || DirectoryUtil.CreateDateFolder(ref folder)))
             {
+                Directory.CreateDirectory(folder);
                 CsvUtil.LsFunctionReportToCsv(LsFunctionReport.CopyFunctionReportsToCreateCsv(lsReports), Path.Combine(folder, "activate_result.csv"));
             }
             return devices.Select(d => results.FirstOrDefault(r => r.MachineId == d.MachineId) ?? new UmbrellaCallbackResult { MachineId = d.MachineId, Result = CallbackResult.NotSupported }).ToList();

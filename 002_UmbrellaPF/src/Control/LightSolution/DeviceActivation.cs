@@ -92,6 +92,7 @@ namespace Umbrella.PF.Control.LightSolution
                             CommunicationType = dev.ConnectIf,
                             VendorId = dev.VendorId,
                             ProductId = dev.ProductId,
+                            DevicePassword = dev.DeviceNetworkPassword,
                         };
                         // This blocks on the send task. Any result other than Success ends
                         // processing for this device.
