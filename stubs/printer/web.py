@@ -4,6 +4,8 @@
 # read back and a password that is set is then required. Python 3.11 standard library only;
 # the HTTPS certificate is made at start with the openssl command-line tool.
 import base64
+import datetime
+import hashlib
 import io
 import json
 import os
@@ -99,7 +101,8 @@ def _cert_facts(pem):
     facts = dict(line.split("=", 1) for line in out.splitlines() if "=" in line)
     cn = facts.get("subject", "")
     cn = cn.split("CN=", 1)[1].split(",")[0] if "CN=" in cn else cn
-    return cn, facts.get("notAfter", "")
+    expire = datetime.datetime.strptime(facts.get("notAfter", ""), "%b %d %H:%M:%S %Y %Z")
+    return cn, expire.strftime("%Y-%m-%dT%H:%M:%SZ")
 
 
 class Handler(BaseHTTPRequestHandler):
@@ -342,7 +345,10 @@ class Handler(BaseHTTPRequestHandler):
             return self._send(403, {"error": "no session"})
         ctype = (self.headers.get("Content-Type") or "").split(";")[0].strip()
         try:
-            doc = self._read_package(ctype, body) if body else {}
+            doc = self._read_package(ctype, body, st.password) if body else {}
+        except subprocess.CalledProcessError:
+            st.dpk_status = 5  # the .edpk does not open with the printer's password
+            return self._send(500, {"code": st.dpk_status})
         except (ValueError, zipfile.BadZipFile):
             st.dpk_status = 3
             return self._send(500, {"code": st.dpk_status})
@@ -361,7 +367,12 @@ class Handler(BaseHTTPRequestHandler):
         return self._send(200, out.getvalue(), "application/zip")
 
     @staticmethod
-    def _read_package(ctype, body):
+    def _read_package(ctype, body, password):
+        if ctype == "application/octet-stream":
+            # An encrypted package (.edpk): AES-256-CBC keyed by the SHA-256 of the printer's
+            # password, with the fixed IV of the code's FilePackager.
+            key = hashlib.sha256(password.encode("utf-8")).hexdigest()
+            body = _openssl("enc", "-d", "-aes-256-cbc", "-K", key, "-iv", b"95C03FD5-5C21-4C".hex(), data=body)
         if ctype == "application/zip" or body[:2] == b"PK":
             with zipfile.ZipFile(io.BytesIO(body)) as z:
                 name = next(n for n in z.namelist() if n.lower().endswith(".json"))
@@ -387,8 +398,6 @@ class Handler(BaseHTTPRequestHandler):
                            "-subj", "/CN=" + (cn or "printer")).decode()
             return self._send(200, {"status": 0, "body": csr})
         if job in ("create_self_signed_cert", "install_cert"):
-            if not free:
-                return self._send(200, {"status": 9})
             if job == "install_cert":
                 pem = str(req.get("body", ""))
                 try:
@@ -399,8 +408,15 @@ class Handler(BaseHTTPRequestHandler):
                 cn = str(req.get("common_name", ""))
                 pem = _make_cert(cn or "printer")
                 expire = str(req.get("valid_date", ""))
-            st.certs.append({"id": free[0], "common_name": cn, "expire_date": expire, "pem": pem})
-            return self._send(200, {"status": 0, "id": free[0]})
+            # A certificate of the same common name is replaced (renewed) in its entry.
+            same = next((c for c in st.certs if c["common_name"] == cn), None)
+            if same is None and not free:
+                return self._send(200, {"status": 9})
+            if same is not None:
+                st.certs.remove(same)
+            idx = same["id"] if same is not None else free[0]
+            st.certs.append({"id": idx, "common_name": cn, "expire_date": expire, "pem": pem})
+            return self._send(200, {"status": 0, "id": idx})
         return self._send(404, {"status": 6})
 
 

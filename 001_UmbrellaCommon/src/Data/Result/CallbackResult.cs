@@ -264,6 +264,10 @@ namespace Umbrella.Common.Data.Result
         FailedToJudgeFirmwareUpdateDisabled,
         FirmwareUpdateUsbPortAccessError,
         UsbWriteError,
+        // added for 002 issue 6 (firmware update setup over USB)
+        AbortSetFailed,
+        // added for 002 issue 6 (CryptPJL: the device gave no challenge key)
+        CrptErrChallenge,
 
         // the installer's (012) import results
         NoError = Success,
@@ -400,5 +404,8 @@ namespace Umbrella.Common.Data.Result
         WriteLock,
         WriteLockPassword,
         ZipFileNotExist,
+        // used by 002 (Mapply: the device is not in administrator mode; no profile gives the device a password)
+        Fail_NotAdminMode = 900,
+        NoPasswordSet,
     }
 }
