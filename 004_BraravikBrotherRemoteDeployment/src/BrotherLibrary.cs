@@ -717,7 +717,7 @@ namespace Braravik.Brother.RemoteDeployment
                               * Retrieve packaged file
                               */
                             var outputFileInfo = new DeviceRetrieveProfile.OutputFileInfo(
-                                DeviceRetrieveProfile.OutputFileInfo.DestinationType.File,
+                                DeviceRetrieveProfile.OutputFileInfo.DestinationType.FilePath,
                                 Path.GetFullPath(dkeyPath), "", false);
                             var retrieveProfile = new DeviceRetrieveProfile(
                                 deviceData,
@@ -739,7 +739,7 @@ namespace Braravik.Brother.RemoteDeployment
                                 tokener.Token,
                                 isUsbDevice,
                                 fullRetrieveEnabled: true,
-                                deployOptions: deployOptions).Result;
+                                options: deployOptions).Result;
 
                             PostProcess(results[0]);
                             // Write status is sent for any result that is not CANCELED, but
@@ -761,7 +761,7 @@ namespace Braravik.Brother.RemoteDeployment
                             var results = deployCtrl.RetrieveAsync(
                                 callback,
                                 new List<DeviceData> { deviceData }!,
-                                DeviceRetrieveProfile.OutputFileInfo.DestinationType.File,
+                                DeviceRetrieveProfile.OutputFileInfo.DestinationType.FilePath,
                                 dkeyPath,
                                 _configuration,
                                 tokener.Token,
