@@ -31,10 +31,20 @@ BROWSER_SETTINGS = ["initialPage", "savePassword", "saveFormData", "saveCookie",
 BDI = "http://schemas.brother.info/mfc/controller/phx/2013/04/deviceinfoschemakeywords"
 
 
+def _panel_slots():
+    """The panel's empty solution menu entries and home-screen shortcuts, as a device holds them."""
+    menu = [{"menu_id": i, "display_name": "", "application_id": "", "url": ""} for i in range(1, 5)]
+    shortcuts = [{"name": "", "app_setting": {"app_type": "none", "app_type_option": {"app": {"kind": "copy"},
+                                                                                   "solution": {"app": "menu1"}}}}
+                 for _ in range(4)]
+    return {"administrator": {"solutions": {"solutions_application_entry": {"menu": menu}}},
+            "display": {"shortcuts": shortcuts}}
+
+
 def _defaults(state):
     """Adds the web side's fields to the shared state when its owner has not."""
     for name, value in (("password", "initpass"), ("model", "MFC-STANDIN"), ("serial", "E00000001"),
-                        ("mib", {}), ("settings", {}), ("pjl", {}), ("certs", []), ("jobs", []),
+                        ("mib", {}), ("settings", _panel_slots()), ("pjl", {}), ("certs", []), ("jobs", []),
                         ("reboots", 0), ("sessions", {}), ("dpk_status", 0),
                         ("shortcuts", []), ("browser", {})):
         if not hasattr(state, name):
@@ -363,7 +373,7 @@ class Handler(BaseHTTPRequestHandler):
         keys = list((doc.get("settings") or {}).keys())
         out = io.BytesIO()
         with zipfile.ZipFile(out, "w") as z:
-            z.writestr("setting.json", json.dumps(self._settings_json(keys)))
+            z.writestr("Setting.json", json.dumps(self._settings_json(keys)))
         return self._send(200, out.getvalue(), "application/zip")
 
     @staticmethod
