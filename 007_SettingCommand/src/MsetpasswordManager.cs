@@ -6,17 +6,12 @@ using System.Threading;
 using Umbrella.Common.Data.Device;
 using Umbrella.Common.Data.Log;
 using Umbrella.Common.Data.OAuth;
-using Umbrella.Common.Data.RestApi;
 using Umbrella.Common.Data.Result;
-using Umbrella.Common.Data.Security;
-using Umbrella.Common.Data.User;
 using Umbrella.Common.Deployment;
 using Umbrella.Common.Log;
 using Umbrella.Common.Util;
 using Umbrella.PF.BusinessLogic.Deploy.Mapply;
-using Umbrella.PF.BusinessLogic.OAuth;
 using Umbrella.PF.BusinessLogic.Password;
-using Umbrella.PF.BusinessLogic.RestApi;
 using Umbrella.PF.Control.Deploy;
 
 namespace SettingCommand
@@ -49,17 +44,17 @@ namespace SettingCommand
                 // Accepted lengths run from 8 to 32 characters inclusive; 7 or 33 fail here.
                 if (profile.NewPassword.Length < 8 || 32 < profile.NewPassword.Length)
                 {
-                    WriteResultAction(profile, Resources.PASSWORD_LENGTH_ERROR);
+                    WriteResultAction(profile, Resources.Resources.PASSWORD_LENGTH_ERROR);
                     return;
                 }
                 if (StringUtil.IsMatchWithWeakPassword(profile.NewPassword))
                 {
-                    WriteResultAction(profile, Resources.PASSWORD_WEAK_ERROR);
+                    WriteResultAction(profile, Resources.Resources.PASSWORD_WEAK_ERROR);
                     return;
                 }
                 if (StringUtil.IsProhibitedPassword(profile.NewPassword))
                 {
-                    WriteResultAction(profile, Resources.PASSWORD_PROHIBITED_ERROR);
+                    WriteResultAction(profile, Resources.Resources.PASSWORD_PROHIBITED_ERROR);
                     return;
                 }
                 // The device is looked up only after the password checks pass, so rejected rows

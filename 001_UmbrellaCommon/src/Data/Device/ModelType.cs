@@ -42,5 +42,7 @@ namespace Umbrella.Common.Data.Device
         USBPrinter = 16,
         // added for 002 issue 6 (CryptPJL: models that take it without the busy check)
         HS = 17,
+        // Read by 007 (SettingCommand): a paper model that only allows read-only deployment.
+        OdmPaper = 20
     }
 }

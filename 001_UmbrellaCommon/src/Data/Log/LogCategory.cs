@@ -155,5 +155,8 @@ namespace Umbrella.Common.Data.Log
         TaskExecutionUnit,
         TaskManager,
         User,
+        // added for 002 issue 5 (deploy engine),
+        // added for 007 (SettingCommand)
+        SettingCommand,
     }
 }

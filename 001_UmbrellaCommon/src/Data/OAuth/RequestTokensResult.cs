@@ -9,7 +9,8 @@ namespace Umbrella.Common.Data.OAuth
         Failure = 1,
         Expired = 2,
         // used by 010 (the service)
-        RefreshExpired = Expired
-
+        RefreshExpired = Expired,
+        // The name 007 (SettingCommand) reads.
+        RefreshTokenExpiredOrInvalid = Expired
     }
 }

@@ -11,5 +11,9 @@ namespace Umbrella.Common.Data.Result
 
         // added for 002 issue 5 (web API, certificates, send)
         InstallCert,
+        // The names 007 (SettingCommand) passes.
+        Csr = CreateCsr,
+        SelfSignedCert = CreateSelfSignedCert,
+        IssueSignedCertificate = CreateCsr,
     }
 }

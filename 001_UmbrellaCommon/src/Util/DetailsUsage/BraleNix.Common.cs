@@ -72,7 +72,9 @@ namespace Umbrella.Common.Util.Deploy
             FileFormat = Other,
             AESCrypto = Other,
             // the name 004 (remote deployment) gives it
-            AES = Other
+            AES = Other,
+            // the name 007 (SettingCommand) gives it for .edpk packages
+            DkeyPassword = Other
         }
 
         public class EncryptInfo
