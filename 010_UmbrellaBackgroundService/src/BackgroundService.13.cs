@@ -433,7 +433,7 @@ namespace Umbrella.BackgroundService
         private void NotifyValidateDeploymentProfileResult(string filePath, string password)
         {
             string delimiter = Umbrella.Common.Util.CsvUtil.DelimiterToString(_config.SectionPreferences.CsvDelimiter);
-            (ValidateDeploymentProfileResult ret, MapplyManager mapply) = MapplyManager.CreateMapplyProfiles(filePath, password, delimiter);
+            (ValidateDeploymentProfileResult ret, List<MapplyProfile> mapply) = MapplyManager.CreateMapplyProfiles(filePath, password, delimiter);
             _servers.Write(UmbrellaCommand.CreateNotifyValidateDeploymentProfileResultCommand(ret).ToJson());
             return;
         }

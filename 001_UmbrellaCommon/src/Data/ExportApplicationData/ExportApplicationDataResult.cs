@@ -30,7 +30,7 @@ namespace Umbrella.Common.Data.ExportApplicationData
         /// </summary>
         PermissionError = 4,
         // used by 010 (the service)
-        InvalidData = 5, InvalidPath = InvalidZipFilePath, Failed = FailedToCompress, Does_not_have_permission = PermissionError
+        InvalidData = ApplicationDataPathNotExist, InvalidPath = InvalidZipFilePath, Failed = FailedToCompress, Does_not_have_permission = PermissionError
 
     }
 }

@@ -8,6 +8,8 @@ using System.Net;
 using System.Threading;
 using System.Threading.Tasks;
 using Umbrella.Common.Data.Azure;
+using Umbrella.Common.Data.ConfigurationControl;
+using Umbrella.Common.Data.Proxy;
 using Umbrella.Common.Data.DeviceActionScenario;
 using Umbrella.Common.Data.Log;
 using Umbrella.Common.Data.Result;
@@ -419,7 +421,44 @@ namespace Umbrella.PF.BusinessLogic.Azure
         /// <param name="proxy">プロキシ</param>
         /// <param name="validDays">有効期限</param>
         /// <returns>処理結果</returns>
-        public static async Task<AzureUtil.AzureResult> MaintenanceTaskInstantTaskAsync(string tableUri, IWebProxy proxy, uint validDays = 3)
+        public static Task<AzureUtil.AzureResult> MaintenanceTaskInstantTaskAsync(string tableUri, IWebProxy proxy, uint validDays = 3)
+            => MaintenanceTaskInstantTaskAsync(tableUri, proxy, TimeSpan.FromDays(validDays));
+
+        /// <summary>
+        /// 定期メンテナンス : the profile's instant tasks older than validPeriodHour hours are deleted.
+        /// </summary>
+        public static Task<AzureUtil.AzureResult> MaintenanceTaskInstantTaskAsync(ConfigurationSectionAzureProfile profile, ConfigurationSectionProxy proxy, int validPeriodHour)
+            => MaintenanceTaskInstantTaskAsync(profile.TableUri, ProxyHelper.CreateWebProxy(proxy), TimeSpan.FromHours(validPeriodHour));
+
+        /// <summary>
+        /// 定期メンテナンス : the JSON files of the profile's blob container (the monitoring and log
+        /// data the clients leave there) older than validPeriodHour hours are deleted.
+        /// </summary>
+        public static async Task<AzureUtil.AzureResult> MaintenanceBlobFileAsync(ConfigurationSectionAzureProfile profile, ConfigurationSectionProxy proxy, int validPeriodHour)
+        {
+            if (!Uri.TryCreate(profile.BlobUri, UriKind.Absolute, out var url))
+            {
+                return AzureUtil.AzureResult.Error;
+            }
+
+            var blob = new BlobHelper(url, ProxyHelper.CreateWebProxy(proxy));
+            var date = DateTimeOffset.Now;
+            var result = AzureUtil.AzureResult.Success;
+            foreach (var (name, lastModified) in blob.GetAllBlockBlobLastModifiedInContainer()
+                .Where(x => x.name.EndsWith(".json", StringComparison.OrdinalIgnoreCase) && date - x.lastModified > TimeSpan.FromHours(validPeriodHour)))
+            {
+                var (success, errorMessage) = await blob.DeleteBlobFileAsync(name).ConfigureAwait(false);
+                if (!success)
+                {
+                    Logger.Error(LogCategory.AzureUtil, $"MaintenanceBlobFileAsync: delete error {name} {errorMessage}");
+                    result = AzureUtil.AzureResult.Error;
+                }
+            }
+
+            return result;
+        }
+
+        private static async Task<AzureUtil.AzureResult> MaintenanceTaskInstantTaskAsync(string tableUri, IWebProxy proxy, TimeSpan validPeriod)
         {
             if (string.IsNullOrEmpty(tableUri))
             {
@@ -439,9 +478,9 @@ namespace Umbrella.PF.BusinessLogic.Azure
             var entities = await table.GetEntityAsync<BradminTableEntity>(AzureUtil.PartitionKeyInstanttask);
             var date = DateTimeOffset.Now;
             // Timestamp is the server's last-modified time, and rows of every progress value are
-            // compared. For example, with validDays 3 a row last changed 3.5 days ago is deleted,
+            // compared. For example, with 3 days a row last changed 3.5 days ago is deleted,
             // while one changed exactly 72 hours ago is kept.
-            var existEntities = entities.Where(x => (date - x.Timestamp)?.TotalDays > validDays).ToList();
+            var existEntities = entities.Where(x => date - x.Timestamp > validPeriod).ToList();
             if (!existEntities.Any())
             {
                 return AzureUtil.AzureResult.Success;

@@ -22,6 +22,7 @@ namespace Umbrella.PF.BusinessLogic.Discovery
     /// </summary>
     public class Discovery
     {
+        private List<DeviceData> _oldAzureDevice;
         
         /// <summary>
         /// Start looking for Azure table device based on DiscoverParam and SnmpConfig..
@@ -30,6 +31,16 @@ namespace Umbrella.PF.BusinessLogic.Discovery
         /// <param name="cancelToken">cancelToken</param>
         public async Task<List<DeviceData>> DiscoverAzureDevice(ConfigurationControl config, CancellationToken cancelToken)
         {
+            return await DiscoverAzureDevice(null, config, cancelToken).ConfigureAwait(false);
+        }
+
+        /// <summary>
+        /// The Azure devices found, each one's connection worked out from the table; oldAzureDevice
+        /// (the stored Azure devices) gives the status kept just after a client's update.
+        /// </summary>
+        public async Task<List<DeviceData>> DiscoverAzureDevice(List<DeviceData> oldAzureDevice, ConfigurationControl config, CancellationToken cancelToken)
+        {
+            _oldAzureDevice = oldAzureDevice;
             SnmpConfig snmpCfg = new SnmpConfig();
 
             // Every local search is disabled, so only cloud tables are searched. The SNMP settings
@@ -361,7 +372,7 @@ namespace Umbrella.PF.BusinessLogic.Discovery
                                 // The cloud table search gets a default token, so it is not
                                 // stopped by param.Cancel; cancellation only stops the wait for
                                 // it.
-                                return await discoverAzure.SearchDeviceFromTable(x, param.Proxy, default(CancellationToken)).ConfigureAwait(false);
+                                return await discoverAzure.SearchDeviceFromTable(x, param.Proxy, default(CancellationToken), _oldAzureDevice).ConfigureAwait(false);
                             }));
                         }
                     });

@@ -21,6 +21,22 @@ namespace Umbrella.PF.BusinessLogic.Discovery
     /// </summary>
 	public class Refresh
     {
+        private List<DeviceData> _oldAzureDevice;
+        private readonly List<(string profile, bool isSucceed)> _azureInfo = new List<(string profile, bool isSucceed)>();
+
+        /// <summary>
+        /// Refresh Azure Devices, each one's connection worked out from the table (oldAzureDevice,
+        /// the stored Azure devices, gives the status kept just after a client's update), with
+        /// whether each active profile's table was read.
+        /// </summary>
+        public async Task<(List<DeviceData> azureDeviceRefreshedDataList, List<(string profile, bool isSucceed)> azureInfo)> RefreshAzureDevices(
+            List<DeviceData> oldAzureDevice, ConfigurationControl config, List<DeviceData> devList, CancellationToken cancelToken, CommunicationTarget target, int connectionMax = 1000)
+        {
+            _oldAzureDevice = oldAzureDevice;
+            var list = await RefreshAzureDevices(config, devList, cancelToken, target, connectionMax).ConfigureAwait(false);
+            return (list, _azureInfo);
+        }
+
         /// <summary>
         /// Refresh Azure Devices
         /// </summary>
@@ -212,7 +228,20 @@ namespace Umbrella.PF.BusinessLogic.Discovery
                         taskDiscover.Add(Task.Run(async () =>
                         {
                             DiscoverAzure discoverAzure = new DiscoverAzure();
-                            return await discoverAzure.RefreshDeviceFromTable(x, param.Proxy).ConfigureAwait(false);
+                            var isSucceed = false;
+                            try
+                            {
+                                var result = await discoverAzure.RefreshDeviceFromTable(x, param.Proxy, default, _oldAzureDevice).ConfigureAwait(false);
+                                isSucceed = result.Item1 == 0;
+                                return result;
+                            }
+                            finally
+                            {
+                                lock (_azureInfo)
+                                {
+                                    _azureInfo.Add((x.ProfileId, isSucceed));
+                                }
+                            }
                         }));
 
                     }

@@ -13,6 +13,7 @@ using Umbrella.Common.Data.Log;
 using Umbrella.Common.Data.Result;
 using Umbrella.Common.Log;
 using Umbrella.Common.Util;
+using Umbrella.Common.Util.OAuth;
 using Umbrella.PF.Control.EmailControl;
 using Umbrella.PF.Protocol.Smtp;
 
@@ -28,7 +29,7 @@ namespace Umbrella.PF.Control.ConnectionErrorDevice
         /// list. The third is null when the run is cancelled or the settings are rejected;
         /// otherwise it holds the devices that qualified.
         /// </summary>
-        public async Task<(ConnectionErrorDeviceResult result, List<DeviceData> deviceDataList, List<DeviceData> connectionErrorDeviceList)> ConnectionErrorDeviceControl(ConfigurationControl config, List<DeviceData> deviceDataList)
+        public async Task<(ConnectionErrorDeviceResult result, List<DeviceData> deviceDataList, List<DeviceData> connectionErrorDeviceList)> ConnectionErrorDeviceControl(ConfigurationControl config, List<DeviceData> deviceDataList, OAuthUtil oauthUtil = null)
         {
             return await Task.Run(() =>
             {
@@ -141,7 +142,7 @@ namespace Umbrella.PF.Control.ConnectionErrorDevice
                         string fileName = Path.GetFileName(connectionErrorDeviceTempFilePath);
                         // The email carries the in-memory content, which ends in CRLF, not the
                         // bytes of the temp file.
-                        connectionErrorDeviceResult.SmtpResult = SendEmail(config, fileName, connectionErrorListData);
+                        connectionErrorDeviceResult.SmtpResult = SendEmail(config, fileName, connectionErrorListData, oauthUtil);
 
                         foreach (var result in connectionErrorDeviceResult.SmtpResult)
                         {
@@ -189,7 +190,7 @@ namespace Umbrella.PF.Control.ConnectionErrorDevice
         /// For example, 2.9 days floors to 2, so with durationDay 3 the device is not listed yet.
         /// With durationDay 0 every disconnected device is listed.
         /// </summary>
-        private static List<DeviceData> CreateConnectionErrorDeviceList(int durationDay, List<DeviceData> deviceList)
+        public static List<DeviceData> CreateConnectionErrorDeviceList(int durationDay, List<DeviceData> deviceList)
         {
             List<DeviceData> connectionErrorDeviceList = new List<DeviceData>();
             foreach (var device in deviceList)
@@ -261,10 +262,10 @@ namespace Umbrella.PF.Control.ConnectionErrorDevice
         }
 
         /// <summary>
-        /// Sends one message per recipient with an empty body, and returns each recipient's result
-        /// keyed by address. An address listed twice in EmailTo makes Add throw.
+        /// Sends one message per recipient with an empty body (with the OAuth account when the mail
+        /// server's authentication is OAuth), and returns each recipient's result keyed by address. An address listed twice in EmailTo makes Add throw.
         /// </summary>
-        private static Dictionary<string, SmtpWrapperResult> SendEmail(ConfigurationControl config,string fileName, string fileContent)
+        private static Dictionary<string, SmtpWrapperResult> SendEmail(ConfigurationControl config,string fileName, string fileContent, OAuthUtil oauthUtil)
         {
             var ret = new Dictionary<string, SmtpWrapperResult>();
 
@@ -274,7 +275,7 @@ namespace Umbrella.PF.Control.ConnectionErrorDevice
 
             foreach (var toAddress in config.SectionConnectionErrorDevice.EmailTo)
             {
-                var (ret1, ret2) = EmailUtil.DoSend(subject, body, fromAddress, toAddress, DeviceStatusLanguage.English, config.SectionSmtpSettings, fileName, fileContent);
+                var (ret1, ret2) = EmailUtil.DoSend(config.SectionEmailServerSettings.AuthenticationMethod == EmailServerAuthenticationMethod.OAuth, oauthUtil, subject, body, fromAddress, toAddress, DeviceStatusLanguage.English, config.SectionSmtpSettings, fileName, fileContent);
                 if (ret1 == SmtpWrapperResult.Success)
                 {
                     Logger.Inform(LogCategory.ConnectionErrorDevice, $"Send mail succeeded.  To Address : {toAddress} Result : {ret1}");

@@ -11,6 +11,7 @@ using Umbrella.Common.Log;
 using Umbrella.Common.Message;
 using Umbrella.Common.ServiceSetting;
 using Umbrella.Common.Util;
+using Umbrella.Common.Util.OAuth;
 
 namespace Umbrella.PF.Control.DeviceListExport
 {
@@ -37,7 +38,8 @@ namespace Umbrella.PF.Control.DeviceListExport
             ConfigurationSectionSmtpSettings smtpConfig,
             ConfigurationSectionDeviceListColumn columnConfig,
             ConfigurationSectionPreferences preferences, 
-            List<DeviceData> deviceDataList)
+            List<DeviceData> deviceDataList,
+            bool useOAuth = false, OAuthUtil oauthUtil = null)
         {
 
             // Task.Run keeps the file write and the SMTP sends off the caller's thread.
@@ -149,7 +151,7 @@ namespace Umbrella.PF.Control.DeviceListExport
                     if (validEmailTo)
                     {
                         var fileName = Path.GetFileName(makeFilePath);
-                        result.EmailResult.Item2 = SendEmail(smtpConfig, deviceListProfileConfig, fileName, content);
+                        result.EmailResult.Item2 = SendEmail(smtpConfig, deviceListProfileConfig, fileName, content, useOAuth, oauthUtil);
 
                         // If any recipient's result value is non-zero, the overall email status is
                         // Failure. Item2 still keeps each address's own result.
@@ -222,7 +224,8 @@ namespace Umbrella.PF.Control.DeviceListExport
             ConfigurationSectionSmtpSettings smtpConfig,
             ConfigurationSectionDeviceListColumn columnConfig,
             ConfigurationSectionPreferences preferences,
-            List<DeviceData> deviceDataList, string emailTo)
+            List<DeviceData> deviceDataList, string emailTo,
+            bool useOAuth = false, OAuthUtil oauthUtil = null)
         {
             // This test send uses the single emailTo argument instead of the configured list. It
             // does not check FileName or the header flag before sending.
@@ -268,7 +271,7 @@ namespace Umbrella.PF.Control.DeviceListExport
                 var fileName = Path.GetFileName(makeFilePath);
                 // The subject and sender are the same as in the scheduled export, and the language
                 // is fixed to English.
-                var sendResult = PF.Control.EmailControl.EmailUtil.DoSend(subject, string.Empty, emailFrom, emailTo, DeviceStatusLanguage.English, smtpConfig, fileName, content);
+                var sendResult = PF.Control.EmailControl.EmailUtil.DoSend(useOAuth, oauthUtil, subject, string.Empty, emailFrom, emailTo, DeviceStatusLanguage.English, smtpConfig, fileName, content);
                 if (sendResult.Item1 == Protocol.Smtp.SmtpWrapperResult.Success)
                 {
                     Logger.Inform(LogCategory.ActionSchedule, $"Send mail succeeded.  To Address : {emailTo} Result : {sendResult.Item1}");
@@ -304,14 +307,14 @@ namespace Umbrella.PF.Control.DeviceListExport
         /// Sends one message per address, in EmailTo order. One failure does not stop the rest, and
         /// each outcome is stored under its address.
         /// </summary>
-        private static Dictionary<string, Protocol.Smtp.SmtpWrapperResult> SendEmail(ConfigurationSectionSmtpSettings smtpConfig, ConfigurationSectionDeviceListProfile deviceListProfileConfig, string fileName, string fileContent)
+        private static Dictionary<string, Protocol.Smtp.SmtpWrapperResult> SendEmail(ConfigurationSectionSmtpSettings smtpConfig, ConfigurationSectionDeviceListProfile deviceListProfileConfig, string fileName, string fileContent, bool useOAuth, OAuthUtil oauthUtil)
         {
             var result = new Dictionary<string, Protocol.Smtp.SmtpWrapperResult>();
             var subject = deviceListProfileConfig.EmailSubject;
             var emailFrom = deviceListProfileConfig.EmailFrom;
             foreach (var to in deviceListProfileConfig.EmailTo)
             {
-                var sendResult = PF.Control.EmailControl.EmailUtil.DoSend(subject, string.Empty, emailFrom, to,
+                var sendResult = PF.Control.EmailControl.EmailUtil.DoSend(useOAuth, oauthUtil, subject, string.Empty, emailFrom, to,
                                                 DeviceStatusLanguage.English, smtpConfig, fileName, fileContent);
                 if (sendResult.Item1 == Protocol.Smtp.SmtpWrapperResult.Success)
                 {

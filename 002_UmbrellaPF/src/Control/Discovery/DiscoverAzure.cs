@@ -63,7 +63,7 @@ namespace Umbrella.PF.Control.Discovery
         }
 
         /// <summary>Search devices from azure table</summary>
-        public async Task<Tuple<int, List<DeviceData>>> SearchDeviceFromTable(ConfigurationSectionAzureProfile profile, System.Net.IWebProxy proxy, CancellationToken token)
+        public async Task<Tuple<int, List<DeviceData>>> SearchDeviceFromTable(ConfigurationSectionAzureProfile profile, System.Net.IWebProxy proxy, CancellationToken token, List<DeviceData> oldAzureDevice = null)
         {
             // Returns (status, devices) from the registration partition. Status is 3 when the
             // table URI is missing or malformed, otherwise 0, and the list may be empty.
@@ -88,6 +88,7 @@ namespace Umbrella.PF.Control.Discovery
 
             var tableHelper = new TableHelper(uri, proxy, "BRAdmin");
             var entities = await tableHelper.GetEntityAsync<BradminTableEntity>(AzureUtil.PartitionKeyRegistration);
+            var (azureSettings, progresses) = oldAzureDevice == null ? (null, null) : await GetConnectionDataAsync(tableHelper).ConfigureAwait(false);
 
             foreach (var entity in entities)
             {
@@ -118,6 +119,11 @@ namespace Umbrella.PF.Control.Discovery
                     // now.
                     device.InitialDiscoveryDate = entity.Timestamp ?? device.InitialDiscoveryDate;
                     device.AzureMasterId = profile.ProfileId;
+                    if (azureSettings != null)
+                    {
+                        device.Connected = AzureConnectionError.IsOnlineDevice(device, azureSettings, DateTimeOffset.Now,
+                            progresses.TryGetValue(device.EdgeClientId ?? string.Empty, out var progress) ? progress : null, entity, oldAzureDevice);
+                    }
 
                     devlist.Add(device);
 
@@ -138,7 +144,7 @@ namespace Umbrella.PF.Control.Discovery
         }
 
         /// <summary>Refresh azure devices from azure table</summary>
-        public async Task<Tuple<int, List<DeviceData>>> RefreshDeviceFromTable(ConfigurationSectionAzureProfile profile, System.Net.IWebProxy proxy, CancellationToken token = default)
+        public async Task<Tuple<int, List<DeviceData>>> RefreshDeviceFromTable(ConfigurationSectionAzureProfile profile, System.Net.IWebProxy proxy, CancellationToken token = default, List<DeviceData> oldAzureDevice = null)
         {
             // Same flow as SearchDeviceFromTable, but it reads the status partition.
             int ret = 0;
@@ -163,6 +169,7 @@ namespace Umbrella.PF.Control.Discovery
 
             var tableHelper = new TableHelper(uri, proxy, "BRAdmin");
             var entities = await tableHelper.GetEntityAsync<BradminTableEntity>(AzureUtil.PartitionKeyStatus);
+            var (azureSettings, progresses) = oldAzureDevice == null ? (null, null) : await GetConnectionDataAsync(tableHelper).ConfigureAwait(false);
 
             foreach (var entity in entities)
             {
@@ -187,6 +194,11 @@ namespace Umbrella.PF.Control.Discovery
 
                     device.InitialDiscoveryDate = entity.Timestamp ?? device.InitialDiscoveryDate;
                     device.AzureMasterId = profile.ProfileId;
+                    if (azureSettings != null)
+                    {
+                        device.Connected = AzureConnectionError.IsOnlineDevice(device, azureSettings, DateTimeOffset.Now,
+                            progresses.TryGetValue(device.EdgeClientId ?? string.Empty, out var progress) ? progress : null, entity, oldAzureDevice);
+                    }
 
                     devlist.Add(device);
 
@@ -200,6 +212,18 @@ namespace Umbrella.PF.Control.Discovery
             token.ThrowIfCancellationRequested();
 
             return new Tuple<int, List<DeviceData>>(ret, devlist);
+        }
+
+        /// <summary>
+        /// The table's Azure settings and each edge client's progress (by client id), from which
+        /// AzureConnectionError tells whether a device is still online; no settings when the row is missing.
+        /// </summary>
+        private static async Task<(AzureSettings, Dictionary<string, ClientProgressData>)> GetConnectionDataAsync(TableHelper tableHelper)
+        {
+            var settings = (await tableHelper.GetEntityAsync<BradminTableEntity>(AzureUtil.PartitionKeySettings).ConfigureAwait(false))?.FirstOrDefault(x => x.RowKey == AzureUtil.RowKeyAzure);
+            var progresses = await tableHelper.GetEntityAsync<BradminTableEntity>(AzureUtil.PartitionKeyClientProgress).ConfigureAwait(false) ?? Enumerable.Empty<BradminTableEntity>();
+            return (settings?.NotifyParameter == null ? null : JsonUtil.Deserialize<AzureSettings>(settings.NotifyParameter),
+                progresses.Where(x => x.Progress != null).ToDictionary(x => x.RowKey, x => JsonUtil.Deserialize<ClientProgressData>(x.Progress)));
         }
 
         /// <summary>Parse device data from oid values</summary>

@@ -1,6 +1,7 @@
 using System;
 using Umbrella.Common.Data.ConfigurationControl;
 using Umbrella.Common.Util;
+using Umbrella.Common.Util.OAuth;
 using Umbrella.PF.Protocol.Smtp;
 
 namespace Umbrella.PF.Control.EmailControl
@@ -12,6 +13,27 @@ namespace Umbrella.PF.Control.EmailControl
     /// </summary>
     internal static class EmailUtil
     {
+        /// <summary>
+        /// Sends with the OAuth account when useOAuth is set (the mail server's authentication is
+        /// OAuth), else over SMTP like the overload below.
+        /// </summary>
+        public static Tuple<SmtpWrapperResult, string> DoSend(bool useOAuth, OAuthUtil oauthUtil, string title, string message, string fromAddress, string toAddress,
+            DeviceStatusLanguage lang, ConfigurationSectionSmtpSettings smtpConfig, string fileName = "", string fileContent = "")
+        {
+            if (!useOAuth)
+            {
+                return DoSend(title, message, fromAddress, toAddress, lang, smtpConfig, fileName, fileContent);
+            }
+
+            if (oauthUtil?.OAuthCapability == null || oauthUtil.OAuthData == null || !oauthUtil.OAuthData.IsValid || oauthUtil.OAuthData.IsExpired)
+            {
+                return Tuple.Create(SmtpWrapperResult.ErrorFailure, "OAuth account is not signed in");
+            }
+
+            var (success, _) = oauthUtil.OAuthCapability.DoSend(oauthUtil.OAuthData.AccessToken, title, message, fromAddress, toAddress, fileName, fileContent).GetAwaiter().GetResult();
+            return Tuple.Create(success ? SmtpWrapperResult.Success : SmtpWrapperResult.ErrorFailure, string.Empty);
+        }
+
         /// <summary>
         /// Sends a text mail with an optional attachment and picks the character encoding from the
         /// device status language. fileName is passed through unchanged as the attachment name.

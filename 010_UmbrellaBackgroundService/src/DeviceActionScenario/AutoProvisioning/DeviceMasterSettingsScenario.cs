@@ -600,7 +600,7 @@ namespace Umbrella.BackgroundService.DeviceActionScenario.AutoProvisioning
                     // An encrypted package is opened with the profile's EdpkPassword. The first
                     // entry ending in ".json" is taken as the settings; if there is none, First
                     // throws and the catch returns null.
-                    var settingFileDataList = FilePackager.ExtractDpkData(File.ReadAllBytes(settingFilePath), new FilePackager.EncryptInfo(FilePackager.Model.Edpkv1) { Password = actionParameterDeploy.InstantTask.DeviceActionCommon.ApplyDeviceSettingFile.EdpkPassword });
+                    var settingFileDataList = FilePackager.ExtractDpkData(File.ReadAllBytes(settingFilePath), new FilePackager.EncryptInfo(FilePackager.Model.Other) { Password = actionParameterDeploy.InstantTask.DeviceActionCommon.ApplyDeviceSettingFile.EdpkPassword });
                     settingFile = settingFileDataList.First(d => d.Name.EndsWith(".json", StringComparison.InvariantCultureIgnoreCase));
                 }
                 else if (ext == ".dpk")
@@ -633,7 +633,7 @@ namespace Umbrella.BackgroundService.DeviceActionScenario.AutoProvisioning
                 {
                     // The device's file is always opened as an Edpkv1 package with the device
                     // password, whatever format the master file uses.
-                    var settingListFromDevice = FilePackager.ExtractDpkData(actionParameterDeploy.InstantTask.DeviceActionCommon.RetrieveDeviceSettingFile.RetrieveResults[device.MachineId], new FilePackager.EncryptInfo(FilePackager.Model.Edpkv1) { Password = actionParameterDeploy.InstantTask.DevicePassword });
+                    var settingListFromDevice = FilePackager.ExtractDpkData(actionParameterDeploy.InstantTask.DeviceActionCommon.RetrieveDeviceSettingFile.RetrieveResults[device.MachineId], new FilePackager.EncryptInfo(FilePackager.Model.Other) { Password = actionParameterDeploy.InstantTask.DevicePassword });
                     // FirstOrDefault may yield null when the package has no ".json" entry. Parsing
                     // then fails and the whole call returns null through the catch.
                     var settingFileFromDevice = settingListFromDevice.FirstOrDefault(d => d.Name.EndsWith(".json", StringComparison.InvariantCultureIgnoreCase));

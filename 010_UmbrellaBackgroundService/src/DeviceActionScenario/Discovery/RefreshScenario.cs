@@ -70,10 +70,10 @@ namespace Umbrella.BackgroundService.DeviceActionScenario.Discovery
             // refreshed for it.
             switch (target)
             {
-                case CommunicationTarget.wire:
-                    return devList.Where(x => x.CommunicationType == CommunicationType.wire).ToList();
-                case CommunicationTarget.wireless:
-                    return devList.Where(x => x.CommunicationType == CommunicationType.wireless).ToList();
+                case CommunicationTarget.Network:
+                    return devList.Where(x => x.CommunicationType == CommunicationType.Network).ToList();
+                case CommunicationTarget.Usb:
+                    return devList.Where(x => x.CommunicationType == CommunicationType.Usb).ToList();
                 case CommunicationTarget.Both:
                     // Returns a copy even for "all", so callers can change the result without
                     // touching the caller's list.
@@ -164,7 +164,7 @@ namespace Umbrella.BackgroundService.DeviceActionScenario.Discovery
                     {
                         // Uploads a deep copy, so the upload cannot alter the list that is then
                         // returned from the database.
-                        var isSuccess = await AzureCommon.UpdateDateAndUploadDevicesAsync(profile, config.SectionProxy, DeepCopyUtil.DeepCopy(local));
+                        var isSuccess = await AzureCommon.UpdateDateAndUploadDevicesAsync(profile, config.SectionProxy, (List<DeviceData>)DeepCopyUtil.DeepCopy(local));
                         using (var plMng = new PlatformDataManager(dbPath))
                         {
                             // The connected flag is set only when there were devices to upload;
