@@ -355,13 +355,13 @@ namespace Umbrella.Common.Util
             }
         }
 
-        public static (bool, string) LsFunctionReportToCsv(List<LsFunctionReport> results, string path)
+        public static (bool, string) LsFunctionReportToCsv(List<LsFunctionReport> results, string path, string delimiter = ",")
         {
             try
             {
                 using (var writer = new CsvWriter(new StreamWriter(new FileStream(path, FileMode.Create, FileAccess.Write), new UTF8Encoding(true)), CultureInfo.InvariantCulture))
                 {
-                    writer.Configuration.Delimiter = ",";
+                    writer.Configuration.Delimiter = delimiter;
                     writer.Configuration.HasHeaderRecord = true;
                     writer.Configuration.RegisterClassMap(LsFunctionReportMapper.CreateLsFunctionReportMapper());
                     writer.WriteRecords(results);
