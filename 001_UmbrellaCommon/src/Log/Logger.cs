@@ -1,3 +1,6 @@
+// The programs' configuration files (<log4net> section) give the text log appenders that Init points at the data folder.
+[assembly: log4net.Config.XmlConfigurator]
+
 namespace Umbrella.Common.Log
 {
     using System;
@@ -495,6 +498,13 @@ namespace Umbrella.Common.Log
             string os = "Unknown OS";
             string arc = Environment.Is64BitOperatingSystem ? "64bit" : "32bit";
             string ver = Environment.OSVersion.VersionString;
+            // WMI is a Windows host service: Mono's System.Management has none (it throws), so
+            // under Mono the OS line is written from Environment alone.
+            if (Type.GetType("Mono.Runtime") != null)
+            {
+                WriteBasicInfoLine("OS: " + os + " " + arc + " (" + ver + ")");
+                return;
+            }
             using (ManagementClass mc = new ManagementClass("Win32_OperatingSystem"))
             {
                 using (ManagementObjectCollection moc = mc.GetInstances())
