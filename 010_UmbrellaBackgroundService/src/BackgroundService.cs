@@ -386,8 +386,9 @@ namespace Umbrella.BackgroundService
                 _scenarioList.Clear();
                 _scenarioList.AddRange(addList);
 
+                // A load that normalised values (NormalModified; default SNMPv3 settings give it on every load) is read as a success, as the import does.
                 (ConfigurationControlBase.ParseIniFileError parseIniFileError, List<string> errorKeyList, ConfigurationControl configurationControl) confSet = ServiceSettingManager.GetSettingData(AppInfo.GetSettingIniPath(AppInfo.Pro4RegistrySubPath, @"\user"));
-                if (confSet.parseIniFileError != ConfigurationControlBase.ParseIniFileError.ParseSuccess)
+                if (confSet.parseIniFileError != ConfigurationControlBase.ParseIniFileError.ParseSuccess && confSet.parseIniFileError != ConfigurationControlBase.ParseIniFileError.NormalModified)
                 {
                     if (confSet.parseIniFileError == ConfigurationControlBase.ParseIniFileError.FileNotFound)
                     {
