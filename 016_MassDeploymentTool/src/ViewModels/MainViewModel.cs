@@ -699,7 +699,7 @@ namespace MassDeploymentTool.ViewModels
                         return;
                     }
 
-                    await SettingProfilesManager.ExportSettingProfiles(
+                    await Deploy.ExportSettingProfiles(
                         settingProfiles,
                         savefilePath,
                         ApplicationService.Instance.ConfigurationControl.SectionOperationMode,

@@ -271,7 +271,7 @@ namespace MassDeploymentTool.ViewModels
         /// Passing null removes the stored result for that mode rather than storing nothing. The
         /// profile is pushed again so Notification is rebuilt.
         /// </summary>
-        public void SetResultByMode(IMode mode, ResultType? resultType)
+        public void SetResultByMode(IMode mode, ResultType? resultType = null)
         {
             if (resultType is { } result)
             {
