@@ -6,6 +6,8 @@ namespace Umbrella.PF.BusinessLogic.Mail
         {
             None = 0,
             SmtpAuth,
+            // the names 007 (SettingCommand) sets
+            Off = None, On = SmtpAuth,
         }
 
         /// <summary>
@@ -17,6 +19,8 @@ namespace Umbrella.PF.BusinessLogic.Mail
             None = 0,
             Ssl,
             Tls,
+            // the names 007 (SettingCommand) sets: On is SSL, Automatic is TLS
+            Off = None, On = Ssl, Automatic = Tls,
         }
 
         public string ServerName { get; set; }

@@ -30,11 +30,12 @@ namespace Umbrella.PF.BusinessLogic.Send
             SnmpConfig config,
             CancellationToken cancelToken,
             bool bUseNodeName = true,
-            int connectionMax = 1000)
+            int connectionMax = 1000,
+            bool useIpv6 = false)
         {
             // Devices and files are paired per entry, so each device can receive a different file.
             Umbrella.PF.Control.Send.Send ctrlSend = new Umbrella.PF.Control.Send.Send();
-            UmbrellaCallbackResult[] ret = await ctrlSend.SendFileToDevice(callbackAction, deviceAndFileList, config, cancelToken, bUseNodeName, true, connectionMax).ConfigureAwait(false);
+            UmbrellaCallbackResult[] ret = await ctrlSend.SendFileToDevice(callbackAction, deviceAndFileList, config, cancelToken, bUseNodeName, true, connectionMax, useIpv6).ConfigureAwait(false);
             return ret;
         }
 
@@ -125,13 +126,24 @@ namespace Umbrella.PF.BusinessLogic.Send
         public async Task<(CallbackResult result, byte[] response)> ReadPjl(DeviceData device, byte[] writeData,
             SnmpConfig config, int readTimeout = 3, int writeTimeOut = 3, bool bUseNodeName = true, bool bSerialCheck = true)
         {
+            return await ReadPjl(device, writeData, config, readTimeout, writeTimeOut, bUseNodeName, bSerialCheck, null, false).ConfigureAwait(false);
+        }
+
+        /// <summary>
+        /// read for pjl; readDataEndCheck (the PJL converter's when null) tells whether the answer is
+        /// complete, and useIpv6 resolves the node name to its IPv6 address.
+        /// </summary>
+        public async Task<(CallbackResult result, byte[] response)> ReadPjl(DeviceData device, byte[] writeData,
+            SnmpConfig config, int readTimeout, int writeTimeOut, bool bUseNodeName, bool bSerialCheck,
+            Func<byte[], byte[], bool> readDataEndCheck, bool useIpv6)
+        {
             try
             {
                 Umbrella.PF.Control.Send.Send ctrlSend = new Umbrella.PF.Control.Send.Send();
                 var converter = new SettingPjlConverter(new ConvertOptions());
                 // The converter's end check is passed as readDataEndCheck, which the file-sending
                 // overload leaves unset.
-                return await ctrlSend.SendFileToDeviceEx(device, writeData, DataType.Pjl, config, bUseNodeName, readTimeout:readTimeout, writeTimeOut:writeTimeOut, bSerialCheck:bSerialCheck, readDataEndCheck: converter.ReadDataEndCheckFunc());
+                return await ctrlSend.SendFileToDeviceEx(device, writeData, DataType.Pjl, config, bUseNodeName, readTimeout:readTimeout, writeTimeOut:writeTimeOut, bSerialCheck:bSerialCheck, readDataEndCheck: readDataEndCheck ?? converter.ReadDataEndCheckFunc(), useIpv6: useIpv6);
             }
             catch (Exception e)
             {

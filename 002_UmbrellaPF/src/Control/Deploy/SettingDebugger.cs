@@ -5,6 +5,9 @@ using System.Globalization;
 using System.IO;
 using System.Text;
 using System.Threading.Tasks;
+using log4net;
+using log4net.Appender;
+using log4net.Repository.Hierarchy;
 using Umbrella.Common.Data.Log;
 
 namespace Umbrella.PF.Control.Deploy
@@ -25,6 +28,45 @@ namespace Umbrella.PF.Control.Deploy
         private static DebugOption? _option;
 
         private static LogCategory _category;
+
+        /// <summary>
+        /// The verbs of the command-line program (SettingCommand), one of which is running.
+        /// </summary>
+        public enum CommandVerbs
+        {
+            None, ScMergeSchema, ScConvertSetting, ScExportProfile, ScApply, ScApplyMup, ScConfirmMup, ScRetrieve,
+            ScActivate, ScListActiveFunc, ScListFilter, ScManageCertificate, ScSetPassword, ScPack, ScUnpack,
+            ScDkeyCreate, ScSendCommand, ScRead, ScCpSend, ScCUILock, ScReboot, ScEula, ScLicense, ScHelp, ScVersion
+        }
+
+        /// <summary>
+        /// The verb of this run, and when the run started.
+        /// </summary>
+        public static CommandVerbs Verb { get; set; } = CommandVerbs.None;
+
+        public static DateTime StartTime { get; set; } = DateTime.Now;
+
+        /// <summary>
+        /// The folder of this run's own log (its log option); a relative debug output folder is
+        /// taken under it.
+        /// </summary>
+        public static string IndividualDebugLogBaseDir { get; set; }
+
+        /// <summary>
+        /// Sets the size limit and backup count of every rolling log file.
+        /// </summary>
+        public static void ApplyLogRotationSettings(LogRotationSettings settings)
+        {
+            var hierarchy = (Hierarchy)LogManager.GetRepository(typeof(Umbrella.Common.Log.Logger).Assembly);
+            foreach (var appender in hierarchy.GetAppenders())
+            {
+                if (appender is RollingFileAppender rolling)
+                {
+                    rolling.MaxFileSize = settings.MaximumFileSizeMB * 1024L * 1024L;
+                    rolling.MaxSizeRollBackups = settings.MaxBackupCount;
+                }
+            }
+        }
 
         public static SettingDebugger Instance
         {
@@ -136,6 +178,10 @@ namespace Umbrella.PF.Control.Deploy
         private static string MakeOutputPath(DebugOption debugOption, DeviceProfile device)
         {
             string outputDir = debugOption.Output ?? "debug";
+            if (!string.IsNullOrEmpty(IndividualDebugLogBaseDir))
+            {
+                outputDir = Path.Combine(IndividualDebugLogBaseDir, outputDir);
+            }
             string devInfoPath;
             if (device != null)
             {

@@ -25,7 +25,7 @@ namespace Umbrella.PF.Control.Send
         /// </summary>
         public async Task<UmbrellaCallbackResult[]> SendFileToDevice(Action<UmbrellaCallbackResult> callbackAction,
             List<KeyValuePair<DeviceData, string>> deviceAndFileList, SnmpConfig config, CancellationToken cancelToken,
-            bool bUseNodeName = true, bool needStartNotification = true, int connectionMax = 1000)
+            bool bUseNodeName = true, bool needStartNotification = true, int connectionMax = 1000, bool useIpv6 = false)
         {
             var semaphore = new SemaphoreSlim(connectionMax, connectionMax);
             return await Task.WhenAll(deviceAndFileList.Select(async deviceAndFile =>
@@ -45,7 +45,7 @@ namespace Umbrella.PF.Control.Send
                     {
                         callbackAction?.Invoke(new UmbrellaCallbackResult { MachineId = device.MachineId, Result = CallbackResult.Start });
                     }
-                    var address = bUseNodeName ? IpUtil.GetHostIpv4Address(device) : device.Ip;
+                    var address = Address(device, bUseNodeName, useIpv6);
                     result.Result = await new SendFileToNetDevice().SendFileForNetAsync(deviceAndFile.Value, address,
                         device.DevicePassword, config, device.PhoenixCapability).ConfigureAwait(false);
                     callbackAction?.Invoke(result);
@@ -85,9 +85,9 @@ namespace Umbrella.PF.Control.Send
         /// </summary>
         public async Task<(CallbackResult result, byte[] response)> SendFileToDeviceEx(DeviceData device, byte[] sendBuf,
             DataType dataType, SnmpConfig config, bool bUseNodeName, int readTimeout = 3, int writeTimeOut = 3,
-            bool bSerialCheck = true, Func<byte[], byte[], bool> readDataEndCheck = null)
+            bool bSerialCheck = true, Func<byte[], byte[], bool> readDataEndCheck = null, bool useIpv6 = false)
         {
-            var address = bUseNodeName ? IpUtil.GetHostIpv4Address(device) : device.Ip;
+            var address = Address(device, bUseNodeName, useIpv6);
             if (bSerialCheck)
             {
                 var (match, response) = await SnmpApplication.IsDeviceSerialMatchAsync(address, device.Serial, config).ConfigureAwait(false);
@@ -109,6 +109,15 @@ namespace Umbrella.PF.Control.Send
             }
             Logger.Debug(LogCategory.Send, $"Received {recv.Length} bytes from {address}.");
             return (CallbackResult.Success, recv);
+        }
+
+        /// <summary>
+        /// The device's address: its node name's (IPv6 when asked, else IPv4) or its stored IP.
+        /// </summary>
+        private static string Address(DeviceData device, bool bUseNodeName, bool useIpv6)
+        {
+            return useIpv6 ? IpUtil.ResolveName(device, bUseNodeName, true)
+                : bUseNodeName ? IpUtil.GetHostIpv4Address(device) : device.Ip;
         }
     }
 }

@@ -114,21 +114,21 @@ namespace Umbrella.PF.BusinessLogic.Deploy.Mapply
 
         /// <summary>
         /// Updates the profile, echoes the state for the command-line tool, and writes a result row
-        /// for every outcome except Running (the start).
+        /// for every outcome except Start (the start notice).
         /// </summary>
         protected void OnNotify(McommonProfile profile, CallbackResult result, bool isRecordTime = true, string logPath = null)
         {
             if (profile == null) { throw new ArgumentNullException(nameof(profile)); }
 
-            // Console echo happens only when the entry assembly is named "settingcmd".
-            if (Assembly.GetEntryAssembly()?.GetName().Name == "settingcmd")
+            // Console echo happens only when the entry assembly is the command-line program (SettingCommand).
+            if (Assembly.GetEntryAssembly()?.GetName().Name == "SettingCommand")
             {
                 WriteLine($"State: {McommonProfile.ConvertResultToMessage(result)} - {profile}", logPath);
             }
             profile.OnNotify(result, isRecordTime);
             switch (result)
             {
-                case CallbackResult.Running: return;
+                case CallbackResult.Start: return;
                 case CallbackResult.Success:
                 case CallbackResult.FirmwareIsUpToDate:
                     break;
@@ -156,7 +156,7 @@ namespace Umbrella.PF.BusinessLogic.Deploy.Mapply
         {
             if (devices.GroupBy(d => d.MachineId).Any(d => d.Count() > 1))
             {
-                if (Assembly.GetEntryAssembly()?.GetName().Name == "settingcmd")
+                if (Assembly.GetEntryAssembly()?.GetName().Name == "SettingCommand")
                 {
                     WriteLine("The devices in profile must be unique.", logPath);
                 }

@@ -29,13 +29,13 @@ namespace Umbrella.PF.BusinessLogic.Deploy.Mapply
         }
 
         /// <summary>
-        /// Running (the start) only stamps the start time and returns true; every other result stamps the
+        /// Start (the start notice) only stamps the start time and returns true; every other result stamps the
         /// finish time and sets Result/Detail. FirmwareIsUpToDate counts as success, and
         /// its detail is "Success" rather than its message text.
         /// </summary>
         public virtual bool OnNotify(CallbackResult result, bool isRecoredTime)
         {
-            if (result == CallbackResult.Running)
+            if (result == CallbackResult.Start)
             {
                 if (isRecoredTime) { ResultObject.StartDateTime = DateTime.Now; }
                 return true;

@@ -99,7 +99,7 @@ namespace Umbrella.PF.BusinessLogic.Deploy.Mapply
             }
             catch (ZipException ex)
             {
-                if (Assembly.GetEntryAssembly()?.GetName().Name == "settingcmd")
+                if (Assembly.GetEntryAssembly()?.GetName().Name == "SettingCommand")
                 {
                     Console.WriteLine("Failed to decrypt the profile. Make sure you specified the correct profile and profile's password.");
                 }
