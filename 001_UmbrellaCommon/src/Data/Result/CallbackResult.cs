@@ -453,5 +453,11 @@ namespace Umbrella.Common.Data.Result
         UmbrellaCertificateRequired,
         UmbrellaRequestFailed,
         WebPageUnavailable,
+        // used by 002 (MupRegisterController, MicrosoftUniversalPrint: registration of a device with the
+        // print service, called by 007's applymup)
+        MupRegister_SourceFilePathError = 1600, MupRegister_SourceFileEnctyptError, MupRegister_NcpUsOpenPortError,
+        MupRegister_NcpUsApproveError, MupRegister_NcpUsErrorAlreadyExist, MupRegister_NcpUsErrorAlreadyExistDiffAppId,
+        MupRegister_NcpUsErrorAlreadyExistAppIdNotSpecified, MupRegister_NcpUsErrorAlreadyExistDiffProvision,
+        MupRegister_NcpUsErrorAlreadyExistOther, MupRegister_DeviceAuthError, MupRegister_Failed,
     }
 }

@@ -37,7 +37,7 @@ namespace Umbrella.PF.BusinessLogic.Deploy
 			// object listed twice is reported only once.
 			targets.Except(supports).ForEach(profile =>
 			{
-				var result = (profile.Device.MachineId, new MupRegisterResult(CallbackResult.UNSUPPORTED_MODEL, null));
+				var result = (profile.Device.MachineId, new MupRegisterResult(CallbackResult.UnsupportedDevice, null));
 				RegisterCallbackAction?.Invoke(result);
 				RegisterResults.Add(result);
 			});
@@ -61,7 +61,7 @@ namespace Umbrella.PF.BusinessLogic.Deploy
 				{
 					// A profile that fails during preparation is reported as failed and is not
 					// passed to the commander.
-					var result = (profile.Device.MachineId, new MupRegisterResult(CallbackResult.REGISTER_FAILED, null));
+					var result = (profile.Device.MachineId, new MupRegisterResult(CallbackResult.MupRegister_Failed, null));
 					RegisterCallbackAction?.Invoke(result);
 					RegisterResults.Add(result);
 					Logger.Error(LogCategory.System, e.Message);
@@ -86,9 +86,9 @@ namespace Umbrella.PF.BusinessLogic.Deploy
 		{
 			switch (e.State)
 			{
-				case MupRegisterCommandState.START:         // 処理開始
+				case MupRegisterProgress.MupRegisterState.Started:         // 処理開始
 															// 処理結果
-					RegisterCallbackAction?.Invoke((e.Profile.Profile.Device.MachineId, new MupRegisterResult(CallbackResult.INPROGRESS, null)));
+					RegisterCallbackAction?.Invoke((e.Profile.Profile.Device.MachineId, new MupRegisterResult(CallbackResult.Proceeding, null)));
 					break;
 			}
 		}
@@ -103,10 +103,10 @@ namespace Umbrella.PF.BusinessLogic.Deploy
 		}
 		private bool IsSupported(DeviceData device)
 		{
-			// Only non-null devices of maker Own that are not Unmanaged are supported.
+			// Only non-null devices of this maker whose model is known are supported.
 			if (device == null) return false;
-			if (device.DeviceMaker != DeviceMaker.Own) return false;
-			if (device.ModelType == ModelType.Unmanaged) return false;
+			if (device.DeviceMaker != DeviceMaker.CompanyBrother) return false;
+			if (device.ModelType == ModelType.Unknown) return false;
 			return true;
 		}
 	}

@@ -27,5 +27,14 @@ namespace Umbrella.PF.BusinessLogic.Deploy
             // construction. The setter can still assign null later.
             EdpkPassword = edpkPassword ?? String.Empty;
         }
+
+        /// <summary>
+        /// useNodeName: whether the device's address is resolved from its node name first.
+        /// </summary>
+        protected Profile(DeviceData device, SettingFileData settingFileData, string edpkPassword, bool useNodeName)
+            : this(device, settingFileData, edpkPassword)
+        {
+            device.UseNodeName = useNodeName;
+        }
     }
 }

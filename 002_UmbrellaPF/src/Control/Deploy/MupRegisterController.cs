@@ -193,7 +193,7 @@ namespace Umbrella.PF.Control.Deploy
                 {
                     await this.WriteDebugLogAsync(SettingLogger.LogLevel.Error, $"[{ex.GetType()}] {ex}")
                         .ConfigureAwait(false);
-                    return new MupRegisterResult(CallbackResult.Err_Communication, this._options);
+                    return new MupRegisterResult(CallbackResult.ConnectionError, this._options);
                 }
                 catch (BrSerioIOException ex)
                 {
@@ -208,7 +208,7 @@ namespace Umbrella.PF.Control.Deploy
                         case BrSerioIOException.ErrorType.Unauthorized:
                             return new MupRegisterResult(CallbackResult.MupRegister_DeviceAuthError, this._options);
                         case BrSerioIOException.ErrorType.Forbidden:
-                            return new MupRegisterResult(CallbackResult.Err_Deploy_AccountError, this._options);
+                            return new MupRegisterResult(CallbackResult.AdminAccountLocked, this._options);
                         default:
                             return new MupRegisterResult(CallbackResult.MupRegister_NcpUsOpenPortError, this._options);
                     }
