@@ -39,10 +39,20 @@ UI_LOCK_ON, UI_LOCK_OFF = "1.3.6.1.4.1.2435.2.4.3.2435.5.55.4.0", "1.3.6.1.4.1.2
 BDI = "http://schemas.brother.info/mfc/controller/phx/2013/04/deviceinfoschemakeywords"
 
 
+def _panel_slots():
+    """The panel's empty solution menu entries and home-screen shortcuts, as a device holds them."""
+    menu = [{"menu_id": i, "display_name": "", "application_id": "", "url": ""} for i in range(1, 5)]
+    shortcuts = [{"name": "", "app_setting": {"app_type": "none", "app_type_option": {"app": {"kind": "copy"},
+                                                                                   "solution": {"app": "menu1"}}}}
+                 for _ in range(4)]
+    return {"administrator": {"solutions": {"solutions_application_entry": {"menu": menu}}},
+            "display": {"shortcuts": shortcuts}}
+
+
 def _defaults(state):
     """Adds the web side's fields to the shared state when its owner has not."""
     for name, value in (("password", "initpass"), ("model", "MFC-STANDIN"), ("serial", "E00000001"),
-                        ("mib", {}), ("settings", {}), ("pjl", {}), ("certs", []), ("jobs", []),
+                        ("mib", {}), ("settings", _panel_slots()), ("pjl", {}), ("certs", []), ("jobs", []),
                         ("reboots", 0), ("sessions", {}), ("dpk_status", 0),
                         ("shortcuts", []), ("browser", {})):
         if not hasattr(state, name):
@@ -52,6 +62,15 @@ def _defaults(state):
     state.pjl.setdefault("PASSWORD", "0")
     state.mib.setdefault(UI_READY, 1)
     state.mib.setdefault(PW_METHOD, 0)
+    # Light Solution (LightSolutionMib): validation id, activation version/enable/model name,
+    # solution switch status and capability, PJL challenge key.
+    for oid, value in (("1.3.6.1.4.1.2435.2.4.3.2435.5.100.12.0", "VID" + state.serial),
+                       ("1.3.6.1.4.1.2435.2.4.3.2435.5.102.1.0", "1"), ("1.3.6.1.4.1.2435.2.4.3.2435.5.102.2.0", "1"),
+                       ("1.3.6.1.4.1.2435.2.4.3.2435.5.102.3.0", state.model),
+                       ("1.3.6.1.4.1.2435.2.3.9.4.2.1.5.5.82.4.0", "0000000000"),
+                       ("1.3.6.1.4.1.2435.2.3.9.4.2.1.5.5.82.5.0", "FFFFFFFFFF"),
+                       ("1.3.6.1.4.1.2435.2.4.3.2435.5.100.11.0", "0123456789ABCDEF")):
+        state.mib.setdefault(oid, value)
     state.mib.setdefault(PW_LOCKED, 0)
     state.mib.setdefault(UI_LOCK, 0)
     state.on_set = lambda oid, value: snmp_set(state, oid, value)
@@ -396,7 +415,7 @@ class Handler(BaseHTTPRequestHandler):
         keys = list((doc.get("settings") or {}).keys())
         out = io.BytesIO()
         with zipfile.ZipFile(out, "w") as z:
-            z.writestr("setting.json", json.dumps(self._settings_json(keys)))
+            z.writestr("Setting.json", json.dumps(self._settings_json(keys)))
         return self._send(200, out.getvalue(), "application/zip")
 
     @staticmethod

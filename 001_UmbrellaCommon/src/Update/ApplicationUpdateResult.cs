@@ -24,8 +24,10 @@ namespace Umbrella.Common.Update
         /// 内部エラー
         /// </summary>
         InternalError,
-        // used by 014
-        NoLatest,
-        Update
+
+        // the names 014 and the mass deployment tool (016) give them
+        Update = UpdateExist,
+        NotUpdate = UpdateNotExist,
+        NoLatest = UpdateNotExist,
     }
 }

@@ -244,6 +244,16 @@ namespace Umbrella.Common.Data.Result
         TargetNotFound,
         UnexpectedError,
         Port9100Disable,
+        // added for 016 (mass deployment): the names its callers use for the results above
+        FailToInvalidUserInfo = PasswordIncorrect,
+        WriteFileFailed = FileWriteError,
+        AlreadyActivatedError = LsAlreadyActivated,
+        PartiallyCompleteError = LsPartiallyComplete,
+        SolutionNotSupportedError = LsSolutionNotSupported,
+        SolutionNotSupportedOrAlreadyActivatedError = LsSolutionNotSupportedAlreadyActivated,
+        // and the results it adds: done, with warnings or with the safety lock to heed
+        Warning = 320,
+        SafetyLockWarning,
 
         // added for 002 issue 6 (mail, firmware check, Azure tasks)
         NeedToUpdate = 400,
@@ -407,8 +417,6 @@ namespace Umbrella.Common.Data.Result
         // used by 002 (Mapply: the device is not in administrator mode; no profile gives the device a password)
         Fail_NotAdminMode = 900,
         NoPasswordSet,
-        // used by 002 (CustomUiDeploy: no custom UI support, write-lock SNMP failure, device offline)
-        UiFailureFirmware, WriteLockFailure, NetworkErrorOffline,
         // The names 007 (SettingCommand) reads and returns: the first ones are the results above
         // under another name, the others its own, from 500 on.
         OK = Success,
@@ -453,6 +461,8 @@ namespace Umbrella.Common.Data.Result
         UmbrellaCertificateRequired,
         UmbrellaRequestFailed,
         WebPageUnavailable,
+        // used by 002 (CustomUiDeploy: no custom UI support, write-lock SNMP failure, device offline)
+        UiFailureFirmware, WriteLockFailure, NetworkErrorOffline,
         // used by 002 (MupRegisterController, MicrosoftUniversalPrint: registration of a device with the
         // print service, called by 007's applymup)
         MupRegister_SourceFilePathError = 1600, MupRegister_SourceFileEnctyptError, MupRegister_NcpUsOpenPortError,

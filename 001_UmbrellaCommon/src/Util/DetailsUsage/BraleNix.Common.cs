@@ -74,7 +74,9 @@ namespace Umbrella.Common.Util.Deploy
             // the name 004 (remote deployment) gives it
             AES = Other,
             // the name 007 (SettingCommand) gives it for .edpk packages
-            DkeyPassword = Other
+            DkeyPassword = Other,
+            // the name the mass deployment tool (016) gives it
+            NHSO2 = Other
         }
 
         public class EncryptInfo
