@@ -90,6 +90,11 @@ namespace Umbrella.BackgroundService.DeviceActionScenarioClassifier
                 case DeviceActionScenarioData.ActionType.CustomUiDeploy when common?.ManageSolution?.WriteLockCustomUi != null:
                     var writeLock = common.ManageSolution.WriteLockCustomUi;
                     return await CustomUiDeployScenario.SetCustomUiDataWriteLockAsync(devs, writeLock.WriteLock, password, writeLock.WriteLockPassword, snmp, results, token, servers, id, useNodeName, max);
+                case DeviceActionScenarioData.ActionType.LightSolution when common?.ManageSolution?.ActivateLightSolution?.TempId != null:
+                    // The master's activation of devices this machine reaches (AzureScenarioUtil.AddLsInfoToScenario).
+                    var lsInfo = common.ManageSolution.ActivateLightSolution;
+                    return new LightSolutionScenario(AppInfo.GetProductName(AppInfo.Pro4RegistryPath), AppInfo.GetProductVersion(AppInfo.Pro4RegistryPath))
+                        .ActivateWithCommandIdList(config, devs, results, lsInfo.TempId, lsInfo.CommandIds ?? new Dictionary<string, List<string>>(), lsInfo.ToolVersion, lsInfo.EnvId, lsInfo.Language);
                 case DeviceActionScenarioData.ActionType.LightSolution when common?.ManageSolution?.ActivateLightSolution != null:
                     var ls = new LightSolutionScenario(AppInfo.GetProductName(AppInfo.Pro4RegistryPath), AppInfo.GetProductVersion(AppInfo.Pro4RegistryPath));
                     return await ls.LsActivateAsync(result => servers?.Write(UmbrellaCommand.CreateScenarioIsRunningCommand(id, result).ToJson()),

@@ -17,6 +17,15 @@ namespace Umbrella.Common.Data.DeviceActionScenario
         [JsonProperty("license_file")] public string LicenseFile;
         [JsonProperty("license_code")] public List<string> LicenseCode;
         [JsonProperty("output")] public string Output;
+        /// <summary>
+        /// Set by the master for devices of another machine: the activation server's values of
+        /// the master's run, and each device's temporary id and command ids.
+        /// </summary>
+        [JsonProperty("tool_version")] public string ToolVersion;
+        [JsonProperty("env_id")] public string EnvId;
+        [JsonProperty("language")] public string Language;
+        [JsonProperty("temp_id")] public Dictionary<string, string> TempId;
+        [JsonProperty("command_ids")] public Dictionary<string, List<string>> CommandIds;
     }
 
     public class DeployCustomUi

@@ -105,6 +105,18 @@ namespace Umbrella.Common.Data.LightSolutionData
             SeverAddress = GetServerAddress();
         }
 
+        /// <summary>
+        /// Values already in the server's form (as another machine's scenario carries them); only
+        /// the server address is read here.
+        /// </summary>
+        public LightSolutionCommonData(string toolVer, string language, string envId)
+        {
+            ToolVersion = toolVer;
+            EnvId = envId;
+            Language = language;
+            SeverAddress = GetServerAddress();
+        }
+
         private string ConvertServerLanguage(ConfigurationControl.ConfigurationSectionPreferences.UiLanguage language)
         {
             switch (language)

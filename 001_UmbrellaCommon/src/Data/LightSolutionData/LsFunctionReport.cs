@@ -200,6 +200,24 @@ namespace Umbrella.Common.Data.LightSolutionData
             return lsReports;
         }
 
+        /// <summary>UpdateFunctionReportStatus with each device's last callback result.</summary>
+        public static List<LsFunctionReport> UpdateFunctionReportStatus(List<LsFunctionReport> lsReports, List<Result.UmbrellaCallbackResult> results)
+        {
+            return UpdateFunctionReportStatus(lsReports, ToLsDevices(results));
+        }
+
+        /// <summary>UpdateFunctionReportStatusIfNoReport with each device's last callback result.</summary>
+        public static List<LsFunctionReport> UpdateFunctionReportStatusIfNoReport(List<LsFunctionReport> lsReports, List<Result.UmbrellaCallbackResult> results)
+        {
+            return UpdateFunctionReportStatusIfNoReport(lsReports, ToLsDevices(results));
+        }
+
+        private static List<LsDevice> ToLsDevices(List<Result.UmbrellaCallbackResult> results)
+        {
+            return results.Where(r => r != null).GroupBy(r => r.MachineId)
+                .Select(g => new LsDevice { DeviceId = g.Key, UmbrellaResult = g.Last().Result }).ToList();
+        }
+
         /// <summary>
         /// Maps device callback results to report status codes. Any result not listed here, Success
         /// included, maps to "OtherError".

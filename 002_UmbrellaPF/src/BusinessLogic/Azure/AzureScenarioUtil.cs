@@ -6,7 +6,9 @@ using System.Threading;
 using System.Threading.Tasks;
 using Umbrella.Common.Data.Azure;
 using Umbrella.Common.Data.ConfigurationControl;
+using Umbrella.Common.Data.Device;
 using Umbrella.Common.Data.DeviceActionScenario;
+using Umbrella.Common.Data.LightSolutionData;
 using Umbrella.Common.Data.Log;
 using Umbrella.Common.Data.Proxy;
 using Umbrella.Common.Data.Result;
@@ -33,6 +35,41 @@ namespace Umbrella.PF.BusinessLogic.Azure
 
             scenario.ActionParameter = Common.Util.JsonUtil.Serialize(ap);
 
+            return scenario;
+        }
+
+        /// <summary>
+        /// Puts the activation server's values of this run into a Light Solution scenario, so the
+        /// machine that runs it uses them. Changes and returns the same scenario instance.
+        /// </summary>
+        public static DeviceActionScenarioData AddLsUrlQueryToScenario(DeviceActionScenarioData scenario, LightSolutionCommonData commonData)
+        {
+            return ChangeLsSettings(scenario, ls =>
+            {
+                ls.ToolVersion = commonData.ToolVersion;
+                ls.EnvId = commonData.EnvId;
+                ls.Language = commonData.Language;
+            });
+        }
+
+        /// <summary>
+        /// The server's values, and each device's temporary id and command ids, so another machine
+        /// activates the devices with the commands this one got.
+        /// </summary>
+        public static DeviceActionScenarioData AddLsInfoToScenario(DeviceActionScenarioData scenario, List<DeviceData> devices, LightSolutionCommonData commonData)
+        {
+            return ChangeLsSettings(AddLsUrlQueryToScenario(scenario, commonData), ls =>
+            {
+                ls.TempId = devices.ToDictionary(d => d.MachineId, d => d.LightSolutionTempId);
+                ls.CommandIds = devices.ToDictionary(d => d.MachineId, d => d.LightSolutionCommandIdList);
+            });
+        }
+
+        private static DeviceActionScenarioData ChangeLsSettings(DeviceActionScenarioData scenario, Action<ActivateLightSolution> change)
+        {
+            ActionParameter ap = Common.Util.JsonUtil.Deserialize<ActionParameter>(scenario.ActionParameter);
+            change(ap.InstantTask.DeviceActionCommon.ManageSolution.ActivateLightSolution);
+            scenario.ActionParameter = Common.Util.JsonUtil.Serialize(ap);
             return scenario;
         }
 

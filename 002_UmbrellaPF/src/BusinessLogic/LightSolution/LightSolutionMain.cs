@@ -138,6 +138,27 @@ namespace Umbrella.PF.BusinessLogic.LightSolution
             targets.ForEach(d => callbackAction?.Invoke(new UmbrellaCallbackResult { MachineId = d.DeviceId, Result = d.UmbrellaResult }));
         }
 
+        /// <summary>
+        /// Tells the server the license codes (or code file) were used; the files the server sends
+        /// back (the codes' confirmation, the code and machine errors) go into folderPath.
+        /// </summary>
+        public void SendResult(ConfigurationControl config, List<string> licenseCodes, string licenseFile, string folderPath)
+        {
+            var commonData = GetLsCommonData(config);
+            var sent = licenseCodes != null && licenseCodes.Any() ? ServerController.SendActivateResult(commonData, licenseCodes) : ServerController.SendActivateResult(commonData, licenseFile);
+            if (!ServerController.ServerStatusResultCheck(sent.Item2, sent.Item1?.Message) || string.IsNullOrEmpty(folderPath))
+            {
+                return;
+            }
+            foreach (var (name, text) in new[] { (AppInfo.LicenseConfirmationFileName, sent.Item1.ActivateCdsFile), (AppInfo.ErrorCodeFileName, sent.Item1.CodeErrorFile), (AppInfo.ErrorMachineFileName, sent.Item1.DeviceErrorFile) })
+            {
+                if (!string.IsNullOrEmpty(text))
+                {
+                    File.WriteAllText(Path.Combine(folderPath, name + ".txt"), text);
+                }
+            }
+        }
+
         public Task<List<UmbrellaCallbackResult>> DoLightSolutionActivateWithCodeListAsync(Action<UmbrellaCallbackResult> callbackAction, List<DeviceData> devices, List<string> licenseCodes, ConfigurationControl config, string resultPath, CancellationToken cancellationToken = default, bool createDateFolder = false)
         {
             return ActivateAsync(callbackAction, devices, licenseCodes, null, config, resultPath, cancellationToken, createDateFolder);

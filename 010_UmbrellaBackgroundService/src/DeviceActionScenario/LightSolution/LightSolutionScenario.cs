@@ -644,7 +644,7 @@ namespace Umbrella.BackgroundService.DeviceActionScenario.LightSolution
 
             if (edgeClientDeviceList.Any())
             {
-                passwordTasks.Add(Task.Run(async () => await AzureScenario.UploadScenarioAndWaitForResultAsync(
+                passwordTasks.Add(Task.Run(async () => await CloudConnectionScenario.DoSingleTaskAsync(
                     null,
                     edgeClientDeviceList,
                     passwordCheckScenario,
@@ -817,7 +817,7 @@ namespace Umbrella.BackgroundService.DeviceActionScenario.LightSolution
                         commonData);
                 activateTasks.Add(Task.Run(async () =>
                 {
-                    var tmpCallback = await AzureScenario.UploadScenarioAndWaitForResultAsync(
+                    var tmpCallback = await CloudConnectionScenario.DoSingleTaskAsync(
                         null,
                         edgeClientDeviceList,
                         clientScenario,
