@@ -1,0 +1,134 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Threading;
+using System.Threading.Tasks;
+using Microsoft.Win32;
+using Umbrella.Common.ApplicationCommunication.Command;
+using Umbrella.Common.ApplicationCommunication.PlatformAccess;
+using Umbrella.Common.Util;
+using Xunit;
+
+namespace BackgroundService.Tests
+{
+    /// <summary>
+    /// The service as it runs here (mono-service, the README's start), with the registry values the
+    /// setup step leaves pointed at a data folder of its own; the earlier values are put back after.
+    /// </summary>
+    public sealed class RunningService : IDisposable
+    {
+        private static readonly string[] Names = { "Installation Folder", "Data Folder", "Customer Registry Uuid" };
+        private readonly object[] _saved = new object[Names.Length];
+        private readonly string _lock = Path.Combine(Path.GetTempPath(), "bgstest-" + Guid.NewGuid().ToString("N") + ".lock");
+
+        public RunningService()
+        {
+            DataFolder = Path.Combine(Path.GetTempPath(), "bgstest-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(Path.Combine(DataFolder, "user", "database"));
+            var bin = AppDomain.CurrentDomain.BaseDirectory;
+            using (var key = Registry.LocalMachine.CreateSubKey(AppInfo.Pro4RegistrySubPath))
+            {
+                for (var i = 0; i < Names.Length; i++)
+                {
+                    _saved[i] = key.GetValue(Names[i]);
+                }
+
+                key.SetValue("Installation Folder", bin);
+                key.SetValue("Data Folder", DataFolder);
+                key.SetValue("Customer Registry Uuid", _saved[2] ?? Guid.NewGuid().ToString());
+            }
+
+            var start = new ProcessStartInfo("mono-service", $"-d:\"{DataFolder}\" -l:\"{_lock}\" \"{Path.Combine(bin, "BackgroundService.exe")}\"") { UseShellExecute = false };
+            start.EnvironmentVariables["MONO_IOMAP"] = "all";
+            Process.Start(start).WaitForExit();
+        }
+
+        public string DataFolder { get; }
+
+        public string DataBase => Path.Combine(DataFolder, "user", "database", AppInfo.DbFileName);
+
+        public void Dispose()
+        {
+            PlatformAccess.Instance.Dispose();
+            if (File.Exists(_lock))
+            {
+                // As the README stops it: kill (SIGTERM) has mono-service run OnStop.
+                using (var kill = Process.Start(new ProcessStartInfo("kill", File.ReadAllText(_lock).Trim()) { UseShellExecute = false }))
+                {
+                    kill.WaitForExit();
+                }
+
+                // mono-service removes its lock file when the service has stopped.
+                for (var i = 0; i < 100 && File.Exists(_lock); i++)
+                {
+                    Thread.Sleep(200);
+                }
+
+                File.Delete(_lock);
+            }
+
+            using (var key = Registry.LocalMachine.CreateSubKey(AppInfo.Pro4RegistrySubPath))
+            {
+                for (var i = 0; i < Names.Length; i++)
+                {
+                    if (_saved[i] == null)
+                    {
+                        key.DeleteValue(Names[i], false);
+                    }
+                    else
+                    {
+                        key.SetValue(Names[i], _saved[i]);
+                    }
+                }
+            }
+
+            Directory.Delete(DataFolder, true);
+        }
+    }
+
+    public class ServiceTests : IClassFixture<RunningService>
+    {
+        private readonly RunningService _service;
+
+        public ServiceTests(RunningService service)
+        {
+            _service = service;
+        }
+
+        private bool Connect()
+        {
+            for (var i = 0; i < 30; i++)
+            {
+                if (PlatformAccess.Instance.Connect(_service.DataBase, null, true))
+                {
+                    return true;
+                }
+
+                Thread.Sleep(500);
+            }
+
+            return false;
+        }
+
+        [Fact]
+        public async Task UpdateConfigIsAnsweredByTheService()
+        {
+            var answer = new TaskCompletionSource<UmbrellaCommand>();
+            PlatformAccess.Instance.CallbackActionCommand = command =>
+            {
+                if (command.Type == CommandType.UpdateConfigComplete)
+                {
+                    answer.TrySetResult(command);
+                }
+
+                return Task.CompletedTask;
+            };
+            Assert.True(Connect());
+
+            Assert.True(PlatformAccess.Instance.UpdateConfig(false));
+
+            Assert.Same(answer.Task, await Task.WhenAny(answer.Task, Task.Delay(20000)));
+            Assert.True(File.Exists(Path.Combine(_service.DataFolder, "user", "setting.ini")));
+        }
+    }
+}
