@@ -1,13 +1,19 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Linq;
+using System.Threading.Tasks;
 using System.Reactive.Subjects;
+using System.Windows;
 using Bralenix.Services;
 using Bralenix.ViewModels.ContentVMs;
 using Umbrella.Common.ApplicationCommunication.Command;
+using Umbrella.Common.ApplicationCommunication.PlatformAccess;
 using Umbrella.Common.Data.AutoProvisioning;
 using Umbrella.Common.Data.ConfigurationControl;
 using Umbrella.Common.Data.TaskLog;
+using Umbrella.Common.Data.TaskStatus;
+using TaskStatus = Bralenix.ViewModels.ContentVMs.TaskStatus;
 
 namespace Bralenix.ViewModels;
 /// <summary>

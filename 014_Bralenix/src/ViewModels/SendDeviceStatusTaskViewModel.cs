@@ -1,13 +1,18 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Linq;
 using System.Reactive.Subjects;
+using System.Windows;
 using Bralenix.Services;
 using Bralenix.ViewModels.ContentVMs;
 using Umbrella.Common.ApplicationCommunication.Command;
+using Umbrella.Common.ApplicationCommunication.PlatformAccess;
 using Umbrella.Common.Data.AutoProvisioning;
 using Umbrella.Common.Data.ConfigurationControl;
 using Umbrella.Common.Data.TaskLog;
+using Umbrella.Common.Data.TaskStatus;
+using TaskStatus = Bralenix.ViewModels.ContentVMs.TaskStatus;
 
 namespace Bralenix.ViewModels;
 /// <summary>
@@ -103,7 +108,7 @@ public sealed class SendDeviceStatusTaskViewModel : TaskViewModel
     public override async void ClearBudge()
     {
         // Clean badge of device notification task history asynchronously
-        await PlatformAccess.Instance.ClearTaskStatusDataAsync(TaskStatusData.TaskType.DeviceNotification).ConfigureAwait(true);
+        await PlatformAccess.Instance.ClearTaskStatusDataAsync(TaskStatusData.TaskType.DeviceStatus).ConfigureAwait(true);
     }
 
     /// <summary>

@@ -8,6 +8,7 @@ using System.Reactive.Linq;
 using System.Reactive.Subjects;
 using Umbrella.Common.Data.Device;
 using Umbrella.Common.Data.Phoenix;
+using Umbrella.Common.Util;
 
 namespace Bralenix.ViewModels.ContentVMs
 {
@@ -84,6 +85,58 @@ namespace Bralenix.ViewModels.ContentVMs
         public ReactiveProperty<string> SupplyCartridgeNumberK { get; } = new ReactiveProperty<string>();
         public ReactiveProperty<string> AzureProfile { get; } = new ReactiveProperty<string>();
 
+        public ReactiveProperty<bool> NeedUpdateCertificateFlag { get; } = new ReactiveProperty<bool>();
+        public ReactiveProperty<SupplyInfo> TonerInkVolume { get; } = new ReactiveProperty<SupplyInfo>();
+
+        // Columns of the device list (ColumnSetting) shown straight from the device data.
+        public string ActivatedFunctions => Data.ActivatedFunctions;
+        public int? TotalPageCount => Data.TotalPageCount;
+        public int? ColorPageCount => Data.ColorPageCount;
+        public int? MonochromePageCount => Data.MonochromePageCount;
+        public ConnectionType ConnectionType => Data.ConnectionType;
+        public string CustomUiVersion => Data.CustomUiVersion;
+        public string DeviceLogString => Data.DeviceLogProfilesString;
+        public string DeviceNotificationString => Data.NotificationProfilesString;
+        public DateTimeOffset InitialDiscoveryDate => Data.InitialDiscoveryDate;
+        public string InitialDiscoveryDateShow => Data.InitialDiscoveryDateString;
+        public string LastUpdateDateShow => Data.LastUpdateDateString;
+        public string InstalledTemplates => Data.TemplateFilesString;
+        public string InstalledDataBases => Data.DatabaseFilesString;
+        public string Client => Data.EdgeClientName;
+        public BrotherOnlineRegistrationStatus BrotherOnlineStatus => Data.BrotherOnlineRegistrationStatus;
+        public string PcRegionLanguage => Data.PcRegionLanguage;
+        public bool? SupplyUrlExits => Data.SupplyUrlExits;
+
+        // Columns whose values the device data does not hold: they show empty.
+        public string TonerInkGenuineInfoBlack { get; set; }
+        public string TonerInkGenuineInfoCyan { get; set; }
+        public string TonerInkGenuineInfoMagenta { get; set; }
+        public string TonerInkGenuineInfoYellow { get; set; }
+        public string DrumGenuineInfo { get; set; }
+        public string BatteryLevel { get; set; }
+        public string BatteryHealthLevel { get; set; }
+        public string BatteryChargeCycle { get; set; }
+        public string DataEncryption { get; set; }
+        public string MediaTypeSetting { get; set; }
+        public string MediaWidthSetting { get; set; }
+        public string MediaLengthSetting { get; set; }
+        public string PclFilter { get; set; }
+        public string PjlFilter { get; set; }
+        public string SecurityVersion { get; set; }
+        public string TotalCutCount { get; set; }
+        public string TotalFullCutCount { get; set; }
+        public string TotalHalfCutCount { get; set; }
+        public string TotalPagesScanned { get; set; }
+        public string TotalPrintLength { get; set; }
+
+        // What the device supports (Umbrella.Common.Util.DeviceDataSupported).
+        public bool IsFirmwareUpdateSupported() => Data.IsFirmwareUpdateSupported();
+        public bool IsRebootDeviceSupported() => Data.IsRebootDeviceSupported();
+        public bool IsResetNetworkSettingsSupported() => Data.IsResetNetworkSettingsSupported();
+        public bool IsSendCustomUiFileSupportDevice() => Data.IsSendCustomUiFileSupport();
+        public bool IsCustomUiWriteLockSupportDevice() => Data.IsCustomUiWriteLockSupport();
+        public bool IsBrotherOnlineRegistrationSupportDevice() => Data.IsBrotherOnlineRegistrationSupport();
+
         /// <summary>Takes the values of the device data into the shown properties.</summary>
         public void UpdateDeviceData(DeviceData d)
         {
@@ -122,6 +175,8 @@ namespace Bralenix.ViewModels.ContentVMs
             SupplyCartridgeNumberY.Value = d.SupplyCartridgeNumberY;
             SupplyCartridgeNumberK.Value = d.SupplyCartridgeNumberK;
             AzureProfile.Value = d.AzureProfile;
+            NeedUpdateCertificateFlag.Value = d.NeedUpdateCertificateFlag;
+            TonerInkVolume.Value = new SupplyInfo(d);
             DeviceLogProfiles.Clear();
             d.DeviceLogProfiles.ForEach(DeviceLogProfiles.Add);
             NotificationProfiles.Clear();
