@@ -89,34 +89,28 @@ namespace Bralenix.Services
             string errorMessage = string.Empty;
             switch (result)
             {
-                case SmtpWrapperResult.Succeeded:
+                case SmtpWrapperResult.Success:
                     errorMessage = string.Empty;
                     break;
-                case SmtpWrapperResult.AuthNotSupportedByClient:
+                case SmtpWrapperResult.ErrorCryptNotsupported:
                     errorMessage = Resources.Message_Error_CryptNotsupported;
                     break;
-                case SmtpWrapperResult.CertNotsufficient:
+                case SmtpWrapperResult.ErrorCryptCertFailed:
                     errorMessage = Resources.Message_Error_CryptCertFailed;
                     break;
-                case SmtpWrapperResult.AccessDeniedToRelayMailByClient:
-                case SmtpWrapperResult.MailBoxUnavailable:
-                case SmtpWrapperResult.ExceededStorageAllocation:
-                case SmtpWrapperResult.MailboxNameDisallowed:
+                case SmtpWrapperResult.ErrorSmtpAccess:
                     errorMessage = Resources.Message_Error_SmtpAccess;
                     break;
-                case SmtpWrapperResult.AuthNotSupportedByServer:
+                case SmtpWrapperResult.ErrorAuthNotsupported:
                     errorMessage = Resources.Message_Error_AuthNotsupported;
                     break;
-                case SmtpWrapperResult.ClientChallengeRejectedByServer:
+                case SmtpWrapperResult.ErrorAuthNotsupported1:
                     errorMessage = Resources.Message_Error_AuthNotsupported1;
                     break;
-                case SmtpWrapperResult.AuthNotSucceedBySmtpError:
+                case SmtpWrapperResult.ErrorAuthFailSmtp:
                     errorMessage = Resources.Message_Error_AuthFailSmtp;
                     break;
-                case SmtpWrapperResult.Failed:
-                case SmtpWrapperResult.Cancelled:
-                case SmtpWrapperResult.ServerDisconnected:
-                case SmtpWrapperResult.Aborted:
+                case SmtpWrapperResult.ErrorFailure:
                     errorMessage = Resources.Message_Error_Internal;
                     break;
                 default:

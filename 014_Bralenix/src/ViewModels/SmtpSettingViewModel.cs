@@ -242,7 +242,7 @@ namespace Bralenix.ViewModels
 				}
 			}
 
-			SmtpWrapperResult ret = SmtpWrapperResult.Failed;
+			SmtpWrapperResult ret = SmtpWrapperResult.ErrorFailure;
 			// The connection attempt runs off the UI thread, with a 30 passed to CheckMailServer,
 			// and signals CloseSubject on the dispatcher when done so the waiting dialog closes.
 			Task f = new Task(

@@ -448,6 +448,36 @@ namespace Umbrella.Common.ApplicationCommunication.PlatformAccess
                 DeviceTask(deviceId, password, new DeviceActionCommon()));
         }
 
+        public Task<int> ExportApplicationDataAsync(string exportPath)
+        {
+            return RunScenarioAsync(DeviceActionScenarioData.ActionType.ExportApplicationData, 0,
+                DeviceTask(null, null, new DeviceActionCommon { ExportApplicationData = new ExportApplicationData { ExportPath = exportPath } }));
+        }
+
+        public Task<int> ImportApplicationDataAsync(string importPath)
+        {
+            return RunScenarioAsync(DeviceActionScenarioData.ActionType.ImportApplicationData, 0,
+                DeviceTask(null, null, new DeviceActionCommon { ImportApplicationData = new ImportApplicationData { ImportPath = importPath } }));
+        }
+
+        public Task<int> DeviceLogTestAsync(string profileId, string emailTo)
+        {
+            return RunScenarioAsync(DeviceActionScenarioData.ActionType.DeviceLogManagement, DeviceActionScenarioData.ActionTypeSubLogManagement.LogTest,
+                new ActionParameter { TestTask = new TestTask { DeviceLogTest = new DeviceLogTest { DeviceLogProfile = profileId, EmailTo = emailTo } } });
+        }
+
+        public Task<int> DeviceNotificationTestAsync(string profileId, string emailTo)
+        {
+            return RunScenarioAsync(DeviceActionScenarioData.ActionType.NotificationTest, DeviceActionScenarioData.ActionTypeSubNotificationManagement.Test,
+                new ActionParameter { TestTask = new TestTask { DeviceNotificationTest = new DeviceNotificationTest { DeviceNotificationProfile = profileId, EmailTo = emailTo } } });
+        }
+
+        public Task<int> ExportDeviceListTestAsync(string profileId, string emailTo)
+        {
+            return RunScenarioAsync(DeviceActionScenarioData.ActionType.OutputListManagement, DeviceActionScenarioData.ActionTypeSubOutputListManagement.ExportTest,
+                new ActionParameter { TestTask = new TestTask { ExportDeviceListTest = new ExportDeviceListTest { ExportDeviceListProfile = profileId, EmailTo = emailTo } } });
+        }
+
         private static ActionParameter DeviceTask(List<string> deviceId, string password, DeviceActionCommon action)
         {
             return new ActionParameter { DeviceId = deviceId, InstantTask = new InstantTask { DevicePassword = password, DeviceActionCommon = action } };
