@@ -215,7 +215,7 @@ namespace Bralenix.Services
             return vm.GetSetting();
         }
 
-        public (bool, DeviceMasterSettingsProfile) ShowDeviceMasterSettingsProfileDialog(
+        public (bool isOk, DeviceMasterSettingsProfile profile) ShowDeviceMasterSettingsProfileDialog(
              DeviceMasterSettingsProfile profile, List<string> profileNameList)
         {
             var dialog = new DeviceMasterSettingsProfileDialog();

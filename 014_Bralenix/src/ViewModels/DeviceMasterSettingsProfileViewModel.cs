@@ -295,7 +295,7 @@ namespace Bralenix.ViewModels
 		/// Builds a new profile from the current view state. The bool is true only after validation
 		/// passed and the window was closed by OK.
 		/// </summary>
-		public (bool, DeviceMasterSettingsProfile) GetSettings()
+		public (bool, DeviceMasterSettingsProfile profile) GetSettings()
 		{
 			var settings = new DeviceMasterSettingsProfile
 			               {

@@ -223,7 +223,7 @@ namespace Bralenix.ViewModels
             }
         }
 
-        public (ConfigurationSectionEmailServerSettings, ConfigurationSectionSmtpSettings) GetSetting()
+        public (ConfigurationSectionEmailServerSettings ess, ConfigurationSectionSmtpSettings ss) GetSetting()
         {
             // Writes the current selection into the deep copy, so the settings passed in are never
             // changed.

@@ -210,7 +210,7 @@ namespace Bralenix.ViewModels
         /// SNMP設定のアクセプトと設定を取得する。
         /// </summary>
         /// <returns>(SNMP設定のアクセプト、SNMP設定)</returns>
-        public (bool, ConfigurationSectionSNMP) GetSnmpSetting()
+        public (bool, ConfigurationSectionSNMP setting) GetSnmpSetting()
         {
             // Writes the edited values into the copied section and returns it; calling this again
             // overwrites the same instance.
@@ -243,7 +243,7 @@ namespace Bralenix.ViewModels
         /// Proxy設定のアクセプトと設定を取得する。
         /// </summary>
         /// <returns>(Proxy設定のアクセプト、Proxy設定)</returns>
-        public (bool, ConfigurationSectionProxy) GetProxySetting()
+        public (bool, ConfigurationSectionProxy setting) GetProxySetting()
         {
             // Like GetSnmpSetting, updates and returns the same copied instance rather than the
             // shared one.
