@@ -86,7 +86,7 @@ namespace BackgroundService.Tests
         }
     }
 
-    public class ServiceTests : IClassFixture<RunningService>
+    public class ServiceTests : IClassFixture<RunningService>, IClassFixture<UmbrellaPF.Tests.PrinterFixture>
     {
         private readonly RunningService _service;
 
@@ -129,6 +129,28 @@ namespace BackgroundService.Tests
 
             Assert.Same(answer.Task, await Task.WhenAny(answer.Task, Task.Delay(20000)));
             Assert.True(File.Exists(Path.Combine(_service.DataFolder, "user", "setting.ini")));
+        }
+    
+        [Fact]
+        public async Task AddDeviceScenarioSentByAProgramIsRunByTheService()
+        {
+            Assert.True(Connect());
+
+            await PlatformAccess.Instance.AddDeviceAsync(new System.Collections.Generic.List<string> { UmbrellaPF.Tests.PrinterFixture.Address }, null);
+
+            // The scenario is stored with its schedule, read back by the service and run.
+            for (var i = 0; i < 120; i++)
+            {
+                var devices = await PlatformAccess.Instance.GetDeviceAsync();
+                if (devices != null && devices.Exists(d => d.Serial == "E00000001"))
+                {
+                    return;
+                }
+
+                await Task.Delay(500);
+            }
+
+            Assert.Fail("the service did not run the add-device scenario");
         }
     }
 }

@@ -480,7 +480,7 @@ namespace Umbrella.Common.ApplicationCommunication.PlatformAccess
 
         private static ActionParameter DeviceTask(List<string> deviceId, string password, DeviceActionCommon action)
         {
-            return new ActionParameter { DeviceId = deviceId, InstantTask = new InstantTask { DevicePassword = password, DeviceActionCommon = action } };
+            return new ActionParameter { DeviceId = deviceId ?? new List<string>(), InstantTask = new InstantTask { DevicePassword = password, DeviceActionCommon = action } };
         }
 
         #endregion

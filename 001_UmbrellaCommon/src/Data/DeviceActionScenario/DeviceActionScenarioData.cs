@@ -72,7 +72,9 @@ namespace Umbrella.Common.Data.DeviceActionScenario
             DeviceSettingManagement = Deploy,
             DeployCustomUi = CustomUiDeploy,
             ManageSolution = LightSolution, Management = LightSolution,
-            OnlineRegistration = BrotherOnlineRegistration, ProductRegistration = BrotherOnlineRegistration,
+            OnlineRegistration = BrotherOnlineRegistration,
+            // the service's instant worker runs ProductRegistration as the add-device job (DoAddDeviceAsync, which reads AddDeviceRemote)
+            ProductRegistration = AddDeviceRemote,
             AutoConfigure = AutoConfiguration, ApplyConfig = AutoConfiguration,
             BackUpDeviceSettings = RetrieveDeviceSettings,
             DeviceMaster = DeviceMasterSettings, DeviceMasterSettingsData = DeviceMasterSettings, DeviceMasterSettingManagement = DeviceMasterSettings,
@@ -219,10 +221,11 @@ namespace Umbrella.Common.Data.DeviceActionScenario
             Wait = Waiting,
             Queueing,
             Standby,
+            // the service queues a scenario for its worker as InProcess, and the worker runs it in Standby
+            InProcess = Standby,
             Started,
             Running,
             InProgress,
-            InProcess = InProgress,
             Processing,
             ExecutingScenario,
             Execute,
@@ -387,6 +390,18 @@ namespace Umbrella.Common.Data.DeviceActionScenario
 
         [NotMapped]
         public List<ScheduleParameter> ScheduleParameterList { get; set; } = new List<ScheduleParameter>();
+
+        /// <summary>
+        /// JSON text column backing ScheduleParameterList, as a profile keeps its schedule, so a
+        /// scenario read back from the database still has its schedule.
+        /// </summary>
+        [Db(DbAttribute.DbAttributeType.DbTypeText)]
+        [Newtonsoft.Json.JsonIgnore]
+        public string ScheduleParameterListString
+        {
+            get { return Util.JsonUtil.GetStringFromClassList(ScheduleParameterList); }
+            set { ScheduleParameterList = Util.JsonUtil.GetClassListFromString<ScheduleParameter>(value) ?? new List<ScheduleParameter>(); }
+        }
 
         /// <summary>The result parameter JSON.</summary>
         [Db(DbAttribute.DbAttributeType.DbTypeText)]
