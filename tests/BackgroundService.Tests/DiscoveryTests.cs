@@ -13,6 +13,7 @@ using Xunit;
 namespace BackgroundService.Tests
 {
     /// <summary>The service's add-device (discovery) scenario against the stand-in printer, into a database of their own.</summary>
+    [Collection("printer")]
     public class DiscoveryTests : IClassFixture<PrinterFixture>, IDisposable
     {
         private readonly string _dir = Path.Combine(Path.GetTempPath(), "bgstest-" + Guid.NewGuid().ToString("N"));

@@ -86,6 +86,7 @@ namespace BackgroundService.Tests
         }
     }
 
+    [Collection("printer")]
     public class ServiceTests : IClassFixture<RunningService>, IClassFixture<UmbrellaPF.Tests.PrinterFixture>
     {
         private readonly RunningService _service;
