@@ -21,5 +21,7 @@ namespace Umbrella.Common.Data.Azure
         /// Stays null until assigned, because no empty list is created here.
         /// </summary>
         public List<ConfigurationSchedule> SectionDeviceTargetSchedule { get; set; }
+
+        public string ClientVersion { get; set; }
     }
 }

@@ -2080,6 +2080,9 @@ namespace Umbrella.Common.Data.Device
         [Db(DbAttribute.DbAttributeType.DbTypeText)]
         public string DatabaseFilesString { get; set; } = string.Empty;
 
+        [Db(DbAttribute.DbAttributeType.DbTypeInteger)]
+        public int? DatabaseAvailableMemory { get; set; }
+
         #endregion
     }
 }

@@ -14,8 +14,8 @@ namespace Umbrella.Common.Data.DiscoveryAutomation
         // used by 010 (the service)
         Product = ModelName, SmartFilter = SmartFilterID,
         // used by 014
-        Model,
-        PrinterFunction,
-        SerialNo,
+        Model = ModelName,
+        PrinterFunction = SmartFilterID,
+        SerialNo = SerialNumber,
     }
 }

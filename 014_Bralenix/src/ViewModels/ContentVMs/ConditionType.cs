@@ -31,5 +31,7 @@ namespace Bralenix.ViewModels.ContentVMs
         DeviceMasterSettings = 17,
 
         Client = 18,
+
+        All = 3800,
     }
 }

@@ -53,8 +53,8 @@ namespace Bralenix.ViewModels.ContentVMs
         public AssociateActionViewModel(ApplyActionType type, string conditionName, string id)
         {
             Id = id;
-            ItemName = new ReactiveProperty<string>(TypeToItemName(type));
-            Type = new ReactiveProperty<ProfileType>(type);
+            ItemName = new ReactiveProperty<string>(TypeToItemName((ProfileType)type));
+            Type = new ReactiveProperty<ProfileType>((ProfileType)type);
             Condition = new ReactiveProperty<string>(conditionName);
         }
 

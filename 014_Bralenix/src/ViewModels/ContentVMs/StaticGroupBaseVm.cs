@@ -3,6 +3,7 @@ using NLog;
 using Reactive.Bindings;
 using Umbrella.Common.Data.ConfigurationControl;
 using System.Collections.Generic;
+using System.Linq;
 using Bralenix.Properties;
 using Umbrella.Common.Data.Device;
 using Umbrella.Common.Util;

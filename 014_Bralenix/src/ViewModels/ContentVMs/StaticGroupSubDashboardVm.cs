@@ -4,6 +4,7 @@ using NLog;
 using Reactive.Bindings;
 using System;
 using System.Collections.ObjectModel;
+using System.Linq;
 using System.Reactive.Subjects;
 using System.Windows;
 using Umbrella.Common.Data.ConfigurationControl;
@@ -33,6 +34,19 @@ namespace Bralenix.ViewModels.ContentVMs
         public ReactiveProperty<string> HeaderWithCount { get; }
 
         public Action<bool> SetSubIsSelect { get; }
+
+        /// <summary>The dashboard copy of a group below parent, with the same name, devices and groups below it as subVm; selecting it reaches the parent through setParentIsSelect.</summary>
+        public StaticGroupSubDashboardVm(GroupVm parent, StaticGroupSubVm subVm, Action<bool> setParentIsSelect)
+            : base(subVm.NoteType, subVm.GroupName.Value, subVm.DeviceIdList.Value.ToList(), subVm.AllDeviceIds, subVm.GroupId.Value)
+        {
+            ParentNodeVm = parent;
+            Group = subVm.GetGroupInfo();
+            SetSubIsSelect = setParentIsSelect;
+            IsExpanded = new ReactiveProperty<bool>(subVm.IsExpanded.Value);
+            HeaderWithCount = new ReactiveProperty<string>(GroupName.Value + " " + Number.Value);
+            SubMenu = new ReactiveProperty<ObservableCollection<StaticGroupDashboardBaseVm>>(new ObservableCollection<StaticGroupDashboardBaseVm>(
+                subVm.SubMenu.Value.Select(s => new StaticGroupSubDashboardVm(this, s, x => IsSelect.Value = x))));
+        }
 
         /// <summary>
         /// Static, so one stream carries the selection flag together with its sender for every

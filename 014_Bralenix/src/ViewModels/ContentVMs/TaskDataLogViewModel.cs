@@ -13,6 +13,7 @@ using Umbrella.Common.Data.DeviceActionScenario;
 using Umbrella.Common.Data.DiscoveryAutomation;
 using Umbrella.Common.Data.Result;
 using Umbrella.Common.Data.TaskLog;
+using TaskLog = Umbrella.Common.Data.TaskLog;
 using Umbrella.Common.Util;
 using Umbrella.Common.Util.AutoConfiguration;
 
@@ -241,38 +242,38 @@ namespace Bralenix.ViewModels.ContentVMs
         {
             profile.TargetDeviceFilters.ForEach(n =>
             {
-                switch (n.Type)
+                switch ((ConditionType)n.Type)
                 {
                     case ConditionType.IpAddress:
 
-                        var targetVm1 = new TargetItemViewModel(n.Type, string.Empty, string.Empty, string.Empty, string.Empty, n.Filter, string.Empty, string.Empty);
+                        var targetVm1 = new TargetItemViewModel((ConditionType)n.Type, string.Empty, string.Empty, string.Empty, string.Empty, n.Filter, string.Empty, string.Empty);
                         this.TargetItemList.Add(targetVm1);
                         break;
                     case ConditionType.MacAddress:
-                        var targetVm2 = new TargetItemViewModel(n.Type, string.Empty, string.Empty, string.Empty, string.Empty, string.Empty, n.Filter, string.Empty);
+                        var targetVm2 = new TargetItemViewModel((ConditionType)n.Type, string.Empty, string.Empty, string.Empty, string.Empty, string.Empty, n.Filter, string.Empty);
                         this.TargetItemList.Add(targetVm2);
                         break;
                     case ConditionType.ModelName:
-                        var targetVm3 = new TargetItemViewModel(n.Type, string.Empty, string.Empty, n.Filter, string.Empty, string.Empty, string.Empty, string.Empty);
+                        var targetVm3 = new TargetItemViewModel((ConditionType)n.Type, string.Empty, string.Empty, n.Filter, string.Empty, string.Empty, string.Empty, string.Empty);
                         this.TargetItemList.Add(targetVm3);
                         break;
                     case ConditionType.NodeName:
-                        var targetVm4 = new TargetItemViewModel(n.Type, string.Empty, string.Empty, string.Empty, n.Filter, string.Empty, string.Empty, string.Empty);
+                        var targetVm4 = new TargetItemViewModel((ConditionType)n.Type, string.Empty, string.Empty, string.Empty, n.Filter, string.Empty, string.Empty, string.Empty);
                         this.TargetItemList.Add(targetVm4);
                         break;
                     case ConditionType.SerialNumber:
-                        var targetVm5 = new TargetItemViewModel(n.Type, string.Empty, string.Empty, string.Empty, string.Empty, string.Empty, string.Empty, n.Filter);
+                        var targetVm5 = new TargetItemViewModel((ConditionType)n.Type, string.Empty, string.Empty, string.Empty, string.Empty, string.Empty, string.Empty, n.Filter);
                         this.TargetItemList.Add(targetVm5);
                         break;
                     case ConditionType.SmartFilterId:
-                        var targetVm6 = new TargetItemViewModel(n.Type, n.SmartFilterName, n.Filter, string.Empty, string.Empty, string.Empty, string.Empty, string.Empty);
+                        var targetVm6 = new TargetItemViewModel((ConditionType)n.Type, n.SmartFilterName, n.Filter, string.Empty, string.Empty, string.Empty, string.Empty, string.Empty);
                         this.TargetItemList.Add(targetVm6);
                         break;
                 }
 
                 // Every filter except a smart filter adds one to the target count. Smart filters
                 // are listed but not counted.
-                if (n.Type != ConditionType.SmartFilterId)
+                if ((ConditionType)n.Type != ConditionType.SmartFilterId)
                 {
                     var targetNum = 0;
                     // TryParse leaves targetNum at 0 when the text is not a plain number, so
@@ -286,7 +287,7 @@ namespace Bralenix.ViewModels.ContentVMs
             // A filter of type All, or any filter containing a "*" wildcard, can match an
             // open-ended set. The count is marked with a single "+", for example "2" becomes "2+".
             // The Contains check keeps it from being appended twice.
-            if (profile.TargetDeviceFilters.Any(n => n.Type == ConditionType.All || n.Filter.Contains("*")))
+            if (profile.TargetDeviceFilters.Any(n => (ConditionType)n.Type == ConditionType.All || n.Filter.Contains("*")))
             {
                 if (!this.Target.Value.Contains("+"))
                 {
@@ -486,7 +487,7 @@ namespace Bralenix.ViewModels.ContentVMs
                 // configuration. A profile that points at settings which no longer exist cannot be
                 // enabled.
                 this.IsEnable.Value = autoConfigurationTaskData.CanBecomeActive(configuration, MainWindowViewModel.GlobalDmsProfileList);
-                this.TotalAppliedDeviceNum.Value = autoConfigurationTaskData.TotalAppliedDeviceNum;
+                this.TotalAppliedDeviceNum.Value = autoConfigurationTaskData.AppliedDeviceNum;
                 // The stored Active flag is kept so the code can tell whether the enablement check
                 // changed the status shown.
                 var prevStatus = autoConfigurationTaskData.Active ?

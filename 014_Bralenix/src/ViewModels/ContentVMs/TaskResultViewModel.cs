@@ -208,7 +208,7 @@ namespace Bralenix.ViewModels.ContentVMs
                 var parentVm = new TaskResultViewModel();
                 SetFilterName(targetDeviceFilter, parentVm);
                 // Counts only completed results, so 3 discovered with 2 complete shows 2.
-                parentVm.CustomStatus.Value = string.Format(Res.Common_DeviceResult_Info_DiscoveredNum, deviceResults.Count(d => d.Result.IsComplete()));
+                parentVm.CustomStatus.Value = string.Format(Res.Common_DeviceResult_Info_DiscoveredNum, deviceResults.Count(d => AutoConfigurationUtil.IsComplete(d.Result)));
                 parentVm.IsActurallyDevice.Value = false;
                 vmGroup.Add(parentVm);
             }

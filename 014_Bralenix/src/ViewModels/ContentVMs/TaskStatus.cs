@@ -25,5 +25,7 @@ namespace Bralenix.ViewModels.ContentVMs
         Error,
 
         Attention,
+
+        WorkingStart,
     }
 }

@@ -11,7 +11,7 @@ namespace Bralenix.ViewModels.ContentVMs
         {
             this.Key = new ReactiveProperty<int?>(data.Key);
             this.Size = new ReactiveProperty<string>($"{data.Size}KB");
-            this.Date = new ReactiveProperty<CustomSortTimeString>(new CustomSortTimeString(data.Date, DeviceDataUtil.PreferencesDateFormat));
+            this.Date = new ReactiveProperty<CustomSortTimeString>(new CustomSortTimeString(data.Date, MainWindowViewModel.GlobalConfiguration?.SectionPreferences.DateFormat));
             this.FileName = new ReactiveProperty<string>(data.FileName);
             this.DbName = new ReactiveProperty<string>(data.DbName);
         }
