@@ -368,13 +368,13 @@ namespace Bralenix.ViewModels
                             }
 
                             var loader = new ConfigurationFileLoader();
-                            var result = loader.LoadDefaultConfigurationControl(configuration: this.Configuration);
+                            var result = loader.LoadDefaultConfigurationControl(oldConfig: this.Configuration);
 
-                            if (result.IsLoad)
+                            if (result.Item2)
                             {
                                 // A deep copy, so later changes to the loader's result cannot
                                 // reach this view model.
-                                this.Configuration = result.ControlInfo.DeepCopy();
+                                this.Configuration = result.Item1.DeepCopy();
                             }
                         });
             this.ShowSnackBarAction = showSnackBar;
@@ -409,7 +409,7 @@ namespace Bralenix.ViewModels
             // The count covers only visible working tasks, e.g. 3 working rows with one collapsed
             // gives "Header (2)".
             this.HeaderWithNumber.Value = this.Header.Value + " (" + this.WorkingTaskList.Value!.Count(n => n.IsVisible.Value == System.Windows.Visibility.Visible) + ")";
-            this.SelectedTask = new ReactiveProperty<TaskDataLogViewModel>(null);
+            this.SelectedTask = new ReactiveProperty<TaskDataLogViewModel>((TaskDataLogViewModel)null);
 
             // 指定されたタスクの紐づくボタンを有効化
             this.SelectedTask.Subscribe(x =>
@@ -801,7 +801,7 @@ namespace Bralenix.ViewModels
                     {
                         NodeName = dev.NodeName.Value,
                         MacAddress = dev.MacAddress.Value,
-                        IpAddress = dev.IpAddress.Value.Ip.Value,
+                        IpAddress = dev.IpAddress.Value,
                     },
                 };
                 var task = new TaskResultViewModel(result, false, this.Configuration);

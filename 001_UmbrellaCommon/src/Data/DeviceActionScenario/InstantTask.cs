@@ -61,6 +61,7 @@ namespace Umbrella.Common.Data.DeviceActionScenario
         [JsonProperty("device_password")] public string DevicePassword;
         /// <summary>How a client PC shows a task the cloud sent it (010's AzureTaskType).</summary>
         [JsonProperty("client_task_display")] public int ClientTaskDisplay;
+        [JsonProperty("client_action_common")] public ClientActionCommon ClientActionCommon;
     }
         
     public class DeviceActionNetwork

@@ -469,5 +469,8 @@ namespace Umbrella.Common.Data.Result
         MupRegister_NcpUsApproveError, MupRegister_NcpUsErrorAlreadyExist, MupRegister_NcpUsErrorAlreadyExistDiffAppId,
         MupRegister_NcpUsErrorAlreadyExistAppIdNotSpecified, MupRegister_NcpUsErrorAlreadyExistDiffProvision,
         MupRegister_NcpUsErrorAlreadyExistOther, MupRegister_DeviceAuthError, MupRegister_Failed,
+        // used by 014's result converters: a client's results (UWF: its write filter)
+        Waitting = Waiting, DeviceNotSupported = NotSupported,
+        AlreadyApplied = 3800, RestartNeed, UwfAlreadyChangedError, UwfRebootRequired, UwfNotSupported, DeviceShutdown,
     }
 }
