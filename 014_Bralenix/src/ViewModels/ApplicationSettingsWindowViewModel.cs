@@ -1210,7 +1210,7 @@ namespace Bralenix.ViewModels
 
             // Only unicast errors block saving. Broadcast errors are reported after acceptance by
             // DisplayWarningMessage and never stop the save.
-            if (resultDiscovery.Any(d => d.Error == SettingErrorErrorType.Unicast))
+            if (resultDiscovery.Any(d => d.errorType == SettingErrorErrorType.Unicast))
             {
                 errMsg.Add((Resources.ApplicationSettingsDlg_TabItem_Discovery, UmbrellaUIModules.Properties.Resources.SEARCH_SETTINGS_IP_UNICAST, resultDiscovery.FirstOrDefault().message));
             }
@@ -1277,7 +1277,7 @@ namespace Bralenix.ViewModels
         public void DisplayWarningMessage(Func<string, MessageDialogViewModel.MessageType, bool?> showMessage)
         {
             var resultDiscovery = this.DeviceDiscoveryMethodVm.Value.GetErrors().ToList();
-            resultDiscovery.Where(d => d.Error == SettingErrorErrorType.Broadcast).ToList().ForEach(d => showMessage(d.message, MessageDialogViewModel.MessageType.Error));
+            resultDiscovery.Where(d => d.errorType == SettingErrorErrorType.Broadcast).ToList().ForEach(d => showMessage(d.message, MessageDialogViewModel.MessageType.Error));
         }
 
         /// <summary>

@@ -22,6 +22,7 @@ using Umbrella.Common.Data.DeviceActionScenario;
 using Umbrella.Common.Data.Log;
 using Umbrella.Common.Data.TaskLog;
 using Umbrella.Common.Data.TaskStatus;
+using TaskStatus = Bralenix.ViewModels.ContentVMs.TaskStatus;
 using Umbrella.Common.Log;
 
 namespace Bralenix.ViewModels

@@ -20,6 +20,7 @@ using Umbrella.Common.Data.ConfigurationControl;
 using Umbrella.Common.Data.DeviceActionScenario;
 using Umbrella.Common.Data.TaskLog;
 using Umbrella.Common.Data.TaskStatus;
+using TaskStatus = Bralenix.ViewModels.ContentVMs.TaskStatus;
 
 namespace Bralenix.ViewModels
 {

@@ -20,7 +20,7 @@ namespace Bralenix.ViewModels {
     /// An empty ID is accepted and can be saved; otherwise every character must be printable ASCII
     /// (space through tilde) or whitespace.
     /// </summary>
-    public (bool canBeSaved, string errorMessage) CheckSetting() {
+    public (bool check, string msg) CheckSetting() {
       if (SolutionId.Value == string.Empty) {
         return (true, string.Empty);
       }
