@@ -11,7 +11,7 @@ namespace Bralenix.Services
     /// </summary>
     public interface IApplicationSettingWindowService
     {
-        (bool result, ConfigurationSchedule scheduleInfo) ShowScheduleSettingWindow(
+        (bool Result, ConfigurationSchedule schedule) ShowScheduleSettingWindow(
             ConfigurationSchedule scheduleInfo);
 
         (bool isCanceled, string email) ShowEmailSettingWindow(string email, Func<string, bool> isValidDataAction = null);

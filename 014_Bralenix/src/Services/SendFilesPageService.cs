@@ -18,7 +18,7 @@ public class SendFilesPageService : DialogServiceCommon
     /// </summary>
     /// <param name="type">ダイアログのタイプ。初期値は共通鍵ファイルのパスワードダイアログ。</param>
     /// <returns>ダイアログの結果と入力した文字列</returns>
-    public (bool dialogResult, string contents)
+    public (bool passwordResult, string password)
         ShowEnterPasswordDialog(PasswordDialogType type = PasswordDialogType.EdpkFilePassword)
     {
         Views.EnterPasswordDialog dialog = new();

@@ -351,8 +351,8 @@ namespace Bralenix.ViewModels
 
                 // Config is reloaded from the default location. The current Config is replaced
                 // only when the loader reports success in Item2.
-                var result = new ConfigurationFileLoader().LoadDefaultConfigurationControl(filePath: "",
-                    configurationControl: Config);
+                var result = new ConfigurationFileLoader().LoadDefaultConfigurationControl(path: "",
+                    oldConfig: Config);
 
                 //Configファイルを読み込み、
                 if (result.Item2)
@@ -438,37 +438,37 @@ namespace Bralenix.ViewModels
                     case ConditionType.IpAddress:
                         return new TargetDeviceFilter()
                         {
-                            Type = d.TargetItemType,
+                            Type = (TargetDeviceFilterType)d.TargetItemType,
                             Filter = d.IpAddress.Value
                         };
                     case ConditionType.MacAddress:
                         return new TargetDeviceFilter()
                         {
-                            Type = d.TargetItemType,
+                            Type = (TargetDeviceFilterType)d.TargetItemType,
                             Filter = d.MacAddress.Value
                         };
                     case ConditionType.ModelName:
                         return new TargetDeviceFilter()
                         {
-                            Type = d.TargetItemType,
+                            Type = (TargetDeviceFilterType)d.TargetItemType,
                             Filter = d.ModelName.Value
                         };
                     case ConditionType.NodeName:
                         return new TargetDeviceFilter()
                         {
-                            Type = d.TargetItemType,
+                            Type = (TargetDeviceFilterType)d.TargetItemType,
                             Filter = d.NodeName.Value
                         };
                     case ConditionType.SerialNumber:
                         return new TargetDeviceFilter()
                         {
-                            Type = d.TargetItemType,
+                            Type = (TargetDeviceFilterType)d.TargetItemType,
                             Filter = d.SerialNumber.Value
                         };
                     case ConditionType.SmartFilterId:
                         return new TargetDeviceFilter()
                         {
-                            Type = d.TargetItemType,
+                            Type = (TargetDeviceFilterType)d.TargetItemType,
                             Filter = d.SmartGroupId,
                             SmartFilterName = d.SmartFilter.Value,
                         };
@@ -485,11 +485,11 @@ namespace Bralenix.ViewModels
             // are dropped from the list when the task is saved again.
             _profile.TargetDeviceFilters.ForEach(n =>
             {
-                switch (n.Type)
+                switch ((ConditionType)n.Type)
                 {
                     case ConditionType.IpAddress:
                         TargetInfoList.Add(new TargetItemViewModel(
-                            conditionType: n.Type,
+                            conditionType: (ConditionType)n.Type,
                             smartGroupId: Empty,
                             smartName: Empty,
                             modelName: Empty,
@@ -500,7 +500,7 @@ namespace Bralenix.ViewModels
                         break;
                     case ConditionType.MacAddress:
                         TargetInfoList.Add(new TargetItemViewModel(
-                            conditionType: n.Type,
+                            conditionType: (ConditionType)n.Type,
                             smartGroupId: Empty,
                             smartName: Empty,
                             modelName: Empty,
@@ -511,7 +511,7 @@ namespace Bralenix.ViewModels
                         break;
                     case ConditionType.ModelName:
                         TargetInfoList.Add(new TargetItemViewModel(
-                            conditionType: n.Type,
+                            conditionType: (ConditionType)n.Type,
                             smartGroupId: Empty,
                             smartName: Empty,
                             modelName: n.Filter,
@@ -522,7 +522,7 @@ namespace Bralenix.ViewModels
                         break;
                     case ConditionType.NodeName:
                         TargetInfoList.Add(new TargetItemViewModel(
-                            conditionType: n.Type,
+                            conditionType: (ConditionType)n.Type,
                             smartGroupId: Empty,
                             smartName: Empty,
                             modelName: Empty,
@@ -533,7 +533,7 @@ namespace Bralenix.ViewModels
                         break;
                     case ConditionType.SerialNumber:
                         TargetInfoList.Add(new TargetItemViewModel(
-                            conditionType: n.Type,
+                            conditionType: (ConditionType)n.Type,
                             smartGroupId: Empty,
                             smartName: Empty,
                             modelName: Empty,
@@ -544,7 +544,7 @@ namespace Bralenix.ViewModels
                         break;
                     case ConditionType.SmartFilterId:
                         TargetInfoList.Add(new TargetItemViewModel(
-                            conditionType: n.Type,
+                            conditionType: (ConditionType)n.Type,
                             smartGroupId: n.Filter,
                             smartName: n.SmartFilterName,
                             modelName: Empty,
@@ -1020,8 +1020,8 @@ namespace Bralenix.ViewModels
 
             // Config is reloaded after the dialog because the dialog may have saved settings. The
             // profile is replaced only when the dialog returned OK.
-            var result = new ConfigurationFileLoader().LoadDefaultConfigurationControl(filePath: "",
-                configurationControl: Config);
+            var result = new ConfigurationFileLoader().LoadDefaultConfigurationControl(path: "",
+                oldConfig: Config);
 
             var configurationControl = result.Item1;
             //Configファイルを読み込み、
@@ -1053,8 +1053,8 @@ namespace Bralenix.ViewModels
             var (r, configurationControlLocal) =
                 mainWindowService.ShowSetPwdForUnConfiguredDevDialog(_profile);
 
-            var result = new ConfigurationFileLoader().LoadDefaultConfigurationControl(filePath: "",
-                configurationControl: Config);
+            var result = new ConfigurationFileLoader().LoadDefaultConfigurationControl(path: "",
+                oldConfig: Config);
 
             var configurationControl = result.Item1;
             //Configファイルを読み込み、

@@ -23,6 +23,7 @@ using Umbrella.Common.Data.Log;
 using Umbrella.Common.Data.TaskLog;
 using Umbrella.Common.Data.TaskStatus;
 using Umbrella.Common.Log;
+using TaskStatus = Bralenix.ViewModels.ContentVMs.TaskStatus;
 
 namespace Bralenix.ViewModels
 {

@@ -162,7 +162,7 @@ namespace Bralenix.ViewModels
 					this.EdpkPassword = string.Empty;
 					// The extension is compared without its dot and ignoring case. For example,
 					// "a.EDPK" gives "EDPK", which matches "edpk".
-					var fileExtension = txt.Text.GetFileExtension().Replace(".", "");
+					var fileExtension = FolderHelper.GetFileExtension(txt.Text).Replace(".", "");
 					if (fileExtension.Equals("edpk", StringComparison.OrdinalIgnoreCase) ||
 					    fileExtension.Equals("eldpk", StringComparison.OrdinalIgnoreCase))
 					{

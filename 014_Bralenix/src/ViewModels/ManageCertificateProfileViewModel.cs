@@ -302,7 +302,7 @@ namespace Bralenix.ViewModels
         /// Gets the setting profile.
         /// </summary>
         /// <returns>(result, profile)</returns>
-        public (bool result, ManageCertificateProfile profile) GetSettings()
+        public (bool result, ManageCertificateProfile Profile) GetSettings()
         {
             // The profile is always built, even when cancelled. Callers must check result, which
             // is true only after acceptance.

@@ -84,7 +84,7 @@ namespace Bralenix.ViewModels
                 if (canRead.actionType == DeviceActionScenarioData.ActionType.Install)
                 {
                     CloseSubject.OnNext(true);
-                    if (canRead.isRead)
+                    if (canRead.isEnabled)
                     {
                         // The extension is compared without its dot, for example "job.CPJL" gives
                         // "CPJL", which matches Cpjl case-insensitively. A null extension sends

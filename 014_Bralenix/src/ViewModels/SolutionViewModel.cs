@@ -9,7 +9,7 @@ using Umbrella.Common.Data.ConfigurationControl;
 namespace Bralenix.ViewModels {
   public class SolutionViewModel : ViewModel {
     public SolutionViewModel(ConfigurationSectionSolution setting, bool supportSolution = false) {
-      SolutionId = CreateReactiveErrorCheckedProperty(setting, p => p.SolutionProviderId);
+      SolutionId = setting.CreateReactiveErrorCheckedProperty(p => p.SolutionProviderId);
       // Visibility is fixed here from the enabled flag or the support flag and does not follow
       // later changes to either.
       IsVisible = new ReactiveProperty<Visibility>(setting.IsEnable || supportSolution ? Visibility.Visible : Visibility.Collapsed);

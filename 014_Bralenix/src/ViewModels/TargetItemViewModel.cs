@@ -26,14 +26,14 @@ namespace Bralenix.ViewModels
         /// Every text field defaults to an empty string, so a row built with only a type shows
         /// blank cells rather than null.
         /// </summary>
-        public TargetItemViewModel(ContentVMs.ConditionType type, string smartFilter = "", string smartFilterId = "", string modelName = "", string nodeName = "", string ipAddress = "", string macAddress = "", string serialNumber = "")
+        public TargetItemViewModel(ContentVMs.ConditionType conditionType, string smartName = "", string smartGroupId = "", string modelName = "", string nodeName = "", string IpAddress = "", string macAddress = "", string serialNumber = "")
         {
-            TargetItemType = type;
-            SmartFilter = new ReactiveProperty<string>(smartFilter);
-            SmartGroupId = smartFilterId;
+            TargetItemType = conditionType;
+            SmartFilter = new ReactiveProperty<string>(smartName);
+            SmartGroupId = smartGroupId;
             ModelName = new ReactiveProperty<string>(modelName);
             NodeName = new ReactiveProperty<string>(nodeName);
-            IpAddress = new ReactiveProperty<string>(ipAddress);
+            this.IpAddress = new ReactiveProperty<string>(IpAddress);
             MacAddress = new ReactiveProperty<string>(macAddress);
             SerialNumber = new ReactiveProperty<string>(serialNumber);
         }

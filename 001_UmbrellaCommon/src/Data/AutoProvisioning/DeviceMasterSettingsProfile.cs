@@ -43,5 +43,7 @@ namespace Umbrella.Common.Data.AutoProvisioning
             get => Umbrella.Common.Util.JsonUtil.Serialize(ScheduleParameter);
             set => ScheduleParameter = string.IsNullOrEmpty(value) ? new Umbrella.Common.Data.DeviceActionScenario.ScheduleParameter() : Umbrella.Common.Util.JsonUtil.Deserialize<Umbrella.Common.Data.DeviceActionScenario.ScheduleParameter>(value);
         }
+
+        public long? DeviceMasterSettingsId { get; set; }
     }
 }

@@ -86,7 +86,7 @@ namespace Bralenix.ViewModels.AutomationFlow
 
             this.ConfigSmtpSettingCommand.Subscribe(async _ =>{
                 // The dialog gets a deep copy, so edits left unconfirmed never reach this.Config.
-                var result = service.ShowApplicationSettings(DeepCopyHelper.DeepCopy(this.Config), MainWindowViewModel.GlobalDmsProfileList, MainWindowViewModel.GlobalMcProfileList, ApplicationSettingType.EmailServer, allDeviceList);
+                (bool isSuccess, ConfigurationControl AppSettings, List<DeviceMasterSettingsProfile> DmsList, List<ManageCertificateProfile> McList) result = service.ShowApplicationSettings(DeepCopyHelper.DeepCopy(this.Config), MainWindowViewModel.GlobalDmsProfileList, MainWindowViewModel.GlobalMcProfileList, ApplicationSettingType.EmailServer, allDeviceList);
                 
                 //起動している設定ウィンドウを閉じる
                 this._closeWindow();

@@ -126,7 +126,7 @@ namespace Bralenix.ViewModels.AutomationFlow
             CanRead =
                 Bralenix.Models.DbModule.Current.CanReadSubject.ObserveOn(Application.Current.Dispatcher)
                     .Subscribe(canRead => {
-                        Af.IsCanRead = canRead.canRead;
+                        Af.IsCanRead = canRead.isEnabled;
                         Af.CloseSubject.OnNext(true);
                     });
             #endregion
@@ -172,7 +172,7 @@ namespace Bralenix.ViewModels.AutomationFlow
             {
                 if (x.result == CallbackResult.Success)
                 {
-                    var loadResult =
+                    (ConfigurationControl config, bool isSuccess, string errorMessage) loadResult =
                         new ConfigurationFileLoader().LoadDefaultConfigurationControl(null, "", settings, null);
                     if (loadResult.isSuccess)
                     {

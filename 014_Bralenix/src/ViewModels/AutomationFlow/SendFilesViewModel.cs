@@ -103,7 +103,7 @@ namespace Bralenix.ViewModels.AutomationFlow
 
             SolutionSettingCommand.Subscribe(async () =>
             {
-                var result = mainService
+                (bool IsSave, ConfigurationControl UpdatedConfigurationControl, List<DeviceMasterSettingsProfile> DmsProfiles, List<ManageCertificateProfile> McProfiles) result = mainService
                     .ShowApplicationSettings(_config.DeepCopy(), MainWindowViewModel.GlobalDmsProfileList,
                     MainWindowViewModel.GlobalMcProfileList,
                     ApplicationSettingType.Solution, allDeviceList, _supportCpjl);
