@@ -376,6 +376,12 @@ namespace Umbrella.Common.Util
         }
     
 
+        /// <summary>The CSV delimiter that the Preferences section of the user's setting.ini sets.</summary>
+        public static string GetCsvDelimiterFromConfig()
+        {
+            return DelimiterToString(ServiceSetting.ServiceSettingManager.GetSettingData(Path.Combine(AppInfo.UserFolder, "setting.ini")).settingInfo.SectionPreferences.CsvDelimiter);
+        }
+
         /// <summary>The character(s) written between CSV fields for the delimiter setting.</summary>
         public static string DelimiterToString(ConfigurationSectionPreferences.Delimiter delimiter)
         {
@@ -424,16 +430,6 @@ namespace Umbrella.Common.Util
                 Logger.Error(LogCategory.TransferredFilesExport, ex.Message);
                 return (false, ex.Message, string.Empty);
             }
-        }
-
-        /// <summary>
-        /// The list separator chosen in the preferences of the user's setting.ini (a comma while the
-        /// file is missing or holds none).
-        /// </summary>
-        public static string GetCsvDelimiterFromConfig()
-        {
-            var (_, _, config) = ServiceSetting.ServiceSettingManager.GetSettingData(Path.Combine(AppInfo.UserFolder, "setting.ini"));
-            return DelimiterToString(config.SectionPreferences.CsvDelimiter);
         }
     }
 }

@@ -165,9 +165,5 @@ namespace Umbrella.Common.Data.AutoProvisioning
 
         [NotMapped]
         public List<AutoConfigurationResult> AutoConfigurationResultList = new List<AutoConfigurationResult>();
-
-        /// <summary>The devices this profile has been applied to over all its runs.</summary>
-        [NotMapped]
-        public int TotalAppliedDeviceNum => AutoConfigurationResultList.Count(x => x.AlreadyApplied);
     }
 }
