@@ -41,6 +41,20 @@ namespace Umbrella.Common.Util
             }
         }
 
+        /// <summary>Deserialize for value types (tuples, bool): default(T) when the text does not parse.</summary>
+        public static T DeserializeStruct<T>(string json)
+            where T : struct
+        {
+            try
+            {
+                return JsonConvert.DeserializeObject<T>(json);
+            }
+            catch (Exception)
+            {
+                return default(T);
+            }
+        }
+
         /// <summary>
         /// Classをシリアライズ(Json文字列に変換)
         /// </summary>

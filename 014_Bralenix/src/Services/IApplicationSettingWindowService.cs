@@ -11,10 +11,10 @@ namespace Bralenix.Services
     /// </summary>
     public interface IApplicationSettingWindowService
     {
-        (bool result, ConfigurationSchedule scheduleInfo) ShowScheduleSettingWindow(
+        (bool Result, ConfigurationSchedule schedule) ShowScheduleSettingWindow(
             ConfigurationSchedule scheduleInfo);
 
-        (bool isCanceled, string email) ShowEmailSettingWindow(string email, Func<string, bool> isValidDataAction = null);
+        (bool IsSave, string Email) ShowEmailSettingWindow(string email, Func<string, bool> isValidDataAction = null);
 
         /// <summary>
         /// editIndex lets an item being edited be left out of the duplicate check; -1 means nothing
@@ -32,5 +32,7 @@ namespace Bralenix.Services
         string GetCheckMailServerErrorMessage(SmtpWrapperResult result);
 
         void ShowEulaPpDialog();
+
+        (bool, ConfigurationSectionSNMP) ShowSnmpv3SettingsWindow(ConfigurationSectionSNMP profile);
     }
 }

@@ -635,12 +635,12 @@ namespace Bralenix.ViewModels
                                 // only when config.load is true, and otherwise nothing is
                                 // refreshed.
                                 var config = new ConfigurationFileLoader().LoadDefaultConfigurationControl(null, string.Empty, backupSetting, null);
-                                if (config.load)
+                                if (config.Item2)
                                 {
                                     // From here on, the unsaved-change check compares against the
                                     // freshly stored settings, not the ones the window opened
                                     // with.
-                                    backupSetting = DeepCopyHelper.DeepCopy(config.settings);
+                                    backupSetting = DeepCopyHelper.DeepCopy(config.Item1);
                                     var deviceList = (await PlatformAccess.Instance.GetDeviceAsync().ConfigureAwait(true));
                                     // A null device list is taken as a database failure. The error
                                     // service shows its dialog and exits, and nothing further is
@@ -1195,7 +1195,7 @@ namespace Bralenix.ViewModels
             var errMsg = new List<(string caption, string content, string individualMessage)>();
 
             // The Azure profile is checked only in Azure mode.
-            if (this.Settings.SectionAzureConnect.IsAzureMode())
+            if (this.Settings.SectionAzureConnect.IsAzureMasterMode())
             {
                 var result = this.AzureProfileViewModel.Value.CheckSetting();
                 if (!result.check)
@@ -1210,7 +1210,7 @@ namespace Bralenix.ViewModels
 
             // Only unicast errors block saving. Broadcast errors are reported after acceptance by
             // DisplayWarningMessage and never stop the save.
-            if (resultDiscovery.Any(d => d.Error == SettingErrorErrorType.Unicast))
+            if (resultDiscovery.Any(d => d.errorType == SettingErrorErrorType.Unicast))
             {
                 errMsg.Add((Resources.ApplicationSettingsDlg_TabItem_Discovery, UmbrellaUIModules.Properties.Resources.SEARCH_SETTINGS_IP_UNICAST, resultDiscovery.FirstOrDefault().message));
             }
@@ -1255,9 +1255,9 @@ namespace Bralenix.ViewModels
             errMsg.AddRange(this.SendDeviceListErrorConnectionVm.Value.CheckSetting());
 
             var solutionResult = this.SolutionVm.Value.CheckSetting();
-            if (!solutionResult.check)
+            if (!solutionResult.canBeSaved)
             {
-                errMsg.Add((Resources.ApplicationSettingsDlg_TabItem_Solution, Resources.Common_Text_SolutionId, solutionResult.msg));
+                errMsg.Add((Resources.ApplicationSettingsDlg_TabItem_Solution, Resources.Common_Text_SolutionId, solutionResult.errorMessage));
             }
 
             if (errMsg.Count != 0)
@@ -1277,7 +1277,7 @@ namespace Bralenix.ViewModels
         public void DisplayWarningMessage(Func<string, MessageDialogViewModel.MessageType, bool?> showMessage)
         {
             var resultDiscovery = this.DeviceDiscoveryMethodVm.Value.GetErrors().ToList();
-            resultDiscovery.Where(d => d.Error == SettingErrorErrorType.Broadcast).ToList().ForEach(d => showMessage(d.message, MessageDialogViewModel.MessageType.Error));
+            resultDiscovery.Where(d => d.errorType == SettingErrorErrorType.Broadcast).ToList().ForEach(d => showMessage(d.message, MessageDialogViewModel.MessageType.Error));
         }
 
         /// <summary>

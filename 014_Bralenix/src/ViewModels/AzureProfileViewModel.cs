@@ -78,7 +78,7 @@ namespace Bralenix.ViewModels
         /// The URI check applies only in profile mode with the profile enabled. Any other state
         /// passes with empty texts.
         /// </summary>
-        public (bool isValid, string title, string message1, string message2) CheckSetting()
+        public (bool check, string caption, string content, string individualMessage) CheckSetting()
         {
             if (Mode.Value == ModeFilter.Master)
             {

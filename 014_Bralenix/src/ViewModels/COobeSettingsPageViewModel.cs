@@ -146,7 +146,7 @@ namespace Bralenix.ViewModels
             // Publish().RefCount() shares one subscription so GoBack is not called once per
             // subscriber.
             this.ResultObservable = BackupDeviceSettingsCommandResultObservable.Where(r => r).Select(_ => true).Merge(CancelCommand.Select(_ => false))
-                .Do(_ => this.service?.GoBack()).Publish().RefCount();
+                .Do(_ => service?.GoBack()).Publish().RefCount();
 
             // The command stays disabled until a folder is chosen; the initial empty SavePath
             // keeps it off at start.

@@ -137,7 +137,7 @@ namespace Bralenix.ViewModels
             {
                 // Only the SIGNING_IN step opens the dialog; its cancel action calls
                 // CancelAuthorize and it closes when NavigateSubject emits.
-                if (currentSignStep == OAuthSettingsViewModel.SignStep.SIGNING_IN)
+                if (currentSignStep == OAuthSettingsViewModel.SignStep.Signing)
                 {
                     NavigateSubject = new Subject<(bool,string)>();
                     var navigation = new InterruptibleProcessPageService(null);

@@ -1,5 +1,6 @@
 using System;
 using System.Threading.Tasks;
+using Bralenix.Models;
 using Bralenix.Services;
 using Livet;
 using Reactive.Bindings;

@@ -224,7 +224,7 @@ namespace Bralenix.ViewModels
             }
         }
 
-        public (bool, IEnumerable<ConfigurationSectionDeviceStatusProfile>, ConfigurationSectionDeviceStatus) GetSetting()
+        public (bool, IEnumerable<ConfigurationSectionDeviceStatusProfile> profile, ConfigurationSectionDeviceStatus status) GetSetting()
         {
             // ネットワーク機器通知周期
             DeviceStatus.CheckAndSet(status => status.NetworkPeriod, NetworkPeriod.Value);

@@ -414,15 +414,15 @@ namespace Bralenix.ViewModels
                 // 新規設定Window表示
                 var item = service.ShowEmailSettingWindow(string.Empty, (x) => {return IsValidEmailAddress(x);});
 
-                if (item.Result)
+                if (item.IsSave)
                 {
-                    if (service.CheckDuplicatedItem(EmailList.Value.ToList(), item.address))
+                    if (service.CheckDuplicatedItem(EmailList.Value.ToList(), item.Email))
                     {
                         _showMessage?.Invoke(Properties.Resources.Message_Error_DuplicatedItem);
                     }
                     else
                     {
-                        EmailList.Value.Add(item.address);
+                        EmailList.Value.Add(item.Email);
                         // Adding to the inner collection does not change Value, so the
                         // notification is raised by hand for bindings on EmailList.
                         EmailList.ForceNotify();
@@ -464,7 +464,7 @@ namespace Bralenix.ViewModels
                     {
                         // 待機ダイアログ表示
                         var mainWindowService = new MainWindowService();
-                        mainWindowService.ShowWaitingDialog(CloseSubject, cancelVisible: true);
+                        mainWindowService.ShowWaitingDialog(CloseSubject, canClose: true);
                     });
                 }
                 else
@@ -695,11 +695,11 @@ namespace Bralenix.ViewModels
 
             var item = WindowService.ShowEmailSettingWindow(selectedEmail, (x) => { return IsValidEmailAddress(x); });
 
-            if (item.Result)
+            if (item.IsSave)
             {
                 // The index is passed so the item being edited is not counted as its own
                 // duplicate.
-                if (WindowService.CheckDuplicatedItem(EmailList.Value.ToList(), item.address, index))
+                if (WindowService.CheckDuplicatedItem(EmailList.Value.ToList(), item.Email, index))
                 {
                     _showMessage?.Invoke(Properties.Resources.Message_Error_DuplicatedItem);
                 }
@@ -707,7 +707,7 @@ namespace Bralenix.ViewModels
                 {
                     // Replacing by index raises a collection Replace event, so the add-limit
                     // subscription re-evaluates.
-                    EmailList.Value[index] = item.address;
+                    EmailList.Value[index] = item.Email;
                 }
             }
 

@@ -21,5 +21,20 @@ namespace Umbrella.Common.Data.Azure
         /// Stays null until assigned, because no empty list is created here.
         /// </summary>
         public List<ConfigurationSchedule> SectionDeviceTargetSchedule { get; set; }
+
+        /// <summary>The product version of the client that uploaded these settings.</summary>
+        public string ClientVersion { get; set; }
+
+        /// <summary>A configuration holding these sections (the others at their defaults), for editing.</summary>
+        public ConfigurationControl.ConfigurationControl ToConfigurationControl()
+        {
+            var config = new ConfigurationControl.ConfigurationControl();
+            config.SectionPreferences = SectionPreference ?? config.SectionPreferences;
+            config.SectionDeviceTarget = SectionDeviceTarget ?? config.SectionDeviceTarget;
+            config.SectionSnmp = SectionSnmp ?? config.SectionSnmp;
+            config.SectionProxy = SectionProxy ?? config.SectionProxy;
+            config.SectionDeviceTargetSchedule = SectionDeviceTargetSchedule ?? config.SectionDeviceTargetSchedule;
+            return config;
+        }
     }
 }

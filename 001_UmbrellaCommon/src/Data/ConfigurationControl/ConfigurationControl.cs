@@ -334,7 +334,7 @@ namespace Umbrella.Common.Data.ConfigurationControl
             SectionSolution.SetEnable(false);
         }
 
-        private bool ModifySectionDeviceListColumn()
+        public bool ModifySectionDeviceListColumn()
         {
             var hasModified = false;
             if (!SectionDeviceListColumn.IsKeyExists("total_page_count"))
@@ -633,6 +633,36 @@ namespace Umbrella.Common.Data.ConfigurationControl
             }
 
             return false;
+        }
+
+        /// <summary>
+        /// Adds each DBMaintenance key an older setting.ini lacks, with the section's default value;
+        /// keys already present keep theirs.
+        /// </summary>
+        /// <summary>The sections a client PC takes from the master (as UpdateTableClientAsync uploads them).</summary>
+        public ClientSetting ToClientSetting()
+        {
+            return new ClientSetting
+            {
+                SectionPreference = SectionPreferences,
+                SectionSnmp = SectionSnmp,
+                SectionProxy = SectionProxy,
+                SectionDeviceTarget = SectionDeviceTarget,
+                SectionDeviceTargetSchedule = SectionDeviceTargetSchedule
+            };
+        }
+
+        public bool ModifySectionDbMaintenance()
+        {
+            var defaults = new ConfigurationSectionDbMaintenance();
+            var hasModified = false;
+            foreach (var key in defaults.KeyPropertyTable.Keys.Where(k => !SectionDbMaintenance.IsKeyExists(k)))
+            {
+                SectionDbMaintenance.InsertNewKey(key, defaults.KeyPropertyTable[key].GetValue(defaults));
+                hasModified = true;
+            }
+
+            return hasModified;
         }
     }
 }

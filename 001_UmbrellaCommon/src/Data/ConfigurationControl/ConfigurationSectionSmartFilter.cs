@@ -131,6 +131,45 @@ namespace Umbrella.Common.Data.ConfigurationControl
         [JsonProperty("group_name")]
         public string GroupName { get; private set; } = string.Empty;
 
+        /// <summary>The dialog's Network and USB check boxes (014), read from and written to conditions.target_filter: both, or neither, is All.</summary>
+        [JsonIgnore]
+        public bool ConditionsTargetNetwork
+        {
+            get => ConditionsTargetFilter != TargetFilter.USB;
+            set => SetConditionsTarget(value, ConditionsTargetUsb);
+        }
+
+        [JsonIgnore]
+        public bool ConditionsTargetUsb
+        {
+            get => ConditionsTargetFilter != TargetFilter.Network;
+            set => SetConditionsTarget(ConditionsTargetNetwork, value);
+        }
+
+        private void SetConditionsTarget(bool network, bool usb)
+        {
+            ConditionsTargetFilter = network == usb ? TargetFilter.All : network ? TargetFilter.Network : TargetFilter.USB;
+        }
+
+        /// <summary>In master mode: whether the devices of the Azure clients, and the cloud-connected devices, are targets.</summary>
+        [SectionKey("conditions.target_client")]
+        [JsonProperty("conditions_target_client")]
+        public bool ConditionsTargetClient { get; set; }
+
+        [SectionKey("conditions.target_cloud_connection")]
+        [JsonProperty("conditions_target_cloud_connection")]
+        public bool ConditionsTargetCloudConnection { get; set; }
+
+        [SectionKey("filter.client")]
+        [ValidationLength(minLen: 0, maxLen: 255)]
+        [JsonProperty("filter_client")]
+        public List<string> FilterClient {
+            get { return _filterClient; }
+            private set { _filterClient = value; }
+        }
+
+        private List<string> _filterClient { get; set; } = new List<string>();
+
         #region Enum
         /// <summary>
         /// The EnumKeyValInfo text is the value written for each member, so renaming a member

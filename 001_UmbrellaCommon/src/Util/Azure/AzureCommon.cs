@@ -97,7 +97,8 @@ namespace Umbrella.Common.Util.Azure
                     SectionSnmp = config.SectionSnmp,
                     SectionProxy = config.SectionProxy,
                     SectionDeviceTarget = config.SectionDeviceTarget,
-                    SectionDeviceTargetSchedule = config.SectionDeviceTargetSchedule
+                    SectionDeviceTargetSchedule = config.SectionDeviceTargetSchedule,
+                    ClientVersion = AppInfo.GetProductVersion(AppInfo.Pro4RegistryPath)
                 };
 
                 var edgeAppSetting = new BradminTableEntity

@@ -208,7 +208,7 @@ namespace Bralenix.ViewModels.AutomationFlow
             foreach (ConfigurationSectionStaticGroup item in sectionStaticGroupSub)
             {
                 var itemSubList = sectionStaticGroupSubSub
-                    .Where(x => x.ParentId == item.Id)
+                    .Where(x => x.ParentGroupId == item.Id)
                     .ToList();
 
                 // If there is an intermediate node, remove it from the parent node
@@ -231,7 +231,7 @@ namespace Bralenix.ViewModels.AutomationFlow
             foreach (ConfigurationSectionStaticGroup item in sectionStaticGroup)
             {
                 var itemSubList = subGroupList
-                    .Where(x => x.Item1.ParentId == item.Id)
+                    .Where(x => x.Item1.ParentGroupId == item.Id)
                     .ToList();
 
                 // If there is an intermediate node, remove it from the parent node
