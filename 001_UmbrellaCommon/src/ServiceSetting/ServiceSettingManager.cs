@@ -76,6 +76,22 @@ namespace Umbrella.Common.ServiceSetting
         }
 
         /// <summary>
+        /// Checks the password against a lock password hash already read from setting.ini (014's
+        /// start-up lock); no hash is a mismatch, as in CheckPassword.
+        /// </summary>
+        public static bool CheckPassword(string password, string passwordHash)
+        {
+            if (password == null || string.IsNullOrEmpty(passwordHash))
+            {
+                return false;
+            }
+
+            var hash = new PasswordHash();
+            hash.Load(passwordHash);
+            return hash.Compare(password);
+        }
+
+        /// <summary>
         /// Reads the password is set yet.
         /// </summary>
         public static bool? HasPassword(bool forMdt = false)

@@ -186,6 +186,12 @@ namespace Umbrella.Common.Util
             return displayVersion;
         }
 
+        /// <summary>The setting file editor (011), installed beside the program in the installation folder.</summary>
+        public static string GetSettingFileEditorPath()
+        {
+            return Path.Combine(Path.GetFullPath(GetInstallationFolder(Pro4RegistryPath) ?? string.Empty), "SettingFileEditor.exe");
+        }
+
         /// <summary>Installation folder from the registry</summary>
         public static string GetInstallationFolder(string regPath)
         {

@@ -148,7 +148,7 @@ namespace Bralenix.Services
 
         public (bool, ConfigurationSectionSNMP) ShowSnmpv3SettingsWindow(ConfigurationSectionSNMP profile)
         {
-            var dialog = new SnmpV3SettingsDialog();
+            var dialog = new UmbrellaUIModules.Views.SnmpV3SettingsDialog();
             var vm = new Snmpv3SettingsViewModel(profile, dialog.Close,
                 message =>
                 {
@@ -314,7 +314,7 @@ namespace Bralenix.Services
                 }
                 // These three normalisations run before updateSetting so the caller receives a
                 // configuration that is already adjusted.
-                config.ModifySectionAzureConnect();
+                config.ModifySectionAzureProfile();
                 config.ModifySectionDeviceListColumn();
                 config.ModifySectionDbMaintenance();
                 updateSetting?.Invoke(config, allDeviceList);                

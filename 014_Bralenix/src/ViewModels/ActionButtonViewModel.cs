@@ -30,12 +30,12 @@ namespace Bralenix.ViewModels
         /// <summary>
         /// Constructed this way, CreateTaskType and ActionType keep their default values.
         /// </summary>
-        public ActionButtonViewModel(Action action, ActionTypeTaskTab actionButtonType, string message, Visibility visibility, string imagePath)
+        public ActionButtonViewModel(Action action, ActionTypeTaskTab actionButtonType, string message, Visibility isVisible, string Source)
         {
             this.Message = message;
-            IsVisible.Value = visibility;
+            IsVisible.Value = isVisible;
             ActionButtonType = actionButtonType;
-            ImagePath = imagePath;
+            ImagePath = Source;
 
             Command.Subscribe(action);
         }

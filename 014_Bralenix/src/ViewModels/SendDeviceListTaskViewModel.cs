@@ -147,7 +147,7 @@ namespace Bralenix.ViewModels
             // Active is true only for TaskStatus.Active; every other status reports the profile as
             // inactive.
             UpdateProfileActiveSubject.OnNext((SelectedTask.Value.ProfileId,
-                SelectedTask.Value.TaskStatus.Value == TaskStatus.Active, CreateTaskType.SendDeviceList));
+                SelectedTask.Value.TaskStatus.Value == Bralenix.ViewModels.ContentVMs.TaskStatus.Active, CreateTaskType.SendDeviceList));
         }
 
         #endregion

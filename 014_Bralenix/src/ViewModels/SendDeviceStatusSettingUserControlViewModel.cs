@@ -8,6 +8,9 @@ using Umbrella.Common.Data.ConfigurationControl;
 using Reactive.Bindings;
 using Reactive.Bindings.Extensions;
 using Livet;
+using System.Reactive.Linq;
+using Bralenix.Models;
+using UmbrellaUIModules.ApplicationSettings.Models;
 
 namespace Bralenix.ViewModels
 {
@@ -42,6 +45,108 @@ namespace Bralenix.ViewModels
         public ReactiveCommand OkCommand { get; }
 
         public override string ToString() => ProfileName.Value;
+
+        /// <summary>
+        /// Edits a copy of the profile: the check list, the name and the sender are bound to it,
+        /// the addresses, language and resolved-mail flag are written to it by OK.
+        /// </summary>
+        public SendDeviceStatusSettingUserControlViewModel(ConfigurationSectionDeviceStatusProfile profile, IApplicationSettingWindowService service,
+            bool isEmailFromEnable, Action closeAction = null, Action<string> showMessage = null)
+        {
+            this.WindowService = service;
+            this.Profile = profile.DeepCopy();
+            this.ProfileName = this.Profile.CreateReactiveErrorCheckedProperty(p => p.Name);
+            this.EmailList = new ReactiveCollection<string>();
+            this.Profile.EmailTo.ForEach(this.EmailList.Add);
+            this.SelectedEmail = new ReactiveProperty<string>();
+            this.IsEmailFromEnable = new ReactiveProperty<bool>(isEmailFromEnable);
+            this.EmailFrom = this.Profile.CreateReactiveErrorCheckedProperty(p => p.EmailFrom);
+            var oldEmailFrom = this.Profile.EmailFrom;
+            this.IsEmailFromEnable.Subscribe(x => this.EmailFrom.Value = x ? oldEmailFrom : string.Empty);
+            this.IsSettingSendMailResolved = new ReactiveProperty<bool>(this.Profile.SettingSendMailResolved);
+            this.Settings = this.CreateSettings(this.Profile);
+
+            // Same order as DeviceStatusLanguage, so the index is cast to and from it.
+            this.Languages = new ReactiveCollection<string>
+            {
+                Resources.Common_Language_Dan, Resources.Common_Language_Dut, Resources.Common_Language_Eng, Resources.Common_Language_Fin,
+                Resources.Common_Language_Fre, Resources.Common_Language_Ger, Resources.Common_Language_Ita, Resources.Common_Language_Jpn,
+                Resources.Common_Language_Nor, Resources.Common_Language_Pol, Resources.Common_Language_Por, Resources.Common_Language_Bra,
+                Resources.Common_Language_Rus, Resources.Common_Language_Chn, Resources.Common_Language_Spa, Resources.Common_Language_Swe
+            };
+            this.SelectedLanguage = new ReactiveProperty<DeviceStatusLanguage>(this.Profile.Lang);
+            this.SelectedLanguageIndex = new ReactiveProperty<int>((int)this.Profile.Lang);
+            this.SelectedLanguageIndex.Where(i => i >= 0).Subscribe(i => this.SelectedLanguage.Value = (DeviceStatusLanguage)i);
+
+            this.IsAddAddressEnable = new ReactiveProperty<bool>(this.EmailList.Count < 255);
+            this.EmailListSubject = this.EmailList.ToCollectionChanged().Subscribe(_ => this.IsAddAddressEnable.Value = this.EmailList.Count < 255);
+
+            this.AddAddressCommand = this.IsAddAddressEnable.ToReactiveCommand();
+            this.AddAddressCommand.Subscribe(_ =>
+            {
+                var result = this.WindowService.ShowEmailSettingWindow(string.Empty, this.IsValidEmailAddress);
+                if (!result.IsSave)
+                {
+                    return;
+                }
+
+                if (this.WindowService.CheckDuplicatedItem(this.EmailList.ToList(), result.Email))
+                {
+                    showMessage?.Invoke(Resources.Message_Error_DuplicatedItem);
+                    return;
+                }
+
+                this.EmailList.Add(result.Email);
+            });
+
+            this.EditAddressCommand = this.SelectedEmail.Select(x => x != null).ToReactiveCommand();
+            this.EditAddressCommand.Subscribe(_ =>
+            {
+                var index = this.EmailList.IndexOf(this.SelectedEmail.Value);
+                var result = this.WindowService.ShowEmailSettingWindow(this.SelectedEmail.Value, this.IsValidEmailAddress);
+                if (!result.IsSave || index < 0)
+                {
+                    return;
+                }
+
+                if (this.WindowService.CheckDuplicatedItem(this.EmailList.ToList(), result.Email, index))
+                {
+                    showMessage?.Invoke(Resources.Message_Error_DuplicatedItem);
+                    return;
+                }
+
+                this.EmailList[index] = result.Email;
+            });
+
+            this.DeleteAddressCommand = new ReactiveCommand<object>();
+            this.DeleteAddressCommand.Subscribe(parameter =>
+            {
+                if (parameter is System.Collections.IList items)
+                {
+                    items.OfType<string>().ToList().ForEach(n => this.EmailList.Remove(n));
+                }
+            });
+
+            this.CloseCommand = new ReactiveCommand();
+            this.CloseCommand.Subscribe(() => closeAction?.Invoke());
+
+            this.OkCommand = new ReactiveCommand();
+            this.OkCommand.Subscribe(() =>
+            {
+                var (isValid, message) = this.CheckSetting();
+                if (!isValid)
+                {
+                    showMessage?.Invoke(message);
+                    return;
+                }
+
+                this.Profile.CheckAndSet(p => p.EmailTo, this.EmailList.ToList());
+                this.Profile.Lang = this.SelectedLanguage.Value;
+                this.Profile.SettingSendMailResolved = this.IsSettingSendMailResolved.Value;
+                this._isAccept = true;
+                closeAction?.Invoke();
+            });
+        }
 
         public List<String> ExistProfileNames { get; set; }
 

@@ -22,14 +22,14 @@ namespace Bralenix.ViewModels
         /// <summary>
         /// コンストラクタ
         /// </summary>
-        public SettingCheckItemViewModel(string itemName, object model, string nameOfProperty, int indentDepth)
+        public SettingCheckItemViewModel(string itemName, object model, string nameOfProperty, int indentDepth = 1)
         {
             this.Name = itemName;
             this.IndentDepth = indentDepth;
             // Bound to the named property of the model, so checking the box changes the model.
             this.IsChecked = new ReactivePropertyHelper(model).CreateReactiveProperty<bool?>(nameOfProperty);
         }
-        public SettingCheckItemViewModel(string itemName, bool isCheckDefault, int indentDepth)
+        public SettingCheckItemViewModel(string itemName, bool isCheckDefault, int indentDepth = 1)
         {
             this.Name = itemName;
             this.IndentDepth = indentDepth;

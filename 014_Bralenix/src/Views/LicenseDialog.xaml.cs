@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 
@@ -11,6 +12,15 @@ namespace Bralenix.Views
         public LicenseDialog()
         {
             InitializeComponent();
+        }
+
+        /// <summary>Lists the licence files of the given folder (the installation's Licenses folder).</summary>
+        public LicenseDialog(string licenseFolder) : this()
+        {
+            if (System.IO.Directory.Exists(licenseFolder))
+            {
+                LicenseFiles.ItemsSource = System.IO.Directory.GetFiles(licenseFolder).Select(System.IO.Path.GetFileName).ToList();
+            }
         }
     }
 }
