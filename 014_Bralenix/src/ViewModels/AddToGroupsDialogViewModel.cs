@@ -66,11 +66,11 @@ namespace Bralenix.ViewModels
                     // group takes its device ids and count from the group with the same id; groups
                     // not found stay as they are.
                     var res = new ConfigurationFileLoader().LoadDefaultConfigurationControl();
-                    if (res.isValidConfig)
+                    if (res.Item2)
                     {
                         this.GroupList.Value.ToList().ForEach(g =>
                         {
-                            var item = res.config.SectionStaticGroup.FirstOrDefault(p => p.Id == g.GroupId.Value);
+                            var item = res.Item1.SectionStaticGroup.FirstOrDefault(p => p.Id == g.GroupId.Value);
                             if (item != null)
                             {
                                 g.DeviceIdList.Value = new ObservableCollection<string>(item.DeviceId);
@@ -95,11 +95,11 @@ namespace Bralenix.ViewModels
             var groupNameList = this.GroupList.Value.Select(g => g.GroupName.Value).ToList();
             // Existing names are passed in so the edit dialog can check the new name against them.
             var editNoteGroupResult = service.ShowEditGroupDialog(defaultItemInfo, groupNameList,0,CreateNoteGroupOrRenameEnum.NewGroup);
-            if (editNoteGroupResult.isOk)
+            if (editNoteGroupResult.res)
             {
                 // A new group starts with no devices and is already checked, so it is selected
                 // when the dialog is saved.
-                var viewModel = new StaticGroupVm(editNoteGroupResult.item, new List<string>())
+                var viewModel = new StaticGroupVm(editNoteGroupResult.groupinfo, new List<string>())
                 {
                     IsChecked = { Value = true }
                 };
