@@ -38,6 +38,11 @@ namespace Umbrella.Common.SmartFilter
         /// <summary>
         /// Contact
         /// </summary>
-        Contact
+        Contact,
+
+        /// <summary>
+        /// Azure client (the name of the client PC that reports the device)
+        /// </summary>
+        Client
     }
 }

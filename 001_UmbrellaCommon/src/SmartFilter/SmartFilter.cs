@@ -85,6 +85,9 @@ namespace Umbrella.Common.SmartFilter
                         case ConditionName.Location:
                             targetStr = n.Location;
                             break;
+                        case ConditionName.Client:
+                            targetStr = n.EdgeClientName;
+                            break;
                         default:
                             return false;
                     }
@@ -114,6 +117,7 @@ namespace Umbrella.Common.SmartFilter
             if (condition.FilterMacAddr.Any()) list.Add(new ConditionInfo(ConditionName.MacAddress, condition.FilterMacAddr, isAnd));
             if (condition.FilterContact.Any()) list.Add(new ConditionInfo(ConditionName.Contact, condition.FilterContact, isAnd));
             if (condition.FilterLocation.Any()) list.Add(new ConditionInfo(ConditionName.Location, condition.FilterLocation, isAnd));
+            if (condition.FilterClient.Any()) list.Add(new ConditionInfo(ConditionName.Client, condition.FilterClient, isAnd));
             return list;
         }
     }
