@@ -22,8 +22,8 @@ using Umbrella.Common.Data.DeviceActionScenario;
 using Umbrella.Common.Data.Log;
 using Umbrella.Common.Data.TaskLog;
 using Umbrella.Common.Data.TaskStatus;
-using TaskStatus = Bralenix.ViewModels.ContentVMs.TaskStatus;
 using Umbrella.Common.Log;
+using TaskStatus = Bralenix.ViewModels.ContentVMs.TaskStatus;
 
 namespace Bralenix.ViewModels
 {

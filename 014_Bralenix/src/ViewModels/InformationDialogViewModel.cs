@@ -1,6 +1,6 @@
 using System;
 using System.Threading.Tasks;
-using Umbrella.Common.Util;
+using Bralenix.Models;
 using Bralenix.Services;
 using Livet;
 using Reactive.Bindings;

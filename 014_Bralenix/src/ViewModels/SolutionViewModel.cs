@@ -9,7 +9,7 @@ using Umbrella.Common.Data.ConfigurationControl;
 namespace Bralenix.ViewModels {
   public class SolutionViewModel : ViewModel {
     public SolutionViewModel(ConfigurationSectionSolution setting, bool supportSolution = false) {
-      SolutionId = CreateReactiveErrorCheckedProperty(setting, p => p.SolutionProviderId);
+      SolutionId = setting.CreateReactiveErrorCheckedProperty(p => p.SolutionProviderId);
       // Visibility is fixed here from the enabled flag or the support flag and does not follow
       // later changes to either.
       IsVisible = new ReactiveProperty<Visibility>(setting.IsEnable || supportSolution ? Visibility.Visible : Visibility.Collapsed);
@@ -20,7 +20,7 @@ namespace Bralenix.ViewModels {
     /// An empty ID is accepted and can be saved; otherwise every character must be printable ASCII
     /// (space through tilde) or whitespace.
     /// </summary>
-    public (bool check, string msg) CheckSetting() {
+    public (bool canBeSaved, string errorMessage) CheckSetting() {
       if (SolutionId.Value == string.Empty) {
         return (true, string.Empty);
       }
