@@ -406,5 +406,19 @@ namespace Umbrella.Common.Util
         /// device specific settings file path.
         /// </summary>
         public static readonly string DeviceSpecificSettingsFilePath = Path.Combine(UserFolder, "config", "device_specific_settings.txt");
+
+        /// <summary>
+        /// Whether a client PC runs an older version than the master; a client version that does
+        /// not parse counts as older, a master version that does not parse asks for no update.
+        /// </summary>
+        public static bool IsNeedUpdateClient(string masterVersion, string clientVersion)
+        {
+            if (!Version.TryParse(masterVersion, out var master))
+            {
+                return false;
+            }
+
+            return !Version.TryParse(clientVersion, out var client) || client < master;
+        }
     }
 }

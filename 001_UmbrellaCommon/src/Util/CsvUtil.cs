@@ -151,7 +151,7 @@ namespace Umbrella.Common.Util
                 item.EndsWith("\t", StringComparison.Ordinal);
         }
 
-        public static (bool, string) TargetDeviceListToCsv(List<TargetDeviceResult> results, string path)
+        public static (bool, string) TargetDeviceListToCsv(List<TargetDeviceResult> results, string path, string delimiter = ",")
         {
             try
             {
@@ -159,7 +159,7 @@ namespace Umbrella.Common.Util
                 // BOM.
                 using (var writer = new CsvWriter(new StreamWriter(new FileStream(path, FileMode.Create, FileAccess.Write), new UTF8Encoding(true)), CultureInfo.InvariantCulture))
                 {
-                    writer.Configuration.Delimiter = ",";
+                    writer.Configuration.Delimiter = delimiter;
                     writer.Configuration.HasHeaderRecord = true;
                     writer.Configuration.RegisterClassMap(TargetDeviceMapper.CreateTargetDeviceMapper());
                     // Column order and headers come from the registered map, not from the property
@@ -177,13 +177,13 @@ namespace Umbrella.Common.Util
             }
         }
 
-        public static (bool, string) ConsumableReplacementListToCsv(List<ConsumableReplacement.ConsumableReplacement> results, string path)
+        public static (bool, string) ConsumableReplacementListToCsv(List<ConsumableReplacement.ConsumableReplacement> results, string path, string delimiter = ",")
         {
             try
             {
                 using (var writer = new CsvWriter(new StreamWriter(new FileStream(path, FileMode.Create, FileAccess.Write), new UTF8Encoding(true)), CultureInfo.InvariantCulture))
                 {
-                    writer.Configuration.Delimiter = ",";
+                    writer.Configuration.Delimiter = delimiter;
                     writer.Configuration.HasHeaderRecord = true;
                     writer.Configuration.RegisterClassMap(ConsumableReplacementMapper.CreateConsumableReplacementMapper());
                     writer.WriteRecords(results);
@@ -197,13 +197,13 @@ namespace Umbrella.Common.Util
             }
         }
 
-        public static (bool, string) DetailsUsageListToCsv(List<DetailsUsage.DetailsUsage> results, string path)
+        public static (bool, string) DetailsUsageListToCsv(List<DetailsUsage.DetailsUsage> results, string path, string delimiter = ",")
         {
             try
             {
                 using (var writer = new CsvWriter(new StreamWriter(new FileStream(path, FileMode.Create, FileAccess.Write), new UTF8Encoding(true)), CultureInfo.InvariantCulture))
                 {
-                    writer.Configuration.Delimiter = ",";
+                    writer.Configuration.Delimiter = delimiter;
                     writer.Configuration.HasHeaderRecord = true;
                     writer.Configuration.RegisterClassMap(DetailsUsageMapper.CreateDetailsUsageMapper());
                     writer.WriteRecords(results);
@@ -375,6 +375,35 @@ namespace Umbrella.Common.Util
             }
         }
     
+
+        public static (bool, string) RequiringUpdateListToCsv(List<DetailsData> results, string path, string delimiter = ",")
+        {
+            try
+            {
+                using (var writer = new CsvWriter(new StreamWriter(new FileStream(path, FileMode.Create, FileAccess.Write), new UTF8Encoding(true)), CultureInfo.InvariantCulture))
+                {
+                    writer.Configuration.Delimiter = delimiter;
+                    writer.Configuration.HasHeaderRecord = true;
+                    writer.Configuration.RegisterClassMap(DetailsDataMapper.CreateDetailsDataMapper());
+                    writer.WriteRecords(results);
+                }
+                return (true, string.Empty);
+            }
+            catch (Exception ex)
+            {
+                Logger.Error(LogCategory.FileWrite, $"{ex.Message}");
+                return (false, ex.Message);
+            }
+        }
+
+        /// <summary>The CSV delimiter of the preferences in the user's setting.ini (a comma when it cannot be read).</summary>
+        public static string GetCsvDelimiterFromConfig()
+        {
+            var config = new Data.ConfigurationControl.ConfigurationControl();
+            return config.GetFile(Path.Combine(AppInfo.UserFolder, "setting.ini")) == 0
+                ? DelimiterToString(config.SectionPreferences.CsvDelimiter)
+                : ",";
+        }
 
         /// <summary>The character(s) written between CSV fields for the delimiter setting.</summary>
         public static string DelimiterToString(ConfigurationSectionPreferences.Delimiter delimiter)

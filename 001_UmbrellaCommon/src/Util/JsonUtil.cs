@@ -116,6 +116,18 @@ namespace Umbrella.Common.Util
             }
         }
 
-
+        /// <summary>Json文字列を値型にデシリアライズ（失敗時はdefault）</summary>
+        public static T DeserializeStruct<T>(this string json)
+            where T : struct
+        {
+            try
+            {
+                return JsonConvert.DeserializeObject<T>(json);
+            }
+            catch (Exception)
+            {
+                return default;
+            }
+        }
     }
 }

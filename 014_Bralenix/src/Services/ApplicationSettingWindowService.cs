@@ -314,7 +314,7 @@ namespace Bralenix.Services
                 }
                 // These three normalisations run before updateSetting so the caller receives a
                 // configuration that is already adjusted.
-                config.ModifySectionAzureConnect();
+                config.ModifySectionAzureProfile();
                 config.ModifySectionDeviceListColumn();
                 config.ModifySectionDbMaintenance();
                 updateSetting?.Invoke(config, allDeviceList);                

@@ -59,7 +59,7 @@ public class MainWindowService : DialogServiceCommon
         return MessageUtil.ShowMessage(TargetWindow, TargetWindow.Title, message, MessageDialogViewModel.MessageType.Warning);
     }
 
-    public void ShowErrorDialog(string message, Window ownerWindow)
+    public void ShowErrorDialog(string message, Window ownerWindow = null)
     {
         var window = new Bralenix.Views.ErrorMessage();
         var vm = new ErrorMessageViewModel(message, window.Close);

@@ -11,10 +11,11 @@ using Bralenix.Models;
 using Bralenix.Models.Configurations;
 using Bralenix.Services;
 using UmbrellaUIModules.ApplicationSettings.Models;
-using Properties = Bralenix.Properties.Resources;
 
 namespace Bralenix.ViewModels
 {
+	using Properties = Bralenix.Properties.Resources;
+
 	public class SendDeviceListUserControlViewModel : ViewModel
 	{
 		public ReactiveProperty<Visibility> IsVisible { get; } = new ReactiveProperty<Visibility>(Visibility.Visible);

@@ -334,7 +334,7 @@ namespace Umbrella.Common.Data.ConfigurationControl
             SectionSolution.SetEnable(false);
         }
 
-        private bool ModifySectionDeviceListColumn()
+        public bool ModifySectionDeviceListColumn()
         {
             var hasModified = false;
             if (!SectionDeviceListColumn.IsKeyExists("total_page_count"))
@@ -478,6 +478,23 @@ namespace Umbrella.Common.Data.ConfigurationControl
                 SectionDeviceListColumn.RemoveAndAddColumn("customui_version", false);
                 SectionDeviceListColumn.RemoveAndAddColumn("customui_writelock", false);
                 hasModified = true;
+            }
+
+            return hasModified;
+        }
+
+        /// <summary>Adds the keys an older file lacks, with their default values, so they are written out.</summary>
+        public bool ModifySectionDbMaintenance()
+        {
+            var hasModified = false;
+            var defaults = new ConfigurationSectionDbMaintenance();
+            foreach (var key in SectionDbMaintenance.KeyAssignedInfo.Keys.ToList())
+            {
+                if (!SectionDbMaintenance.IsKeyExists(key))
+                {
+                    SectionDbMaintenance.InsertNewKey(key, defaults.KeyPropertyTable[key].GetValue(defaults));
+                    hasModified = true;
+                }
             }
 
             return hasModified;

@@ -2080,6 +2080,10 @@ namespace Umbrella.Common.Data.Device
         [Db(DbAttribute.DbAttributeType.DbTypeText)]
         public string DatabaseFilesString { get; set; } = string.Empty;
 
+        /// <summary>The ODM mass deployment version of a device that supports ODM-type deployment.</summary>
+        [Db(DbAttribute.DbAttributeType.DbTypeInteger)]
+        public int? OdmMassDeploymentVersion { get; set; }
+
         #endregion
     }
 }

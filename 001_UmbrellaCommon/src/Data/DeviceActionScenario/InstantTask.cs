@@ -47,6 +47,16 @@ namespace Umbrella.Common.Data.DeviceActionScenario
 
         /// <summary>This parameter as JSON text (the task log keeps it).</summary>
         public string Serialize<T>() where T : ActionParameter => Umbrella.Common.Util.JsonUtil.Serialize((T)this);
+
+        public static class TaskInfo
+        {
+            /// <summary>Values of InstantTask.ClientTaskDisplay: a NotDisplay task is only called, not listed.</summary>
+            public enum ClientTaskDisplayType
+            {
+                Display = 0,
+                NotDisplay = 1
+            }
+        }
     }
     
     public class InstantTask

@@ -326,8 +326,8 @@ namespace Umbrella.Common.Data.Result
         DoNotInstallPackageDueToALowProvisioningPolicy,
         DoNotManageCertificateDueToALowProvisioningPolicy,
         DoNotSetPasswordDueToALowProvisioningPolicy,
-        Done,
-        EncryptFailed,
+        Done = Success,
+        EncryptFailed = 825,
         ErrorDueToAlwaysConnect,
         ErrorDueToNotAllowedAccess,
         ErrorDueToNotMatchIp,
@@ -469,5 +469,6 @@ namespace Umbrella.Common.Data.Result
         MupRegister_NcpUsApproveError, MupRegister_NcpUsErrorAlreadyExist, MupRegister_NcpUsErrorAlreadyExistDiffAppId,
         MupRegister_NcpUsErrorAlreadyExistAppIdNotSpecified, MupRegister_NcpUsErrorAlreadyExistDiffProvision,
         MupRegister_NcpUsErrorAlreadyExistOther, MupRegister_DeviceAuthError, MupRegister_Failed,
+        ERROR_DEPLOY_COMPARISON = DeployComparisonFailed,
     }
 }

@@ -23,7 +23,7 @@ namespace Bralenix.Models.Azure
         /// Passing in an existing subject lets the caller share the close signal with its own
         /// dialog.
         /// </summary>
-        public CheckUri(bool showSuccessMessage, Subject<bool> closeSubject = null)
+        public CheckUri(bool showSuccessMessage = true, Subject<bool> closeSubject = null)
         {
             _showSuccessMessage = showSuccessMessage;
             CloseSubject = closeSubject ?? new Subject<bool>();

@@ -9,6 +9,7 @@ using System.Reactive.Subjects;
 using Umbrella.Common.Data.Device;
 using Umbrella.Common.Data.Phoenix;
 using Umbrella.Common.Util;
+using Bralenix.Models.Dashboard;
 
 namespace Bralenix.ViewModels.ContentVMs
 {
@@ -67,13 +68,15 @@ namespace Bralenix.ViewModels.ContentVMs
         public ReactiveProperty<ModelType> ModelType { get; } = new ReactiveProperty<ModelType>();
         public ReactiveProperty<BootMethod> BootMethod { get; } = new ReactiveProperty<BootMethod>();
         public ReactiveProperty<int?> SchemaVersion { get; } = new ReactiveProperty<int?>();
-        public ReactiveProperty<int?> CustomUiLockState { get; } = new ReactiveProperty<int?>();
+        public ReactiveProperty<string> CustomUiLockState { get; } = new ReactiveProperty<string>(string.Empty);
+        public ReactiveProperty<bool> CustomUiActivation { get; } = new ReactiveProperty<bool>();
         public ReactiveProperty<bool> IsPasswordLock { get; } = new ReactiveProperty<bool>();
         public ReactiveProperty<bool> CryptPjlSupport { get; } = new ReactiveProperty<bool>();
         public ReactiveProperty<bool> LightSolutionSupport { get; } = new ReactiveProperty<bool>();
         public ReactiveProperty<bool> LightSolutionNeedRecovery { get; } = new ReactiveProperty<bool>();
         public ReactiveProperty<bool?> NewFirmwareIsAvailableFlag { get; } = new ReactiveProperty<bool?>();
         public ReactiveProperty<bool> IsSupportOdmTypeDeployment { get; } = new ReactiveProperty<bool>();
+        public ReactiveProperty<int?> OdmMassDeploymentVersion { get; } = new ReactiveProperty<int?>();
         public ReactiveProperty<PhoenixCapability> PhoenixCapability { get; } = new ReactiveProperty<PhoenixCapability>();
         public ReactiveProperty<string> DeviceMasterSettingsProfileId { get; } = new ReactiveProperty<string>();
         public ReactiveProperty<string> DeviceMasterSettingsProfileString { get; } = new ReactiveProperty<string>();
@@ -86,7 +89,15 @@ namespace Bralenix.ViewModels.ContentVMs
         public ReactiveProperty<string> AzureProfile { get; } = new ReactiveProperty<string>();
 
         public ReactiveProperty<bool> NeedUpdateCertificateFlag { get; } = new ReactiveProperty<bool>();
+        public ReactiveProperty<List<Umbrella.Common.Data.Deploy.CertificationData>> CertificateUpdatesList { get; } = new ReactiveProperty<List<Umbrella.Common.Data.Deploy.CertificationData>>();
         public ReactiveProperty<SupplyInfo> TonerInkVolume { get; } = new ReactiveProperty<SupplyInfo>();
+
+        /// <summary>Supplies and parts near their end (low), and those to replace (end), from the maintenance information.</summary>
+        public ReactiveProperty<ConsumablesInfo> LowStatusConsumables { get; } = new ReactiveProperty<ConsumablesInfo>(new ConsumablesInfo());
+        public ReactiveProperty<ConsumablesInfo> EndStatusConsumables { get; } = new ReactiveProperty<ConsumablesInfo>(new ConsumablesInfo());
+
+        /// <summary>The picture of the device's model (img folder), or null when there is none.</summary>
+        public ReactiveProperty<string> DeviceImagePath { get; } = new ReactiveProperty<string>();
 
         // Columns of the device list (ColumnSetting) shown straight from the device data.
         public string ActivatedFunctions => Data.ActivatedFunctions;
@@ -136,6 +147,89 @@ namespace Bralenix.ViewModels.ContentVMs
         public bool IsSendCustomUiFileSupportDevice() => Data.IsSendCustomUiFileSupport();
         public bool IsCustomUiWriteLockSupportDevice() => Data.IsCustomUiWriteLockSupport();
         public bool IsBrotherOnlineRegistrationSupportDevice() => Data.IsBrotherOnlineRegistrationSupport();
+        public bool IsActivateSolutionsSupportDevice(bool needRecovery) => Data.IsActivateSolutionsSupport() && (!needRecovery || Data.LightSolutionNeedRecovery);
+
+        /// <summary>Setting files go over the device's web API (not USB), which needs a schema version.</summary>
+        public bool IsBackupDeviceSettingsSupported() =>
+            Data.DeviceMaker == Umbrella.Common.Data.Device.DeviceMaker.Brother && Data.CommunicationType != Umbrella.Common.Data.Device.CommunicationType.Usb && (Data.SchemaVersion ?? 0) > 0;
+
+        public bool IsEditSettingsWithEditorSupportDevice() => IsBackupDeviceSettingsSupported();
+
+        /// <summary>Several devices are edited together only when configured; an unconfigured device is set up on its own.</summary>
+        public bool IsEditDeviceSettingsSupported(bool isMultipleDevices) =>
+            Data.DeviceMaker == Umbrella.Common.Data.Device.DeviceMaker.Brother && !(isMultipleDevices && IsUnConfigured.Value);
+
+        /// <summary>An unconfigured device gets its first password; a configured one has its password changed.</summary>
+        public bool IsSetPasswordForUnConfiguredOrChangePasswordSupportDevice(bool setPasswordForUnConfiguredDevices) =>
+            Data.IsPasswordSettingSupported() && IsUnConfigured.Value == setPasswordForUnConfiguredDevices;
+
+        // The kinds of file a device takes (send files).
+        public bool IsCpjlSupportDevice() => Data.IsCryptPjlSupported(".cpjl");
+        public bool IsFpjlSupportDevice() => Data.IsCryptPjlSupported(".fpjl");
+        public bool IsSsfSupportDevice() => Data.IsSupportOdmTypeDeployment;
+        public bool IsJsonSupportDevice() => IsBackupDeviceSettingsSupported() && !Data.IsSupportOdmTypeDeployment;
+        public bool IsDpkEdpkSupportDevice() => IsJsonSupportDevice() && Data.PhoenixCapability.DpkSchema == Umbrella.Common.Data.Phoenix.PhoenixCapability.CapabilityStatus.Enabled;
+        public bool IsLdpkEldpkSupportDevice() => IsDpkEdpkSupportDevice() && Data.ModelType == Umbrella.Common.Data.Device.ModelType.Label;
+        public bool IsMapplySupportDevice() => Data.CommunicationType == Umbrella.Common.Data.Device.CommunicationType.Network && (Data.SchemaVersion ?? 0) > 0 && !Data.IsSupportOdmTypeDeployment;
+        public bool IsPjlfSupportDevice() => Data.CommunicationType == Umbrella.Common.Data.Device.CommunicationType.Network && Data.PhoenixCapability.Pjl == Umbrella.Common.Data.Phoenix.PhoenixCapability.CapabilityStatus.Enabled;
+        public bool IsPclfSupportDevice() => IsPjlfSupportDevice();
+
+        public void UpdateDeviceImage()
+        {
+            DeviceImagePath.Value = DevicePictureUtil.IsDeviceImageExists(ModelName.Value) ? DevicePictureUtil.PicFolder + ModelName.Value + ".png" : null;
+        }
+
+        /// <summary>
+        /// The maintenance information's status IDs, in the order of StatusType: ink/toner BK C M Y,
+        /// drum, drums BK C M Y, belt, waste box, fuser, laser, paper feeders 1 to 5 and MP.
+        /// </summary>
+        private static readonly int[] ConsumableStatusIds = { 49, 50, 51, 52, 99, 127, 118, 119, 120, 104, 85, 84, 103, 53, 54, 55, 100, 145, 102 };
+
+        private static string ConsumableName(StatusType type)
+        {
+            switch (type)
+            {
+                case StatusType.BeltStatus: return Properties.Resources.OtherConsumables_Status_Belt;
+                case StatusType.WasteBoxStatus: return Properties.Resources.OtherConsumables_Status_Wastebox;
+                case StatusType.FuserStatus: return Properties.Resources.OtherConsumables_Status_Fuser;
+                case StatusType.LaserStatus: return Properties.Resources.OtherConsumables_Status_Laser;
+                case StatusType.Pf1Status: return Properties.Resources.OtherConsumables_Status_Pfkit1;
+                case StatusType.Pf2Status: return Properties.Resources.OtherConsumables_Status_Pfkit2;
+                case StatusType.Pf3Status: return Properties.Resources.OtherConsumables_Status_Pfkit3;
+                case StatusType.Pf4Status: return Properties.Resources.OtherConsumables_Status_Pfkit4;
+                case StatusType.Pf5Status: return Properties.Resources.OtherConsumables_Status_Pfkit5;
+                case StatusType.PfMpStatus: return Properties.Resources.OtherConsumables_Status_PfkitMP;
+                default: return Properties.Resources.OtherConsumables_Status_Drum;
+            }
+        }
+
+        /// <summary>The supplies and parts of the device at one maintenance status level.</summary>
+        public static ConsumablesInfo GetConsumablesInfo(DeviceData d, MaintenanceConstants.StatusLevel level)
+        {
+            var info = new ConsumablesInfo();
+            var maintenance = LogMibParser.ConvLikeMaintenanceInfo(d.BrInfoMaintenanceHexString) ?? new Dictionary<int, string>();
+            var levelText = LogMibParser.StatusInt2String[(uint)level];
+            for (var i = 0; i < ConsumableStatusIds.Length; i++)
+            {
+                if (!maintenance.TryGetValue(ConsumableStatusIds[i], out var status) || status != levelText)
+                {
+                    continue;
+                }
+
+                var type = (StatusType)i;
+                if (type <= StatusType.InkTonerYStatus)
+                {
+                    info.ColorList.Add(type);
+                }
+                else
+                {
+                    info.OthersConsumablesList.Add((type, ConsumableName(type)));
+                }
+            }
+
+            info.CreateOtherConsumablesText(d.ModelType == Umbrella.Common.Data.Device.ModelType.Ink ? Properties.Resources.Color_Status_Ink : Properties.Resources.Color_Status_Toner);
+            return info;
+        }
 
         /// <summary>Takes the values of the device data into the shown properties.</summary>
         public void UpdateDeviceData(DeviceData d)
@@ -158,7 +252,11 @@ namespace Bralenix.ViewModels.ContentVMs
             ModelType.Value = d.ModelType;
             BootMethod.Value = d.BootMethod;
             SchemaVersion.Value = d.SchemaVersion;
-            CustomUiLockState.Value = d.CustomUiLockState;
+            CustomUiLockState.Value = d.CustomUiLockState == null ? string.Empty : d.CustomUiLockState != 0 ? Properties.Resources.Common_Text_On : Properties.Resources.Common_Text_Off;
+            CustomUiActivation.Value = d.CustomUiSupport;
+            OdmMassDeploymentVersion.Value = d.OdmMassDeploymentVersion;
+            LowStatusConsumables.Value = GetConsumablesInfo(d, MaintenanceConstants.StatusLevel.NearEnded);
+            EndStatusConsumables.Value = GetConsumablesInfo(d, MaintenanceConstants.StatusLevel.Ended);
             IsPasswordLock.Value = d.IsPasswordLock;
             CryptPjlSupport.Value = d.CryptPjlSupport;
             LightSolutionSupport.Value = d.LightSolutionSupport;
@@ -176,6 +274,7 @@ namespace Bralenix.ViewModels.ContentVMs
             SupplyCartridgeNumberK.Value = d.SupplyCartridgeNumberK;
             AzureProfile.Value = d.AzureProfile;
             NeedUpdateCertificateFlag.Value = d.NeedUpdateCertificateFlag;
+            CertificateUpdatesList.Value = d.CertificateUpdatesList;
             TonerInkVolume.Value = new SupplyInfo(d);
             DeviceLogProfiles.Clear();
             d.DeviceLogProfiles.ForEach(DeviceLogProfiles.Add);

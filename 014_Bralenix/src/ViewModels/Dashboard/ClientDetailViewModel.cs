@@ -1,3 +1,4 @@
+using System;
 using Bralenix.ViewModels.ContentVMs;
 using Livet;
 using Reactive.Bindings;

@@ -23,6 +23,25 @@ namespace Bralenix.ViewModels.Dashboard
         private bool IsAccept { get; set; }
 
         /// <summary>
+        /// Opens on the saved custom dates; a date that does not parse starts as the last 30 days.
+        /// </summary>
+        public CustomPeriodDialogViewModel(Window ownerWindow, string startDateString, string endDateString)
+        {
+            _ownerWindow = ownerWindow;
+            var end = DateTime.TryParse(endDateString, out var endDate) ? endDate.Date : DateTime.Today;
+            var start = DateTime.TryParse(startDateString, out var startDate) ? startDate.Date : end.AddDays(-29);
+            StartSelectDate = new ReactiveProperty<DateTime>(start);
+            EndSelectDate = new ReactiveProperty<DateTime>(end);
+            IsError = new ReactiveProperty<bool>();
+            StartSelectDateSubscribe = StartSelectDate.CombineLatest(EndSelectDate, (s, e) => s > e)
+                .Subscribe(x => IsError.Value = x);
+            SaveCommand = IsError.Select(x => !x).ToReactiveCommand();
+            SaveCommand.Subscribe(Save);
+            CloseCommand = new ReactiveCommand();
+            CloseCommand.Subscribe(Cancel);
+        }
+
+        /// <summary>
         /// Disposes the start-date subscription before the view model itself.
         /// </summary>
         public void DisposeIObservable()

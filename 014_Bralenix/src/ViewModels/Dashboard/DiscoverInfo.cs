@@ -7,6 +7,7 @@ using LiveCharts;
 using Livet;
 using Reactive.Bindings;
 using System.Windows;
+using Umbrella.Common.Util;
 
 namespace Bralenix.ViewModels.Dashboard
 {

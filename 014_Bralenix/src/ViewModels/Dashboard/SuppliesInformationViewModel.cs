@@ -49,7 +49,7 @@ namespace Bralenix.ViewModels.Dashboard
                 IsUrlDisplay.Value = true;
                 OpenUrlCommand.Subscribe(_ => OpenUrl(MainWindowViewModel.GlobalConfiguration.SectionDashBoard.WebsiteUrl));
             }
-            else if (dataVm.SupplyUrlExits)
+            else if (dataVm.SupplyUrlExits == true)
             {
                 IsUrlDisplay.Value = true;
                 // The shop link is built from the model name and PC region language only when the

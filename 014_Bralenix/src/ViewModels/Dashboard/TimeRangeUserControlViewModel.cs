@@ -33,6 +33,27 @@ namespace Bralenix.ViewModels.Dashboard
 
         public ReactiveProperty<int> SelectedIndex { get; }
 
+        /// <summary>
+        /// The period list follows the order of TimeRange; the last entry is the custom range,
+        /// which reopens its dialog when clicked again.
+        /// </summary>
+        public TimeRangeUserControlViewModel(ConfigurationControl config)
+        {
+            SetConfig(config);
+            PeriodList = new ReactiveCollection<PeriodItemViewModel>
+            {
+                new PeriodItemViewModel(Resources.DeviceDetectionStatus_ComboboxItem_TimeRange_last30days, false, PrintVolumeDataUtils.Last30Days),
+                new PeriodItemViewModel(Resources.DeviceDetectionStatus_ComboboxItem_TimeRange_last14days, false, PrintVolumeDataUtils.Last14Days),
+                new PeriodItemViewModel(Resources.DeviceDetectionStatus_ComboboxItem_TimeRange_last7days, false, PrintVolumeDataUtils.Last7Days),
+                new PeriodItemViewModel(Resources.DeviceDetectionStatus_ComboboxItem_TimeRange_Custom, true),
+            };
+            PeriodList.Last().Command.Subscribe(_ => CustomClicked());
+            SelectedIndex = new ReactiveProperty<int>((int)TimeRange);
+            SelectionChangedIsEnable = new ReactiveProperty<bool>(true);
+            SelectionChangedCommand = SelectionChangedIsEnable.ToReactiveCommand<PeriodItemViewModel>();
+            SelectionChangedCommand.Subscribe(item => SelectionChanged(item, Config));
+        }
+
         public void UpdateConfig(ConfigurationControl config)
         {
             Config = config;
@@ -152,7 +173,7 @@ namespace Bralenix.ViewModels.Dashboard
         public void SetPeriodInfo(string startTime, string endTime)
         {
             // result is false when the saved range or dates cannot be used; the range then falls
-            // back to ten days and is saved.
+            // back to the last 30 days and is saved.
             var (start, end, result) = PrintVolumeDataUtils.GetDate(TimeRange, startTime, endTime);
 
             if (result)
@@ -161,7 +182,7 @@ namespace Bralenix.ViewModels.Dashboard
             }
             else
             {
-                UpdateTimeRange(TimeRange.TenDays);
+                UpdateTimeRange(TimeRange.Last30days);
                 UpdateTimeRangePeriod(start, end);
 
                 Config.SetFile(new ConfigurationFileLoader().DefaultConfigurationFilePath);

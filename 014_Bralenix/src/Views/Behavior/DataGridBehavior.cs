@@ -38,7 +38,7 @@ namespace Bralenix.Views.Behavior
             {
                 // Maps column name to header text. ToDictionary throws if two settings share a
                 // name.
-                NameDictionary = columnSetting.ColumnDictionary.Values.ToDictionary(x => x.name, x => x.header);
+                NameDictionary = columnSetting.ColumnDictionary.Values.ToDictionary(x => x.Item1, x => x.Item2);
                 // Must run before RecoverWidth, which reads GridColumns. Names with a saved width
                 // keep it, new names start at 0, and names no longer in the settings are dropped.
                 App.SizeModel.GridColumns = GetNewList();

@@ -1,15 +1,15 @@
-using System.Windows;
 using System.Windows.Controls;
 
 namespace Bralenix.Views.Pages
 {
     /// <summary>
-    /// Plain view; the code that opens it sets its view model as DataContext.
+    /// Plain view of a client task's details; its view model (InstantTaskDetailViewModel) is the DataContext.
     /// </summary>
     public partial class ClientTaskDetailPage : Page
     {
-        public ClientTaskDetailPage()
+        public ClientTaskDetailPage(Livet.ViewModel vm)
         {
+            DataContext = vm;
             InitializeComponent();
         }
     }
