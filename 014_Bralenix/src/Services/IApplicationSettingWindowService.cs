@@ -32,5 +32,7 @@ namespace Bralenix.Services
         string GetCheckMailServerErrorMessage(SmtpWrapperResult result);
 
         void ShowEulaPpDialog();
+
+        (bool, ConfigurationSectionSNMP) ShowSnmpv3SettingsWindow(ConfigurationSectionSNMP profile);
     }
 }

@@ -295,10 +295,10 @@ public class MainWindowService : DialogServiceCommon
         return vm.GetResult();
     }
 
-    public void ShowWaitingDialog(Subject<bool> subject = null, bool canClose = true)
+    public void ShowWaitingDialog(Subject<bool> subject = null, bool cancelVisible = true)
     {
         var dialog = new Bralenix.Views.CheckPermissionWaitingDialog();
-        var vm = new CheckPermissionWaitingDialogViewModel(dialog.Close, subject, canClose);
+        var vm = new CheckPermissionWaitingDialogViewModel(dialog.Close, subject, cancelVisible);
         dialog.DataContext = vm;
         ShowDialog(dialog);
         vm.DisposeIObservable();
