@@ -166,6 +166,48 @@ namespace Bralenix.ViewModels
         /// </summary>
         public IDisposable UpdateApplicationSettingSubject { get; set; }
 
+        public ColumnSettingsWindowViewModel(Umbrella.Common.Data.ConfigurationControl.ConfigurationControl settings, Action<string> showMessage, Action closeAction)
+        {
+            _settings = settings;
+            _defaultAllColumnSetting = new ColumnSetting();
+            _allColumnSettings = ConfigurationSectionDeviceListColumn.GetAllColumns(settings.SectionOperationMode.AdvancedModeEnable).Select(key => new ColumnSetting(key, false, -1)).ToList();
+            CategoryListCollection = new ReactiveCollection<string> { Resources.Common_Category_All };
+            _allColumnSettings.Select(c => _defaultAllColumnSetting.ColumnDictionary[c.IniKey].Item3).Distinct().ToList().ForEach(CategoryListCollection.Add);
+            CategoryColumnSettings = new ReactiveCollection<ColumnSetting>();
+            CategorySelectedItem = new ReactiveProperty<ColumnSetting>();
+            CategorySelectedIndex = new ReactiveProperty<int>(-1);
+            SelectColumnSettings = new ReactiveCollection<ColumnSetting>();
+            InitSelectSetting().ForEach(SelectColumnSettings.Add);
+            SelectedItems = new ReactiveCollection<ColumnSetting>();
+            SelectedItemsIndex = new ReactiveProperty<int>(-1);
+            EnableUpButton = new ReactiveProperty<bool>();
+            EnableDownButton = new ReactiveProperty<bool>();
+            EnableAddButton = new ReactiveProperty<bool>();
+            EnableDeleteButton = new ReactiveProperty<bool>();
+            CategoryListSelectedIndex = new ReactiveProperty<int>(0);
+            CategoryListSelectedIndex.Subscribe(ComBoxChangeCategoryList);
+            CategorySelectedItem.Where(x => x != null).Subscribe(_ => UpdateButtonExecutability());
+            SelectedItemsIndex.Subscribe(_ => UpdateButtonExecutability());
+            SelectedItemsSubject = SelectedItems.CollectionChangedAsObservable().Subscribe(_ => UpdateButtonExecutability());
+            UpButtonCommand.Subscribe(_ => UpDownButtonExecute(Switcher.Up));
+            DownButtonCommand.Subscribe(_ => UpDownButtonExecute(Switcher.Down));
+            AddButtonCommand.Subscribe(_ => AddButtonExecute());
+            DeleteButtonCommand.Subscribe(_ => DeleteButtonExecute());
+            ResetCommand.Subscribe(_ => ResetSettings());
+            OkCommand.Subscribe(_ =>
+            {
+                if (!SelectColumnSettings.Any())
+                {
+                    showMessage?.Invoke(Resources.Message_Error_NoColumnSelect);
+                    return;
+                }
+
+                _isAccept = true;
+                closeAction?.Invoke();
+            });
+            CancelCommand.Subscribe(_ => closeAction?.Invoke());
+        }
+
         /// <summary>
         /// Releases the two subscriptions before disposing the view model. Either one may be null.
         /// </summary>

@@ -411,4 +411,10 @@ namespace Umbrella.Common.Data.DeviceActionScenario
         [NotMapped]
         public string ResultMessage { get; set; }
     }
+
+    /// <summary>Sub ids of a Register scenario: DeviceList registers devices in the device list.</summary>
+    public enum SubActionType
+    {
+        DeviceList = 1
+    }
 }

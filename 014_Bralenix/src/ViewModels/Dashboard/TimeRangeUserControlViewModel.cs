@@ -173,7 +173,7 @@ namespace Bralenix.ViewModels.Dashboard
         public void SetPeriodInfo(string startTime, string endTime)
         {
             // result is false when the saved range or dates cannot be used; the range then falls
-            // back to the last 30 days and is saved.
+            // back to the last 30 days (the dates GetDate gives then) and is saved.
             var (start, end, result) = PrintVolumeDataUtils.GetDate(TimeRange, startTime, endTime);
 
             if (result)
