@@ -396,13 +396,10 @@ namespace Umbrella.Common.Util
             }
         }
 
-        /// <summary>The CSV delimiter of the preferences in the user's setting.ini (a comma when it cannot be read).</summary>
+        /// <summary>The CSV delimiter that the Preferences section of the user's setting.ini sets.</summary>
         public static string GetCsvDelimiterFromConfig()
         {
-            var config = new Data.ConfigurationControl.ConfigurationControl();
-            return config.GetFile(Path.Combine(AppInfo.UserFolder, "setting.ini")) == 0
-                ? DelimiterToString(config.SectionPreferences.CsvDelimiter)
-                : ",";
+            return DelimiterToString(ServiceSetting.ServiceSettingManager.GetSettingData(Path.Combine(AppInfo.UserFolder, "setting.ini")).settingInfo.SectionPreferences.CsvDelimiter);
         }
 
         /// <summary>The character(s) written between CSV fields for the delimiter setting.</summary>

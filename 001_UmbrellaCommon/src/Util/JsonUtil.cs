@@ -41,6 +41,20 @@ namespace Umbrella.Common.Util
             }
         }
 
+        /// <summary>Deserialize for value types (tuples, bool): default(T) when the text does not parse.</summary>
+        public static T DeserializeStruct<T>(string json)
+            where T : struct
+        {
+            try
+            {
+                return JsonConvert.DeserializeObject<T>(json);
+            }
+            catch (Exception)
+            {
+                return default(T);
+            }
+        }
+
         /// <summary>
         /// Classをシリアライズ(Json文字列に変換)
         /// </summary>
@@ -116,18 +130,6 @@ namespace Umbrella.Common.Util
             }
         }
 
-        /// <summary>Json文字列を値型にデシリアライズ（失敗時はdefault）</summary>
-        public static T DeserializeStruct<T>(this string json)
-            where T : struct
-        {
-            try
-            {
-                return JsonConvert.DeserializeObject<T>(json);
-            }
-            catch (Exception)
-            {
-                return default;
-            }
-        }
+
     }
 }

@@ -295,10 +295,10 @@ public class MainWindowService : DialogServiceCommon
         return vm.GetResult();
     }
 
-    public void ShowWaitingDialog(Subject<bool> subject = null, bool cancelVisible = true)
+    public void ShowWaitingDialog(Subject<bool> subject = null, bool canClose = true)
     {
         var dialog = new Bralenix.Views.CheckPermissionWaitingDialog();
-        var vm = new CheckPermissionWaitingDialogViewModel(dialog.Close, subject, cancelVisible);
+        var vm = new CheckPermissionWaitingDialogViewModel(dialog.Close, subject, canClose);
         dialog.DataContext = vm;
         ShowDialog(dialog);
         vm.DisposeIObservable();

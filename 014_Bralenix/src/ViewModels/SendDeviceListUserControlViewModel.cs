@@ -15,7 +15,6 @@ using UmbrellaUIModules.ApplicationSettings.Models;
 namespace Bralenix.ViewModels
 {
 	using Properties = Bralenix.Properties.Resources;
-
 	public class SendDeviceListUserControlViewModel : ViewModel
 	{
 		public ReactiveProperty<Visibility> IsVisible { get; } = new ReactiveProperty<Visibility>(Visibility.Visible);

@@ -1,25 +1,26 @@
-using System.Diagnostics;
+using System.Linq;
 using System.Windows;
+using System.Windows.Controls;
 
 namespace Bralenix.Views
 {
     /// <summary>
-    /// Plain view; the code that opens it sets its view model as DataContext and gives the folder
-    /// that holds the licence texts, which the button opens.
+    /// Plain view; the code that opens it sets its view model as DataContext.
     /// </summary>
     public partial class LicenseDialog : Window
     {
-        private readonly string _licenseFolder;
-
-        public LicenseDialog(string licenseFolder)
+        public LicenseDialog()
         {
-            _licenseFolder = licenseFolder;
             InitializeComponent();
         }
 
-        private void OpenLicenseFolder_Click(object sender, RoutedEventArgs e)
+        /// <summary>Lists the licence files of the given folder (the installation's Licenses folder).</summary>
+        public LicenseDialog(string licenseFolder) : this()
         {
-            Process.Start(_licenseFolder);
+            if (System.IO.Directory.Exists(licenseFolder))
+            {
+                LicenseFiles.ItemsSource = System.IO.Directory.GetFiles(licenseFolder).Select(System.IO.Path.GetFileName).ToList();
+            }
         }
     }
 }

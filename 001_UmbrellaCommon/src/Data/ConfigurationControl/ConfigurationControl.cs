@@ -483,23 +483,6 @@ namespace Umbrella.Common.Data.ConfigurationControl
             return hasModified;
         }
 
-        /// <summary>Adds the keys an older file lacks, with their default values, so they are written out.</summary>
-        public bool ModifySectionDbMaintenance()
-        {
-            var hasModified = false;
-            var defaults = new ConfigurationSectionDbMaintenance();
-            foreach (var key in SectionDbMaintenance.KeyAssignedInfo.Keys.ToList())
-            {
-                if (!SectionDbMaintenance.IsKeyExists(key))
-                {
-                    SectionDbMaintenance.InsertNewKey(key, defaults.KeyPropertyTable[key].GetValue(defaults));
-                    hasModified = true;
-                }
-            }
-
-            return hasModified;
-        }
-
         private bool ModifySectionSnmp()
         {
             var hasModified = false;
@@ -650,6 +633,36 @@ namespace Umbrella.Common.Data.ConfigurationControl
             }
 
             return false;
+        }
+
+        /// <summary>
+        /// Adds each DBMaintenance key an older setting.ini lacks, with the section's default value;
+        /// keys already present keep theirs.
+        /// </summary>
+        /// <summary>The sections a client PC takes from the master (as UpdateTableClientAsync uploads them).</summary>
+        public ClientSetting ToClientSetting()
+        {
+            return new ClientSetting
+            {
+                SectionPreference = SectionPreferences,
+                SectionSnmp = SectionSnmp,
+                SectionProxy = SectionProxy,
+                SectionDeviceTarget = SectionDeviceTarget,
+                SectionDeviceTargetSchedule = SectionDeviceTargetSchedule
+            };
+        }
+
+        public bool ModifySectionDbMaintenance()
+        {
+            var defaults = new ConfigurationSectionDbMaintenance();
+            var hasModified = false;
+            foreach (var key in defaults.KeyPropertyTable.Keys.Where(k => !SectionDbMaintenance.IsKeyExists(k)))
+            {
+                SectionDbMaintenance.InsertNewKey(key, defaults.KeyPropertyTable[key].GetValue(defaults));
+                hasModified = true;
+            }
+
+            return hasModified;
         }
     }
 }
