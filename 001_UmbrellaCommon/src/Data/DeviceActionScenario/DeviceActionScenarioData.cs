@@ -412,7 +412,7 @@ namespace Umbrella.Common.Data.DeviceActionScenario
         public string ResultMessage { get; set; }
     }
 
-    /// <summary>Sub ids of a Register scenario: DeviceList registers devices in the device list.</summary>
+    /// <summary>Sub ids of a Register data update notice (UmbrellaCommand.ActionSubType): DeviceList is the one that changes the device list.</summary>
     public enum SubActionType
     {
         DeviceList = 1

@@ -45,18 +45,14 @@ namespace Umbrella.Common.Data.DeviceActionScenario
         [JsonProperty("client_id")] public List<string> ClientId;
         [JsonProperty("profile_id")] public List<string> ProfileId;
 
-        /// <summary>This parameter as JSON text (the task log keeps it).</summary>
-        public string Serialize<T>() where T : ActionParameter => Umbrella.Common.Util.JsonUtil.Serialize((T)this);
-
         public static class TaskInfo
         {
-            /// <summary>Values of InstantTask.ClientTaskDisplay: a NotDisplay task is only called, not listed.</summary>
-            public enum ClientTaskDisplayType
-            {
-                Display = 0,
-                NotDisplay = 1
-            }
+            /// <summary>How a client PC treats a task the cloud sent it (InstantTask.ClientTaskDisplay; 010's AzureTaskType).</summary>
+            public enum ClientTaskDisplayType { Display = 0, NotDisplay = 1 }
         }
+
+        /// <summary>This parameter as JSON text (the task log keeps it).</summary>
+        public string Serialize<T>() where T : ActionParameter => Umbrella.Common.Util.JsonUtil.Serialize((T)this);
     }
     
     public class InstantTask
