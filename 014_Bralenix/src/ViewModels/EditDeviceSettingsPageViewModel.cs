@@ -55,7 +55,7 @@ namespace Bralenix.ViewModels
 
             if (TargetDeviceList.List.Count == 1)
             {
-                IpAddress.Value = StringToIpAddress(TargetDeviceList.List[0].IpAddress.Value.Ip.Value);
+                IpAddress.Value = StringToIpAddress(TargetDeviceList.List[0].IpAddress.Value);
                 SubnetMask.Value = StringToIpAddress(TargetDeviceList.List[0].SubnetMask.Value);
                 Gateway.Value = StringToIpAddress(TargetDeviceList.List[0].Gateway.Value);
                 NodeName.Value = TargetDeviceList.List[0].NodeName.Value;
