@@ -376,6 +376,26 @@ namespace Umbrella.Common.Util
         }
     
 
+        public static (bool, string) RequiringUpdateListToCsv(List<DetailsData> results, string path, string delimiter = ",")
+        {
+            try
+            {
+                using (var writer = new CsvWriter(new StreamWriter(new FileStream(path, FileMode.Create, FileAccess.Write), new UTF8Encoding(true)), CultureInfo.InvariantCulture))
+                {
+                    writer.Configuration.Delimiter = delimiter;
+                    writer.Configuration.HasHeaderRecord = true;
+                    writer.Configuration.RegisterClassMap(DetailsDataMapper.CreateDetailsDataMapper());
+                    writer.WriteRecords(results);
+                }
+                return (true, string.Empty);
+            }
+            catch (Exception ex)
+            {
+                Logger.Error(LogCategory.FileWrite, $"{ex.Message}");
+                return (false, ex.Message);
+            }
+        }
+
         /// <summary>The CSV delimiter that the Preferences section of the user's setting.ini sets.</summary>
         public static string GetCsvDelimiterFromConfig()
         {

@@ -148,7 +148,7 @@ namespace Bralenix.Services
 
         public (bool, ConfigurationSectionSNMP) ShowSnmpv3SettingsWindow(ConfigurationSectionSNMP profile)
         {
-            var dialog = new UmbrellaUIModules.Views.SnmpV3SettingsDialog();
+            var dialog = new SnmpV3SettingsDialog();
             var vm = new Snmpv3SettingsViewModel(profile, dialog.Close,
                 message =>
                 {

@@ -33,6 +33,27 @@ namespace Bralenix.ViewModels.Dashboard
 
         public ReactiveProperty<int> SelectedIndex { get; }
 
+        /// <summary>
+        /// The period list follows the order of TimeRange; the last entry is the custom range,
+        /// which reopens its dialog when clicked again.
+        /// </summary>
+        public TimeRangeUserControlViewModel(ConfigurationControl config)
+        {
+            SetConfig(config);
+            PeriodList = new ReactiveCollection<PeriodItemViewModel>
+            {
+                new PeriodItemViewModel(Resources.DeviceDetectionStatus_ComboboxItem_TimeRange_last30days, false, PrintVolumeDataUtils.Last30Days),
+                new PeriodItemViewModel(Resources.DeviceDetectionStatus_ComboboxItem_TimeRange_last14days, false, PrintVolumeDataUtils.Last14Days),
+                new PeriodItemViewModel(Resources.DeviceDetectionStatus_ComboboxItem_TimeRange_last7days, false, PrintVolumeDataUtils.Last7Days),
+                new PeriodItemViewModel(Resources.DeviceDetectionStatus_ComboboxItem_TimeRange_Custom, true),
+            };
+            PeriodList.Last().Command.Subscribe(_ => CustomClicked());
+            SelectedIndex = new ReactiveProperty<int>((int)TimeRange);
+            SelectionChangedIsEnable = new ReactiveProperty<bool>(true);
+            SelectionChangedCommand = SelectionChangedIsEnable.ToReactiveCommand<PeriodItemViewModel>();
+            SelectionChangedCommand.Subscribe(item => SelectionChanged(item, Config));
+        }
+
         public void UpdateConfig(ConfigurationControl config)
         {
             Config = config;
