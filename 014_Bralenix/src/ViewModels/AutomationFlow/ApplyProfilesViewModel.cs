@@ -91,7 +91,7 @@ namespace Bralenix.ViewModels.AutomationFlow
                 //起動している設定ウィンドウを閉じる
                 this._closeWindow();
                 
-                if (result.res)
+                if (result.isSuccess)
                 {
                     // The waiting dialog is opened through a Task.Run and Dispatcher hop so it
                     // does not block this handler. It closes when closeSubj emits at the end of
@@ -105,12 +105,12 @@ namespace Bralenix.ViewModels.AutomationFlow
                     });
                     });
                     
-                    this.Config = result.settings;
+                    this.Config = result.AppSettings;
 
                     // ConfigureAwait(true) resumes on the UI thread, which the following updates
                     // to bound collections and properties need.
                     await this._updateApplicationSetting(this.Config).ConfigureAwait(true);
-                    this._updateDmsSetting(result.dmsProfileList);
+                    this._updateDmsSetting(result.DmsList);
 
                     this.UpdateApplyActionItemEnable();
                     this.UpdateSmtpSettingVisibility();
@@ -118,7 +118,7 @@ namespace Bralenix.ViewModels.AutomationFlow
                     UpdateApplyAction();
                     // Other screens are told about the new settings. Config already equals them,
                     // so this view's own subscription returns early.
-                    Af.SettingsSubject.OnNext(result.settings);
+                    Af.SettingsSubject.OnNext(result.AppSettings);
                     
                     closeSubj.OnNext(true);
                 }

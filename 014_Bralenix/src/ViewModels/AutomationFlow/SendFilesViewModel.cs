@@ -107,7 +107,7 @@ namespace Bralenix.ViewModels.AutomationFlow
                     .ShowApplicationSettings(_config.DeepCopy(), MainWindowViewModel.GlobalDmsProfileList,
                     MainWindowViewModel.GlobalMcProfileList,
                     ApplicationSettingType.Solution, allDeviceList, _supportCpjl);
-                if (result.res)
+                if (result.IsSave)
                 {
                     // The waiting dialog is opened on the dispatcher from a pool thread so this
                     // handler can continue into the save steps; it closes when closeSubj emits
@@ -121,17 +121,17 @@ namespace Bralenix.ViewModels.AutomationFlow
                               .ShowWaitingDialog(closeSubj);
                           });
                       });
-                    _config = result.settings;
+                    _config = result.UpdatedConfigurationControl;
                     SolutionId.Value = _config.SectionSolution.SolutionProviderId;
                     await settingChangedAction(_config);
-                    dmsSettingChangedAction(result.dmsProfileList);
+                    dmsSettingChangedAction(result.DmsProfiles);
                     // Runs after the saved settings are applied so cpjl and fpjl paths are cleared
                     // only when the new solution section is disabled.
                     UpdateCpjlAndFpjlFilePath();
                     SetSolSettingPanelVisibility();
                     // Broadcast to other steps; by then _config already holds this object, so this
                     // instance's own SettingChange handler returns early.
-                    Af.SettingsSubject.OnNext(result.settings);
+                    Af.SettingsSubject.OnNext(result.UpdatedConfigurationControl);
                     closeSubj.OnNext(true);
                 }
                 // The window closes whether or not the settings were saved.
