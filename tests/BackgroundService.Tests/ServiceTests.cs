@@ -53,7 +53,8 @@ namespace BackgroundService.Tests
             if (File.Exists(_lock))
             {
                 // As the README stops it: kill (SIGTERM) has mono-service run OnStop.
-                using (var kill = Process.Start(new ProcessStartInfo("kill", File.ReadAllText(_lock).Trim()) { UseShellExecute = false }))
+                var pid = int.Parse(File.ReadAllText(_lock).Trim());
+                using (var kill = Process.Start(new ProcessStartInfo("kill", pid.ToString()) { UseShellExecute = false }))
                 {
                     kill.WaitForExit();
                 }
@@ -65,6 +66,21 @@ namespace BackgroundService.Tests
                 }
 
                 File.Delete(_lock);
+
+                // The host can hang unloading the service's domain after OnStop (a pipe thread in a native wait).
+                try
+                {
+                    using (var host = Process.GetProcessById(pid))
+                    {
+                        if (!host.WaitForExit(5000))
+                        {
+                            host.Kill();
+                        }
+                    }
+                }
+                catch (ArgumentException)
+                {
+                }
             }
 
             using (var key = Registry.LocalMachine.CreateSubKey(AppInfo.Pro4RegistrySubPath))

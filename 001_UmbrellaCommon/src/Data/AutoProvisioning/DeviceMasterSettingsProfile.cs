@@ -44,6 +44,7 @@ namespace Umbrella.Common.Data.AutoProvisioning
             set => ScheduleParameter = string.IsNullOrEmpty(value) ? new Umbrella.Common.Data.DeviceActionScenario.ScheduleParameter() : Umbrella.Common.Util.JsonUtil.Deserialize<Umbrella.Common.Data.DeviceActionScenario.ScheduleParameter>(value);
         }
 
+        [NotMapped]
         public long? DeviceMasterSettingsId { get; set; }
     }
 }
