@@ -271,6 +271,16 @@ namespace Umbrella.BackgroundService
                             break;
                         case DeviceActionScenarioData.ActionType.DeviceSettingManagement:
                         case DeviceActionScenarioData.ActionType.ClientSettingManagement:
+                        case DeviceActionScenarioData.ActionType.Snmp:
+                        case DeviceActionScenarioData.ActionType.SendFile:
+                        case DeviceActionScenarioData.ActionType.Send:
+                        case DeviceActionScenarioData.ActionType.SendCryptPjl:
+                        case DeviceActionScenarioData.ActionType.FirmwareUpdate:
+                        case DeviceActionScenarioData.ActionType.CustomUiDeploy:
+                        case DeviceActionScenarioData.ActionType.LightSolution:
+                        case DeviceActionScenarioData.ActionType.BrotherOnlineRegistration:
+                        case DeviceActionScenarioData.ActionType.EditAndSendConfigFile:
+                        case DeviceActionScenarioData.ActionType.CommonButtonPressActivate:
                             await DoInstantTaskAsync(scenario, true);
                             break;
                         case DeviceActionScenarioData.ActionType.ProductRegistration:
@@ -298,10 +308,11 @@ namespace Umbrella.BackgroundService
                         case DeviceActionScenarioData.ActionType.NoticeService:
                         case DeviceActionScenarioData.ActionType.InstantConfiguration:
                         case DeviceActionScenarioData.ActionType.DeploymentSettingsManagement:
-                        case DeviceActionScenarioData.ActionType.AutoConfigure:
                         case DeviceActionScenarioData.ActionType.FactoryResetAndWriteBackup:
-                        case DeviceActionScenarioData.ActionType.BackUpDeviceSettings:
                             await DoInstantTaskAsync(scenario, false);
+                            break;
+                        case DeviceActionScenarioData.ActionType.BackUpDeviceSettings:
+                            await DoRetrieveAsync(scenario);
                             break;
 
                         case DeviceActionScenarioData.ActionType.DeviceMasterSettingManagement:
@@ -310,15 +321,15 @@ namespace Umbrella.BackgroundService
                         case DeviceActionScenarioData.ActionType.CertificateManagement:
                             await DoManageCertificateAsync(scenario);
                             break;
+                        case DeviceActionScenarioData.ActionType.AutoConfigure:
                         case DeviceActionScenarioData.ActionType.AutoConfigureExclusionDevice:
                             await DoAutoConfigurationAsync(scenario);
                             break;
                         case DeviceActionScenarioData.ActionType.DefaultValueDecision:
                             await DoInstantTaskForClientAsync(scenario);
                             break;
-                        // No work is dispatched for these two types here.
+                        // No work is dispatched for this type here.
                         case DeviceActionScenarioData.ActionType.DeviceStatusRefresh:
-                        case DeviceActionScenarioData.ActionType.FirmwareUpdate:
                             break;
                         default:
                             // An unknown action type is thrown into the catch below. Because the

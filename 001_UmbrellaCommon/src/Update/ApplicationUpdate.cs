@@ -160,7 +160,7 @@ namespace Umbrella.Common.Update
         /// <param name="proxy">set a value if you need to go via proxy; otherwise, use Null.</param>
         /// <param name="progressPercentageAction">set action if you need value of percentage of progress; otherwise, use Null.</param>
         /// <returns>a value of result and download filepath</returns>
-        public static async Task<(CallbackResult, string)> DownloadLatestApplicationAsync(string url, string folderPath, CancellationToken cancelToken, Action<int> progressPercentageAction = null, IWebProxy proxy = null)
+        public static async Task<(CallbackResult result, string filePath)> DownloadLatestApplicationAsync(string url, string folderPath, CancellationToken cancelToken, Action<int> progressPercentageAction = null, IWebProxy proxy = null)
         {
             Logger.Inform(LogCategory.Update, "Start download latest application");
 

@@ -52,6 +52,8 @@ namespace Umbrella.BackgroundService.DeviceActionScenarioClassifier
                 case DeviceActionScenarioData.ActionType.Snmp when network?.ConfigureNetworkSettings != null:
                     using (var deviceManager = new DeviceManager(dbPath))
                         return await SnmpFunctionScenario.ConfigureNetworkSettingsAsync(config, scenario, servers, devs, ap, deviceManager);
+                case DeviceActionScenarioData.ActionType.Snmp when network?.SetDevicePassword != null && scenario.ActionTypeSubId == DeviceActionCommon.DeviceActionSubtype.SetDevicePassword:
+                    return await SnmpFunctionScenario.ChangeInitialPasswordAsync(devs, network.SetDevicePassword.DevicePassword, config, dbPath, results, token, servers, id, useNodeName, max);
                 case DeviceActionScenarioData.ActionType.Snmp when network?.SetDevicePassword != null:
                     return await SnmpFunctionScenario.SetDevicePasswordAsync(devs, password, network.SetDevicePassword.DevicePassword, config, dbPath, results, token, servers, id, useNodeName, max);
                 case DeviceActionScenarioData.ActionType.Snmp when network?.RebootDevice != null:
@@ -78,10 +80,20 @@ namespace Umbrella.BackgroundService.DeviceActionScenarioClassifier
                     break;
                 case DeviceActionScenarioData.ActionType.RetrieveDeviceSettings when common?.RetrieveDeviceSettingFile != null:
                     return await RetrieveAsync(common.RetrieveDeviceSettingFile);
+                case DeviceActionScenarioData.ActionType.EditAndSendConfigFile when common?.RetrieveDeviceSettingFile != null:
+                    // The settings stay in memory (no file kept) and wait in the service for the setting file editor.
+                    common.RetrieveDeviceSettingFile.Output = common.RetrieveDeviceSettingFile.Output ?? System.IO.Path.Combine(System.IO.Path.GetTempPath(), System.IO.Path.GetRandomFileName());
+                    var retrieved = await RetrieveAsync(common.RetrieveDeviceSettingFile);
+                    foreach (var r in retrieved.OfType<ClientResult>().Where(c => c.Content != null))
+                    {
+                        var editDev = devs.First(d => d.MachineId == r.MachineId);
+                        Umbrella.PF.BusinessLogic.Deploy.DevInfoWithEditor.EditBefore.TryAdd(new EditorDevInfo { DeviceId = editDev.MachineId, ModelName = editDev.ModelName, Serial = editDev.Serial, DevicePassword = password, FileData = r.Content.ToList() });
+                    }
+                    return retrieved;
                 case DeviceActionScenarioData.ActionType.Mapply when common?.Mapply != null:
                     return await new DeployScenario().MapplylocalAsync(devs, common.Mapply.DeploymentProfilePath, common.Mapply.ZipPassword, results, config, token, servers, id, useNodeName);
                 case DeviceActionScenarioData.ActionType.FirmwareUpdate:
-                    if (common?.AutoCheckFirmwareUpdate?.AutoCheck == true)
+                    if (common?.AutoCheckFirmwareUpdate?.AutoCheck == false)
                         return await LoadFirmwareScenario.FirmwareUpdateCheckerAsync(devs, dbPath, results, ProxyHelper.CreateWebProxy(config.SectionProxy), snmp, token, servers, id, useNodeName, max);
                     return await LoadFirmwareScenario.LoadFirmwareAsync(devs, password, dbPath, results, config, token, servers, id, useNodeName, max);
                 case DeviceActionScenarioData.ActionType.CustomUiDeploy when common?.ManageSolution?.DeployCustomUi != null:

@@ -129,7 +129,7 @@ namespace Bralenix.ViewModels
                 {
                     // A positive check shows a waiting dialog tied to CloseSubject. Validation and
                     // acceptance then happen in the CanRead handler, not here.
-                    if (Models.FileUtils.CheckReadPermissionScenario(CaCertificateFilePath.Value, ActionType.AutoProvisioning_ConfigurationFilesImport_Bradas))
+                    if (Models.FileUtils.CheckReadPermissionScenario(CaCertificateFilePath.Value, DeviceActionScenarioData.ActionType.AutoProvisioning_ConfigurationFilesImport_Bradas))
                     {
                         CaFilePathCheckResult = false;
                         Application.Current.Dispatcher.Invoke(() =>
@@ -144,7 +144,7 @@ namespace Bralenix.ViewModels
                 // then false.
                 if (!string.IsNullOrEmpty(DeviceCertificateFilePath.Value) && CaFilePathCheckResult)
                 {
-                    if (Models.FileUtils.CheckReadPermissionScenario(DeviceCertificateFilePath.Value, ActionType.AutoProvisioning_ConfigurationFilesImport_Bradas))
+                    if (Models.FileUtils.CheckReadPermissionScenario(DeviceCertificateFilePath.Value, DeviceActionScenarioData.ActionType.AutoProvisioning_ConfigurationFilesImport_Bradas))
                     {
                         // Set to true so the handler closes the window after this check succeeds.
                         OnePathLeftToCheck = true;

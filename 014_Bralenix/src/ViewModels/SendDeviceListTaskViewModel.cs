@@ -191,7 +191,7 @@ namespace Bralenix.ViewModels
                 // Test-send runs are marked with a suffix so they can be told apart from scheduled
                 // runs of the same profile.
                 taskDataLog.TaskName.Value =
-                    task.ActionTypeSubId == (int)DeviceActionScenarioData.SubExecType.SendTest
+                    task.ActionTypeSubId == DeviceActionScenarioData.ActionTypeSubOutputListManagement.ExportTest
                         ? task.ProfileName + " [Test Email]"
                         : task.ProfileName;
                 taskDataLog.ScenarioId = task.DeviceActionScenarioId;

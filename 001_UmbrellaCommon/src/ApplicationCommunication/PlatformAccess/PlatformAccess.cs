@@ -37,6 +37,9 @@ namespace Umbrella.Common.ApplicationCommunication.PlatformAccess
         /// <summary>Sub ids of the light solution scenarios.</summary>
         private const int LightSolutionActivate = 1, LightSolutionRecovery = 2;
 
+        /// <summary>Sub id of an auto configuration run asked for by hand (the service's SubType.AutoConfiguration.ManualTask).</summary>
+        private const int AutoConfigurationManualTask = 2;
+
         private readonly object _writeLock = new object();
         private NamedPipeClientStream _pipe;
         private string _dataBasePath;
@@ -476,6 +479,207 @@ namespace Umbrella.Common.ApplicationCommunication.PlatformAccess
         {
             return RunScenarioAsync(DeviceActionScenarioData.ActionType.OutputListManagement, DeviceActionScenarioData.ActionTypeSubOutputListManagement.ExportTest,
                 new ActionParameter { TestTask = new TestTask { ExportDeviceListTest = new ExportDeviceListTest { ExportDeviceListProfile = profileId, EmailTo = emailTo } } });
+        }
+
+        /// <summary>Applies the setting file (json, dpk, edpk, ssf ...) to the devices.</summary>
+        public Task<int> DeployAsync(List<string> deviceId, string password, string settingFile, string edpkPassword)
+        {
+            return RunScenarioAsync(DeviceActionScenarioData.ActionType.Deploy, (int)DeviceActionScenarioData.MaintenanceFirmwareActionSubType.ApplyDeviceSetting,
+                DeviceTask(deviceId, password, new DeviceActionCommon { ApplyDeviceSettingFile = new ApplyDeviceSettingFile { SettingFile = settingFile, EdpkPassword = edpkPassword } }));
+        }
+
+        /// <summary>Backs the devices' settings up into the output folder (all settings, or the items given).</summary>
+        public Task<int> RetrieveAsync(List<string> deviceId, string password, string output, bool isCheckAll, List<Data.Deploy.DeployData.RetrieveItem> items, bool excludeDeviceSpecificSettings)
+        {
+            return RunScenarioAsync(DeviceActionScenarioData.ActionType.RetrieveDeviceSettings, (int)DeviceActionScenarioData.MaintenanceFirmwareActionSubType.Backup,
+                DeviceTask(deviceId, password, new DeviceActionCommon { RetrieveDeviceSettingFile = new RetrieveDeviceSettingFile { Output = output, IsCheckAll = isCheckAll, BackupItems = items, ExcludeDeviceSpecificSettings = excludeDeviceSpecificSettings } }));
+        }
+
+        /// <summary>Reads the devices' settings for the setting file editor (kept in the service, no file).</summary>
+        public Task<int> BackupFileWithEditorAsync(List<string> deviceId, string password)
+        {
+            return RunScenarioAsync(DeviceActionScenarioData.ActionType.EditAndSendConfigFile, (int)DeviceActionScenarioData.MaintenanceFirmwareActionSubType.Backup,
+                DeviceTask(deviceId, password, new DeviceActionCommon { RetrieveDeviceSettingFile = new RetrieveDeviceSettingFile { NeedOutputFile = false, IsCheckAll = true } }));
+        }
+
+        /// <summary>Applies a deployment profile (zip or csv) to the devices.</summary>
+        public Task<int> MapplyAsync(List<string> deviceId, string deploymentProfilePath, string zipPassword)
+        {
+            return RunScenarioAsync(DeviceActionScenarioData.ActionType.Deploy, (int)DeviceActionScenarioData.MaintenanceFirmwareActionSubType.ClientConfig,
+                DeviceTask(deviceId, null, new DeviceActionCommon { Mapply = new Mapply { DeploymentProfilePath = deploymentProfilePath, ZipPassword = zipPassword } }));
+        }
+
+        public Task<int> CryptPjlAsync(List<string> deviceId, string password, string filePath, string solutionProviderId)
+        {
+            return RunScenarioAsync(DeviceActionScenarioData.ActionType.SendCryptPjl, 0, DeviceTask(deviceId, password, new DeviceActionCommon
+            {
+                Send = new Send { ActionType = DeviceActionScenarioData.ActionType.SendCryptPjl, SendCryptPjl = new SendCryptPjl { File = filePath, SolutionProviderId = solutionProviderId } },
+            }));
+        }
+
+        /// <summary>Changes the devices' network settings; each value is applied only when its flag is set.</summary>
+        public Task<int> SnmpAsync(List<string> deviceId, bool changeIpAddress, string ipAddress, bool changeSubnetMask, string subnetMask, bool changeGateway, string gateway,
+            bool changeBootMethod, int bootMethod, bool changeNodeName, string nodeName, bool changeLocation, string location, bool changeContact, string contact, string password)
+        {
+            return SnmpTaskAsync(deviceId, password, DeviceActionCommon.DeviceActionSubtype.ApplyNetworkConfig, new DeviceActionNetwork
+            {
+                ConfigureNetworkSettings = new ConfigureNetworkSettings
+                {
+                    ChangeIpAddress = changeIpAddress, IpAddress = ipAddress, ChangeSubnetMask = changeSubnetMask, SubnetMask = subnetMask, ChangeGateway = changeGateway, Gateway = gateway,
+                    ChangeBootMethod = changeBootMethod, BootMethod = bootMethod, ChangeNodeName = changeNodeName, NodeName = nodeName,
+                    ChangeLocation = changeLocation, Location = location, ChangeContact = changeContact, Contact = contact,
+                },
+            });
+        }
+
+        /// <summary>Gives unconfigured devices (found by MAC address) their network settings.</summary>
+        public Task<int> SnmpSetUnConfigureDeviceAsync(List<string> deviceId, string macAddress, string ipAddress, string subnetMask, string gateway, int bootMethod, DD.DeviceMaker deviceMaker)
+        {
+            return RunScenarioAsync(DeviceActionScenarioData.ActionType.DeviceListManagement, DeviceActionScenarioData.ActionTypeSubDeviceListManage.ConfigureUnconfiguredDevices, new ActionParameter
+            {
+                DeviceId = deviceId ?? new List<string>(),
+                InstantTask = new InstantTask
+                {
+                    DeviceActionNetwork = new DeviceActionNetwork
+                    {
+                        ConfigureUnconfiguredDevice = new ConfigureUnConfiguredDevice { MacAddress = macAddress, IpAddress = ipAddress, SubnetMask = subnetMask, Gateway = gateway, BootMethod = bootMethod, DeviceMaker = deviceMaker },
+                    },
+                },
+            });
+        }
+
+        public Task<int> SnmpRebootAsync(List<string> deviceId, string password)
+        {
+            return SnmpTaskAsync(deviceId, password, DeviceActionCommon.DeviceActionSubtype.Reboot, new DeviceActionNetwork { RebootDevice = new RebootDevice { Reboot = true } });
+        }
+
+        public Task<int> SnmpNetworkResetAsync(List<string> deviceId, string password)
+        {
+            return SnmpTaskAsync(deviceId, password, DeviceActionCommon.DeviceActionSubtype.ResetNetworkSettings, new DeviceActionNetwork { ResetDevice = new ResetDevice { Reset = true } });
+        }
+
+        public Task<int> SnmpChangePasswordAsync(List<string> deviceId, string currentPassword, string newPassword)
+        {
+            return SnmpTaskAsync(deviceId, currentPassword, DeviceActionCommon.DeviceActionSubtype.ChangeDevicePassword,
+                new DeviceActionNetwork { SetDevicePassword = new SetDevicePassword { DevicePassword = newPassword } });
+        }
+
+        /// <summary>Replaces the devices' initial password (no current password is needed).</summary>
+        public Task<int> SnmpChangeInitialPasswordAsync(List<string> deviceId, string newPassword)
+        {
+            return SnmpTaskAsync(deviceId, null, DeviceActionCommon.DeviceActionSubtype.SetDevicePassword,
+                new DeviceActionNetwork { SetDevicePassword = new SetDevicePassword { DevicePassword = newPassword } });
+        }
+
+        private Task<int> SnmpTaskAsync(List<string> deviceId, string password, int subType, DeviceActionNetwork network)
+        {
+            return RunScenarioAsync(DeviceActionScenarioData.ActionType.Snmp, subType, new ActionParameter
+            {
+                DeviceId = deviceId ?? new List<string>(),
+                InstantTask = new InstantTask { DevicePassword = password, DeviceActionNetwork = network },
+            });
+        }
+
+        public Task<int> RemotePanelAsync(List<string> deviceId, string password)
+        {
+            return RunScenarioAsync(DeviceActionScenarioData.ActionType.CommonButtonPressActivate, 0, DeviceTask(deviceId, password, new DeviceActionCommon()));
+        }
+
+        public Task<int> RegisterDeviceWithBrotherOnlineAsync(List<string> deviceId, string password, string pinCode, Data.BrotherOnlineRegistration.ProxySettings proxy)
+        {
+            return RunScenarioAsync(DeviceActionScenarioData.ActionType.BrotherOnlineRegistration, 0, DeviceTask(deviceId, password, new DeviceActionCommon
+            {
+                BrotherOnlineRegistration = new BrotherOnlineRegistration { PinCode = pinCode, EditProxySettings = proxy != null, Proxy = proxy },
+            }));
+        }
+
+        public Task<int> CustomUiDeployAsync(List<string> deviceId, string password, string customUiFile, string writeLockPassword)
+        {
+            return RunScenarioAsync(DeviceActionScenarioData.ActionType.CustomUiDeploy, 0, DeviceTask(deviceId, password, new DeviceActionCommon
+            {
+                ManageSolution = new ManageSolution { DeployCustomUi = new DeployCustomUi { CustomUiFile = customUiFile, WriteLockPassword = writeLockPassword } },
+            }));
+        }
+
+        public Task<int> CustomUiWriteLockAsync(List<string> deviceId, string password, bool writeLock, string writeLockPassword)
+        {
+            return RunScenarioAsync(DeviceActionScenarioData.ActionType.CustomUiDeploy, 0, DeviceTask(deviceId, password, new DeviceActionCommon
+            {
+                ManageSolution = new ManageSolution { WriteLockCustomUi = new WriteLockCustomUi { WriteLock = writeLock, WriteLockPassword = writeLockPassword } },
+            }));
+        }
+
+        /// <summary>Updates the devices' firmware (AutoCheck: checked and applied).</summary>
+        public Task<int> FirmwareUpdateAsync(List<string> deviceId, string password)
+        {
+            return RunScenarioAsync(DeviceActionScenarioData.ActionType.FirmwareUpdate, 0,
+                DeviceTask(deviceId, password, new DeviceActionCommon { AutoCheckFirmwareUpdate = new AutoCheckFirmwareUpdate { AutoCheck = true } }));
+        }
+
+        /// <summary>Only checks whether newer firmware is available for the devices.</summary>
+        public Task<int> FirmwareUpdateCheckAsync(List<string> deviceId)
+        {
+            return RunScenarioAsync(DeviceActionScenarioData.ActionType.FirmwareUpdate, 0,
+                DeviceTask(deviceId, null, new DeviceActionCommon { AutoCheckFirmwareUpdate = new AutoCheckFirmwareUpdate { AutoCheck = false } }));
+        }
+
+        /// <summary>Runs the auto configuration profile now, whether it is active or not.</summary>
+        public Task<int> AutoConfigurationAsync(string profileId)
+        {
+            return RunScenarioAsync(DeviceActionScenarioData.ActionType.AutoConfiguration, AutoConfigurationManualTask,
+                DeviceTask(null, null, new DeviceActionCommon { AutoConfiguration = new AutoConfiguration { AutoConfigurationProfile = profileId } }));
+        }
+
+        public Task<int> DeviceMasterSettingsAsync(string profileId)
+        {
+            return RunScenarioAsync(DeviceActionScenarioData.ActionType.DeviceMasterSettings, (int)DeviceActionScenarioData.TaskTriggerType.InstantTask,
+                DeviceTask(null, null, new DeviceActionCommon { DeviceMasterSettings = new DeviceMasterSettings { DeviceMasterSettingsProfile = profileId } }));
+        }
+
+        public Task<int> ManageCertificateAsync(string profileId)
+        {
+            return RunScenarioAsync(DeviceActionScenarioData.ActionType.ManageCertificate, (int)DeviceActionScenarioData.ActionType.MngCertificateManual,
+                DeviceTask(null, null, new DeviceActionCommon { ManageCertificate = new ManageCertificate { ManageCertificateProfile = profileId } }));
+        }
+
+        /// <summary>Has the service read the client PCs of the Azure profiles again.</summary>
+        public Task<int> ClientRefreshAsync(List<string> profileIdList)
+        {
+            return RunScenarioAsync(DeviceActionScenarioData.ActionType.ClientRefresh, 0, new ActionParameter { ProfileId = profileIdList, DeviceId = new List<string>() });
+        }
+
+        public Task<int> SettingUploadAsync(string clientId, Data.Azure.ClientSetting setting)
+        {
+            return ClientTaskAsync(new List<string> { clientId }, DeviceActionScenarioData.ClientSubType.SettingsUploadRegisterNow, new ClientActionCommon { SettingsUpLoad = new SettingsUpLoad { SettingsString = Util.JsonUtil.Serialize(setting) } });
+        }
+
+        public Task<int> RequestToDiscoverAsync(List<string> clientIds)
+        {
+            return ClientTaskAsync(clientIds, DeviceActionScenarioData.ClientSubType.RequestToDiscover, new ClientActionCommon());
+        }
+
+        public Task<int> UpdateSasKeyAsync(List<string> clientIds, string blobUrl, string tableUrl)
+        {
+            return ClientTaskAsync(clientIds, DeviceActionScenarioData.ClientSubType.UpdateSasKey, new ClientActionCommon { UpdateSasKey = new UpdateSasKey { BlobUrl = blobUrl, TableUrl = tableUrl } });
+        }
+
+        public Task<int> ChangeSettingLockPasswordAsync(List<string> clientIds, string currentPassword, string newPassword)
+        {
+            return ClientTaskAsync(clientIds, DeviceActionScenarioData.ClientSubType.SettingLock, new ClientActionCommon
+            {
+                ChangeSettingLockPassword = new ChangeSettingLockPassword { CurrentSettingLockPassword = currentPassword, NewSettingLockPassword = newPassword },
+            });
+        }
+
+        /// <summary>A task for client PCs, which the service runs as its client task (DefaultValueDecision).</summary>
+        private Task<int> ClientTaskAsync(List<string> clientIds, DeviceActionScenarioData.ClientSubType subType, ClientActionCommon action)
+        {
+            return RunScenarioAsync(DeviceActionScenarioData.ActionType.DefaultValueDecision, (int)subType, new ActionParameter
+            {
+                ClientId = clientIds ?? new List<string>(),
+                DeviceId = new List<string>(),
+                InstantTask = new InstantTask { ClientActionCommon = action },
+            });
         }
 
         private static ActionParameter DeviceTask(List<string> deviceId, string password, DeviceActionCommon action)

@@ -195,6 +195,10 @@ namespace Umbrella.Common.Data.DeviceActionScenario
             WopActivationCode,
             ApplyProfiles = ApplyProfile,
             FirmWareUpdate = FirmwareUpdate,
+            // 014's names for the device password, firmware, solution, custom UI, send and profile steps of an auto configuration (010's types), and its log
+            DevicePassword = Snmp, UpdateFirmware = FirmwareUpdate, ActivateApp = LightSolution, SendUiFile = CustomUiDeploy,
+            WebcontentsTransfer = Send, TransferWebcontentsSuite = SendFile, SendProfile = ApplyProfile, AutoProvisioning = AutoConfiguration,
+            AutoProvisioning_ConfigurationFilesImport_Bradas = 3000,
         }
 
         /// <summary>The program that made a scenario (kept in the task log's ApplicationId).</summary>
@@ -332,6 +336,11 @@ namespace Umbrella.Common.Data.DeviceActionScenario
         public static class ActionTypeSubDeviceListManage { public const int Test = 1, ConfigureUnconfiguredDevices = 2; }
         public static class ActionTypeSubOutputListManagement { public const int ExportTest = 1; }
         public enum ActionOption { Run = 1, Cancel = 2 }
+        /// <summary>Sub ids of a device setting scenario (Deploy), as 010 reads them: apply a file, retrieve (backup), apply a deployment profile.</summary>
+        public enum MaintenanceFirmwareActionSubType { ApplyDeviceSetting = 1, Backup = 2, ClientConfig = 3 }
+        public enum FileActionSubType { Send = 1, SendNoConfigured = 3 }
+        /// <summary>Sub ids of the client PC tasks a master sends.</summary>
+        public enum ClientSubType { SettingsUploadRegisterNow = 1, RequestToDiscover, UpdateSasKey, SettingLock }
         public enum TaskTriggerType { Scheduled = 0, InstantTask = 1 }
         public enum DownloadSubActionType { DownloadOnly = 1, DownloadAndInstall, EraseDownloadAndInstall }
         public enum DsrSubActionType { DownloadForMobile = 1, DownloadForMobileAndPrint }

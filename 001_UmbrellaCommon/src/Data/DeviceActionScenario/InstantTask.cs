@@ -61,6 +61,7 @@ namespace Umbrella.Common.Data.DeviceActionScenario
         [JsonProperty("device_password")] public string DevicePassword;
         /// <summary>How a client PC shows a task the cloud sent it (010's AzureTaskType).</summary>
         [JsonProperty("client_task_display")] public int ClientTaskDisplay;
+        [JsonProperty("client_action_common")] public ClientActionCommon ClientActionCommon;
     }
         
     public class DeviceActionNetwork
@@ -158,6 +159,19 @@ namespace Umbrella.Common.Data.DeviceActionScenario
         [JsonProperty("device_master_settings")] public DeviceMasterSettings DeviceMasterSettings;
         [JsonProperty("manage_certificate")] public ManageCertificate ManageCertificate;
         [JsonProperty("mapply")] public Mapply Mapply;
+
+        /// <summary>Sub ids of a device (Snmp) task; 010 runs 6 as the initial password change.</summary>
+        public static class DeviceActionSubtype
+        {
+            public const int ApplyNetworkConfig = 1, ConfigureIp = 2, ChangeDevicePassword = 3, Reboot = 4, ResetNetworkSettings = 5, SetDevicePassword = 6;
+        }
+
+        /// <summary>Sub ids of a client PC task.</summary>
+        public static class ClientActionSubType
+        {
+            public const int UploadSettings = (int)DeviceActionScenarioData.ClientSubType.SettingsUploadRegisterNow, DiscoverClientDevice = (int)DeviceActionScenarioData.ClientSubType.RequestToDiscover,
+                UpdateClientInfo = (int)DeviceActionScenarioData.ClientSubType.UpdateSasKey, ChangeClientSettingLockPassword = (int)DeviceActionScenarioData.ClientSubType.SettingLock;
+        }
     }
 
     public class Send

@@ -75,7 +75,7 @@ namespace Bralenix.ViewModels.Azure
         /// </summary>
         public ClientTaskPageViewModel(CreateTaskType taskType, IPageNavigationService service, List<ClientItemViewModel> clientList, ConfigurationControl config) : base(service)
         {
-            _checkUri = new CheckUri();
+            _checkUri = new CheckUri(false);
 
             switch (taskType)
             {

@@ -18,6 +18,7 @@ using Res = Bralenix.Properties.Resources;
 
 namespace Bralenix.ViewModels.ContentVMs
 {
+    using ActionType = Umbrella.Common.Data.DeviceActionScenario.DeviceActionScenarioData.ActionType;
     /// <summary>
     /// Row for one task result, either a device or Azure client, or a filter header row in a group
     /// built by CreateTaskResultVmGroup.
@@ -208,7 +209,7 @@ namespace Bralenix.ViewModels.ContentVMs
                 var parentVm = new TaskResultViewModel();
                 SetFilterName(targetDeviceFilter, parentVm);
                 // Counts only completed results, so 3 discovered with 2 complete shows 2.
-                parentVm.CustomStatus.Value = string.Format(Res.Common_DeviceResult_Info_DiscoveredNum, deviceResults.Count(d => d.Result.IsComplete()));
+                parentVm.CustomStatus.Value = string.Format(Res.Common_DeviceResult_Info_DiscoveredNum, deviceResults.Count(d => AutoConfigurationUtil.IsComplete(d.Result)));
                 parentVm.IsActurallyDevice.Value = false;
                 vmGroup.Add(parentVm);
             }
