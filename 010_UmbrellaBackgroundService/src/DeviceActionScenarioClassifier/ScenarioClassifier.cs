@@ -111,6 +111,9 @@ namespace Umbrella.BackgroundService.DeviceActionScenarioClassifier
                     var ls = new LightSolutionScenario(AppInfo.GetProductName(AppInfo.Pro4RegistryPath), AppInfo.GetProductVersion(AppInfo.Pro4RegistryPath));
                     return await ls.LsActivateAsync(result => servers?.Write(UmbrellaCommand.CreateScenarioIsRunningCommand(id, result).ToJson()),
                         config, scenario, devs, password, common.ManageSolution.ActivateLightSolution);
+                case DeviceActionScenarioData.ActionType.LightSolution when common?.ManageSolution == null:
+                    return await new LightSolutionScenario(AppInfo.GetProductName(AppInfo.Pro4RegistryPath), AppInfo.GetProductVersion(AppInfo.Pro4RegistryPath))
+                        .RecoveryAsync(result => servers?.Write(UmbrellaCommand.CreateScenarioIsRunningCommand(id, result).ToJson()), config, scenario, devs, password);
                 case DeviceActionScenarioData.ActionType.BrotherOnlineRegistration when common?.BrotherOnlineRegistration != null:
                     var bor = common.BrotherOnlineRegistration;
                     return await new BrotherOnlineRegistrationScenario().RegisterDeviceWithBrotherOnlineAsync(devs, password, bor.PinCode, snmp, dbPath, results, token, servers, id,
