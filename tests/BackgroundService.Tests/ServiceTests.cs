@@ -153,5 +153,36 @@ namespace BackgroundService.Tests
 
             Assert.Fail("the service did not run the add-device scenario");
         }
+
+        [Fact]
+        public async Task NetworkSettingsTaskSentByAProgramChangesThePrinter()
+        {
+            Assert.True(Connect());
+            await PlatformAccess.Instance.AddDeviceAsync(new System.Collections.Generic.List<string> { UmbrellaPF.Tests.PrinterFixture.Address }, null);
+            string id = null;
+            for (var i = 0; i < 120 && id == null; i++)
+            {
+                await Task.Delay(500);
+                id = (await PlatformAccess.Instance.GetDeviceAsync())?.Find(d => d.Serial == "E00000001")?.MachineId;
+            }
+
+            Assert.NotNull(id);
+            var location = "Room " + Guid.NewGuid().ToString("N").Substring(0, 6);
+            Assert.NotEqual(-1, await PlatformAccess.Instance.SnmpAsync(new System.Collections.Generic.List<string> { id }, false, null, false, null, false, null, false, 0,
+                false, null, true, location, false, null, "initpass"));
+
+            // The worker runs the Snmp scenario and reads the device again afterwards.
+            for (var i = 0; i < 120; i++)
+            {
+                if ((await PlatformAccess.Instance.GetDeviceAsync(new System.Collections.Generic.List<string> { id }))?.Find(d => d.MachineId == id)?.Location == location)
+                {
+                    return;
+                }
+
+                await Task.Delay(500);
+            }
+
+            Assert.Fail("the service did not run the network settings task");
+        }
     }
 }
