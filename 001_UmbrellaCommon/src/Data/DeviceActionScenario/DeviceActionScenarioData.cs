@@ -420,4 +420,10 @@ namespace Umbrella.Common.Data.DeviceActionScenario
         [NotMapped]
         public string ResultMessage { get; set; }
     }
+
+    /// <summary>Sub ids of a Register data update notice (UmbrellaCommand.ActionSubType): DeviceList is the one that changes the device list.</summary>
+    public enum SubActionType
+    {
+        DeviceList = 1
+    }
 }

@@ -45,6 +45,12 @@ namespace Umbrella.Common.Data.DeviceActionScenario
         [JsonProperty("client_id")] public List<string> ClientId;
         [JsonProperty("profile_id")] public List<string> ProfileId;
 
+        public static class TaskInfo
+        {
+            /// <summary>How a client PC treats a task the cloud sent it (InstantTask.ClientTaskDisplay; 010's AzureTaskType).</summary>
+            public enum ClientTaskDisplayType { Display = 0, NotDisplay = 1 }
+        }
+
         /// <summary>This parameter as JSON text (the task log keeps it).</summary>
         public string Serialize<T>() where T : ActionParameter => Umbrella.Common.Util.JsonUtil.Serialize((T)this);
     }
