@@ -29,7 +29,7 @@ namespace Bralenix.Models {
     public Subject<bool> UpdateClientListSubject { get; } = new Subject<bool>();
     public Subject<(CallbackResult callbackResult, bool isRestore)> UpdateApplicationSettingObservable { get; } = new Subject<(CallbackResult callbackResult, bool isRestore)>();
     public Subject<bool> CanWriteSubject = new Subject<bool>();
-    public Subject<(bool isEnabled, DeviceActionScenarioData.ActionType actionType)> CanReadSubject = new Subject<(bool, DeviceActionScenarioData.ActionType)>();
+    public Subject<(bool isRead, DeviceActionScenarioData.ActionType actionType)> CanReadSubject = new Subject<(bool, DeviceActionScenarioData.ActionType)>();
     public Subject<bool> CanWriteDeviceListSubject = new Subject<bool>();
     public Subject<bool> CanWriteErrorDeviceListSubject = new Subject<bool>();
     public Subject<bool> CanImportDiscoveryActionSubject = new Subject<bool>();

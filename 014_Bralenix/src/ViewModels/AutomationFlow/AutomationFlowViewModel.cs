@@ -126,7 +126,7 @@ namespace Bralenix.ViewModels.AutomationFlow
             CanRead =
                 Bralenix.Models.DbModule.Current.CanReadSubject.ObserveOn(Application.Current.Dispatcher)
                     .Subscribe(canRead => {
-                        Af.IsCanRead = canRead.canRead;
+                        Af.IsCanRead = canRead.isRead;
                         Af.CloseSubject.OnNext(true);
                     });
             #endregion
