@@ -56,22 +56,6 @@ namespace Umbrella.Common.Util
         }
 
         /// <summary>
-        /// Json文字列を値型(タプル等)にデシリアライズ（失敗時はdefault）
-        /// </summary>
-        public static T DeserializeStruct<T>(string json)
-            where T : struct
-        {
-            try
-            {
-                return JsonConvert.DeserializeObject<T>(json);
-            }
-            catch (Exception)
-            {
-                return default;
-            }
-        }
-
-        /// <summary>
         /// Classをシリアライズ(Json文字列に変換)
         /// </summary>
         /// <typeparam name="T">対象Class</typeparam>
