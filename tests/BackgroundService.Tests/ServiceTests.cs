@@ -53,7 +53,8 @@ namespace BackgroundService.Tests
             if (File.Exists(_lock))
             {
                 // As the README stops it: kill (SIGTERM) has mono-service run OnStop.
-                using (var kill = Process.Start(new ProcessStartInfo("kill", File.ReadAllText(_lock).Trim()) { UseShellExecute = false }))
+                var pid = int.Parse(File.ReadAllText(_lock).Trim());
+                using (var kill = Process.Start(new ProcessStartInfo("kill", pid.ToString()) { UseShellExecute = false }))
                 {
                     kill.WaitForExit();
                 }
@@ -65,6 +66,21 @@ namespace BackgroundService.Tests
                 }
 
                 File.Delete(_lock);
+
+                // The host can hang unloading the service's domain after OnStop (a pipe thread in a native wait).
+                try
+                {
+                    using (var host = Process.GetProcessById(pid))
+                    {
+                        if (!host.WaitForExit(5000))
+                        {
+                            host.Kill();
+                        }
+                    }
+                }
+                catch (ArgumentException)
+                {
+                }
             }
 
             using (var key = Registry.LocalMachine.CreateSubKey(AppInfo.Pro4RegistrySubPath))
@@ -152,6 +168,37 @@ namespace BackgroundService.Tests
             }
 
             Assert.Fail("the service did not run the add-device scenario");
+        }
+
+        [Fact]
+        public async Task NetworkSettingsTaskSentByAProgramChangesThePrinter()
+        {
+            Assert.True(Connect());
+            await PlatformAccess.Instance.AddDeviceAsync(new System.Collections.Generic.List<string> { UmbrellaPF.Tests.PrinterFixture.Address }, null);
+            string id = null;
+            for (var i = 0; i < 120 && id == null; i++)
+            {
+                await Task.Delay(500);
+                id = (await PlatformAccess.Instance.GetDeviceAsync())?.Find(d => d.Serial == "E00000001")?.MachineId;
+            }
+
+            Assert.NotNull(id);
+            var location = "Room " + Guid.NewGuid().ToString("N").Substring(0, 6);
+            Assert.NotEqual(-1, await PlatformAccess.Instance.SnmpAsync(new System.Collections.Generic.List<string> { id }, false, null, false, null, false, null, false, 0,
+                false, null, true, location, false, null, "initpass"));
+
+            // The worker runs the Snmp scenario and reads the device again afterwards.
+            for (var i = 0; i < 120; i++)
+            {
+                if ((await PlatformAccess.Instance.GetDeviceAsync(new System.Collections.Generic.List<string> { id }))?.Find(d => d.MachineId == id)?.Location == location)
+                {
+                    return;
+                }
+
+                await Task.Delay(500);
+            }
+
+            Assert.Fail("the service did not run the network settings task");
         }
     }
 }

@@ -18,6 +18,7 @@ using Res = Bralenix.Properties.Resources;
 
 namespace Bralenix.ViewModels.ContentVMs
 {
+    using ActionType = Umbrella.Common.Data.DeviceActionScenario.DeviceActionScenarioData.ActionType;
     /// <summary>
     /// Row for one task result, either a device or Azure client, or a filter header row in a group
     /// built by CreateTaskResultVmGroup.
