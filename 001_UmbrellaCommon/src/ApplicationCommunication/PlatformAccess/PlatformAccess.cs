@@ -2,6 +2,7 @@ namespace Umbrella.Common.ApplicationCommunication.PlatformAccess
 {
     using System;
     using System.Collections.Generic;
+    using System.Linq;
     using System.IO;
     using System.IO.Pipes;
     using System.Text;
@@ -720,6 +721,14 @@ namespace Umbrella.Common.ApplicationCommunication.PlatformAccess
 
         public Task RemoveTaskLogAsync(List<long> logIdList)
             => CallAsync(db => db.RemoveTaskLog(logIdList, _dataBasePath, _password));
+
+        /// <summary>Removes the task logs of this action type that the given profiles made.</summary>
+        public async Task RemoveTaskLogAsync(DeviceActionScenarioData.ActionType actionType, List<string> profileIdList)
+        {
+            var logs = await GetTaskLogWithoutDetailAsync().ConfigureAwait(false) ?? new List<TL.TaskLogData>();
+            await RemoveTaskLogAsync(logs.Where(log => log.ActionTypeMainId == actionType && profileIdList.Contains(log.ProfileId) && log.TaskLogId != null)
+                .Select(log => (long)log.TaskLogId).ToList()).ConfigureAwait(false);
+        }
 
         public Task<bool> SetUsbLocationContactAsync(List<string> machineList, string location, string contact)
             => CallAsync(db => db.SetUsbLocationContact(machineList, location, contact, _dataBasePath, _password));

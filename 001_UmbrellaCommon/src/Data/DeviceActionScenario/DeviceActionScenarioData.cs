@@ -199,6 +199,8 @@ namespace Umbrella.Common.Data.DeviceActionScenario
             DevicePassword = Snmp, UpdateFirmware = FirmwareUpdate, ActivateApp = LightSolution, SendUiFile = CustomUiDeploy,
             WebcontentsTransfer = Send, TransferWebcontentsSuite = SendFile, SendProfile = ApplyProfile, AutoProvisioning = AutoConfiguration,
             AutoProvisioning_ConfigurationFilesImport_Bradas = 3000,
+            // a client PC's power-on task (014's instant task list matches its results by client id)
+            PowerOn,
         }
 
         /// <summary>The program that made a scenario (kept in the task log's ApplicationId).</summary>

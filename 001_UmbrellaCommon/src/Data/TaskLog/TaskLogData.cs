@@ -225,4 +225,10 @@ namespace Umbrella.Common.Data.TaskLog
         [Db(DbAttribute.DbAttributeType.DbTypeInteger)]
         public int ModifiedDeviceNum { get; set; }
     }
+
+    /// <summary>The sub id (ActionTypeSubId) of a device-log task that sends the test e-mail (DeviceLogTestAsync).</summary>
+    public enum DeviceLogTaskType
+    {
+        TestEmail = DeviceActionScenarioData.ActionTypeSubLogManagement.LogTest,
+    }
 }
