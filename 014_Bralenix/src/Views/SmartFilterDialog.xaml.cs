@@ -12,5 +12,11 @@ namespace Bralenix.Views
         {
             InitializeComponent();
         }
+
+        /// <summary>A double click on a condition row edits it; the view model reads the grid's selected row.</summary>
+        private void ConditionsGrid_MouseDoubleClick(object sender, System.Windows.Input.MouseButtonEventArgs e)
+        {
+            (DataContext as ViewModels.SmartFilterDialogViewModel)?.ConditionsDoubleClickCommand.Execute(sender);
+        }
     }
 }
