@@ -11,6 +11,8 @@ namespace Bralenix.Views
         public EmailSettingsWindow()
         {
             InitializeComponent();
+            // The view model only records acceptance; the window closes once it has.
+            DataContextChanged += (sender, e) => (e.NewValue as ViewModels.EmailSettingsWindowViewModel)?.AcceptCommand.Subscribe(() => Close());
         }
     }
 }

@@ -12,6 +12,8 @@ namespace Bralenix.Views.UserControls
         {
             // This loads the authentication, password and SSL controls from the XAML.
             InitializeComponent();
+            // Once loaded, the view model turns off cut, copy and paste in the password box.
+            Loaded += (sender, e) => (DataContext as ViewModels.SmtpSettingViewModel)?.LoadedCommand.Execute(PasswordBox);
         }
     }
 }
