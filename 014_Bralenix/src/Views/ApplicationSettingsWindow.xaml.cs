@@ -12,5 +12,11 @@ namespace Bralenix.Views
         {
             InitializeComponent();
         }
+
+        /// <summary>A discovery list's view model reads the list view's selected items.</summary>
+        private void SettingList_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            ((sender as FrameworkElement)?.DataContext as UmbrellaUIModules.ViewModels.CollectionControlListViewVM)?.ListViewSelectionChangedCommand.Execute(sender);
+        }
     }
 }
