@@ -22,7 +22,7 @@ namespace Bralenix.Services
         Tools,
         BackupAndRestore,
         Solution,
-        // used by 014
-        Preferences
+        // The preferences (general) page, where a client's settings open.
+        Preferences = General
     }
 }

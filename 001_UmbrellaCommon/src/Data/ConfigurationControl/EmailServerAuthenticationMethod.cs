@@ -11,11 +11,18 @@ namespace Umbrella.Common.Data.ConfigurationControl
 
         [EnumKeyValInfo("oauth_method")]
         OAuth,
-        // used by 010 (the service)
-        // used by 014
-        BASIC_AUTH,
-        OAuth2,
-        SMTP,
-        SMTPAuth,
+
+        // Other names the view models use for the same two methods.
+        [EnumKeyValInfo("smtp_method")]
+        BASIC_AUTH = Smtp,
+
+        [EnumKeyValInfo("oauth_method")]
+        OAuth2 = OAuth,
+
+        [EnumKeyValInfo("smtp_method")]
+        SMTP = Smtp,
+
+        [EnumKeyValInfo("smtp_method")]
+        SMTPAuth = Smtp,
     }
 }
