@@ -100,6 +100,18 @@ namespace Bralenix.ViewModels
         public ReactiveCommand<CreateTaskType> ActionCommand { get; } = new ReactiveCommand<CreateTaskType>();
         public ReactiveCommand<object> AddAzureProfileCommand { get; } = new ReactiveCommand<object>();
         public ReactiveCommand<object> UpdateAzureProfileCommand { get; } = new ReactiveCommand<object>();
+        public ReactiveCommand<object> ApplicationSettingsCommand { get; } = new ReactiveCommand<object>();
+        public ReactiveCommand ColumnSettingsCommand { get; } = new ReactiveCommand();
+        public ReactiveCommand HideDeviceListCommand { get; } = new ReactiveCommand();
+        public ReactiveCommand<object> EditGroupCommand { get; } = new ReactiveCommand<object>();
+        public ReactiveCommand<object> DeleteGroupCommand { get; } = new ReactiveCommand<object>();
+        public ReactiveCommand<object> StaticGroupShowCommand { get; } = new ReactiveCommand<object>();
+        public ReactiveCommand<object> EditSmartFilterCommand { get; } = new ReactiveCommand<object>();
+        public ReactiveCommand<object> DeleteSmartFilterCommand { get; } = new ReactiveCommand<object>();
+        public ReactiveCommand<object> AzureProfileShowCommand { get; } = new ReactiveCommand<object>();
+        public ReactiveCommand<object> ChooseAzureHubCommand { get; } = new ReactiveCommand<object>();
+        public ReactiveCommand<object> ExportAzureFilesCommand { get; } = new ReactiveCommand<object>();
+        public ReactiveCommand<object> DeleteAzureProfileCommand { get; } = new ReactiveCommand<object>();
 
         public MainWindowViewModel(MainWindowService mainWindowService, IMainWindowPageNavigator pageNavigator,
             Subject<bool> closeSplashSubject, ConfigurationControl config)
@@ -179,6 +191,18 @@ namespace Bralenix.ViewModels
             _subscriptions.Add(ActionCommand.Subscribe(OnAction));
             _subscriptions.Add(AddAzureProfileCommand.Subscribe(AddAzureProfile));
             _subscriptions.Add(UpdateAzureProfileCommand.Subscribe(UpdateAzureProfile));
+            _subscriptions.Add(ApplicationSettingsCommand.Subscribe(ValidationHandle));
+            _subscriptions.Add(ColumnSettingsCommand.Subscribe(_ => ConfigSettingsAction()));
+            _subscriptions.Add(HideDeviceListCommand.Subscribe(_ => HideDeviceListCommandAction()));
+            _subscriptions.Add(EditGroupCommand.Subscribe(EditGroupCommandAction));
+            _subscriptions.Add(DeleteGroupCommand.Subscribe(DeleteGroupContentVm_Execute));
+            _subscriptions.Add(StaticGroupShowCommand.Subscribe(SmartFilter_Click));
+            _subscriptions.Add(EditSmartFilterCommand.Subscribe(EditSmartFilter_Click));
+            _subscriptions.Add(DeleteSmartFilterCommand.Subscribe(DeleteSmartFilter_Click));
+            _subscriptions.Add(AzureProfileShowCommand.Subscribe(TreeViewSelected));
+            _subscriptions.Add(ChooseAzureHubCommand.Subscribe(ChooseAzureHub));
+            _subscriptions.Add(ExportAzureFilesCommand.Subscribe(ExportAzureFilesAction));
+            _subscriptions.Add(DeleteAzureProfileCommand.Subscribe(DeleteAzureProfileAction));
             DiscoverCommand = IsSearching.Select(s => !s).ToAsyncReactiveCommand();
             DiscoverCommand.Subscribe(SubscribeDiscovery);
             AddDeviceCommand = IsSearching.Select(s => !s).ToAsyncReactiveCommand();

@@ -58,6 +58,7 @@ namespace Bralenix.Views
             // model and its configuration are in place.
             PlatformAccess.Instance.FilePathPermissionCheckScenario( this.Vm.Configuration );
             PlatformAccess.Instance.IsRemoveOldFlowFromAutoConfigProfileScenario();
+            this.Vm.LoadedCommand.Execute(e);
         }
     }
 }

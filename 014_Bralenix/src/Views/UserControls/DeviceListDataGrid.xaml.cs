@@ -2,6 +2,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
+using Bralenix.Services;
 using Bralenix.ViewModels.ContentVMs;
 
 namespace Bralenix.Views.UserControls
@@ -49,6 +50,28 @@ namespace Bralenix.Views.UserControls
             foreach(var v in e.AddedItems.Cast<DeviceDataVm>())
             {
                 v.IsSelected.Value = true;
+            }
+        }
+
+        /// <summary>
+        /// A double click on a device opens its details; the transferred-file item of the menu
+        /// opens the files the selected device holds.
+        /// </summary>
+        private void DeviceList_MouseDoubleClick(object sender, MouseButtonEventArgs e)
+        {
+            if (DeviceList.SelectedItem is DeviceDataVm device)
+            {
+                new MainWindowService().ShowDeviceDetailsWindow(device);
+            }
+        }
+
+        private void DeviceDetails_Click(object sender, RoutedEventArgs e) => DeviceList_MouseDoubleClick(sender, null);
+
+        private void TransferredFiles_Click(object sender, RoutedEventArgs e)
+        {
+            if (DeviceList.SelectedItem is DeviceDataVm device)
+            {
+                new MainWindowService().ShowDeviceTransferredFileWindow(new DeviceTransferredFileVm(device.DeviceDataCopy));
             }
         }
 
