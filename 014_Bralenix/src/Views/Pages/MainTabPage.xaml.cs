@@ -25,5 +25,19 @@ namespace Bralenix.Views.Pages
             // right.
             this.BeginTransitAnimation(PageStyleAnimationHelper.TransitionType.OnLoadAnimationFromLeft);
         }
+
+        /// <summary>
+        /// A task list hands its grid to the selection command (it reads the selected rows) and the
+        /// double-clicked row to the double-click command (detail or settings page).
+        /// </summary>
+        private void TaskList_SelectionChanged(object sender, SelectionChangedEventArgs e)
+            => ((sender as FrameworkElement)?.DataContext as TaskViewModel)?.TaskSelectionChangedCommand.Execute(sender);
+
+        private void TaskList_MouseDoubleClick(object sender, System.Windows.Input.MouseButtonEventArgs e)
+            => ((sender as FrameworkElement)?.DataContext as TaskViewModel)?.TaskDoubleClickCommand.Execute((sender as DataGrid)?.SelectedItem);
+
+        /// <summary>The client list hands its grid to the client tab's selection command.</summary>
+        private void ClientList_SelectionChanged(object sender, SelectionChangedEventArgs e)
+            => ((sender as FrameworkElement)?.DataContext as ViewModels.Azure.ClientTabViewModel)?.ClientChangedCommand.Execute(sender);
     }
 }

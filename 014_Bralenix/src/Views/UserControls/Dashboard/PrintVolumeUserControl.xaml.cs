@@ -1,5 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
+using Bralenix.ViewModels.Dashboard;
 
 namespace Bralenix.Views.UserControls.Dashboard
 {
@@ -16,5 +17,25 @@ namespace Bralenix.Views.UserControls.Dashboard
             InitializeComponent();
         }
         #endregion
+
+        /// <summary>
+        /// A choice of the user (not the first selection the binding makes) goes to the time range's
+        /// selection command, which saves the range or opens the custom period dialog.
+        /// </summary>
+        private void TimeRange_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            var comboBox = (ComboBox)sender;
+            var command = (comboBox.DataContext as TimeRangeUserControlViewModel)?.SelectionChangedCommand;
+            if (e.RemovedItems.Count > 0 && command != null && command.CanExecute())
+            {
+                command.Execute(comboBox.SelectedItem as PeriodItemViewModel);
+            }
+        }
+
+        private void UserControl_MouseMove(object sender, System.Windows.Input.MouseEventArgs e)
+            => (DataContext as PrintVolumeViewModel)?.MouseMoveCommand.Execute();
+
+        private void UserControl_MouseLeave(object sender, System.Windows.Input.MouseEventArgs e)
+            => (DataContext as PrintVolumeViewModel)?.MouseLeaveCommand.Execute();
     }
 }
