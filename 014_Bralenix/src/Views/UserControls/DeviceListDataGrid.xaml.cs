@@ -3,6 +3,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using Bralenix.Services;
+using Bralenix.ViewModels;
 using Bralenix.ViewModels.ContentVMs;
 
 namespace Bralenix.Views.UserControls
@@ -50,6 +51,18 @@ namespace Bralenix.Views.UserControls
             foreach(var v in e.AddedItems.Cast<DeviceDataVm>())
             {
                 v.IsSelected.Value = true;
+            }
+        }
+
+        /// <summary>
+        /// The column settings are applied once the grid has its columns: the behavior applies them
+        /// on each change of the trigger.
+        /// </summary>
+        private void DeviceList_Loaded(object sender, RoutedEventArgs e)
+        {
+            if (DataContext is MainWindowViewModel vm)
+            {
+                vm.SortColumnsTrigger.Value = !vm.SortColumnsTrigger.Value;
             }
         }
 
