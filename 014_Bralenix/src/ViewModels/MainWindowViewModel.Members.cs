@@ -108,7 +108,7 @@ namespace Bralenix.ViewModels
         public ReactiveCommand<object> StaticGroupShowCommand { get; } = new ReactiveCommand<object>();
         public ReactiveCommand<object> EditSmartFilterCommand { get; } = new ReactiveCommand<object>();
         public ReactiveCommand<object> DeleteSmartFilterCommand { get; } = new ReactiveCommand<object>();
-        public ReactiveCommand<object> AzureProfileShowCommand { get; } = new ReactiveCommand<object>();
+        public ReactiveCommand<object> TreeViewSelectedCommand { get; } = new ReactiveCommand<object>();
         public ReactiveCommand<object> ChooseAzureHubCommand { get; } = new ReactiveCommand<object>();
         public ReactiveCommand<object> ExportAzureFilesCommand { get; } = new ReactiveCommand<object>();
         public ReactiveCommand<object> DeleteAzureProfileCommand { get; } = new ReactiveCommand<object>();
@@ -199,7 +199,7 @@ namespace Bralenix.ViewModels
             _subscriptions.Add(StaticGroupShowCommand.Subscribe(SmartFilter_Click));
             _subscriptions.Add(EditSmartFilterCommand.Subscribe(EditSmartFilter_Click));
             _subscriptions.Add(DeleteSmartFilterCommand.Subscribe(DeleteSmartFilter_Click));
-            _subscriptions.Add(AzureProfileShowCommand.Subscribe(TreeViewSelected));
+            _subscriptions.Add(TreeViewSelectedCommand.Subscribe(TreeViewSelected));
             _subscriptions.Add(ChooseAzureHubCommand.Subscribe(ChooseAzureHub));
             _subscriptions.Add(ExportAzureFilesCommand.Subscribe(ExportAzureFilesAction));
             _subscriptions.Add(DeleteAzureProfileCommand.Subscribe(DeleteAzureProfileAction));
