@@ -1,5 +1,6 @@
 using Livet;
 using Reactive.Bindings;
+using Reactive.Bindings.Extensions;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -22,9 +23,10 @@ namespace Bralenix.ViewModels.ContentVMs
         {
             Data = data;
             UpdateDeviceData(data);
-            // Every change of a shown value is told to the main window under the property's name.
-            var reactive = GetType().GetProperties().Where(p => typeof(IObservable<object>).IsAssignableFrom(p.PropertyType) && p.Name != nameof(PropertyChangedObservable)).ToList();
-            _changes = reactive.Select(p => ((IObservable<object>)p.GetValue(this)).Skip(1).Subscribe(_ => _propertyChanged.OnNext(p.Name))).ToList();
+            // Every change of a shown value, of any type (the check box's IsSelected is a bool), is
+            // told to the main window under the property's name.
+            var reactive = GetType().GetProperties().Where(p => typeof(IReadOnlyReactiveProperty).IsAssignableFrom(p.PropertyType)).ToList();
+            _changes = reactive.Select(p => ((IReadOnlyReactiveProperty)p.GetValue(this)).PropertyChangedAsObservable().Subscribe(_ => _propertyChanged.OnNext(p.Name))).ToList();
         }
 
         public DeviceData Data { get; private set; }
