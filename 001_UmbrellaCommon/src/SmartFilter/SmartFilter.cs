@@ -16,6 +16,10 @@ namespace Umbrella.Common.SmartFilter
         /// </summary>
         public static List<DeviceData> DoSmartFilter(ConfigurationSectionSmartFilter condition, List<DeviceData> deviceList, bool ignoreCase = true)
         {
+            // Client and cloud-connected devices are targets by their own flags, the other devices
+            // by the connection type below.
+            var azureDevices = deviceList.Where(n => n.IsClientDevice() ? condition.ConditionsTargetClient : n.IsCloudConnectionDevice() && condition.ConditionsTargetCloudConnection).ToList();
+            deviceList = deviceList.Where(n => condition.ConditionsTargetLocal && n.IsLocalDevice()).ToList();
             // Filter by Connection Type.
             switch (condition.ConditionsTargetFilter)
             {
@@ -31,6 +35,7 @@ namespace Umbrella.Common.SmartFilter
                     deviceList = deviceList.Where(n => n.CommunicationType != CommunicationType.Unknown).ToList();
                     break;
             }
+            deviceList.AddRange(azureDevices);
             
             var conditionInfoList = GetConditionInfoList(condition);
             if (conditionInfoList.Count == 0) return deviceList;

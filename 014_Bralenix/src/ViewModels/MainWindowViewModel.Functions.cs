@@ -176,6 +176,7 @@ namespace Bralenix.ViewModels
                 });
             }
 
+            FilterDevice();
             await JudgeOpenSettingFileEditorAsync().ConfigureAwait(true);
         }
 

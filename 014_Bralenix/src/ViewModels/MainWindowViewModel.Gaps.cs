@@ -78,7 +78,7 @@ namespace Bralenix.ViewModels
             Set(TasksTabViewModel.AutoconfigurationViewModel.Value, status.AutoConfigurationStatus);
         }
 
-        /// <summary>A task changed its state: its row takes the new status, its log is reloaded, and the notice is shown.</summary>
+        /// <summary>A task changed its state: its row takes the new status, its log is reloaded, and the notice is shown; after the service refreshed the devices' data the device list is read again.</summary>
         private async Task UpdateTask((UmbrellaCommand Command, DeviceActionScenarioData.TaskStatus Status) x)
         {
             var logs = (await PlatformAccess.Instance.GetTaskLogWithoutDetailAsync().ConfigureAwait(true))?
@@ -89,6 +89,8 @@ namespace Bralenix.ViewModels
                 ShowSnackBar(x.Command, task: logs.LastOrDefault());
             }
             await UpdateBudge().ConfigureAwait(true);
+            if (x.Command.ActionType == DeviceActionScenarioData.ActionType.DeviceDataRefresh)
+                DeviceListRefresh();
         }
 
         private void UpdateInstantTask() => RefreshInstantTaskAsync();
@@ -163,13 +165,41 @@ namespace Bralenix.ViewModels
                 ShowSnackBar(null, type, result.TaskVm, null);
         }
 
-        private Task PageAction(CreateTaskType type) => AddTask(type, null, null, true);
+        private Task PageAction(CreateTaskType type) => RunAction(type);
 
-        private Task Actions(CreateTaskType type) => AddTask(type, null, null, true);
+        private Task Actions(CreateTaskType type) => RunAction(type);
 
-        /// <summary>The menu item's task page.</summary>
+        /// <summary>The menu item's action.</summary>
         private Task MenuAction(object x)
-            => x is CreateTaskType type ? AddTask(type, null, null, true) : Task.CompletedTask;
+            => x is CreateTaskType type ? RunAction(type) : Task.CompletedTask;
+
+        /// <summary>The device actions run their own handlers; every other type opens its task page.</summary>
+        private Task RunAction(CreateTaskType type)
+        {
+            switch (type)
+            {
+                case CreateTaskType.Export: DeviceExport(); break;
+                case CreateTaskType.TransferredFilesExport: TransferredFilesExport(); break;
+                case CreateTaskType.AddToGroups: OpenAddToGroupsDialog(); break;
+                case CreateTaskType.DeleteDevice:
+                case CreateTaskType.DeleteDeviceFromAzure: OnDeleteDevice_Work(null); break;
+                case CreateTaskType.OpenEws: OpenWebPage(); break;
+                default: return AddTask(type, null, null, true);
+            }
+            return Task.CompletedTask;
+        }
+
+        /// <summary>The checked devices join the static groups the user picks.</summary>
+        private void OpenAddToGroupsDialog()
+        {
+            var (res, selectedItems) = _mainWindowService.OpenAddToGroupsDialog(StaticGroupList.Value.Cast<StaticGroupBaseVm>().ToList());
+            if (res)
+                selectedItems.ForEach(g => AddDeviceToSmartGroup((g, CheckedDeviceList.List.ToList())));
+        }
+
+        /// <summary>The web page of each checked device opens in the browser.</summary>
+        private void OpenWebPage()
+            => CheckedDeviceList.List.Where(d => !string.IsNullOrEmpty(d.IpAddress.Value)).ToList().ForEach(d => System.Diagnostics.Process.Start("http://" + d.IpAddress.Value));
 
         private void SetMenuButtonEnable(CreateTaskType type, bool enable)
         {
@@ -191,10 +221,12 @@ namespace Bralenix.ViewModels
             {
                 foreach (var data in list)
                 {
-                    var vm = ExistDeviceList.FirstOrDefault(d => d.MachineId.Value == data.MachineId);
+                    var vm = ExistDeviceList.Concat(AllAzureDeviceList).FirstOrDefault(d => d.MachineId.Value == data.MachineId);
                     if (vm != null) vm.UpdateDeviceData(data);
+                    else AddCreatedDevice(CreateDeviceDataVm(data));
                 }
             }
+            SmartGroupList.Value.ToList().ForEach(UpdateSmartGroupDevices);
             UpdateDeviceStatusDetail();
         }
 

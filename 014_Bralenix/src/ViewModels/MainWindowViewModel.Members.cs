@@ -100,6 +100,18 @@ namespace Bralenix.ViewModels
         public ReactiveCommand<CreateTaskType> ActionCommand { get; } = new ReactiveCommand<CreateTaskType>();
         public ReactiveCommand<object> AddAzureProfileCommand { get; } = new ReactiveCommand<object>();
         public ReactiveCommand<object> UpdateAzureProfileCommand { get; } = new ReactiveCommand<object>();
+        public ReactiveCommand<object> DeleteAzureProfileCommand { get; } = new ReactiveCommand<object>();
+        public ReactiveCommand<object> ExportAzureFilesCommand { get; } = new ReactiveCommand<object>();
+        public ReactiveCommand<object> ChooseAzureHubCommand { get; } = new ReactiveCommand<object>();
+        public ReactiveCommand<object> TreeViewSelectedCommand { get; } = new ReactiveCommand<object>();
+        public ReactiveCommand<object> EditGroupCommand { get; } = new ReactiveCommand<object>();
+        public ReactiveCommand<object> DeleteGroupCommand { get; } = new ReactiveCommand<object>();
+        public ReactiveCommand<object> EditSmartFilterCommand { get; } = new ReactiveCommand<object>();
+        public ReactiveCommand<object> DeleteSmartFilterCommand { get; } = new ReactiveCommand<object>();
+        public ReactiveCommand ColumnSettingsCommand { get; } = new ReactiveCommand();
+        public ReactiveCommand HideDeviceListCommand { get; } = new ReactiveCommand();
+        public ReactiveCommand<object> ApplicationSettingsCommand { get; } = new ReactiveCommand<object>();
+        public ReactiveCommand<object> MenuCommand { get; } = new ReactiveCommand<object>();
 
         public MainWindowViewModel(MainWindowService mainWindowService, IMainWindowPageNavigator pageNavigator,
             Subject<bool> closeSplashSubject, ConfigurationControl config)
@@ -137,6 +149,7 @@ namespace Bralenix.ViewModels
             UpdateScenarioListSubject = UpdateScenarioListObservable.ObserveOnDispatcher().Subscribe(_ => RefreshInstantTaskAndAction(true));
             UpdateApplicationSettingObservable = _dBModule.UpdateApplicationSettingObservable.Select(x => (x.callbackResult, x.isRestore));
             UpdateApplicationSettingSubject = UpdateApplicationSettingObservable.ObserveOnDispatcher().Subscribe(ReloadDataWhenOpening);
+            _subscriptions.Add(UpdateApplicationSettingObservable.ObserveOnDispatcher().Subscribe(_ => FinishUpdateApplicationSettingProcess()));
             FilePathPermissionCheckSubject = _dBModule.FilePathPermissionCheckSubject.ObserveOnDispatcher().Subscribe(ShowServicePermissionsChangedError);
             IsRemoveOldFlowFromAutoConfigProfileSubject = _dBModule.IsRemoveOldFlowFromAutoConfigProfileSubject.ObserveOnDispatcher().Subscribe(ShowOldFlowRemovedError);
             TaskLogExportSubject = _dBModule.TaskLogExportSubject.ObserveOnDispatcher().Subscribe(x => OnTaskLogExported(x));
@@ -150,10 +163,22 @@ namespace Bralenix.ViewModels
             ShowTaskSettingPageSubject = ShowTaskSettingPageObservable.Subscribe(TaskFinishedHandle);
             UpdateProfileActiveObservable = TasksTabViewModel.UpdateProfileActiveSubject;
             UpdateProfileActiveSubject = UpdateProfileActiveObservable.Subscribe(SetTaskProfileActive);
+            ShowClientTaskPageObservable = ClientTabViewModel.Value.ShowTaskPageSubject;
+            ShowClientTaskPageSubject = ShowClientTaskPageObservable.Subscribe(AddTaskOfType);
             DashboardTabShowPageSubject = DashboardTabViewModel.Value.ShowPage.Subscribe(ShowCreateTaskPage);
+            DashboardTabMoveToDeviceTabSubject = DashboardTabViewModel.Value.MoveToDeviceTab.Subscribe(OnMoveToDeviceTab);
 
             // The device list and the group tree.
             ItemPropertyChangedObservableSubject = ItemPropertyChangedObservable.Subscribe(OnDeviceCheckedListChanged_Work);
+            FilteringListSubject = FilteringList.FilteringWord.Subscribe(OnDeviceCheckedListChanged_Work);
+            FilteringList.OnFilter += OnDeviceStatusDetailRefresh_Work;
+            IsMasterModeSubject = IsMasterMode.Subscribe(UpdateClientConnectionVisibility);
+            FilterDeviceObservable = AzureConnectTypeVm.FilterDeviceSubject;
+            FilterDeviceSubject = FilterDeviceObservable.Subscribe(OnFilterDeviceHideStaticGroupChecked_Work);
+            StaticGroupFilterDeviceObservable = StaticGroupSubVm.FilterDeviceSubject;
+            StaticGroupFilterDeviceSubject = StaticGroupFilterDeviceObservable.Subscribe(OnFilterDeviceInStaticGroupChecked_Work);
+            StaticGroupNotificationShowMenuObservable = StaticGroupSubVm.NotificationShowMenu;
+            StaticGroupNotificationShowMenuSubject = StaticGroupNotificationShowMenuObservable.Subscribe(OnExistStaticGroupChanged_Work);
             ExistDeviceList.CollectionChanged += OnExistDeviceChangeAction_Work;
             _subscriptions.Add(CheckedDeviceList.List.ToCollectionChanged().Subscribe(OnCheckedDeviceCollectionChanged_Work));
             _subscriptions.Add(SelectedAllDeviceIndex.Subscribe(OnSelectedAllDeviceIndexChanged_Work));
@@ -166,6 +191,7 @@ namespace Bralenix.ViewModels
             _subscriptions.Add(IsSearching.Subscribe(OnSearchBoxSet_Work));
             _subscriptions.Add(UpdateAcProgressPanelAsyncSubj.ObserveOnDispatcher().Subscribe(_ => UpdateAutoConfigProgress()));
             _subscriptions.Add(UpdateAcProgressPanelSubj.ObserveOnDispatcher().Subscribe(UpdateAutoConfigProgress));
+            _subscriptions.Add(_closeWaitingWindow.Where(x => !x).Subscribe(_ => CloseWindowAction()));
 
             // The view's commands.
             _subscriptions.Add(LoadedCommand.Subscribe(OnLoaded_Work));
@@ -179,6 +205,18 @@ namespace Bralenix.ViewModels
             _subscriptions.Add(ActionCommand.Subscribe(OnAction));
             _subscriptions.Add(AddAzureProfileCommand.Subscribe(AddAzureProfile));
             _subscriptions.Add(UpdateAzureProfileCommand.Subscribe(UpdateAzureProfile));
+            _subscriptions.Add(DeleteAzureProfileCommand.Subscribe(DeleteAzureProfileAction));
+            _subscriptions.Add(ExportAzureFilesCommand.Subscribe(ExportAzureFilesAction));
+            _subscriptions.Add(ChooseAzureHubCommand.Subscribe(ChooseAzureHub));
+            _subscriptions.Add(TreeViewSelectedCommand.Subscribe(TreeViewSelected));
+            _subscriptions.Add(EditGroupCommand.Subscribe(EditGroupCommandAction));
+            _subscriptions.Add(DeleteGroupCommand.Subscribe(DeleteGroupContentVm_Execute));
+            _subscriptions.Add(EditSmartFilterCommand.Subscribe(EditSmartFilter_Click));
+            _subscriptions.Add(DeleteSmartFilterCommand.Subscribe(DeleteSmartFilter_Click));
+            _subscriptions.Add(ColumnSettingsCommand.Subscribe(_ => ConfigSettingsAction()));
+            _subscriptions.Add(HideDeviceListCommand.Subscribe(_ => HideDeviceListCommandAction()));
+            _subscriptions.Add(ApplicationSettingsCommand.Subscribe(ValidationHandle));
+            _subscriptions.Add(MenuCommand.Subscribe(MenuHandle));
             DiscoverCommand = IsSearching.Select(s => !s).ToAsyncReactiveCommand();
             DiscoverCommand.Subscribe(SubscribeDiscovery);
             AddDeviceCommand = IsSearching.Select(s => !s).ToAsyncReactiveCommand();
@@ -188,11 +226,11 @@ namespace Bralenix.ViewModels
             DeleteDeviceCommand = DeleteDeviceEnable.ToAsyncReactiveCommand();
             DeleteDeviceCommand.Subscribe(DeleteDevice);
             CreateNewGroupCommand = new ReactiveCommand();
-            CreateNewGroupCommand.Subscribe(NewMenu_Click);
+            CreateNewGroupCommand.Subscribe(EditStaticGroup);
             AddSubGroupCommand = new ReactiveCommand<object>();
             AddSubGroupCommand.Subscribe(AddSubGroupCommandAction);
             CreateSmartFilterCommand = new ReactiveCommand();
-            CreateSmartFilterCommand.Subscribe(SmartFilter_Click);
+            CreateSmartFilterCommand.Subscribe(NewMenu_Click);
             CreateNewAzureProfileCommand = new ReactiveCommand();
             CreateNewAzureProfileCommand.Subscribe(AddAzureProfile);
         }
@@ -201,11 +239,13 @@ namespace Bralenix.ViewModels
 
         public bool CancelRemotePanelTask() => CancelPageTask<RemotePanelPageViewModel>(vm => vm.CancelCommand);
 
-        /// <summary>Cancels the task of the page the main frame shows, when it is a page of that kind; the window may then close.</summary>
+        /// <summary>Cancels the task of the page the main frame shows, when it is a page of that kind; the window may close unless that page cannot cancel now.</summary>
         private bool CancelPageTask<T>(Func<T, ReactiveCommand> cancelCommand) where T : class
         {
             if (((_mainWindowService.TargetWindow as Views.MainWindow)?.MainFrame.Content as FrameworkElement)?.DataContext is T vm)
             {
+                if (!cancelCommand(vm).CanExecute())
+                    return false;
                 cancelCommand(vm).Execute();
             }
             return true;
@@ -293,6 +333,16 @@ namespace Bralenix.ViewModels
             UpdateAllCheckStatus();
         }
 
+        /// <summary>The dashboard chart's click: the Devices tab shows the devices of the group that have the chosen status.</summary>
+        private void OnMoveToDeviceTab((DeviceStatus Status, GroupVm Group) x)
+        {
+            DeviceTabSelected.Value = true;
+            using (DeviceListLock.Read())
+                FilteringList.ChangeList(ExistDeviceList.Where(d => x.Group.DeviceIdList.Value.Contains(d.MachineId.Value)
+                    && (x.Status == DeviceStatus.All || d.Status.Value == x.Status)).ToList());
+            UpdateAllCheckStatus();
+        }
+
         private static GroupVm GetSelectedGroup(StaticGroupVm g)
         {
             if (g.IsSelect.Value)
@@ -315,8 +365,7 @@ namespace Bralenix.ViewModels
             SetMenuButtonEnable(CreateTaskType.UpdateSpecificDevice, !IsSearching.Value && checkedList.Any(IsLocalDevice));
         }
 
-        private static bool IsLocalDevice(DeviceDataVm d)
-            => d.DeviceDataCopy.ConnectionType != ConnectionType.Azure && d.DeviceDataCopy.ConnectionType != ConnectionType.MasterModeAzure;
+        private static bool IsLocalDevice(DeviceDataVm d) => Umbrella.Common.Util.DeviceDataHelper.IsLocalDevice(d.DeviceDataCopy);
 
         private bool IsInstantTask(DeviceActionScenarioData.ActionType type) => DeviceActionScenarioData.IsInstantTask(type);
 
@@ -357,7 +406,12 @@ namespace Bralenix.ViewModels
             Bralenix.ViewModels.Dashboard.DashboardTabViewModel.UpdateAcProgressDateTimeFormat(Configuration);
         }
 
-        private void UpdateDashboard() => DashboardTabViewModel.Value.UpdateDashboard(StaticGroupList.Value, ExistDeviceList, Configuration);
+        /// <summary>The dashboard's all-devices group (with its print volume) and its static groups.</summary>
+        private void UpdateDashboard()
+        {
+            DashboardTabViewModel.Value.UpdateDashboard(AllDeviceGroupList.Value, ExistDeviceList, Configuration);
+            DashboardTabViewModel.Value.UpdateDashboard(StaticGroupList.Value, ExistDeviceList, Configuration);
+        }
 
         private void UpdateGroup() => OnStaticGroupUpdate();
 

@@ -131,25 +131,31 @@ namespace Umbrella.Common.Data.ConfigurationControl
         [JsonProperty("group_name")]
         public string GroupName { get; private set; } = string.Empty;
 
-        /// <summary>The dialog's Network and USB check boxes (014), read from and written to conditions.target_filter: both, or neither, is All.</summary>
+        /// <summary>The dialog's Network and USB check boxes (014), read from and written to conditions.target_filter (both is All) and conditions.target_local (neither).</summary>
         [JsonIgnore]
         public bool ConditionsTargetNetwork
         {
-            get => ConditionsTargetFilter != TargetFilter.USB;
+            get => ConditionsTargetLocal && ConditionsTargetFilter != TargetFilter.USB;
             set => SetConditionsTarget(value, ConditionsTargetUsb);
         }
 
         [JsonIgnore]
         public bool ConditionsTargetUsb
         {
-            get => ConditionsTargetFilter != TargetFilter.Network;
+            get => ConditionsTargetLocal && ConditionsTargetFilter != TargetFilter.Network;
             set => SetConditionsTarget(ConditionsTargetNetwork, value);
         }
 
         private void SetConditionsTarget(bool network, bool usb)
         {
             ConditionsTargetFilter = network == usb ? TargetFilter.All : network ? TargetFilter.Network : TargetFilter.USB;
+            ConditionsTargetLocal = network || usb;
         }
+
+        /// <summary>Whether the network and USB devices are targets at all (false when only clients or cloud-connected devices are).</summary>
+        [SectionKey("conditions.target_local")]
+        [JsonProperty("conditions_target_local")]
+        public bool ConditionsTargetLocal { get; set; } = true;
 
         /// <summary>In master mode: whether the devices of the Azure clients, and the cloud-connected devices, are targets.</summary>
         [SectionKey("conditions.target_client")]

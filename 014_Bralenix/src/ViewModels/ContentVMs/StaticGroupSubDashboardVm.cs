@@ -46,6 +46,7 @@ namespace Bralenix.ViewModels.ContentVMs
             HeaderWithCount = new ReactiveProperty<string>(GroupName.Value + " " + Number.Value);
             SubMenu = new ReactiveProperty<ObservableCollection<StaticGroupDashboardBaseVm>>(new ObservableCollection<StaticGroupDashboardBaseVm>(
                 subVm.SubMenu.Value.Select(s => new StaticGroupSubDashboardVm(this, s, x => IsSelect.Value = x))));
+            IsSelect.Subscribe(x => FilterDashboardSubject.OnNext((x, this)));
         }
 
         /// <summary>
