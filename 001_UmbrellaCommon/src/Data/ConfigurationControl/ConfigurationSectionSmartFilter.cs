@@ -153,16 +153,16 @@ namespace Umbrella.Common.Data.ConfigurationControl
         }
 
         /// <summary>Whether the network and USB devices are targets at all (false when only clients or cloud-connected devices are).</summary>
-        [SectionKey("conditions.target_local")]
+        [SectionKey("conditions.target_local", needCreate: true)]
         [JsonProperty("conditions_target_local")]
         public bool ConditionsTargetLocal { get; set; } = true;
 
         /// <summary>In master mode: whether the devices of the Azure clients, and the cloud-connected devices, are targets.</summary>
-        [SectionKey("conditions.target_client")]
+        [SectionKey("conditions.target_client", needCreate: true)]
         [JsonProperty("conditions_target_client")]
         public bool ConditionsTargetClient { get; set; }
 
-        [SectionKey("conditions.target_cloud_connection")]
+        [SectionKey("conditions.target_cloud_connection", needCreate: true)]
         [JsonProperty("conditions_target_cloud_connection")]
         public bool ConditionsTargetCloudConnection { get; set; }
 
