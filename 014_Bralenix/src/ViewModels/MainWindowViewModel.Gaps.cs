@@ -153,9 +153,53 @@ namespace Bralenix.ViewModels
 
         private Task ShowTaskSettingPage(TaskViewModel vm, ActionTypeTaskTab actionType) => ChangeActionAndShowListAsync(vm, actionType);
 
-        /// <summary>The detail page of a task: the page of its kind, filled from the selected log.</summary>
+        /// <summary>
+        /// The detail page of a task: the page of its kind (the one the detail page's sub type
+        /// casts it to), on the log's devices with those that failed as its error list; it does not
+        /// navigate itself.
+        /// </summary>
         private CreateTaskCommonViewModel GetSubPageVm(TaskViewModel vm, TaskDataLogViewModel selectedTaskVm)
-            => null;
+        {
+            var ids = selectedTaskVm.ResultList.Select(r => r.MachineId.Value).ToList();
+            DeviceFilterList devices;
+            using (DeviceListLock.Read())
+                devices = new DeviceFilterList(ExistDeviceList.Where(d => ids.Contains(d.MachineId.Value)).ToList());
+            var sub = selectedTaskVm.ActionTypeSubId.Value;
+            CreateTaskCommonViewModel page;
+            switch (selectedTaskVm.ActionTypeMainId.Value)
+            {
+                case var _ when vm is AutoconfigurationTaskViewModel:
+                    page = new AutoConfigurationPageViewModel(_mainWindowService, null, devices, ExistDeviceList, Configuration,
+                        PlatformAccess.Instance.GetAutoConfigurationProfileListAsync(new List<string> { selectedTaskVm.ProfileId }).Result?.FirstOrDefault());
+                    break;
+                case DeviceActionScenarioData.ActionType.RetrieveFirmware: page = new FirmwareUpdatePageViewModel(null, devices, Configuration); break;
+                case DeviceActionScenarioData.ActionType.EditAndSendConfigFile:
+                case DeviceActionScenarioData.ActionType.Embedded: page = new EditSettingsWithEditorPageViewModel(null, devices, Configuration); break;
+                case DeviceActionScenarioData.ActionType.MangeSolutionBrotherOnlineRegistration:
+                case DeviceActionScenarioData.ActionType.MangeSolution:
+                case DeviceActionScenarioData.ActionType.MangeSolutionWriteLock: page = new ManageSolutionsPageViewModel(null, devices, Configuration); break;
+                case DeviceActionScenarioData.ActionType.RemotePanel: page = new RemotePanelPageViewModel(null, devices, Configuration); break;
+                case DeviceActionScenarioData.ActionType.ConfigureDevice when sub == DeviceActionCommon.DeviceActionSubtype.Reboot: page = new RebootDevicePageViewModel(null, devices, Configuration); break;
+                case DeviceActionScenarioData.ActionType.ConfigureDevice when sub == DeviceActionCommon.DeviceActionSubtype.ApplyNetworkConfig || sub == DeviceActionCommon.DeviceActionSubtype.ConfigureIp:
+                    page = new EditDeviceSettingsPageViewModel(null, devices, Configuration); break;
+                case DeviceActionScenarioData.ActionType.ConfigureDevice when sub == DeviceActionCommon.DeviceActionSubtype.ResetNetworkSettings: page = new ResetNetworkSettingsPageViewModel(null, devices, Configuration); break;
+                case DeviceActionScenarioData.ActionType.ConfigureDevice when sub == DeviceActionCommon.DeviceActionSubtype.SetDevicePassword || sub == DeviceActionCommon.DeviceActionSubtype.ChangeDevicePassword:
+                    page = new PasswordSettingsTaskPageViewModel(null, devices, Configuration); break;
+                case DeviceActionScenarioData.ActionType.MaintenanceFirmware when sub == (int)DeviceActionScenarioData.MaintenanceFirmwareActionSubType.Backup:
+                    page = new BackupDeviceSettingsPageViewModel(null, devices, Configuration); break;
+                case DeviceActionScenarioData.ActionType.OperateAzureDevice when sub is DeviceActionCommon.ClientActionSubType.UpdateClientInfo or DeviceActionCommon.ClientActionSubType.DiscoverClientDevice
+                    or DeviceActionCommon.ClientActionSubType.UploadSettings or DeviceActionCommon.ClientActionSubType.ChangeClientSettingLockPassword:
+                    page = new Azure.ClientTaskPageViewModel(sub == DeviceActionCommon.ClientActionSubType.UpdateClientInfo ? CreateTaskType.UpdateSasKey
+                        : sub == DeviceActionCommon.ClientActionSubType.DiscoverClientDevice ? CreateTaskType.RequestToDiscover
+                        : sub == DeviceActionCommon.ClientActionSubType.UploadSettings ? CreateTaskType.SettingsUpload : CreateTaskType.ChangeSettingLockPassword,
+                        null, ClientTabViewModel.Value.AllClients, Configuration);
+                    break;
+                default: page = new SendFilesTaskPageViewModel(_mainWindowService, null, devices, ExistDeviceList, Configuration, false); break;
+            }
+            selectedTaskVm.ResultList.Where(r => r.Status.Value != Umbrella.Common.Data.Result.CallbackResult.Success).ToList()
+                .ForEach(r => page.ErrorDeviceIdList.Add(r.MachineId.Value));
+            return page;
+        }
 
         /// <summary>Opens the page of a new task; with showSnackBar the notice of the created task follows.</summary>
         private async Task AddTask(CreateTaskType type, DeviceFilterList deviceList, List<ClientItemViewModel> clientList, bool showSnackBar)
