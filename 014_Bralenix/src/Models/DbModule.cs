@@ -315,6 +315,7 @@ namespace Bralenix.Models {
           UpdateAzureSettingAndTemplateSubject.OnNext(isSettingSaved);
           break;
 
+        case CommandType.UpdateTableClientComplete:
         case CommandType.CloseClientWindow:
           UpdateTableClientHasBeenFinishedSubject.OnNext(true);
           break;

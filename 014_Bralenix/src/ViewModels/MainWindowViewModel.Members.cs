@@ -112,6 +112,7 @@ namespace Bralenix.ViewModels
         public ReactiveCommand HideDeviceListCommand { get; } = new ReactiveCommand();
         public ReactiveCommand<object> ApplicationSettingsCommand { get; } = new ReactiveCommand<object>();
         public ReactiveCommand<object> MenuCommand { get; } = new ReactiveCommand<object>();
+        public ReactiveCommand<(StaticGroupBaseVm, List<DeviceDataVm>)> AddDeviceToGroupCommand { get; } = new ReactiveCommand<(StaticGroupBaseVm, List<DeviceDataVm>)>();
 
         public MainWindowViewModel(MainWindowService mainWindowService, IMainWindowPageNavigator pageNavigator,
             Subject<bool> closeSplashSubject, ConfigurationControl config)
@@ -217,6 +218,7 @@ namespace Bralenix.ViewModels
             _subscriptions.Add(HideDeviceListCommand.Subscribe(_ => HideDeviceListCommandAction()));
             _subscriptions.Add(ApplicationSettingsCommand.Subscribe(ValidationHandle));
             _subscriptions.Add(MenuCommand.Subscribe(MenuHandle));
+            _subscriptions.Add(AddDeviceToGroupCommand.Subscribe(AddDeviceToSmartGroup));
             DiscoverCommand = IsSearching.Select(s => !s).ToAsyncReactiveCommand();
             DiscoverCommand.Subscribe(SubscribeDiscovery);
             AddDeviceCommand = IsSearching.Select(s => !s).ToAsyncReactiveCommand();
@@ -389,12 +391,14 @@ namespace Bralenix.ViewModels
 
         private void UpdateManageCertificate(List<ManageCertificateProfile> profiles) => McProfileList = profiles;
 
-        /// <summary>Takes the new settings as the program's own and saves them through the service.</summary>
+        /// <summary>Takes the new settings as the program's own and saves them through the service; a client's settings go to its row of the Azure table too.</summary>
         private async Task UpdateApplicationSettingAsync(ConfigurationControl config)
         {
             Configuration = config;
             IsMasterMode.Value = config.SectionAzureConnect.IsAzureMasterMode();
             await Task.Run(() => new ConfigurationFileSaver().SaveDefaultConfigurationControl(config)).ConfigureAwait(true);
+            if (config.SectionAzureConnect.Mode == ModeFilter.Client)
+                await UpdateTableClientSettingAsync().ConfigureAwait(true);
             UpdateDateTimeFormat();
             DashboardTabViewModel.Value.UpdateConfig(config);
             FilterDevice();
