@@ -228,6 +228,7 @@ namespace Bralenix.ViewModels
                 case CreateTaskType.DeleteDevice:
                 case CreateTaskType.DeleteDeviceFromAzure: OnDeleteDevice_Work(null); break;
                 case CreateTaskType.OpenEws: OpenWebPage(); break;
+                case CreateTaskType.RestoreDeletedAzureDevice: return AzureUpdateProcessDeviceListAsync(CheckedDeviceList.List.ToList(), RegisterStatus.None);
                 default: return AddTask(type, null, null, true);
             }
             return Task.CompletedTask;
