@@ -78,7 +78,7 @@ namespace Bralenix.ViewModels
             Set(TasksTabViewModel.AutoconfigurationViewModel.Value, status.AutoConfigurationStatus);
         }
 
-        /// <summary>A task changed its state: its row takes the new status, its log is reloaded, and the notice is shown.</summary>
+        /// <summary>A task changed its state: its row takes the new status, its log is reloaded, and the notice is shown; after the service refreshed the devices' data the device list is read again.</summary>
         private async Task UpdateTask((UmbrellaCommand Command, DeviceActionScenarioData.TaskStatus Status) x)
         {
             var logs = (await PlatformAccess.Instance.GetTaskLogWithoutDetailAsync().ConfigureAwait(true))?
@@ -89,6 +89,8 @@ namespace Bralenix.ViewModels
                 ShowSnackBar(x.Command, task: logs.LastOrDefault());
             }
             await UpdateBudge().ConfigureAwait(true);
+            if (x.Command.ActionType == DeviceActionScenarioData.ActionType.DeviceDataRefresh)
+                DeviceListRefresh();
         }
 
         private void UpdateInstantTask() => RefreshInstantTaskAsync();
@@ -151,9 +153,53 @@ namespace Bralenix.ViewModels
 
         private Task ShowTaskSettingPage(TaskViewModel vm, ActionTypeTaskTab actionType) => ChangeActionAndShowListAsync(vm, actionType);
 
-        /// <summary>The detail page of a task: the page of its kind, filled from the selected log.</summary>
+        /// <summary>
+        /// The detail page of a task: the page of its kind (the one the detail page's sub type
+        /// casts it to), on the log's devices with those that failed as its error list; it does not
+        /// navigate itself.
+        /// </summary>
         private CreateTaskCommonViewModel GetSubPageVm(TaskViewModel vm, TaskDataLogViewModel selectedTaskVm)
-            => null;
+        {
+            var ids = selectedTaskVm.ResultList.Select(r => r.MachineId.Value).ToList();
+            DeviceFilterList devices;
+            using (DeviceListLock.Read())
+                devices = new DeviceFilterList(ExistDeviceList.Where(d => ids.Contains(d.MachineId.Value)).ToList());
+            var sub = selectedTaskVm.ActionTypeSubId.Value;
+            CreateTaskCommonViewModel page;
+            switch (selectedTaskVm.ActionTypeMainId.Value)
+            {
+                case var _ when vm is AutoconfigurationTaskViewModel:
+                    page = new AutoConfigurationPageViewModel(_mainWindowService, null, devices, ExistDeviceList, Configuration,
+                        PlatformAccess.Instance.GetAutoConfigurationProfileListAsync(new List<string> { selectedTaskVm.ProfileId }).Result?.FirstOrDefault());
+                    break;
+                case DeviceActionScenarioData.ActionType.RetrieveFirmware: page = new FirmwareUpdatePageViewModel(null, devices, Configuration); break;
+                case DeviceActionScenarioData.ActionType.EditAndSendConfigFile:
+                case DeviceActionScenarioData.ActionType.Embedded: page = new EditSettingsWithEditorPageViewModel(null, devices, Configuration); break;
+                case DeviceActionScenarioData.ActionType.MangeSolutionBrotherOnlineRegistration:
+                case DeviceActionScenarioData.ActionType.MangeSolution:
+                case DeviceActionScenarioData.ActionType.MangeSolutionWriteLock: page = new ManageSolutionsPageViewModel(null, devices, Configuration); break;
+                case DeviceActionScenarioData.ActionType.RemotePanel: page = new RemotePanelPageViewModel(null, devices, Configuration); break;
+                case DeviceActionScenarioData.ActionType.ConfigureDevice when sub == DeviceActionCommon.DeviceActionSubtype.Reboot: page = new RebootDevicePageViewModel(null, devices, Configuration); break;
+                case DeviceActionScenarioData.ActionType.ConfigureDevice when sub == DeviceActionCommon.DeviceActionSubtype.ApplyNetworkConfig || sub == DeviceActionCommon.DeviceActionSubtype.ConfigureIp:
+                    page = new EditDeviceSettingsPageViewModel(null, devices, Configuration); break;
+                case DeviceActionScenarioData.ActionType.ConfigureDevice when sub == DeviceActionCommon.DeviceActionSubtype.ResetNetworkSettings: page = new ResetNetworkSettingsPageViewModel(null, devices, Configuration); break;
+                case DeviceActionScenarioData.ActionType.ConfigureDevice when sub == DeviceActionCommon.DeviceActionSubtype.SetDevicePassword || sub == DeviceActionCommon.DeviceActionSubtype.ChangeDevicePassword:
+                    page = new PasswordSettingsTaskPageViewModel(null, devices, Configuration); break;
+                case DeviceActionScenarioData.ActionType.MaintenanceFirmware when sub == (int)DeviceActionScenarioData.MaintenanceFirmwareActionSubType.Backup:
+                    page = new BackupDeviceSettingsPageViewModel(null, devices, Configuration); break;
+                case DeviceActionScenarioData.ActionType.OperateAzureDevice when sub is DeviceActionCommon.ClientActionSubType.UpdateClientInfo or DeviceActionCommon.ClientActionSubType.DiscoverClientDevice
+                    or DeviceActionCommon.ClientActionSubType.UploadSettings or DeviceActionCommon.ClientActionSubType.ChangeClientSettingLockPassword:
+                    page = new Azure.ClientTaskPageViewModel(sub == DeviceActionCommon.ClientActionSubType.UpdateClientInfo ? CreateTaskType.UpdateSasKey
+                        : sub == DeviceActionCommon.ClientActionSubType.DiscoverClientDevice ? CreateTaskType.RequestToDiscover
+                        : sub == DeviceActionCommon.ClientActionSubType.UploadSettings ? CreateTaskType.SettingsUpload : CreateTaskType.ChangeSettingLockPassword,
+                        null, ClientTabViewModel.Value.AllClients, Configuration);
+                    break;
+                default: page = new SendFilesTaskPageViewModel(_mainWindowService, null, devices, ExistDeviceList, Configuration, false); break;
+            }
+            selectedTaskVm.ResultList.Where(r => r.Status.Value != Umbrella.Common.Data.Result.CallbackResult.Success).ToList()
+                .ForEach(r => page.ErrorDeviceIdList.Add(r.MachineId.Value));
+            return page;
+        }
 
         /// <summary>Opens the page of a new task; with showSnackBar the notice of the created task follows.</summary>
         private async Task AddTask(CreateTaskType type, DeviceFilterList deviceList, List<ClientItemViewModel> clientList, bool showSnackBar)
@@ -163,13 +209,42 @@ namespace Bralenix.ViewModels
                 ShowSnackBar(null, type, result.TaskVm, null);
         }
 
-        private Task PageAction(CreateTaskType type) => AddTask(type, null, null, true);
+        private Task PageAction(CreateTaskType type) => RunAction(type);
 
-        private Task Actions(CreateTaskType type) => AddTask(type, null, null, true);
+        private Task Actions(CreateTaskType type) => RunAction(type);
 
-        /// <summary>The menu item's task page.</summary>
+        /// <summary>The menu item's action.</summary>
         private Task MenuAction(object x)
-            => x is CreateTaskType type ? AddTask(type, null, null, true) : Task.CompletedTask;
+            => x is CreateTaskType type ? RunAction(type) : Task.CompletedTask;
+
+        /// <summary>The device actions run their own handlers; every other type opens its task page.</summary>
+        private Task RunAction(CreateTaskType type)
+        {
+            switch (type)
+            {
+                case CreateTaskType.Export: DeviceExport(); break;
+                case CreateTaskType.TransferredFilesExport: TransferredFilesExport(); break;
+                case CreateTaskType.AddToGroups: OpenAddToGroupsDialog(); break;
+                case CreateTaskType.DeleteDevice:
+                case CreateTaskType.DeleteDeviceFromAzure: OnDeleteDevice_Work(null); break;
+                case CreateTaskType.OpenEws: OpenWebPage(); break;
+                case CreateTaskType.RestoreDeletedAzureDevice: return AzureUpdateProcessDeviceListAsync(CheckedDeviceList.List.ToList(), RegisterStatus.None);
+                default: return AddTask(type, null, null, true);
+            }
+            return Task.CompletedTask;
+        }
+
+        /// <summary>The checked devices join the static groups the user picks.</summary>
+        private void OpenAddToGroupsDialog()
+        {
+            var (res, selectedItems) = _mainWindowService.OpenAddToGroupsDialog(StaticGroupList.Value.Cast<StaticGroupBaseVm>().ToList());
+            if (res)
+                selectedItems.ForEach(g => AddDeviceToSmartGroup((g, CheckedDeviceList.List.ToList())));
+        }
+
+        /// <summary>The web page of each checked device opens in the browser.</summary>
+        private void OpenWebPage()
+            => CheckedDeviceList.List.Where(d => !string.IsNullOrEmpty(d.IpAddress.Value)).ToList().ForEach(d => System.Diagnostics.Process.Start("http://" + d.IpAddress.Value));
 
         private void SetMenuButtonEnable(CreateTaskType type, bool enable)
         {
@@ -191,10 +266,12 @@ namespace Bralenix.ViewModels
             {
                 foreach (var data in list)
                 {
-                    var vm = ExistDeviceList.FirstOrDefault(d => d.MachineId.Value == data.MachineId);
+                    var vm = ExistDeviceList.Concat(AllAzureDeviceList).FirstOrDefault(d => d.MachineId.Value == data.MachineId);
                     if (vm != null) vm.UpdateDeviceData(data);
+                    else AddCreatedDevice(CreateDeviceDataVm(data));
                 }
             }
+            SmartGroupList.Value.ToList().ForEach(UpdateSmartGroupDevices);
             UpdateDeviceStatusDetail();
         }
 
