@@ -41,5 +41,18 @@ namespace Bralenix.Views.Pages
                 PageStyleAnimationHelper.TransitionType.OnLoadAnimationFromRight
             );
         }
+
+        /// <summary>
+        /// The address boxes show the view model's addresses; what is typed is parsed back through
+        /// the view model (text that is no address becomes 0.0.0.0).
+        /// </summary>
+        private void IpTextBox_LostFocus(object sender, RoutedEventArgs e)
+        {
+            var vm = (EditDeviceSettingsPageViewModel)DataContext;
+            var address = vm.StringToIpAddress(((TextBox)sender).Text);
+            if (sender == IpTextBox) vm.IpAddress.Value = address;
+            else if (sender == SubnetMaskTextBox) vm.SubnetMask.Value = address;
+            else vm.Gateway.Value = address;
+        }
     }
 }
