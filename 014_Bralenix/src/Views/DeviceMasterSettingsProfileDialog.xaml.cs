@@ -12,5 +12,17 @@ namespace Bralenix.Views
         {
             InitializeComponent();
         }
+
+        /// <summary>
+        /// Each new settings file path, typed or browsed, goes to the view model's check (an
+        /// encrypted file asks for its password); the path the dialog opens with is no change.
+        /// </summary>
+        private void FilePathTextBox_TextChanged(object sender, TextChangedEventArgs e)
+        {
+            if (IsLoaded)
+            {
+                (DataContext as ViewModels.DeviceMasterSettingsProfileViewModel)?.FilePathChangeCommand.Execute(FilePathTextBox);
+            }
+        }
     }
 }
