@@ -63,6 +63,9 @@ namespace Bralenix.Views.Pages
             {
                 selected.IsSelected.Value = true;
             }
+
+            // The view model recomputes which of Ignore and Resume the selection allows.
+            ((AutoconfigurationDetailViewModel)DataContext).SelectionChangedCommand.Execute();
         }
 
 
