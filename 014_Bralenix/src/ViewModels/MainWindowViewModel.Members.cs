@@ -92,13 +92,8 @@ namespace Bralenix.ViewModels
         public ReactiveCommand DataGridSelectAllCommand { get; } = new ReactiveCommand();
         public ReactiveCommand LoadedCommand { get; } = new ReactiveCommand();
         public ReactiveCommand DeleteDeviceContextCommand { get; } = new ReactiveCommand();
-        public ReactiveCommand ShowAllScheduleCommand { get; } = new ReactiveCommand();
-        public ReactiveCommand ShowAllInstantTaskCommand { get; } = new ReactiveCommand();
         public ReactiveCommand ToggleLeftSideCommand { get; } = new ReactiveCommand();
-        public ReactiveCommand<CreateTaskType> CreateTaskCommand { get; } = new ReactiveCommand<CreateTaskType>();
-        public ReactiveCommand<CreateTaskType> PerformTaskCommand { get; } = new ReactiveCommand<CreateTaskType>();
         public ReactiveCommand<CreateTaskType> ActionCommand { get; } = new ReactiveCommand<CreateTaskType>();
-        public ReactiveCommand<object> AddAzureProfileCommand { get; } = new ReactiveCommand<object>();
         public ReactiveCommand<object> UpdateAzureProfileCommand { get; } = new ReactiveCommand<object>();
         public ReactiveCommand<object> DeleteAzureProfileCommand { get; } = new ReactiveCommand<object>();
         public ReactiveCommand<object> ExportAzureFilesCommand { get; } = new ReactiveCommand<object>();
@@ -111,8 +106,6 @@ namespace Bralenix.ViewModels
         public ReactiveCommand ColumnSettingsCommand { get; } = new ReactiveCommand();
         public ReactiveCommand HideDeviceListCommand { get; } = new ReactiveCommand();
         public ReactiveCommand<object> ApplicationSettingsCommand { get; } = new ReactiveCommand<object>();
-        public ReactiveCommand<object> MenuCommand { get; } = new ReactiveCommand<object>();
-        public ReactiveCommand<(StaticGroupBaseVm, List<DeviceDataVm>)> AddDeviceToGroupCommand { get; } = new ReactiveCommand<(StaticGroupBaseVm, List<DeviceDataVm>)>();
         public ReactiveCommand<object> StaticGroupShowCommand { get; } = new ReactiveCommand<object>();
 
         public MainWindowViewModel(MainWindowService mainWindowService, IMainWindowPageNavigator pageNavigator,
@@ -199,13 +192,8 @@ namespace Bralenix.ViewModels
             _subscriptions.Add(LoadedCommand.Subscribe(OnLoaded_Work));
             _subscriptions.Add(DataGridSelectAllCommand.Subscribe(OnSearchingBox_Work));
             _subscriptions.Add(DeleteDeviceContextCommand.Subscribe(OnDeleteDevice_Work));
-            _subscriptions.Add(ShowAllScheduleCommand.Subscribe(_ => OnShowAllSchedule_Work()));
-            _subscriptions.Add(ShowAllInstantTaskCommand.Subscribe(_ => OnShowAllInstantTask_Work()));
             _subscriptions.Add(ToggleLeftSideCommand.Subscribe(_ => ToggleLeftSide()));
-            _subscriptions.Add(CreateTaskCommand.Subscribe(AddTaskOfType));
-            _subscriptions.Add(PerformTaskCommand.Subscribe(PerfomTask));
             _subscriptions.Add(ActionCommand.Subscribe(OnAction));
-            _subscriptions.Add(AddAzureProfileCommand.Subscribe(AddAzureProfile));
             _subscriptions.Add(UpdateAzureProfileCommand.Subscribe(UpdateAzureProfile));
             _subscriptions.Add(DeleteAzureProfileCommand.Subscribe(DeleteAzureProfileAction));
             _subscriptions.Add(ExportAzureFilesCommand.Subscribe(ExportAzureFilesAction));
@@ -218,8 +206,6 @@ namespace Bralenix.ViewModels
             _subscriptions.Add(ColumnSettingsCommand.Subscribe(_ => ConfigSettingsAction()));
             _subscriptions.Add(HideDeviceListCommand.Subscribe(_ => HideDeviceListCommandAction()));
             _subscriptions.Add(ApplicationSettingsCommand.Subscribe(ValidationHandle));
-            _subscriptions.Add(MenuCommand.Subscribe(MenuHandle));
-            _subscriptions.Add(AddDeviceToGroupCommand.Subscribe(AddDeviceToSmartGroup));
             _subscriptions.Add(StaticGroupShowCommand.Subscribe(SmartFilter_Click));
             DiscoverCommand = IsSearching.Select(s => !s).ToAsyncReactiveCommand();
             DiscoverCommand.Subscribe(SubscribeDiscovery);
