@@ -36,6 +36,11 @@ FIRMWARE_INFO = "1.3.6.1.4.1.1240.2.3.4.6.5.0"
 JSON_SCHEMA = "1.3.6.1.4.1.2435.2.3.9.4.2.1.5.5.3.3.0"  # setting file schema version
 WEB_API = "1.3.6.1.4.1.2435.2.4.3.2435.5.39.1.0"  # 1: the web API's data control is offered
 RTC = "1.3.6.1.4.1.2435.2.3.9.4.2.1.5.8.1.7.0"  # 1: has a clock
+# The web API's capability flags (DiscoverAzure reads them into PhoenixCapabilityString): records of
+# id, length, value (1: enabled), for what web.py serves: 1 device info, 5 PJL, 6 firmware, 8 dpk
+# settings, 10 cloud registration, 11 MIB set, 12 certificate info, 13 initial password, 14 CSR,
+# 15 self-signed certificate, 16 certificate install, 17 device certificate export.
+PHOENIX_CAPABILITY = "1.3.6.1.4.1.2435.2.4.3.2435.5.900.151.0"
 
 # Value types other than INTEGER (int) and OCTET STRING (str or bytes), by their BER tag.
 OBJECT_ID, IP_ADDRESS, COUNTER, GAUGE, TIMETICKS = 0x06, 0x40, 0x41, 0x42, 0x43
@@ -52,7 +57,7 @@ class State:
     """The printer's state. Named fields (model, serial, node_name, status, page_count, mac...)
     are views of their MIB values; other fields are plain attributes."""
 
-    def __init__(self, host="127.0.0.1", model="MFC-STANDIN", serial="E00000001",
+    def __init__(self, host="127.0.0.1", model="Brother MFC-STANDIN", serial="E00000001",
                  mac="00:80:77:00:00:01"):
         object.__setattr__(self, "lock", threading.RLock())
         object.__setattr__(self, "mib", {})
@@ -90,6 +95,7 @@ class State:
         m[JSON_SCHEMA] = 1
         m[WEB_API] = 1
         m[RTC] = 1
+        m[PHOENIX_CAPABILITY] = bytes(b for i in (1, 5, 6, 8, 10, 11, 12, 13, 14, 15, 16, 17) for b in (i, 1, 1))
         m[ENGINE_ID] = bytes.fromhex("8000086303" + mac.replace(":", ""))
 
     def set(self, oid, value, tag=None):

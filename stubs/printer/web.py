@@ -35,6 +35,9 @@ UI_READY, UI_LOCK = "1.3.6.1.4.1.2435.2.4.3.2435.5.55.2.0", "1.3.6.1.4.1.2435.2.
 PW_METHOD, PW_LOCKED = "1.3.6.1.4.1.2435.2.4.3.2435.5.100.1.1.0", "1.3.6.1.4.1.2435.2.4.3.2435.5.100.1.4.0"
 PW_CHECK = "1.3.6.1.4.1.2435.2.4.3.1240.1.6.0"
 UI_LOCK_ON, UI_LOCK_OFF = "1.3.6.1.4.1.2435.2.4.3.2435.5.55.4.0", "1.3.6.1.4.1.2435.2.4.3.2435.5.55.5.0"
+# What discovery reads (001 MibUtil): custom UI support (CustomUiSupportInformation) and Light
+# Solution support (LightSolutionVersion), 1 = supported.
+UI_SUPPORT, LS_SUPPORT = "1.3.6.1.4.1.2435.2.4.3.2435.5.900.16.0", "1.3.6.1.4.1.2435.2.4.3.2435.5.900.68.0"
 # The XML namespace of the capability document's parts, as the code's model names it.
 BDI = "http://schemas.brother.info/mfc/controller/phx/2013/04/deviceinfoschemakeywords"
 
@@ -51,7 +54,7 @@ def _panel_slots():
 
 def _defaults(state):
     """Adds the web side's fields to the shared state when its owner has not."""
-    for name, value in (("password", "initpass"), ("model", "MFC-STANDIN"), ("serial", "E00000001"),
+    for name, value in (("password", "initpass"), ("model", "Brother MFC-STANDIN"), ("serial", "E00000001"),
                         ("mib", {}), ("settings", _panel_slots()), ("pjl", {}), ("certs", []), ("jobs", []),
                         ("reboots", 0), ("sessions", {}), ("dpk_status", 0),
                         ("shortcuts", []), ("browser", {})):
@@ -61,6 +64,8 @@ def _defaults(state):
         state.lock = threading.RLock()
     state.pjl.setdefault("PASSWORD", "0")
     state.mib.setdefault(UI_READY, 1)
+    state.mib.setdefault(UI_SUPPORT, 1)
+    state.mib.setdefault(LS_SUPPORT, 1)
     state.mib.setdefault(PW_METHOD, 0)
     # Light Solution (LightSolutionMib): validation id, activation version/enable/model name,
     # solution switch status and capability, PJL challenge key.

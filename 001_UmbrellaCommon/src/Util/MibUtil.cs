@@ -259,6 +259,7 @@ namespace Umbrella.Common.Util
             SupplyInfYellowColor = 191,
             SysFuser = 192,
             UstatusColor = 193,
+            PhoenixCapability = 194,
         }
 
         /// <summary>OIDs indexed by MibId value; an id with no OID is past the end.</summary>
@@ -458,6 +459,7 @@ namespace Umbrella.Common.Util
             "1.3.6.1.4.1.2435.2.4.3.2435.5.900.147.0",
             "1.3.6.1.4.1.2435.2.4.3.2435.5.900.148.0",
             "1.3.6.1.4.1.2435.2.4.3.2435.5.900.149.0",
+            "1.3.6.1.4.1.2435.2.4.3.2435.5.900.151.0",
         };
 
         private static readonly Dictionary<string, MibId> OidToId =

@@ -498,6 +498,11 @@ namespace Umbrella.PF.Control.Discovery
                     device.SolutionSwitchHexString = value;
                 }
 
+                if (oids.TryGetValue(MibUtil.ConvertMibId2Oid(MibUtil.MibId.PhoenixCapability), out value))
+                {
+                    device.PhoenixCapabilityString = value;
+                }
+
                 int ews443Enabled;
                 if (oids.TryGetValue(MibUtil.ConvertMibId2Oid(MibUtil.MibId.Ews443Enabled), out value))
                 {

@@ -32,10 +32,10 @@ namespace Umbrella.PF.Control.Discovery
             MibId.CustomUiSupportInformation, MibId.CustomUiLockState, MibId.CustomUiVersion,
             MibId.PasswordPolicyMininumLength, MibId.BrInfoSupplyType, MibId.LightSolutionVersion,
             MibId.Preference, MibId.Ews443Enabled, MibId.Ews80Enabled, MibId.Ews8080Enabled,
-            MibId.DeviceStatusColorTheme, MibId.EventType, MibId.EventCode,
+            MibId.DeviceStatusColorTheme, MibId.EventType, MibId.EventCode, MibId.PhoenixCapability,
         };
 
-        internal static readonly MibId[] HexMibIds = { MibId.MacAddress, MibId.BrInfoMaintenance, MibId.BrInfoMaintenance2, MibId.Preference };
+        internal static readonly MibId[] HexMibIds = { MibId.MacAddress, MibId.BrInfoMaintenance, MibId.BrInfoMaintenance2, MibId.Preference, MibId.PhoenixCapability };
 
         /// <summary>
         /// Search timeout in seconds (DiscoverParam.Timeout). Each SNMP request waits as the SNMP
