@@ -437,7 +437,7 @@ namespace SettingCommand
                             // 1. csr
                             CreateCsrCommandOptions => CertJob.Execute(options, CertJobType.Csr),
                             // 2. installcsrcert
-                            InstallCsrCertCommandOptions => CertJob.Execute(options, CertJobType.InstallCsrCert),
+                            InstallCsrCertCommandOptions => CertJob.Execute(options, CertJobType.InstallCert),
                             // 3. createselfsignedcert
                             CreateSelfSignedCertCommandOptions => CertJob.Execute(options, CertJobType.SelfSignedCert),
                             _ => exitCode,
@@ -836,6 +836,12 @@ namespace SettingCommand
                             logger.WriteLine("Result: Done");
 
                             ret = ExitCode.Success;
+                        }
+                        catch (CryptographicException)
+                        {
+                            logger.WriteLine("Unpack: Package extraction error. Make sure you specified the correct password.");
+                            logger.WriteLine("Result: Error");
+                            ret = ExitCode.ToExitCode(CallbackResult.DeployKeyFileDataMismatch);
                         }
                         catch (Exception)
                         {

@@ -75,6 +75,7 @@ namespace Umbrella.PF.BusinessLogic.LightSolution
             foreach (var dev in devs)
             {
                 dev.ActivatedFunctions = lsDevs.FirstOrDefault(x => x.DeviceId == dev.MachineId)?.ActiveFunctions;
+                dev.ActivatedFunctionsUpdated = true;
             }
             return (true, devs);
         }
@@ -187,8 +188,15 @@ namespace Umbrella.PF.BusinessLogic.LightSolution
             };
             var reports = new List<UmbrellaCallbackResult>();
             var lsReports = new List<LsFunctionReport>();
-            LsDeviceValidation.CheckLsSupport(collect, devices, ref reports, ref lsReports);
             var useNodeName = config.SectionDeviceTarget.TargetNetworkDestinationAddressUseNodename;
+            var read = ConvertDeviceDataToLsDevice(devices);
+            await Task.WhenAll(read.Select(d => ReadLsMibAsync(d, config.SectionSnmp.ConvertToSnmpConfig(), useNodeName))).ConfigureAwait(false);
+            for (var i = 0; i < devices.Count; i++)
+            {
+                devices[i].LsActivationModelName = read[i].LsActivationModelName;
+                devices[i].DeviceValidationId = read[i].DeviceValidationId;
+            }
+            LsDeviceValidation.CheckLsSupport(collect, devices, ref reports, ref lsReports);
             var commonData = GetLsCommonData(config);
             var lsDevs = ConvertDeviceDataToLsDevice(devices.Where(d => results.All(r => r.MachineId != d.MachineId)).ToList());
             if (lsDevs.Any() && !cancellationToken.IsCancellationRequested)

@@ -114,7 +114,7 @@ namespace Umbrella.PF.BusinessLogic.Deploy.Mapply
 
         /// <summary>
         /// Updates the profile, echoes the state for the command-line tool, and writes a result row
-        /// for every outcome except Start (the start notice).
+        /// for every outcome except Start and Proceeding (the start notices).
         /// </summary>
         protected void OnNotify(McommonProfile profile, CallbackResult result, bool isRecordTime = true, string logPath = null)
         {
@@ -128,7 +128,8 @@ namespace Umbrella.PF.BusinessLogic.Deploy.Mapply
             profile.OnNotify(result, isRecordTime);
             switch (result)
             {
-                case CallbackResult.Start: return;
+                case CallbackResult.Start:
+                case CallbackResult.Proceeding: return;
                 case CallbackResult.Success:
                 case CallbackResult.FirmwareIsUpToDate:
                     break;

@@ -29,13 +29,13 @@ namespace Umbrella.PF.BusinessLogic.Deploy.Mapply
         }
 
         /// <summary>
-        /// Start (the start notice) only stamps the start time and returns true; every other result stamps the
+        /// Start and Proceeding (the start notices) only stamp the start time and return true; every other result stamps the
         /// finish time and sets Result/Detail. FirmwareIsUpToDate counts as success, and
         /// its detail is "Success" rather than its message text.
         /// </summary>
         public virtual bool OnNotify(CallbackResult result, bool isRecoredTime)
         {
-            if (result == CallbackResult.Start)
+            if (result == CallbackResult.Start || result == CallbackResult.Proceeding)
             {
                 if (isRecoredTime) { ResultObject.StartDateTime = DateTime.Now; }
                 return true;
