@@ -57,7 +57,7 @@ def _defaults(state):
     for name, value in (("password", "initpass"), ("model", "Brother MFC-STANDIN"), ("serial", "E00000001"),
                         ("mib", {}), ("settings", _panel_slots()), ("pjl", {}), ("certs", []), ("jobs", []),
                         ("reboots", 0), ("sessions", {}), ("dpk_status", 0),
-                        ("shortcuts", []), ("browser", {})):
+                        ("shortcuts", []), ("browser", {}), ("filters", {})):
         if not hasattr(state, name):
             setattr(state, name, value)
     if not hasattr(state, "lock"):
@@ -82,10 +82,28 @@ def _defaults(state):
     state.pjl.setdefault("COPIES", "1")
 
 
+def pjlf_answer(state, text):
+    """A PJL/PCL filter request (begin_header{data=..,name="..",command=..}end_header, then the
+    filter): a write keeps the filter under its name, a read lists the names kept for its data;
+    the answer ends as PJL answers do."""
+    header = text[len("begin_header{"):text.find("}end_header")]
+    fields = dict(f.split("=", 1) for f in header.split(",") if "=" in f)
+    filters = state.filters.setdefault(fields.get("data"), {})
+    if fields.get("command") == "write":
+        filters[fields.get("name", "").strip('"')] = text[text.find("}end_header") + len("}end_header"):]
+    reply = "begin_header{%s,status=0x00000000}end_header" % header
+    if fields.get("command") == "read":
+        reply += "\r\nbegin_data{%s}end_data" % "\r\n".join(sorted(filters))
+    return reply + "\x0c"
+
+
 def pjl_answer(state, data):
-    """Runs the @PJL lines of a job and returns what the printer writes back (may be empty)."""
+    """Runs the @PJL lines of a job (or a filter request) and returns what the printer writes back
+    (may be empty)."""
     out = []
     text = data.decode("latin-1", "replace")
+    if text.startswith("begin_header{"):
+        return pjlf_answer(state, text).encode("latin-1", "replace")
     for raw in text.replace("\x1b%-12345X", "\n").splitlines():
         line = raw.strip()
         if not line.upper().startswith("@PJL"):
