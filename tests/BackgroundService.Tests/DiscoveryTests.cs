@@ -52,7 +52,7 @@ namespace BackgroundService.Tests
             using (var manager = new DeviceManager(_db))
             {
                 var device = Assert.Single(manager.GetDeviceList());
-                Assert.Equal("MFC-STANDIN", device.ModelName);
+                Assert.Equal("Brother MFC-STANDIN", device.ModelName);
                 Assert.Equal("E00000001", device.Serial);
                 Assert.Equal(PrinterFixture.Address, device.Ip);
             }

@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Net.Sockets;
 using System.Threading;
+using System.Xml.Linq;
 
 namespace SettingCommand.Tests
 {
@@ -17,6 +18,8 @@ namespace SettingCommand.Tests
         public static readonly string RepoRoot = FindRepoRoot();
         public readonly string Home = Path.Combine(Path.GetTempPath(), "settingcmd-tests-" + Guid.NewGuid().ToString("N"));
         Process _printer;
+        Process _activationServer;
+        string _exe = ExePath;
 
         public CommandRunner()
         {
@@ -45,7 +48,7 @@ namespace SettingCommand.Tests
 
         public (int ExitCode, string Output) Run(params string[] args)
         {
-            var info = new ProcessStartInfo("mono", "\"" + ExePath + "\" " + string.Join(" ", args.Select(Quote)))
+            var info = new ProcessStartInfo("mono", "\"" + _exe + "\" " + string.Join(" ", args.Select(Quote)))
             {
                 UseShellExecute = false,
                 RedirectStandardOutput = true,
@@ -84,11 +87,38 @@ namespace SettingCommand.Tests
                 RedirectStandardOutput = true,
                 RedirectStandardError = true,
             });
+            WaitForPort(80);
+        }
+
+        /// <summary>
+        /// Starts the stand-in Light Solution activation server (stubs/lightsolution) on
+        /// 127.0.0.1:18474, and runs the program from then on from a folder of links to its output
+        /// with a copy of the exe whose app.config names that server (RootPath).
+        /// </summary>
+        public void StartActivationServer()
+        {
+            string script = Path.Combine(RepoRoot, "stubs", "lightsolution", "server.py");
+            _activationServer = Process.Start(new ProcessStartInfo("python3", "\"" + script + "\" --port 18474") { UseShellExecute = false });
+            string bin = Path.Combine(Home, "bin");
+            Directory.CreateDirectory(bin);
+            Process.Start("cp", "-rs \"" + Path.GetDirectoryName(ExePath) + "/.\" \"" + bin + "\"").WaitForExit();
+            _exe = Path.Combine(bin, Path.GetFileName(ExePath));
+            var config = XDocument.Load(ExePath + ".config");
+            config.Root.Element("appSettings").Add(new XElement("add", new XAttribute("key", "RootPath"), new XAttribute("value", "http://127.0.0.1:18474/activationtool/")));
+            File.Delete(_exe);
+            File.Delete(_exe + ".config");
+            File.Copy(ExePath, _exe);
+            config.Save(_exe + ".config");
+            WaitForPort(18474);
+        }
+
+        static void WaitForPort(int port)
+        {
             for (int i = 0; i < 50; i++)
             {
                 try
                 {
-                    using (new TcpClient("127.0.0.1", 80)) { return; }
+                    using (new TcpClient("127.0.0.1", port)) { return; }
                 }
                 catch (SocketException)
                 {
@@ -110,6 +140,11 @@ namespace SettingCommand.Tests
             {
                 _printer.Kill();
                 _printer.WaitForExit();
+            }
+            if (_activationServer != null && !_activationServer.HasExited)
+            {
+                _activationServer.Kill();
+                _activationServer.WaitForExit();
             }
             try { Directory.Delete(Home, true); } catch (IOException) { }
         }

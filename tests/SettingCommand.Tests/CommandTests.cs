@@ -188,5 +188,124 @@ namespace SettingCommand.Tests
             }
         }
 
+        [Fact]
+        public void SetPasswordSetsTheInitialPasswordOfTheDevice()
+        {
+            using (var runner = new CommandRunner())
+            {
+                runner.AgreeEula();
+                runner.StartPrinter();
+
+                var set = runner.Run("setpassword", "--ip", "127.0.0.1", "--newpassword", "Newpass123");
+                Assert.True(set.ExitCode == 0, set.Output);
+
+                var retrieve = runner.Run("retrieve", "--ip", "127.0.0.1", "--password", "Newpass123", "-o", Path.Combine(runner.Home, "device.dpk"));
+                Assert.True(retrieve.ExitCode == 0, retrieve.Output);
+            }
+        }
+
+        [Fact]
+        public void CreateCsrSavesTheDevicesRequestBesideTheFile()
+        {
+            using (var runner = new CommandRunner())
+            {
+                runner.AgreeEula();
+                runner.StartPrinter();
+                string request = runner.Write("csr.json", "{\"common_name\":\"printer1\"}");
+
+                var (code, output) = runner.Run("createcsr", "--ip", "127.0.0.1", "--password", "initpass", "--file", request);
+
+                Assert.True(code == 0, output);
+                Assert.StartsWith("-----BEGIN CERTIFICATE REQUEST-----", File.ReadAllText(Path.Combine(runner.Home, "csr_E00000001.pem")));
+            }
+        }
+
+        [Fact]
+        public void CuiLockLocks_AndUnlockNeedsTheLockPassword()
+        {
+            using (var runner = new CommandRunner())
+            {
+                runner.AgreeEula();
+                runner.StartPrinter();
+
+                var locked = runner.Run("cuilock", "--ip", "127.0.0.1", "--password", "initpass", "--cuilockpassword", "lockpass1");
+                Assert.True(locked.ExitCode == 0, locked.Output);
+
+                var unlock = runner.Run("cuiunlock", "--ip", "127.0.0.1", "--password", "initpass", "--cuilockpassword", "wrongpass1");
+                Assert.Equal(Status(CallbackResult.WriteLockFailure.ToExitCode()), unlock.ExitCode);
+            }
+        }
+
+        [Fact]
+        public void ListFilterListsTheFilterSentToTheDevice()
+        {
+            using (var runner = new CommandRunner())
+            {
+                runner.AgreeEula();
+                runner.StartPrinter();
+                string filter = runner.Write("nocolor.pjlf", "begin_header{data=PJL,ver=1,name=\"nocolor\",command=write,length=5}end_header\r\nbegin_data{ABCDE}end_data");
+                var send = runner.Run("send", "--ip", "127.0.0.1", "--password", "initpass", "--file", filter);
+                Assert.True(send.ExitCode == 0, send.Output);
+
+                var (code, output) = runner.Run("listfilter", "--ip", "127.0.0.1");
+
+                Assert.True(code == 0, output);
+                Assert.Contains("PJL filter: data=PJL,name=\"\",command=read,status=0x00000000\nnocolor", output.Replace("\r", ""));
+                Assert.Contains("PCL filter:", output);
+            }
+        }
+
+        [Fact]
+        public void MlistActiveFuncReportsEachProfileDevice()
+        {
+            using (var runner = new CommandRunner())
+            {
+                runner.AgreeEula();
+                runner.StartPrinter();
+                runner.StartActivationServer();
+                string profile = runner.Write("devices.csv", "IP Address,Serial Number\n127.0.0.1,E00000001\n");
+                string result = Path.Combine(runner.Home, "result.csv");
+
+                var (code, output) = runner.Run("mlistactivefunc", "--profile", profile, "--result", result);
+
+                Assert.True(code == 0, output);
+                Assert.Contains("127.0.0.1,E00000001,Success", File.ReadAllText(result));
+            }
+        }
+
+        [Fact]
+        public void ActivateWithACodeTheServerRefusesIsALicenseError()
+        {
+            using (var runner = new CommandRunner())
+            {
+                runner.AgreeEula();
+                runner.StartPrinter();
+                runner.StartActivationServer();
+                string network = runner.Write("network.ini", "[DeviceTarget]\ntarget_range.usb=no\ntarget_range.network.broadcast=no\ntarget_range.network.unicast=yes\ntarget_range.network.unicast.address=127.0.0.1\n");
+                string results = Path.Combine(runner.Home, "activate");
+
+                var (code, output) = runner.Run("activate", "--ip", "127.0.0.1", "--password", "initpass", "--licensecode", "11111111112222222222",
+                    "--activateresult", results, "--networksettingpath", network);
+
+                Assert.Equal(Status(CallbackResult.LsLicenseError.ToExitCode()), code);
+                Assert.Contains("Supported,,License error", File.ReadAllText(Directory.GetFiles(results, "activate_result.csv", SearchOption.AllDirectories)[0]));
+            }
+        }
+
+        [Fact]
+        public void ConvertSettingWithAWrongPackagePasswordFails()
+        {
+            using (var runner = new CommandRunner())
+            {
+                runner.AgreeEula();
+                string setting = runner.Write("setting.json", "{\"revision\":1}");
+                string package = Path.Combine(runner.Home, "package.edpk");
+                Assert.Equal(0, runner.Run("pack", "-o", package, "--packfiles", setting, "--password", "secret12").ExitCode);
+
+                int code = runner.Run("convertsetting", "--source", package, "--password", "wrongpass", "--destination", Path.Combine(runner.Home, "out.edpk"), "--revision", "2").ExitCode;
+
+                Assert.Equal(Status(CallbackResult.DeployKeyFileDataMismatch.ToExitCode()), code);
+            }
+        }
     }
 }

@@ -41,7 +41,7 @@ namespace UmbrellaPF.Tests
             var devices = await new Discovery().DiscoverLocalDevice(LocalSearch(), CancellationToken.None);
 
             var device = Assert.Single(devices);
-            Assert.Equal("MFC-STANDIN", device.ModelName);
+            Assert.Equal("Brother MFC-STANDIN", device.ModelName);
             Assert.Equal("E00000001", device.Serial);
             Assert.Equal("Ready", device.PanelString);
             Assert.Equal("00:80:77:00:00:01", device.MacAddress, ignoreCase: true);
