@@ -26,9 +26,9 @@ namespace UmbrellaPF.Tests
                 var profile = new ConfigurationSectionDeviceLogProfile { OutputFile = true, OutputEmail = false, Logfilename = "machinelog" };
                 profile.CheckAndSet(x => x.LogFolder, folder);
                 config.SectionDeviceLogProfile.Add(profile);
-                var printer = new DeviceData { ModelName = "MFC-STANDIN", Serial = "E00000001", Ip = PrinterFixture.Address, DeviceMaker = DeviceMaker.Brother };
+                var printer = new DeviceData { ModelName = "Brother MFC-STANDIN", Serial = "E00000001", Ip = PrinterFixture.Address, DeviceMaker = DeviceMaker.Brother };
                 // Registered under another serial: the printer at its address is not this device.
-                var other = new DeviceData { ModelName = "MFC-STANDIN", Serial = "E99999999", Ip = PrinterFixture.Address, DeviceMaker = DeviceMaker.Brother };
+                var other = new DeviceData { ModelName = "Brother MFC-STANDIN", Serial = "E99999999", Ip = PrinterFixture.Address, DeviceMaker = DeviceMaker.Brother };
                 var previous = new List<DeviceLogData> { new DeviceLogData(other.MachineId, profile.Id, ModelType.Unknown) { SerialNumber = "E99999999", TotalPageCount = 77 } };
                 var devices = new List<DeviceData> { printer, other };
 

@@ -32,7 +32,7 @@ namespace UmbrellaPF.Tests
                 profile.CheckAndSet(x => x.EmailFrom, "pf@example.com");
                 profile.CheckAndSet(x => x.EmailTo, new List<string> { "admin@example.com" });
                 config.SectionDeviceStatusProfile.Add(profile);
-                var device = new DeviceData { ModelName = "MFC-STANDIN", Serial = "E00000001", Ip = PrinterFixture.Address, DeviceMaker = DeviceMaker.Brother };
+                var device = new DeviceData { ModelName = "Brother MFC-STANDIN", Serial = "E00000001", Ip = PrinterFixture.Address, DeviceMaker = DeviceMaker.Brother };
                 device.NotificationProfiles.Add(profile.Id);
                 var devices = new List<DeviceData> { device };
                 var snmp = new SnmpConfig { ReadCommunity = "public", Timeout = 500, Retransmits = 1 };
