@@ -35,6 +35,9 @@ UI_READY, UI_LOCK = "1.3.6.1.4.1.2435.2.4.3.2435.5.55.2.0", "1.3.6.1.4.1.2435.2.
 PW_METHOD, PW_LOCKED = "1.3.6.1.4.1.2435.2.4.3.2435.5.100.1.1.0", "1.3.6.1.4.1.2435.2.4.3.2435.5.100.1.4.0"
 PW_CHECK = "1.3.6.1.4.1.2435.2.4.3.1240.1.6.0"
 UI_LOCK_ON, UI_LOCK_OFF = "1.3.6.1.4.1.2435.2.4.3.2435.5.55.4.0", "1.3.6.1.4.1.2435.2.4.3.2435.5.55.5.0"
+# What discovery reads (001 MibUtil): custom UI support (CustomUiSupportInformation) and Light
+# Solution support (LightSolutionVersion), 1 = supported.
+UI_SUPPORT, LS_SUPPORT = "1.3.6.1.4.1.2435.2.4.3.2435.5.900.16.0", "1.3.6.1.4.1.2435.2.4.3.2435.5.900.68.0"
 # The XML namespace of the capability document's parts, as the code's model names it.
 BDI = "http://schemas.brother.info/mfc/controller/phx/2013/04/deviceinfoschemakeywords"
 
@@ -51,16 +54,18 @@ def _panel_slots():
 
 def _defaults(state):
     """Adds the web side's fields to the shared state when its owner has not."""
-    for name, value in (("password", "initpass"), ("model", "MFC-STANDIN"), ("serial", "E00000001"),
+    for name, value in (("password", "initpass"), ("model", "Brother MFC-STANDIN"), ("serial", "E00000001"),
                         ("mib", {}), ("settings", _panel_slots()), ("pjl", {}), ("certs", []), ("jobs", []),
                         ("reboots", 0), ("sessions", {}), ("dpk_status", 0),
-                        ("shortcuts", []), ("browser", {})):
+                        ("shortcuts", []), ("browser", {}), ("filters", {})):
         if not hasattr(state, name):
             setattr(state, name, value)
     if not hasattr(state, "lock"):
         state.lock = threading.RLock()
     state.pjl.setdefault("PASSWORD", "0")
     state.mib.setdefault(UI_READY, 1)
+    state.mib.setdefault(UI_SUPPORT, 1)
+    state.mib.setdefault(LS_SUPPORT, 1)
     state.mib.setdefault(PW_METHOD, 0)
     # Light Solution (LightSolutionMib): validation id, activation version/enable/model name,
     # solution switch status and capability, PJL challenge key.
@@ -77,10 +82,28 @@ def _defaults(state):
     state.pjl.setdefault("COPIES", "1")
 
 
+def pjlf_answer(state, text):
+    """A PJL/PCL filter request (begin_header{data=..,name="..",command=..}end_header, then the
+    filter): a write keeps the filter under its name, a read lists the names kept for its data;
+    the answer ends as PJL answers do."""
+    header = text[len("begin_header{"):text.find("}end_header")]
+    fields = dict(f.split("=", 1) for f in header.split(",") if "=" in f)
+    filters = state.filters.setdefault(fields.get("data"), {})
+    if fields.get("command") == "write":
+        filters[fields.get("name", "").strip('"')] = text[text.find("}end_header") + len("}end_header"):]
+    reply = "begin_header{%s,status=0x00000000}end_header" % header
+    if fields.get("command") == "read":
+        reply += "\r\nbegin_data{%s}end_data" % "\r\n".join(sorted(filters))
+    return reply + "\x0c"
+
+
 def pjl_answer(state, data):
-    """Runs the @PJL lines of a job and returns what the printer writes back (may be empty)."""
+    """Runs the @PJL lines of a job (or a filter request) and returns what the printer writes back
+    (may be empty)."""
     out = []
     text = data.decode("latin-1", "replace")
+    if text.startswith("begin_header{"):
+        return pjlf_answer(state, text).encode("latin-1", "replace")
     for raw in text.replace("\x1b%-12345X", "\n").splitlines():
         line = raw.strip()
         if not line.upper().startswith("@PJL"):
