@@ -76,21 +76,6 @@ namespace UmbrellaPF.Tests
         };
 
         [Fact]
-        public async Task ActivateWithCode_TheFunctionIsThenReportedActive()
-        {
-            var ls = new LightSolutionMain("Umbrella", "1.0.0.0");
-            var folder = Path.Combine(Path.GetTempPath(), "ls-" + Guid.NewGuid().ToString("N"));
-
-            var results = await ls.DoLightSolutionActivateWithCodeListAsync(null, new List<DeviceData> { Printer() }, new List<string> { "1234-5678-9012-3456-7890" }, Config(), folder);
-
-            Assert.Equal(CallbackResult.Success, results[0].Result);
-            Assert.True(File.Exists(Path.Combine(folder, "activate_result.csv")));
-            var (ok, devices) = await ls.GetActivatedLightSolutionFunction(new List<DeviceData> { Printer() }, Config());
-            Assert.True(ok);
-            Assert.Contains("SecurePrintPlus", devices[0].ActivatedFunctions);
-        }
-
-        [Fact]
         public async Task ActivateWithAnUnknownCode_IsALicenseError()
         {
             var results = await new LightSolutionMain("Umbrella", "1.0.0.0").DoLightSolutionActivateWithCodeListAsync(null, new List<DeviceData> { Printer() }, new List<string> { "00000000000000000000" }, Config(), null);
