@@ -31,7 +31,7 @@ public enum SmtpMessageId
         /// </summary>
         None,
 
-        // added for 002 issue 6: the lines of the test mail's body (BusinessLogic/Test/SmtpTest)
+        // used by 002: the lines of the test mail's body (BusinessLogic/Test/SmtpTest)
         BODY_FIXED_MSG1,
         BODY_FIXED_MSG2,
         BODY_COMPUTER_NAME,

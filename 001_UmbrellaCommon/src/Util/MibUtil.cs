@@ -11,8 +11,7 @@ namespace Umbrella.Common.Util
     /// <summary>
     /// The MIB objects the programs read, by id, with their OIDs, and the conversions of MIB
     /// strings between the printer's character set and the PC's. Standard objects have their
-    /// standard OIDs; several ids naming one object share its value. The stand-in printer
-    /// (stubs/printer) answers to this same table.
+    /// standard OIDs; several ids naming one object share its value.
     /// </summary>
     public static class MibUtil
     {

@@ -60,7 +60,7 @@ namespace UmbrellaUIModules.Models
         [StringValue("txt")]
         Txt,
 
-        // added for 016 (mass deployment): encrypted PJL and licence files
+        // used by 016 (mass deployment): encrypted PJL and licence files
         [StringValue("cpjl")]
         Cpjl,
 

@@ -20,7 +20,7 @@ namespace Umbrella.Common.Data.Device
         DisableOnUnregistered = 11,
         DisableOnRegistered = 12,
 
-        // added for 002 issue 6: the passing states the registration waits through
+        // used by 002: the passing states the registration waits through
         InProgress,
         Reserved
     }

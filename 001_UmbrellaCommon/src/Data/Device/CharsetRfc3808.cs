@@ -11,7 +11,7 @@ namespace Umbrella.Common.Data.Device
         /// a local value for anything not listed.
         /// </summary>
         IsoLatin1 = 4,
-        // added for 002 issue 6 (USB discovery): US-ASCII
+        // used by 002 (USB discovery): US-ASCII
         US = 3,
         IsoLatin2 = 5,
         IsoLatinCyrillic = 8,

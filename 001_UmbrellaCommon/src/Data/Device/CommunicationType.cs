@@ -38,7 +38,7 @@ namespace Umbrella.Common.Data.Device
         NET = Network,
         USB = Usb,
         None = Unknown,
-        // added for 002 issue 5 (interface still to be detected)
+        // used by 002 (interface still to be detected)
         Detect = 6,
         // used by 010 (the service)
         Lan = Network, wire = Network, wireless = Network,
@@ -48,7 +48,7 @@ namespace Umbrella.Common.Data.Device
         CloudConnection = 7,
         IPP,
         Wifi,
-        // added for 002 issue 6 (a USB device reached through its scanner (WIA) side)
+        // used by 002 (a USB device reached through its scanner (WIA) side)
         WIA = 10
     }
 }

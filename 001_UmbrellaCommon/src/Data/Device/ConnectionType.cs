@@ -34,7 +34,7 @@ namespace Umbrella.Common.Data.Device
         AzureClient = EdgeClient,
         AzureIot = EdgeClient,
         UsbStandard = Usb,
-        // added for 002 issue 5 (release connections, never deployed to)
+        // used by 002 (release connections, never deployed to)
         PreRelease = 5,
         GeneralRelease = 6,
         // used by 010 (the service)

@@ -26,7 +26,7 @@ namespace Umbrella.Common.Data.Device
         Other = 999,
         // the maker whose devices the SNMP functions support (002 BusinessLogic SnmpFunction)
         None = Brother,
-        // added for 002 issue 5 (device profiles)
+        // used by 002 (device profiles)
         CompanyBrother = Brother,
         Others = Other,
         OTHER = Other,

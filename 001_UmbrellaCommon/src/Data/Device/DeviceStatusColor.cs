@@ -28,7 +28,7 @@ namespace Umbrella.Common.Data.Device
         // used by 014
         Green,
         Red,
-        // added for 002 issue 6 (USB discovery: a warning shown in yellow)
+        // used by 002 (USB discovery: a warning shown in yellow)
         Yellow = WarningColor
     }
 }

@@ -23,11 +23,11 @@ namespace Umbrella.Common.Data.Device
         Printer = 7,
         A3 = 8,
         Postscript = 9,
-        // added for 002 issue 5 (device search, deploy checks)
+        // used by 002 (device search, deploy checks)
         ADSUSB = 10,
         System = 11,
         SecurePrint = 12,
-        // added for 002 issue 6 (USB discovery)
+        // used by 002 (USB discovery)
         ML = 13,
         Mfc = 14,
         InkJet = Ink,
@@ -38,15 +38,15 @@ namespace Umbrella.Common.Data.Device
         Workplace = 21,
         // used by 014
         Linux = 15,
-        // added for 002 issue 6 (firmware update setup: USB printers take no PML set)
+        // used by 002 (firmware update setup: USB printers take no PML set)
         USBPrinter = 16,
-        // added for 002 issue 6 (CryptPJL: models that take it without the busy check)
+        // used by 002 (CryptPJL: models that take it without the busy check)
         HS = 17,
         // Read by 007 (SettingCommand): a paper model that only allows read-only deployment.
         OdmPaper = 20,
-        // added for 002 issue 5 (CustomUiDeploy: models reached through the ADS USB device)
+        // used by 002 (CustomUiDeploy: models reached through the ADS USB device)
         System17 = 18,
-        // added for 002 issue 5 (Light Solution over USB: models read through the ADS PJL path)
+        // used by 002 (Light Solution over USB: models read through the ADS PJL path)
         IPDS = 19,
     }
 }

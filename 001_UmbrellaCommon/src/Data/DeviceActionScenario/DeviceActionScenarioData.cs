@@ -37,7 +37,7 @@ namespace Umbrella.Common.Data.DeviceActionScenario
             AutoConfiguration,
             ContinuousDiscovery,
 
-            // added for 002 issue 6 (Azure instant tasks)
+            // used by 002 (Azure instant tasks)
             Send,
             SendCryptPjl,
             DeviceApplication,

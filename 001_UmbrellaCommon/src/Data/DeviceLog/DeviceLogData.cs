@@ -22,7 +22,7 @@ namespace Umbrella.Common.Data.DeviceLog
         public ModelType ModelType { get; set; } = ModelType.Unknown;
 
         /// <summary>
-        /// When the edge client wrote this log into the Azure table (added for 002 issue 6: the
+        /// When the edge client wrote this log into the Azure table (used by 002: the
         /// newest row of a device wins when logs are merged).
         /// </summary>
         [NotMapped]

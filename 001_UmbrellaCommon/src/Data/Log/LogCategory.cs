@@ -62,7 +62,7 @@ namespace Umbrella.Common.Data.Log
         OAuth,
         TransferredFilesExport,
 
-        // added for 002 issue 5 (web API, certificates, send)
+        // used by 002 (web API, certificates, send)
         CertJob,
         Certificate,
         Debug,
@@ -74,7 +74,7 @@ namespace Umbrella.Common.Data.Log
         UIModules_OAuth,
         UIModules_OAuthSettings,
 
-        // added for 002 issue 4 (SNMP, device search)
+        // used by 002 (SNMP, device search)
         Snmp,
         NetWork,
         Unknown,
@@ -87,13 +87,13 @@ namespace Umbrella.Common.Data.Log
         General,
         AzureControl,
 
-        // added for 002 issue 5 (deploy engine)
+        // used by 002 (deploy engine)
         SETTING,
         ToolApp,
         RecoveryCommand,
         RecoveryOperation,
         PortControl,
-        // added for 002 issue 6 (notifications, logs, exports, Azure, USB)
+        // used by 002 (notifications, logs, exports, Azure, USB)
         ActionSchedule,
         AzurePostLog,
         AzureUtil,
@@ -108,10 +108,10 @@ namespace Umbrella.Common.Data.Log
         Server,
         BrotherOnline,
 
-        // added for 002 issue 5 (deploy engine)
+        // used by 002 (deploy engine)
         NetCommon,
 
-        // added for 002 issue 6 (USB layer)
+        // used by 002 (USB layer)
         Pml,
         Pjl,
         Ads,
@@ -127,7 +127,7 @@ namespace Umbrella.Common.Data.Log
         Backup, CertificateAutoProvisioning, CertificateManagement, ClientRefreshDeviceSetting, Communication, ConnectingAzure, Core,
         DISCOVERYAUTOMATION, Data, Database, DeviceAction, DeviceActionScenario, DiscoverProcessing, JsonRPCPipe, Reserve, Run,
         Schedule, ServiceDoActionScenario, Setting, UserRequest,
-        // added for 004 and 015 (remote deployment, setting converter); 004 combines CORE, APP
+        // used by 004 and 015 (remote deployment, setting converter); 004 combines CORE, APP
         // and PROCESSOR with '|': the logger only prints the value ("{0:G}"), so that is a label.
         App,
         CORE,
@@ -157,8 +157,7 @@ namespace Umbrella.Common.Data.Log
         TaskExecutionUnit,
         TaskManager,
         User,
-        // added for 002 issue 5 (deploy engine),
-        // added for 007 (SettingCommand)
+        // used by 002 (deploy engine) and 007 (SettingCommand)
         SettingCommand,
     }
 }

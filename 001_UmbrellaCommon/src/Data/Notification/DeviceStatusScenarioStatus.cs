@@ -26,7 +26,7 @@ namespace Umbrella.Common.Data.Notification
         /// </summary>
         InternalErrorUnknown,
 
-        // added for 002 issue 6 (statuses read back from the Azure table)
+        // used by 002 (statuses read back from the Azure table)
         ClientEncrypted,
         HexParseError,
         NoComponentsOrReadOnly,

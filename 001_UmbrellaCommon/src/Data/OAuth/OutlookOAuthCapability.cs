@@ -28,7 +28,7 @@ namespace Umbrella.Common.Data.OAuth
             // All endpoints use the common tenant, so both work and personal Microsoft accounts
             // can sign in.
             Proxy = ProxyHelper.CreateWebProxy(sectionProxy);
-            // The sign-in and Graph servers can be pointed elsewhere (a local stand-in) by app.config.
+            // The sign-in and Graph servers can be pointed elsewhere by app.config.
             var loginUrl = ConfigurationManager.AppSettings["OAuthLoginUrl"] ?? "https://login.microsoftonline.com";
             var graphUrl = ConfigurationManager.AppSettings["GraphUrl"] ?? "https://graph.microsoft.com";
             AuthorizeUrl = loginUrl + "/common/oauth2/v2.0/authorize";

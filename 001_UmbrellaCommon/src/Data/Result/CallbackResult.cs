@@ -163,7 +163,7 @@ namespace Umbrella.Common.Data.Result
         ManageCertificateSummaryAttention = 104,
         AppVersionOutdated = 105,
 
-        // added for 002 issue 5 (web API, certificates, send)
+        // used by 002 (web API, certificates, send)
         AccessDenied = 200,
         AccessViolation,
         BadHttpResponse,
@@ -221,7 +221,7 @@ namespace Umbrella.Common.Data.Result
         UnsupportedSpecParameter,
         UserAbort,
 
-        // added for 002 issue 4 (SNMP, device search): the names its callers use for the results above
+        // used by 002 (SNMP, device search): the names its callers use for the results above
         Ok = Success,
         UserCanceled = Cancelled,
         AccountLock = AdminAccountLocked,
@@ -244,7 +244,7 @@ namespace Umbrella.Common.Data.Result
         TargetNotFound,
         UnexpectedError,
         Port9100Disable,
-        // added for 016 (mass deployment): the names its callers use for the results above
+        // used by 016 (mass deployment): the names its callers use for the results above
         FailToInvalidUserInfo = PasswordIncorrect,
         WriteFileFailed = FileWriteError,
         AlreadyActivatedError = LsAlreadyActivated,
@@ -255,15 +255,15 @@ namespace Umbrella.Common.Data.Result
         Warning = 320,
         SafetyLockWarning,
 
-        // added for 002 issue 6 (mail, firmware check, Azure tasks)
+        // used by 002 (mail, firmware check, Azure tasks)
         NeedToUpdate = 400,
         UpdatedAlready,
         Processing,
         SmtpSendFail,
-        // added for 002 issue 5 (device search over the network)
+        // used by 002 (device search over the network)
         NetworkConnectFailed,
         SystemError,
-        // added for 002 issue 6 (USB layer: firmware check, send, PML)
+        // used by 002 (USB layer: firmware check, send, PML)
         ComlinkError = 700,
         UsbSendFail,
         CallerError,
@@ -274,9 +274,9 @@ namespace Umbrella.Common.Data.Result
         FailedToJudgeFirmwareUpdateDisabled,
         FirmwareUpdateUsbPortAccessError,
         UsbWriteError,
-        // added for 002 issue 6 (firmware update setup over USB)
+        // used by 002 (firmware update setup over USB)
         AbortSetFailed,
-        // added for 002 issue 6 (CryptPJL: the device gave no challenge key)
+        // used by 002 (CryptPJL: the device gave no challenge key)
         CrptErrChallenge,
 
         // the installer's (012) import results

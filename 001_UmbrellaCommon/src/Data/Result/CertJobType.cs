@@ -9,7 +9,7 @@ namespace Umbrella.Common.Data.Result
         InstallCsrCert = 1,
         CreateSelfSignedCert = 2,
 
-        // added for 002 issue 5 (web API, certificates, send)
+        // used by 002 (web API, certificates, send)
         InstallCert,
         // The names 007 (SettingCommand) passes.
         Csr = CreateCsr,

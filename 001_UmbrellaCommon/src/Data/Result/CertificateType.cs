@@ -14,7 +14,7 @@ namespace Umbrella.Common.Data.Result
         DevCert,
         preinstall,
 
-        // added for 002 issue 6 (task log export of certificate tasks)
+        // used by 002 (task log export of certificate tasks)
         CaCertificate,
         DeviceCertificate,
         AutoConfiguration,

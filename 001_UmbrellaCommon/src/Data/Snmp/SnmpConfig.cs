@@ -8,7 +8,7 @@ namespace Umbrella.Common.Data.Snmp
         {
             Snmpv1,
             Snmpv2c,
-            // added for 002 issue 5 (device search)
+            // used by 002 (device search)
             V1 = Snmpv1
         }
 

@@ -56,7 +56,7 @@ namespace Umbrella.Common.Util.Azure
 
         /// <summary>
         /// The container (table or blob container) a SAS URI names: the last segment of its path
-        /// (added for 002 issue 6, for log lines).
+        /// (used by 002 for log lines).
         /// </summary>
         public static string GetContainerName(string uri)
         {

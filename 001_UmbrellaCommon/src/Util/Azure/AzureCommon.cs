@@ -379,8 +379,8 @@ namespace Umbrella.Common.Util.Azure
         /// <param name="appId">Request source</param>
         /// <returns></returns>
         /// <summary>
-        /// Reads the device-log rows the edge clients left in the profile's table (added for 002
-        /// issue 6). The flag is false when the table could not be read; each row is paired with
+        /// Reads the device-log rows the edge clients left in the profile's table (used by
+        /// 002). The flag is false when the table could not be read; each row is paired with
         /// true.
         /// </summary>
         public static Task<(bool, List<(bool, BradminTableEntity)>)> GetTableDeviceLogAsync(ConfigurationSectionAzureProfile profile, IWebProxy proxy, string appId)
@@ -389,8 +389,8 @@ namespace Umbrella.Common.Util.Azure
         }
 
         /// <summary>
-        /// Reads the device-status rows the edge clients left in the profile's table (added for 002
-        /// issue 6), as GetTableDeviceLogAsync does for the logs.
+        /// Reads the device-status rows the edge clients left in the profile's table (used by
+        /// 002), as GetTableDeviceLogAsync does for the logs.
         /// </summary>
         public static Task<(bool, List<(bool, BradminTableEntity)>)> GetTableDeviceNotificationAsync(ConfigurationSectionAzureProfile profile, IWebProxy proxy, List<Data.Notification.DeviceStatusScenarioResult> devList)
         {

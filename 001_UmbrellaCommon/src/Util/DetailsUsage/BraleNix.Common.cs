@@ -64,7 +64,7 @@ namespace Umbrella.Common.Util.Deploy
             Other,
             // the name the setting file editor (011) gives it
             AESCBCPKCS5 = Other,
-            // added for 002 issue 5 (vendor list, ODM scanner packages)
+            // used by 002 (vendor list, ODM scanner packages)
             Specified,
             Ads4_Cds3,
             CDS3,

@@ -8,7 +8,7 @@ namespace Umbrella.PF.Control.DeviceLog
     {
         Success = 0,
         Undefined = Success,
-        // added for the export of the device log job (DeviceLogMain)
+        // used by the export of the device log job (DeviceLogMain)
         ProfileNotFound,
         FileSaveError,
     }
