@@ -18,7 +18,7 @@ namespace SettingCommand
 
         /// <summary>
         /// Program creates its logger before Main runs, so log4net is set up here, first: from the
-        /// log4net section of SettingCommand.exe.config, before the common Logger writes.
+        /// log4net section of settingcmd.exe.config, before the common Logger writes.
         /// </summary>
         static AppLogger()
         {

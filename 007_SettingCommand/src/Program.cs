@@ -1000,7 +1000,7 @@ namespace SettingCommand
                     Schema = applyOption.SchemaPath != null ? new FileInfo(applyOption.SchemaPath) : null,
                     PjlTable = applyOption.PjlTablePath != null ? new FileInfo(applyOption.PjlTablePath) : null,
                     EnumTable = applyOption.EnumTablePath != null ? new FileInfo(applyOption.EnumTablePath) : null,
-                    Format = DeployOptions.ConvertSettingOptions.SettingFormat.Json,
+                    Format = DeployOptions.ConvertSettingOptions.SettingFormat.Kmjson,
                     IgnorePjlConvertError = applyOption.IgnorePjlError,
                 };
             }

@@ -8,7 +8,7 @@ using System.Threading;
 namespace SettingCommand.Tests
 {
     /// <summary>
-    /// Runs the built SettingCommand.exe under Mono, as the README starts it, with a HOME of its own
+    /// Runs the built settingcmd.exe under Mono, as the README starts it, with a HOME of its own
     /// so that the EULA marker and the per-user folders start empty; and, for the device jobs, the
     /// stand-in printer (stubs/printer) on 127.0.0.1.
     /// </summary>
@@ -39,7 +39,7 @@ namespace SettingCommand.Tests
             {
                 // Same configuration as this test assembly (bin/<Configuration>/net48).
                 string configuration = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory).Parent.Name;
-                return Path.Combine(RepoRoot, "007_SettingCommand", "bin", configuration, "net48", "SettingCommand.exe");
+                return Path.Combine(RepoRoot, "007_SettingCommand", "bin", configuration, "net48", "settingcmd.exe");
             }
         }
 

@@ -6,7 +6,7 @@ using Xunit;
 namespace SettingCommand.Tests
 {
     /// <summary>
-    /// Each test runs SettingCommand.exe as the program starts it. A Linux process exit status
+    /// Each test runs settingcmd.exe as the program starts it. A Linux process exit status
     /// keeps only the low 8 bits, so the program's codes (70009, 80000 + result, ...) are compared
     /// that way.
     /// </summary>

@@ -37,8 +37,9 @@ namespace Umbrella.PF.BusinessLogic.Deploy
                 Any,
                 Native,
                 Pjl,
-                // 004 and 007 ask for the JSON setting file: the native format
-                Json = Native
+                // 004 (Json) and 007 (Kmjson) ask for the JSON setting file: the native format
+                Json = Native,
+                Kmjson = Native
             }
         }
 

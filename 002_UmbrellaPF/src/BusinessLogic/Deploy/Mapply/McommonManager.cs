@@ -120,8 +120,8 @@ namespace Umbrella.PF.BusinessLogic.Deploy.Mapply
         {
             if (profile == null) { throw new ArgumentNullException(nameof(profile)); }
 
-            // Console echo happens only when the entry assembly is the command-line program (SettingCommand).
-            if (Assembly.GetEntryAssembly()?.GetName().Name == "SettingCommand")
+            // Console echo happens only when the entry assembly is named "settingcmd".
+            if (Assembly.GetEntryAssembly()?.GetName().Name == "settingcmd")
             {
                 WriteLine($"State: {McommonProfile.ConvertResultToMessage(result)} - {profile}", logPath);
             }
@@ -156,7 +156,7 @@ namespace Umbrella.PF.BusinessLogic.Deploy.Mapply
         {
             if (devices.GroupBy(d => d.MachineId).Any(d => d.Count() > 1))
             {
-                if (Assembly.GetEntryAssembly()?.GetName().Name == "SettingCommand")
+                if (Assembly.GetEntryAssembly()?.GetName().Name == "settingcmd")
                 {
                     WriteLine("The devices in profile must be unique.", logPath);
                 }

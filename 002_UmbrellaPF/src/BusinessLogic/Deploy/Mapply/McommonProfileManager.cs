@@ -99,7 +99,7 @@ namespace Umbrella.PF.BusinessLogic.Deploy.Mapply
             }
             catch (ZipException ex)
             {
-                if (Assembly.GetEntryAssembly()?.GetName().Name == "SettingCommand")
+                if (Assembly.GetEntryAssembly()?.GetName().Name == "settingcmd")
                 {
                     Console.WriteLine("Failed to decrypt the profile. Make sure you specified the correct profile and profile's password.");
                 }
