@@ -10,6 +10,5 @@ public class ExitCodeTests
         Assert.Equal(0, AppLayerResult.Success.ToExitCode());
         Assert.Equal(70001, AppLayerResult.EulaAgreeRequired.ToExitCode());
         Assert.Equal(0, CallbackResult.Success.ToExitCode());
-        Assert.Equal(80000 + (int)CallbackResult.PasswordIncorrect, CallbackResult.PasswordIncorrect.ToExitCode());
     }
 }

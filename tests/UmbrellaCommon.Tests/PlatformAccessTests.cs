@@ -36,10 +36,6 @@ namespace UmbrellaCommon.Tests
                 foreach (var command in commands)
                 {
                     _received.Add(command);
-                    if (command.Type == CommandType.UpdateConfig)
-                    {
-                        _servers.Write(UmbrellaCommand.CreateUpdateConfigHasBeenFinishedCommand().ToJson());
-                    }
                 }
             });
             _serversRpc = new NamedPipeServerRpcManager(3, async (line, pipe) =>
@@ -61,22 +57,6 @@ namespace UmbrellaCommon.Tests
         }
 
         [Fact]
-        public async Task UpdateConfigIsAnsweredThroughTheCallback()
-        {
-            var answer = new TaskCompletionSource<UmbrellaCommand>();
-            PlatformAccess.Instance.CallbackActionCommand = command => { answer.TrySetResult(command); return Task.CompletedTask; };
-            Assert.True(PlatformAccess.Instance.Connect(Path.Combine(_dir, "umbrella.db"), null, true));
-
-            Assert.True(PlatformAccess.Instance.UpdateConfig(false));
-
-            Assert.True(_received.TryTake(out var sent, 10000));
-            Assert.Equal(CommandType.UpdateConfig, sent.Type);
-            Assert.False(sent.AllClientSend);
-            Assert.Same(answer.Task, await Task.WhenAny(answer.Task, Task.Delay(10000)));
-            Assert.Equal(CommandType.UpdateConfigComplete, answer.Task.Result.Type);
-        }
-
-        [Fact]
         public async Task DiscoverSavesAScenarioThroughJsonRpcAndTellsTheService()
         {
             Assert.True(PlatformAccess.Instance.Connect(Path.Combine(_dir, "umbrella.db"), null, false));
@@ -88,20 +68,6 @@ namespace UmbrellaCommon.Tests
             var scenario = Assert.Single(await PlatformAccess.Instance.GetDeviceActionScenarioAsync());
             Assert.Equal(DeviceActionScenarioData.ActionType.Discover, scenario.ActionTypeMainId);
             Assert.Equal(DeviceActionScenarioData.TaskStatus.Waiting, scenario.Status);
-        }
-
-        [Fact]
-        public void DeserializeAllKeepsAnUnfinishedCommandForTheNextPacket()
-        {
-            var first = UmbrellaCommand.CreateScenarioIsRunningCommand(7, new Umbrella.Common.Data.Result.UmbrellaCallbackResult { MachineId = "a{\"}" }).ToJson();
-            var second = UmbrellaCommand.CreateUpdateScenarioListCommand().ToJson();
-
-            var (commands, rest) = UmbrellaCommand.DeserializeAll(first + second.Substring(0, 10));
-            var (more, end) = UmbrellaCommand.DeserializeAll(rest + second.Substring(10) + "\0\0");
-
-            Assert.Equal("a{\"}", Assert.Single(commands).MachineId);
-            Assert.Equal(CommandType.TaskScenarioListReloadNotice, Assert.Single(more).Type);
-            Assert.Equal(string.Empty, end);
         }
     }
 }

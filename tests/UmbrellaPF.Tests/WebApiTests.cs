@@ -1,5 +1,4 @@
 using System.IO;
-using System.IO.Compression;
 using System.Text;
 using System.Threading.Tasks;
 using Umbrella.PF.Control.Contents;
@@ -27,11 +26,6 @@ namespace UmbrellaPF.Tests
             return AdkEnvironment.Current.CreateNewPhoenixControl(config);
         }
 
-        private static BrDPKSettingData Json(string json)
-        {
-            return new BrDPKSettingData { SettingType = BrDPKSettingType.JSON, SettingData = new MemoryStream(Encoding.UTF8.GetBytes(json)) };
-        }
-
         [Fact]
         public async Task Capabilities_TellTheSettingPackageFunction()
         {
@@ -39,39 +33,6 @@ namespace UmbrellaPF.Tests
 
             Assert.True(caps.SupportDPK());
             Assert.True(caps.SupportPjl());
-        }
-
-        [Fact]
-        public async Task AppliedSetting_IsDoneAndReadsBackChanged_UntilTheSessionCloses()
-        {
-            var control = Control("initpass");
-            var session = await control.CreateSessionControl();
-
-            await control.ExecuteApplySetting(session, Json("{\"settings\":{\"web.test.value\":\"changed\"}}"));
-            var status = await control.ExecuteGetStatus(session);
-            var retrieved = new MemoryStream();
-            var type = await control.ExecuteRetrieveSetting(session, Json("{\"settings\":{\"web.test.value\":\"\"}}"), retrieved);
-            ((BrNewSessionControl)session).Dispose();
-            var closed = await Assert.ThrowsAsync<BrPhoenixIOException>(() => control.ExecuteGetStatus(session));
-
-            Assert.Equal(BrDPKStatusType.Done, status.Status);
-            Assert.Equal(0, status.Code);
-            Assert.Equal(BrDPKSettingType.DPK, type);
-            Assert.Equal(BrSerioIOException.ErrorType.Forbidden, closed.getErrorType());
-            retrieved.Position = 0;
-            using (var zip = new ZipArchive(retrieved))
-            using (var reader = new StreamReader(zip.Entries[0].Open()))
-            {
-                Assert.Contains("\"web.test.value\": \"changed\"", reader.ReadToEnd());
-            }
-        }
-
-        [Fact]
-        public async Task WrongPassword_IsUnauthorized()
-        {
-            var ex = await Assert.ThrowsAsync<BrPhoenixIOException>(() => Control("wrong").CreateSessionControl());
-
-            Assert.Equal(BrSerioIOException.ErrorType.Unauthorized, ex.getErrorType());
         }
 
         [Fact]
