@@ -7,18 +7,28 @@ using Umbrella.PF.BusinessLogic.Deploy.Mapply;
 namespace SettingCommand
 {
     /// <summary>
-    /// Reads the profile rows of the devicereboot command; a deploy key, when given, supplies the
-    /// device password of every row.
+    /// Reads the profile rows of the devicereboot command (and, through McertIdsProfileManager, of the
+    /// get-empty-cert-ids commands): the device and its password; a deploy key, when given, supplies
+    /// the device password of every row.
     /// </summary>
     public class MdevicerebootProfileManager : McommonProfileManager
     {
-        private readonly DeviceRebootCommandOptions _option;
+        private readonly IDeployKeyOption _option;
 
         public MdevicerebootProfileManager(DeviceRebootCommandOptions option, string delim)
+            : this((DeviceIdentificationAndMultiCommonOptions)option, delim)
+        {
+        }
+
+        protected MdevicerebootProfileManager(DeviceIdentificationAndMultiCommonOptions option, string delim)
             : base(option?.ProfileFilePath, option?.ProfilePassword, delim)
         {
-            _option = option;
+            _option = option as IDeployKeyOption;
         }
+
+        /// <summary>The profile of one row, holding the device password.</summary>
+        protected virtual McommonProfile CreateProfile(string[] values, string password)
+            => new MdevicerebootProfile(values) { Password = password, ResultObject = new MdevicerebootResultObject() };
 
         protected override List<DeployProfileHeader> RequiredHeaders
             => new List<DeployProfileHeader>() { DeployProfileHeader.DevicePassword };
@@ -37,14 +47,14 @@ namespace SettingCommand
 
             var deployKey = DeployKey.Open(_option);
 
-            return csvs.Skip(1).Select(values => new MdevicerebootProfile(values)
+            return csvs.Skip(1).Select(values =>
             {
-                IpAddress = ipAddressIdx == -1 ? "" : values[ipAddressIdx],
-                NodeName = nodeNameIdx == -1 ? "" : values[nodeNameIdx],
-                SerialNumber = serialNumberIdx == -1 ? "" : values[serialNumberIdx],
-                Password = deployKey?.DevicePassword ?? (passwordIdx == -1 ? "" : values[passwordIdx]),
-                ResultObject = new MdevicerebootResultObject()
-            }).Select(p => (McommonProfile)p).ToList();
+                var profile = CreateProfile(values, deployKey?.DevicePassword ?? (passwordIdx == -1 ? "" : values[passwordIdx]));
+                profile.IpAddress = ipAddressIdx == -1 ? "" : values[ipAddressIdx];
+                profile.NodeName = nodeNameIdx == -1 ? "" : values[nodeNameIdx];
+                profile.SerialNumber = serialNumberIdx == -1 ? "" : values[serialNumberIdx];
+                return profile;
+            }).ToList();
         }
     }
 }
