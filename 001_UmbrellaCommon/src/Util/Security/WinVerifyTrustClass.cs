@@ -4,12 +4,14 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.InteropServices;
+using SettingFileEditor.Models;
 
-namespace SettingFileEditor.Models
+namespace Umbrella.Common.Util.Security
 {
     /// <summary>
-    /// The editor's signature check: every .dll and .exe under the program's folder must pass
-    /// WinVerifyTrust (WINTRUST_ACTION_GENERIC_VERIFY_V2), or the check throws.
+    /// The signature check 007, 011, 012 and 016 run at start: every .dll and .exe under the
+    /// program's folder must pass WinVerifyTrust (WINTRUST_ACTION_GENERIC_VERIFY_V2), or the check
+    /// throws. The WINTRUST_DATA choices are 011's (Models/NativeMethod.cs, built here).
     /// </summary>
     public static class WinVerifyTrustClass
     {
