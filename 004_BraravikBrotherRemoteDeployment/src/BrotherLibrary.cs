@@ -281,7 +281,7 @@ namespace Braravik.Brother.RemoteDeployment
             )
             {
                 _logger?.WriteLine("YOU_MUST_SPECIFY_A_SETTINGS_FILE", true);
-                ExitCode.ToExitCode(CallbackResult.InvalidParam);
+                ExitCode.ToExitCode(CallbackResult.PARAMETER_NOT_SET);
                 return;
             }
 
@@ -328,7 +328,7 @@ namespace Braravik.Brother.RemoteDeployment
             if (!IsPnsSettingFile(applyCommandOption.FilePath, deviceData.DevicePassword))
             {
                 _logger?.WriteLine("YOU_MUST_SPECIFY_A_SETTINGS_FILE", true);
-                ExitCode.ToExitCode(CallbackResult.InvalidParam);
+                ExitCode.ToExitCode(CallbackResult.PARAMETER_NOT_SET);
                 return;
             }
 
@@ -661,7 +661,7 @@ namespace Braravik.Brother.RemoteDeployment
             )
             {
                 _logger?.WriteLine("YOU_MUST_SPECIFY_A_SETTINGS_FILE", true);
-                ExitCode.ToExitCode(CallbackResult.InvalidParam);
+                ExitCode.ToExitCode(CallbackResult.PARAMETER_NOT_SET);
                 return;
             }
 
@@ -670,7 +670,7 @@ namespace Braravik.Brother.RemoteDeployment
             if (ext != null && !IsPnsSettingFile(retrieveOption.FilePath, retrieveOption.Password))
             {
                 _logger?.WriteLine("YOU_MUST_SPECIFY_A_SETTINGS_FILE", true);
-                ExitCode.ToExitCode(CallbackResult.InvalidParam);
+                ExitCode.ToExitCode(CallbackResult.PARAMETER_NOT_SET);
                 return;
             }
 
@@ -865,7 +865,7 @@ namespace Braravik.Brother.RemoteDeployment
             catch (Exception)
             {
                 _logger?.WriteLine("Package extraction error.  Please check if access to specified pass is properly authorized.", true);
-                return Task.FromResult(ExitCode.ToExitCode(CallbackResult.FileError));
+                return Task.FromResult(ExitCode.ToExitCode(CallbackResult.PACKAGE_EXTRACTION_FAILED));
             }
 
             /* Success Check */

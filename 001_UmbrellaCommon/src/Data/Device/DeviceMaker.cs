@@ -28,6 +28,7 @@ namespace Umbrella.Common.Data.Device
         None = Brother,
         // used by 002 (device profiles)
         CompanyBrother = Brother,
+        Own = Brother,
         Others = Other,
         OTHER = Other,
         // used by 014

@@ -187,6 +187,8 @@ namespace Umbrella.Common.Data.DeviceActionScenario
             WopActivationCode,
             ApplyProfiles = ApplyProfile,
             FirmWareUpdate = FirmwareUpdate,
+            // 002's names in the task-log export
+            AutoCheckFirmwareUpdate = FirmwareUpdate, PasswordSnmp = Snmp, RemoteInterlockTask = DeviceMasterSettings, SendCommand = SendCryptPjl,
             // 014's names for the device password, firmware, solution, custom UI, send and profile steps of an auto configuration (010's types), and its log
             DevicePassword = Snmp, UpdateFirmware = FirmwareUpdate, ActivateApp = LightSolution, SendUiFile = CustomUiDeploy,
             WebcontentsTransfer = Send, TransferWebcontentsSuite = SendFile, SendProfile = ApplyProfile, AutoProvisioning = AutoConfiguration,

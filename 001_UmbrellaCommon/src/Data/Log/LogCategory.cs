@@ -159,5 +159,8 @@ namespace Umbrella.Common.Data.Log
         User,
         // used by 002 (deploy engine) and 007 (SettingCommand)
         SettingCommand,
+        // the names 002's firmware and notification code uses for categories above
+        APPLICATION = Application,
+        Netwrok = NetWork,
     }
 }

@@ -290,7 +290,7 @@ namespace Umbrella.PF.BusinessLogic.Azure
             {
                 // With no table URI, every requested device is reported as a processing error with
                 // no response.
-                return deviceIds.Select(x => (x, AzureUtil.AzureResult.Error, CallbackResult.NoResponse, new ClientApplicationLog())).ToList();
+                return deviceIds.Select(x => (x, AzureUtil.AzureResult.Error, CallbackResult.NoResponseError, new ClientApplicationLog())).ToList();
             }
 
             var results = new Dictionary<string, (AzureUtil.AzureResult, CallbackResult, ClientApplicationLog)>();
@@ -308,7 +308,7 @@ namespace Umbrella.PF.BusinessLogic.Azure
                 if (existEntities.Count != transactionIds.Count)
                 {
                     Logger.Trace(LogCategory.AzureUtil, "existEntities.Count != transactionIds.Count");
-                    return deviceIds.Select(x => (x, AzureUtil.AzureResult.Error, CallbackResult.NoResponse, new ClientApplicationLog())).ToList();
+                    return deviceIds.Select(x => (x, AzureUtil.AzureResult.Error, CallbackResult.NoResponseError, new ClientApplicationLog())).ToList();
                 }
 
                 foreach (var entity in existEntities)
@@ -332,7 +332,7 @@ namespace Umbrella.PF.BusinessLogic.Azure
                         // NotifyParameter must parse as an integer to map onto CallbackResult.
                         // Other text still counts as Succeed, but with NoResponseError. Unlike
                         // GetInstantTaskResultAsync, finished rows are not deleted here.
-                        results.Add(entity.DeviceId, int.TryParse(entity.NotifyParameter, out var result) ? (AzureUtil.AzureResult.Success, (CallbackResult)result, JsonUtil.Deserialize<ClientApplicationLog>(entity.Log)) : (AzureUtil.AzureResult.Success, CallbackResult.NoResponse, JsonUtil.Deserialize<ClientApplicationLog>(entity.Log)));
+                        results.Add(entity.DeviceId, int.TryParse(entity.NotifyParameter, out var result) ? (AzureUtil.AzureResult.Success, (CallbackResult)result, JsonUtil.Deserialize<ClientApplicationLog>(entity.Log)) : (AzureUtil.AzureResult.Success, CallbackResult.NoResponseError, JsonUtil.Deserialize<ClientApplicationLog>(entity.Log)));
                         continue;
                     }
 
@@ -348,7 +348,7 @@ namespace Umbrella.PF.BusinessLogic.Azure
             catch (Exception ex)
             {
                 Logger.Error(LogCategory.AzureUtil, ex.Message);
-                return deviceIds.Select(x => (x, AzureUtil.AzureResult.Error, CallbackResult.NoResponse, new ClientApplicationLog())).ToList();
+                return deviceIds.Select(x => (x, AzureUtil.AzureResult.Error, CallbackResult.NoResponseError, new ClientApplicationLog())).ToList();
             }
         }
 

@@ -209,7 +209,7 @@ namespace Umbrella.PF.BusinessLogic.Azure
                         {
                             if (r.Result == CallbackResult.Processing)
                             {
-                                r.Result = CallbackResult.Failure;
+                                r.Result = CallbackResult.Fail;
                             }
                         });
 

@@ -74,7 +74,7 @@ namespace Umbrella.PF.BusinessLogic.CustomUiDeploy
                     }
                     // Proceeding is sent only after the support check. Every return path after
                     // this reports exactly one final result through the callback.
-                    callbackAction?.Invoke(new UmbrellaCallbackResult { MachineId = deviceData.MachineId, Result = CallbackResult.Proceeding });
+                    callbackAction?.Invoke(new UmbrellaCallbackResult { MachineId = deviceData.MachineId, Result = CallbackResult.InProgress });
 
                     // USB devices keep deviceData.Ip, but only the network branches use the
                     // address.
@@ -116,7 +116,7 @@ namespace Umbrella.PF.BusinessLogic.CustomUiDeploy
                     }
                     catch (UnauthorizedAccessException)
                     {
-                        return ReturnCustomUiCallBack(callbackAction, machineIdAndResult, CallbackResult.Permission);
+                        return ReturnCustomUiCallBack(callbackAction, machineIdAndResult, CallbackResult.NoPermission);
                     }
                     catch (Exception ex)
                     {
@@ -311,7 +311,7 @@ namespace Umbrella.PF.BusinessLogic.CustomUiDeploy
                     Regex pattern = new Regex(patternString);
                     if (writeLockPassword.Length < 8 || writeLockPassword.Length > 32 || !pattern.IsMatch(writeLockPassword))
                     {
-                        return ReturnCustomUiCallBack(callbackAction, machineIdAndResult, CallbackResult.InvalidParam);
+                        return ReturnCustomUiCallBack(callbackAction, machineIdAndResult, CallbackResult.InvalidParameter);
                     }
 
                     await Task.Delay(1).ConfigureAwait(false);
@@ -328,7 +328,7 @@ namespace Umbrella.PF.BusinessLogic.CustomUiDeploy
                         callbackAction?.Invoke(machineIdAndResult);
                         return machineIdAndResult;
                     }
-                    callbackAction?.Invoke(new UmbrellaCallbackResult { MachineId = deviceData.MachineId, Result = CallbackResult.Proceeding });
+                    callbackAction?.Invoke(new UmbrellaCallbackResult { MachineId = deviceData.MachineId, Result = CallbackResult.InProgress });
 
                     if (deviceData.CommunicationType == CommunicationType.Network)
                     {
@@ -506,7 +506,7 @@ namespace Umbrella.PF.BusinessLogic.CustomUiDeploy
                     if ((int)oidData.IntValue != writeLock)
                     {
                         Logger.Error(LogCategory.CustomUiDeploy, "SetCustomUiData:Write Locked by Network.");
-                        return ReturnCustomUiCallBack(callbackAction, machineIdAndResult, CallbackResult.WriteLock);
+                        return ReturnCustomUiCallBack(callbackAction, machineIdAndResult, CallbackResult.WriteLocked);
                     }
                 }
 
@@ -547,7 +547,7 @@ namespace Umbrella.PF.BusinessLogic.CustomUiDeploy
                     else if (response["1.3.6.1.4.1.2435.2.4.3.2435.5.55.3.0"] != writeLock)
                     {
                         Logger.Error(LogCategory.CustomUiDeploy, "SetCustomUiData:Write Locked by ADS USB.");
-                        return ReturnCustomUiCallBack(callbackAction, machineIdAndResult, CallbackResult.WriteLock);
+                        return ReturnCustomUiCallBack(callbackAction, machineIdAndResult, CallbackResult.WriteLocked);
                     }
                 }
                 else
@@ -575,7 +575,7 @@ namespace Umbrella.PF.BusinessLogic.CustomUiDeploy
                     else if (pmlResult.Result.Item2["1.3.6.1.4.1.2435.2.4.3.2435.5.55.3.0"] != writeLock)
                     {
                         Logger.Error(LogCategory.CustomUiDeploy, "SetCustomUiData:Write Locked by USB.");
-                        return ReturnCustomUiCallBack(callbackAction, machineIdAndResult, CallbackResult.WriteLock);
+                        return ReturnCustomUiCallBack(callbackAction, machineIdAndResult, CallbackResult.WriteLocked);
                     }
                 }
             }

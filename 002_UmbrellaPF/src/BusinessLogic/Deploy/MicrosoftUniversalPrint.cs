@@ -37,7 +37,7 @@ namespace Umbrella.PF.BusinessLogic.Deploy
 			// object listed twice is reported only once.
 			targets.Except(supports).ForEach(profile =>
 			{
-				var result = (profile.Device.MachineId, new MupRegisterResult(CallbackResult.UnsupportedDevice, null));
+				var result = (profile.Device.MachineId, new MupRegisterResult(CallbackResult.UNSUPPORTED_MODEL, null));
 				RegisterCallbackAction?.Invoke(result);
 				RegisterResults.Add(result);
 			});
@@ -61,7 +61,7 @@ namespace Umbrella.PF.BusinessLogic.Deploy
 				{
 					// A profile that fails during preparation is reported as failed and is not
 					// passed to the commander.
-					var result = (profile.Device.MachineId, new MupRegisterResult(CallbackResult.MupRegister_Failed, null));
+					var result = (profile.Device.MachineId, new MupRegisterResult(CallbackResult.REGISTER_FAILED, null));
 					RegisterCallbackAction?.Invoke(result);
 					RegisterResults.Add(result);
 					Logger.Error(LogCategory.System, e.Message);
@@ -88,7 +88,7 @@ namespace Umbrella.PF.BusinessLogic.Deploy
 			{
 				case MupRegisterProgress.MupRegisterState.Started:         // 処理開始
 															// 処理結果
-					RegisterCallbackAction?.Invoke((e.Profile.Profile.Device.MachineId, new MupRegisterResult(CallbackResult.Proceeding, null)));
+					RegisterCallbackAction?.Invoke((e.Profile.Profile.Device.MachineId, new MupRegisterResult(CallbackResult.INPROGRESS, null)));
 					break;
 			}
 		}
@@ -105,7 +105,7 @@ namespace Umbrella.PF.BusinessLogic.Deploy
 		{
 			// Only non-null devices of this maker whose model is known are supported.
 			if (device == null) return false;
-			if (device.DeviceMaker != DeviceMaker.CompanyBrother) return false;
+			if (device.DeviceMaker != DeviceMaker.Own) return false;
 			if (device.ModelType == ModelType.Unknown) return false;
 			return true;
 		}

@@ -47,7 +47,7 @@ namespace Umbrella.PF.Control.ConnectionErrorDevice
                 // Verify ConnectionErrorDevice settings.
                 if (string.IsNullOrEmpty(config.SectionConnectionErrorDevice.FileName))
                 {
-                    connectionErrorDeviceResult.Result = CallbackResult.InvalidParam;
+                    connectionErrorDeviceResult.Result = CallbackResult.Error_InvalidParameter;
                     Logger.Error(LogCategory.ConnectionErrorDevice, "No file name error");
                     return (connectionErrorDeviceResult, deviceDataList, null);
                 }
@@ -56,13 +56,13 @@ namespace Umbrella.PF.Control.ConnectionErrorDevice
                 {
                     if (config.SectionConnectionErrorDevice.EmailFrom.Length == 0)
                     {
-                        connectionErrorDeviceResult.Result = CallbackResult.InvalidParam;
+                        connectionErrorDeviceResult.Result = CallbackResult.Error_InvalidParameter;
                         Logger.Error(LogCategory.ConnectionErrorDevice, "No source address error");
                         return (connectionErrorDeviceResult, deviceDataList, null);
                     }
                     if (!config.SectionConnectionErrorDevice.EmailTo.Any())
                     {
-                        connectionErrorDeviceResult.Result = CallbackResult.InvalidParam;
+                        connectionErrorDeviceResult.Result = CallbackResult.Error_InvalidParameter;
                         Logger.Error(LogCategory.ConnectionErrorDevice, "No destination address error");
                         return (connectionErrorDeviceResult, deviceDataList, null);
                     }
@@ -70,7 +70,7 @@ namespace Umbrella.PF.Control.ConnectionErrorDevice
 
                 if ((config.SectionConnectionErrorDevice.OutputFile) && (config.SectionConnectionErrorDevice.Folder.Length == 0))
                 {
-                    connectionErrorDeviceResult.Result = CallbackResult.InvalidParam;
+                    connectionErrorDeviceResult.Result = CallbackResult.Error_InvalidParameter;
                     Logger.Error(LogCategory.ConnectionErrorDevice, "CSVFile Folder is invalid");
                     return (connectionErrorDeviceResult, deviceDataList, null);
                 }

@@ -257,7 +257,7 @@ namespace Umbrella.PF.Control.CryptPjl
                             return (CallbackResult.CrptErrChallenge, new List<byte[]>());
                     }
                     Logger.Error(LogCategory.Usb, $"ChallengeKey Error:Model Name = {deviceData.ModelName} Serial Number = {deviceData.Serial}");
-                    return (CallbackResult.DeviceNotFound, new List<byte[]>());
+                    return (CallbackResult.ErrNotFndMachine, new List<byte[]>());
                 }
                 challenge = StringUtil.ConvBytes(response.Item2.Ostring);
             }
@@ -300,7 +300,7 @@ namespace Umbrella.PF.Control.CryptPjl
             if (!bConnect && responseData.Length == 0)
             {
                 Logger.Error(LogCategory.Usb, $"Connection Error(ModelCode):Model Name = {deviceData.ModelName} Serial Number = {deviceData.Serial}");
-                return (CallbackResult.DeviceNotFound, new List<byte[]>());
+                return (CallbackResult.ErrNotFndMachine, new List<byte[]>());
             }
 
             // ModelCode確認
@@ -337,7 +337,7 @@ namespace Umbrella.PF.Control.CryptPjl
             if (result != 0)
             {
                 Logger.Error(LogCategory.Usb, $"Connection Error(ChallengeKey):Model Name = {deviceData.ModelName} Serial Number = {deviceData.Serial}");
-                return (CallbackResult.DeviceNotFound, new List<byte[]>());
+                return (CallbackResult.ErrNotFndMachine, new List<byte[]>());
             }
 
             //ModelCode取得
@@ -345,7 +345,7 @@ namespace Umbrella.PF.Control.CryptPjl
             if (result_M != 0)
             {
                 Logger.Error(LogCategory.Usb, $"Connection Error(ModelCode):Model Name = {deviceData.ModelName} Serial Number = {deviceData.Serial}");
-                return (CallbackResult.DeviceNotFound, new List<byte[]>());
+                return (CallbackResult.ErrNotFndMachine, new List<byte[]>());
             }
 
             //ModelCode確認
@@ -403,7 +403,7 @@ namespace Umbrella.PF.Control.CryptPjl
                 if (devCChallenge.Length == 0)
                 {
                     Logger.Error(LogCategory.Usb, $"Connection Error(ChallengeKey):Model Name = {modelName} Serial Number = {serialNumber}");
-                    return (CallbackResult.DeviceNotFound, new List<byte[]>());
+                    return (CallbackResult.ErrNotFndMachine, new List<byte[]>());
                 }
 
                 //ModelCode取得 & ModelCode確認

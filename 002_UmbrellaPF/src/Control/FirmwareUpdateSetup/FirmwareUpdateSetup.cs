@@ -115,7 +115,7 @@ namespace Umbrella.PF.Control.FirmwareUpdateSetup
                     break;
             }
 
-            return CallbackResult.Failure;
+            return CallbackResult.Fail;
         }
     }
 }

@@ -201,7 +201,7 @@ namespace Umbrella.PF.Control.LightSolution
                 {
                     devices.ForEach(x =>
                     {
-                        x.UmbrellaResult = CallbackResult.ServerProcesssingError;
+                        x.UmbrellaResult = CallbackResult.DownloadedPatchError;
                     });
                 }
                 Logger.Trace(LogCategory.LightSolution, $"SendActivateFinish Error:{result.Item2}:{result.Item1.Message}");

@@ -47,7 +47,7 @@ namespace Umbrella.PF.Control.LoadFirmware
           };
           callbackAction(umbrellaCallbackResult);
           machineIdAndResultList.Add(umbrellaCallbackResult);
-          Logger.Error(LogCategory.Application, "NotSupported Device : Model Name = " + deviceData.ModelName + " Serial Number = " + deviceData.Serial);
+          Logger.Error(LogCategory.APPLICATION, "NotSupported Device : Model Name = " + deviceData.ModelName + " Serial Number = " + deviceData.Serial);
         }
         else
         {
@@ -93,7 +93,7 @@ namespace Umbrella.PF.Control.LoadFirmware
       List<DeviceInformation> deviceInformationsToUpdate = new List<DeviceInformation>();
       foreach (LoadFirmwareResult firmwareUpdateInformation in firmwareUpdateInformationList)
       {
-        if (firmwareUpdateInformation.Result == CallbackResult.NeedToUpdate)
+        if (firmwareUpdateInformation.Result == CallbackResult.FIRMUPDATE_AVAILABLE)
         {
           deviceInformationsToUpdate.Add(firmwareUpdateInformation.DeviceInformation);
         }
@@ -112,7 +112,7 @@ namespace Umbrella.PF.Control.LoadFirmware
         machineIdAndResultList.AddRange(umbrellaCallbackResultList);
       }
       foreach (UmbrellaCallbackResult umbrellaCallbackResult in machineIdAndResultList)
-        Logger.Debug(LogCategory.Application, string.Format("Machine ID = {0}, Update Result = {1}", umbrellaCallbackResult.MachineId, umbrellaCallbackResult.Result));
+        Logger.Debug(LogCategory.APPLICATION, string.Format("Machine ID = {0}, Update Result = {1}", umbrellaCallbackResult.MachineId, umbrellaCallbackResult.Result));
       return machineIdAndResultList;
     }
 
@@ -128,18 +128,18 @@ namespace Umbrella.PF.Control.LoadFirmware
           UmbrellaCallbackResult umbrellaCallbackResult = new UmbrellaCallbackResult()
           {
             MachineId = deviceInformation.MachineId,
-            Result = CallbackResult.UnexpectedError
+            Result = CallbackResult.FIRMUPDATE_UNEXPECTED_ERROR
           };
           callbackAction(umbrellaCallbackResult);
           umbrellaCallbackResultList.Add(umbrellaCallbackResult);
         }
-        Logger.Error(LogCategory.Application, "Failed to create Directory to download Firmware File");
+        Logger.Error(LogCategory.APPLICATION, "Failed to create Directory to download Firmware File");
         return umbrellaCallbackResultList;
       }
       (List<DeviceInformation> deviceInformationList1, List<DeviceInformation> deviceInformationList2) = await DownloadAllFirmwareFile(tempDirectoryPath, deviceInformationList.ToList(), proxy).ConfigureAwait(false);
       foreach (DeviceInformation deviceInformation in deviceInformationList2)
       {
-        Logger.Error(LogCategory.Application, "Failed to Download Firmware File : Model Name = " + deviceInformation.ModelName + " Serial Number = " + deviceInformation.SerialNumber);
+        Logger.Error(LogCategory.APPLICATION, "Failed to Download Firmware File : Model Name = " + deviceInformation.ModelName + " Serial Number = " + deviceInformation.SerialNumber);
         UmbrellaCallbackResult umbrellaCallbackResult = new UmbrellaCallbackResult()
         {
           MachineId = deviceInformation.MachineId,
@@ -173,7 +173,7 @@ namespace Umbrella.PF.Control.LoadFirmware
             string str = Path.Combine(tempDirectoryPath, fileName);
             if (!System.IO.File.Exists(str))
               break;
-            CallbackResult callbackResult = CallbackResult.Failure;
+            CallbackResult callbackResult = CallbackResult.FIRMUPDATE_GENERIC_ERROR;
             switch (deviceInformation.CommunicationType)
             {
               case CommunicationType.Network:
@@ -192,26 +192,26 @@ namespace Umbrella.PF.Control.LoadFirmware
                   PjlUsbWrapper pjlUsbWrapper = new PjlUsbWrapper(deviceInformation.ModelName, deviceInformation.SerialNumber);
                   callbackResult = sendDataToUsbDevice.DoSendDataFromFile(pjlUsbWrapper, str);
                   if (!PjlUtil.WriteStatus(pjlUsbWrapper))
-                    Logger.Debug(LogCategory.Application, "WriteStatus error:(ModelName:" + deviceInformation.ModelName + ", Serial Number:" + deviceInformation.SerialNumber + ")");
+                    Logger.Debug(LogCategory.APPLICATION, "WriteStatus error:(ModelName:" + deviceInformation.ModelName + ", Serial Number:" + deviceInformation.SerialNumber + ")");
                 }
                 break;
             }
             if (callbackResult != CallbackResult.Success)
             {
-              Logger.Error(LogCategory.Application, "Failed to send firmware file : Model Name = " + deviceInformation.ModelName + " Serial Number = " + deviceInformation.SerialNumber);
+              Logger.Error(LogCategory.APPLICATION, "Failed to send firmware file : Model Name = " + deviceInformation.ModelName + " Serial Number = " + deviceInformation.SerialNumber);
               firmIdAndResult.Add(firmId, callbackResult);
               break;
             }
-            Logger.Inform(LogCategory.Application, "Complete to send firmware file(" + firmId + ") : Model Name = " + deviceInformation.ModelName + " Serial Number = " + deviceInformation.SerialNumber);
-            Logger.Debug(LogCategory.Application, "Firmware file path → " + firmId + ":" + str + " (Model Name = " + deviceInformation.ModelName + " Serial Number = " + deviceInformation.SerialNumber + ")");
+            Logger.Inform(LogCategory.APPLICATION, "Complete to send firmware file(" + firmId + ") : Model Name = " + deviceInformation.ModelName + " Serial Number = " + deviceInformation.SerialNumber);
+            Logger.Debug(LogCategory.APPLICATION, "Firmware file path → " + firmId + ":" + str + " (Model Name = " + deviceInformation.ModelName + " Serial Number = " + deviceInformation.SerialNumber + ")");
             if (!await UpdateCheck(deviceInformation, firmIdAndFirmware[firmId], long.Parse(firmIdAndFirmware[firmId].UpdateInformation.DownloadTime, CultureInfo.InvariantCulture) * 2L + 60000L, snmp).ConfigureAwait(false))
             {
-              Logger.Warn(LogCategory.Application, "Firmware file transfer completed, but can not check for updates : Model Name = " + deviceInformation.ModelName + " Serial Number = " + deviceInformation.SerialNumber);
-              firmIdAndResult.Add(firmId, CallbackResult.Failure);
+              Logger.Warn(LogCategory.APPLICATION, "Firmware file transfer completed, but can not check for updates : Model Name = " + deviceInformation.ModelName + " Serial Number = " + deviceInformation.SerialNumber);
+              firmIdAndResult.Add(firmId, CallbackResult.FIRMUPDATE_GENERIC_ERROR);
               break;
             }
             if (!await NotifyLog(deviceInformation, firmIdAndFirmware[firmId], proxy).ConfigureAwait(false))
-              Logger.Debug(LogCategory.Application, "Failed to notify 'Success' to Server");
+              Logger.Debug(LogCategory.APPLICATION, "Failed to notify 'Success' to Server");
             firmIdAndResult.Add(firmId, CallbackResult.Success);
           }
           KeyValuePair<string, CallbackResult> keyValuePair = firmIdAndResult.FirstOrDefault(x => x.Value != CallbackResult.Success);
@@ -238,7 +238,7 @@ namespace Umbrella.PF.Control.LoadFirmware
     public async Task<bool> IsUpdated(DeviceInformation targetDev, Firmware targetFirmware, SnmpConfig snmp)
     {
       DeviceInformation deviceInformation = new DeviceInformation(targetDev.MachineId, targetDev.ModelName, targetDev.ModelType, targetDev.SerialNumber, targetDev.CommunicationType, targetDev.IpAddress, targetDev.Password, new List<Firmware>(), targetDev.DeviceMaker);
-      (CallbackResult callbackResult, DeviceInformation deviceInformation1) = (CallbackResult.Failure, deviceInformation);
+      (CallbackResult callbackResult, DeviceInformation deviceInformation1) = (CallbackResult.FIRMUPDATE_GENERIC_ERROR, deviceInformation);
       switch (deviceInformation.CommunicationType)
       {
         case CommunicationType.Network:
@@ -262,7 +262,7 @@ namespace Umbrella.PF.Control.LoadFirmware
           string version = Regex.IsMatch(firmware.Version, ":") ? firmware.Version.Split(':')[0] : firmware.Version;
           if (version == targetFirmware.UpdateInformation.NewVersion)
           {
-            Logger.Debug(LogCategory.Application, "Updated Firmware : " + firmware.FirmId + " → " + version + " (" + targetDev.ModelName + ", " + targetDev.SerialNumber + ")");
+            Logger.Debug(LogCategory.APPLICATION, "Updated Firmware : " + firmware.FirmId + " → " + version + " (" + targetDev.ModelName + ", " + targetDev.SerialNumber + ")");
             return true;
           }
         }
@@ -286,7 +286,7 @@ namespace Umbrella.PF.Control.LoadFirmware
         sw.Stop();
       }
       while (sw.ElapsedMilliseconds < waitingTime);
-      Logger.Error(LogCategory.Application, "TimeOut (The device was not updated in the specified time period) : Model Name = " + device.ModelName + " Serial Number = " + device.SerialNumber);
+      Logger.Error(LogCategory.APPLICATION, "TimeOut (The device was not updated in the specified time period) : Model Name = " + device.ModelName + " Serial Number = " + device.SerialNumber);
       return false;
     }
 
@@ -331,20 +331,20 @@ namespace Umbrella.PF.Control.LoadFirmware
           {
             callbackResult.Result = CallbackResult.Cancelled;
             callbackAction(callbackResult);
-            Logger.Inform(LogCategory.Application, "Canceled : Model Name = " + deviceInformation.ModelName + " Serial Number = " + deviceInformation.SerialNumber);
+            Logger.Inform(LogCategory.APPLICATION, "Canceled : Model Name = " + deviceInformation.ModelName + " Serial Number = " + deviceInformation.SerialNumber);
             return new LoadFirmwareResult(CallbackResult.Cancelled, deviceInformation);
           }
           (CallbackResult, DeviceInformation) starFirmwareInfoAndCheckUpdate = await CheckDeviceAndServer(deviceInformation, proxy, snmp).ConfigureAwait(false);
           switch (starFirmwareInfoAndCheckUpdate.Item1)
           {
-            case CallbackResult.NeedToUpdate:
-              Logger.Inform(LogCategory.Application, "New firmware update is available : Model Name = " + deviceInformation.ModelName + " Serial Number = " + deviceInformation.SerialNumber);
+            case CallbackResult.FIRMUPDATE_AVAILABLE:
+              Logger.Inform(LogCategory.APPLICATION, "New firmware update is available : Model Name = " + deviceInformation.ModelName + " Serial Number = " + deviceInformation.SerialNumber);
               break;
-            case CallbackResult.UpdatedAlready:
-              Logger.Inform(LogCategory.Application, "Firmware is up to date : Model Name = " + deviceInformation.ModelName + " Serial Number = " + deviceInformation.SerialNumber);
+            case CallbackResult.FIRMUPDATE_NOT_AVAILABLE:
+              Logger.Inform(LogCategory.APPLICATION, "Firmware is up to date : Model Name = " + deviceInformation.ModelName + " Serial Number = " + deviceInformation.SerialNumber);
               break;
           }
-          if (starFirmwareInfoAndCheckUpdate.Item1 != CallbackResult.NeedToUpdate)
+          if (starFirmwareInfoAndCheckUpdate.Item1 != CallbackResult.FIRMUPDATE_AVAILABLE)
           {
             callbackResult.Result = starFirmwareInfoAndCheckUpdate.Item1;
             callbackAction(callbackResult);
@@ -373,16 +373,16 @@ namespace Umbrella.PF.Control.LoadFirmware
             break;
           if (i == 2)
           {
-            Logger.Error(LogCategory.Application, "Failed to get Firmware Information from Server : Model Name = " + deviceInformation.ModelName + " Serial Number = " + deviceInformation.SerialNumber);
+            Logger.Error(LogCategory.APPLICATION, "Failed to get Firmware Information from Server : Model Name = " + deviceInformation.ModelName + " Serial Number = " + deviceInformation.SerialNumber);
             return (CallbackResult.ServerConnectionError, deviceInformation);
           }
         }
       }
-      CallbackResult item1 = CallbackResult.UpdatedAlready;
+      CallbackResult item1 = CallbackResult.FIRMUPDATE_NOT_AVAILABLE;
       foreach (KeyValuePair<Firmware, UpdateInformation> keyValuePair in checkUpdateAsync1)
       {
         if (keyValuePair.Value.Result == UpdateCheckResultType.UpdateExists)
-          item1 = CallbackResult.NeedToUpdate;
+          item1 = CallbackResult.FIRMUPDATE_AVAILABLE;
         foreach (Firmware firmware in deviceInformation.Firmwares)
         {
           if (firmware.FirmId == keyValuePair.Key.FirmId)
@@ -414,7 +414,7 @@ namespace Umbrella.PF.Control.LoadFirmware
           };
           callbackAction(umbrellaCallbackResult);
           failedDeviceList.Add(umbrellaCallbackResult);
-          Logger.Error(LogCategory.Application, "NotSupported Device : Model Name = " + deviceData.ModelName + " Serial Number = " + deviceData.Serial);
+          Logger.Error(LogCategory.APPLICATION, "NotSupported Device : Model Name = " + deviceData.ModelName + " Serial Number = " + deviceData.Serial);
         }
         else
         {
@@ -446,7 +446,7 @@ namespace Umbrella.PF.Control.LoadFirmware
           {
             callbackResult.Result = CallbackResult.Cancelled;
             callbackAction(callbackResult);
-            Logger.Inform(LogCategory.Application, "Canceled : Model Name = " + deviceInformation.ModelName + " Serial Number = " + deviceInformation.SerialNumber);
+            Logger.Inform(LogCategory.APPLICATION, "Canceled : Model Name = " + deviceInformation.ModelName + " Serial Number = " + deviceInformation.SerialNumber);
             return callbackResult;
           }
           (CallbackResult, DeviceInformation) tuple = await CheckDeviceAndServer(deviceInformation, proxy, snmp).ConfigureAwait(false);
@@ -466,7 +466,7 @@ namespace Umbrella.PF.Control.LoadFirmware
       IWebProxy proxy,
       SnmpConfig snmp)
     {
-      (CallbackResult, DeviceInformation) starFirmwareInfoAndCheckUpdate = (CallbackResult.Failure, deviceInformation);
+      (CallbackResult, DeviceInformation) starFirmwareInfoAndCheckUpdate = (CallbackResult.FIRMUPDATE_GENERIC_ERROR, deviceInformation);
       switch (deviceInformation.CommunicationType)
       {
         case CommunicationType.USB:
@@ -491,16 +491,16 @@ namespace Umbrella.PF.Control.LoadFirmware
           starFirmwareInfoAndCheckUpdate = await CheckNetworkDevice(deviceInformation, snmp).ConfigureAwait(false);
           break;
         case CommunicationType.Unknown:
-          Logger.Error(LogCategory.Application, " Unknown Device Type Error (It is neither a network device nor a USB device): Model Name = " + deviceInformation.ModelName + " Serial Number = " + deviceInformation.SerialNumber);
+          Logger.Error(LogCategory.APPLICATION, " Unknown Device Type Error (It is neither a network device nor a USB device): Model Name = " + deviceInformation.ModelName + " Serial Number = " + deviceInformation.SerialNumber);
           return (CallbackResult.CommunicationTypeUnknown, deviceInformation);
       }
       if (starFirmwareInfoAndCheckUpdate.Item1 != CallbackResult.Success)
       {
-        Logger.Error(LogCategory.Application, "Failed to get Firmware Information from Device : Model Name = " + deviceInformation.ModelName + " Serial Number = " + deviceInformation.SerialNumber);
+        Logger.Error(LogCategory.APPLICATION, "Failed to get Firmware Information from Device : Model Name = " + deviceInformation.ModelName + " Serial Number = " + deviceInformation.SerialNumber);
         return (starFirmwareInfoAndCheckUpdate.Item1, starFirmwareInfoAndCheckUpdate.Item2);
       }
       foreach (Firmware firmware in deviceInformation.Firmwares)
-        Logger.Debug(LogCategory.Application, "Current Version : " + firmware.FirmId + " → " + firmware.Version + " (" + deviceInformation.ModelName + ", " + deviceInformation.SerialNumber + ")");
+        Logger.Debug(LogCategory.APPLICATION, "Current Version : " + firmware.FirmId + " → " + firmware.Version + " (" + deviceInformation.ModelName + ", " + deviceInformation.SerialNumber + ")");
       return await GetFirmwareInfoFromServer(starFirmwareInfoAndCheckUpdate.Item2, proxy).ConfigureAwait(false);
     }
 
@@ -509,7 +509,7 @@ namespace Umbrella.PF.Control.LoadFirmware
       IWebProxy proxy,
       SnmpConfig snmp)
     {
-      (CallbackResult, DeviceInformation) firmwareInfo = (CallbackResult.Failure, deviceInformation);
+      (CallbackResult, DeviceInformation) firmwareInfo = (CallbackResult.FIRMUPDATE_GENERIC_ERROR, deviceInformation);
       switch (deviceInformation.CommunicationType)
       {
         case CommunicationType.USB:
@@ -534,16 +534,16 @@ namespace Umbrella.PF.Control.LoadFirmware
           firmwareInfo = await CheckNetworkDevice(deviceInformation, snmp).ConfigureAwait(false);
           break;
         case CommunicationType.Unknown:
-          Logger.Error(LogCategory.Application, " Unknown Device Type Error (It is neither a network device nor a USB device): Model Name = " + deviceInformation.ModelName + " Serial Number = " + deviceInformation.SerialNumber);
+          Logger.Error(LogCategory.APPLICATION, " Unknown Device Type Error (It is neither a network device nor a USB device): Model Name = " + deviceInformation.ModelName + " Serial Number = " + deviceInformation.SerialNumber);
           return (CallbackResult.CommunicationTypeUnknown, deviceInformation);
       }
       if (firmwareInfo.Item1 != CallbackResult.Success)
       {
-        Logger.Error(LogCategory.Application, "Failed to get Firmware Information from Device : Model Name = " + deviceInformation.ModelName + " Serial Number = " + deviceInformation.SerialNumber);
+        Logger.Error(LogCategory.APPLICATION, "Failed to get Firmware Information from Device : Model Name = " + deviceInformation.ModelName + " Serial Number = " + deviceInformation.SerialNumber);
         return (firmwareInfo.Item1, firmwareInfo.Item2);
       }
       foreach (Firmware firmware in deviceInformation.Firmwares)
-        Logger.Debug(LogCategory.Application, "Current Version : " + firmware.FirmId + " → " + firmware.Version + " (" + deviceInformation.ModelName + ", " + deviceInformation.SerialNumber + ")");
+        Logger.Debug(LogCategory.APPLICATION, "Current Version : " + firmware.FirmId + " → " + firmware.Version + " (" + deviceInformation.ModelName + ", " + deviceInformation.SerialNumber + ")");
       return (firmwareInfo.Item1, firmwareInfo.Item2);
     }
 
@@ -560,17 +560,17 @@ namespace Umbrella.PF.Control.LoadFirmware
           case -105:
           case -103:
           case -101:
-            Logger.Error(LogCategory.Application, "SNMPv3 security error : Model Name = " + deviceInformation.ModelName + " Serial Number = " + deviceInformation.SerialNumber);
+            Logger.Error(LogCategory.APPLICATION, "SNMPv3 security error : Model Name = " + deviceInformation.ModelName + " Serial Number = " + deviceInformation.SerialNumber);
             return (CallbackResult.SnmpV3SecurityError, deviceInformation);
           case -1:
-            Logger.Error(LogCategory.Application, "Cannot Connect to Device : Model Name = " + deviceInformation.ModelName + " Serial Number = " + deviceInformation.SerialNumber);
-            return (CallbackResult.Failure, deviceInformation);
+            Logger.Error(LogCategory.APPLICATION, "Cannot Connect to Device : Model Name = " + deviceInformation.ModelName + " Serial Number = " + deviceInformation.SerialNumber);
+            return (CallbackResult.FIRMUPDATE_GENERIC_ERROR, deviceInformation);
           case 0:
-            Logger.Error(LogCategory.Application, "Serial Number Missmatch : Model Name = " + deviceInformation.ModelName + " Serial Number = " + deviceInformation.SerialNumber);
+            Logger.Error(LogCategory.APPLICATION, "Serial Number Missmatch : Model Name = " + deviceInformation.ModelName + " Serial Number = " + deviceInformation.SerialNumber);
             return (CallbackResult.SerialNumberMismatch, deviceInformation);
         }
-        Logger.Error(LogCategory.Application, "Unexpected Error : Model Name = " + deviceInformation.ModelName + " Serial Number = " + deviceInformation.SerialNumber);
-        return (CallbackResult.UnexpectedError, deviceInformation);
+        Logger.Error(LogCategory.APPLICATION, "Unexpected Error : Model Name = " + deviceInformation.ModelName + " Serial Number = " + deviceInformation.SerialNumber);
+        return (CallbackResult.FIRMUPDATE_UNEXPECTED_ERROR, deviceInformation);
       }
       return !await SnmpApplication.IsFirmwareUpdateEnable(deviceInformation.IpAddress, snmp).ConfigureAwait(false) ? (CallbackResult.FirmwareUpdateIsDisabled, deviceInformation) : await SnmpApplication.GetFirmwareInfoFromDevice(deviceInformation, snmp).ConfigureAwait(false);
     }
@@ -598,7 +598,7 @@ namespace Umbrella.PF.Control.LoadFirmware
         }
         catch (Exception ex)
         {
-          Logger.Error(LogCategory.Application, ex.Message ?? "");
+          Logger.Error(LogCategory.APPLICATION, ex.Message ?? "");
           return (false, deviceInformation);
         }
         return (true, deviceInformation);

@@ -34,7 +34,7 @@ namespace Umbrella.PF.Control.Notification
             // The caller gets devList filled only with results for connected devices;
             // CollectionResult maps each parsed device id to Success or NoComponentsOrReadOnly.
             DeviceStatusMainResult result = new DeviceStatusMainResult();
-            Logger.Debug(LogCategory.NetWork, "GetNotificationFromTable:" + profile.ProfileName);
+            Logger.Debug(LogCategory.Netwrok, "GetNotificationFromTable:" + profile.ProfileName);
 
             // 通知受信テーブルから通知情報テーブルを取得する
             var (tableResult, tableList) = await AzureCommon.GetTableDeviceNotificationAsync(profile, proxy, devList).ConfigureAwait(false);
@@ -116,7 +116,7 @@ namespace Umbrella.PF.Control.Notification
                 catch (Exception ex)
                 {
                     result.OtherResult = DeviceStatusOtherResult.InternalError;
-                    Logger.Error(LogCategory.NetWork, $"{val.RowKey}: {ex.Message}");
+                    Logger.Error(LogCategory.Netwrok, $"{val.RowKey}: {ex.Message}");
                 }
             }
 
@@ -141,8 +141,8 @@ namespace Umbrella.PF.Control.Notification
                         // are all non-empty.
                         if ((!string.IsNullOrEmpty(ip_status)) && (!string.IsNullOrEmpty(department_status)) && (!string.IsNullOrEmpty(imaging_unit_status)))
                         {
-                            Logger.Inform(LogCategory.NetWork, "send before");
-                            Logger.Inform(LogCategory.NetWork, "ipaddress:" + ip_status + "," + "model name:" + department_status+ "," + "status:" + imaging_unit_status);
+                            Logger.Inform(LogCategory.Netwrok, "send before");
+                            Logger.Inform(LogCategory.Netwrok, "ipaddress:" + ip_status + "," + "model name:" + department_status+ "," + "status:" + imaging_unit_status);
                         }
                     }
                 }
@@ -228,7 +228,7 @@ namespace Umbrella.PF.Control.Notification
                         {
                             // Any parse failure gives up on the whole device with HexParseError,
                             // so fields set earlier in the loop are discarded.
-                            Logger.Error(LogCategory.NetWork, "MIB Parse Error with Device Id: " + deviceId + ", oid:" + oid + ", hexval:" + ToHex(oidVal) + ".");
+                            Logger.Error(LogCategory.Netwrok, "MIB Parse Error with Device Id: " + deviceId + ", oid:" + oid + ", hexval:" + ToHex(oidVal) + ".");
                             return new DeviceStatusScenarioResult(DeviceStatusScenarioStatus.HexParseError);
                         }
                         converter = LogMibParser.ConvLikeInfoCounter(oidVal);
@@ -261,7 +261,7 @@ namespace Umbrella.PF.Control.Notification
                         }
                         else
                         {
-                            Logger.Error(LogCategory.NetWork, "MIB Parse Error with Device Id: " + deviceId + ", oid:" + oid + ", hexval:" + ToHex(oidVal) + ".");
+                            Logger.Error(LogCategory.Netwrok, "MIB Parse Error with Device Id: " + deviceId + ", oid:" + oid + ", hexval:" + ToHex(oidVal) + ".");
                             return new DeviceStatusScenarioResult(DeviceStatusScenarioStatus.HexParseError);
                         }
                         break;
@@ -279,7 +279,7 @@ namespace Umbrella.PF.Control.Notification
                         }
                         else
                         {
-                            Logger.Error(LogCategory.NetWork, "MIB Parse Error with Device Id: " + deviceId + ", oid:" + oid + ", hexval:" + ToHex(oidVal) + ".");
+                            Logger.Error(LogCategory.Netwrok, "MIB Parse Error with Device Id: " + deviceId + ", oid:" + oid + ", hexval:" + ToHex(oidVal) + ".");
                             return new DeviceStatusScenarioResult(DeviceStatusScenarioStatus.HexParseError);
                         }
                         break;

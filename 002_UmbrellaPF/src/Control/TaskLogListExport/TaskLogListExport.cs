@@ -143,7 +143,7 @@ namespace Umbrella.PF.Control.TaskLogListExport
                     // For remote interlock, auto-configuration and certificate tasks, the finish
                     // time is left blank. Only instant tasks keep it, and only instant tasks get a
                     // type label built from the main and sub action IDs.
-                    if (taskLogData.ActionTypeMainId == ActionType.DeviceMasterSettings)
+                    if (taskLogData.ActionTypeMainId == ActionType.RemoteInterlockTask)
                     {
                         finishTime = "";
                     }
@@ -351,7 +351,7 @@ namespace Umbrella.PF.Control.TaskLogListExport
                     break;
                 }
                 // CryptPJLコマンド送信
-                case ActionType.SendCryptPjl:
+                case ActionType.SendCommand:
                 {
                     appliedFilePath = parameter.InstantTask?.DeviceActionCommon?.Send?.SendCryptPjl?.File;
                     if (IsRemoteTask(taskLogData) && !string.IsNullOrEmpty(appliedFilePath))
@@ -373,7 +373,7 @@ namespace Umbrella.PF.Control.TaskLogListExport
                     break;
                 }
                 // ファームウェアアップデートチェック
-                case ActionType.FirmwareUpdate:
+                case ActionType.AutoCheckFirmwareUpdate:
                 {
                     var autoCheck =
                         parameter.InstantTask?.DeviceActionCommon?.AutoCheckFirmwareUpdate?.AutoCheck;
@@ -424,7 +424,7 @@ namespace Umbrella.PF.Control.TaskLogListExport
                     break;
                 }
                 // SNMP設定
-                case ActionType.Snmp:
+                case ActionType.PasswordSnmp:
                 {
                     switch ((SnmpActionSubType)actionTypeSub)
                     {
@@ -452,7 +452,7 @@ namespace Umbrella.PF.Control.TaskLogListExport
                     break;
                 }
                 // DeviceMasterSettingsProfile
-                case ActionType.DeviceMasterSettings:
+                case ActionType.RemoteInterlockTask:
                 {
                     // CommentText is read a second time with the interlock profile type. This
                     // assumes SettingsFile is present.

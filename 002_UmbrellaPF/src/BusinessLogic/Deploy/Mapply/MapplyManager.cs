@@ -186,7 +186,7 @@ namespace Umbrella.PF.BusinessLogic.Deploy.Mapply
             if (readResult != 0)
             {
                 Logger.Error(LogCategory.Application, "Can't read Deployment Profile(file = " + deploymentProfilePath + "), error = " + Enum.GetName(typeof(ValidateDeploymentProfileResult), readResult) + ")");
-                return deviceDataList.Select(device => new UmbrellaCallbackResult { MachineId = device.MachineId, Result = CallbackResult.InvalidDeployFile }).ToList();
+                return deviceDataList.Select(device => new UmbrellaCallbackResult { MachineId = device.MachineId, Result = CallbackResult.InvalidDeploymentProfileFileValue }).ToList();
             }
 
             return await ExecuteByMapplyProfilesAsync(deviceDataList, profiles, config, bUseNodeName, callbackAction, delimiter, cancelToken).ConfigureAwait(false);
@@ -218,8 +218,8 @@ namespace Umbrella.PF.BusinessLogic.Deploy.Mapply
                 // NoPasswordSet.
                 if (!IsMapplySupported(device, profile?.SettingFileData.FullName))
                 {
-                    callbackAction.Invoke(new DeployResult(device.MachineId, CallbackResult.NotSupportedModel, null, null));
-                    notFoundResults.Add(new UmbrellaCallbackResult { MachineId = device.MachineId, Result = CallbackResult.NotSupportedModel });
+                    callbackAction.Invoke(new DeployResult(device.MachineId, CallbackResult.OtherModel, null, null));
+                    notFoundResults.Add(new UmbrellaCallbackResult { MachineId = device.MachineId, Result = CallbackResult.OtherModel });
                     continue;
                 }
 

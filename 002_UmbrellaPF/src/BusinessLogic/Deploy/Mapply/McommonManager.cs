@@ -93,7 +93,7 @@ namespace Umbrella.PF.BusinessLogic.Deploy.Mapply
             }
             if (targetParam.Item1 is null)
             {
-                OnNotify(profile, CallbackResult.DeviceNotFound, false);
+                OnNotify(profile, CallbackResult.DEVICE_NOT_FOUND, false);
                 return (false, targetParam);
             }
             // A serial number in the profile must match exactly; an empty one skips this check.
@@ -106,7 +106,7 @@ namespace Umbrella.PF.BusinessLogic.Deploy.Mapply
             // Devices that support ODM-type deployment are refused here.
             if (targetParam.Item1.IsSupportOdmTypeDeployment)
             {
-                OnNotify(profile, CallbackResult.OperationNotPermitted, false);
+                OnNotify(profile, CallbackResult.NoSupport_OperationNotPermitted, false);
                 return (false, targetParam);
             }
             return (true, targetParam);

@@ -53,21 +53,21 @@ namespace Umbrella.PF.BusinessLogic.Deploy.Mapply
         {
             switch (result)
             {
-                case CallbackResult.PjlfNoFilterApplied: return "No filter applied.";
-                case CallbackResult.PjlfDetectDataError: return "Failed to detect data.";
-                case CallbackResult.PjlfHeaderError: return "Failed to read the print data header information.";
-                case CallbackResult.PjlfBodyError: return "Failed to read the print data body information.";
-                case CallbackResult.PjlfBodyRuleError: return "The number of header rules does not match the number of body rules.";
-                case CallbackResult.PjlfDeviceMemoryFull: return "Device memory full.";
-                case CallbackResult.PjlfFileAccessError: return "File access error.";
-                case CallbackResult.PjlfInvalidDataReceived: return "Invalid data received. ";
-                case CallbackResult.DeviceNotFound: return "Target device not found";
-                case CallbackResult.PasswordNotMatched: return "Password incorrect";
-                case CallbackResult.DeployComparisonFailed: return "Deploy results mismatch";
-                case CallbackResult.DeviceBusy: return "Device is busy";
-                case CallbackResult.OperationNotPermitted: return "Not supported";
+                case CallbackResult.LOG_NOT_SET: return "No filter applied.";
+                case CallbackResult.LOG_DETECTION_DATA_NOT_FOUND: return "Failed to detect data.";
+                case CallbackResult.LOG_HEADER_DATA_READ_ERROR: return "Failed to read the print data header information.";
+                case CallbackResult.LOG_BODY_DATA_READ_ERROR: return "Failed to read the print data body information.";
+                case CallbackResult.LOG_ITEM_COUNT_ERROR: return "The number of header rules does not match the number of body rules.";
+                case CallbackResult.LOG_DEVICE_MEMORY_FULL_ERROR: return "Device memory full.";
+                case CallbackResult.LOG_FILE_ACCESS_ERROR: return "File access error.";
+                case CallbackResult.LOG_INVALID_DATA_RECEIVED: return "Invalid data received. ";
+                case CallbackResult.DEVICE_NOT_FOUND: return "Target device not found";
+                case CallbackResult.Fail_PasswordInconsistency: return "Password incorrect";
+                case CallbackResult.Deploy_ResultMismatch: return "Deploy results mismatch";
+                case CallbackResult.Fail_Busy: return "Device is busy";
+                case CallbackResult.NoSupport_OperationNotPermitted: return "Not supported";
                 case CallbackResult.Fail_NotAdminMode: return "Not Admin Mode";
-                case CallbackResult.NotFoundError: return "Specified certificate not found";
+                case CallbackResult.Fail_CertificateNotFound: return "Specified certificate not found";
                 case CallbackResult.FirmwareIsUpToDate: return "Already registered";
                 default: return result.ToString();
             }

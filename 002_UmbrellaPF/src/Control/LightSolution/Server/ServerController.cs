@@ -256,7 +256,7 @@ namespace Umbrella.PF.Control.LightSolution.Server
         {
             // Only Success and Faile are remapped. Any more specific result already set is
             // returned unchanged, so the server status does not overwrite it.
-            if(inputResult != CallbackResult.Success && inputResult != CallbackResult.Failure)
+            if(inputResult != CallbackResult.Success && inputResult != CallbackResult.Faile)
             {
                 return inputResult;
             }
