@@ -1,4 +1,5 @@
 using System;
+using System.Configuration;
 using System.Diagnostics;
 using System.IO;
 using System.Threading;
@@ -26,6 +27,15 @@ namespace BackgroundService.Tests
             DataFolder = Path.Combine(Path.GetTempPath(), "bgstest-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(Path.Combine(DataFolder, "user", "database"));
             var bin = AppDomain.CurrentDomain.BaseDirectory;
+            // The servers the service posts to (Light Solution activation, update and schema checks, sign-in) are on this machine.
+            var config = ConfigurationManager.OpenExeConfiguration(Path.Combine(bin, "BackgroundService.exe"));
+            foreach (var name in new[] { "RootPath", "UpdateServerUrl", "UpdateSchemaBaseUrl", "OAuthLoginUrl", "GraphUrl" })
+            {
+                config.AppSettings.Settings.Remove(name);
+                config.AppSettings.Settings.Add(name, "http://127.0.0.1:18473/");
+            }
+
+            config.Save();
             using (var key = Registry.LocalMachine.CreateSubKey(AppInfo.Pro4RegistrySubPath))
             {
                 for (var i = 0; i < Names.Length; i++)
