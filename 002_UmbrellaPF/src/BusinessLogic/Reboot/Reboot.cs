@@ -133,7 +133,7 @@ namespace Umbrella.PF.BusinessLogic.Reboot
 
                         // USB devices skip the busy and serial checks and receive the PJL reboot
                         // command directly.
-                        machineIdAndResult.Result = await send.SendFileToDevice(deviceData, PjlSendData.PjlSetReboot, DataType.Pjl, config, true, true).ConfigureAwait(false);
+                        machineIdAndResult.Result = await send.SendBytesToDevice(deviceData, PjlSendData.PjlSetReboot, DataType.Pjl, config, true, true).ConfigureAwait(false);
                     }
 
                     callbackAction?.Invoke(machineIdAndResult);

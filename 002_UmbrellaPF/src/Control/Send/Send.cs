@@ -79,6 +79,13 @@ namespace Umbrella.PF.Control.Send
         }
 
         /// <summary>
+        /// The name Reboot sends its PJL by: SendFileToDevice.
+        /// </summary>
+        public Task<CallbackResult> SendBytesToDevice(DeviceData device, byte[] sendBuf, DataType dataType,
+            SnmpConfig config, bool bUseNodeName, bool readFlag)
+            => SendFileToDevice(device, sendBuf, dataType, config, bUseNodeName, readFlag);
+
+        /// <summary>
         /// Sends bytes to one device over port 9100 (after checking its serial number over SNMP
         /// when asked) and returns what it answered. readDataEndCheck, when given, tells whether
         /// the answer is complete.
