@@ -29,6 +29,7 @@ using Umbrella.Common.UpdateSchema;
 using Umbrella.Common.Util;
 using Umbrella.Common.Util.Deploy;
 using Umbrella.Common.Util.Http;
+using Umbrella.Common.Util.Security;
 using Umbrella.PF.BusinessLogic.Deploy;
 using Umbrella.PF.BusinessLogic.Deploy.Mapply;
 using Umbrella.PF.BusinessLogic.LightSolution;
@@ -1006,7 +1007,7 @@ namespace SettingCommand
                     Schema = applyOption.SchemaPath != null ? new FileInfo(applyOption.SchemaPath) : null,
                     PjlTable = applyOption.PjlTablePath != null ? new FileInfo(applyOption.PjlTablePath) : null,
                     EnumTable = applyOption.EnumTablePath != null ? new FileInfo(applyOption.EnumTablePath) : null,
-                    Format = DeployOptions.ConvertSettingOptions.SettingFormat.Json,
+                    Format = DeployOptions.ConvertSettingOptions.SettingFormat.Kmjson,
                     IgnorePjlConvertError = applyOption.IgnorePjlError,
                 };
             }

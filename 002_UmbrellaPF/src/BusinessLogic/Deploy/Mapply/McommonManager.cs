@@ -93,7 +93,7 @@ namespace Umbrella.PF.BusinessLogic.Deploy.Mapply
             }
             if (targetParam.Item1 is null)
             {
-                OnNotify(profile, CallbackResult.DeviceNotFound, false);
+                OnNotify(profile, CallbackResult.DEVICE_NOT_FOUND, false);
                 return (false, targetParam);
             }
             // A serial number in the profile must match exactly; an empty one skips this check.
@@ -106,7 +106,7 @@ namespace Umbrella.PF.BusinessLogic.Deploy.Mapply
             // Devices that support ODM-type deployment are refused here.
             if (targetParam.Item1.IsSupportOdmTypeDeployment)
             {
-                OnNotify(profile, CallbackResult.OperationNotPermitted, false);
+                OnNotify(profile, CallbackResult.NoSupport_OperationNotPermitted, false);
                 return (false, targetParam);
             }
             return (true, targetParam);
@@ -120,8 +120,8 @@ namespace Umbrella.PF.BusinessLogic.Deploy.Mapply
         {
             if (profile == null) { throw new ArgumentNullException(nameof(profile)); }
 
-            // Console echo happens only when the entry assembly is the command-line program (SettingCommand).
-            if (Assembly.GetEntryAssembly()?.GetName().Name == "SettingCommand")
+            // Console echo happens only when the entry assembly is named "settingcmd".
+            if (Assembly.GetEntryAssembly()?.GetName().Name == "settingcmd")
             {
                 WriteLine($"State: {McommonProfile.ConvertResultToMessage(result)} - {profile}", logPath);
             }
@@ -157,7 +157,7 @@ namespace Umbrella.PF.BusinessLogic.Deploy.Mapply
         {
             if (devices.GroupBy(d => d.MachineId).Any(d => d.Count() > 1))
             {
-                if (Assembly.GetEntryAssembly()?.GetName().Name == "SettingCommand")
+                if (Assembly.GetEntryAssembly()?.GetName().Name == "settingcmd")
                 {
                     WriteLine("The devices in profile must be unique.", logPath);
                 }
