@@ -23,7 +23,7 @@ namespace SettingFileEditor.Models
         /// <returns>Path to the agreed filepath.</returns>
         private static string GetEulaAgreedFilePath()
         {
-            var mdtFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), @"ExampleVendor\deploytool\MassDeploymentTool");
+            var mdtFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), @"Contoso\deploytool\MassDeploymentTool");
             // Each hash byte is written as lowercase hex without padding, for example 0x0A gives
             // "a" and 0xFF gives "ff".
             var mdtEulaAgreedFileName = $"eula_agreed_{MdtEulaUtil.GetEulaFileHash().Select(b => b.ToString("x", CultureInfo.InvariantCulture)).Aggregate((a, b) => a + b)}";

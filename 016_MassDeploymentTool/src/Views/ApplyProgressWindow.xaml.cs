@@ -9,6 +9,8 @@ namespace MassDeploymentTool.Views
         public ApplyProgressWindow()
         {
             InitializeComponent();
+            Loaded += (sender, e) => (DataContext as ViewModels.ApplyProgressWindowViewModel)?.ViewLoadedCommand.Execute();
+            Closing += (sender, e) => (DataContext as ViewModels.ApplyProgressWindowViewModel)?.ViewClosingCommand.Execute();
         }
 
         /// <summary>

@@ -19,6 +19,8 @@ namespace MassDeploymentTool.View.AddDevice
 		/// </summary>
 		public AddDeviceWindow() {
             InitializeComponent();
+            Loaded += (sender, e) => (DataContext as AddDeviceWindowViewModel)?.ViewLoadedCommand.Execute();
+            Closing += (sender, e) => (DataContext as AddDeviceWindowViewModel)?.ViewClosingCommand.Execute();
         }
 
         protected override void OnSourceInitialized(EventArgs e)
