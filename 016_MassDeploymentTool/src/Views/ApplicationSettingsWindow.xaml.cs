@@ -1,5 +1,7 @@
 using UmbrellaUIModules.Views.Helper;
 using System.Windows;
+using System.Windows.Controls;
+using UmbrellaUIModules.ViewModels;
 
 namespace MassDeploymentTool.Views
 {
@@ -17,6 +19,14 @@ namespace MassDeploymentTool.Views
         {
             base.OnSourceInitialized(e);
             IconHelper.RemoveIcon(this);
+        }
+
+        /// <summary>
+        /// The address list hands its ListView to its view model, which reads the selected items.
+        /// </summary>
+        private void SettingList_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            ((sender as FrameworkElement)?.DataContext as CollectionControlListViewVM)?.ListViewSelectionChangedCommand.Execute(sender);
         }
     }
 }

@@ -1,5 +1,7 @@
 using UmbrellaUIModules.Views.Helper;
 using System.Windows;
+using System.Windows.Controls;
+using MassDeploymentTool.ViewModels;
 
 namespace MassDeploymentTool.Views
 {
@@ -17,6 +19,14 @@ namespace MassDeploymentTool.Views
         {
             base.OnSourceInitialized(e);
             IconHelper.RemoveIcon(this);
+        }
+
+        private void PasswordBox_PasswordChanged(object sender, RoutedEventArgs e)
+        {
+            if (DataContext is BraleNixDependencySettingDialogViewModel vm)
+            {
+                vm.BraleNixDependencySettingVM.Password.Value = ((PasswordBox)sender).Password;
+            }
         }
     }
 }
