@@ -134,7 +134,7 @@ namespace BRAdmin.Installer {
                     }
 
                     Logger.Error (LogCategory.Application,
-                        $"{msg.Replace ("\r\n", " ").Replace ("\n", " ").Replace ("\r", " ")}");
+                        $"{msg?.Replace ("\r\n", " ").Replace ("\n", " ").Replace ("\r", " ")}");
                     // Does not return; the rest of the branch runs only when both paths passed.
                     MergeLogAndExit (false);
                 }
