@@ -1,0 +1,67 @@
+using System;
+using System.IO;
+using System.Reflection;
+using System.Reflection.Emit;
+using MassDeploymentTool.Models;
+using Xunit;
+
+namespace MassDeploymentTool.Tests
+{
+    /// <summary>016's EULA check, which hashes the EULA text embedded in the entry assembly.</summary>
+    public class ApplicationAuthenticatorTests
+    {
+        /// <summary>
+        /// 016's exe is started in a domain of its own, so it is that domain's entry assembly as at
+        /// a real start. WPF is not in Mono: an empty PresentationFramework lets the runtime find
+        /// its Main, whose App then fails to load; the check then runs in that domain.
+        /// </summary>
+        [Fact]
+        public void AlreadyAccepted_RefusesUntilOkStoresTheAcceptance()
+        {
+            var domain = AppDomain.CreateDomain("MassDeploymentTool", null, AppDomain.CurrentDomain.SetupInformation);
+            var dataHome = Environment.GetEnvironmentVariable("XDG_DATA_HOME");
+            var userData = Path.Combine(Path.GetTempPath(), "eula-" + Guid.NewGuid().ToString("N"));
+            try
+            {
+                // LocalApplicationData, where the acceptance is stored, of a user who has not accepted.
+                Environment.SetEnvironmentVariable("XDG_DATA_HOME", userData);
+                domain.DoCallBack(ResolvePresentationFramework);
+                Assert.ThrowsAny<Exception>(() => domain.ExecuteAssembly(typeof(ApplicationAuthenticator).Assembly.Location));
+                domain.DoCallBack(Check);
+
+                Assert.Equal(new object[] { "MassDeploymentTool", false, true }, (object[])domain.GetData("result"));
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("XDG_DATA_HOME", dataHome);
+                AppDomain.Unload(domain);
+                if (Directory.Exists(userData))
+                {
+                    Directory.Delete(userData, true);
+                }
+            }
+        }
+
+        private static void ResolvePresentationFramework()
+        {
+            AppDomain.CurrentDomain.AssemblyResolve += (sender, e) =>
+            {
+                if (!e.Name.StartsWith("PresentationFramework,", StringComparison.Ordinal))
+                {
+                    return null;
+                }
+                var assembly = AppDomain.CurrentDomain.DefineDynamicAssembly(new AssemblyName("PresentationFramework"), AssemblyBuilderAccess.Run);
+                assembly.DefineDynamicModule("PresentationFramework").DefineType("System.Windows.Application", TypeAttributes.Public).CreateType();
+                return assembly;
+            };
+        }
+
+        private static void Check()
+        {
+            var before = ApplicationAuthenticator.AlreadyAccepted;
+            // What Authenticate does once EulaWindow's OK has run.
+            typeof(ApplicationAuthenticator).GetMethod("AgreeToEula", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
+            AppDomain.CurrentDomain.SetData("result", new object[] { Assembly.GetEntryAssembly()?.GetName().Name, before, ApplicationAuthenticator.AlreadyAccepted });
+        }
+    }
+}
