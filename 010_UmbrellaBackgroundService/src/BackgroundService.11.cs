@@ -182,6 +182,8 @@ namespace Umbrella.BackgroundService
 
             // Task Log update
             TaskDeInit(taskLogData, scenario, nameList, callbackResult);
+            // The installer (012) reads the import's result from the task log of this scenario.
+            this._servers.Write(new UmbrellaCommand { Type = CommandType.DeviceDiscoveryProgressUpdate, ActionType = scenario.ActionTypeMainId, ScenarioId = scenario.DeviceActionScenarioId }.ToJson());
         }
 
         /// <summary>
@@ -454,6 +456,11 @@ namespace Umbrella.BackgroundService
             (
                 x => x.Status == DeviceActionScenarioData.TaskStatus.ExecutingScenario
             );
+            // Nothing executing (the import itself has not started its run yet): not busy.
+            if (!scenarioProcessingList.Any())
+            {
+                return false;
+            }
             // This branch returns false only when all three hold: exactly one scenario is
             // executing, a DeviceSetting scenario exists in the full list (not only among the
             // executing ones), and no scheduled task is processing. When this branch returns,

@@ -7,6 +7,7 @@ using System.ServiceProcess;
 using System.Threading;
 using System.Threading.Tasks;
 using Umbrella.BackgroundService.DeviceActionScenario.Discovery;
+using Umbrella.Common.ApplicationCommunication.Command;
 using Umbrella.Common.Data.ConfigurationControl;
 using Umbrella.Common.Data.DeviceActionScenario;
 using Umbrella.Common.Data.Log;
@@ -125,6 +126,8 @@ namespace Umbrella.BackgroundService
                         scenario.DeviceActionScenarioId,
                         scenario.ActionTypeMainId,
                         discoverDevice).ToJson());
+                // The installer (012) waits for this to end its discovery.
+                _servers.Write(new UmbrellaCommand { Type = CommandType.DeviceDiscoveryProgressUpdate, ActionType = DeviceActionScenarioData.ActionType.Completed }.ToJson());
 
                 // Since existing auto configuration is effective for newly added devices,
                 // Apply auto-configuration after running discovery ahead of schedule.
@@ -281,6 +284,7 @@ namespace Umbrella.BackgroundService
                         case DeviceActionScenarioData.ActionType.BrotherOnlineRegistration:
                         case DeviceActionScenarioData.ActionType.EditAndSendConfigFile:
                         case DeviceActionScenarioData.ActionType.CommonButtonPressActivate:
+                        case DeviceActionScenarioData.ActionType.DeviceMaster:
                             await DoInstantTaskAsync(scenario, true);
                             break;
                         case DeviceActionScenarioData.ActionType.ProductRegistration:

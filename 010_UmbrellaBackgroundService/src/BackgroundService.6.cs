@@ -66,6 +66,15 @@ namespace Umbrella.BackgroundService
                         continue;
                     }
 
+                    // The setting file editor's apply (OnStartup) runs as soon as it is stored.
+                    else if (!scheduleTimer &&
+                        scenario.Status == DeviceActionScenarioData.TaskStatus.Created &&
+                        param.Frequency == FrequencyType.OnStartup)
+                    {
+                        DoScenario(scenario);
+                        continue;
+                    }
+
                     else if (_onStartCheck &&
                         param.Frequency == FrequencyType.OneTime &&
                         scenario.Status != DeviceActionScenarioData.TaskStatus.Done)

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
+using Umbrella.BackgroundService.DeviceActionScenario;
 using Umbrella.BackgroundService.DeviceActionScenario.AutoProvisioning;
 using Umbrella.BackgroundService.DeviceActionScenario.CryptPjl;
 using Umbrella.BackgroundService.DeviceActionScenario.CustomUiDeploy;
@@ -87,11 +88,41 @@ namespace Umbrella.BackgroundService.DeviceActionScenarioClassifier
                     foreach (var r in retrieved.OfType<ClientResult>().Where(c => c.Content != null))
                     {
                         var editDev = devs.First(d => d.MachineId == r.MachineId);
-                        Umbrella.PF.BusinessLogic.Deploy.DevInfoWithEditor.EditBefore.TryAdd(new EditorDevInfo { DeviceId = editDev.MachineId, ModelName = editDev.ModelName, Serial = editDev.Serial, DevicePassword = password, FileData = r.Content.ToList() });
+                        Umbrella.PF.BusinessLogic.Deploy.DevInfoWithEditor.EditBefore.TryAdd(new EditorDevInfo { DeviceId = editDev.MachineId, ModelName = editDev.ModelName, Serial = editDev.Serial, DevicePassword = password, FileData = (await Umbrella.PF.BusinessLogic.Deploy.DevInfoWithEditor.FileDataToZipAsync(r.Content)).ToList() });
                     }
                     return retrieved;
+                case DeviceActionScenarioData.ActionType.DeviceMaster when common?.ApplyDeviceSettingFile != null:
+                    // The settings the setting file editor sent back for each device, applied as a setting file.
+                    foreach (var dev in devs)
+                    {
+                        var edited = Umbrella.PF.BusinessLogic.Deploy.DevInfoWithEditor.GetEditAfterData(dev.MachineId);
+                        var settingFile = System.IO.Path.Combine(System.IO.Path.GetTempPath(), common.ApplyDeviceSettingFile.SettingFile);
+                        System.IO.File.WriteAllBytes(settingFile, Umbrella.PF.BusinessLogic.Deploy.DevInfoWithEditor.FileDataDecompression(edited.FileData.ToArray()));
+                        await new DeployScenario().DeployAsync(new List<DeviceData> { dev }, settingFile, password, common.ApplyDeviceSettingFile.EdpkPassword, results, config, token, servers, id, useNodeName);
+                        System.IO.File.Delete(settingFile);
+                    }
+                    return results;
+                case DeviceActionScenarioData.ActionType.ManageCertificate when common?.ManageCertificate?.ManageCertificateProfileEntity != null:
+                    var certProfile = common.ManageCertificate.ManageCertificateProfileEntity.Deserialize<Umbrella.Common.Data.AutoProvisioning.ManageCertificateProfile>();
+                    var certOptions = new Umbrella.Common.Deployment.ManageCertificateCommandOptions { Password = certProfile.DevicePassword, InputDir = System.IO.Path.GetDirectoryName(certProfile.DeviceCertificateFile),
+                        Period = certProfile.DaysRemaining, ListOnly = certProfile.ListOnly, DeviceCertificatePassword = certProfile.DeviceCertificatePassword };
+                    results.AddRange(certOptions.ListOnly ? await Umbrella.PF.BusinessLogic.CertificationInfo.ListCertInfoManager.ListCertInfoAsync(config, devs, certOptions.Password, certOptions.Period).ConfigureAwait(false)
+                        : await new Umbrella.PF.BusinessLogic.Deploy.Deploy().ManageCertificateAsync(null, devs, certOptions, config, new List<Umbrella.Common.Data.Deploy.ManageCertCallbackResult>(), token).ConfigureAwait(false));
+                    return results;
                 case DeviceActionScenarioData.ActionType.Mapply when common?.Mapply != null:
                     return await new DeployScenario().MapplylocalAsync(devs, common.Mapply.DeploymentProfilePath, common.Mapply.ZipPassword, results, config, token, servers, id, useNodeName);
+                case DeviceActionScenarioData.ActionType.ApplyProfile when ap?.AutoConfigurationTask?.ApplyProfile != null:
+                case DeviceActionScenarioData.ActionType.AddToGroup when ap?.AutoConfigurationTask?.ApplyProfile != null:
+                    return DiscoveryAutomation.DiscoveryAutomation.ExecuteApplyProfile(ap.AutoConfigurationTask.ApplyProfile.ApplyActions, devs, config,
+                        AppInfo.GetSettingIniPath(AppInfo.Pro4RegistrySubPath, "\\user"), dbPath);
+                case DeviceActionScenarioData.ActionType.CommonButtonPressActivate:
+                    // The programs open each device's remote panel at https:// + ExtendedParam.
+                    return devs.Select(dev => (UmbrellaCallbackResult)new CloudConnectionResult { MachineId = dev.MachineId, Result = CallbackResult.Success, ExtendedParam = dev.Ip }).ToList();
+                case DeviceActionScenarioData.ActionType.DefaultValueDecision when scenario.ActionTypeSubId == (int)DeviceActionScenarioData.ClientSubType.RequestToDiscover:
+                    await new Umbrella.BackgroundService.DeviceActionScenario.Discovery.DiscoveryScenario().DiscoveryScenarioAsync(config, dbPath, token, false, true).ConfigureAwait(false);
+                    return (clientDataList ?? new List<ClientData>()).Select(client => new UmbrellaCallbackResult { ClientId = client.ClientId, Result = CallbackResult.Success }).ToList();
+                case DeviceActionScenarioData.ActionType.DefaultValueDecision:
+                    return await CloudConnectionScenario.DoClientTaskAsync(clientDataList ?? new List<ClientData>(), scenario, config, token).ConfigureAwait(false);
                 case DeviceActionScenarioData.ActionType.FirmwareUpdate:
                     if (common?.AutoCheckFirmwareUpdate?.AutoCheck == false)
                         return await LoadFirmwareScenario.FirmwareUpdateCheckerAsync(devs, dbPath, results, ProxyHelper.CreateWebProxy(config.SectionProxy), snmp, token, servers, id, useNodeName, max);

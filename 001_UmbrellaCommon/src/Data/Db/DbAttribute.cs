@@ -57,10 +57,17 @@ namespace Umbrella.Common.Data.Db
             return typeof(T).GetCustomAttribute<TableAttribute>()?.Name;
         }
 
-        /// <summary>"( Col1 TYPE, Col2 TYPE)": each column piece starts with " name ".</summary>
+        /// <summary>
+        /// "( Col1 TYPE, Col2 TYPE)": each column piece starts with " name ". Two or more text key
+        /// columns make one composite key: ", PRIMARY KEY (Col1, Col2)" at the end.
+        /// </summary>
         public static string MakeTableItemFromAttribute(IEnumerable<PropertyInfo> properties)
         {
-            return "(" + string.Join(",", Columns(properties).Select(c => " " + c.Property.Name + " " + c.Attribute.SqlType)) + ")";
+            var columns = Columns(properties).ToList();
+            var keys = columns.Where(c => c.Attribute.Type == DbAttributeType.DbTypeTextPrimaryKey).Select(c => c.Property.Name).ToList();
+            var composite = keys.Count > 1;
+            return "(" + string.Join(",", columns.Select(c => " " + c.Property.Name + " " + (composite && keys.Contains(c.Property.Name) ? "TEXT" : c.Attribute.SqlType)))
+                + (composite ? ", PRIMARY KEY (" + string.Join(", ", keys) + ")" : string.Empty) + ")";
         }
 
         /// <summary>The column names.</summary>

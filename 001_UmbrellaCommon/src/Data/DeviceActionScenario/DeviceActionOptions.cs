@@ -55,6 +55,7 @@ namespace Umbrella.Common.Data.DeviceActionScenario
         public int Result;
     }
 
+    [Serializable]
     public class ScheduleParameter
     {
         /**

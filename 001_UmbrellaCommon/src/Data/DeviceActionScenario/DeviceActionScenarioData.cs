@@ -12,6 +12,7 @@ namespace Umbrella.Common.Data.DeviceActionScenario
     /// schedule parameters) and what came of it. Kept in the DeviceActionScenario table.
     /// </summary>
     [Table("DeviceActionScenario")]
+    [Serializable]
     public class DeviceActionScenarioData
     {
         public enum ActionType
@@ -46,7 +47,7 @@ namespace Umbrella.Common.Data.DeviceActionScenario
             Completed,
             // used by 010 (the service): its own jobs, then the other names it gives the jobs above
             ClientRefresh, ClientAllDiscovery, ClientReset, ClientSettingManagement, DiscoverClient, AddDeviceRemote,
-            ImportApplicationData, BackupRestore, NotificationTest, DeviceListCsvUpload, DeviceList,
+            ImportApplicationData, BackupRestore, NotificationTest, DeviceLogManagement, DeviceMaster, DeviceListCsvUpload, DeviceList,
             OutputListManagement, UnrefreshedDevice, NoticeService, InstantConfiguration, DeploymentSettingsManagement,
             FactoryResetAndWriteBackup, RetrieveDeviceSettings, DeviceMasterSettings,
             ManageCertificate, DeviceCertificateReference, AutoConfigureExclusionDevice, DefaultValueDecision,
@@ -61,7 +62,7 @@ namespace Umbrella.Common.Data.DeviceActionScenario
             Discovery = Discover, ActionTypeMainIdScan = Discover,
             AllRefresh = Refresh, DeviceDataRefresh = Refresh, DeviceStatusRefresh = Refresh,
             Log = DeviceLog, ActionTypeMainIdBack = DeviceLog, DeviceLogExport = DeviceLog, DeviceLogCollection = DeviceLog,
-            GenerateDeviceLog = DeviceLog, CollectDeviceLog = DeviceLog, DeviceLogManagement = DeviceLog,
+            GenerateDeviceLog = DeviceLog, CollectDeviceLog = DeviceLog,
             ActionTypeMainIdDStatus = Notification, DeviceStatus = Notification, NotifyDeviceStatus = Notification,
             SendDeviceNotification = Notification, NotificationSetting = Notification,
             Export = ExportDeviceList, ActionTypeMainIdDeviceList = ExportDeviceList, DeviceListExport = ExportDeviceList,
@@ -77,7 +78,7 @@ namespace Umbrella.Common.Data.DeviceActionScenario
             ProductRegistration = AddDeviceRemote,
             AutoConfigure = AutoConfiguration, ApplyConfig = AutoConfiguration,
             BackUpDeviceSettings = RetrieveDeviceSettings,
-            DeviceMaster = DeviceMasterSettings, DeviceMasterSettingsData = DeviceMasterSettings, DeviceMasterSettingManagement = DeviceMasterSettings,
+            DeviceMasterSettingsData = DeviceMasterSettings, DeviceMasterSettingManagement = DeviceMasterSettings,
             CertificateManagement = ManageCertificate,
             DeviceStatusExport = Notification, DeviceMasterSettingExportOrImport = DeviceMasterSettings,
             // used by 014
@@ -85,8 +86,6 @@ namespace Umbrella.Common.Data.DeviceActionScenario
             ActivateLightSolution,
             AddDevicesTargetedGroupTask,
             AddSolutionsActivateTask,
-            ApplicationExport,
-            ApplicationImport,
             ApplyAutoConfigurationProfileTask,
             ApplyAzureClientSettings,
             ApplyServerCustomUiFile,
@@ -122,10 +121,8 @@ namespace Umbrella.Common.Data.DeviceActionScenario
             EditAndSendConfigFile,
             Embedded,
             ErrorDeviceListClear,
-            ExportApplicationSettings,
             ExportSystemLog,
             FirmwareUpdateRequest,
-            ImportApplicationSettings,
             Install,
             LogClear,
             LogExportResult,
@@ -186,6 +183,9 @@ namespace Umbrella.Common.Data.DeviceActionScenario
             UpdateTask,
             WopActivationCode,
             ApplyProfiles = ApplyProfile,
+            // 014's names for the application data backup and restore (010's types)
+            ApplicationExport = ExportApplicationData, ExportApplicationSettings = ExportApplicationData,
+            ApplicationImport = ImportApplicationData, ImportApplicationSettings = ImportApplicationData,
             FirmWareUpdate = FirmwareUpdate,
             // 014's names for the device password, firmware, solution, custom UI, send and profile steps of an auto configuration (010's types), and its log
             DevicePassword = Snmp, UpdateFirmware = FirmwareUpdate, ActivateApp = LightSolution, SendUiFile = CustomUiDeploy,
@@ -225,16 +225,18 @@ namespace Umbrella.Common.Data.DeviceActionScenario
             InProcess = Standby,
             Started,
             Running,
+            // the service marks a scenario Running and its workers look for it as Processing or ExecutingScenario
+            Processing = Running,
+            ExecutingScenario = Running,
             InProgress,
-            Processing,
-            ExecutingScenario,
             Execute,
-            Executed,
             DoNotDo,
             Completed,
             Finish,
+            // a one-time scenario that has ended, under each name the service gives it
             Done = Finish,
-            ScenarioHasBeenFinished,
+            Executed = Finish,
+            ScenarioHasBeenFinished = Finish,
             TaskReceiveCompleted,
             Error,
             Canceled,
@@ -349,7 +351,7 @@ namespace Umbrella.Common.Data.DeviceActionScenario
         /// <summary>Jobs of the client PC, which share the instant task status.</summary>
         public static bool IsClientTask(ActionType actionType)
             => actionType == ActionType.ClientRefresh || actionType == ActionType.ClientAllDiscovery || actionType == ActionType.ClientReset
-               || actionType == ActionType.ClientSettingManagement || actionType == ActionType.DiscoverClient;
+               || actionType == ActionType.ClientSettingManagement || actionType == ActionType.DiscoverClient || actionType == ActionType.DefaultValueDecision;
 
         /// <summary>Jobs without a task status of their own (the scheduled kinds have one each).</summary>
         public static bool IsInstantTask(ActionType actionType)
@@ -387,6 +389,7 @@ namespace Umbrella.Common.Data.DeviceActionScenario
 
         /// <summary>Cancels the run in progress; null while the scenario is not running.</summary>
         [NotMapped]
+        [field: NonSerialized]
         public CancellationTokenSource CancellationTokenSource { get; set; }
 
         /// <summary>The instant-task rows of the Azure table a scenario taken from there answers.</summary>

@@ -27,18 +27,24 @@ namespace Umbrella.PF.Control.CryptPjl
     class CryptoPjlFile
     {
         private readonly int _handle;
+        // False when the native open failed (the finalizer still runs then).
+        private readonly bool _opened;
         public CryptoPjlFile()
         {
             _handle = NativeMethods.New_Crypto_PjlFile();
+            _opened = true;
         }
 
         /// <summary>
         /// The finalizer is the only place the native handle is released, so it lives as long as
-        /// the owning CryptPjl instance.
+        /// the owning CryptPjl instance. Only a handle that was opened is closed.
         /// </summary>
         ~CryptoPjlFile()
         {
-            NativeMethods.Close_Crypto_PjlFile(_handle);
+            if (_opened)
+            {
+                NativeMethods.Close_Crypto_PjlFile(_handle);
+            }
         }
 
         public int CheckedCryptoPjl(string filename, string rProvId)

@@ -97,6 +97,8 @@ namespace Umbrella.BackgroundService.AutoConfiguration.ScenarioCreator
                         scenarioList.Add((data.ActionTypeMainId, new List<DeviceActionScenarioData> { data }));
                         break;
                     case ActionType.LivingWithDevice:
+                    case ActionType.ApplyProfile:
+                    case ActionType.AddToGroup:
                         scenarioList.Add((data.ActionTypeMainId, new List<DeviceActionScenarioData> { data }));
                         break;
                     case ActionType.BrotherOnlineRegistration:

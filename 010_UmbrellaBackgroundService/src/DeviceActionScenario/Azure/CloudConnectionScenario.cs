@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
+using Umbrella.Common.Data.Azure.ClientConfigureSettings;
 using Umbrella.Common.Data.ConfigurationControl;
 using Umbrella.Common.Data.Device;
 using Umbrella.Common.Data.DeviceActionScenario;
@@ -58,6 +59,31 @@ namespace Umbrella.BackgroundService.DeviceActionScenario
                 results.AddRange(resultList);
             }
             results.ForEach(r => callback?.Invoke(r));
+            return results;
+        }
+
+        /// <summary>
+        /// Runs a client PC task the same way: each client's task goes to its Azure profile's table
+        /// under its client id, and the results are read back by client id.
+        /// </summary>
+        public static async Task<List<UmbrellaCallbackResult>> DoClientTaskAsync(List<ClientData> clients, DeviceActionScenarioData scenario, ConfigurationControl config, CancellationToken cancelToken)
+        {
+            var results = new List<UmbrellaCallbackResult>();
+            foreach (var client in clients)
+            {
+                var profile = config.SectionAzureProfile.FirstOrDefault(p => p.ProfileId == client.ProfileId);
+                var ids = new List<string> { client.ClientId };
+                var entities = profile == null ? null : AzureScenarioUtil.CreateScenarioEntities(AzureScenarioUtil.CreateAzureScenarioCommon((DeviceActionScenarioData)DeepCopyUtil.DeepCopy(scenario), ids), config.SectionAzureMaster, ids, client.ClientId);
+                if (entities == null || !await AzureCommonBase.UploadTableAsync(profile, config.SectionProxy, entities).ConfigureAwait(false))
+                {
+                    results.Add(new UmbrellaCallbackResult { ClientId = client.ClientId, Result = CallbackResult.ConnectServerFail });
+                    continue;
+                }
+
+                var (resultList, _) = await AzureScenarioUtil.GetInstantTaskResultFromAzureAsync(new List<ConfigurationSectionAzureProfile> { profile }, config,
+                    new Dictionary<string, List<string>> { [profile.ProfileId] = ids }, new Dictionary<string, List<string>> { [profile.ProfileId] = entities.Select(e => e.RowKey).ToList() }, cancelToken).ConfigureAwait(false);
+                results.Add(new UmbrellaCallbackResult { ClientId = client.ClientId, Result = resultList.FirstOrDefault()?.Result ?? CallbackResult.NoResponse });
+            }
             return results;
         }
     }
