@@ -226,7 +226,9 @@ def main():
     parser.add_argument("--host", default="127.0.0.1")
     parser.add_argument("--port", type=int, default=161, help="SNMP UDP port")
     args = parser.parse_args()
-    state = State(args.host)
+    # Each address is a printer of its own: its serial and MAC end with the address's last number.
+    n = int(args.host.rsplit(".", 1)[-1])
+    state = State(args.host, serial="E%08d" % n, mac="00:80:77:00:00:%02X" % n)
     serve(state, args.host, args.port)
     if os.path.exists(os.path.join(os.path.dirname(os.path.abspath(__file__)), "web.py")):
         import web

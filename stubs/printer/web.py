@@ -35,6 +35,11 @@ UI_READY, UI_LOCK = "1.3.6.1.4.1.2435.2.4.3.2435.5.55.2.0", "1.3.6.1.4.1.2435.2.
 PW_METHOD, PW_LOCKED = "1.3.6.1.4.1.2435.2.4.3.2435.5.100.1.1.0", "1.3.6.1.4.1.2435.2.4.3.2435.5.100.1.4.0"
 PW_CHECK = "1.3.6.1.4.1.2435.2.4.3.1240.1.6.0"
 UI_LOCK_ON, UI_LOCK_OFF = "1.3.6.1.4.1.2435.2.4.3.2435.5.55.4.0", "1.3.6.1.4.1.2435.2.4.3.2435.5.55.5.0"
+# The device password object (SnmpApplication: a set changes the password), the network reset
+# (set to 23205: the network settings go back to their defaults and the printer restarts) and the
+# firmware list the update check reads (index 1, 2, ... "KEY=value" until a value without "=").
+PW_SET, NETWORK_RESET = "1.3.6.1.4.1.2435.2.4.3.1240.1.7.0", "1.3.6.1.4.1.2435.2.3.9.4.2.1.5.4.1.4.0"
+FIRMWARE_LIST = "1.3.6.1.4.1.2435.2.4.3.99.3.1.6.1.2.%d"
 # The XML namespace of the capability document's parts, as the code's model names it.
 BDI = "http://schemas.brother.info/mfc/controller/phx/2013/04/deviceinfoschemakeywords"
 
@@ -75,6 +80,9 @@ def _defaults(state):
     state.mib.setdefault(UI_LOCK, 0)
     state.on_set = lambda oid, value: snmp_set(state, oid, value)
     state.pjl.setdefault("COPIES", "1")
+    for i, entry in enumerate(('MODEL="%s"' % state.model, 'SPEC="0001"', 'FIRMID="MAIN"',
+                               'FIRMVER="%s"' % (state.firmware or "1.00"), ""), 1):
+        state.mib.setdefault(FIRMWARE_LIST % i, entry)
 
 
 def pjl_answer(state, data):
@@ -119,6 +127,17 @@ def snmp_set(state, oid, value):
     None when the OID is an ordinary one. Such values are not stored."""
     if oid == PW_CHECK:
         return 0 if value == state.password else 10  # wrongValue
+    if oid == PW_SET:
+        state.password = value if isinstance(value, str) else value.decode("latin-1")
+        return 0
+    if oid == NETWORK_RESET and value == 23205:
+        mac = state.mac.replace(":", "")
+        for key, default in (("1.3.6.1.2.1.1.5.0", "BRN" + mac[-6:]), ("1.3.6.1.2.1.1.6.0", ""),
+                             ("1.3.6.1.2.1.1.4.0", ""), ("1.3.6.1.4.1.1240.2.3.4.5.2.6.0", 1)):
+            state.mib[key] = default
+        state.reboots += 1
+        state.sessions.clear()
+        return 0
     if oid == UI_LOCK_ON:
         state.ui_lock_password = value
         state.mib[UI_LOCK] = 1

@@ -103,7 +103,7 @@ namespace BackgroundService.Tests
     }
 
     [Collection("printer")]
-    public class ServiceTests : IClassFixture<RunningService>, IClassFixture<UmbrellaPF.Tests.PrinterFixture>
+    public partial class ServiceTests : IClassFixture<RunningService>, IClassFixture<UmbrellaPF.Tests.PrinterFixture>
     {
         private readonly RunningService _service;
 

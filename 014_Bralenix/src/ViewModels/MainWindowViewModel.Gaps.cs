@@ -241,16 +241,18 @@ namespace Bralenix.ViewModels
         private List<DeviceDataUi> MakeDeviceDataExport(List<DeviceDataVm> list)
             => Umbrella.PF.Control.DeviceListExport.DeviceListExport.ConvertDeviceDataToDeviceDataUi(list.Select(d => d.DeviceDataCopy).ToList(), Configuration.SectionPreferences);
 
-        /// <summary>A device the service holds for the setting editor opens the editor's task page once the list is loaded.</summary>
+        /// <summary>
+        /// When a retrieve for the setting file editor has ended, the editor (011) is started in its
+        /// advanced mode, where it takes the settings the service holds; the ended task is removed so
+        /// that it opens the editor once.
+        /// </summary>
         private async Task JudgeOpenSettingFileEditorAsync()
         {
-            var info = await PlatformAccess.Instance.GetFileDataWithEditorAsync().ConfigureAwait(true);
-            if (string.IsNullOrEmpty(info?.DeviceId)) return;
-            List<DeviceDataVm> target;
-            using (DeviceListLock.Read())
-                target = ExistDeviceList.Where(d => d.MachineId.Value == info.DeviceId).ToList();
-            if (target.Any())
-                await AddTask(CreateTaskType.EditSettingsWithEditor, new DeviceFilterList(target), null, true).ConfigureAwait(true);
+            var ended = (await PlatformAccess.Instance.GetDeviceActionScenarioAsync().ConfigureAwait(true))?
+                .Where(s => s.ActionTypeMainId == DeviceActionScenarioData.ActionType.EditAndSendConfigFile && s.Status == DeviceActionScenarioData.TaskStatus.Done).ToList();
+            if (ended == null || !ended.Any()) return;
+            await PlatformAccess.Instance.RemoveDeviceActionScenarioAsync(ended.Select(s => (int)s.DeviceActionScenarioId.GetValueOrDefault()).ToList()).ConfigureAwait(true);
+            System.Diagnostics.Process.Start(AppInfo.GetSettingFileEditorPath(), "EditSettingsWithEditorMode");
         }
 
         /// <summary>The imported settings become the program's: groups, columns and device rows are built again from them.</summary>

@@ -1,0 +1,238 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
+using System.Threading.Tasks;
+using Umbrella.Common.ApplicationCommunication.Command;
+using Umbrella.Common.ApplicationCommunication.PlatformAccess;
+using Umbrella.Common.Data.AutoProvisioning;
+using Umbrella.Common.Data.ConfigurationControl;
+using Umbrella.Common.Data.DeviceActionScenario;
+using Umbrella.Common.Data.DiscoveryAutomation;
+using Umbrella.Common.ServiceSetting;
+using Umbrella.Common.Util;
+using Xunit;
+using ActionType = Umbrella.Common.Data.DeviceActionScenario.DeviceActionScenarioData.ActionType;
+
+namespace BackgroundService.Tests
+{
+    /// <summary>The service's jobs as 014 sends them through PlatformAccess; the service must live through each.</summary>
+    public partial class ServiceTests
+    {
+        private const string Serial = "E00000001";
+
+        /// <summary>Polls until the check holds (about a minute), so a job the service drops fails the test.</summary>
+        private static async Task<bool> Until(Func<Task<bool>> check, int seconds = 90)
+        {
+            for (var i = 0; i < seconds * 2; i++)
+            {
+                if (await check())
+                {
+                    return true;
+                }
+
+                await Task.Delay(500);
+            }
+
+            return false;
+        }
+
+        /// <summary>The stand-in printer as the service holds it (added when it is not yet).</summary>
+        private async Task<string> PrinterIdAsync()
+        {
+            Assert.True(Connect());
+            string id = null;
+            if (!await Until(async () => (id = (await PlatformAccess.Instance.GetDeviceAsync())?.Find(d => d.Serial == Serial)?.MachineId) != null, 1))
+            {
+                await PlatformAccess.Instance.AddDeviceAsync(new List<string> { UmbrellaPF.Tests.PrinterFixture.Address }, null);
+                Assert.True(await Until(async () => (id = (await PlatformAccess.Instance.GetDeviceAsync())?.Find(d => d.Serial == Serial)?.MachineId) != null));
+            }
+
+            return id;
+        }
+
+        /// <summary>Changes the service's setting.ini as 014 does: written, then the service told to read it again.</summary>
+        private async Task ConfigureAsync(Action<ConfigurationControl> change)
+        {
+            Assert.True(Connect());
+            var path = Path.Combine(_service.DataFolder, "user", "setting.ini");
+            var (_, _, config) = ServiceSettingManager.GetSettingData(path);
+            change(config);
+            ServiceSettingManager.SetSettingData(config, path);
+            var read = new TaskCompletionSource<bool>();
+            PlatformAccess.Instance.CallbackActionCommand = c =>
+            {
+                if (c.Type == CommandType.UpdateConfigComplete)
+                {
+                    read.TrySetResult(true);
+                }
+
+                return Task.CompletedTask;
+            };
+            Assert.True(PlatformAccess.Instance.UpdateConfig(false));
+            Assert.Same(read.Task, await Task.WhenAny(read.Task, Task.Delay(20000)));
+        }
+
+        private static async Task<bool> LoggedAsync(ActionType type, Umbrella.Common.Data.TaskLog.TaskStatus? status = null)
+            => (await PlatformAccess.Instance.GetTaskLogWithoutDetailAsync())?.Any(l => l.ActionTypeMainId == type && (status == null || l.Status == status)) == true;
+
+        [Fact]
+        public async Task RefreshSentByAProgramIsRunByTheService()
+        {
+            await PrinterIdAsync();
+            var finished = new TaskCompletionSource<bool>();
+            PlatformAccess.Instance.CallbackActionCommand = c =>
+            {
+                if (c.Type == CommandType.DataUpdateNotice && c.ActionType == ActionType.Refresh)
+                {
+                    finished.TrySetResult(true);
+                }
+
+                return Task.CompletedTask;
+            };
+
+            Assert.NotEqual(-1, await PlatformAccess.Instance.RefreshAsync());
+
+            Assert.Same(finished.Task, await Task.WhenAny(finished.Task, Task.Delay(60000)));
+        }
+
+        [Fact]
+        public async Task DeviceLogTestMailReachesTheMailServer()
+        {
+            using (var sink = new SmtpSink())
+            {
+                string profileId = null;
+                await ConfigureAsync(config =>
+                {
+                    config.SectionSmtpSettings.CheckAndSet(x => x.ServerName, "127.0.0.1");
+                    config.SectionSmtpSettings.CheckAndSet(x => x.ServerPort, sink.Port);
+                    var profile = new ConfigurationSectionDeviceLogProfile { OutputFile = false, OutputEmail = true, EmailFrom = "bgs@example.com" };
+                    profile.CheckAndSet(x => x.Name, "log");
+                    config.SectionDeviceLogProfile.Add(profile);
+                    profileId = profile.Id;
+                });
+
+                Assert.NotEqual(-1, await PlatformAccess.Instance.DeviceLogTestAsync(profileId, "admin@example.com"));
+
+                Assert.True(sink.Messages.TryTake(out var mail, 60000));
+                Assert.Equal("admin@example.com", mail.To);
+                Assert.True(await LoggedAsync(ActionType.CollectDeviceLog));
+            }
+        }
+
+        [Fact]
+        public async Task ApplicationDataExportedIsImportedBack()
+        {
+            await PrinterIdAsync();
+            var file = Path.Combine(_service.DataFolder, "backup.zip");
+
+            Assert.NotEqual(-1, await PlatformAccess.Instance.ExportApplicationDataAsync(file));
+            Assert.True(await Until(() => Task.FromResult(File.Exists(file))));
+            Assert.True(await Until(() => LoggedAsync(ActionType.ApplicationExport)));
+
+            Assert.NotEqual(-1, await PlatformAccess.Instance.ImportApplicationDataAsync(file));
+            Assert.True(await Until(() => LoggedAsync(ActionType.ApplicationImport)));
+            Assert.Contains((await PlatformAccess.Instance.GetDeviceAsync()), d => d.Serial == Serial);
+        }
+
+        [Fact]
+        public async Task AutoConfigurationAppliesItsProfilesToThePrinter()
+        {
+            var id = await PrinterIdAsync();
+            string logProfile = null;
+            await ConfigureAsync(config =>
+            {
+                var profile = new ConfigurationSectionDeviceLogProfile();
+                profile.CheckAndSet(x => x.Name, "auto");
+                config.SectionDeviceLogProfile.Add(profile);
+                logProfile = profile.Id;
+            });
+            var apply = new ActionParameter { AutoConfigurationTask = new AutoConfigurationTask { ApplyProfile = new ApplyProfile() } };
+            apply.AutoConfigurationTask.ApplyProfile.ApplyActions.Add(new ApplyAction { ProfileType = ProfileType.LogProfile, ProfileId = logProfile, ProfileName = "auto" });
+            var auto = new AutoConfigurationProfile { Name = "auto", Trigger = TriggerType.Manual };
+            auto.TargetDeviceFilters.Add(new TargetDeviceFilter { Type = TargetDeviceFilterType.SerialNumber, Filter = Serial });
+            auto.DeviceActionScenarioDataList.Add(new DeviceActionScenarioData { ActionTypeMainId = ActionType.ApplyProfile, Active = true, ActionParameter = JsonUtil.Serialize(apply) });
+            Assert.True(await PlatformAccess.Instance.AddAutoConfigurationProfileAsync(new List<AutoConfigurationProfile> { auto }));
+            Assert.True(PlatformAccess.Instance.UpdateAutoConfigurationProfile(false));
+
+            Assert.NotEqual(-1, await PlatformAccess.Instance.AutoConfigurationAsync(auto.ProfileId));
+
+            Assert.True(await Until(async () => (await PlatformAccess.Instance.GetDeviceAsync(new List<string> { id }))?.Single().DeviceLogProfiles.Contains(logProfile) == true));
+        }
+
+        [Fact]
+        public async Task CertificateManagementRunsTheProfileOnThePrinter()
+        {
+            var id = await PrinterIdAsync();
+            var profile = new ManageCertificateProfile { Name = "certs", DevicePassword = "initpass", ListOnly = true };
+            profile.TargetDeviceFilters.Add(new TargetDeviceFilter { Type = TargetDeviceFilterType.SerialNumber, Filter = Serial });
+            using (var manager = new Umbrella.DataService.AutoProvisioningManager.ManageCertificateManager(_service.DataBase))
+            {
+                manager.AddManageCertificateProfile(new List<ManageCertificateProfile> { profile });
+            }
+
+            Assert.NotEqual(-1, await PlatformAccess.Instance.ManageCertificateAsync(profile.ProfileId));
+
+            Assert.True(await Until(() => LoggedAsync(ActionType.ManageCertificate, Umbrella.Common.Data.TaskLog.TaskStatus.Completed)));
+        }
+
+        [Fact]
+        public async Task RequestToDiscoverFindsThePrinter()
+        {
+            await ConfigureAsync(config =>
+            {
+                config.SectionDeviceTarget.EnableUsb = false;
+                config.SectionDeviceTarget.EnableBroadcast = false;
+                config.SectionDeviceTarget.EnableUnicast = true;
+                config.SectionDeviceTarget.UnicastAddresses.Add(UmbrellaPF.Tests.PrinterFixture.Address);
+            });
+            var known = (await PlatformAccess.Instance.GetDeviceAsync())?.Where(d => d.Serial == Serial).Select(d => d.MachineId).ToList();
+            if (known?.Any() == true)
+            {
+                await PlatformAccess.Instance.RemoveDeviceAsync(known);
+            }
+
+            Assert.NotEqual(-1, await PlatformAccess.Instance.RequestToDiscoverAsync(new List<string> { "client-1" }));
+
+            Assert.True(await Until(async () => (await PlatformAccess.Instance.GetDeviceAsync())?.Any(d => d.Serial == Serial) == true));
+        }
+
+        [Fact]
+        public async Task SettingsEditedInTheEditorAreAppliedToThePrinter()
+        {
+            var id = await PrinterIdAsync();
+            Assert.NotEqual(-1, await PlatformAccess.Instance.BackupFileWithEditorAsync(new List<string> { id }, "initpass"));
+
+            // As 011 reads them: gzip-compressed settings of the device.
+            EditorDevInfo before = null;
+            Assert.True(await Until(async () => (before = await PlatformAccess.Instance.GetFileDataWithEditorAsync()) != null));
+            byte[] settings;
+            using (var gzip = new GZipStream(new MemoryStream(before.FileData.ToArray()), CompressionMode.Decompress))
+            using (var plain = new MemoryStream())
+            {
+                gzip.CopyTo(plain);
+                settings = plain.ToArray();
+            }
+
+            Assert.NotEmpty(settings);
+            Assert.Equal(id, before.DeviceId);
+
+            // 011's apply: the settings sent back, then the service told to read its scenarios.
+            Assert.True(await PlatformAccess.Instance.SetFileDataWithEditorAsync(before));
+            PlatformAccess.Instance.UpdateScenario(false);
+
+            Assert.True(await Until(() => LoggedAsync(ActionType.DeviceMaster, Umbrella.Common.Data.TaskLog.TaskStatus.Completed)));
+        }
+
+        [Fact]
+        public async Task PrintVolumeOfAnAddedPrinterIsReadBack()
+        {
+            var id = await PrinterIdAsync();
+
+            var volumes = await PlatformAccess.Instance.GetPrintVolumeListAsync(DateTimeOffset.Now.AddDays(-1), DateTimeOffset.Now.AddDays(1));
+
+            Assert.Contains(volumes, v => v.MachineId == id);
+        }
+    }
+}
