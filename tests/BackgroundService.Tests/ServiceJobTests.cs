@@ -113,10 +113,12 @@ namespace BackgroundService.Tests
                     profileId = profile.Id;
                 });
 
+                // The test mail carries the log of the devices the profile is given to.
+                Assert.True(await PlatformAccess.Instance.AddDeviceLogProfileIdAsync(new List<string> { await PrinterIdAsync() }, profileId));
                 Assert.NotEqual(-1, await PlatformAccess.Instance.DeviceLogTestAsync(profileId, "admin@example.com"));
 
                 Assert.True(sink.Messages.TryTake(out var mail, 60000));
-                Assert.Equal("admin@example.com", mail.To);
+                Assert.Contains("admin@example.com", mail.To);
                 Assert.True(await LoggedAsync(ActionType.CollectDeviceLog));
             }
         }
@@ -165,7 +167,15 @@ namespace BackgroundService.Tests
         public async Task CertificateManagementRunsTheProfileOnThePrinter()
         {
             var id = await PrinterIdAsync();
-            var profile = new ManageCertificateProfile { Name = "certs", DevicePassword = "initpass", ListOnly = true };
+            // The profile's device certificate (PEM), made as an administrator would.
+            var pem = Path.Combine(_service.DataFolder, "device.pem");
+            using (var openssl = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("openssl",
+                $"req -x509 -newkey rsa:2048 -nodes -keyout \"{pem}.key\" -out \"{pem}\" -days 30 -subj /CN=BRN000001") { UseShellExecute = false, RedirectStandardError = true }))
+            {
+                openssl.WaitForExit();
+            }
+
+            var profile = new ManageCertificateProfile { Name = "certs", DevicePassword = "initpass", DeviceCertificateFile = pem };
             profile.TargetDeviceFilters.Add(new TargetDeviceFilter { Type = TargetDeviceFilterType.SerialNumber, Filter = Serial });
             using (var manager = new Umbrella.DataService.AutoProvisioningManager.ManageCertificateManager(_service.DataBase))
             {

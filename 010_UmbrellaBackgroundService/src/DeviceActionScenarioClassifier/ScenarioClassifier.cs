@@ -83,7 +83,7 @@ namespace Umbrella.BackgroundService.DeviceActionScenarioClassifier
                     return await RetrieveAsync(common.RetrieveDeviceSettingFile);
                 case DeviceActionScenarioData.ActionType.EditAndSendConfigFile when common?.RetrieveDeviceSettingFile != null:
                     // The settings stay in memory (no file kept) and wait in the service for the setting file editor.
-                    common.RetrieveDeviceSettingFile.Output = common.RetrieveDeviceSettingFile.Output ?? System.IO.Path.Combine(System.IO.Path.GetTempPath(), System.IO.Path.GetRandomFileName());
+                    common.RetrieveDeviceSettingFile.Output = common.RetrieveDeviceSettingFile.Output ?? System.IO.Path.Combine(System.IO.Path.GetTempPath(), System.IO.Path.GetRandomFileName() + Umbrella.Common.Data.Deploy.DeployData.EXT_EDPK);
                     var retrieved = await RetrieveAsync(common.RetrieveDeviceSettingFile);
                     foreach (var r in retrieved.OfType<ClientResult>().Where(c => c.Content != null))
                     {
@@ -108,6 +108,8 @@ namespace Umbrella.BackgroundService.DeviceActionScenarioClassifier
                         Period = certProfile.DaysRemaining, ListOnly = certProfile.ListOnly, DeviceCertificatePassword = certProfile.DeviceCertificatePassword };
                     results.AddRange(certOptions.ListOnly ? await Umbrella.PF.BusinessLogic.CertificationInfo.ListCertInfoManager.ListCertInfoAsync(config, devs, certOptions.Password, certOptions.Period).ConfigureAwait(false)
                         : await new Umbrella.PF.BusinessLogic.Deploy.Deploy().ManageCertificateAsync(null, devs, certOptions, config, new List<Umbrella.Common.Data.Deploy.ManageCertCallbackResult>(), token).ConfigureAwait(false));
+                    // The service's task log counts a device whose certificates were handled as finished.
+                    results.Where(r => r.Result == CallbackResult.Success).ToList().ForEach(r => r.Result = CallbackResult.TaskFinished);
                     return results;
                 case DeviceActionScenarioData.ActionType.Mapply when common?.Mapply != null:
                     return await new DeployScenario().MapplylocalAsync(devs, common.Mapply.DeploymentProfilePath, common.Mapply.ZipPassword, results, config, token, servers, id, useNodeName);
