@@ -119,7 +119,7 @@ namespace BackgroundService.Tests
 
                 Assert.True(sink.Messages.TryTake(out var mail, 60000));
                 Assert.Contains("admin@example.com", mail.To);
-                Assert.True(await LoggedAsync(ActionType.CollectDeviceLog));
+                Assert.True(await Until(() => LoggedAsync(ActionType.CollectDeviceLog)));
             }
         }
 
