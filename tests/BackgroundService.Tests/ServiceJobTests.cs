@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
+using System.Text;
 using System.Threading.Tasks;
 using Umbrella.Common.ApplicationCommunication.Command;
 using Umbrella.Common.ApplicationCommunication.PlatformAccess;
@@ -120,6 +121,35 @@ namespace BackgroundService.Tests
                 Assert.True(sink.Messages.TryTake(out var mail, 60000));
                 Assert.Contains("admin@example.com", mail.To);
                 Assert.True(await Until(() => LoggedAsync(ActionType.CollectDeviceLog)));
+            }
+        }
+
+        [Fact]
+        public async Task DeviceListTestMailCarriesTheColumnNamesAndThePrinter()
+        {
+            await PrinterIdAsync();
+            using (var sink = new SmtpSink())
+            {
+                string profileId = null;
+                await ConfigureAsync(config =>
+                {
+                    config.SectionSmtpSettings.CheckAndSet(x => x.ServerName, "127.0.0.1");
+                    config.SectionSmtpSettings.CheckAndSet(x => x.ServerPort, sink.Port);
+                    var profile = new ConfigurationSectionDeviceListProfile { OutputEmail = true, EmailFrom = "bgs@example.com" };
+                    config.SectionDeviceListProfile.Add(profile);
+                    profileId = profile.Id;
+                });
+
+                Assert.NotEqual(-1, await PlatformAccess.Instance.ExportDeviceListTestAsync(profileId, "admin@example.com"));
+
+                // The attached CSV (base64): the column names of a new setting.ini, then the printer's row.
+                Assert.True(sink.Messages.TryTake(out var mail, 60000));
+                var lines = mail.Data.Split('\n').Select(l => l.TrimEnd('\r')).ToList();
+                var start = lines.FindIndex(lines.FindIndex(l => l.Contains("filename=")), string.IsNullOrEmpty) + 1;
+                var csv = Encoding.UTF8.GetString(Convert.FromBase64String(string.Concat(lines.Skip(start).TakeWhile(l => l.Length > 0)))).Split('\n');
+                Assert.StartsWith("Device Status,Model Name,", csv[0]);
+                Assert.Contains("IP Address,Serial Number", csv[0]);
+                Assert.Contains(csv, r => r.Contains(UmbrellaPF.Tests.PrinterFixture.Address + "," + Serial));
             }
         }
 

@@ -6,9 +6,11 @@ using Umbrella.Common.Data.ConfigurationControl.ConfigConstants;
 namespace Umbrella.Common.Data.ConfigurationControl
 {
     /// <summary>
-    ///     The [DeviceListColumn] section: one "column=true|false" line per device list column, in
-    ///     display order; true shows the column. The order of the lines is kept, so this section is
-    ///     written out as a whole (a pseudo list).
+    ///     The [DeviceListColumn] section: one "column=yes|no" line per device list column, in
+    ///     display order; yes shows the column. The order of the lines is kept, so this section is
+    ///     written out as a whole (a pseudo list). A new setting.ini gets the default columns (those
+    ///     marked for a new file, shown); ConfigurationControl.ModifySectionDeviceListColumn adds the
+    ///     others when the file is read.
     /// </summary>
     [Serializable]
     public class ConfigurationSectionDeviceListColumn : ConfigurationSectionBase
@@ -29,53 +31,53 @@ namespace Umbrella.Common.Data.ConfigurationControl
         /// <summary>The column keys in display order.</summary>
         private readonly List<string> _order = new List<string>();
 
-        [SectionKey(ConfigConstantsDeviceListColumn.DeviceStatus)]
-        public bool DeviceStatus { get; set; }
+        [SectionKey(ConfigConstantsDeviceListColumn.DeviceStatus, false, true)]
+        public bool DeviceStatus { get; set; } = true;
 
-        [SectionKey(ConfigConstantsDeviceListColumn.ModelName)]
-        public bool ModelName { get; set; }
+        [SectionKey(ConfigConstantsDeviceListColumn.ModelName, false, true)]
+        public bool ModelName { get; set; } = true;
 
-        [SectionKey(ConfigConstantsDeviceListColumn.TonerInkVolume)]
-        public bool TonerInkVolume { get; set; }
+        [SectionKey(ConfigConstantsDeviceListColumn.TonerInkVolume, false, true)]
+        public bool TonerInkVolume { get; set; } = true;
 
-        [SectionKey(ConfigConstantsDeviceListColumn.NodeName)]
-        public bool NodeName { get; set; }
+        [SectionKey(ConfigConstantsDeviceListColumn.NodeName, false, true)]
+        public bool NodeName { get; set; } = true;
 
-        [SectionKey(ConfigConstantsDeviceListColumn.IpAddress)]
-        public bool IpAddress { get; set; }
+        [SectionKey(ConfigConstantsDeviceListColumn.IpAddress, false, true)]
+        public bool IpAddress { get; set; } = true;
 
-        [SectionKey(ConfigConstantsDeviceListColumn.SerialNumber)]
-        public bool SerialNumber { get; set; }
+        [SectionKey(ConfigConstantsDeviceListColumn.SerialNumber, false, true)]
+        public bool SerialNumber { get; set; } = true;
 
-        [SectionKey(ConfigConstantsDeviceListColumn.MacAddress)]
-        public bool MacAddress { get; set; }
+        [SectionKey(ConfigConstantsDeviceListColumn.MacAddress, false, true)]
+        public bool MacAddress { get; set; } = true;
 
-        [SectionKey(ConfigConstantsDeviceListColumn.Location)]
-        public bool Location { get; set; }
+        [SectionKey(ConfigConstantsDeviceListColumn.Location, false, true)]
+        public bool Location { get; set; } = true;
 
-        [SectionKey(ConfigConstantsDeviceListColumn.Contact)]
-        public bool Contact { get; set; }
+        [SectionKey(ConfigConstantsDeviceListColumn.Contact, false, true)]
+        public bool Contact { get; set; } = true;
 
-        [SectionKey(ConfigConstantsDeviceListColumn.TotalPageCount)]
-        public bool TotalPageCount { get; set; }
+        [SectionKey(ConfigConstantsDeviceListColumn.TotalPageCount, false, true)]
+        public bool TotalPageCount { get; set; } = true;
 
-        [SectionKey(ConfigConstantsDeviceListColumn.ColorPageCount)]
-        public bool ColorPageCount { get; set; }
+        [SectionKey(ConfigConstantsDeviceListColumn.ColorPageCount, false, true)]
+        public bool ColorPageCount { get; set; } = true;
 
-        [SectionKey(ConfigConstantsDeviceListColumn.MonochromePageCount)]
-        public bool MonochromePageCount { get; set; }
+        [SectionKey(ConfigConstantsDeviceListColumn.MonochromePageCount, false, true)]
+        public bool MonochromePageCount { get; set; } = true;
 
-        [SectionKey(ConfigConstantsDeviceListColumn.FirmVersionMain)]
-        public bool FirmVersionMain { get; set; }
+        [SectionKey(ConfigConstantsDeviceListColumn.FirmVersionMain, false, true)]
+        public bool FirmVersionMain { get; set; } = true;
 
-        [SectionKey(ConfigConstantsDeviceListColumn.FirmVersionSub)]
-        public bool FirmVersionSub { get; set; }
+        [SectionKey(ConfigConstantsDeviceListColumn.FirmVersionSub, false, true)]
+        public bool FirmVersionSub { get; set; } = true;
 
-        [SectionKey(ConfigConstantsDeviceListColumn.UpdatedDate)]
-        public bool UpdatedDate { get; set; }
+        [SectionKey(ConfigConstantsDeviceListColumn.UpdatedDate, false, true)]
+        public bool UpdatedDate { get; set; } = true;
 
-        [SectionKey(ConfigConstantsDeviceListColumn.DiscoveredDate)]
-        public bool DiscoveredDate { get; set; }
+        [SectionKey(ConfigConstantsDeviceListColumn.DiscoveredDate, false, true)]
+        public bool DiscoveredDate { get; set; } = true;
 
         [SectionKey(ConfigConstantsDeviceListColumn.DeviceLogProfiles)]
         public bool DeviceLogProfiles { get; set; }
@@ -86,8 +88,8 @@ namespace Umbrella.Common.Data.ConfigurationControl
         [SectionKey(ConfigConstantsDeviceListColumn.DeviceMasterSettingsProfile)]
         public bool DeviceMasterSettingsProfile { get; set; }
 
-        [SectionKey(ConfigConstantsDeviceListColumn.ActivatedFunctions)]
-        public bool ActivatedFunctions { get; set; }
+        [SectionKey(ConfigConstantsDeviceListColumn.ActivatedFunctions, false, true)]
+        public bool ActivatedFunctions { get; set; } = true;
 
         [SectionKey(ConfigConstantsDeviceListColumn.CustomUiVersion)]
         public bool CustomUiVersion { get; set; }
@@ -171,11 +173,6 @@ namespace Umbrella.Common.Data.ConfigurationControl
         public override List<string> OutputIniKeySection()
         {
             return _order.Select(OutputIniKey).ToList();
-        }
-
-        public override List<string> OutputIniKeySectionForNewIniFile()
-        {
-            return OutputIniKeySection();
         }
 
         private bool GetVisible(string key)
