@@ -40,11 +40,11 @@ namespace Umbrella.BackgroundService
             {
                 // Extract Device Master Settings SCENARIO
                 List<DeviceActionScenarioData> delList = new List<DeviceActionScenarioData>();
-                // Only main type DeviceSetting with sub id 1 is replaced here. Scenarios of other
+                // Only main type DeviceMasterSettings with sub id 1 is replaced here. Scenarios of other
                 // types, or other sub ids, stay in the list and in the store.
                 scenarioList.ForEach(x =>
                 {
-                    if (x.ActionTypeMainId == DeviceActionScenarioData.ActionType.DeviceSetting && x.ActionTypeSubId == 1)
+                    if (x.ActionTypeMainId == DeviceActionScenarioData.ActionType.DeviceMasterSettings && x.ActionTypeSubId == 1)
                     {
                         delList.Add(x);
                     }
@@ -102,7 +102,7 @@ namespace Umbrella.BackgroundService
 
                 // Get result of Device Master Settings SCENARIO from DB
                 var dmsScenario = deviceActionScenarioManager.GetDeviceActionScenario()
-                    .Where(x => x.ActionTypeMainId == DeviceActionScenarioData.ActionType.DeviceSetting && x.ActionTypeSubId == 1)
+                    .Where(x => x.ActionTypeMainId == DeviceActionScenarioData.ActionType.DeviceMasterSettings && x.ActionTypeSubId == 1)
                     .ToList();
                 // The rows are read back from the store rather than taken from the converted list.
                 // This way the returned entries carry whatever the store assigned on insert, such
