@@ -33,13 +33,17 @@ namespace Bralenix.ViewModels
 
                     if (azureProfile == null) return;
 
-                    // Table settings are uploaded only for an active profile in master mode whose
-                    // TableUri changed; otherwise the profile is updated without an upload.
+                    // Table settings, and the profile's devices with their model images, are
+                    // uploaded only for an active profile in master mode whose TableUri changed;
+                    // otherwise the profile is updated without an upload.
                     if (inputResult.Item2.Active && IsMasterMode.Value && azureProfile.GetAzureProfileInfo().TableUri !=
                         inputResult.Item2.TableUri)
                     {
                         await UploadTableSetting(inputResult.Item2, Configuration.SectionProxy,
                             _closeWaitingWindow);
+                        var devs = AllAzureDeviceList.Where(d => d.DeviceDataCopy.AzureProfiles.Contains(inputResult.Item2.ProfileId)).ToList();
+                        await UpdateAzureDeviceRegistrationAndImageAsync(inputResult.Item2, Configuration.SectionProxy,
+                            devs.Select(d => d.MachineId.Value).ToList(), devs.Select(d => d.DeviceDataCopy.ModelName).Distinct().ToList());
                     }
 
                     // Runs after the upload completes, so an upload exception leaves the stored

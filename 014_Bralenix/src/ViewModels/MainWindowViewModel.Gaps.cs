@@ -297,12 +297,19 @@ namespace Bralenix.ViewModels
             UpdateAllCheckStatus();
         }
 
-        /// <summary>The checked Azure devices are removed from their profile's table and from the service's list.</summary>
+        /// <summary>
+        /// The checked Azure devices are marked deleted by the master in their profile's table (the
+        /// restore action clears the mark); those already so marked are removed from the table and
+        /// from the service's list.
+        /// </summary>
         private async Task DeleteDeviceFromAzureAsync()
         {
-            var targets = CheckedDeviceList.List.Where(d => !IsLocalDevice(d)).ToList();
-            if (!targets.Any() || _mainWindowService.ShowMessageBox(Resources.Message_Info_DeleteAzureDevice) != true)
+            var checkedAzure = CheckedDeviceList.List.Where(d => !IsLocalDevice(d)).ToList();
+            if (!checkedAzure.Any() || _mainWindowService.ShowMessageBox(Resources.Message_Info_DeleteAzureDevice) != true)
                 return;
+            var targets = checkedAzure.Where(d => d.DeviceDataCopy.IsMasterDeleteDevice()).ToList();
+            if ((await AzureUpdateProcessDeviceListAsync(checkedAzure.Except(targets).ToList(), RegisterStatus.MasterDelete).ConfigureAwait(true)).Item1 != UpdateAzureDeviceResult.Succeed)
+                _mainWindowService.ShowErrorDialog(Resources.Message_Error_DeleteAzureDeviceFailed, Application.Current.MainWindow);
             foreach (var g in targets.GroupBy(d => d.DeviceDataCopy.AzureProfile))
             {
                 var profile = Configuration.SectionAzureProfile.FirstOrDefault(p => p.ProfileName == g.Key);
