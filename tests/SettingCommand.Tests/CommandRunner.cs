@@ -87,7 +87,8 @@ namespace SettingCommand.Tests
                 RedirectStandardOutput = true,
                 RedirectStandardError = true,
             });
-            WaitForPort(80);
+            // Port 9100 is bound last, after the HTTPS certificate is made.
+            WaitForPort(9100);
         }
 
         /// <summary>
