@@ -46,6 +46,13 @@ namespace UmbrellaPF.Tests
             {
                 Thread.Sleep(200);
             }
+
+            // The web side comes up after SNMP; port 9100 is bound last, after the HTTPS certificate.
+            for (var i = 0; i < 50; i++)
+            {
+                try { using (new TcpClient(Address, 9100)) break; }
+                catch (SocketException) { Thread.Sleep(200); }
+            }
         }
 
         /// <summary>Whether an SNMP v2c get of sysObjectID with community "public" is answered on 127.0.0.1:161.</summary>
