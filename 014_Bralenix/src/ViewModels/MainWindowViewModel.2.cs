@@ -42,7 +42,7 @@ namespace Bralenix.ViewModels {
             if (dlg.ShowDialog() == CommonFileDialogResult.Ok) {
                 try {
                     // CSV作成
-                    var (exportable, message, csvStr) = CsvUtil.MakeDeviceListCsv(MakeDeviceDataExport(CheckedDeviceList.List.ToList()), Configuration.SectionDeviceListColumn.Items.ToList(), CsvUtil.DelimiterToString(Configuration.SectionPreferences.CsvDelimiter));
+                    var (exportable, message, csvStr) = CsvUtil.MakeDeviceListCsv(MakeDeviceDataExport(CheckedDeviceList.List.ToList()), Configuration.SectionDeviceListColumn.Items.ToList(), CsvUtil.GetCsvDelimiterFromConfig());
 
                     // When the CSV cannot be built, nothing is written and the message returned
                     // with the result is shown instead.

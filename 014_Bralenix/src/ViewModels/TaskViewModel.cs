@@ -370,11 +370,11 @@ namespace Bralenix.ViewModels
                             var loader = new ConfigurationFileLoader();
                             var result = loader.LoadDefaultConfigurationControl(oldConfig: this.Configuration);
 
-                            if (result.Item2)
+                            if (result.IsLoad)
                             {
                                 // A deep copy, so later changes to the loader's result cannot
                                 // reach this view model.
-                                this.Configuration = result.Item1.DeepCopy();
+                                this.Configuration = result.ControlInfo.DeepCopy();
                             }
                         });
             this.ShowSnackBarAction = showSnackBar;

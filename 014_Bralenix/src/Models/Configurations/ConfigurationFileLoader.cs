@@ -24,7 +24,7 @@ namespace Bralenix.Models.Configurations
         /// <param name="displayErrorMessageAction"> デフォルトコンフィグ読み込み失敗した場合に、何を表示するのか差し替えるメソッド </param>
         /// <param name="path"> 設定ファイルのパス </param>
         /// <returns> 読み込んだ設定ファイル、成功/失敗、失敗の原因 </returns>
-        public (ConfigurationControl, bool, string) LoadDefaultConfigurationControl(
+        public (ConfigurationControl ControlInfo, bool IsLoad, string) LoadDefaultConfigurationControl(
             Action<string, Window> displayErrorMessageAction = null, string path = "",
             ConfigurationControl oldConfig = null, Window windowToHide = null)
         {
