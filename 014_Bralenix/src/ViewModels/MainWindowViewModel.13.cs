@@ -40,14 +40,17 @@ namespace Bralenix.ViewModels
             await Task.Run(() =>
             {
                 drb.TasksTabViewModel.WorkingTaskList.Value.Clear();
-                // New device view models are appended under the write lock so readers of
-                // ExistDeviceList never see a partially built list.
+                // The lists are rebuilt from the notice under both write locks so readers never
+                // see a partially built list; each row forwards its changes (its check) as refresh does.
+                using (AzureDeviceListLock.Write())
                 DeviceListLock.Write(() =>
                 {
+                    drb.ExistDeviceList.Concat(drb.AllAzureDeviceList).ToList().ForEach(device => device.DisposeIObservable());
+                    drb.ExistDeviceList.Clear();
+                    drb.AllAzureDeviceList.Clear();
                     foreach (var x in list)
                     {
-                        drb.ExistDeviceList.Add(new DeviceDataVm(x)
-                            { ConfigurationDisplayName = drb.GetConfigurationDisplayName(x.DeviceMasterSettingsProfileId) });
+                        drb.AddDevice(drb.CreateDeviceDataVm(x));
                     }
                 });
             }).ConfigureAwait(true);
