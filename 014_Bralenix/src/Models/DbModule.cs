@@ -154,6 +154,7 @@ namespace Bralenix.Models {
           break;
 
             case DeviceActionScenarioData.ActionType.ChangeClientList:
+            case DeviceActionScenarioData.ActionType.ClientRefresh:
               UpdateClientListSubject.OnNext(true);
               break;
 

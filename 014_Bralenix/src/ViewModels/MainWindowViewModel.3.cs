@@ -149,9 +149,9 @@ namespace Bralenix.ViewModels
 				return;
 			}
 
-			// Only response commands are handled here. Any other command type falls through and
-			// shows nothing.
-			if (command.Type == CommandType.ResponseCommand)
+			// Only response commands and the service's notice that a scenario ended are handled
+			// here. Any other command type falls through and shows nothing.
+			if (command.Type == CommandType.ResponseCommand || (command.Type == CommandType.DataUpdateNotice && command.ScenarioId.HasValue))
 			{
 				// Tasks that TaskViewModel marks as hidden never show a notice. The check runs
 				// only when a subtype is present.
@@ -163,9 +163,11 @@ namespace Bralenix.ViewModels
 
 				switch (command.ActionType)
 				{
-					// This case and the next show the discover-finished text with the new-device
-					// count, where a missing AddDeviceNum counts as 0. IsSearching is cleared
-					// first so the search state ends together with the notice.
+					// These cases show the discover-finished text with the new-device count (a
+					// discovery or an add ends so), where a missing AddDeviceNum counts as 0.
+					// IsSearching is cleared first so the search state ends together with the notice.
+					case DeviceActionScenarioData.ActionType.Discover:
+					case DeviceActionScenarioData.ActionType.AddDeviceRemote:
 					case DeviceActionScenarioData.ActionType.FirmwareUpdateRequest:
 						IsSearching.Value = false;
 						DiscoverSnackBarSubjectOnNext(Resources.SNACKBAR_DISCOVER_FINISH, $"{command.AddDeviceNum.GetValueOrDefault()} {Resources.SNACKBAR_DISCOVER_FINISH_NEW_DEVICE}", Properties.Resources.Common_Button_Close);
@@ -174,6 +176,7 @@ namespace Bralenix.ViewModels
 						IsSearching.Value = false;
 						DiscoverSnackBarSubjectOnNext(Resources.SNACKBAR_DISCOVER_FINISH, $"{command.AddDeviceNum.GetValueOrDefault()} {Resources.SNACKBAR_DISCOVER_FINISH_NEW_DEVICE}", Properties.Resources.Common_Button_Close);
 						break;
+					case DeviceActionScenarioData.ActionType.Refresh:
 					case DeviceActionScenarioData.ActionType.ResponseRefresh:
 						IsSearching.Value = false;
 						DiscoverSnackBarSubjectOnNext(Resources.SNACKBAR_REFRESH_FINISH, string.Empty, Properties.Resources.Common_Button_Close);
