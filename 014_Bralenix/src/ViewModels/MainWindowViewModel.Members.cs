@@ -311,7 +311,7 @@ namespace Bralenix.ViewModels
         {
             GroupVm selected = SelectedSmartGroupIndex.Value != -1 ? SmartGroupList.Value.FirstOrDefault(x => x.IsSelect.Value)
                 : SelectedStaticGroupIndex.Value != -1 ? StaticGroupList.Value.Select(GetSelectedGroup).FirstOrDefault(x => x != null)
-                : SelectedAzureProfileIndex.Value != -1 ? AzureProfileList.Value.FirstOrDefault(x => x.IsSelect.Value)
+                : SelectedAzureProfileIndex.Value != -1 ? AzureProfileList.Value.Where(x => x.IsSelect.Value).Select(p => p.AzureConnectTypes.FirstOrDefault(t => t.IsSelect.Value) ?? (GroupVm)p).FirstOrDefault()
                 : null;
             List<DeviceDataVm> list;
             using (DeviceListLock.Read())
@@ -333,13 +333,11 @@ namespace Bralenix.ViewModels
             UpdateAllCheckStatus();
         }
 
+        /// <summary>The selected sub-group of g (second or third level), else g when it is selected.</summary>
         private static GroupVm GetSelectedGroup(StaticGroupVm g)
         {
-            if (g.IsSelect.Value)
-            {
-                return g;
-            }
-            return g.AzureConnectTypes.Value.Select(GetSelectedSubMenu).FirstOrDefault(x => x != null);
+            GroupVm sub = g.AzureConnectTypes.Value.Select(t => t.IsSelect.Value ? t : GetSelectedSubMenu(t)).FirstOrDefault(x => x != null);
+            return sub ?? (g.IsSelect.Value ? g : null);
         }
 
         /// <summary>Keeps the checked list, the "all checked" box and the delete button in step with the devices' check boxes.</summary>

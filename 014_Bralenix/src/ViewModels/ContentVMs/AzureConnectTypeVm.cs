@@ -35,6 +35,7 @@ namespace Bralenix.ViewModels.ContentVMs
             IsExpanded = new ReactiveProperty<bool>(false);
             SubMenu = new ReactiveCollection<AzureConnectTypeVm>();
             HeaderWithCount = Number.Select(n => $"{GroupName.Value} ({n})").ToReactiveProperty();
+            IsSelect.Subscribe(x => FilterDeviceSubject.OnNext(x));
         }
     }
 }

@@ -54,6 +54,7 @@ namespace Bralenix.ViewModels.ContentVMs
             {
                 new AzureConnectTypeVm(SubGroupType.Device, DeviceIdList.Value.ToList(), allDeviceIds, azureProfile.ProfileId, selectedType == SubGroupType.Device)
             };
+            AzureConnectTypes.ToList().ForEach(t => t.IsSelect.Where(x => x).Subscribe(_ => SetIsSelect(true)));
             UpdateAzureProfileInfo(azureProfile, azureOnline);
         }
 

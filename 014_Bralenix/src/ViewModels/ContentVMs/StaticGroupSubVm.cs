@@ -5,6 +5,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
+using System.Reactive.Linq;
 using System.Reactive.Subjects;
 using Umbrella.Common.Data.ConfigurationControl;
 
@@ -32,7 +33,7 @@ namespace Bralenix.ViewModels.ContentVMs
 
         public Action<bool> SetSubIsSelect { get; }
 
-        /// <summary>A group below parent; its own groups (the next level) come from subGroups, and selecting it reaches the parent through setParentIsSelect.</summary>
+        /// <summary>A group below parent; its own groups (the next level) come from subGroups, and selecting it selects the top-level group through setParentIsSelect.</summary>
         public StaticGroupSubVm(GroupVm parent, ConfigurationSectionStaticGroup group, List<ConfigurationSectionStaticGroup> subGroups, List<string> allDeviceIds,
             Action<bool> setParentIsSelect, StaticGroupSubNoteType noteType)
             : base(noteType, group, group.GroupName, group.DeviceId, allDeviceIds, group.Id)
@@ -42,7 +43,14 @@ namespace Bralenix.ViewModels.ContentVMs
             IsExpanded = new ReactiveProperty<bool>(group.ShowMenu == "yes");
             HeaderWithCount = new ReactiveProperty<string>(GroupName.Value + " " + Number.Value);
             SubMenu = new ReactiveProperty<ObservableCollection<StaticGroupSubVm>>(new ObservableCollection<StaticGroupSubVm>(
-                subGroups.Select(g => new StaticGroupSubVm(this, g, new List<ConfigurationSectionStaticGroup>(), allDeviceIds, x => IsSelect.Value = x, StaticGroupSubNoteType.Three))));
+                subGroups.Select(g => new StaticGroupSubVm(this, g, new List<ConfigurationSectionStaticGroup>(), allDeviceIds, setParentIsSelect, StaticGroupSubNoteType.Three))));
+            // Selecting the node selects its top-level group too, and the device list shows the node's devices.
+            IsSelect.Subscribe(x =>
+            {
+                if (x) SetSubIsSelect(true);
+                FilterDeviceSubject.OnNext(x);
+            });
+            IsExpanded.Skip(1).Subscribe(x => NotificationShowMenu.OnNext(x));
         }
 
         protected override void ModifyDeviceNumber()
