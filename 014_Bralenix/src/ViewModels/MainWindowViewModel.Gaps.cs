@@ -225,8 +225,9 @@ namespace Bralenix.ViewModels
                 case CreateTaskType.Export: DeviceExport(); break;
                 case CreateTaskType.TransferredFilesExport: TransferredFilesExport(); break;
                 case CreateTaskType.AddToGroups: OpenAddToGroupsDialog(); break;
-                case CreateTaskType.DeleteDevice:
-                case CreateTaskType.DeleteDeviceFromAzure: OnDeleteDevice_Work(null); break;
+                case CreateTaskType.RemoveFromThisGroup: RemoveFromThisGroup(); break;
+                case CreateTaskType.DeleteDevice: OnDeleteDevice_Work(null); break;
+                case CreateTaskType.DeleteDeviceFromAzure: return DeleteDeviceFromAzureAsync();
                 case CreateTaskType.OpenEws: OpenWebPage(); break;
                 case CreateTaskType.RestoreDeletedAzureDevice: return AzureUpdateProcessDeviceListAsync(CheckedDeviceList.List.ToList(), RegisterStatus.None);
                 default: return AddTask(type, null, null, true);
@@ -240,6 +241,24 @@ namespace Bralenix.ViewModels
             var (res, selectedItems) = _mainWindowService.OpenAddToGroupsDialog(StaticGroupList.Value.Cast<StaticGroupBaseVm>().ToList());
             if (res)
                 selectedItems.ForEach(g => AddDeviceToSmartGroup((g, CheckedDeviceList.List.ToList())));
+        }
+
+        /// <summary>The checked devices leave the selected static group and the groups below it, which are saved as adding saves them.</summary>
+        private void RemoveFromThisGroup()
+        {
+            if (SelectedStaticGroupIndex.Value == -1 || !(StaticGroupList.Value.Select(GetSelectedGroup).FirstOrDefault(x => x != null) is StaticGroupBaseVm group))
+                return;
+            var ids = CheckedDeviceList.List.Select(d => d.MachineId.Value).ToList();
+            var below = group is StaticGroupVm top ? top.AzureConnectTypes.Value.SelectMany(s => s.SubMenu.Value.Prepend(s)) : ((StaticGroupSubVm)group).SubMenu.Value;
+            foreach (var g in below.Cast<StaticGroupBaseVm>().Prepend(group))
+            {
+                ids.ForEach(g.RemoveDevice);
+                g.DeviceIdList.ForceNotify();
+                if (g.NoteType == StaticGroupSubNoteType.Two) SetGroupInfo(Configuration.SectionStaticGroupSub, g.GetGroupInfo());
+                else if (g.NoteType == StaticGroupSubNoteType.Three) SetGroupInfo(Configuration.SectionStaticGroupSubSub, g.GetGroupInfo());
+            }
+            StaticGroupList.ForceNotify();
+            FilterDevice();
         }
 
         /// <summary>The web page of each checked device opens in the browser.</summary>
