@@ -107,6 +107,8 @@ namespace Bralenix.ViewModels
         public ReactiveCommand HideDeviceListCommand { get; } = new ReactiveCommand();
         public ReactiveCommand<object> ApplicationSettingsCommand { get; } = new ReactiveCommand<object>();
         public ReactiveCommand<object> StaticGroupShowCommand { get; } = new ReactiveCommand<object>();
+        /// <summary>Devices dropped on a static group (DropItemToGroupBehavior) join it as the add-to-groups action adds them.</summary>
+        public ReactiveCommand<(StaticGroupBaseVm, List<DeviceDataVm>)> AddDeviceToGroupCommand { get; } = new ReactiveCommand<(StaticGroupBaseVm, List<DeviceDataVm>)>();
 
         public MainWindowViewModel(MainWindowService mainWindowService, IMainWindowPageNavigator pageNavigator,
             Subject<bool> closeSplashSubject, ConfigurationControl config)
@@ -194,6 +196,7 @@ namespace Bralenix.ViewModels
             _subscriptions.Add(DeleteDeviceContextCommand.Subscribe(OnDeleteDevice_Work));
             _subscriptions.Add(ToggleLeftSideCommand.Subscribe(_ => ToggleLeftSide()));
             _subscriptions.Add(ActionCommand.Subscribe(OnAction));
+            _subscriptions.Add(AddDeviceToGroupCommand.Subscribe(AddDeviceToSmartGroup));
             _subscriptions.Add(UpdateAzureProfileCommand.Subscribe(UpdateAzureProfile));
             _subscriptions.Add(DeleteAzureProfileCommand.Subscribe(DeleteAzureProfileAction));
             _subscriptions.Add(ExportAzureFilesCommand.Subscribe(ExportAzureFilesAction));
