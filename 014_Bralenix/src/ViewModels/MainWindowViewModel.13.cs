@@ -192,9 +192,9 @@ namespace Bralenix.ViewModels
             // all settings are applied.
             var closeSubj = new Subject<bool>();
 
-            // The dialog is started on a thread-pool task and is not awaited, so applying the
-            // settings continues at once.
-            _ = Task.Run(() => { this.drb._mainWindowService.ShowWaitingDialog(closeSubj, false); });
+            // The dialog is opened through the dispatcher (WPF needs the UI thread) from a task
+            // that is not awaited, so applying the settings continues at once.
+            _ = Task.Run(() => System.Windows.Application.Current.Dispatcher.Invoke(() => this.drb._mainWindowService.ShowWaitingDialog(closeSubj, false)));
 
             await this.drb.UpdateApplicationSettingAsync(s.settings).ConfigureAwait(true);
 
