@@ -6,7 +6,7 @@ using Bralenix.ViewModels;
 namespace Bralenix.Views
 {
     /// <summary>
-    /// Plain view; the code that opens it sets its view model as DataContext.
+    /// The code that opens it sets its view model as DataContext.
     /// </summary>
     public partial class ColumnGroupSettingsWindow : Window
     {

@@ -4,7 +4,7 @@ using System.Windows.Controls;
 namespace Bralenix.Views
 {
     /// <summary>
-    /// Plain view; the code that opens it sets its view model as DataContext.
+    /// The code that opens it sets its view model as DataContext.
     /// </summary>
     public partial class SelectedProfileDialog : Window
     {

@@ -3,7 +3,7 @@ using System.Windows;
 namespace Bralenix.Views
 {
     /// <summary>
-    /// Plain view; ApplicationSettingWindowService sets its view model as DataContext. Once loaded,
+    /// ApplicationSettingWindowService sets its view model as DataContext. Once loaded,
     /// the view model is handed the window (it turns off cut, copy and paste in the password boxes).
     /// </summary>
     public partial class SnmpV3SettingsDialog : Window

@@ -3,7 +3,7 @@ using System.Windows.Controls;
 namespace Bralenix.Views.Pages
 {
     /// <summary>
-    /// Plain view of a client task's details; its view model (InstantTaskDetailViewModel) is the DataContext.
+    /// Shows a client task's details; its view model (InstantTaskDetailViewModel) is the DataContext.
     /// </summary>
     public partial class ClientTaskDetailPage : Page
     {

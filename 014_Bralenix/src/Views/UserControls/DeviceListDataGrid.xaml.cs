@@ -67,18 +67,16 @@ namespace Bralenix.Views.UserControls
         }
 
         /// <summary>
-        /// A double click on a device opens its details; the transferred-file item of the menu
-        /// opens the files the selected device holds.
+        /// The details item of the menu opens the selected device's details; the transferred-file
+        /// item opens the files the selected device holds.
         /// </summary>
-        private void DeviceList_MouseDoubleClick(object sender, MouseButtonEventArgs e)
+        private void DeviceDetails_Click(object sender, RoutedEventArgs e)
         {
             if (DeviceList.SelectedItem is DeviceDataVm device)
             {
                 new MainWindowService().ShowDeviceDetailsWindow(device);
             }
         }
-
-        private void DeviceDetails_Click(object sender, RoutedEventArgs e) => DeviceList_MouseDoubleClick(sender, null);
 
         private void TransferredFiles_Click(object sender, RoutedEventArgs e)
         {
