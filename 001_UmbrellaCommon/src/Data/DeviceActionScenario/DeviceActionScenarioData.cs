@@ -46,7 +46,7 @@ namespace Umbrella.Common.Data.DeviceActionScenario
             // the end of a discovery, as the installer (012) reads DeviceDiscoveryProgressUpdate
             Completed,
             // used by 010 (the service): its own jobs, then the other names it gives the jobs above
-            ClientRefresh, ClientAllDiscovery, ClientReset, ClientSettingManagement, DiscoverClient, AddDeviceRemote,
+            ClientRefresh, ClientAllDiscovery, ClientReset, ClientSettingManagement, AddDeviceRemote,
             ImportApplicationData, BackupRestore, NotificationTest, DeviceLogManagement, DeviceMaster, DeviceListCsvUpload, DeviceList,
             OutputListManagement, UnrefreshedDevice, NoticeService, InstantConfiguration, DeploymentSettingsManagement,
             FactoryResetAndWriteBackup, RetrieveDeviceSettings, DeviceMasterSettings,
@@ -59,6 +59,8 @@ namespace Umbrella.Common.Data.DeviceActionScenario
             // the sub id (ActionTypeSubId, as ToInt()) of a certificate management run by hand; scheduled runs carry 1
             MngCertificateManual,
             Unknown = Other,
+            // the client refresh the programs ask for is the client discovery the service runs
+            DiscoverClient = ClientRefresh,
             Discovery = Discover, ActionTypeMainIdScan = Discover,
             AllRefresh = Refresh, DeviceDataRefresh = Refresh, DeviceStatusRefresh = Refresh,
             Log = DeviceLog, ActionTypeMainIdBack = DeviceLog, DeviceLogExport = DeviceLog, DeviceLogCollection = DeviceLog,
