@@ -66,23 +66,19 @@ namespace Umbrella.Common.Util
             return Regex.IsMatch(value, regex, ignoreCase ? RegexOptions.IgnoreCase : RegexOptions.None);
         }
 
-        /// <summary>A password using fewer than two kinds of characters (lower, upper, digit, symbol) is weak.</summary>
+        /// <summary>A password without letters, numbers and symbols (each at least once) is weak.</summary>
         public static bool IsMatchWithWeakPassword(string password)
         {
             var p = password ?? string.Empty;
-            var kinds = new[] { p.Any(char.IsLower), p.Any(char.IsUpper), p.Any(char.IsDigit), p.Any(c => !char.IsLetterOrDigit(c)) };
-            return kinds.Count(k => k) < 2;
+            return !(p.Any(char.IsLetter) && p.Any(char.IsDigit) && p.Any(c => !char.IsLetterOrDigit(c) && !char.IsWhiteSpace(c)));
         }
 
-        private static readonly HashSet<string> ProhibitedPasswords = new HashSet<string>(StringComparer.OrdinalIgnoreCase)
-        {
-            "access", "initpass", "password", "admin", "12345678"
-        };
+        private const string ProhibitedPasswordChars = "%\\+\" ";
 
-        /// <summary>Factory default and well-known passwords may not be set.</summary>
+        /// <summary>A password may not use %, \, +, " or spaces.</summary>
         public static bool IsProhibitedPassword(string password)
         {
-            return ProhibitedPasswords.Contains(password ?? string.Empty);
+            return (password ?? string.Empty).Any(c => ProhibitedPasswordChars.Contains(c) || char.IsWhiteSpace(c));
         }
 
         /// <summary>
