@@ -74,7 +74,9 @@ namespace Umbrella.PF.BusinessLogic.LightSolution
             }
             foreach (var dev in devs)
             {
-                dev.ActivatedFunctions = lsDevs.FirstOrDefault(x => x.DeviceId == dev.MachineId)?.ActiveFunctions;
+                var functions = lsDevs.FirstOrDefault(x => x.DeviceId == dev.MachineId)?.ActiveFunctions;
+                // An empty list from the server means no function is active.
+                dev.ActivatedFunctions = string.IsNullOrEmpty(functions) ? null : functions;
                 dev.ActivatedFunctionsUpdated = true;
             }
             return (true, devs);
