@@ -5,6 +5,7 @@ using System.Linq;
 using System.Threading;
 using Umbrella.Common.Data.Device;
 using Umbrella.Common.Data.Result;
+using Umbrella.Common.Util;
 using Umbrella.Common.Deployment;
 using Umbrella.PF.BusinessLogic.Deploy.Mapply;
 
@@ -40,7 +41,7 @@ namespace SettingCommand
             using (var cancellation = new CancellationTokenSource())
             {
                 Program.PostProcess(Umbrella.PF.BusinessLogic.CryptPjl.CryptPjl.SetCryptPjlData(
-                    result => Program.logger.WriteLine("State: " + result.Result),
+                    result => Program.logger.WriteLine("State: " + result.Result.GetDeclaredName()),
                     new List<DeviceData> { device },
                     option.FilePath,
                     option.SolutionProviderId,

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Threading;
 using Umbrella.Common.Data.Device;
 using Umbrella.Common.Data.Result;
+using Umbrella.Common.Util;
 using Umbrella.Common.Data.Snmp;
 using Umbrella.Common.Deployment;
 using Umbrella.PF.BusinessLogic.CustomUiDeploy;
@@ -170,7 +171,7 @@ namespace SettingCommand
             using (var cancellation = new CancellationTokenSource())
             {
                 Program.PostProcess(CustomUiDeploy.SetCustomUiDataWriteLock(
-                    result => Program.logger.WriteLine("State: " + result.Result),
+                    result => Program.logger.WriteLine("State: " + result.Result.GetDeclaredName()),
                     new List<DeviceData> { deviceData }, lockOn, option.CuiLockPassword, true, snmpConfig, cancellation.Token, useHttp).Result[0]);
             }
 

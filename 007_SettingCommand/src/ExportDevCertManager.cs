@@ -4,6 +4,7 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using Umbrella.Common.Data.Result;
+using Umbrella.Common.Util;
 using Umbrella.PF.BusinessLogic.Deploy.Mapply;
 using Umbrella.PF.Control.CertJob;
 
@@ -291,7 +292,7 @@ namespace SettingCommand
             switch (result)
             {
                 case CallbackResult.Success:
-                    Program.logger.WriteLine($"State: {result} - {profile}", true);
+                    Program.logger.WriteLine($"State: {result.GetDeclaredName()} - {profile}", true);
                     profile.OnNotify(result, isRecordTime);
                     if (hasSavedFiles)
                     {
@@ -304,14 +305,14 @@ namespace SettingCommand
                     }
                     break;
                 case CallbackResult.WaitResponse:
-                    Program.logger.WriteLine($"State: {result} - {profile}", true);
+                    Program.logger.WriteLine($"State: {result.GetDeclaredName()} - {profile}", true);
                     profile.OnNotify(result, isRecordTime);
                     // WaitResponse is only an interim state: no result row is written and HasError
                     // is left as it is.
                     return;
                 default:
                     // Error: WriteLine for error log.
-                    Program.logger.WriteLine($"State: {result} - {profile}", true);
+                    Program.logger.WriteLine($"State: {result.GetDeclaredName()} - {profile}", true);
                     profile.OnNotify(result, isRecordTime);
                     if (!string.IsNullOrEmpty(reason))
                     {

@@ -6,6 +6,7 @@ using System.Threading.Tasks;
 using Umbrella.Common.Data.Device;
 using Umbrella.Common.Data.Phoenix;
 using Umbrella.Common.Data.Result;
+using Umbrella.Common.Util;
 using Umbrella.Common.Deployment;
 using Umbrella.PF.BusinessLogic.Deploy.Mapply;
 using Umbrella.PF.Control.CertificationInfo;
@@ -187,12 +188,12 @@ namespace SettingCommand
                 // STARTED returns before the result file is written; only final outcomes are
                 // written out.
                 case CallbackResult.STARTED:
-                    Program.logger.WriteLine($"State: {result} - {profile}");
+                    Program.logger.WriteLine($"State: {result.GetDeclaredName()} - {profile}");
                     profile.OnNotify(result, isRecordTime);
                     return;
 
                 case CallbackResult.OK:
-                    Program.logger.WriteLine($"State: {result} - {profile}");
+                    Program.logger.WriteLine($"State: {result.GetDeclaredName()} - {profile}");
                     profile.OnNotify(result, isRecordTime);
 
                     // For OK, the detail is replaced only when a caller passes one explicitly.
@@ -204,7 +205,7 @@ namespace SettingCommand
                     break;
 
                 default:
-                    Program.logger.WriteLine($"State: {result} - {profile}");
+                    Program.logger.WriteLine($"State: {result.GetDeclaredName()} - {profile}");
                     profile.OnNotify(result, isRecordTime);
 
                     if (!string.IsNullOrEmpty(tmpResultDetail))

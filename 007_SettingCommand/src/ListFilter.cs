@@ -1,6 +1,7 @@
 using System;
 using System.Text;
 using Umbrella.Common.Data.Result;
+using Umbrella.Common.Util;
 using Umbrella.Common.Deployment;
 using Umbrella.PF.Control.PjlFilter;
 
@@ -28,14 +29,14 @@ namespace SettingCommand
                 var (result, response) = new Umbrella.PF.BusinessLogic.Send.Send().ReadPjl(deviceData, request, snmpConfig, 3, 3, isNodeName, true).Result;
                 if (result != CallbackResult.Success)
                 {
-                    Program.logger.WriteLine("Result: " + result);
+                    Program.logger.WriteLine("Result: " + result.GetDeclaredName());
                     return ExitCode.ToExitCode(result);
                 }
 
                 var match = ParsePjlfData.ValidatePjlFormat(Encoding.ASCII.GetString(response ?? Array.Empty<byte>()));
                 if (!match.Success)
                 {
-                    Program.logger.WriteLine("Result: " + CallbackResult.FileUnknownFormat);
+                    Program.logger.WriteLine("Result: " + CallbackResult.FileUnknownFormat.GetDeclaredName());
                     return ExitCode.ToExitCode(CallbackResult.FileUnknownFormat);
                 }
 

@@ -7,6 +7,7 @@ namespace SettingCommand
 	using System.Threading;
 	using System.Threading.Tasks;
 	using Umbrella.Common.Data.Result;
+	using Umbrella.Common.Util;
 	using Umbrella.Common.Deployment;
 	using Umbrella.PF.BusinessLogic.Deploy.Mapply;
 	using Umbrella.PF.Control.GetEmptyCertIds;
@@ -267,11 +268,11 @@ namespace SettingCommand
 			{
 				// Info only logs and updates state, so no result file line is written.
 				case CallbackResult.Info:
-					Program.logger.WriteLine("State: " + result.ToString() + " - " + profile);
+					Program.logger.WriteLine("State: " + result.GetDeclaredName() + " - " + profile);
 					profile.OnNotify(result, isRecordTime);
 					return;
 				case CallbackResult.Success:
-					Program.logger.WriteLine("State: " + result.ToString() + " - " + profile);
+					Program.logger.WriteLine("State: " + result.GetDeclaredName() + " - " + profile);
 					profile.OnNotify(result, isRecordTime);
 					if (resultDetail != null)
 					{
@@ -294,7 +295,7 @@ namespace SettingCommand
 					}
 					else
 					{
-						Program.logger.WriteLine("State: " + result.ToString() + " - " + profile);
+						Program.logger.WriteLine("State: " + result.GetDeclaredName() + " - " + profile);
 					}
 
 					profile.OnNotify(result, isRecordTime);

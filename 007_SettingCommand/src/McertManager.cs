@@ -5,6 +5,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using Umbrella.Common.Data.Device;
 using Umbrella.Common.Data.Result;
+using Umbrella.Common.Util;
 using Umbrella.Common.Deployment;
 using Umbrella.PF.BusinessLogic.Deploy.Mapply;
 using Umbrella.PF.Control.CertJob;
@@ -192,11 +193,11 @@ namespace SettingCommand
             switch (result)
             {
                 case CallbackResult.Success:
-                    Program.logger.WriteLine("State: " + result + " - " + profile, true);
+                    Program.logger.WriteLine("State: " + result.GetDeclaredName() + " - " + profile, true);
                     profile.OnNotify(result, isRecordTime);
                     break;
                 case CallbackResult.NowProcessing_CertJob:
-                    Program.logger.WriteLine("State: " + result + " - " + profile, true);
+                    Program.logger.WriteLine("State: " + result.GetDeclaredName() + " - " + profile, true);
                     profile.OnNotify(result, isRecordTime);
                     return;
                 // Every state other than Success and NowProcessing_CertJob counts as a failure and

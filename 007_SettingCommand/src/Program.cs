@@ -959,7 +959,7 @@ namespace SettingCommand
                 // deploy key's passwords take priority over --password.
                 result = deploy.DeployAsync(r =>
                     {
-                        logger.WriteLine("State: " + r.Result.ToString());
+                        logger.WriteLine("State: " + r.Result.GetDeclaredName());
                     },
                     new List<DeviceData> { deviceData },
                     deployKey?.DevicePassword ?? applyCommandOption.Password,
@@ -1214,7 +1214,7 @@ namespace SettingCommand
                         File.Delete(packageFilePath);
 
                     PostProcess(deploy.RetrieveAsync(
-                        (param) => { logger.WriteLine("State: " + param.Item1.Result.ToString()); },
+                        (param) => { logger.WriteLine("State: " + param.Item1.Result.GetDeclaredName()); },
                         new List<DeviceRetrieveProfile>() { retrieveProfile },
                         configuration,
                         cancellation.Token,
@@ -1228,7 +1228,7 @@ namespace SettingCommand
                     PostProcess(deploy.RetrieveAsync(
                         (umbrellaCallbackResult) =>
                         {
-                            logger.WriteLine("State: " + umbrellaCallbackResult.Item1.Result.ToString());
+                            logger.WriteLine("State: " + umbrellaCallbackResult.Item1.Result.GetDeclaredName());
                         },
                         new List<DeviceData>() { deviceData },
                         DeviceRetrieveProfile.OutputFileInfo.DestinationType.FilePath,
@@ -1422,7 +1422,7 @@ namespace SettingCommand
                 PostProcess(Reboot.DeviceRebootAsync(
                     (umbrellaCallbackResult) =>
                     {
-                        logger.WriteLine("State: " + umbrellaCallbackResult.Result);
+                        logger.WriteLine("State: " + umbrellaCallbackResult.Result.GetDeclaredName());
                     },
                     new List<DeviceData>() { deviceData },
                     password,
@@ -1538,7 +1538,7 @@ namespace SettingCommand
                 PostProcess(PasswordManage.ChangeInitialPasswordAsync(
                     (umbrellaCallbackResult) =>
                     {
-                        logger.WriteLine("State: " + umbrellaCallbackResult.Result.ToString());
+                        logger.WriteLine("State: " + umbrellaCallbackResult.Result.GetDeclaredName());
                     },
                     new List<DeviceData>() { deviceData },
                     targetPassword,

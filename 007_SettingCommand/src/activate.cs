@@ -7,6 +7,7 @@ using System.Runtime.CompilerServices;
 using Umbrella.Common.Data.ConfigurationControl;
 using Umbrella.Common.Data.Device;
 using Umbrella.Common.Data.Result;
+using Umbrella.Common.Util;
 
 using Umbrella.Common.Deployment;
 
@@ -231,7 +232,7 @@ namespace SettingCommand
             var lightSolutionMain = Program.GetLightSolutionMain();
             Action<UmbrellaCallbackResult> onNotifyFunc = (umbrellaCallbackResult) =>
             {
-                Program.logger.WriteLine($"State: {umbrellaCallbackResult.Result}", true);
+                Program.logger.WriteLine($"State: {umbrellaCallbackResult.Result.GetDeclaredName()}", true);
             };
             var result = lightSolutionMain.DoLightSolutionActivateWithCodeListAsync(
                             onNotifyFunc, new List<DeviceData> { device }, new List<string> { option.LicenseCode }, configuration, option.ActivateResult).Result[0];

@@ -233,7 +233,7 @@ namespace Umbrella.Common.Log
         /// <param name="logMessage">The logMessage value.</param>
         public static void Debug(LogCategory logCategory, string logMessage)
         {
-            LogMsg(LogLevel.Debug, string.Format("{0:G}", logCategory), logMessage);
+            LogMsg(LogLevel.Debug, logCategory.GetDeclaredName(), logMessage);
         }
 
         /// <summary>
@@ -243,7 +243,7 @@ namespace Umbrella.Common.Log
         /// <param name="logMessage">The logMessage value.</param>
         public static void Inform(LogCategory logCategory, string logMessage)
         {
-            LogMsg(LogLevel.Inform, string.Format("{0:G}", logCategory), logMessage);
+            LogMsg(LogLevel.Inform, logCategory.GetDeclaredName(), logMessage);
         }
 
         /// <summary>
@@ -253,7 +253,7 @@ namespace Umbrella.Common.Log
         /// <param name="formats">The format value.</param>
         public static void Inform(LogCategory logCategory, List<string> formats)
         {
-            LogMsg(LogLevel.Inform, string.Format("{0:G}", logCategory), formats);
+            LogMsg(LogLevel.Inform, logCategory.GetDeclaredName(), formats);
         }
 
         /// <summary>
@@ -263,7 +263,7 @@ namespace Umbrella.Common.Log
         /// <param name="logMessage">The logMessage value.</param>
         public static void Error(LogCategory logCategory, string logMessage)
         {
-            LogMsg(LogLevel.Error, string.Format("{0:G}", logCategory), logMessage);
+            LogMsg(LogLevel.Error, logCategory.GetDeclaredName(), logMessage);
         }
 
         /// <summary>
@@ -273,7 +273,7 @@ namespace Umbrella.Common.Log
         /// <param name="logMessage">The logMessage value.</param>
         public static void Warn(LogCategory logCategory, string logMessage)
         {
-            LogMsg(LogLevel.Warning, string.Format("{0:G}", logCategory), logMessage);
+            LogMsg(LogLevel.Warning, logCategory.GetDeclaredName(), logMessage);
         }
 
         /// <summary>
@@ -283,7 +283,7 @@ namespace Umbrella.Common.Log
         /// <param name="logMessage">The logMessage value.</param>
         public static void Fatal(LogCategory logCategory, string logMessage)
         {
-            LogMsg(LogLevel.Fatal, string.Format("{0:G}", logCategory), logMessage);
+            LogMsg(LogLevel.Fatal, logCategory.GetDeclaredName(), logMessage);
         }
 
         /// <summary>
@@ -293,7 +293,7 @@ namespace Umbrella.Common.Log
         /// <param name="logMessage">The logMessage value.</param>
         public static void Trace(LogCategory logCategory, string logMessage)
         {
-            LogMsg(LogLevel.Trace, string.Format("{0:G}", logCategory), logMessage);
+            LogMsg(LogLevel.Trace, logCategory.GetDeclaredName(), logMessage);
         }
 
         /// <summary>

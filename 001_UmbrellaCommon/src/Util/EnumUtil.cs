@@ -1,11 +1,21 @@
 using System;
 using System.ComponentModel;
+using System.Linq;
 using System.Reflection;
 
 namespace Umbrella.Common.Util
 {
     public static class EnumUtil
     {
+        /// <summary>
+        /// The name the value was first declared under; ToString gives any of the names that share
+        /// a value (CallbackResult, LogCategory), this one is printed and written to result files.
+        /// </summary>
+        public static string GetDeclaredName(this Enum value)
+        {
+            return value.GetType().GetFields(BindingFlags.Public | BindingFlags.Static).FirstOrDefault(f => value.Equals(f.GetValue(null)))?.Name ?? value.ToString();
+        }
+
         public static string GetDescription(this Enum value, bool isTop = false)
         {
             string enumStr = string.Empty;

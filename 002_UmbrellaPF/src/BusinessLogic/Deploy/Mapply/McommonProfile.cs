@@ -4,6 +4,7 @@ using System.Collections.ObjectModel;
 using System.Globalization;
 using Umbrella.Common.Data.Result;
 using Umbrella.Common.Deployment;
+using Umbrella.Common.Util;
 
 namespace Umbrella.PF.BusinessLogic.Deploy.Mapply
 {
@@ -47,7 +48,7 @@ namespace Umbrella.PF.BusinessLogic.Deploy.Mapply
             return false;
         }
         /// <summary>
-        /// Result codes without a listed text fall back to the enum name.
+        /// Result codes without a listed text fall back to the name the value was first declared under.
         /// </summary>
         public static string ConvertResultToMessage(CallbackResult result)
         {
@@ -69,7 +70,7 @@ namespace Umbrella.PF.BusinessLogic.Deploy.Mapply
                 case CallbackResult.Fail_NotAdminMode: return "Not Admin Mode";
                 case CallbackResult.Fail_CertificateNotFound: return "Specified certificate not found";
                 case CallbackResult.FirmwareIsUpToDate: return "Already registered";
-                default: return result.ToString();
+                default: return result.GetDeclaredName();
             }
         }
 
