@@ -19,7 +19,7 @@ namespace ConvertSettingLib.Tests
             Assert.Equal(0, result);
             var json = JObject.Parse(converted);
             Assert.Equal(4, (int)json["attributes"]["schema_revision"]);
-            var schema = await JsonSchema.FromJsonAsync(File.ReadAllText(Path.Combine("Schema", "setting_schema_rev4.json")));
+            var schema = await JsonSchema.FromJsonAsync(File.ReadAllText(Path.Combine("config", "setting_schema_rev4.json")));
             Assert.Empty(schema.Validate(json));
 
             // Rev1 -> Rev2: the fax preview moves, the screens go, the solution entries are keyed by

@@ -16,7 +16,7 @@ namespace Umbrella.PF.Control.Deploy
     {
         public static readonly string CONFIGDIR_NAME = "Config";
 
-        private const string SchemaDirName = "Schema";
+        private const string SchemaDirName = "config";
 
         /// <summary>
         /// Licence registration of the JSON schema library. This build validates schemas with
@@ -46,8 +46,8 @@ namespace Umbrella.PF.Control.Deploy
         }
 
         /// <summary>
-        /// The schema file of a revision: under folder, or the Schema folder beside the program
-        /// when folder is null.
+        /// The schema file of a revision: under folder, or the config folder beside the program
+        /// (where updateschema writes them) when folder is null.
         /// </summary>
         public static string GetSchemaPath(string folder, SchemaDefinition.RevisionNumber revision)
         {
