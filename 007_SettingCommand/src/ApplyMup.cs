@@ -131,12 +131,26 @@ namespace SettingCommand
             }
 
             /// <summary>
-            /// Confirms each row: its device is found and answers (SearchDevice writes the rows
-            /// whose device is not found).
+            /// Confirms each row: its device reports itself registered (SearchDevice writes the rows
+            /// whose device is not found); otherwise the row gives the state, or for an unregistered
+            /// device the error of its last registration.
             /// </summary>
             internal void Confirm(List<MmupProfile> profiles)
             {
-                SearchDevices(profiles).ForEach(t => OnNotify(t.profile, CallbackResult.Success));
+                var mup = new MicrosoftUniversalPrint();
+                SearchDevices(profiles).ForEach(t =>
+                {
+                    var (result, status, error) = mup.GetRegistrationStatusAsync(t.device, t.useNodeName).Result;
+                    var resultObject = (MupResultObject)t.profile.ResultObject;
+                    resultObject.Error = error;
+                    if (result != CallbackResult.Success || status == ZenleVikRegistrationStatus.Registered)
+                    {
+                        OnNotify(t.profile, result);
+                        return;
+                    }
+
+                    WriteResultAction(t.profile, status == ZenleVikRegistrationStatus.Unregistered ? resultObject.GetErrorString() : status.ToString());
+                });
             }
         }
 
@@ -207,7 +221,7 @@ namespace SettingCommand
 
     /// <summary>
     /// Entry point of the confirmup command: checks the devices of the profile for Universal Print
-    /// registration (found and answering), writing one result row each.
+    /// registration (the state each device reports), writing one result row each.
     /// </summary>
     internal static class ConfirmMup
     {

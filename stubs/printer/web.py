@@ -405,9 +405,14 @@ class Handler(BaseHTTPRequestHandler):
         return self._send(200, {"session_id": int(sid)})
 
     def _mup(self, what, verb, query, body):
-        """Cloud registration: an approval token, the registration under it, its job, deletes."""
+        """Cloud registration: an approval token, the registration under it, its job, deletes.
+        GET registration answers the registration state (0 unregistered, 4 registered) and the
+        error of the last registration; a job whose content is not a JSON object fails (-8)."""
         st = self.state
         mup = st.__dict__.setdefault("mup", {})
+        if what == "registration" and verb == "GET":
+            return self._send(200, {"status": st.__dict__.get("mup_status", 0),
+                                    "error_code": st.__dict__.get("mup_error", 0)})
         if what == "approval_token" and verb == "POST":
             mup["approval"] = "A%d" % (len(st.jobs) + 1)
             return self._send(200, {"error_code": 0, "approval_token": mup["approval"]})
@@ -425,7 +430,12 @@ class Handler(BaseHTTPRequestHandler):
             if verb == "DELETE":
                 mup.pop("auth", None)
                 return self._send(200, {})
-            return self._send(200, {"status": 0, "error_code": 2})
+            try:
+                ok = isinstance(json.loads(mup["content"]), dict)
+            except ValueError:
+                ok = False
+            st.mup_status, st.mup_error = (4, 0) if ok else (0, 8)
+            return self._send(200, {"status": 0 if ok else -8, "error_code": 2})
         return self._send(404, {"error": "not found"})
 
     def _settings_json(self, keys=None):

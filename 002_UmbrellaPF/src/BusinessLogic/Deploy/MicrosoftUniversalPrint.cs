@@ -13,6 +13,7 @@ using Umbrella.PF.Control.Deploy.Extensions;
 using Umbrella.Common.Log;
 using Umbrella.Common.Data.Log;
 using Umbrella.Common.Data.Device;
+using Umbrella.PF.Control.Deploy.ADKCorePCL.src.ADKCore.Shared.DataControl.serio;
 using static Umbrella.PF.Control.Deploy.MupRegisterCommander;
 
 namespace Umbrella.PF.BusinessLogic.Deploy
@@ -101,6 +102,34 @@ namespace Umbrella.PF.BusinessLogic.Deploy
 			RegisterCallbackAction?.Invoke(result);
 			RegisterResults.Add(result);
 		}
+		/// <summary>
+		/// Asks the device for its Universal Print registration state and the error of its last
+		/// registration (through the web API, as the registration); a device that cannot be asked
+		/// gives the registration's connection or authentication result.
+		/// </summary>
+		public async Task<(CallbackResult result, ZenleVikRegistrationStatus status, ZenleVikRegistrationError error)> GetRegistrationStatusAsync(DeviceData device, bool useNodeName)
+		{
+			if (!IsSupported(device)) return (CallbackResult.UNSUPPORTED_MODEL, ZenleVikRegistrationStatus.Unregistered, ZenleVikRegistrationError.NoError);
+			var deviceProfile = device.ToDeviceProfile();
+			if (device.CommunicationType == CommunicationType.NET) deviceProfile.Interface.IPAddress = IpUtil.ResolveName(device, useNodeName, false);
+			var sessionId = Guid.NewGuid().ToString();
+			try
+			{
+				var port = (await PhoenixPortController.CreatePhoenixPortController(sessionId, deviceProfile, "admin").ConfigureAwait(false)).Item1;
+				if (port == null) return (CallbackResult.MupRegister_NcpUsOpenPortError, ZenleVikRegistrationStatus.Unregistered, ZenleVikRegistrationError.NoError);
+				var (status, error) = await port.Controller.GetRegistrationStatusAsync().ConfigureAwait(false);
+				return (CallbackResult.Success, (ZenleVikRegistrationStatus)status, (ZenleVikRegistrationError)error);
+			}
+			catch (BrSerioIOException ex)
+			{
+				return (ex.getErrorType() == BrSerioIOException.ErrorType.Unauthorized ? CallbackResult.MupRegister_DeviceAuthError : CallbackResult.MupRegister_NcpUsOpenPortError, ZenleVikRegistrationStatus.Unregistered, ZenleVikRegistrationError.NoError);
+			}
+			finally
+			{
+				PhoenixSessionManager.Instance.RemoveSessionObject(sessionId);
+			}
+		}
+
 		private bool IsSupported(DeviceData device)
 		{
 			// Only non-null devices of this maker whose model is known are supported.

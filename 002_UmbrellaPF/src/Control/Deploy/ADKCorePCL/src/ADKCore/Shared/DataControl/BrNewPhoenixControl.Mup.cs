@@ -13,7 +13,8 @@ namespace Umbrella.PF.Control.Deploy.ADKCorePCL.src.ADKCore.Shared.DataControl
     /// <summary>
     /// The device's cloud registration (MUP) over its web API: the device hands out an approval
     /// token, takes the registration content under it and answers an auth token, reports the
-    /// registration job's status, and deletes the job and the token again.
+    /// registration job's status, and deletes the job and the token again. It also reports its
+    /// registration state (ZenleVikRegistrationStatus) with the error of its last registration.
     /// </summary>
     public partial class BrNewPhoenixControl
     {
@@ -52,6 +53,12 @@ namespace Umbrella.PF.Control.Deploy.ADKCorePCL.src.ADKCore.Shared.DataControl
         public Task<(bool success, int statusCode)> DeleteApprovalTokenAsync(string approvalToken)
         {
             return DeleteMupAsync(BrTool.Set(URL_MUP("approval_token"), "approval_token", approvalToken));
+        }
+
+        public async Task<(int status, int errorCode)> GetRegistrationStatusAsync()
+        {
+            var json = await ExecuteMupAsync("GET", URL_MUP("registration"), null).ConfigureAwait(false);
+            return ((int?)json["status"] ?? 0, (int?)json["error_code"] ?? 0);
         }
 
         /// <summary>A failed delete is reported by its HTTP status (-1 without an answer), never thrown.</summary>

@@ -31,6 +31,7 @@ namespace Umbrella.PF.Control.Deploy.ADKCorePCL.src.ADKCore.Shared.DataControl
         Task<(int status, int errorCode)> GetJobStatusAsync(string approvalToken, string authToken);
         Task<(bool success, int statusCode)> DeleteJobIdAsync(string approvalToken, string authToken);
         Task<(bool success, int statusCode)> DeleteApprovalTokenAsync(string approvalToken);
+        Task<(int status, int errorCode)> GetRegistrationStatusAsync();
     }
 
     /// <summary>A failed exchange with the device's web API; the code is the HTTP status when there was one.</summary>
