@@ -279,19 +279,13 @@ namespace Umbrella.Common.Data.Result
         // used by 002 (CryptPJL: the device gave no challenge key)
         CrptErrChallenge,
         // the names 002's and 004's callers use for results above
-        DEVICE_NOT_FOUND = DeviceNotFound, ErrNotFndMachine = DeviceNotFound, Deploy_ResultMismatch = DeployComparisonFailed,
-        DownloadedPatchError = ServerProcesssingError, Error_InvalidParameter = InvalidParam, InvalidParameter = InvalidParam,
-        PARAMETER_NOT_SET = InvalidParam, FIRMUPDATE_AVAILABLE = NeedToUpdate, FIRMUPDATE_GENERIC_ERROR = Failure,
-        FIRMUPDATE_NOT_AVAILABLE = UpdatedAlready, FIRMUPDATE_UNEXPECTED_ERROR = UnexpectedError, Fail = Failure, Faile = Failure,
-        Fail_Busy = DeviceBusy, Fail_CertificateNotFound = NotFoundError, Fail_PasswordInconsistency = PasswordNotMatched,
-        INPROGRESS = Proceeding, InProgress = Proceeding, InvalidDeploymentProfileFileValue = InvalidDeployFile,
-        LOG_BODY_DATA_READ_ERROR = PjlfBodyError, LOG_DETECTION_DATA_NOT_FOUND = PjlfDetectDataError,
-        LOG_DEVICE_MEMORY_FULL_ERROR = PjlfDeviceMemoryFull, LOG_FILE_ACCESS_ERROR = PjlfFileAccessError,
-        LOG_HEADER_DATA_READ_ERROR = PjlfHeaderError, LOG_INVALID_DATA_RECEIVED = PjlfInvalidDataReceived,
-        LOG_ITEM_COUNT_ERROR = PjlfBodyRuleError, LOG_NOT_SET = PjlfNoFilterApplied, NoPermission = Permission,
-        NoResponseError = NoResponse, NoSupport_OperationNotPermitted = OperationNotPermitted, OtherModel = NotSupportedModel,
-        PACKAGE_EXTRACTION_FAILED = FileError, REGISTER_FAILED = MupRegister_Failed, UNSUPPORTED_MODEL = UnsupportedDevice,
-        WriteLocked = WriteLock,
+        Error_InvalidParameter = InvalidParam, InvalidParameter = InvalidParam, PARAMETER_NOT_SET = InvalidParam,
+        FIRMUPDATE_AVAILABLE = NeedToUpdate, FIRMUPDATE_GENERIC_ERROR = Failure,
+        FIRMUPDATE_NOT_AVAILABLE = UpdatedAlready, FIRMUPDATE_UNEXPECTED_ERROR = UnexpectedError, Fail = Failure,
+        Faile = Failure, Fail_Busy = DeviceBusy, Fail_CertificateNotFound = NotFoundError,
+        Fail_PasswordInconsistency = PasswordNotMatched, INPROGRESS = Proceeding, InProgress = Proceeding,
+        NoResponseError = NoResponse, NoSupport_OperationNotPermitted = OperationNotPermitted,
+        PACKAGE_EXTRACTION_FAILED = FileError, UNSUPPORTED_MODEL = UnsupportedDevice,
 
         // the installer's (012) import results
         NoError = Success,
@@ -487,5 +481,14 @@ namespace Umbrella.Common.Data.Result
         // used by 014's result converters: a client's results (UWF: its write filter)
         Waitting = Waiting, DeviceNotSupported = NotSupported,
         AlreadyApplied = 3800, RestartNeed, UwfAlreadyChangedError, UwfRebootRequired, UwfNotSupported, DeviceShutdown,
+        // the names 002's callers use for results declared above them here
+        DEVICE_NOT_FOUND = DeviceNotFound, ErrNotFndMachine = DeviceNotFound,
+        Deploy_ResultMismatch = DeployComparisonFailed, DownloadedPatchError = ServerProcesssingError,
+        InvalidDeploymentProfileFileValue = InvalidDeployFile, LOG_BODY_DATA_READ_ERROR = PjlfBodyError,
+        LOG_DETECTION_DATA_NOT_FOUND = PjlfDetectDataError, LOG_DEVICE_MEMORY_FULL_ERROR = PjlfDeviceMemoryFull,
+        LOG_FILE_ACCESS_ERROR = PjlfFileAccessError, LOG_HEADER_DATA_READ_ERROR = PjlfHeaderError,
+        LOG_INVALID_DATA_RECEIVED = PjlfInvalidDataReceived, LOG_ITEM_COUNT_ERROR = PjlfBodyRuleError,
+        LOG_NOT_SET = PjlfNoFilterApplied, NoPermission = Permission, OtherModel = NotSupportedModel,
+        REGISTER_FAILED = MupRegister_Failed, WriteLocked = WriteLock,
     }
 }
