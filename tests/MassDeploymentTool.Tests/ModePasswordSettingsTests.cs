@@ -12,9 +12,9 @@ namespace MassDeploymentTool.Tests
         [Theory]
         [InlineData("Ab1!", "Ab1!", "ERROR_PASSWORD_TOO_SHORT")]
         [InlineData("abcdefgh", "abcdefgh", "ERROR_PASSWORD_WEAK")]
-        [InlineData("Password", "Password", "ERROR_PASSWORD_PROHIBITED")]
-        [InlineData("Abcdefg1", "Abcdefg2", "ERROR_PASSWORD_MISMATCH")]
-        [InlineData("Abcdefg1", "Abcdefg1", null)]
+        [InlineData("Pass word1!", "Pass word1!", "ERROR_PASSWORD_PROHIBITED")]
+        [InlineData("Abcdefg1!", "Abcdefg2!", "ERROR_PASSWORD_MISMATCH")]
+        [InlineData("Abcdefg1!", "Abcdefg1!", null)]
         public void PreExecute_ReportsTheFirstBrokenRule(string password, string confirmed, string messageKey)
         {
             var mode = new ModePasswordSettings(_ => { });

@@ -1,6 +1,7 @@
 using System.IO;
 using Umbrella.Common.Data.Result;
 using Umbrella.Common.Deployment;
+using Umbrella.Common.Util.Deploy;
 using Xunit;
 
 namespace SettingCommand.Tests
@@ -196,10 +197,16 @@ namespace SettingCommand.Tests
                 runner.AgreeEula();
                 runner.StartPrinter();
 
-                var set = runner.Run("setpassword", "--ip", "127.0.0.1", "--newpassword", "Newpass123");
+                // Letters, numbers and symbols are required; %, \, +, " and spaces are refused.
+                Assert.Equal(Status(AppLayerResult.DetectedWeakPassword.ToExitCode()), runner.Run("setpassword", "--ip", "127.0.0.1", "--newpassword", "Newpass123").ExitCode);
+                var prohibited = runner.Run("setpassword", "--ip", "127.0.0.1", "--newpassword", "New pass1!");
+                Assert.Equal(Status(AppLayerResult.DetectedDeprecatedPassword.ToExitCode()), prohibited.ExitCode);
+                Assert.Contains("cannot use", prohibited.Output);
+
+                var set = runner.Run("setpassword", "--ip", "127.0.0.1", "--newpassword", "Newpass12!");
                 Assert.True(set.ExitCode == 0, set.Output);
 
-                var retrieve = runner.Run("retrieve", "--ip", "127.0.0.1", "--password", "Newpass123", "-o", Path.Combine(runner.Home, "device.dpk"));
+                var retrieve = runner.Run("retrieve", "--ip", "127.0.0.1", "--password", "Newpass12!", "-o", Path.Combine(runner.Home, "device.dpk"));
                 Assert.True(retrieve.ExitCode == 0, retrieve.Output);
             }
         }
@@ -252,6 +259,60 @@ namespace SettingCommand.Tests
                 Assert.True(code == 0, output);
                 Assert.Contains("PJL filter: data=PJL,name=\"\",command=read,status=0x00000000\nnocolor", output.Replace("\r", ""));
                 Assert.Contains("PCL filter:", output);
+
+                string profile = runner.Write("devices.csv", "IP Address\n127.0.0.1\n");
+                string result = Path.Combine(runner.Home, "result.csv");
+                var multi = runner.Run("listfilter", "--profile", profile, "--result", result);
+                Assert.True(multi.ExitCode == 0, multi.Output);
+                Assert.Matches("127.0.0.1,Success,\"PJL filter: [^\n]*nocolor", File.ReadAllText(result));
+            }
+        }
+
+        [Fact]
+        public void ConfirmUpReportsTheRegistrationBeforeAndAfterApplyUp()
+        {
+            using (var runner = new CommandRunner())
+            {
+                runner.AgreeEula();
+                runner.StartPrinter();
+                string devices = runner.Write("devices.csv", "IP Address,Password\n127.0.0.1,initpass\n");
+                string result = Path.Combine(runner.Home, "result.csv");
+                string registration = runner.Write("registration.json", "{\"tenant\":\"t1\"}");
+                string zipped = Path.Combine(runner.Home, "zipped.edpk"), plain = Path.Combine(runner.Home, "plain.edpk");
+                Assert.Equal(0, runner.Run("pack", "-o", zipped, "--packfiles", registration, "--password", "pkgpass1").ExitCode);
+                Assert.True(FilePackager.EncryptFileAsync(new FileInfo(registration), new FileInfo(plain), new FilePackager.EncryptInfo { Password = "pkgpass1" }).Result);
+                string Confirm()
+                {
+                    runner.Run("confirmup", "--profile", devices, "--result", result);
+                    return File.ReadAllText(result);
+                }
+                void ApplyUp(string package) => runner.Run("applyup", "--profile", runner.Write("apply.csv", "IP Address,Password,File Path,Package Password\n127.0.0.1,initpass," + package + ",pkgpass1\n"), "--result", result);
+
+                Assert.Contains("127.0.0.1,initpass,Error,\"Unregistered \"", Confirm());
+                // The stand-in refuses content that is not a JSON object (here the zip of a package).
+                ApplyUp(zipped);
+                Assert.Contains("127.0.0.1,initpass,Error,\"Unregistered - Registration failed. \"", Confirm());
+                ApplyUp(plain);
+                Assert.Contains("127.0.0.1,initpass,Success,Success", Confirm());
+            }
+        }
+
+        [Fact]
+        public void ApplyOfAFileForAnotherModelPrintsTheResultsOwnName()
+        {
+            using (var runner = new CommandRunner())
+            {
+                runner.AgreeEula();
+                runner.StartPrinter();
+                string setting = runner.Write("Setting.json", "{\"attributes\":{\"software_id\":\"pns_firmware\",\"model\":\"Other\"},\"settings\":{}}");
+                string package = Path.Combine(runner.Home, "other.dpk");
+                Assert.Equal(0, runner.Run("pack", "-o", package, "--packfiles", setting).ExitCode);
+
+                var (code, output) = runner.Run("apply", "--ip", "127.0.0.1", "--password", "initpass", "--file", package);
+
+                Assert.True(code == Status(CallbackResult.InvalidDeploySettingFile.ToExitCode()), output);
+                // Not InvalidSettingFile, another name of the same value.
+                Assert.Contains("Result: InvalidDeploySettingFile", output);
             }
         }
 
