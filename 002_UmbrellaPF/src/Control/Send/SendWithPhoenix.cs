@@ -28,7 +28,7 @@ namespace Umbrella.PF.Control.Send
             try
             {
                 using (var client = new SendWithPhoenix(null))
-                using (var response = HttpClient.GetAsync(IpUtil.GetUrl(address, "phoenix/capabilities", null)).Result)
+                using (var response = client.HttpClient.GetAsync(IpUtil.GetUrl(address, "phoenix/capabilities", null)).Result)
                 {
                     if (!response.IsSuccessStatusCode)
                     {
@@ -83,7 +83,7 @@ namespace Umbrella.PF.Control.Send
                     var path = dataType == DataType.Firmware ? "phoenix/firmware" : "phoenix/pjl";
                     var content = new ByteArrayContent(data);
                     content.Headers.ContentType = new MediaTypeHeaderValue("application/octet-stream");
-                    using (var response = HttpClient.PostAsync(IpUtil.GetUrl(address, path, null), content).Result)
+                    using (var response = client.HttpClient.PostAsync(IpUtil.GetUrl(address, path, null), content).Result)
                     {
                         var result = ConvertResult(response.StatusCode);
                         if (result != CallbackResult.Success)

@@ -45,7 +45,7 @@ namespace Umbrella.PF.Protocol.Phoenix
         /// <summary>
         /// Phoenix HTTP client.
         /// </summary>
-        protected static HttpClient HttpClient;
+        protected HttpClient HttpClient;
 
         /// <summary>
         /// HttpClientの辞書
