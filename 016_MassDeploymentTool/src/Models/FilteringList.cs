@@ -44,7 +44,8 @@ namespace MassDeploymentTool.Models
         public FilteringList(Func<T, string, bool> containsAction)
         {
             AllItemsList = _OriginalList.ToReadOnlyReactiveCollection(x => x);
-            ViewList = _ViewList.ToReadOnlyReactiveCollection(x => x);
+            // Rows the filter removes stay alive: they come back when the filter changes.
+            ViewList = _ViewList.ToReadOnlyReactiveCollection(x => x, disposeElement: false);
             ContainsAction = containsAction;
         }
 
