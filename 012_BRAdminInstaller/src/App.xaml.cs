@@ -126,10 +126,10 @@ namespace BRAdmin.Installer {
 
                 var checkResultFilePath = Path.GetTempPath () + @"folder_temp\checkresult.txt";
                 // Results are written as key=value lines. The folder_temp folder must already
-                // exist, since OpenWrite does not create directories.
+                // exist, since File.Create does not create directories.
                 if (!ret) {
 
-                    using (var resultFile = File.OpenWrite (checkResultFilePath)) {
+                    using (var resultFile = File.Create (checkResultFilePath)) {
                         var myByteArray = new UTF8Encoding (true).GetBytes ("check_result=no\n");
                         resultFile.Write (myByteArray, 0, myByteArray.Length);
                     }
@@ -160,7 +160,7 @@ namespace BRAdmin.Installer {
 
                 var lang = CommonUtil.ConvertUiLanguage2String (config.SectionPreferences.Lang);
 
-                using (var resultFile = File.OpenWrite (checkResultFilePath)) {
+                using (var resultFile = File.Create (checkResultFilePath)) {
                     var settings = "install_folder=" + installPath64Default +
                                    "\ndata_folder=" + dataPath +
                                    "\nshow_eula=" + config.SectionInstallation.ShowEula +
