@@ -129,8 +129,10 @@ namespace MassDeploymentTool.ViewModels
                             var deviceProfile = target .SettingProfile.DeviceInformation;
                             switch (umbrellaCallbackResult.Result)
                             {
-                                // Processing marks a start only; every other result is final and
-                                // counts toward completion.
+                                // Start, Proceeding and Processing mark a start only; every other
+                                // result is final and counts toward completion.
+                                case CallbackResult.Start:
+                                case CallbackResult.Proceeding:
                                 case CallbackResult.Processing:
                                     LogManager.Instance.RecordStartTime(deviceProfile);
                                     target.State.Value = UIState.Processing;
