@@ -85,6 +85,7 @@ namespace Umbrella.Common.Util
                 if (destinationDirectory.Exists == false)
                 {
                     destinationDirectory.Create();
+                    destinationDirectory.Refresh();
                     // Attributes are copied only when the destination is newly created; an
                     // existing folder keeps its own.
                     destinationDirectory.Attributes = sourceDirectory.Attributes;
