@@ -101,8 +101,8 @@ namespace Umbrella.BackgroundService
                         _config, _dataBasePath, scenario.CancellationTokenSource.Token, true, false);
 
                     // Immediate device scan execution execution completion (If you perform a cyclic device scan for asynchronous execution, set the status to Completed.)
-                    var asyncScanJobList = scenario.ScheduleParameterList.Where(x => x.Frequency == FrequencyType.Cyclic);
-                    // A scenario with any Cyclic schedule parameter is closed as Completed.
+                    var asyncScanJobList = scenario.ScheduleParameterList.Where(x => x.Frequency == FrequencyType.Cyclic || x.Frequency == FrequencyType.OneTime);
+                    // A scenario with any Cyclic or one-time schedule parameter is closed as Completed.
                     // Otherwise it goes back to Standby so it can be picked up again.
                     scenario.Status = asyncScanJobList.Any()
                         ? DeviceActionScenarioData.TaskStatus.Completed
@@ -347,9 +347,9 @@ namespace Umbrella.BackgroundService
                 catch (Exception ex)
                 {
                     Logger.Error(LogCategory.DiscoverProcessing, $"Instant Task Error {ex}");
-                    // Only a scenario this loop moved to Started is rolled back. Scenarios skipped
-                    // earlier keep their status.
-                    if (scenario != null && scenario.Status == DeviceActionScenarioData.TaskStatus.Started)
+                    // A scenario this loop moved to Started (or its job to Running) is ended as
+                    // failed. Scenarios skipped earlier keep their status.
+                    if (scenario != null && (scenario.Status == DeviceActionScenarioData.TaskStatus.Started || scenario.Status == DeviceActionScenarioData.TaskStatus.Running))
                     {
                         var actionParameter = JsonUtil.Deserialize<ActionParameter>(scenario.ActionParameter);
                         // DefaultValueDecision uses the client-side rollback, matching the

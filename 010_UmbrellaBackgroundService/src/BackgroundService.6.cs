@@ -28,7 +28,7 @@ namespace Umbrella.BackgroundService
     {
         /// <summary>
         /// Runs one pass over _scenarioList. With scheduleTimer false, only one-time tasks start:
-        /// those still Waiting, or on the first pass after startup any not yet Done. With
+        /// those still Waiting, or on the first pass after startup any that had not ended. With
         /// scheduleTimer true, recurring schedules are matched minute by minute since the last
         /// timer check.
         /// </summary>
@@ -75,9 +75,11 @@ namespace Umbrella.BackgroundService
                         continue;
                     }
 
+                    // A one-time task that had not ended when the service stopped runs again.
                     else if (_onStartCheck &&
                         param.Frequency == FrequencyType.OneTime &&
-                        scenario.Status != DeviceActionScenarioData.TaskStatus.Done)
+                        !new[] { DeviceActionScenarioData.TaskStatus.Done, DeviceActionScenarioData.TaskStatus.Completed,
+                            DeviceActionScenarioData.TaskStatus.Error, DeviceActionScenarioData.TaskStatus.Canceled }.Contains(scenario.Status))
                     {
                         DoScenario(scenario);
                         continue;

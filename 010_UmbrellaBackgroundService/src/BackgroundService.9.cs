@@ -400,6 +400,14 @@ namespace Umbrella.BackgroundService
                 taskLogData.DeviceResults.Add(deviceResult);
             });
             taskLogData.TargetDeviceNum = instantConfiguration.DeviceId.Count;
+            // An auto-configuration's log carries its result, which the task-log migration reads at every start.
+            if (scenario.ActionTypeMainId == DeviceActionScenarioData.ActionType.AutoConfiguration)
+            {
+                var profile = _autoConfigurationProfileList.FirstOrDefault(x => x.ProfileId == instantConfiguration.InstantTask?.DeviceActionCommon?.AutoConfiguration?.AutoConfigurationProfile);
+                MakeAutoConfigurationTaskLogData(taskLogData, profile ?? new Common.Data.AutoProvisioning.AutoConfigurationProfile(), devList);
+                taskLogData.ProfileId = profile?.ProfileId ?? taskLogData.ProfileId;
+                taskLogData.ProfileName = profile?.Name ?? taskLogData.ProfileName;
+            }
             // The log is Failed, and line 361 sets the task status to Failed. The scenario itself
             // is stored as Canceled at line 366.
             taskLogData.Status = Common.Data.TaskLog.TaskStatus.Failed;

@@ -48,7 +48,12 @@ namespace BackgroundService.Tests
                 key.SetValue("Customer Registry Uuid", _saved[2] ?? Guid.NewGuid().ToString());
             }
 
-            var start = new ProcessStartInfo("mono-service", $"-d:\"{DataFolder}\" -l:\"{_lock}\" \"{Path.Combine(bin, "BackgroundService.exe")}\"") { UseShellExecute = false };
+            Start();
+        }
+
+        public void Start()
+        {
+            var start = new ProcessStartInfo("mono-service", $"-d:\"{DataFolder}\" -l:\"{_lock}\" \"{Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "BackgroundService.exe")}\"") { UseShellExecute = false };
             start.EnvironmentVariables["MONO_IOMAP"] = "all";
             Process.Start(start).WaitForExit();
         }
@@ -57,7 +62,8 @@ namespace BackgroundService.Tests
 
         public string DataBase => Path.Combine(DataFolder, "user", "database", AppInfo.DbFileName);
 
-        public void Dispose()
+        /// <summary>Stops the service as the README does; the data folder stays.</summary>
+        public void Stop()
         {
             PlatformAccess.Instance.Dispose();
             if (File.Exists(_lock))
@@ -92,7 +98,11 @@ namespace BackgroundService.Tests
                 {
                 }
             }
+        }
 
+        public void Dispose()
+        {
+            Stop();
             using (var key = Registry.LocalMachine.CreateSubKey(AppInfo.Pro4RegistrySubPath))
             {
                 for (var i = 0; i < Names.Length; i++)
