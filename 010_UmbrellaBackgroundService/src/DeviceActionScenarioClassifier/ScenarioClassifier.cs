@@ -82,8 +82,9 @@ namespace Umbrella.BackgroundService.DeviceActionScenarioClassifier
                 case DeviceActionScenarioData.ActionType.RetrieveDeviceSettings when common?.RetrieveDeviceSettingFile != null:
                     return await RetrieveAsync(common.RetrieveDeviceSettingFile);
                 case DeviceActionScenarioData.ActionType.EditAndSendConfigFile when common?.RetrieveDeviceSettingFile != null:
-                    // The settings stay in memory (no file kept) and wait in the service for the setting file editor.
-                    common.RetrieveDeviceSettingFile.Output = common.RetrieveDeviceSettingFile.Output ?? System.IO.Path.Combine(System.IO.Path.GetTempPath(), System.IO.Path.GetRandomFileName() + Umbrella.Common.Data.Deploy.DeployData.EXT_EDPK);
+                    // The settings stay in memory (no file kept) and wait in the service for the setting file editor; each
+                    // device's .edpk passes through a folder of its own.
+                    common.RetrieveDeviceSettingFile.Output = common.RetrieveDeviceSettingFile.Output ?? System.IO.Directory.CreateDirectory(System.IO.Path.Combine(System.IO.Path.GetTempPath(), System.IO.Path.GetRandomFileName())).FullName;
                     var retrieved = await RetrieveAsync(common.RetrieveDeviceSettingFile);
                     foreach (var r in retrieved.OfType<ClientResult>().Where(c => c.Content != null))
                     {
@@ -118,8 +119,10 @@ namespace Umbrella.BackgroundService.DeviceActionScenarioClassifier
                     return DiscoveryAutomation.DiscoveryAutomation.ExecuteApplyProfile(ap.AutoConfigurationTask.ApplyProfile.ApplyActions, devs, config,
                         AppInfo.GetSettingIniPath(AppInfo.Pro4RegistrySubPath, "\\user"), dbPath);
                 case DeviceActionScenarioData.ActionType.CommonButtonPressActivate:
-                    // The programs open each device's remote panel at https:// + ExtendedParam.
-                    return devs.Select(dev => (UmbrellaCallbackResult)new CloudConnectionResult { MachineId = dev.MachineId, Result = CallbackResult.Success, ExtendedParam = dev.Ip }).ToList();
+                    // Each device's login with the task's password; the programs open the remote panel of a device that
+                    // let it in at https:// + ExtendedParam.
+                    return (await SnmpFunctionScenario.CheckDevicePasswordAsync(devs, password, config, useNodeName, max)).Select(r => (UmbrellaCallbackResult)new CloudConnectionResult
+                        { MachineId = r.MachineId, Result = r.Result, ExtendedParam = r.Result == CallbackResult.Success ? devs.First(d => d.MachineId == r.MachineId).Ip : null }).ToList();
                 case DeviceActionScenarioData.ActionType.DefaultValueDecision when scenario.ActionTypeSubId == (int)DeviceActionScenarioData.ClientSubType.RequestToDiscover:
                     await new Umbrella.BackgroundService.DeviceActionScenario.Discovery.DiscoveryScenario().DiscoveryScenarioAsync(config, dbPath, token, false, true).ConfigureAwait(false);
                     return (clientDataList ?? new List<ClientData>()).Select(client => new UmbrellaCallbackResult { ClientId = client.ClientId, Result = CallbackResult.Success }).ToList();

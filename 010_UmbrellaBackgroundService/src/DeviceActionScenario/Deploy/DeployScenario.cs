@@ -91,7 +91,7 @@ namespace Umbrella.BackgroundService.DeviceActionScenario.Deploy
                         resultList.Add(umbrellaCallbackResult.Item1);
                     }
                     pipe.Write(UmbrellaCommand.CreateScenarioIsRunningCommand(scenarioId, umbrellaCallbackResult.Item1).ToJson());
-                }, deviceDataList, Umbrella.PF.BusinessLogic.Deploy.DeviceRetrieveProfile.OutputFileInfo.DestinationType.FilePath, outputFilePath, config, cancelToken, bUseNodeName, items,
+                }, deviceDataList, Umbrella.PF.BusinessLogic.Deploy.DeviceRetrieveProfile.OutputFileInfo.DestinationType.DirectoryPath, outputFilePath, config, cancelToken, bUseNodeName, items,
                 devicePassword, false, null, deviceSpecificSettings, needOutputFile).ConfigureAwait(false);
 
             var countTrue = results.Count(item => item.Result == CallbackResult.Success);
