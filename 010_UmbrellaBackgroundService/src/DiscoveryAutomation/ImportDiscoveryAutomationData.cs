@@ -27,7 +27,7 @@ namespace Umbrella.BackgroundService.DiscoveryAutomation
             if (!File.Exists(zipFileFullPathName))
             {
                 Logger.Error(LogCategory.Service, "ZipFile does not exist");
-                return (false,CallbackResult.BadParameter,newDiscoveryAutomationDataName);
+                return (false,CallbackResult.ErrorNoImportZipFile,newDiscoveryAutomationDataName);
             }
 
             // A random folder name under the temp path keeps two imports running at once from

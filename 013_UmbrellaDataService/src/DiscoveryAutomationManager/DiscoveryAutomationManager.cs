@@ -118,15 +118,19 @@ namespace Umbrella.DataService.DiscoveryAutomationManager
 				return;
 			}
 
-			var queries = new List<string>();
-			foreach (var id in discoveryAutomationDataIds)
+			// The ids go as parameters: SQLite reads a double-quoted value as a column name.
+			try
 			{
-				// The id is a long, so only digits are interpolated and no escaping is applied.
-				var query = $"delete from {_tableName} where DiscoveryAutomationId = \"{id}\"";
-				queries.Add(query);
+				DbManager.DbManager.DbSemaphoreWait();
+				using (var db = _db.GetOpenConnection())
+				{
+					Dapper.SqlMapper.Execute(db, $"delete from {_tableName} where DiscoveryAutomationId = @id", discoveryAutomationDataIds.Select(id => new { id }));
+				}
 			}
-
-			_db.Execute(queries);
+			finally
+			{
+				DbManager.DbManager.DbSemaphoreRelease();
+			}
 		}
 
 		public void RemoveDiscoveryAutomationData(long discoveryAutomationDataId)
