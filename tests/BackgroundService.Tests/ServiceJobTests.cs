@@ -4,15 +4,20 @@ using System.IO;
 using System.IO.Compression;
 using System.Linq;
 using System.Text;
+using System.Threading;
 using System.Threading.Tasks;
 using Umbrella.Common.ApplicationCommunication.Command;
 using Umbrella.Common.ApplicationCommunication.PlatformAccess;
 using Umbrella.Common.Data.AutoProvisioning;
 using Umbrella.Common.Data.ConfigurationControl;
+using Umbrella.Common.Data.Deploy;
+using Umbrella.Common.Data.Device;
 using Umbrella.Common.Data.DeviceActionScenario;
 using Umbrella.Common.Data.DiscoveryAutomation;
 using Umbrella.Common.ServiceSetting;
 using Umbrella.Common.Util;
+using Umbrella.Common.Util.Deploy;
+using Umbrella.PF.BusinessLogic.Deploy;
 using Xunit;
 using ActionType = Umbrella.Common.Data.DeviceActionScenario.DeviceActionScenarioData.ActionType;
 
@@ -162,10 +167,13 @@ namespace BackgroundService.Tests
             Assert.NotEqual(-1, await PlatformAccess.Instance.ExportApplicationDataAsync(file));
             Assert.True(await Until(() => Task.FromResult(File.Exists(file))));
             Assert.True(await Until(() => LoggedAsync(ActionType.ApplicationExport)));
+            // Removed after the export: the import brings it back.
+            await PlatformAccess.Instance.RemoveDeviceAsync(new List<string> { await PrinterIdAsync() });
+            Assert.DoesNotContain(await PlatformAccess.Instance.GetDeviceAsync(), d => d.Serial == Serial);
 
             Assert.NotEqual(-1, await PlatformAccess.Instance.ImportApplicationDataAsync(file));
             Assert.True(await Until(() => LoggedAsync(ActionType.ApplicationImport)));
-            Assert.Contains((await PlatformAccess.Instance.GetDeviceAsync()), d => d.Serial == Serial);
+            Assert.True(await Until(async () => (await PlatformAccess.Instance.GetDeviceAsync())?.Any(d => d.Serial == Serial) == true));
         }
 
         [Fact]
@@ -205,7 +213,15 @@ namespace BackgroundService.Tests
                 openssl.WaitForExit();
             }
 
-            var profile = new ManageCertificateProfile { Name = "certs", DevicePassword = "initpass", DeviceCertificateFile = pem };
+            // The printer's certificate of that name, due for renewal.
+            var printer = await PlatformAccess.Instance.GetDeviceAsync(new List<string> { id });
+            printer[0].DevicePassword = "initpass";
+            var request = Path.GetTempFileName();
+            File.WriteAllText(request, $"{{\"common_name\":\"BRN000001\",\"valid_date\":\"{DateTime.UtcNow.AddDays(5):yyyy-MM-ddTHH:mm:ssZ}\"}}");
+            await new Umbrella.PF.Control.CertJob.CertJob().CertJobAsync(null, new[] { new KeyValuePair<DeviceData, string>(printer[0], request) },
+                new ConfigurationControl().SectionSnmp.ConvertToSnmpConfig(), CancellationToken.None, Umbrella.Common.Data.Result.CertJobType.CreateSelfSignedCert, false);
+
+            var profile = new ManageCertificateProfile { Name = "certs", DevicePassword = "initpass", DeviceCertificateFile = pem, DaysRemaining = 10 };
             profile.TargetDeviceFilters.Add(new TargetDeviceFilter { Type = TargetDeviceFilterType.SerialNumber, Filter = Serial });
             using (var manager = new Umbrella.DataService.AutoProvisioningManager.ManageCertificateManager(_service.DataBase))
             {
@@ -215,6 +231,9 @@ namespace BackgroundService.Tests
             Assert.NotEqual(-1, await PlatformAccess.Instance.ManageCertificateAsync(profile.ProfileId));
 
             Assert.True(await Until(() => LoggedAsync(ActionType.ManageCertificate, Umbrella.Common.Data.TaskLog.TaskStatus.Completed)));
+            // Renewed from the profile's certificate, read back from the printer.
+            var certs = (await Umbrella.PF.BusinessLogic.CertificationInfo.ListCertInfoManager.ListCertInfoAsync(new ConfigurationControl(), printer, "initpass", 10)).Single();
+            Assert.Contains(certs.CertInfoToDeployList, c => c.CommonName == "BRN000001" && c.ExpireDate > DateTimeOffset.UtcNow.AddDays(29));
         }
 
         [Fact]
@@ -242,6 +261,25 @@ namespace BackgroundService.Tests
         public async Task SettingsEditedInTheEditorAreAppliedToThePrinter()
         {
             var id = await PrinterIdAsync();
+            // The printer's settings, written and read through the web API as the programs' deploy does.
+            var printer = (await PlatformAccess.Instance.GetDeviceAsync(new List<string> { id })).Single();
+            var deploy = new Deploy();
+            var options = new DeployOptions { NoReboot = true, WaitMsec = 100 };
+            Task SetLocationAsync(string location) => deploy.DeployAsync(null, new List<DeviceData> { printer }, "initpass",
+                new SettingFileData("l.json", Encoding.UTF8.GetBytes("{\"settings\":{\"general\":{\"location\":\"" + location + "\"}}}")),
+                new ConfigurationControl(), CancellationToken.None, false, null, options);
+            async Task<string> LocationAsync()
+            {
+                var output = Path.GetTempFileName();
+                await deploy.RetrieveAsync(null, new List<DeviceRetrieveProfile> { new DeviceRetrieveProfile(printer,
+                    new SettingFileData("q.json", Encoding.UTF8.GetBytes("{\"settings\":{\"general\":{}}}")),
+                    new DeviceRetrieveProfile.OutputFileInfo(DeviceRetrieveProfile.OutputFileInfo.DestinationType.FilePath, output)) },
+                    new ConfigurationControl(), CancellationToken.None, false, options: options);
+                var json = FilePackager.ExtractDpkData(File.ReadAllBytes(output)).Single(f => f.Name.EndsWith(".json")).ReadAllText();
+                return (string)Newtonsoft.Json.Linq.JObject.Parse(json).SelectToken("$.settings.general.location");
+            }
+
+            await SetLocationAsync("retrieved");
             Assert.NotEqual(-1, await PlatformAccess.Instance.BackupFileWithEditorAsync(new List<string> { id }, "initpass"));
 
             // As 011 reads them: gzip-compressed settings of the device.
@@ -258,11 +296,16 @@ namespace BackgroundService.Tests
             Assert.NotEmpty(settings);
             Assert.Equal(id, before.DeviceId);
 
+            // Changed on the printer after the retrieve: the apply puts the retrieved location back.
+            await SetLocationAsync("elsewhere");
+            Assert.Equal("elsewhere", await LocationAsync());
+
             // 011's apply: the settings sent back, then the service told to read its scenarios.
             Assert.True(await PlatformAccess.Instance.SetFileDataWithEditorAsync(before));
             PlatformAccess.Instance.UpdateScenario(false);
 
             Assert.True(await Until(() => LoggedAsync(ActionType.DeviceMaster, Umbrella.Common.Data.TaskLog.TaskStatus.Completed)));
+            Assert.Equal("retrieved", await LocationAsync());
         }
 
         [Fact]
