@@ -93,6 +93,14 @@ namespace Umbrella.BackgroundService
                     {
                         taskLogManager.MigrateSomeDetailToTaskLogData();
                     }
+
+                    // The imported database holds its own scenarios: the list is read from it afresh, so a
+                    // scenario added later is not taken for one of the replaced list with the same id.
+                    lock (_scenarioListLock)
+                    {
+                        _scenarioList.Clear();
+                        SetScheduleDataAndMore();
+                    }
                 }
 
                 // Runs for every result that returned normally, not only Ok, so failed imports are
