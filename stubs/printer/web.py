@@ -90,6 +90,15 @@ def _defaults(state):
         state.mib.setdefault(FIRMWARE_LIST % i, entry)
 
 
+def firmware_job(state, data):
+    """A firmware file that names its version (FIRMVER="x", as the firmware list does) is installed:
+    the firmware list and the firmware object then report that version."""
+    found = data.split(b'FIRMVER="', 1)[1].split(b'"', 1)[0].decode() if b'FIRMVER="' in (data or b"") else None
+    if found:
+        state.firmware = found
+        state.mib[FIRMWARE_LIST % 4] = 'FIRMVER="%s"' % found
+
+
 def pjlf_answer(state, text):
     """A PJL/PCL filter request (begin_header{data=..,name="..",command=..}end_header, then the
     filter): a write keeps the filter under its name, a read lists the names kept for its data;
@@ -289,6 +298,7 @@ class Handler(BaseHTTPRequestHandler):
                 return self._send(200, {"response": {"status": "done", "body": list(answer)}})
             if name == "firmware":
                 state.jobs.append(body)
+                firmware_job(state, body)
                 return self._send(200, {"response": {"status": "done"}})
             if name == "send":
                 state.jobs.append(body)
@@ -534,6 +544,7 @@ class Port9100(socketserver.BaseRequestHandler):
             pass
         with self.state.lock:
             self.state.jobs.append(data)
+            firmware_job(self.state, data)
             answer = pjl_answer(self.state, data)
         if answer:
             try:

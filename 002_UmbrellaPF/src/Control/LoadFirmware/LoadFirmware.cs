@@ -13,6 +13,7 @@ using System.Collections.Concurrent;
 using System.Configuration;
 using Umbrella.Common.Data.Device;
 using Umbrella.Common.Data.Log;
+using Umbrella.Common.Data.Phoenix;
 using Umbrella.Common.Data.Result;
 using Umbrella.Common.Data.Snmp;
 using Umbrella.Common.Data.Update;
@@ -32,6 +33,9 @@ namespace Umbrella.PF.Control.LoadFirmware
 {
   public class LoadFirmware
   {
+    /// <summary>What each device's web API takes (the firmware goes there when it takes firmware), by machine id.</summary>
+    private readonly Dictionary<string, PhoenixCapability> _capabilities = new Dictionary<string, PhoenixCapability>();
+
     public async Task<List<UmbrellaCallbackResult>> LoadFirmwareControl(Action<UmbrellaCallbackResult> callbackAction, List<DeviceData> deviceDataList, IWebProxy proxy, SnmpConfig snmp, CancellationToken cancelToken, bool bUseNodeName = true, int connectionMax = 1000)
     {
       List<UmbrellaCallbackResult> machineIdAndResultList = new List<UmbrellaCallbackResult>();
@@ -108,6 +112,7 @@ namespace Umbrella.PF.Control.LoadFirmware
       }
       if (deviceInformationsToUpdate.Count != 0)
       {
+        deviceDataList.ForEach(d => _capabilities[d.MachineId] = d.PhoenixCapability);
         List<UmbrellaCallbackResult> umbrellaCallbackResultList = await UpdateFirmware(callbackAction, deviceInformationsToUpdate, proxy, snmp, connectionMax).ConfigureAwait(false);
         machineIdAndResultList.AddRange(umbrellaCallbackResultList);
       }
@@ -168,17 +173,18 @@ namespace Umbrella.PF.Control.LoadFirmware
             string firmId = keyList[index2];
             Firmware firmware = firmIdAndFirmware[firmId];
             string fileName = Path.GetFileName(firmware.UpdateInformation.URL);
-            if (fileName == null)
+            string str = fileName == null ? null : Path.Combine(tempDirectoryPath, fileName);
+            if (str == null || !System.IO.File.Exists(str))
+            {
+              firmIdAndResult.Add(firmId, CallbackResult.ServerConnectionError);
               break;
-            string str = Path.Combine(tempDirectoryPath, fileName);
-            if (!System.IO.File.Exists(str))
-              break;
+            }
             CallbackResult callbackResult = CallbackResult.FIRMUPDATE_GENERIC_ERROR;
             switch (deviceInformation.CommunicationType)
             {
               case CommunicationType.Network:
                 SendFileToNetDevice sendFileToNetDevice = new SendFileToNetDevice();
-                callbackResult = await sendFileToNetDevice.SendFileForNetAsync(str, deviceInformation.IpAddress, deviceInformation.Password, snmp, null).ConfigureAwait(false);
+                callbackResult = await sendFileToNetDevice.SendFileForNetAsync(str, deviceInformation.IpAddress, deviceInformation.Password, snmp, _capabilities.TryGetValue(deviceInformation.MachineId, out var capability) ? capability : new PhoenixCapability()).ConfigureAwait(false);
                 break;
               case CommunicationType.USB:
                 SendDataToUsbDevice sendDataToUsbDevice = new SendDataToUsbDevice();
@@ -577,6 +583,8 @@ namespace Umbrella.PF.Control.LoadFirmware
 
     private static async Task<(List<DeviceInformation>, List<DeviceInformation>)> DownloadAllFirmwareFile(string downloadDirectoryPath, List<DeviceInformation> deviceInformationList, IWebProxy proxy)
     {
+      // Devices of one model need the same file: it is downloaded once, and each waits for that download.
+      ConcurrentDictionary<string, Lazy<Task<bool>>> downloads = new ConcurrentDictionary<string, Lazy<Task<bool>>>();
       (bool, DeviceInformation)[] valueTupleArray = await Task.WhenAll(deviceInformationList.Select(async deviceInformation =>
       {
         try
@@ -590,7 +598,7 @@ namespace Umbrella.PF.Control.LoadFirmware
               if (fileName != null)
               {
                 string downloadedFilePathName = Path.Combine(downloadDirectoryPath, fileName);
-                if (!System.IO.File.Exists(downloadedFilePathName) && !await Task.Run(() => ServerCommunicator.DownLoadFile(url, downloadedFilePathName, proxy)))
+                if (!await downloads.GetOrAdd(downloadedFilePathName, path => new Lazy<Task<bool>>(() => Task.Run(() => System.IO.File.Exists(path) || ServerCommunicator.DownLoadFile(url, path, proxy)))).Value)
                   return (false, deviceInformation);
               }
             }
