@@ -16,7 +16,7 @@ class Handler(BaseHTTPRequestHandler):
 
     def do_POST(self):
         body = json.loads(self.rfile.read(int(self.headers.get("Content-Length") or 0)) or b"{}")
-        path = self.path.split("?")[0].split("/activationtool/", 1)[-1]
+        path = self.path.split("?")[0].split("/activationtool/", 1)[-1].lstrip("/")
         reply = {"status": 7, "message": "invalid code"}
         if path == "devices/status":
             reply = {"status": 0, "devices": [{"activationId": d.get("activationId"), "tempId": "T" + d.get("activationId"), "message": "", "commandIds": []}

@@ -189,13 +189,7 @@ namespace Umbrella.PF.BusinessLogic.LightSolution
             var reports = new List<UmbrellaCallbackResult>();
             var lsReports = new List<LsFunctionReport>();
             var useNodeName = config.SectionDeviceTarget.TargetNetworkDestinationAddressUseNodename;
-            var read = ConvertDeviceDataToLsDevice(devices);
-            await Task.WhenAll(read.Select(d => ReadLsMibAsync(d, config.SectionSnmp.ConvertToSnmpConfig(), useNodeName))).ConfigureAwait(false);
-            for (var i = 0; i < devices.Count; i++)
-            {
-                devices[i].LsActivationModelName = read[i].LsActivationModelName;
-                devices[i].DeviceValidationId = read[i].DeviceValidationId;
-            }
+            await ReadLsValuesAsync(devices, config).ConfigureAwait(false);
             LsDeviceValidation.CheckLsSupport(collect, devices, ref reports, ref lsReports);
             var commonData = GetLsCommonData(config);
             var lsDevs = ConvertDeviceDataToLsDevice(devices.Where(d => results.All(r => r.MachineId != d.MachineId)).ToList());
@@ -241,6 +235,18 @@ namespace Umbrella.PF.BusinessLogic.LightSolution
                 {
                     report.Status = LsFunctionReport.ConvertCallbackResultToLsFunctionReportConst(result);
                 }
+            }
+        }
+
+        /// <summary>Each device's activation model name and validation id, read from the device, as the support check needs them.</summary>
+        public static async Task ReadLsValuesAsync(List<DeviceData> devices, ConfigurationControl config)
+        {
+            var read = ConvertDeviceDataToLsDevice(devices);
+            await Task.WhenAll(read.Select(d => ReadLsMibAsync(d, config.SectionSnmp.ConvertToSnmpConfig(), config.SectionDeviceTarget.TargetNetworkDestinationAddressUseNodename))).ConfigureAwait(false);
+            for (var i = 0; i < devices.Count; i++)
+            {
+                devices[i].LsActivationModelName = read[i].LsActivationModelName;
+                devices[i].DeviceValidationId = read[i].DeviceValidationId;
             }
         }
 

@@ -126,6 +126,7 @@ namespace Umbrella.BackgroundService.DeviceActionScenario.LightSolution
             }
 
             // Check Light Solution is supported or not
+            await LightSolutionMain.ReadLsValuesAsync(_targetDevs, config);
             LsDeviceValidation.CheckLsSupport(
                 callbackAction,
                 _targetDevs,
@@ -301,6 +302,7 @@ namespace Umbrella.BackgroundService.DeviceActionScenario.LightSolution
                 }
 
                 // Check Light Solution is supported or not
+                await LightSolutionMain.ReadLsValuesAsync(_targetDevs, config);
                 LsDeviceValidation.CheckLsSupport(
                     callbackAction,
                     _targetDevs,
