@@ -1,5 +1,6 @@
 namespace Umbrella.Common.Data.Result
 {
+    [System.Serializable]
     public class ClientResult : UmbrellaCallbackResult
     {
         /// <summary>

@@ -5,6 +5,7 @@ namespace Umbrella.Common.Data.Result
     /// <summary>
     /// Pairs a machine identifier with the outcome of a callback for that machine.
     /// </summary>
+    [System.Serializable]
     public class UmbrellaCallbackResult
     {
         public string MachineId { get; set; }
