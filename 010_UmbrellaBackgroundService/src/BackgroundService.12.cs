@@ -292,7 +292,7 @@ namespace Umbrella.BackgroundService
                 using (var deviceManager = new DeviceManager(_dataBasePath))
                     deviceDataList = deviceManager.GetDeviceList().Where(x => x.IsLocalDevice()).ToList();
 
-                List<Q> scenarioList = await Umbrella.PF.BusinessLogic.Azure.Azure.CreateScenarioFromAzureTableAsync(profile.TableUri, profile.BlobUri, ProxyHelper.CreateWebProxy(_config.SectionProxy), deviceDataList.Select(x => x.MachineId).ToList(), profile.ModeClientId);
+                List<Q> scenarioList = await Umbrella.PF.BusinessLogic.Azure.Azure.CreateScenarioFromAzureTableAsync(profile.TableUri, profile.BlobUri, ProxyHelper.CreateWebProxy(_config.SectionProxy), deviceDataList.Select(x => x.MachineId).Append(profile.ModeClientId).ToList(), profile.ModeClientId);
                                                      
                 Logger.Debug(LogCategory.UserRequest, string.Format("Get {0} instant task(s) from azure table", scenarioList.Count));
                 // With no new tasks, the database and the in-memory scenario list stay as they
@@ -311,6 +311,7 @@ namespace Umbrella.BackgroundService
                     // Reloaded scenarios get the Status and CancellationTokenSource of matching
                     // in-memory ones. Running scenarios therefore keep their state and can still
                     // be cancelled.
+                    var added = newList.OrderBy(n => n.DeviceActionScenarioId).Skip(newList.Count - scenarioList.Count).ToList();
                     newList.ForEach(scenario =>
                     {
                         var s = _scenarioList?.FirstOrDefault(x => x.DeviceActionScenarioId == scenario.DeviceActionScenarioId);
@@ -320,7 +321,12 @@ namespace Umbrella.BackgroundService
                             scenario.CancellationTokenSource = s.CancellationTokenSource;
                         }
                         else
+                        {
+                            // A task added now keeps the Azure rows it answers (stored in the order they came).
+                            var index = added.IndexOf(scenario);
+                            scenario.AzureTransactionIdList.AddRange(index < 0 ? new List<string>() : scenarioList[index].AzureTransactionIdList);
                             Logger.Debug(LogCategory.UserRequest, $"AddDeviceActionScenario Succeed. ScenarioId:{scenario.DeviceActionScenarioId}, MainId:{scenario.ActionTypeMainId}, SubId:{scenario.ActionTypeSubId}");
+                        }
                     });
 
                     // The list is swapped and checked under the same lock the timer uses.

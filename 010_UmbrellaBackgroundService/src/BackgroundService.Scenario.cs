@@ -200,8 +200,8 @@ namespace Umbrella.BackgroundService
         }
 
         /// <summary>
-        /// Runs an instant task on the requested clients. In ServerAzure mode no client data is
-        /// loaded locally, so the scenario receives an empty list.
+        /// Runs an instant task on the requested clients. A client PC (client mode) keeps no client
+        /// data, so the scenario receives an empty list.
         /// </summary>
         private async Task DoInstantTaskForClientAsync(DeviceActionScenarioData scenario)
         {
@@ -209,7 +209,7 @@ namespace Umbrella.BackgroundService
             var ap = JsonUtil.Deserialize<ActionParameter>(scenario.ActionParameter);
             var reqClientIds = ap.ClientId;
             var clientDataList = new List<ClientData>();
-            if (_config.SectionAzureConnect.Mode != ModeFilter.Master)
+            if (_config.SectionAzureConnect.Mode != ModeFilter.Client)
             {
                 using (ClientDataManager manager = new ClientDataManager(_dataBasePath))
                 {

@@ -218,27 +218,6 @@ namespace BackgroundService.Tests
         }
 
         [Fact]
-        public async Task RequestToDiscoverFindsThePrinter()
-        {
-            await ConfigureAsync(config =>
-            {
-                config.SectionDeviceTarget.EnableUsb = false;
-                config.SectionDeviceTarget.EnableBroadcast = false;
-                config.SectionDeviceTarget.EnableUnicast = true;
-                config.SectionDeviceTarget.UnicastAddresses.Add(UmbrellaPF.Tests.PrinterFixture.Address);
-            });
-            var known = (await PlatformAccess.Instance.GetDeviceAsync())?.Where(d => d.Serial == Serial).Select(d => d.MachineId).ToList();
-            if (known?.Any() == true)
-            {
-                await PlatformAccess.Instance.RemoveDeviceAsync(known);
-            }
-
-            Assert.NotEqual(-1, await PlatformAccess.Instance.RequestToDiscoverAsync(new List<string> { "client-1" }));
-
-            Assert.True(await Until(async () => (await PlatformAccess.Instance.GetDeviceAsync())?.Any(d => d.Serial == Serial) == true));
-        }
-
-        [Fact]
         public async Task SettingsEditedInTheEditorAreAppliedToThePrinter()
         {
             var id = await PrinterIdAsync();

@@ -120,9 +120,14 @@ namespace Umbrella.BackgroundService.DeviceActionScenarioClassifier
                 case DeviceActionScenarioData.ActionType.CommonButtonPressActivate:
                     // The programs open each device's remote panel at https:// + ExtendedParam.
                     return devs.Select(dev => (UmbrellaCallbackResult)new CloudConnectionResult { MachineId = dev.MachineId, Result = CallbackResult.Success, ExtendedParam = dev.Ip }).ToList();
-                case DeviceActionScenarioData.ActionType.DefaultValueDecision when scenario.ActionTypeSubId == (int)DeviceActionScenarioData.ClientSubType.RequestToDiscover:
+                case DeviceActionScenarioData.ActionType.DefaultValueDecision when scenario.ActionTypeSubId == (int)DeviceActionScenarioData.ClientSubType.RequestToDiscover
+                                                                               && config.SectionAzureConnect.Mode == ModeFilter.Client:
+                    // A client asked by the master (through Azure) discovers its devices, then answers its task rows by its client id.
+                    var clientProfile = config.SectionAzureProfile.First(p => !string.IsNullOrEmpty(p.ModeClientId));
                     await new Umbrella.BackgroundService.DeviceActionScenario.Discovery.DiscoveryScenario().DiscoveryScenarioAsync(config, dbPath, token, false, true).ConfigureAwait(false);
-                    return (clientDataList ?? new List<ClientData>()).Select(client => new UmbrellaCallbackResult { ClientId = client.ClientId, Result = CallbackResult.Success }).ToList();
+                    results.Add(new UmbrellaCallbackResult { MachineId = clientProfile.ModeClientId, ClientId = clientProfile.ModeClientId, Result = CallbackResult.Success });
+                    await Umbrella.PF.BusinessLogic.Azure.Azure.UpdateInstantTaskResultAsync(clientProfile.TableUri, ProxyHelper.CreateWebProxy(config.SectionProxy), scenario.AzureTransactionIdList, results, null).ConfigureAwait(false);
+                    return results;
                 case DeviceActionScenarioData.ActionType.DefaultValueDecision:
                     return await CloudConnectionScenario.DoClientTaskAsync(clientDataList ?? new List<ClientData>(), scenario, config, token).ConfigureAwait(false);
                 case DeviceActionScenarioData.ActionType.FirmwareUpdate:
