@@ -123,9 +123,14 @@ namespace Umbrella.BackgroundService.DeviceActionScenarioClassifier
                     // let it in at https:// + ExtendedParam.
                     return (await SnmpFunctionScenario.CheckDevicePasswordAsync(devs, password, config, useNodeName, max)).Select(r => (UmbrellaCallbackResult)new CloudConnectionResult
                         { MachineId = r.MachineId, Result = r.Result, ExtendedParam = r.Result == CallbackResult.Success ? devs.First(d => d.MachineId == r.MachineId).Ip : null }).ToList();
-                case DeviceActionScenarioData.ActionType.DefaultValueDecision when scenario.ActionTypeSubId == (int)DeviceActionScenarioData.ClientSubType.RequestToDiscover:
+                case DeviceActionScenarioData.ActionType.DefaultValueDecision when scenario.ActionTypeSubId == (int)DeviceActionScenarioData.ClientSubType.RequestToDiscover
+                                                                               && config.SectionAzureConnect.Mode == ModeFilter.Client:
+                    // A client asked by the master (through Azure) discovers its devices, then answers its task rows by its client id.
+                    var clientProfile = config.SectionAzureProfile.First(p => !string.IsNullOrEmpty(p.ModeClientId));
                     await new Umbrella.BackgroundService.DeviceActionScenario.Discovery.DiscoveryScenario().DiscoveryScenarioAsync(config, dbPath, token, false, true).ConfigureAwait(false);
-                    return (clientDataList ?? new List<ClientData>()).Select(client => new UmbrellaCallbackResult { ClientId = client.ClientId, Result = CallbackResult.Success }).ToList();
+                    results.Add(new UmbrellaCallbackResult { MachineId = clientProfile.ModeClientId, ClientId = clientProfile.ModeClientId, Result = CallbackResult.Success });
+                    await Umbrella.PF.BusinessLogic.Azure.Azure.UpdateInstantTaskResultAsync(clientProfile.TableUri, ProxyHelper.CreateWebProxy(config.SectionProxy), scenario.AzureTransactionIdList, results, null).ConfigureAwait(false);
+                    return results;
                 case DeviceActionScenarioData.ActionType.DefaultValueDecision:
                     return await CloudConnectionScenario.DoClientTaskAsync(clientDataList ?? new List<ClientData>(), scenario, config, token).ConfigureAwait(false);
                 case DeviceActionScenarioData.ActionType.FirmwareUpdate:
