@@ -125,7 +125,7 @@ namespace MassDeploymentTool.Tests
             var right = Row(Addresses[0], "initpass");
             var wrong = Row(Addresses[1], "wrongpass");
             var mode = new Mode();
-            mode.NewPassword.Value = mode.NewPasswordConfirmed.Value = "Abcdefg1";
+            mode.NewPassword.Value = mode.NewPasswordConfirmed.Value = "Abcdefg1!";
             Assert.True(mode.PreExecute(new[] { right, wrong }).Item1);
             LogManager.Instance.StartAppLog(mode.ModeName, mode.LogFileNamePrefix);
             Task work = null;
@@ -138,8 +138,8 @@ namespace MassDeploymentTool.Tests
 
             Assert.Equal((2, 2, 100, true), (window.CurrentCompletedCount.Value, window.TotalApplyCount.Value, window.TotalProgress.Value, window.IsAllCompleted.Value));
             Assert.Equal(new CallbackResult?[] { CallbackResult.Success, CallbackResult.AccessViolation }, window.ApplySettingProfileCollection.Select(r => r.ResultDescription.Value));
-            Assert.Equal((true, false), (Accepts(Addresses[0], "Abcdefg1"), Accepts(Addresses[0], "initpass")));
-            Assert.Equal((true, false), (Accepts(Addresses[1], "initpass"), Accepts(Addresses[1], "Abcdefg1")));
+            Assert.Equal((true, false), (Accepts(Addresses[0], "Abcdefg1!"), Accepts(Addresses[0], "initpass")));
+            Assert.Equal((true, false), (Accepts(Addresses[1], "initpass"), Accepts(Addresses[1], "Abcdefg1!")));
         }
     }
 }
