@@ -123,6 +123,8 @@ namespace BackgroundService.Tests
                 List<Umbrella.Common.Data.TaskLog.DeviceResult> results = null;
                 Assert.True(await Until(async () => (results = await ResultsAsync(ActionType.FirmwareUpdate))?.Count == 2));
                 Assert.All(results, r => Assert.Equal(CallbackResult.Success, r.Result));
+                // The second printer stops with this test: the other tests' refreshes don't wait for it.
+                await PlatformAccess.Instance.RemoveDeviceAsync(new List<string> { ids[1] });
             }
         }
 
