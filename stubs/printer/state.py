@@ -28,6 +28,9 @@ GATEWAY = "1.3.6.1.4.1.1240.2.3.4.5.2.5.0"
 BOOT_METHOD = "1.3.6.1.4.1.1240.2.3.4.5.2.6.0"
 USTATUS = "1.3.6.1.4.1.2435.2.3.9.4.2.1.5.5.6.0"
 FIRMWARE = "1.3.6.1.4.1.2435.2.3.9.4.2.1.5.5.17.0"
+# The maker's maintenance object: records of id, flag, length, value; id 129 is the black
+# toner/ink life in percent (LogMibParser.GetTonerInkLife).
+MAINTENANCE = "1.3.6.1.4.1.2435.2.3.9.4.2.1.5.5.8.0"
 ENGINE_ID = "1.3.6.1.6.3.10.2.1.1.0"
 BUSY = "1.3.6.1.4.1.11.2.3.9.1.1.2.14.0"  # 0: idle (SnmpApplication.IsDeviceBusyAsync)
 PORT9100 = "1.3.6.1.4.1.2435.2.4.3.2435.5.900.150.0"  # 1: raw port 9100 enabled
@@ -79,8 +82,10 @@ class State:
         m[CHARSET] = 106  # UTF-8
         self.set(PAGE_COUNT, 1234, COUNTER)
         # one supply, black toner: type, description, unit (percent), max capacity, level
-        for column, value in ((5, 3), (6, "Black Toner"), (7, 19), (8, 100), (9, 80)):
+        level = 80
+        for column, value in ((5, 3), (6, "Black Toner"), (7, 19), (8, 100), (9, level)):
             m["%s.%d.1.1" % (SUPPLIES, column)] = value
+        m[MAINTENANCE] = bytes((129, 0, 1, level))
         m[COLORANT] = "black"
         m[PANEL] = "Ready"
         self.set(IP, host, IP_ADDRESS)

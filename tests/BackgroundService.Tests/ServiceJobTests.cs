@@ -147,14 +147,15 @@ namespace BackgroundService.Tests
 
                 Assert.NotEqual(-1, await PlatformAccess.Instance.ExportDeviceListTestAsync(profileId, "admin@example.com"));
 
-                // The attached CSV (base64): the column names of a new setting.ini, then the printer's row.
+                // The attached CSV (base64): the column names of a new setting.ini, then the printer's row, with
+                // the text of its status code and its black toner level (the four toner columns end in black).
                 Assert.True(sink.Messages.TryTake(out var mail, 60000));
                 var lines = mail.Data.Split('\n').Select(l => l.TrimEnd('\r')).ToList();
                 var start = lines.FindIndex(lines.FindIndex(l => l.Contains("filename=")), string.IsNullOrEmpty) + 1;
                 var csv = Encoding.UTF8.GetString(Convert.FromBase64String(string.Concat(lines.Skip(start).TakeWhile(l => l.Length > 0)))).Split('\n');
                 Assert.StartsWith("Device Status,Model Name,", csv[0]);
                 Assert.Contains("IP Address,Serial Number", csv[0]);
-                Assert.Contains(csv, r => r.Contains(UmbrellaPF.Tests.PrinterFixture.Address + "," + Serial));
+                Assert.Contains(csv, r => r.StartsWith("Ready,Brother MFC-STANDIN,,,,80,") && r.Contains(UmbrellaPF.Tests.PrinterFixture.Address + "," + Serial));
             }
         }
 
