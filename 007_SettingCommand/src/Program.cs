@@ -29,7 +29,7 @@ using Umbrella.Common.UpdateSchema;
 using Umbrella.Common.Util;
 using Umbrella.Common.Util.Deploy;
 using Umbrella.Common.Util.Http;
-using Umbrella.Common.Util.Security;
+using Umbrella.BackgroundService.Signature;
 using Umbrella.PF.BusinessLogic.Deploy;
 using Umbrella.PF.BusinessLogic.Deploy.Mapply;
 using Umbrella.PF.BusinessLogic.LightSolution;

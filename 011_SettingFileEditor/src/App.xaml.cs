@@ -3,7 +3,7 @@ using System.Diagnostics;
 using System.Windows;
 using SettingFileEditor.Models;
 using SettingFileEditor.Views.Helper;
-using Umbrella.Common.Util.Security;
+using Umbrella.BackgroundService.Signature;
 
 namespace SettingFileEditor
 {

@@ -24,7 +24,7 @@ using Umbrella.Common.Log;
 using Umbrella.Common.ServiceSetting;
 using Umbrella.Common.Util;
 using Umbrella.Common.Util.Http;
-using Umbrella.Common.Util.Security;
+using Umbrella.BackgroundService.Signature;
 using Logger = Umbrella.Common.Log.Logger;
 
 namespace BRAdmin.Installer {

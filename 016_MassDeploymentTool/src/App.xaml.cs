@@ -6,7 +6,7 @@ using System.Windows.Threading;
 using MassDeploymentTool.Models;
 using MassDeploymentTool.Views;
 using MassDeploymentTool.ViewModels;
-using Umbrella.Common.Util.Security;
+using Umbrella.BackgroundService.Signature;
 
 namespace MassDeploymentTool {
     /// <summary>
