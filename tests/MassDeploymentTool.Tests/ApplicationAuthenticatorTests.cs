@@ -1,12 +1,27 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Reflection.Emit;
 using MassDeploymentTool.Models;
 using Xunit;
+using Xunit.Abstractions;
+
+// Mono shares the programs' assemblies between domains: after the domains of the test below have
+// run them, the other tests now and then no longer find their methods (and when they run beside
+// it, Mono crashes now and then). So the test classes run one after another, that one last.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+[assembly: TestCollectionOrderer("MassDeploymentTool.Tests.DomainTestsLast", "MassDeploymentTool.Tests")]
 
 namespace MassDeploymentTool.Tests
 {
+    public class DomainTestsLast : ITestCollectionOrderer
+    {
+        public IEnumerable<ITestCollection> OrderTestCollections(IEnumerable<ITestCollection> testCollections) =>
+            testCollections.OrderBy(c => c.DisplayName.EndsWith(nameof(ApplicationAuthenticatorTests), StringComparison.Ordinal));
+    }
+
     /// <summary>016's EULA check, and 011's when 016 starts it, each hashing the EULA text of its entry assembly.</summary>
     public class ApplicationAuthenticatorTests
     {

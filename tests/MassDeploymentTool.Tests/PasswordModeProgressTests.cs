@@ -22,10 +22,6 @@ using Umbrella.PF.Control.Deploy;
 using Umbrella.PF.Control.Deploy.Extensions;
 using Xunit;
 
-// Mono crashes now and then when a test runs an assembly in its domain (as this one does) while
-// another test class runs beside it, so the classes here run one after another.
-[assembly: CollectionBehavior(DisableTestParallelization = true)]
-
 namespace MassDeploymentTool.Tests
 {
     /// <summary>
