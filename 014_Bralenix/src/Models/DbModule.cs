@@ -134,7 +134,8 @@ namespace Bralenix.Models {
             case DeviceActionScenarioData.ActionType.Register:
             case DeviceActionScenarioData.ActionType.CloudConnection:
             case DeviceActionScenarioData.ActionType.RemotePanel:
-          // Register only refreshes the list when its sub-action is DeviceList; the other four
+            case DeviceActionScenarioData.ActionType.AddDeviceRemote:
+          // Register only refreshes the list when its sub-action is DeviceList; the other five
           // action types always refresh.
           if (command.ActionType != DeviceActionScenarioData.ActionType.Register || command.ActionSubType == (int?) SubActionType.DeviceList) {
                   var deviceList = await _pfAccess.GetDeviceAsync().ConfigureAwait(true);

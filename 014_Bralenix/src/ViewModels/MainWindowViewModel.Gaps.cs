@@ -313,7 +313,7 @@ namespace Bralenix.ViewModels
             await PlatformAccess.Instance.RemoveDeviceAsync(targets.Select(d => d.MachineId.Value).ToList()).ConfigureAwait(true);
             using (DeviceListLock.Write())
                 targets.ForEach(d => ExistDeviceList.Remove(d));
-            UpdateAllCheckStatus();
+            FilterDevice();
         }
 
         /// <summary>
@@ -337,8 +337,9 @@ namespace Bralenix.ViewModels
             }
             await PlatformAccess.Instance.RemoveDeviceAsync(targets.Select(d => d.MachineId.Value).ToList()).ConfigureAwait(true);
             using (AzureDeviceListLock.Write())
-                targets.ForEach(d => AllAzureDeviceList.Remove(d));
-            UpdateAllCheckStatus();
+            using (DeviceListLock.Write())
+                targets.ForEach(d => { AllAzureDeviceList.Remove(d); ExistDeviceList.Remove(d); });
+            FilterDevice();
         }
 
         private List<DeviceDataUi> MakeDeviceDataExport(List<DeviceDataVm> list)

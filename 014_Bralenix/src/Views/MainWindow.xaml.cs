@@ -52,15 +52,6 @@ namespace Bralenix.Views
             this.Vm.DisposeIObservable();
         }
 
-        /// <summary>The information dialog of the product, as the lock dialog's information button opens it.</summary>
-        private void Information_Click( object sender, RoutedEventArgs e )
-        {
-            new ApplicationSettingWindowService( this ).ShowInformationDialog(
-                Umbrella.Common.Util.AppInfo.GetProductName( Umbrella.Common.Util.AppInfo.Pro4RegistryPath ),
-                Umbrella.Common.Util.AppInfo.GetProductVersion( Umbrella.Common.Util.AppInfo.Pro4RegistryPath ),
-                Umbrella.Common.Util.AppInfo.GetCopyRight( Umbrella.Common.Util.AppInfo.Pro4RegistryPath ) );
-        }
-
         private void Window_Loaded( object sender, RoutedEventArgs e )
         {
             // Runs on Loaded so the permission check and profile cleanup happen after the view
