@@ -5,11 +5,13 @@ using System.IO;
 using System.Linq;
 using Umbrella.Common.Data.ConfigurationControl;
 using Umbrella.Common.Data.Device;
+using Umbrella.Common.Data.DiscoveryAutomation;
 using Umbrella.Common.Data.Notification;
 using Umbrella.Common.Data.TaskLog;
 using Umbrella.DataService.DbAccess;
 using Umbrella.DataService.DbManager;
 using Umbrella.DataService.DeviceManager;
+using Umbrella.DataService.DiscoveryAutomationManager;
 using Umbrella.DataService.NotificationManager;
 using Umbrella.DataService.PrintVolumeDataManager;
 using Umbrella.DataService.TaskLogManager;
@@ -167,6 +169,19 @@ namespace UmbrellaDataService.Tests
             using (var db = new DbManager(_db))
             {
                 Assert.Equal(0, db.Vacuum());
+            }
+        }
+
+        [Fact]
+        public void DiscoveryAutomationRowsAreRemovedByTheirIds()
+        {
+            // As 010's AutoConfigurationHelper removes the rules it converted: the given delete
+            // quotes the id in double quotes.
+            using (var manager = new DiscoveryAutomationManager(_db))
+            {
+                manager.AddDiscoveryAutomationData(new[] { new DiscoveryAutomationData { DiscoveryAutomationId = 1, Name = "a" }, new DiscoveryAutomationData { DiscoveryAutomationId = 2, Name = "b" } });
+                manager.RemoveDiscoveryAutomationDataList(new List<long> { 1 });
+                Assert.Equal("b", Assert.Single(manager.GetDiscoveryAutomationDataList()).Name);
             }
         }
 

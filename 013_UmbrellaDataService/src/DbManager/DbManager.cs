@@ -237,6 +237,9 @@ namespace Umbrella.DataService.DbManager
         {
             var connection = new SQLiteConnection(this._dataSource);
             connection.Open();
+            // The statements put values in double quotes, which this SQLite build reads as column
+            // names unless double-quoted strings are turned on.
+            connection.SetConfigurationOption(SQLiteConfigDbOpsEnum.SQLITE_DBCONFIG_DQS_DML, true);
             return connection;
         }
 

@@ -118,19 +118,15 @@ namespace Umbrella.DataService.DiscoveryAutomationManager
 				return;
 			}
 
-			// The ids go as parameters: SQLite reads a double-quoted value as a column name.
-			try
+			var queries = new List<string>();
+			foreach (var id in discoveryAutomationDataIds)
 			{
-				DbManager.DbManager.DbSemaphoreWait();
-				using (var db = _db.GetOpenConnection())
-				{
-					Dapper.SqlMapper.Execute(db, $"delete from {_tableName} where DiscoveryAutomationId = @id", discoveryAutomationDataIds.Select(id => new { id }));
-				}
+				// The id is a long, so only digits are interpolated and no escaping is applied.
+				var query = $"delete from {_tableName} where DiscoveryAutomationId = \"{id}\"";
+				queries.Add(query);
 			}
-			finally
-			{
-				DbManager.DbManager.DbSemaphoreRelease();
-			}
+
+			_db.Execute(queries);
 		}
 
 		public void RemoveDiscoveryAutomationData(long discoveryAutomationDataId)

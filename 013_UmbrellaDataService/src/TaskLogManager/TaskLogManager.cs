@@ -115,13 +115,11 @@ namespace Umbrella.DataService.TaskLogManager
 
         /// <summary>
         /// excludeName must not be null. A null id list selects every row, an empty one returns an
-        /// empty list without querying; ids 3 and 7 give "('3','7')". Only the table's [Db]
-        /// columns are named: SQLite builds without the double-quoted-string fallback reject the
-        /// [NotMapped] names.
+        /// empty list without querying; ids 3 and 7 give "('3','7')".
         /// </summary>
         public List<TaskLogData> GetTaskLog(List<long> logIdList, List<string> excludeName)
         {
-            List<PropertyInfo> propeties = typeof(TaskLogData).GetProperties().Where(x => !excludeName.Contains(x.Name) && x.GetCustomAttribute<DbAttribute>() != null).ToList();
+            List<PropertyInfo> propeties = typeof(TaskLogData).GetProperties().Where(x => !excludeName.Contains(x.Name)).ToList();
             string dbData = string.Join(", ", propeties.Select(x => $"\"{x.Name}\""));
             List<TaskLogData> logList = new();
             if (logIdList != null)
