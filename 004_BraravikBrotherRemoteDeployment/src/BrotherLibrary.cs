@@ -252,7 +252,7 @@ namespace Braravik.Brother.RemoteDeployment
 
           Action<ManageCertCallbackResult> callback = r =>
           {
-              _logger?.WriteLine($"Cert state: {r.Result}", true);
+              _logger?.WriteLine($"Cert state: {r.Result.GetDeclaredName()}", true);
           };
 
           var result = (await new Deploy().ManageCertificateAsync(
@@ -266,7 +266,7 @@ namespace Braravik.Brother.RemoteDeployment
           // LastOrDefault keeps only the last callback result, so an earlier failure followed by
           // an OK result is not reported.
           if (result == null || result.Result != CallbackResult.Success)
-            throw new Exception($"Certificate deployment failed: {result?.Result}");
+            throw new Exception($"Certificate deployment failed: {result?.Result.GetDeclaredName()}");
         }
 
         private async Task ApplyAsync(ApplyCommandOptions applyCommandOption)
@@ -357,7 +357,7 @@ namespace Braravik.Brother.RemoteDeployment
                     {
                         // Execute Deploy
                         Action<DeployResult> callback =
-                            result => { _logger?.WriteLine("State: " + result.Result, true); };
+                            result => { _logger?.WriteLine("State: " + result.Result.GetDeclaredName(), true); };
 
                         var results = (await new Deploy().DeployAsync(
                             callback,
@@ -704,7 +704,7 @@ namespace Braravik.Brother.RemoteDeployment
                     {
                         var deployCtrl = new Deploy();
                         Action<(UmbrellaCallbackResult, RetrieveResult)> callback =
-                            param => { _logger?.WriteLine("State: " + param.Item1.Result, true); };
+                            param => { _logger?.WriteLine("State: " + param.Item1.Result.GetDeclaredName(), true); };
 
                         var deployOptions = GetDeployOptions(retrieveOption);
 

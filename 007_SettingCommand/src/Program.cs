@@ -1801,7 +1801,7 @@ namespace SettingCommand
             (CallbackResult result, byte[] response) = new Umbrella.PF.BusinessLogic.Send.Send().ReadPjl(deviceData, request, snmpConfig, 3, 3, useHttp, true, null, readOption.UseIpv6).Result;
             if (result != CallbackResult.Success)
             {
-                logger.WriteLine("Result: " + result);
+                logger.WriteLine("Result: " + result.GetDeclaredName());
                 return ExitCode.ToExitCode(result);
             }
             else if (string.IsNullOrEmpty(readOption.OutputFilePath))
@@ -1809,7 +1809,7 @@ namespace SettingCommand
                 // Each byte is printed as two upper-case hex digits separated by spaces, for
                 // example "1B 25 2D".
                 logger.WriteLine(string.Join(" ", response.Select(e => e.ToString("X02", CultureInfo.CurrentCulture))));
-                logger.WriteLine("Result: " + result);
+                logger.WriteLine("Result: " + result.GetDeclaredName());
                 return ExitCode.Success;
             }
             else
@@ -1824,7 +1824,7 @@ namespace SettingCommand
                 FileUtil.WriteAllBytes(readOption.OutputFilePath, response);
             }
 
-            logger.WriteLine("Result: " + result);
+            logger.WriteLine("Result: " + result.GetDeclaredName());
             return 0;
         }
 

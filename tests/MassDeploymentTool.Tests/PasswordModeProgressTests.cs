@@ -138,6 +138,8 @@ namespace MassDeploymentTool.Tests
 
             Assert.Equal((2, 2, 100, true), (window.CurrentCompletedCount.Value, window.TotalApplyCount.Value, window.TotalProgress.Value, window.IsAllCompleted.Value));
             Assert.Equal(new CallbackResult?[] { CallbackResult.Success, CallbackResult.AccessViolation }, window.ApplySettingProfileCollection.Select(r => r.ResultDescription.Value));
+            // The session log names each result as first declared (not RESULT_SUCCESS).
+            Assert.Contains("( Success )", File.ReadAllText(Directory.GetFiles(LogManager.Instance.OutputDirectoryPath, mode.LogFileNamePrefix + "_*.log").Max()));
             Assert.Equal((true, false), (Accepts(Addresses[0], "Abcdefg1!"), Accepts(Addresses[0], "initpass")));
             Assert.Equal((true, false), (Accepts(Addresses[1], "initpass"), Accepts(Addresses[1], "Abcdefg1!")));
         }

@@ -168,6 +168,8 @@ namespace SettingCommand.Tests
                 Assert.True(code == 0, output);
                 // "@PJL INFO ID" as the hex the command prints.
                 Assert.Contains("40 50 4A 4C 20 49 4E 46 4F 20 49 44", output);
+                // Not RESULT_SUCCESS, another name of the same value.
+                Assert.Contains("Result: Success", output);
             }
         }
 

@@ -43,8 +43,9 @@ namespace MassDeploymentTool.Models
         /// </param>
         public FilteringList(Func<T, string, bool> containsAction)
         {
-            AllItemsList = _OriginalList.ToReadOnlyReactiveCollection(x => x);
-            // Rows the filter removes stay alive: they come back when the filter changes.
+            // Rows cleared or filtered out stay alive: a group selected again puts the same rows
+            // back, and rows the filter removes come back when the filter changes.
+            AllItemsList = _OriginalList.ToReadOnlyReactiveCollection(x => x, disposeElement: false);
             ViewList = _ViewList.ToReadOnlyReactiveCollection(x => x, disposeElement: false);
             ContainsAction = containsAction;
         }

@@ -1,4 +1,5 @@
 using Umbrella.Common.Data.Result;
+using Umbrella.Common.Util;
 using Umbrella.PF.BusinessLogic.Deploy;
 using MassDeploymentTool.Extensions;
 using System;
@@ -27,7 +28,7 @@ namespace MassDeploymentTool.Models
             var result = CallbackResult?.Result;
             // An empty Result line means no callback result was recorded.
             string resultMsg = !result.HasValue ? string.Empty :
-                $"{result.GetMessage()} ( {result} )";
+                $"{result.GetMessage()} ( {result.Value.GetDeclaredName()} )";
             builder.AppendLine("  Result     : " + resultMsg);
             // Only deploy results add per-error detail lines, indented under the result.
             if (CallbackResult is DeployResult)
