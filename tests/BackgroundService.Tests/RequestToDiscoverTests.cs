@@ -3,22 +3,25 @@ using System.Collections.Generic;
 using System.Data.SQLite;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading.Tasks;
 using Azure.Data.Tables;
 using Azure.Data.Tables.Sas;
 using Umbrella.BackgroundService.DeviceActionScenarioClassifier;
+using Umbrella.Common.ApplicationCommunication.NamedPipe;
 using Umbrella.Common.Data.Azure.ClientConfigureSettings;
 using Umbrella.Common.Data.ConfigurationControl;
 using Umbrella.Common.Data.DeviceActionScenario;
 using Umbrella.Common.Data.Result;
 using Umbrella.Common.Util;
+using Umbrella.Common.Util.Azure;
 using Umbrella.DataService.DeviceManager;
 using UmbrellaPF.Tests;
 using Xunit;
 
 namespace BackgroundService.Tests
 {
-    /// <summary>A request to discover, from the master's service to a client's through an Azure table (Azurite), as each service classifies it.</summary>
+    /// <summary>A request to discover, from the master's service to a client's through an Azure table (Azurite): the master as it classifies it, the client through its polling.</summary>
     [Collection("printer")]
     public class RequestToDiscoverTests : IClassFixture<Azurite>, IClassFixture<PrinterFixture>, IDisposable
     {
@@ -65,24 +68,46 @@ namespace BackgroundService.Tests
             // As 001 PlatformAccess.RequestToDiscoverAsync sends it.
             var ap = new ActionParameter { ClientId = new List<string> { "client-1" }, DeviceId = new List<string>(), InstantTask = new InstantTask { ClientActionCommon = new ClientActionCommon() } };
             var request = new DeviceActionScenarioData { ActionTypeMainId = DeviceActionScenarioData.ActionType.DefaultValueDecision,
-                ActionTypeSubId = (int)DeviceActionScenarioData.ClientSubType.RequestToDiscover, ActionParameter = JsonUtil.Serialize(ap) };
+                ActionTypeSubId = (int)DeviceActionScenarioData.ClientSubType.RequestToDiscover, ActionParameter = JsonUtil.Serialize(ap),
+                ScheduleParameterList = new List<ScheduleParameter> { new ScheduleParameter { Frequency = FrequencyType.OneTime, StartTime = DateTime.Now } } };
 
             // The master sends the request to the client's row and waits for its answer.
             var master = ScenarioClassifier.ClassifyAndDoScenarioAsync(Config(ModeFilter.Master, tableUri, ""), request, null, null,
                 new List<ClientData> { new ClientData { ClientId = "client-1", ProfileId = "p1" } }, ap, Path.Combine(_dir, "master.db"));
 
-            // The client takes its rows as its polling does, and runs the request.
+            // The client's service takes its rows from the table (PollingAzureTable, beside the settings row the master keeps),
+            // its check starts the request at once, and its instant-task worker runs it.
             var client = Config(ModeFilter.Client, tableUri, "client-1");
-            List<DeviceActionScenarioData> taken = null;
-            for (var i = 0; i < 60 && taken?.Any() != true; i++)
+            var clientDb = Path.Combine(_dir, "client.db");
+            await AzureCommon.UpdateTableAzureSettingsAsync(client.SectionAzureProfile[0], client.SectionProxy);
+            var service = new Umbrella.BackgroundService.BackgroundService();
+            object Field(string name, object value = null)
             {
-                await Task.Delay(500);
-                taken = await Umbrella.PF.BusinessLogic.Azure.Azure.CreateScenarioFromAzureTableAsync(tableUri, tableUri, _azurite.Proxy, new List<string> { "client-1" }, "client-1");
+                var field = service.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance);
+                if (value != null) field.SetValue(service, value);
+                return field.GetValue(service);
             }
 
-            var clientDb = Path.Combine(_dir, "client.db");
-            await ScenarioClassifier.ClassifyAndDoScenarioAsync(client, Assert.Single(taken), null, null, new List<ClientData>(), JsonUtil.Deserialize<ActionParameter>(taken[0].ActionParameter), clientDb);
+            var servers = new NamedPipeServerManager(3, (_, __) => { });
+            try
+            {
+                ((System.Timers.Timer)Field("schedule_timer")).Stop();
+                Field("_config", client);
+                Field("_dataBasePath", clientDb);
+                Field("_servers", servers);
+                ((System.ComponentModel.BackgroundWorker)Field("backgroundWorkerInstantTask")).RunWorkerAsync();
+                for (var i = 0; i < 120 && !master.IsCompleted; i++)
+                {
+                    await (Task)service.GetType().GetMethod("PollingAzureTable", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(service, null);
+                    await Task.Delay(500);
+                }
+            }
+            finally
+            {
+                servers.Close();
+            }
 
+            Assert.True(master.IsCompleted, "the client's service never ran the request it took");
             var answer = Assert.Single(await master);
             Assert.Equal(("client-1", CallbackResult.Success), (answer.ClientId, answer.Result));
             using (var devices = new DeviceManager(clientDb))

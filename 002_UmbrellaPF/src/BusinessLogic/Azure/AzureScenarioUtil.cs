@@ -31,7 +31,8 @@ namespace Umbrella.PF.BusinessLogic.Azure
             ap.DeviceId.Clear();
             ap.DeviceId.AddRange(deviceIds);
 
-            scenario.Status = DeviceActionScenarioData.TaskStatus.Execute;
+            // Waiting: the status in which the client's check (CheckScenario) starts a one-time task at once.
+            scenario.Status = DeviceActionScenarioData.TaskStatus.Waiting;
 
             scenario.ActionParameter = Common.Util.JsonUtil.Serialize(ap);
 
