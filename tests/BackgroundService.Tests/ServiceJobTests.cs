@@ -289,6 +289,22 @@ namespace BackgroundService.Tests
         }
 
         [Fact]
+        public async Task OfTwoPrintersRetrievedForTheEditorOnlyTheOneThatReachedItEndsSuccess()
+        {
+            using (new StandIn(Stub("printer", "printer.py"), "--host 127.0.0.2", "127.0.0.2", 9100))
+            {
+                var ids = new List<string> { await PrinterIdAsync(), await DeviceIdAsync("127.0.0.2", "E00000002") };
+                Assert.NotEqual(-1, await PlatformAccess.Instance.BackupFileWithEditorAsync(ids, "initpass"));
+
+                List<Umbrella.Common.Data.TaskLog.DeviceResult> results = null;
+                Assert.True(await Until(async () => (results = await ResultsAsync(ActionType.EditAndSendConfigFile))?.Count == 2));
+                var before = await PlatformAccess.Instance.GetFileDataWithEditorAsync();
+                Assert.Equal(before.DeviceId, Assert.Single(results, r => r.Result == Umbrella.Common.Data.Result.CallbackResult.Success).MachineInfo.MachineId);
+                await PlatformAccess.Instance.RemoveDeviceAsync(new List<string> { ids[1] });
+            }
+        }
+
+        [Fact]
         public async Task PrintVolumeOfAnAddedPrinterIsReadBack()
         {
             var id = await PrinterIdAsync();

@@ -89,7 +89,9 @@ namespace Umbrella.BackgroundService.DeviceActionScenarioClassifier
                     foreach (var r in retrieved.OfType<ClientResult>().Where(c => c.Content != null))
                     {
                         var editDev = devs.First(d => d.MachineId == r.MachineId);
-                        Umbrella.PF.BusinessLogic.Deploy.DevInfoWithEditor.EditBefore.TryAdd(new EditorDevInfo { DeviceId = editDev.MachineId, ModelName = editDev.ModelName, Serial = editDev.Serial, DevicePassword = password, FileData = (await Umbrella.PF.BusinessLogic.Deploy.DevInfoWithEditor.FileDataToZipAsync(r.Content)).ToList() });
+                        // The editor's one-item queue takes one device; one it has no room for did not reach the editor.
+                        if (!Umbrella.PF.BusinessLogic.Deploy.DevInfoWithEditor.EditBefore.TryAdd(new EditorDevInfo { DeviceId = editDev.MachineId, ModelName = editDev.ModelName, Serial = editDev.Serial, DevicePassword = password, FileData = (await Umbrella.PF.BusinessLogic.Deploy.DevInfoWithEditor.FileDataToZipAsync(r.Content)).ToList() }))
+                            r.Result = CallbackResult.Failure;
                     }
                     return retrieved;
                 case DeviceActionScenarioData.ActionType.DeviceMaster when common?.ApplyDeviceSettingFile != null:
