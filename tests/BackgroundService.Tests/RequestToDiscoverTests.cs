@@ -58,22 +58,23 @@ namespace BackgroundService.Tests
         }
 
         [Fact]
-        public async Task TheClientDiscoversAndAnswersTheMasterByItsClientId()
+        public async Task TheClientDiscoversAndTheMastersResultCarriesItsPrimaryId()
         {
             var table = "t" + Guid.NewGuid().ToString("N").Substring(0, 12);
             var tableUri = $"https://{Azurite.TableHost}/{table}?" + new TableSasBuilder(table, TableSasPermissions.All, DateTimeOffset.UtcNow.AddHours(1))
                 .Sign(new TableSharedKeyCredential(Azurite.Account, Azurite.Key));
             await new TableServiceClient(new Uri($"https://{Azurite.TableHost}"), new TableSharedKeyCredential(Azurite.Account, Azurite.Key),
                 _azurite.Via(new TableClientOptions())).CreateTableIfNotExistsAsync(table);
-            // As 001 PlatformAccess.RequestToDiscoverAsync sends it.
-            var ap = new ActionParameter { ClientId = new List<string> { "client-1" }, DeviceId = new List<string>(), InstantTask = new InstantTask { ClientActionCommon = new ClientActionCommon() } };
+            // A client registered through Azure (ClientData.Generate); the request carries its primary id, as 001 PlatformAccess.RequestToDiscoverAsync sends it.
+            var primaryId = DeviceDataUtil.MakeMachineId("client-1", "p1");
+            var ap = new ActionParameter { ClientId = new List<string> { primaryId }, DeviceId = new List<string>(), InstantTask = new InstantTask { ClientActionCommon = new ClientActionCommon() } };
             var request = new DeviceActionScenarioData { ActionTypeMainId = DeviceActionScenarioData.ActionType.DefaultValueDecision,
                 ActionTypeSubId = (int)DeviceActionScenarioData.ClientSubType.RequestToDiscover, ActionParameter = JsonUtil.Serialize(ap),
                 ScheduleParameterList = new List<ScheduleParameter> { new ScheduleParameter { Frequency = FrequencyType.OneTime, StartTime = DateTime.Now } } };
 
             // The master sends the request to the client's row and waits for its answer.
             var master = ScenarioClassifier.ClassifyAndDoScenarioAsync(Config(ModeFilter.Master, tableUri, ""), request, null, null,
-                new List<ClientData> { new ClientData { ClientId = "client-1", ProfileId = "p1" } }, ap, Path.Combine(_dir, "master.db"));
+                new List<ClientData> { new ClientData { ClientPrimaryId = primaryId, ClientId = "client-1", ProfileId = "p1" } }, ap, Path.Combine(_dir, "master.db"));
 
             // The client's service takes its rows from the table (PollingAzureTable, beside the settings row the master keeps),
             // its check starts the request at once, and its instant-task worker runs it.
@@ -109,7 +110,8 @@ namespace BackgroundService.Tests
 
             Assert.True(master.IsCompleted, "the client's service never ran the request it took");
             var answer = Assert.Single(await master);
-            Assert.Equal(("client-1", CallbackResult.Success), (answer.ClientId, answer.Result));
+            // The master's task log finds the client by the primary id its result carries (MakeTaskLogClientResults).
+            Assert.Equal((primaryId, CallbackResult.Success), (answer.ClientId, answer.Result));
             using (var devices = new DeviceManager(clientDb))
             {
                 Assert.Contains(devices.GetDeviceList(), d => d.Serial == "E00000001");

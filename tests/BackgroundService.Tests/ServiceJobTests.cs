@@ -6,6 +6,8 @@ using System.Linq;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
+using Azure.Data.Tables;
+using Azure.Data.Tables.Sas;
 using Umbrella.Common.ApplicationCommunication.Command;
 using Umbrella.Common.ApplicationCommunication.PlatformAccess;
 using Umbrella.Common.Data.AutoProvisioning;
@@ -16,6 +18,7 @@ using Umbrella.Common.Data.DeviceActionScenario;
 using Umbrella.Common.Data.DiscoveryAutomation;
 using Umbrella.Common.ServiceSetting;
 using Umbrella.Common.Util;
+using Umbrella.Common.Util.Azure;
 using Umbrella.Common.Util.Deploy;
 using Umbrella.PF.BusinessLogic.Deploy;
 using Xunit;
@@ -82,6 +85,40 @@ namespace BackgroundService.Tests
 
         private static async Task<bool> LoggedAsync(ActionType type, Umbrella.Common.Data.TaskLog.TaskStatus? status = null)
             => (await PlatformAccess.Instance.GetTaskLogWithoutDetailAsync())?.Any(l => l.ActionTypeMainId == type && (status == null || l.Status == status)) == true;
+
+        [Fact]
+        public async Task TableAccessCheckWithTheSettingsPagesProxyIsAnsweredByTheService()
+        {
+            using (var azurite = new Azurite())
+            {
+                var table = "t" + Guid.NewGuid().ToString("N").Substring(0, 12);
+                var tableUri = $"https://{Azurite.TableHost}/{table}?" + new TableSasBuilder(table, TableSasPermissions.All, DateTimeOffset.UtcNow.AddHours(1))
+                    .Sign(new TableSharedKeyCredential(Azurite.Account, Azurite.Key));
+                await new TableServiceClient(new Uri($"https://{Azurite.TableHost}"), new TableSharedKeyCredential(Azurite.Account, Azurite.Key),
+                    azurite.Via(new TableClientOptions())).CreateTableIfNotExistsAsync(table);
+                var answer = new TaskCompletionSource<UmbrellaCommand>();
+                PlatformAccess.Instance.CallbackActionCommand = command =>
+                {
+                    if (command.Type == CommandType.AzureTableAccessCheck)
+                    {
+                        answer.TrySetResult(command);
+                    }
+
+                    return Task.CompletedTask;
+                };
+                Assert.True(Connect());
+
+                // As 014's CheckUri sends it, with the proxy section of the page's settings.
+                var proxy = new ConfigurationSectionProxy { Mode = ConfigurationSectionProxy.ProxyMode.Manual };
+                proxy.CheckAndSet(x => x.Server, "127.0.0.1");
+                proxy.CheckAndSet(x => x.ServerPort, ((System.Net.WebProxy)azurite.Proxy).Address.Port);
+                Assert.True(PlatformAccess.Instance.CheckAccessToTable(tableUri, proxy));
+
+                Assert.Same(answer.Task, await Task.WhenAny(answer.Task, Task.Delay(60000)));
+                Assert.Equal(AzureCommon.AccessCheckResult.Success,
+                    JsonUtil.DeserializeStruct<(AzureCommon.AccessCheckResult, string)>((await answer.Task).ExtendAzureParam.ActionParamString).Item1);
+            }
+        }
 
         [Fact]
         public async Task RefreshSentByAProgramIsRunByTheService()

@@ -169,7 +169,7 @@ namespace Umbrella.BackgroundService.DeviceActionScenarioClassifier
             // An action type (or parameter) no scenario class serves: each target is told so.
             Logger.Warn(LogCategory.ServiceDoActionScenario, $"No scenario for {scenario.ActionTypeMainId} (Id = {id})");
             results.AddRange(devs.Select(dev => new UmbrellaCallbackResult { MachineId = dev.MachineId, Result = CallbackResult.ScenarioNotFound }));
-            results.AddRange((clientDataList ?? new List<ClientData>()).Select(client => new UmbrellaCallbackResult { ClientId = client.ClientId, Result = CallbackResult.ScenarioNotFound }));
+            results.AddRange((clientDataList ?? new List<ClientData>()).Select(client => new UmbrellaCallbackResult { ClientId = client.ClientPrimaryId, Result = CallbackResult.ScenarioNotFound }));
             return results;
 
             Task<List<UmbrellaCallbackResult>> RetrieveAsync(RetrieveDeviceSettingFile retrieve) =>

@@ -1,8 +1,11 @@
 using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations.Schema;
+using System.Reflection;
 using Newtonsoft.Json;
+using Newtonsoft.Json.Serialization;
 using Umbrella.Common.Data.ConfigurationControl;
 using Umbrella.Common.Data.DeviceActionScenario;
+using Umbrella.Common.Data.DiscoveryAutomation;
 using Umbrella.Common.Data.Result;
 using Umbrella.Common.Data.TaskLog;
 using Umbrella.Common.Deployment;
@@ -52,9 +55,29 @@ namespace Umbrella.Common.ApplicationCommunication.Command
         /// </summary>
         public int? AddDeviceNum { get; set; }
 
+        /// <summary>
+        /// A settings section travels as the settings export writes it, without the members of its
+        /// base (the key tables its constructor fills), and with the values its private setters keep.
+        /// </summary>
+        private static readonly JsonSerializerSettings JsonSettings = new JsonSerializerSettings { ContractResolver = new CommandContractResolver() };
+
+        private class CommandContractResolver : EveryThingButBaseContractResolver
+        {
+            protected override JsonProperty CreateProperty(MemberInfo member, MemberSerialization memberSerialization)
+            {
+                var property = base.CreateProperty(member, memberSerialization);
+                if (property != null && (member as PropertyInfo)?.GetSetMethod(true) != null)
+                {
+                    property.Writable = true;
+                }
+
+                return property;
+            }
+        }
+
         public string ToJson()
         {
-            return JsonConvert.SerializeObject(this);
+            return JsonConvert.SerializeObject(this, JsonSettings);
         }
 
         /// <summary>
@@ -98,7 +121,7 @@ namespace Umbrella.Common.ApplicationCommunication.Command
         {
             try
             {
-                return JsonConvert.DeserializeObject<UmbrellaCommand>(json);
+                return JsonConvert.DeserializeObject<UmbrellaCommand>(json, JsonSettings);
             }
             catch (JsonException)
             {
@@ -185,8 +208,8 @@ namespace Umbrella.Common.ApplicationCommunication.Command
             CommandType type;
             switch (requestType)
             {
-                case CommandType.AzureCheckAccess: type = CommandType.AzureTableAccessCheck; break;
-                case CommandType.AzureCheckAccessForUserSetting: type = CommandType.AzureBlobAccessCheck; break;
+                case CommandType.AzureCheckAccess: type = CommandType.AzureBlobAccessCheck; break;
+                case CommandType.AzureCheckAccessForUserSetting: type = CommandType.AzureTableAccessCheck; break;
                 case CommandType.AzureGetTableSettingsAsync: type = CommandType.GetTableAzureSettings; break;
                 case CommandType.AzureUpdateTableSettingsAsync: type = CommandType.CloseSettingWindow; break;
                 case CommandType.AzureUpdateTableDeviceDataAsync: type = CommandType.RegisterBradminList; break;

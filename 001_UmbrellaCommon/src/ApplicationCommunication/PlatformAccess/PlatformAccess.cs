@@ -326,12 +326,12 @@ namespace Umbrella.Common.ApplicationCommunication.PlatformAccess
 
         public bool CheckAccessToTable(string uri, ConfigurationSectionProxy proxy)
         {
-            return SendAzure(CommandType.AzureCheckAccess, new AzureCommandData { Uri = uri, Proxy = proxy });
+            return SendAzure(CommandType.AzureCheckAccessForUserSetting, new AzureCommandData { Uri = uri, Proxy = proxy });
         }
 
         public bool CheckAccessToBlob(string uri, ConfigurationSectionProxy proxy)
         {
-            return SendAzure(CommandType.AzureCheckAccessForUserSetting, new AzureCommandData { Uri = uri, Proxy = proxy });
+            return SendAzure(CommandType.AzureCheckAccess, new AzureCommandData { Uri = uri, Proxy = proxy });
         }
 
         public bool GetTableAzureSettings(ConfigurationSectionAzureProfile profile, ConfigurationSectionProxy proxy)

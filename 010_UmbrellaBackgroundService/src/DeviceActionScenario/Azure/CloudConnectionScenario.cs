@@ -64,7 +64,7 @@ namespace Umbrella.BackgroundService.DeviceActionScenario
 
         /// <summary>
         /// Runs a client PC task the same way: each client's task goes to its Azure profile's table
-        /// under its client id, and the results are read back by client id.
+        /// under its client id, and its result is read back and given the client's primary id.
         /// </summary>
         public static async Task<List<UmbrellaCallbackResult>> DoClientTaskAsync(List<ClientData> clients, DeviceActionScenarioData scenario, ConfigurationControl config, CancellationToken cancelToken)
         {
@@ -76,13 +76,13 @@ namespace Umbrella.BackgroundService.DeviceActionScenario
                 var entities = profile == null ? null : AzureScenarioUtil.CreateScenarioEntities(AzureScenarioUtil.CreateAzureScenarioCommon((DeviceActionScenarioData)DeepCopyUtil.DeepCopy(scenario), ids), config.SectionAzureMaster, ids, client.ClientId);
                 if (entities == null || !await AzureCommonBase.UploadTableAsync(profile, config.SectionProxy, entities).ConfigureAwait(false))
                 {
-                    results.Add(new UmbrellaCallbackResult { ClientId = client.ClientId, Result = CallbackResult.ConnectServerFail });
+                    results.Add(new UmbrellaCallbackResult { ClientId = client.ClientPrimaryId, Result = CallbackResult.ConnectServerFail });
                     continue;
                 }
 
                 var (resultList, _) = await AzureScenarioUtil.GetInstantTaskResultFromAzureAsync(new List<ConfigurationSectionAzureProfile> { profile }, config,
                     new Dictionary<string, List<string>> { [profile.ProfileId] = ids }, new Dictionary<string, List<string>> { [profile.ProfileId] = entities.Select(e => e.RowKey).ToList() }, cancelToken).ConfigureAwait(false);
-                results.Add(new UmbrellaCallbackResult { ClientId = client.ClientId, Result = resultList.FirstOrDefault()?.Result ?? CallbackResult.NoResponse });
+                results.Add(new UmbrellaCallbackResult { ClientId = client.ClientPrimaryId, Result = resultList.FirstOrDefault()?.Result ?? CallbackResult.NoResponse });
             }
             return results;
         }
