@@ -11,10 +11,12 @@ using Umbrella.BackgroundService.DeviceActionScenarioClassifier;
 using Umbrella.Common.ApplicationCommunication.NamedPipe;
 using Umbrella.Common.Data.Azure.ClientConfigureSettings;
 using Umbrella.Common.Data.ConfigurationControl;
+using Umbrella.Common.Data.Device;
 using Umbrella.Common.Data.DeviceActionScenario;
 using Umbrella.Common.Data.Result;
 using Umbrella.Common.Util;
 using Umbrella.Common.Util.Azure;
+using Umbrella.PF.Control.Discovery;
 using Umbrella.DataService.DeviceManager;
 using UmbrellaPF.Tests;
 using Xunit;
@@ -65,22 +67,30 @@ namespace BackgroundService.Tests
                 .Sign(new TableSharedKeyCredential(Azurite.Account, Azurite.Key));
             await new TableServiceClient(new Uri($"https://{Azurite.TableHost}"), new TableSharedKeyCredential(Azurite.Account, Azurite.Key),
                 _azurite.Via(new TableClientOptions())).CreateTableIfNotExistsAsync(table);
-            // A client registered through Azure (ClientData.Generate); the request carries its primary id, as 001 PlatformAccess.RequestToDiscoverAsync sends it.
-            var primaryId = DeviceDataUtil.MakeMachineId("client-1", "p1");
-            var ap = new ActionParameter { ClientId = new List<string> { primaryId }, DeviceId = new List<string>(), InstantTask = new InstantTask { ClientActionCommon = new ClientActionCommon() } };
+            // The client's service uploads its row (its ClientInfoUpload task), and the master's client refresh registers it under a primary id of its own.
+            var client = Config(ModeFilter.Client, tableUri, "client-1");
+            var masterConfig = Config(ModeFilter.Master, tableUri, "");
+            var masterDb = Path.Combine(_dir, "master.db");
+            await AzureCommon.UpdateTableAzureSettingsAsync(client.SectionAzureProfile[0], client.SectionProxy);
+            Assert.True(await AzureCommon.UpdateTableClientAsync(client));
+            var found = await DiscoverAzure.SearchClientFromTable(masterConfig.SectionAzureProfile[0], masterConfig.SectionProxy);
+            var registered = ClientData.Generate("client-1", found["client-1"], masterConfig.SectionAzureProfile[0], new List<DeviceData>());
+
+            // 014's client row shows the version in the settings the client uploaded.
+            Assert.NotNull(registered.ClientSetting);
+
+            // The request carries the client's primary id, as 001 PlatformAccess.RequestToDiscoverAsync sends it.
+            var ap = new ActionParameter { ClientId = new List<string> { registered.ClientPrimaryId }, DeviceId = new List<string>(), InstantTask = new InstantTask { ClientActionCommon = new ClientActionCommon() } };
             var request = new DeviceActionScenarioData { ActionTypeMainId = DeviceActionScenarioData.ActionType.DefaultValueDecision,
                 ActionTypeSubId = (int)DeviceActionScenarioData.ClientSubType.RequestToDiscover, ActionParameter = JsonUtil.Serialize(ap),
                 ScheduleParameterList = new List<ScheduleParameter> { new ScheduleParameter { Frequency = FrequencyType.OneTime, StartTime = DateTime.Now } } };
 
             // The master sends the request to the client's row and waits for its answer.
-            var master = ScenarioClassifier.ClassifyAndDoScenarioAsync(Config(ModeFilter.Master, tableUri, ""), request, null, null,
-                new List<ClientData> { new ClientData { ClientPrimaryId = primaryId, ClientId = "client-1", ProfileId = "p1" } }, ap, Path.Combine(_dir, "master.db"));
+            var master = ScenarioClassifier.ClassifyAndDoScenarioAsync(masterConfig, request, null, null, new List<ClientData> { registered }, ap, masterDb);
 
             // The client's service takes its rows from the table (PollingAzureTable, beside the settings row the master keeps),
             // its check starts the request at once, and its instant-task worker runs it.
-            var client = Config(ModeFilter.Client, tableUri, "client-1");
             var clientDb = Path.Combine(_dir, "client.db");
-            await AzureCommon.UpdateTableAzureSettingsAsync(client.SectionAzureProfile[0], client.SectionProxy);
             var service = new Umbrella.BackgroundService.BackgroundService();
             object Field(string name, object value = null)
             {
@@ -111,7 +121,7 @@ namespace BackgroundService.Tests
             Assert.True(master.IsCompleted, "the client's service never ran the request it took");
             var answer = Assert.Single(await master);
             // The master's task log finds the client by the primary id its result carries (MakeTaskLogClientResults).
-            Assert.Equal((primaryId, CallbackResult.Success), (answer.ClientId, answer.Result));
+            Assert.Equal((registered.ClientPrimaryId, CallbackResult.Success), (answer.ClientId, answer.Result));
             using (var devices = new DeviceManager(clientDb))
             {
                 Assert.Contains(devices.GetDeviceList(), d => d.Serial == "E00000001");

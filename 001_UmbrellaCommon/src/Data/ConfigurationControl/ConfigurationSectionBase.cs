@@ -18,6 +18,7 @@ namespace Umbrella.Common.Data.ConfigurationControl
         [JsonProperty("section_type")]
         public Type SectionType { get; set; }
 
+        [JsonIgnore]
         public Dictionary<string, PropertyInfo> KeyPropertyTable = new Dictionary<string, PropertyInfo>();
         public Dictionary<string, bool> KeyAssignedInfo = new Dictionary<string, bool>();
         private readonly HashSet<string> _hashKey = new HashSet<string>() {};
