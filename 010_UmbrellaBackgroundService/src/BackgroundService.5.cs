@@ -371,7 +371,7 @@ namespace Umbrella.BackgroundService
 									.Select(rowKey => (command.ExtendAzureParam.ActionParamString, rowKey)).ToList();
 							var antCreationResultResponses = await AzureCommonBase.DeleteTableDataBatchAsync(command.ExtendAzureParam.Uri, command.ExtendAzureParam.Proxy, deletedTableKeys);
 							this._servers.Write(
-								UmbrellaCommand.CreateAzureActionResultCommand(new AzureCommandData { ActionParamString = (antCreationResultResponses == null).ToString() }, command.Type).ToJson());
+								UmbrellaCommand.CreateAzureActionResultCommand(new AzureCommandData { ActionParamString = (antCreationResultResponses != null).ToString() }, command.Type).ToJson());
 							break;
 						case CommandType.TaskLogListExport:
 							{

@@ -121,6 +121,42 @@ namespace BackgroundService.Tests
         }
 
         [Fact]
+        public async Task TableDeleteSentAsTheClientsTabSendsItAnswersTrueAndTheRowIsGone()
+        {
+            using (var azurite = new Azurite())
+            {
+                var table = "t" + Guid.NewGuid().ToString("N").Substring(0, 12);
+                var tableUri = $"https://{Azurite.TableHost}/{table}?" + new TableSasBuilder(table, TableSasPermissions.All, DateTimeOffset.UtcNow.AddHours(1))
+                    .Sign(new TableSharedKeyCredential(Azurite.Account, Azurite.Key));
+                var tableClient = new TableClient(new Uri($"https://{Azurite.TableHost}"), table, new TableSharedKeyCredential(Azurite.Account, Azurite.Key),
+                    azurite.Via(new TableClientOptions()));
+                await tableClient.CreateIfNotExistsAsync();
+                await tableClient.AddEntityAsync(new TableEntity(AzureUtil.PartitionKeyClient, "client-1"));
+                var answer = new TaskCompletionSource<string>();
+                PlatformAccess.Instance.CallbackActionCommand = command =>
+                {
+                    if (command.Type == CommandType.DeleteAzureTableProfileData)
+                    {
+                        answer.TrySetResult(command.ExtendAzureParam.ActionParamString);
+                    }
+
+                    return Task.CompletedTask;
+                };
+                Assert.True(Connect());
+
+                var proxy = new ConfigurationSectionProxy { Mode = ConfigurationSectionProxy.ProxyMode.Manual };
+                proxy.CheckAndSet(x => x.Server, "127.0.0.1");
+                proxy.CheckAndSet(x => x.ServerPort, ((System.Net.WebProxy)azurite.Proxy).Address.Port);
+                Assert.True(PlatformAccess.Instance.DeleteTableRecordsSamePartitionKey(
+                    new ConfigurationSectionAzureProfile { TableUri = tableUri }, proxy, AzureUtil.PartitionKeyClient, new List<string> { "client-1" }));
+
+                Assert.Same(answer.Task, await Task.WhenAny(answer.Task, Task.Delay(60000)));
+                Assert.True(Convert.ToBoolean(await answer.Task));
+                Assert.Empty(tableClient.Query<TableEntity>());
+            }
+        }
+
+        [Fact]
         public async Task RefreshSentByAProgramIsRunByTheService()
         {
             await PrinterIdAsync();
