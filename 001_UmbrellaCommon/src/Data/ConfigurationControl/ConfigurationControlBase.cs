@@ -483,6 +483,7 @@ namespace Umbrella.Common.Data.ConfigurationControl
                             }
 
                             sectionName = secLine;
+                            keyOfSectionProperty.Clear();
 
                             if (IsSectionList(secLine) == false)
                             {
@@ -525,9 +526,8 @@ namespace Umbrella.Common.Data.ConfigurationControl
                                 break;
                             }
 
-                            // keyOfSectionProperty is never cleared here, so the same non-list
-                            // sub-section name also counts as a duplicate under a different
-                            // section.
+                            // keyOfSectionProperty is cleared at each section header, so a non-list
+                            // sub-section name counts as a duplicate only within one section.
                             if (sectionInstance != null && sectionInstance.IsSubSectionList(subSecLine) == false &&
                                 keyOfSectionProperty.Add(subSecLine) == false)
                             {
@@ -933,6 +933,7 @@ namespace Umbrella.Common.Data.ConfigurationControl
                     }
 
                     /// 新Setting中に記載されているSectionを記録する
+                    targetSectionObj = null;
                     if (sectionNameOfSectionProperty.Add(sectionName))
                     {
                         if (IsSectionList(sectionName) == false)
