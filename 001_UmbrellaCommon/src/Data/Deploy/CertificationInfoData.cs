@@ -79,7 +79,7 @@ namespace Umbrella.Common.Data.Deploy
             this.CommonName = certInfoToDeploy.CommonName;
             this.ActionNeeded = certInfoToDeploy.ActionNeeded;
             if (certInfoToDeploy.ExpireDate !=
-                new DateTimeOffset(new DateTime(0).ToUniversalTime(), TimeSpan.Zero))
+                new DateTimeOffset(new DateTime(0, DateTimeKind.Utc), TimeSpan.Zero))
             {
                 var dateTemp = certInfoToDeploy.ExpireDate;
                 dateTemp = dateTemp.ToLocalTime();
@@ -87,7 +87,7 @@ namespace Umbrella.Common.Data.Deploy
             }
 
             if (certInfoToDeploy.NewExpireDate !=
-                new DateTimeOffset(new DateTime(0).ToUniversalTime(), TimeSpan.Zero))
+                new DateTimeOffset(new DateTime(0, DateTimeKind.Utc), TimeSpan.Zero))
             {
                 var dateTemp = certInfoToDeploy.NewExpireDate;
                 dateTemp = dateTemp.ToLocalTime();
