@@ -58,17 +58,17 @@ namespace Umbrella.Common.Data.Deploy
 
             if (input.LmUserData.Database is { Count: > 0 })
             {
-                AddItems(input.LmUserData.Database, sampleOutput.LmUserData.Database, ref currentSize, acceptableBufferSize, result);
+                AddItems(input.LmUserData.Database, (result.LastOrDefault() ?? sampleOutput).LmUserData.Database, ref currentSize, acceptableBufferSize, result);
             }
 
             if (input.LmUserData.Font is { Count: > 0 })
             {
-                AddItems(input.LmUserData.Font, sampleOutput.LmUserData.Font, ref currentSize, acceptableBufferSize, result);
+                AddItems(input.LmUserData.Font, (result.LastOrDefault() ?? sampleOutput).LmUserData.Font, ref currentSize, acceptableBufferSize, result);
             }
 
             if (input.LmUserData.Image is { Count: > 0 })
             {
-                AddItems(input.LmUserData.Image, sampleOutput.LmUserData.Image, ref currentSize, acceptableBufferSize, result);
+                AddItems(input.LmUserData.Image, (result.LastOrDefault() ?? sampleOutput).LmUserData.Image, ref currentSize, acceptableBufferSize, result);
             }
 
             // Add remaining in our sample class
@@ -82,9 +82,8 @@ namespace Umbrella.Common.Data.Deploy
         }
 
         /// <summary>
-        /// Target is passed by value, so the switch to a new chunk is local to this call. The next
-        /// list type starts again in the first chunk's list even when currentSize belongs to the
-        /// last overflow chunk.
+        /// Target is passed by value, so the switch to a new chunk is local to this call. The caller
+        /// passes the list of the chunk that currentSize belongs to for each list type.
         /// </summary>
         private static void AddItems<T>(List<T> source, List<T> target, ref int currentSize, int bufferSizeLimit,
             List<LmUserDataWrapper> result)
