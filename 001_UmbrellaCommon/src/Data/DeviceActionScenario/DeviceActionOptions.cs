@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Reflection;
 using Newtonsoft.Json;
@@ -153,10 +154,10 @@ namespace Umbrella.Common.Data.DeviceActionScenario
                     // On the 1st, a run can stand in for a Day that the previous month lacks.
                     if (time.Day == 1 && time.Hour == StartTime.Hour && time.Minute == StartTime.Minute)
                     {
-                        // "month/day" is parsed with the current culture and year. If the day
+                        // "month/day" is parsed with the invariant culture and current year. If the day
                         // exists in the previous month, that month already ran, so there is no
                         // match here and no DailyCollection check.
-                        if (DateTime.TryParse(string.Format("{0}/{1}", time.AddMonths(-1).Month, this.Day), out _))
+                        if (DateTime.TryParseExact(string.Format("{0}/{1}", time.AddMonths(-1).Month, this.Day), "M/d", CultureInfo.InvariantCulture, DateTimeStyles.None, out _))
                         {
                             break;
                         }
@@ -187,8 +188,15 @@ namespace Umbrella.Common.Data.DeviceActionScenario
             switch (Frequency)
             {
                 case FrequencyType.Everyday:
-                    // Compares against the full StartTime date, not only its time of day.
-                    if (nowTime > this.StartTime && this.StartTime > lastUpdateTime)
+                    // Compares against the full StartTime date and the next StartTime time of day
+                    // after the last update.
+                    var dailyCheckTime = lastUpdateTime.Date + this.StartTime.TimeOfDay;
+                    if (dailyCheckTime <= lastUpdateTime)
+                    {
+                        dailyCheckTime = dailyCheckTime.AddDays(1);
+                    }
+
+                    if (nowTime > this.StartTime && nowTime > dailyCheckTime)
                     {
                         return true;
                     }
@@ -208,8 +216,12 @@ namespace Umbrella.Common.Data.DeviceActionScenario
 
                     var checkTime = new DateTime(lastUpdateTime.Year, lastUpdateTime.Month, lastUpdateTime.Day, this.StartTime.Hour, this.StartTime.Minute, 0);
                     checkTime = checkTime.AddDays(checkDay);
-                    // When checkDay is 0, the check time is the same day and must be later than
-                    // the last update.
+                    // When checkDay is 0 and the check time is not later than the last update,
+                    // the check moves a week on.
+                    if (checkTime <= lastUpdateTime)
+                    {
+                        checkTime = checkTime.AddDays(7);
+                    }
                     if (nowTime > checkTime && checkTime > lastUpdateTime)
                     {
                         return true;
@@ -220,9 +232,10 @@ namespace Umbrella.Common.Data.DeviceActionScenario
                     // culture.
                     var checkTimeString = string.Format("{0}/{1}/{2} {3}:{4}:00", lastUpdateTime.Year, lastUpdateTime.Month, this.Day, this.StartTime.Hour, this.StartTime.Minute);
                     DateTime checkMonthTime;
-                    // If the last update is already past Day in its month, the next check falls in
-                    // the following month, and checkDay records that extra month.
-                    if (lastUpdateTime.Day > this.Day)
+                    // If the last update is already past Day (or on Day at or after the scheduled
+                    // time) in its month, the next check falls in the following month, and
+                    // checkDay records that extra month.
+                    if (lastUpdateTime.Day > this.Day || (lastUpdateTime.Day == this.Day && lastUpdateTime.TimeOfDay >= new TimeSpan(this.StartTime.Hour, this.StartTime.Minute, 0)))
                     {
                         var time = lastUpdateTime.AddMonths(1);
                         checkTimeString = string.Format("{0}/{1}/{2} {3}:{4}:00", time.Year, time.Month, this.Day, this.StartTime.Hour, this.StartTime.Minute);
