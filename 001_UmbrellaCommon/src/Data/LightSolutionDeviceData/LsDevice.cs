@@ -62,6 +62,8 @@ namespace Umbrella.Common.Data.LightSolutionDeviceData
                     return "Internal Error";
                 case CallbackResult.NotSupported:
                     return "Not Supported";
+                case CallbackResult.LsPartiallyComplete:
+                    return "Partially Complete";
                 default:
                     return $"Internal Error (error code {(int)callback})";
             }
