@@ -12,6 +12,8 @@ namespace Umbrella.Common.Log
     {
         private readonly Semaphore _sem;
 
+        private bool _held;
+
         /// <summary>
         ///     Only one instance of the semaphore object will be created
         /// </summary>
@@ -43,6 +45,7 @@ namespace Umbrella.Common.Log
             // A semaphore has no owner, so if a process exits while holding the claim, the count
             // stays at zero and this waits indefinitely.
             _sem.WaitOne();
+            _held = true;
         }
 
         /// <summary>
@@ -51,6 +54,7 @@ namespace Umbrella.Common.Log
         public void Unlock()
         {
             _sem.Release();
+            _held = false;
         }
 
 
@@ -61,11 +65,11 @@ namespace Umbrella.Common.Log
         public bool TryWait(bool trywait)
         {
             if (trywait)
-                return _sem.WaitOne();
+                return _held = _sem.WaitOne();
 
             // Returns false after 100 ms without a claim; call Unlock only when this returned
             // true.
-            return _sem.WaitOne(new TimeSpan(0, 0, 0, 0, 100), false);
+            return _held = _sem.WaitOne(new TimeSpan(0, 0, 0, 0, 100), false);
         }
 
         #region Destructors
@@ -85,10 +89,13 @@ namespace Umbrella.Common.Log
         /// </summary>
         protected virtual void Dispose(bool disposing)
         {
-            // Releasing here assumes this instance holds the claim; with a maximum count of one,
+            // Releases only a claim this instance still holds; with a maximum count of one,
             // releasing while the count is already one throws SemaphoreFullException.
-            if (disposing)
+            if (disposing && _held)
+            {
                 _sem.Release();
+                _held = false;
+            }
         }
 
 
