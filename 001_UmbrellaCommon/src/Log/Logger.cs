@@ -328,13 +328,13 @@ namespace Umbrella.Common.Log
             return BaseDecorator(() =>
             {
                 string logFileFolderPath = CheckAvailableLogFile(logFolderPath1St, logFolderPath2Nd, true);
-                string oldLogFileFolderPath = CheckAvailableLogFile(logFolderPath1St, logFolderPath2Nd, true);
+                string oldLogFileFolderPath = CheckAvailableLogFile(_htmlLogSetting?.LogFolderPath, _htmlLogSetting?.LogFolderPathSub, true);
 
                 if (logFileFolderPath != null && File.Exists(MakeHtmlLogPath(logFileFolderPath)))
                 {
-                    if (oldLogFileFolderPath != logFileFolderPath)
+                    if (oldLogFileFolderPath != null && oldLogFileFolderPath != logFileFolderPath)
                     {
-                        AppendDeleteFile(MakeHtmlLogPath(oldLogFileFolderPath), MakeHtmlLogPath(logFileFolderPath));
+                        AppendDeleteFile(MakeHtmlLogPath(logFileFolderPath), MakeHtmlLogPath(oldLogFileFolderPath));
                     }
                 }
             }, "ChangeFolder");
