@@ -193,7 +193,7 @@ namespace Umbrella.Common.Message
 
         public static void ChangeCsvFilePath(string path = null)
         {
-            _messageList = ReadCsvFile(path ?? string.Empty + @".\str\err2str.csv", ",");
+            _messageList = ReadCsvFile((path ?? string.Empty) + @".\str\err2str.csv", ",");
         }
 
         /// <summary>
