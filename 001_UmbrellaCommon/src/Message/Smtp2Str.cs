@@ -28,10 +28,10 @@ namespace Umbrella.Common.Message
         /// <summary>静的コンストラクタ。一度のみ実行し、CSVファイルからメッセージ文字列をリストとして格納する。</summary>
         static Smtp2Str()
         {
-            // If the install folder is not found, the empty string resolves to the current
-            // directory. Any read failure leaves MessageList empty, so lookups return empty
+            // If the install folder is not found, the current directory is used instead.
+            // Any read failure leaves MessageList empty, so lookups return empty
             // strings.
-            MessageList = ReadCsvFile(Path.GetFullPath(AppInfo.GetInstallationFolder(AppInfo.Pro4RegistryPath) ?? string.Empty) + CsvFilePath, ",");
+            MessageList = ReadCsvFile(Path.GetFullPath(AppInfo.GetInstallationFolder(AppInfo.Pro4RegistryPath) ?? Directory.GetCurrentDirectory()) + CsvFilePath, ",");
         }
         #endregion
 
