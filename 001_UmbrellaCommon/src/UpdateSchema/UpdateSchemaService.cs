@@ -264,12 +264,12 @@ namespace Umbrella.Common.UpdateSchema
                         return new OperationResult<string> { Status = OperationStatus.Error, ErrorMessage = $"HTTP {status}" };
                     }
                 }
-                catch (OperationCanceledException)
+                catch (OperationCanceledException) when (cancellationToken.IsCancellationRequested)
                 {
                     Logger.Trace(LogCategory.Update, "GetResourceTextAsync cancelled for URL: " + resourceUrl);
                     return new OperationResult<string> { Status = OperationStatus.Cancelled, ErrorMessage = "Cancelled" };
                 }
-                catch (HttpRequestException ex) when (attempt < 2)
+                catch (Exception ex) when ((ex is HttpRequestException || ex is OperationCanceledException) && attempt < 2)
                 {
                     Logger.Trace(LogCategory.Update, $"Transient HTTP error while fetching resource: {resourceUrl}. Attempt {attempt + 1}/{3}. Error: {ex.Message}");
                     var delay = CalculateExponentialJitterDelay(attempt, baseDelay, jitterMs: 100, maxDelay);
