@@ -110,9 +110,8 @@ namespace Umbrella.Common.Util.Azure
                 };
 
                 var entities = new List<BradminTableEntity>() { edgeAppSetting };
-                // The upload result is ignored. This method returns true even when the upload
-                // itself reports failure.
-                await UploadTableAsync(profile, config.SectionProxy, entities, AzureUtil.AppIdEdgeClient).ConfigureAwait(false);
+                // A failed upload makes this method return false.
+                if (!await UploadTableAsync(profile, config.SectionProxy, entities, AzureUtil.AppIdEdgeClient).ConfigureAwait(false)) return false;
 
                 Logger.Debug(LogCategory.Azure, $"{nameof(UpdateTableClientAsync)}:{nameof(UploadTableAsync)}, Success");
             }
@@ -463,8 +462,8 @@ namespace Umbrella.Common.Util.Azure
                 var blobClient = new BlobHelper(new Uri(profile.BlobUri), ProxyHelper.CreateWebProxy(proxy));
 
                 (bool result, string error) = await blobClient.UploadFileFromFileAsync(blobFolder, localFilePath).ConfigureAwait(false);
-                // Only a failure reported by the helper returns false. An exception is logged, and
-                // the method still returns true at the end.
+                // A failure reported by the helper returns false. An exception is logged, and
+                // the method also returns false.
                 if (!result)
                 {
                     Logger.Error(LogCategory.Azure, $"{nameof(UploadBlobAsync)}:{nameof(blobClient.UploadFileFromFileAsync)}, {error}");
@@ -476,9 +475,9 @@ namespace Umbrella.Common.Util.Azure
             catch (Exception ex)
             {
                 Logger.Error(LogCategory.Azure, ex.Message);
+                return false;
             }
-            // This is also reached after a caught exception, so true does not by itself prove the
-            // upload happened.
+            // This is reached only after a successful upload.
             return true;
         }
 
@@ -501,8 +500,7 @@ namespace Umbrella.Common.Util.Azure
 
                 (bool result, string error) = await blobClient.DeleteBlobFileAsync(blobPath).ConfigureAwait(false);
 
-                // As with upload, an exception is only logged and the method still returns true
-                // below.
+                // As with upload, an exception is logged and the method returns false.
                 if (!result)
                 {
                     Logger.Error(LogCategory.Azure, $"{nameof(DeleteBlobFileAsync)}:{nameof(blobClient.DeleteBlobFileAsync)} = {blobPath}, {error}");
@@ -514,6 +512,7 @@ namespace Umbrella.Common.Util.Azure
             catch (Exception ex)
             {
                 Logger.Error(LogCategory.Azure, ex.Message);
+                return false;
             }
 
             return true;
