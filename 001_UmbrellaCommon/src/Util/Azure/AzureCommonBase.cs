@@ -750,6 +750,7 @@ namespace Umbrella.Common.Util.Azure
             catch (Exception exc)
             {
                 Logger.Error(LogCategory.Azure, exc.Message);
+                return false;
             }
             return true;
         }
@@ -794,6 +795,7 @@ namespace Umbrella.Common.Util.Azure
             catch (Exception exc)
             {
                 Logger.Error(LogCategory.Azure, exc.Message);
+                return false;
             }
             return true;
         }
@@ -837,6 +839,7 @@ namespace Umbrella.Common.Util.Azure
             catch (Exception exc)
             {
                 Logger.Error(LogCategory.Azure, exc.Message);
+                return false;
             }
             return true;
         }
@@ -884,6 +887,7 @@ namespace Umbrella.Common.Util.Azure
             catch (Exception exc)
             {
                 Logger.Error(LogCategory.Azure, exc.Message);
+                return false;
             }
             return true;
         }
