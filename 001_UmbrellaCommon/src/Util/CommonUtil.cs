@@ -47,7 +47,7 @@ namespace Umbrella.Common.Util
             string pattern = addModel.Replace(".", "[.]")
                 .Replace("?", ".")
                 .Replace("*", ".*");
-            return Regex.IsMatch(deviceModel, pattern, ignoreCase ? RegexOptions.IgnoreCase : RegexOptions.None);
+            return Regex.IsMatch(deviceModel, "^" + pattern + "$", ignoreCase ? RegexOptions.IgnoreCase : RegexOptions.None);
         }
 
         /// <summary>
