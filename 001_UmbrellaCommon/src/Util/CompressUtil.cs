@@ -63,13 +63,20 @@ namespace Umbrella.Common.Util
             }
             finally
             {
-                // On any failure a partly written zip is removed, so the caller never finds a
-                // truncated archive.
+                // On any failure a partly written zip is removed where possible, so the caller
+                // does not find a truncated archive.
                 if (isError)
                 {
                     if (System.IO.File.Exists(zipFilePath))
                     {
-                        System.IO.File.Delete(zipFilePath);
+                        try
+                        {
+                            System.IO.File.Delete(zipFilePath);
+                        }
+                        catch (Exception ex)
+                        {
+                            Logger.Error(LogCategory.SaveAnalysisData, ex.Message ?? "");
+                        }
                     }
                 }
             }
