@@ -803,7 +803,7 @@ namespace Umbrella.Common.Util.Deploy
         public static string GetNameWithoutExtension(this FileInfo fileInfo)
         {
             var result = fileInfo.Name;
-            var idx = result.IndexOf(fileInfo.Extension, StringComparison.InvariantCultureIgnoreCase);
+            var idx = string.IsNullOrEmpty(fileInfo.Extension) ? -1 : result.LastIndexOf(fileInfo.Extension, StringComparison.InvariantCultureIgnoreCase);
             if (idx >= 0)
             {
                 result = result.Substring(0, idx);
