@@ -32,6 +32,8 @@ namespace Umbrella.Common.Util
 
             // 情報取得成功中
             bool getLogResult = false;
+            // 日時記載無しのログ（所属する日時付きログの判定待ち）
+            List<string> pendingLines = new List<string>();
 
             // ログ情報取得
             Tuple<FileUtil.FileState, List<string>> applicationLog =
@@ -49,16 +51,13 @@ namespace Umbrella.Common.Util
             // ログの一覧
             foreach (string log in applicationLog.Item2)
             {
-                // Lines shorter than a timestamp belong to the last dated line; they are kept only
-                // while that line was in range.
+                // Lines shorter than a timestamp belong to the dated line above them in the file;
+                // they are held until that line is reached and kept only if it is in range.
                 if (log.Length < 30)
                 {
                     // 日時より短いログの場合
-                    if (getLogResult)
-                    {
-                        // 情報取得成功中は、取得できた情報に追加する
-                        specificTimeLog.ClientLog.Add(log);
-                    }
+                    // 所属する日時付きログが判明するまで保留する
+                    pendingLines.Add(log);
                     continue;
                 }
                 // 日時が記載されているかの確認
@@ -70,6 +69,7 @@ namespace Umbrella.Common.Util
                     {
                         // 期間内
                         // 取得できたログに追加する
+                        specificTimeLog.ClientLog.AddRange(pendingLines);
                         specificTimeLog.ClientLog.Add(log);
 
                         // 情報取得成功中設定
@@ -81,6 +81,7 @@ namespace Umbrella.Common.Util
                         // 情報取得成功中は無効にする
                         getLogResult = false;
                     }
+                    pendingLines.Clear();
                     // Lines are oldest first in the file, so once a timestamp is at or before the
                     // start nothing older can match; the list is reversed back to file order
                     // before returning.
@@ -98,10 +99,9 @@ namespace Umbrella.Common.Util
                 else
                 {
                     // 日時記載無し
-                    // 情報取得成功中は、取得できた情報に追加する
-                    if (getLogResult)
+                    // 所属する日時付きログが判明するまで保留する
                     {
-                        specificTimeLog.ClientLog.Add(log);
+                        pendingLines.Add(log);
                     }
                 }
             }
