@@ -72,10 +72,16 @@ namespace Umbrella.PF.BusinessLogic.Deploy.Mapply
                                     var fileSize = entry.UncompressedSize;
                                     var buf = new byte[fileSize];
 
-                                    // A single Read may return fewer bytes than requested, and a
-                                    // short read is treated as a failure that yields a null Csv.
+                                    // A single Read may return fewer bytes than requested, so
+                                    // reads repeat until the entry is complete; a stream that
+                                    // ends early yields a null Csv.
                                     // The size cast to int limits an entry to 2 GB.
-                                    if (zis.Read(buf, 0, (int)fileSize) != (int)fileSize)
+                                    int total = 0, n;
+                                    while (total < (int)fileSize && (n = zis.Read(buf, total, (int)fileSize - total)) > 0)
+                                    {
+                                        total += n;
+                                    }
+                                    if (total != (int)fileSize)
                                     {
                                         Logger.Error(LogCategory.Test, "Failed to read the entire file.");
                                         return null;
