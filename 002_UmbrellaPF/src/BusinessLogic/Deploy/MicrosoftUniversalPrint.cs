@@ -38,7 +38,7 @@ namespace Umbrella.PF.BusinessLogic.Deploy
 			// object listed twice is reported only once.
 			targets.Except(supports).ForEach(profile =>
 			{
-				var result = (profile.Device.MachineId, new MupRegisterResult(CallbackResult.UNSUPPORTED_MODEL, null));
+				var result = (profile.Device?.MachineId, new MupRegisterResult(CallbackResult.UNSUPPORTED_MODEL, null));
 				RegisterCallbackAction?.Invoke(result);
 				RegisterResults.Add(result);
 			});
