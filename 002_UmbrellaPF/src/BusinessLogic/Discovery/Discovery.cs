@@ -123,10 +123,18 @@ namespace Umbrella.PF.BusinessLogic.Discovery
                 (device) =>
                 {
                     // Contains relies on DeviceData equality. The list is touched from whichever
-                    // search thread calls back, with no lock.
-                    if (!devices.Contains(device))
+                    // search thread calls back, so it is guarded by a lock.
+                    bool isNew;
+                    lock (devices)
                     {
-                        devices.Add(device);
+                        isNew = !devices.Contains(device);
+                        if (isNew)
+                        {
+                            devices.Add(device);
+                        }
+                    }
+                    if (isNew)
+                    {
                         callbackAction(device);
                     }
                 }, 
