@@ -122,6 +122,16 @@ namespace Umbrella.PF.BusinessLogic.ImportApplicationData
             //インポートが成功していたら、applicationDataBackupFolderの内容は削除（extractedApplicationDataPathも）
             if (importResult != ImportApplicationDataResult.Success)
             {
+                if (Directory.Exists(extractedApplicationDataPath))
+                {
+                    try
+                    {
+                        new DirectoryInfo(extractedApplicationDataPath).Delete(true);
+                    }
+                    catch (Exception)
+                    {
+                    }
+                }
                 (bool backupRecoverFlag, string backupRecoverErrMsg) = RecoverApplicationData(applicationDataPath, applicationDataBackupFolder);
                 // A failed rollback replaces the restore result, and errMsg then carries only the
                 // rollback message.
