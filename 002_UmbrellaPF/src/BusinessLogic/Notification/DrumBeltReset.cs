@@ -208,7 +208,7 @@ namespace Umbrella.PF.BusinessLogic.Notification
                     return;
                 }
 
-                if (config.SectionDeviceStatus.AutoResetDrum && profile.StatusStopDrum &&
+                if (config.SectionDeviceStatus.AutoResetDrum && profile.StatusReplaceDrum &&
                     x.DrumCount == 1)
                 {
                     if (IsDrumSendStatus(x.DrumStatus))
@@ -219,7 +219,7 @@ namespace Umbrella.PF.BusinessLogic.Notification
                         Logger.Trace(LogCategory.Threads, $"Send Drum Reset. {find.DrumResetSend} -> {x.DrumResetSend}");
                     }
                 }
-                else if (config.SectionDeviceStatus.AutoResetDrum && profile.StatusStopDrum &&
+                else if (config.SectionDeviceStatus.AutoResetDrum && profile.StatusReplaceDrum &&
                          x.DrumCount == 4)
                 {
                     if (IsDrumSendStatus(x.DrumBkStatus))
@@ -338,7 +338,7 @@ namespace Umbrella.PF.BusinessLogic.Notification
                 }
 
                 // メール通知対象機器リストに存在する場合はメール送信日付が古いデータを取得
-                if (drumAutoReset && profile.StatusStopDrum && x.DrumCount == 1)
+                if (drumAutoReset && profile.StatusReplaceDrum && x.DrumCount == 1)
                 {
                     if (IsDrumSendStatus(x.DrumStatus) &&
                         target[x.MachineId].DrumEndMailSendDate > x.DrumEndMailSendDate)
@@ -349,7 +349,7 @@ namespace Umbrella.PF.BusinessLogic.Notification
                         target[x.MachineId].DrumEndMailSendDate = x.DrumEndMailSendDate;
                     }
                 }
-                else if (drumAutoReset && profile.StatusStopDrum && x.DrumCount == 4)
+                else if (drumAutoReset && profile.StatusReplaceDrum && x.DrumCount == 4)
                 {
                     if (IsDrumSendStatus(x.DrumBkStatus) &&
                         target[x.MachineId].DrumEndBkMailSendDate > x.DrumEndBkMailSendDate)
