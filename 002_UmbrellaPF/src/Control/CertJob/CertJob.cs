@@ -60,12 +60,11 @@ namespace Umbrella.PF.Control.CertJob
             // with deviceAndFileList; a device may also get an earlier Running callback.
             return await Task.WhenAll(deviceAndFileList.Select(async deviceAndFile =>
             {
+                // If cancellation is requested while waiting here, OperationCanceledException
+                // propagates and Task.WhenAll faults; no slot was taken, so none is released.
+                await semaphore.WaitAsync(cancelToken).ConfigureAwait(false);
                 try
                 {
-                    // If cancellation is requested while waiting here, OperationCanceledException
-                    // propagates and Task.WhenAll faults, yet the finally block below still
-                    // releases a slot that was never taken.
-                    await semaphore.WaitAsync(cancelToken).ConfigureAwait(false);
 
                     var deviceData = deviceAndFile.Key;
                     var filePath = deviceAndFile.Value;
@@ -147,7 +146,16 @@ namespace Umbrella.PF.Control.CertJob
                         return CreateResultAndInvokeCallback(machineId, fileCheckResult, callbackAction);
                     }
 
-                    string fileContent = File.ReadAllText(filePath);
+                    string fileContent;
+                    try
+                    {
+                        fileContent = File.ReadAllText(filePath);
+                    }
+                    catch (Exception ex)
+                    {
+                        Logger.Error(LogCategory.CertJob, ex.Message);
+                        return CreateResultAndInvokeCallback(machineId, CallbackResult.InternalError, callbackAction);
+                    }
                     
                     if (string.IsNullOrWhiteSpace(fileContent))
                     {
