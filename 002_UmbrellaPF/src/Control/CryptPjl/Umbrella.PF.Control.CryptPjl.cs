@@ -303,7 +303,7 @@ namespace Umbrella.PF.Control.CryptPjl
                 }
                 break;
             }
-            if (!bConnect && responseData.Length == 0)
+            if (!bConnect)
             {
                 Logger.Error(LogCategory.Usb, $"Connection Error(ModelCode):Model Name = {deviceData.ModelName} Serial Number = {deviceData.Serial}");
                 return (CallbackResult.ErrNotFndMachine, new List<byte[]>());
