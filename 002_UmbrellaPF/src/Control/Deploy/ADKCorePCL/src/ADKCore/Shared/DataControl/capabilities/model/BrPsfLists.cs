@@ -281,7 +281,7 @@ namespace Umbrella.PF.Control.Deploy.ADKCorePCL.src.ADKCore.Shared.DataControl.c
             jsonObject.put(JsonKey(typeof(BrPageOutputQuality), true), BrUtility.CreateJsonArray<BrPageOutputQuality>(GetPageOutputQualityList()));
 
             jsonObject.put(JsonKey(typeof(BrDocumentInputBin), typeof(BrSerioNameAltItem<BrDocumentInputBin>), false), new BrSerioNameAltItem<BrDocumentInputBin>().CreateJsonArray<BrDocumentInputBin>(GetDocumentInputBinListWithAltItem()));
-            jsonObject.put(JsonKey(typeof(BrDocumentInputBin), true), BrUtility.CreateJsonArray<BrDocumentInputBin>(GetDocumentInputBinListWithAltItem().WithoutAlternate().OfName()));
+            jsonObject.put(JsonKey(typeof(BrDocumentInputBin), true), BrUtility.CreateJsonArray<BrDocumentInputBin>(GetLocalList<BrDocumentInputBin>(GetDocumentInputBinListWithAltItem().WithoutName(BrDocumentInputBin.Unknown))));
 
             var pageScalingScale = GetPageScalingScale(null);
             // When the device defines no PageScalingScale, null is stored under the key instead of
