@@ -93,14 +93,14 @@ namespace Umbrella.PF.Control.Deploy.ADKCorePCL.src.ADKCore.Shared.IO
                     int receivedsize = Encoding.UTF8.GetBytes(message, 0, message.Length, buffer, byteOffset);
                     return receivedsize;
                 }
-                if (ReceiveDataSetDir != null)
+                if (ReceiveDataSetDir != null && (_direction != SocketRecorder.SocketDirection.Receive || DeviceSentData == null))
                 {
                     // Marking the direction as Receive makes the next Send start a new numbered
                     // file.
                     _direction = SocketRecorder.SocketDirection.Receive;
                     var receiveFile = ReceiveDataSetDir.GetFile("Receive_" + _dataCount.ToString() + ".basedata");
-                    // The file is reopened on every call, so each Receive reads from its first
-                    // byte. The previous stream is disposed.
+                    // The file is opened on the first Receive after a Send, and later Receives
+                    // continue from where the last one stopped. The previous stream is disposed.
                     DeviceSentData?.Dispose();
                     DeviceSentData = receiveFile.Open(BrFileMode.Open);
                 }
@@ -119,7 +119,7 @@ namespace Umbrella.PF.Control.Deploy.ADKCorePCL.src.ADKCore.Shared.IO
                     int receivedsize = Encoding.UTF8.GetBytes(message, 0, message.Length, buffer, 0);
                     return receivedsize;
                 }
-                if (ReceiveDataSetDir != null)
+                if (ReceiveDataSetDir != null && (_direction != SocketRecorder.SocketDirection.Receive || DeviceSentData == null))
                 {
                     _direction = SocketRecorder.SocketDirection.Receive;
                     var receiveFile = ReceiveDataSetDir.GetFile("Receive_" + _dataCount.ToString() + ".basedata");
