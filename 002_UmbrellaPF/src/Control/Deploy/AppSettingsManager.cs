@@ -47,7 +47,7 @@ namespace Umbrella.PF.Control.Deploy
                     FileInfo fileInfo = new FileInfo(jsonFilePath);
                     if (fileInfo.Exists)
                     {
-                        using (FileStream fileStream = fileInfo.Open(FileMode.Open))
+                        using (FileStream fileStream = fileInfo.Open(FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
                         {
                             using (TextReader txtReader = new StreamReader(fileStream))
                             {
