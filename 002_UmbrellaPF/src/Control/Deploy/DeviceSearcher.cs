@@ -147,7 +147,7 @@ namespace Umbrella.PF.Control.Deploy
                         }
 
                         // search network printer with ip address.
-                        dp = CreateNetworkDevice(ipAddress, checkPassword).Result;
+                        dp = await CreateNetworkDevice(ipAddress, checkPassword).ConfigureAwait(false);
                         if (dp != null)
                         {
                             deviceFoundCallback(dp);
@@ -192,7 +192,7 @@ namespace Umbrella.PF.Control.Deploy
                         return null;
                     }
 
-                    dp.PasswordProtected = string.IsNullOrEmpty(dp.DevicePassword);
+                    dp.PasswordProtected = !string.IsNullOrEmpty(dp.DevicePassword);
                 }
                 // When password is not set :
                 // - Try connection by not using the password.
