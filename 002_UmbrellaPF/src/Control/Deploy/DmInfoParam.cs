@@ -595,14 +595,13 @@ namespace Umbrella.PF.Control.Deploy
 
             public object ConvertBackward(string input)
             {
-                var sb = new StringBuilder();
+                var bytes = new List<byte>();
                 for (int i = 0; i < input.Length; i += 2)
                 {
-                    // Each byte becomes one char on its own, with no UTF-8 decoding.
-                    string asciiChar = ((char)(Convert.ToByte(input.Substring(i, 2), 16))).ToString(CultureInfo.InvariantCulture);
-                    sb.Append(asciiChar);
+                    // The bytes are collected and decoded together as UTF-8, as ConvertForward encodes them.
+                    bytes.Add(Convert.ToByte(input.Substring(i, 2), 16));
                 }
-                return sb.ToString();
+                return System.Text.Encoding.UTF8.GetString(bytes.ToArray());
             }
 
 
