@@ -69,7 +69,11 @@ namespace Umbrella.PF.Control.Deploy
                         int count = 60;
                         for (; count > 0; count--)
                         {
-                            _cancelToken.ThrowIfCancellationRequested();
+                            if (_cancelToken.IsCancellationRequested)
+                            {
+                                socket.Close();
+                                _cancelToken.ThrowIfCancellationRequested();
+                            }
                             if (asyncResult.AsyncWaitHandle.WaitOne(1000, true))
                                 break;
                         }
