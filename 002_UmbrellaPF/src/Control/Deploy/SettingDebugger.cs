@@ -308,8 +308,9 @@ namespace Umbrella.PF.Control.Deploy
             {
                 data = Encoding.UTF8.GetBytes("### null data ###");
             }
-            // The output folder must already exist because WriteAllBytes does not create it. A
+            // The output folder is created when missing because WriteAllBytes does not create it. A
             // file with the same name is overwritten.
+            Directory.CreateDirectory(_outputPath);
             File.WriteAllBytes(Path.Combine(_outputPath, fileName), data);
         }
 
@@ -324,6 +325,7 @@ namespace Umbrella.PF.Control.Deploy
             {
                 data = "### empty string ###";
             }
+            Directory.CreateDirectory(_outputPath);
             File.WriteAllText(Path.Combine(_outputPath, fileName), data);
         }
     }
