@@ -613,7 +613,7 @@ namespace Umbrella.PF.Control.Deploy
 
             try
             {
-                await this.Option.Output.WriteLineAsync(message, this.Option.Level, this.Option.WithDateTime).ConfigureAwait(false);
+                await this.Option.Output.WriteLineAsync(message, level, this.Option.WithDateTime).ConfigureAwait(false);
                 // The this != Instance check stops the singleton from forwarding to itself.
                 // Reading Instance creates the singleton if it does not exist yet.
                 if (_shareLogWithSingleton && this != Instance)
@@ -643,7 +643,7 @@ namespace Umbrella.PF.Control.Deploy
                 // destinations keep the list order. A failure stops the remaining messages.
                 foreach (string message in messages)
                 {
-                    await this.Option.Output.WriteLineAsync(message, this.Option.Level, this.Option.WithDateTime).ConfigureAwait(false);
+                    await this.Option.Output.WriteLineAsync(message, level, this.Option.WithDateTime).ConfigureAwait(false);
                     if (_shareLogWithSingleton && this != Instance)
                     {
                         await Instance.WriteLineAsync(level, message).ConfigureAwait(false);
