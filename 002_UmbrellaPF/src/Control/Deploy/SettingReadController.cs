@@ -25,7 +25,7 @@ namespace Umbrella.PF.Control.Deploy
         {
             this._targetDevice = device;
             this._filePath = file;
-            this._readOptions = options;
+            this._readOptions = options ?? new ReadOptions();
         }
 
         /// <summary>
