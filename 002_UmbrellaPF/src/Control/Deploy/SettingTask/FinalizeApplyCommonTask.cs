@@ -170,8 +170,8 @@ namespace Umbrella.PF.Control.Deploy.SettingTask
                             // A 401 on any of the first 30 attempts is retried. After that, a
                             // failure falls through and the status from the previous attempt, or
                             // null, is kept.
-                            if ((ex.InnerException as WebException).Status == WebExceptionStatus.ProtocolError &&
-                                (ex as Umbrella.PF.Control.Deploy.ADKCorePCL.src.ADKCore.Shared.DataControl.BrPhoenixIOException).getErrorCode() == 401 &&
+                            if ((ex.InnerException as WebException)?.Status == WebExceptionStatus.ProtocolError &&
+                                (ex as Umbrella.PF.Control.Deploy.ADKCorePCL.src.ADKCore.Shared.DataControl.BrPhoenixIOException)?.getErrorCode() == 401 &&
                                 i < 30)
                             {
                                 // If error occurred, we will retry
