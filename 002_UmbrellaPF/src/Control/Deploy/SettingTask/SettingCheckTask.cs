@@ -30,7 +30,7 @@ namespace Umbrella.PF.Control.Deploy.SettingTask
 			this.RetrieveOptions = options;
 			// The caller's options object is changed here, not copied. The Done branch reads the
 			// retrieved package back from this path.
-			this.RetrieveOptions.OutputFile = "retrieved.edpk";
+			this.RetrieveOptions.OutputFile = "retrieved_" + Guid.NewGuid().ToString("N") + ".edpk";
 
 			this._stateCallback = stateCallback;
 			this._settingFilePassword = settingFilePassword;
