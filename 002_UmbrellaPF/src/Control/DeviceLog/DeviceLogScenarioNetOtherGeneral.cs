@@ -50,8 +50,8 @@ namespace Umbrella.PF.Control.DeviceLog
                 // AddressResolve
                 try
                 {
-                    // Only ArgumentException is caught here; other lookup errors propagate to the
-                    // caller.
+                    // ArgumentException and SocketException are caught here; other lookup errors
+                    // propagate to the caller.
                     var entries = Dns.GetHostEntryAsync(address);
                     // Only IPv4 results are used. If the name resolves to none, the original
                     // string is kept.
@@ -64,6 +64,10 @@ namespace Umbrella.PF.Control.DeviceLog
                 catch (ArgumentException)
                 {
                     // IPアドレスの際はそのまま使用する。
+                }
+                catch (SocketException)
+                {
+                    // The address cannot be resolved, so it is used as given.
                 }
                 // AccountControlStart
                 var counterControl = new Brilanix.DeviceLogCounter(
