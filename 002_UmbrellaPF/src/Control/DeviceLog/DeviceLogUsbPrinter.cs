@@ -313,9 +313,9 @@ namespace Umbrella.PF.Control.DeviceLog
                     //機種によってはインク交換回数がInkCartridgeReplaceCountを使用しているので交換回数がToner等の形式ならスキップ
                     if (modelType == ModelType.InkJet)
                     {
-                        // Under InkJet only the InkCartridgeReplaceCount id is written here. For
+                        // Under InkJet only the KTonerInkRemainingLife id is written here. For
                         // other models the first non-empty reply is kept.
-                        if (pid == PjlIdContents.PjlId.InkCartridgeReplaceCount)
+                        if (pid == PjlIdContents.PjlId.KTonerInkRemainingLife)
                         {
                             ret[PjlId2LogId[pid]] = PjlUtil.AnalysisDinquire(pjl.ResultData);
                         }
