@@ -126,7 +126,7 @@ namespace Umbrella.PF.Control.Discovery
         {
             // Work counts as running only while the start is later than the end. A missing end
             // time also makes the comparison false, so that case counts as not running.
-            if (startTime == null || !(startTime < endTime))
+            if (startTime == null || !(startTime > endTime))
             {
                 return false;
             }
