@@ -186,9 +186,9 @@ namespace Umbrella.PF.Control.Discovery
                             device = this.ParseDeviceData(oids, ConnectionType.Azure);
                             break;
                         case "client":
-                            // Unlike the search path, the connection type here is whatever the
-                            // serialized data carries.
+                            // As in the search path, client-sourced entries are marked AzureClient.
                             device = JsonUtil.Deserialize<DeviceData>(entity.NotifyParameter);
+                            device.ConnectionType = ConnectionType.AzureClient;
                             break;
                     }
 
