@@ -185,7 +185,7 @@ namespace Umbrella.PF.Control.LightSolution
                 }
             }
 
-            if (!ServerController.ServerStatusResultCheck(result.Item2, result.Item1.Message, false))
+            if (!ServerController.ServerStatusResultCheck(result.Item2, result.Item1.Message, tempIdErrorOk))
             {
                 // On failure every device in the list is overwritten, including ones that
                 // succeeded. ConnectionError becomes ServerError, and any other failure becomes
