@@ -187,7 +187,7 @@ namespace Umbrella.PF.Control.Notification
                     // firstContact flag then stops status_code from doing it again, provided
                     // ntf_groupid comes earlier in MibIds().
                     case MibUtil.MibId.ntf_groupid:
-                        firstContact = true;
+                        firstContact = oids.ContainsKey(oid);
                         deviceStatus["ntf_groupid"] = oidVal;
 
                         //主にエラー・警告状態に関するステータスの初期化
