@@ -260,8 +260,8 @@ namespace Umbrella.PF.Control.Notification
         /// <param name="configStatusThreshold">config Status threshold</param>
         public StatusThresholdData(ConfigurationSectionDeviceStatusThreshold configStatusThreshold)
         {
-            // Toner, belt and waste box use NearEnd, while drums, paper feed kits, fuser, laser
-            // and developer use Replace.
+            // Toner, belt, developer and waste box use NearEnd, while drums, paper feed kits, fuser
+            // and laser use Replace.
             TonerInkLowC = new PartsThreshold(configStatusThreshold.ThresholdTonerinkLowCyan, "inktoner_c_devicestatus",
                 "inktoner_c_remain", ConvertType.NearEnd);
             TonerInkLowM = new PartsThreshold(configStatusThreshold.ThresholdTonerinkLowMagenta, "inktoner_m_devicestatus",
@@ -299,7 +299,7 @@ namespace Umbrella.PF.Control.Notification
             BeltNearend = new PartsThreshold(configStatusThreshold.ThresholdBeltNearEnd, "belt_devicestatus", "belt_remain",
                 ConvertType.NearEnd);
             DeveloperNearend = new PartsThreshold(configStatusThreshold.ThresholdDeveloperNearEnd, "developer_devicestatus", "developer_remain",
-                ConvertType.Replace);
+                ConvertType.NearEnd);
             WasteTonerInktankNearend = new PartsThreshold(configStatusThreshold.ThresholdWestTankNearEnd, "wastebox_devicestatus",
                 "wastebox_remain", ConvertType.NearEnd);
         }
