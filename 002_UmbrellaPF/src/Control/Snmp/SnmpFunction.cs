@@ -217,9 +217,13 @@ namespace Umbrella.PF.Control.Snmp
             var address = deviceData.Ip;
             if (bUseNodeName)
             {
-                // When bUseNodeName is set, the host lookup result is used even if it is empty,
-                // unlike IsDeviceBusyAsync, which keeps the IP in that case.
-                address = IpUtil.GetIpAddressByHost(deviceData, false);
+                // When bUseNodeName is set, the host lookup result is used; an empty result keeps
+                // the IP, as in IsDeviceBusyAsync.
+                string ipAddress = IpUtil.GetIpAddressByHost(deviceData, false);
+                if (!string.IsNullOrEmpty(ipAddress))
+                {
+                    address = ipAddress;
+                }
             }
 
             return await SnmpApplication.IsFirmwareUpdatePossibleAsync(address, config).ConfigureAwait(false);
