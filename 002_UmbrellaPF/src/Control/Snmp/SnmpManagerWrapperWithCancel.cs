@@ -200,6 +200,7 @@ namespace Umbrella.PF.Control.Snmp
         /// </summary>
         private void EngineIdClear()
         {
+            _v3AuthEngineId = new byte[_v3AuthInitEngineId.Length];
             Buffer.BlockCopy(_v3AuthInitEngineId, 0, _v3AuthEngineId, 0, _v3AuthInitEngineId.Length);
         }
 
@@ -578,7 +579,7 @@ namespace Umbrella.PF.Control.Snmp
 
                             default:
                                 _priorityVersion = SnmpManager.SNMPV3;
-                                return new Tuple<int, OidData>(res.Item1, res.Item2[0]);
+                                return new Tuple<int, OidData>(res.Item1, res.Item2?[0]);
                         }
 
                         ret = res.Item1;
@@ -595,7 +596,7 @@ namespace Umbrella.PF.Control.Snmp
                         if (res.Item1 != (int) SnmpError.Timeout)
                         {
                             _priorityVersion = SnmpManager.SNMPV1;
-                            return new Tuple<int, OidData>(res.Item1, res.Item2[0]);
+                            return new Tuple<int, OidData>(res.Item1, res.Item2?[0]);
                         }
 
                         ret = res.Item1;
@@ -616,7 +617,7 @@ namespace Umbrella.PF.Control.Snmp
                         if (res.Item1 != (int) SnmpError.Timeout)
                         {
                             _priorityVersion = SnmpManager.SNMPV1;
-                            return new Tuple<int, OidData>(res.Item1, res.Item2[0]);
+                            return new Tuple<int, OidData>(res.Item1, res.Item2?[0]);
                         }
 
                         ret = res.Item1;
@@ -648,7 +649,7 @@ namespace Umbrella.PF.Control.Snmp
 
                             default:
                                 _priorityVersion = SnmpManager.SNMPV3;
-                                return new Tuple<int, OidData>(res.Item1, res.Item2[0]);
+                                return new Tuple<int, OidData>(res.Item1, res.Item2?[0]);
                         }
 
                         ret = res.Item1;
@@ -901,7 +902,7 @@ namespace Umbrella.PF.Control.Snmp
 
                             default:
                                 _priorityVersion = SnmpManager.SNMPV3;
-                                return new Tuple<int, OidData>(res.Item1, res.Item2[0]);
+                                return new Tuple<int, OidData>(res.Item1, res.Item2?[0]);
                         }
 
                         ret = res.Item1;
@@ -920,7 +921,7 @@ namespace Umbrella.PF.Control.Snmp
                         if (res.Item1 != (int) SnmpError.Timeout)
                         {
                             _priorityVersion = SnmpManager.SNMPV1;
-                            return new Tuple<int, OidData>(res.Item1, res.Item2[0]);
+                            return new Tuple<int, OidData>(res.Item1, res.Item2?[0]);
                         }
 
                         ret = res.Item1;
@@ -941,7 +942,7 @@ namespace Umbrella.PF.Control.Snmp
                         if (res.Item1 != (int) SnmpError.Timeout)
                         {
                             _priorityVersion = SnmpManager.SNMPV1;
-                            return new Tuple<int, OidData>(res.Item1, res.Item2[0]);
+                            return new Tuple<int, OidData>(res.Item1, res.Item2?[0]);
                         }
 
                         ret = res.Item1;
@@ -975,7 +976,7 @@ namespace Umbrella.PF.Control.Snmp
 
                             default:
                                 _priorityVersion = SnmpManager.SNMPV3;
-                                return new Tuple<int, OidData>(res.Item1, res.Item2[0]);
+                                return new Tuple<int, OidData>(res.Item1, res.Item2?[0]);
                         }
 
                         ret = res.Item1;
@@ -1308,7 +1309,7 @@ namespace Umbrella.PF.Control.Snmp
 
                             default:
                                 _priorityVersion = SnmpManager.SNMPV3;
-                                return new Tuple<int, OidData>(res.Item1, res.Item2[0]);
+                                return new Tuple<int, OidData>(res.Item1, res.Item2?[0]);
                         }
 
                         ret = res.Item1;
@@ -1327,7 +1328,7 @@ namespace Umbrella.PF.Control.Snmp
                         if (res.Item1 != (int) SnmpError.Timeout)
                         {
                             _priorityVersion = SnmpManager.SNMPV1;
-                            return new Tuple<int, OidData>(res.Item1, res.Item2[0]);
+                            return new Tuple<int, OidData>(res.Item1, res.Item2?[0]);
                         }
 
                         ret = res.Item1;
@@ -1358,7 +1359,7 @@ namespace Umbrella.PF.Control.Snmp
                                 !_config.Snmpv3Enable)
                             {
                                 _priorityVersion = SnmpManager.SNMPV1;
-                                return new Tuple<int, OidData>(res.Item1, res.Item2[0]);
+                                return new Tuple<int, OidData>(res.Item1, res.Item2?[0]);
                             }
                         }
 
@@ -1393,7 +1394,7 @@ namespace Umbrella.PF.Control.Snmp
 
                             default:
                                 _priorityVersion = SnmpManager.SNMPV3;
-                                return new Tuple<int, OidData>(res.Item1, res.Item2[0]);
+                                return new Tuple<int, OidData>(res.Item1, res.Item2?[0]);
                         }
 
                         ret = res.Item1;
@@ -1444,7 +1445,7 @@ namespace Umbrella.PF.Control.Snmp
                         return new Tuple<int, OidData>(result.Item1, null);
 
                     default:
-                        return new Tuple<int, OidData>(result.Item1, result.Item2[0]);
+                        return new Tuple<int, OidData>(result.Item1, result.Item2?[0]);
                 }
 
                 count++;
@@ -1749,7 +1750,8 @@ namespace Umbrella.PF.Control.Snmp
         }
 
         /// <summary>
-        /// Walks the subtree under startOid one step at a time. Each step sends a bulk request for
+        /// Walks the subtree under startOid one step at a time. Each step sends a bulk request (a
+        /// getnext request in the v1 branches) for
         /// nextOid through Get, which passes back only the first varbind of the reply, and that
         /// varbind's OID becomes the next request. Version choice and per-request retries happen
         /// inside Get; this loop only decides how many times Get is called per step. count is never
@@ -1795,7 +1797,7 @@ namespace Umbrella.PF.Control.Snmp
                         {
                             _cancelToken.ThrowIfCancellationRequested();
 
-                            tree = await Get(address, nextOid, SnmpManager.GET_GETBULK);
+                            tree = await Get(address, nextOid, SnmpManager.GET_GETNEXT);
 
                             _cancelToken.ThrowIfCancellationRequested();
 
@@ -1812,7 +1814,7 @@ namespace Umbrella.PF.Control.Snmp
                     {
                         if (_config.Snmpv1Enable)
                         {
-                            tree = await Get(address, nextOid, SnmpManager.GET_GETBULK);
+                            tree = await Get(address, nextOid, SnmpManager.GET_GETNEXT);
 
                             _cancelToken.ThrowIfCancellationRequested();
 
