@@ -45,7 +45,7 @@ namespace Umbrella.PF.Control.UsbControl
 						else
 						{
 							result = null;
-							return result;
+							continue;
 						}
 					}
 				}
@@ -101,7 +101,7 @@ namespace Umbrella.PF.Control.UsbControl
 			foreach (PjlIdContents.PjlId pjlId in pjlIds)
 			{
 				byte[] pjlCommandBytes = PjlIdContents.GetPjlCommandBytes(pjlId);
-				byte[] pjlDataFromAds = ConnectAdsUsb.GetPjlDataFromAds(usbDev, pjlCommandBytes);
+				byte[] pjlDataFromAds = ConnectAdsUsb.GetPjlDataFromAds(usbDev, pjlCommandBytes) ?? new byte[0];
 				PjlData pjlData = new PjlData(pjlId)
 				{
 					ResultByteData = pjlDataFromAds,
