@@ -328,8 +328,7 @@ namespace Umbrella.PF.Control.UsbControl
 
             await SettingDebugger.Instance[devProfile].WriteLineAsync(SettingLogger.LogLevel.Trace, $"[UsbSwitcher.ReadWoDriver] Start reading...").ConfigureAwait(false);
 
-            // This stays null when connect or write fails, and Success is still returned. Callers
-            // must test the data, not only the result.
+            // This stays null when connect or write fails, and ComlinkError is returned then.
             byte[] receivedBytes = null;
             bool timeout = false;
 
@@ -418,16 +417,18 @@ namespace Umbrella.PF.Control.UsbControl
                     else
                     {
                         await SettingDebugger.Instance[devProfile].WriteLineAsync(SettingLogger.LogLevel.Trace, $"[UsbSwitcher.ReadWoDriver] Data writing has failed. Expected length = {sendBytes.Length}, Actual length = {nWrite}").ConfigureAwait(false);
+                        return (CallbackResult.ComlinkError, null);
                     }
                 }
                 else
                 {
                     await SettingDebugger.Instance[devProfile].WriteLineAsync(SettingLogger.LogLevel.Trace, $"[UsbSwitcher.ReadWoDriver] Connection to {devProfile} has failed").ConfigureAwait(false);
+                    return (CallbackResult.ComlinkError, null);
                 }
             }
 
             await SettingDebugger.Instance[devProfile].WriteLineAsync(SettingLogger.LogLevel.Information, $"[UsbSwitcher.ReadWoDriver] Result size : {receivedBytes?.Length}").ConfigureAwait(false);
-            // Dumped even when null, after a failed connect or write.
+            // Dumped only after a successful connect and write.
             WriteAllBytesDebug(GetDumpFileNameWithCurrentTimeStamp("response"), receivedBytes, devProfile);
 
             if (timeout)
