@@ -15,8 +15,8 @@ namespace Umbrella.PF.Interface.Printer
 
         public static IPort Get(string portName)
         {
-            // HostName is preferred over IPAddress, and both produce NodeName as the destination
-            // type.
+            // HostName is preferred over IPAddress; HostName produces NodeName and IPAddress
+            // produces IPAddress as the destination type.
             return GetFromRegistry(portName, RegistryValueNameHostName)
                   ?? GetFromRegistry(portName, RegistryValueNameIPaddress);
         }
@@ -32,10 +32,13 @@ namespace Umbrella.PF.Interface.Printer
                     return null;
                 }
 
-                // Null when the port key or the value is absent, or when the value is not a
-                // string.
+                // Null when the port key or the value is absent or empty, or when the value is
+                // not a string.
                 var value = Registry.GetValue(RegistryBaseKey + portName, entryName, null) as string;
-                return value != null ? new NetworkPort(portName, value, NetworkPortDestinationType.NodeName) : null;
+                var destinationType = entryName == RegistryValueNameIPaddress
+                    ? NetworkPortDestinationType.IpAddress
+                    : NetworkPortDestinationType.NodeName;
+                return !string.IsNullOrEmpty(value) ? new NetworkPort(portName, value, destinationType) : null;
             }
             catch
             {
