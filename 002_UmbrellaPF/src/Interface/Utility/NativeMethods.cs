@@ -132,7 +132,7 @@ namespace Umbrella.PF.Interface.Utility
             /// 関数が成功すると、ゼロ以外の値が返ります。
             /// 関数が失敗すると、ゼロが返ります。拡張エラー情報を取得するには、GetLastError を呼び出します。
             /// </remarks>
-            [DllImport("winspool.drv", SetLastError = true)]
+            [DllImport("winspool.drv", CharSet = CharSet.Unicode, SetLastError = true)]
             public static extern int GetPrinterDriverW(IntPtr hPrinter, string pEnvironment, int dwLevel, IntPtr pPrinter, int cbBuf, out int pcbNeeded);
         }
 
