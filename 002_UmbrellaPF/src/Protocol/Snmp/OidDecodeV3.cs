@@ -322,7 +322,7 @@ namespace Umbrella.PF.Protocol.Snmp
                 {
                     if (isAsync) datas.ErrSts = (int)int1;
                     else snmp.ErrSts = (int)int1;
-                    if (snmp.ErrSts == 1)
+                    if ((isAsync ? datas.ErrSts : snmp.ErrSts) == 1)
                         return Protocol.STAT_ERROR;
                 }
 
