@@ -144,7 +144,7 @@ namespace Umbrella.PF.Protocol.Snmp
          {
             sz=BerEncLen(pt, cnt);
 			pt.Write(oidByte.ToArray(),0,(int)oidByte.Length);
-            sz=cnt+2;
+            sz=sz+cnt+1;
          }                              /* else /* cnt >= 128 */
 
          return sz;
@@ -495,10 +495,10 @@ namespace Umbrella.PF.Protocol.Snmp
                case (byte)Snmp.BER.StdSyntaxes.BER_SNMP_COUNTER:
                case (byte)Snmp.BER.StdSyntaxes.BER_SNMP_GAUGE:
                case (byte)Snmp.BER.StdSyntaxes.BER_SNMP_TIMETICKS:
-                  // Counter, gauge and timeticks values are passed through uint and then int, so
-                  // the value is encoded with the signed integer rules.
+                  // Counter, gauge and timeticks values are passed through uint, so
+                  // the value is encoded with the unsigned integer rules.
                   uint val = (uint)om.IntVal;
-                  j = BerEncInteger(mempt, (int)val, ops);
+                  j = BerEncUInteger32(mempt, val, ops);
                   if (j == -1)
                   {
                      return (5);
@@ -546,8 +546,10 @@ namespace Umbrella.PF.Protocol.Snmp
                   break;
 
                  case (byte)Snmp.BER.StdSyntaxes.UNSIGNED32:
+                  j = BerEncUInteger32(mempt, (uint)om.IntVal, ops);
 					break;
                  case (byte)Snmp.BER.StdSyntaxes.BER_SNMP_NSAPADDRESS:
+                  j = BerEncString(mempt, om.Str, ops);
 					break;
 	            case (byte)Snmp.BER.StdSyntaxes.NO_SUCH_OBJECT:
 				case (byte)Snmp.BER.StdSyntaxes.NO_SUCH_INSTANCE:
@@ -782,7 +784,7 @@ namespace Umbrella.PF.Protocol.Snmp
                case (byte)Snmp.BER.StdSyntaxes.BER_SNMP_GAUGE:
                case (byte)Snmp.BER.StdSyntaxes.BER_SNMP_TIMETICKS:
                   uint val = (uint)om.IntVal;
-                  j = j + (BerEncInteger(encPt, (int)val, ops));
+                  j = j + (BerEncUInteger32(encPt, val, ops));
                   if (j == -1)
                   {
                      return (5);
@@ -824,8 +826,10 @@ namespace Umbrella.PF.Protocol.Snmp
                   break;
 
                case (byte)Snmp.BER.StdSyntaxes.UNSIGNED32:
+                  j = j + (BerEncUInteger32(encPt, (uint)om.IntVal, ops));
 					break;
                case (byte)Snmp.BER.StdSyntaxes.BER_SNMP_NSAPADDRESS:
+                  j = j + (BerEncString(encPt, om.Str, ops));
 					break;
 				case (byte)Snmp.BER.StdSyntaxes.NO_SUCH_OBJECT:
 				case (byte)Snmp.BER.StdSyntaxes.NO_SUCH_INSTANCE:
