@@ -246,9 +246,10 @@ namespace Umbrella.PF.Protocol.Snmp
           return SnmpAgentStartError.NoError;
         }
 
-        _snmp.V3AuthEngineId = new byte[_config.EngineId.Length];
+        _snmp.V3AuthEngineId = new byte[config.EngineId.Length];
         Buffer.BlockCopy(config.EngineId, 0, _snmp.V3AuthEngineId, 0, config.EngineId.Length);
         _snmp.V3AuthProto = config.V3AuthProto;
+        _snmp.V3PrivacyProto = config.V3PrivacyProto;
         _snmp.V3ContextName.SetString(config.ContextName);
         _snmp.V3UserName.SetString(config.UserName);
 
@@ -805,6 +806,11 @@ namespace Umbrella.PF.Protocol.Snmp
         V3ReportInit(string.Empty);
         Send(remoteEp.Address.ToString(), remoteEp.Port);
         return 4;
+      }
+
+      if (_sw.ElapsedMilliseconds / 1000 <= int.MaxValue)
+      {
+        _snmp.V3AuthEngineTime = (int) (_sw.ElapsedMilliseconds / 1000);
       }
 
       if (_snmp.RcvV3AuthEngineBoots != _snmp.V3AuthEngineBoots || _snmp.RcvV3AuthEngineTime > _snmp.V3AuthEngineTime + 150 ||
