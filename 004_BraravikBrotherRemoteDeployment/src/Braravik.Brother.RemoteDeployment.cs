@@ -60,7 +60,12 @@ namespace Braravik.Brother.RemoteDeployment {
         }
 
         ~AppLogger() {
-            WriteLine("", false);
+            try {
+                WriteLine("", false);
+            }
+            catch (Exception) {
+                // Nothing can be reported from the finalizer thread.
+            }
         }
 
     }
