@@ -123,6 +123,7 @@ namespace Braravik.Brother.RemoteDeployment
         /// </summary>
         public async Task ProcessSettings(SettingOperation operation, string ipAddress, string password, string url = "")
         {
+            _settingsFile = Path.GetTempPath();
             string[] retrieveArguments = new string[]
             {
                 "retrieve",
@@ -142,10 +143,8 @@ namespace Braravik.Brother.RemoteDeployment
             };
             await ApplySettings(unpackArguments);
           
-            // The path is joined onto the temp directory in place and never reset, so a second
-            // ProcessSettings or CheckECCExist call on the same instance unpacks into a directory
-            // that already ends in Setting.json; call InitializeAsync again between operations to
-            // restore it.
+            // The path is joined onto the temp directory in place; each ProcessSettings or
+            // CheckECCExist call resets the field to the temp directory before unpacking.
             _settingsFile = Path.Combine(_settingsFile, "Setting.json");
             string[] applyArguments = new string[]
             {
@@ -177,6 +176,7 @@ namespace Braravik.Brother.RemoteDeployment
         /// </summary>
         public async Task<bool> CheckECCExist(string ipAddress, string password)
         {
+            _settingsFile = Path.GetTempPath();
             string[] retrieveArguments = new string[]
             {
                 "retrieve",
