@@ -94,9 +94,9 @@ namespace SettingCommand
             catch (Exception e)
             {
                 HandleAuthenticationError(e);
-                // The exception is reported in the State and Result lines, like the outcomes of
-                // the normal paths.
-                return 0;
+                // The exception is reported in the State and Result lines, and a nonzero exit
+                // code marks the run as failed.
+                return 1;
             }
         }
 
