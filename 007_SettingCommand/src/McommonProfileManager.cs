@@ -102,9 +102,10 @@ namespace SettingCommand
                             if (entry.IsDirectory) continue;
                             var count = entry.UncompressedSize;
                             byte[] buffer = new byte[count];
-                            // A single Read call is expected to fill the whole entry; a length
+                            // Read is repeated until the whole entry is filled; a length
                             // above int.MaxValue would overflow this cast.
-                            zipFile.Read(buffer, 0, (int)count);
+                            int offset = 0, read;
+                            while (offset < (int)count && (read = zipFile.Read(buffer, offset, (int)count - offset)) > 0) offset += read;
                             tr = new StringReader(Encoding.UTF8.GetString(buffer));
                         }
                     }
