@@ -718,8 +718,8 @@ namespace SettingCommand
                         logger.WriteLine("State: Started");
 
                         // Inside this try block every failure sets ret and then throws an empty
-                        // Exception. The catch below only logs, so ret must be assigned before
-                        // each throw or the method returns 0.
+                        // Exception. The catch below logs, and if ret was not assigned it reports
+                        // FailedToConvertSetting.
                         var ret = 0;
                         try
                         {
@@ -778,8 +778,7 @@ namespace SettingCommand
                             }
 
                             // If the package has no JSON entry, settingFileToConvert is null and
-                            // this call throws. The catch then reports an error while ret is still
-                            // 0.
+                            // this call throws. The catch then reports FailedToConvertSetting.
                             var (converted, convertedJson) = ConvertSettingLib.SettingVersionConverter.ConvertSetting(settingFileToConvert.ReadAllText(), revision);
                             if (converted < 0)
                             {
@@ -847,6 +846,10 @@ namespace SettingCommand
                         catch (Exception)
                         {
                             logger.WriteLine("Result: Error");
+                            if (ret == 0)
+                            {
+                                ret = ExitCode.ToExitCode(AppLayerResult.FailedToConvertSetting);
+                            }
                         }
 
                         return ret;
