@@ -45,6 +45,11 @@ namespace UmbrellaUIModules.ApplicationSettings.Services.OAuth
         private bool _isTimeout;
 
         /// <summary>
+        /// Advanced whenever the listener is closed; a timer only acts for the attempt it was started for.
+        /// </summary>
+        private int _attempt;
+
+        /// <summary>
         /// Length passed to RandomDataBase64Url for the state value sent with the request and
         /// checked on the redirect.
         /// </summary>
@@ -100,6 +105,7 @@ namespace UmbrellaUIModules.ApplicationSettings.Services.OAuth
 
             // A fresh state per attempt; a redirect carrying an older state is rejected.
             State = _oAuthCapability.RandomDataBase64Url(StateLength);
+            var attempt = _attempt;
 
             try
             {
@@ -123,9 +129,9 @@ namespace UmbrellaUIModules.ApplicationSettings.Services.OAuth
                     //异步阻塞，等待指定时间
                     await Task.Delay(_timeOut).ConfigureAwait(false);
 
-                    // The timeout fires only if no request was taken and no timeout was reported;
-                    // the flags are plain fields without locking.
-                    if (!_hasReceived && !_isTimeout)
+                    // The timeout fires only if this attempt is still open, no request was taken and
+                    // no timeout was reported; the flags are plain fields without locking.
+                    if (attempt == _attempt && !_hasReceived && !_isTimeout)
                     {
                         _isTimeout = true;
                         NotifyAuthorizationResult(OAuthState.TimeOut, _oAuthData);
@@ -397,6 +403,7 @@ namespace UmbrellaUIModules.ApplicationSettings.Services.OAuth
             //获取里块代码的互斥锁
             lock (this)
             {
+                _attempt++;
                 if (_httpListener == null)
                 {
                     return;
