@@ -197,7 +197,14 @@ namespace UmbrellaUIModules.ApplicationSettings.ViewModels
                             OAuthData = e.OAuthData;
 
                             //加入文件
-                            await PlatformAccess.Instance.AddOAuthData(OAuthData).ConfigureAwait(false);
+                            try
+                            {
+                                await PlatformAccess.Instance.AddOAuthData(OAuthData).ConfigureAwait(false);
+                            }
+                            catch (Exception ex)
+                            {
+                                Umbrella.Common.Log.Logger.Error(LogCategory.UIModules_OAuthSettings, "SignIn Save Error:" + ex.Message);
+                            }
 
                             InitializationValue();
                             Umbrella.Common.Log.Logger.Inform(LogCategory.UIModules_OAuthSettings, "SignIn Success");
