@@ -20,6 +20,11 @@ namespace UmbrellaUIModules.Common.Behavior
             obj.SetValue(ImageSourceProperty, value);
         }
 
+        public static void SetImageSource(DependencyObject obj, System.Windows.Media.ImageSource value)
+        {
+            obj.SetValue(ImageSourceProperty, value);
+        }
+
         /// <summary>
         /// The registered name becomes "ImageSource", taken from the getter's name, so renaming
         /// GetImageSource changes the property name XAML binds to.
