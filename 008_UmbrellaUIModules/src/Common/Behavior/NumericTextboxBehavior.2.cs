@@ -125,8 +125,13 @@ namespace UmbrellaUIModules.Common.Behavior
                     return;
                 }
 
-                // int.Parse throws on non-digit text that arrives without typing, such as a bound
-                // value or a leading minus sign.
+                // Text that is not an integer and arrives without typing, such as a bound value or
+                // a space between digits, is left unclamped; a leading minus sign still parses.
+                if (!int.TryParse(AssociatedObject.Text, NumberStyles.Integer, CultureInfo.InvariantCulture, out _))
+                {
+                    return;
+                }
+
                 if (int.Parse(AssociatedObject.Text, CultureInfo.InvariantCulture) > MaxValue)
                 {
                     AssociatedObject.Text = MaxValue.ToString(CultureInfo.InvariantCulture);
