@@ -232,9 +232,8 @@ namespace UmbrellaUIModules.Common.UserControls
         {
             var control = d as Pro4GroupIncludeSubCustomControl;
 
-            // Same pattern as the edit text: the null check is on MenuGrid while
-            // AddSubGroupMenuItem is the one dereferenced.
-            if (control?.MenuGrid != null)
+            // The null check is on AddSubGroupMenuItem, the part that is written here.
+            if (control?.AddSubGroupMenuItem != null)
             {
                 control.AddSubGroupMenuItem.Header = control.AddSubGroupMenuItemText;
             }
