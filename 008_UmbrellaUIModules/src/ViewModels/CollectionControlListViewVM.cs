@@ -71,7 +71,7 @@ namespace UmbrellaUIModules.ViewModels
                 // duplicates are skipped silently.
                 if (result.Value.Count(c => c != null) == 1)
                 {//一つのアイテムだけの重複を防止
-                    var item = result.Value.First();
+                    var item = result.Value.First(c => c != null);
                     // Two entries count as equal when their text matches, so the same host typed
                     // in two different forms is not caught.
                     if (SettingList.FirstOrDefault(f => f.ToString() == item.ToString()) == null)
