@@ -255,9 +255,12 @@ namespace AzureConnector.Core.Azure.Storage.Blob
                 }
 
                 List<string> blobFilePaths = new List<string>();
-                // The path is used as a prefix, so a file path also deletes every blob whose name
-                // begins with it. A folder path deletes everything beneath it.
+                // The path is used as a prefix, but only the blob of that exact name is kept for a
+                // file path. A folder path deletes everything beneath it.
                 GetBlobFilePath(blobFilePath, blobFilePaths);
+                string normalizedPath = blobFilePath.Replace("\\", "/");
+                string folderPrefix = normalizedPath.Length == 0 ? string.Empty : normalizedPath.TrimEnd('/') + "/";
+                blobFilePaths = blobFilePaths.Where(x => x == normalizedPath || x.StartsWith(folderPrefix, StringComparison.Ordinal)).ToList();
 
                 foreach (var file in blobFilePaths)
                 {
@@ -348,6 +351,7 @@ namespace AzureConnector.Core.Azure.Storage.Blob
             }
             catch (Exception)
             {
+                throw;
             }
 
             stopWatch.Stop();
@@ -394,6 +398,7 @@ namespace AzureConnector.Core.Azure.Storage.Blob
             }
             catch (Exception)
             {
+                throw;
             }
 
             stopWatch.Stop();
