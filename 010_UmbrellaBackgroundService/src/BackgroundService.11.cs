@@ -462,12 +462,12 @@ namespace Umbrella.BackgroundService
                 return false;
             }
             // This branch returns false only when all three hold: exactly one scenario is
-            // executing, a DeviceSetting scenario exists in the full list (not only among the
-            // executing ones), and no scheduled task is processing. When this branch returns,
+            // executing, that executing scenario is a DeviceSetting scenario, and no scheduled
+            // task is processing. When this branch returns,
             // nothing is cancelled, even if doCancel is set.
             if (scenarioProcessingList.Count == 1)
             {
-                if (scenarioList.Any(x => x.ActionTypeMainId == DeviceActionScenarioData.ActionType.DeviceSetting))
+                if (scenarioProcessingList.Any(x => x.ActionTypeMainId == DeviceActionScenarioData.ActionType.DeviceSetting))
                 {
                     if (!this._scheduleTaskProcessing)
                     {
