@@ -562,7 +562,7 @@ namespace Umbrella.BackgroundService
                         {
                             // When SendList is null, the lifted comparison is false, so the loop
                             // is skipped.
-                            if (param.AutoConfigurationTask?.SendList.Count >= 1)
+                            if (param.AutoConfigurationTask?.SendList?.Count >= 1)
                             {
                                 foreach (var sendItem in param.AutoConfigurationTask.SendList)
                                 {
