@@ -20,13 +20,13 @@ public partial class BackgroundService
     {
         try
         {
-            // With no previous config there is nothing to compare against. Removed profiles are
-            // also not cleaned up on this path.
+            // With no previous config the current config is compared against itself, so only
+            // missing base times are added.
             if (preConfig == null)
             {
                 // preConfigがない（初回起動など）場合は、
-                // SetNowToBaseDateTimeIfNothingで設定されているのでなにもしない
-                return;
+                // 現在の設定と比較して未登録のものだけ追加する
+                preConfig = config;
             }
 
             using var dataManager = new PlatformDataManager(dbPath);
