@@ -93,10 +93,9 @@ namespace Umbrella.BackgroundService
 
                                 (DeviceStatusMainResult result, List<DeviceData> updateDevices) = await scenario.NotificationMasterAsync(_config, CommunicationTarget.Usb, _dataBasePath);
 
-                                // This passes CommunicationTarget.Network to the task log,
-                                // although the scenario above was run with
-                                // CommunicationTarget.Usb.
-                                NotificationResultAddTaskLog(_config, CommunicationTarget.Network, result, updateDevices, taskStartTime);
+                                // This passes CommunicationTarget.Usb to the task log, the
+                                // same target the scenario above was run with.
+                                NotificationResultAddTaskLog(_config, CommunicationTarget.Usb, result, updateDevices, taskStartTime);
                             }
                             catch (Exception ex)
                             {
