@@ -131,10 +131,9 @@ namespace Umbrella.BackgroundService
 								if (cancelScenario is null)
 								{
 									Logger.Debug(LogCategory.BackgroundService, "No CancelScenario");
-									// This return exits the whole method, not just this case.
-									// Commands later in the same batch are not run, and they are
-									// no longer in _commandBuffer.
-									return;
+									// This break leaves only this case. Commands later in the
+									// same batch still run.
+									break;
 								}
 								else if (cancelScenario.Status == DeviceActionScenarioData.TaskStatus.Wait)
 								{
@@ -153,17 +152,17 @@ namespace Umbrella.BackgroundService
 									{
 										TaskCancelDeInit(cancelScenario);
 									}
-									// This also leaves the method, so later commands in this batch
-									// are dropped.
-									return;
+									// This leaves only this case, so later commands in this batch
+									// still run.
+									break;
 								}
 								else if (cancelScenario.CancellationTokenSource is null)
 								{
 									Logger.Debug(LogCategory.BackgroundService, "CommandType.CancelScenario Null");
 									// A running scenario without a token source cannot be
 									// cancelled, so this command is ignored and the rest of the
-									// batch is dropped.
-									return;
+									// batch still runs.
+									break;
 								}
 
 								// Cancelling a running scenario happens on the thread pool so the
@@ -286,9 +285,8 @@ namespace Umbrella.BackgroundService
 							{
 								this._servers.Write(UmbrellaCommand.CreateAzureActionResultCommand(new AzureCommandData() { ActionParamString = JsonUtil.Serialize(res) }, command.Type).ToJson());
 								// On failure, the false result goes to the client and the template
-								// update is skipped. Leaving the method here also drops later
-								// commands in this batch.
-								return;
+								// update is skipped. Later commands in this batch still run.
+								break;
 							}
 							var template = await AzureCommon.UpdateTableTemplateAsync(command.ExtendAzureParam.Profile, command.ExtendAzureParam.Proxy);
 
@@ -315,7 +313,7 @@ namespace Umbrella.BackgroundService
 							using (var devMng = new DeviceManager(_dataBasePath))
 							{
 								// Enum.Parse throws if the string is not a RegisterStatus name.
-								// The catch below logs it and rethrows.
+								// The catch below logs it.
 								var status = (RegisterStatus)Enum.Parse(typeof(RegisterStatus),
 									command.ExtendAzureParam.ActionParamString);
 								var devs = devMng.GetDeviceList(command.ExtendAzureParam.ActionParamList);
@@ -390,8 +388,8 @@ namespace Umbrella.BackgroundService
 									});
 									this._servers.Write(UmbrellaCommand.CreateScenarioHasBeenFinishedCommandWithTaskLogExport(false, Message2Str.GeFilePathPermissionsCheckString(lang)).ToJson());
 									// The export is refused when the target cannot be written.
-									// Leaving here drops the rest of the batch.
-									return;
+									// The rest of the batch still runs.
+									break;
 								}
 
 								// Task Log List Export
@@ -400,17 +398,15 @@ namespace Umbrella.BackgroundService
 								break;
 							}
 						default:
-							// Any type not listed here throws. The catch below logs and rethrows
-							// it.
+							// Any type not listed here throws. The catch below logs it.
 							throw new ArgumentOutOfRangeException();
 					}
 				}
 			}
 			catch (Exception e)
 			{
-				// The rethrow leaves an async void method, so no caller can catch it.
+				// The error is logged here, since no caller of an async void method can catch it.
 				Logger.Error(LogCategory.BackgroundService, e.Message ?? "");
-				throw;
 			}
 		}
 	}
