@@ -61,7 +61,7 @@ namespace Umbrella.BackgroundService
             var profileId = actionParameter.InstantTask.DeviceActionCommon.ManageCertificate.ManageCertificateProfile;
             var isInstantTask = scenario.ActionTypeSubId == ActionType.MngCertificateManual.ToInt();
             // A non-null ManageCertificateProfileEntity marks the scenario as already carrying its
-            // profile snapshot. That happens when the local branch below has written one.
+            // profile snapshot. The local branch below writes one only into the in-memory parameters.
             var isClientAzureTask = actionParameter.InstantTask.DeviceActionCommon.ManageCertificate.ManageCertificateProfileEntity != null;
             List<DeviceData> targetDeviceList;
             ManageCertificateProfile manageCertificateProfile;
@@ -121,9 +121,12 @@ namespace Umbrella.BackgroundService
                     }
                 }
                 // Saving the updated parameters into the scenario means the later
-                // UpdateDeviceActionScenario call persists the profile snapshot, device ids and
-                // frequency together.
+                // UpdateDeviceActionScenario call persists the device ids and frequency together.
+                // The profile snapshot is kept out of the stored parameters.
+                var profileEntity = actionParameter.InstantTask.DeviceActionCommon.ManageCertificate.ManageCertificateProfileEntity;
+                actionParameter.InstantTask.DeviceActionCommon.ManageCertificate.ManageCertificateProfileEntity = null;
                 scenario.ActionParameter = JsonUtil.Serialize(actionParameter);
+                actionParameter.InstantTask.DeviceActionCommon.ManageCertificate.ManageCertificateProfileEntity = profileEntity;
             }
             else
             {
