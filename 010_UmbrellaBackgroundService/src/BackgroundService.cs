@@ -415,8 +415,9 @@ namespace Umbrella.BackgroundService
 
                 _config = confSet.configurationControl;
 
-                // Example: 30 days gives 30 × 86,400,000 = 2,592,000,000 ms.
-                double OAuthRefreshIntervalMiliSecond = TimeSpan.FromDays(_config.SectionEmailServerSettings.OAuthRefreshIntervalDay).TotalMilliseconds;
+                // Example: 30 days gives 30 × 86,400,000 = 2,592,000,000 ms, which is capped at
+                // Int32.MaxValue, the largest interval the timer accepts.
+                double OAuthRefreshIntervalMiliSecond = Math.Min(TimeSpan.FromDays(_config.SectionEmailServerSettings.OAuthRefreshIntervalDay).TotalMilliseconds, int.MaxValue);
 
                 // The timer is restarted only when the interval really changed; restarting it
                 // every time would reset its countdown.
