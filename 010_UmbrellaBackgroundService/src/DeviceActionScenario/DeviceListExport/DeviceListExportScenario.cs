@@ -94,7 +94,7 @@ namespace Umbrella.BackgroundService.DeviceActionScenario.DeviceListExport
             OAuthData oauthData = OAuthService.GetOAuthData(dbPath);
             string clientId = OAuthService.GetClientId(oauthData.AuthenticationType);
             var oauthUtil = new OAuthUtil(oauthData, config.SectionProxy, clientId, "http://localhost:55850/");
-            if (deviceListProfileConfig.OutputEmail && config.SectionEmailServerSettings.AuthenticationMethod == EmailServerAuthenticationMethod.OAuth)
+            if (config.SectionEmailServerSettings.AuthenticationMethod == EmailServerAuthenticationMethod.OAuth)
             {
                 oauthUtil = await OAuthService.RefreshTokensAsync(dbPath, oauthUtil).ConfigureAwait(false);
             }
