@@ -166,6 +166,10 @@ namespace Umbrella.BackgroundService.DeviceActionScenario.Discovery
                 // Waits for every discovery task, or returns early once the token is cancelled;
                 // Task.Delay(-1, token) never finishes on its own.
                 await Task.WhenAny(Task.WhenAll(tasks.ToArray()), Task.Delay(-1, cancelToken));
+                if (cancelToken.IsCancellationRequested)
+                {
+                    return 0;
+                }
 
                 var merged = new List<DeviceData>();
                 foreach (var task in tasks)
