@@ -32,12 +32,18 @@ namespace Umbrella.BackgroundService.DeviceActionScenario.ExportApplicationData
             
             // The source and destination order is the reverse of the import call: the user folder
             // is read and the archive is written to exportPath.
-            ExportApplicationDataResult result = await new ExportApplicationDataMain().ExportApplicationData(AppInfo.UserFolder, exportPath, cancelToken).ConfigureAwait(false);
+            ExportApplicationDataResult result;
+            try
+            {
+                result = await new ExportApplicationDataMain().ExportApplicationData(AppInfo.UserFolder, exportPath, cancelToken).ConfigureAwait(false);
+            }
+            finally
+            {
             
-            // The locks are released only on a normal return; an exception from the export leaves
-            // them held.
-            DbSemaphore.Release();
-            appSem.Dispose();
+                // The locks are released whether the export returns normally or throws.
+                DbSemaphore.Release();
+                appSem.Dispose();
+            }
             switch (result)
             {
                 case ExportApplicationDataResult.Success:
