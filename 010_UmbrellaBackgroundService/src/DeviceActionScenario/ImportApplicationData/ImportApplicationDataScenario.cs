@@ -24,22 +24,29 @@ namespace Umbrella.BackgroundService.DeviceActionScenario.ImportApplicationData
             // Blocks until no other holder has the database semaphore; the import overwrites files
             // under the user folder, so no database work may run during it.
             DbSemaphore.WaitOne();
-            // Forces a collection and waits for finalizers so that objects still holding file
-            // handles let go of them before the folder is replaced.
-            GC.Collect();
-            GC.WaitForPendingFinalizers();
-            ApplicationLoggerSemaphore appSem = new ApplicationLoggerSemaphore(Logger.GetHtmlLogSemaphoreName());
-            // Takes the HTML log semaphore, so that log files in the user folder are not being
-            // written while they are replaced.
-            appSem.TryWait(true);
+            ApplicationLoggerSemaphore appSem = null;
+            (ImportApplicationDataResult result, string destPath) res;
+            try
+            {
+                // Forces a collection and waits for finalizers so that objects still holding file
+                // handles let go of them before the folder is replaced.
+                GC.Collect();
+                GC.WaitForPendingFinalizers();
+                appSem = new ApplicationLoggerSemaphore(Logger.GetHtmlLogSemaphoreName());
+                // Takes the HTML log semaphore, so that log files in the user folder are not being
+                // written while they are replaced.
+                appSem.TryWait(true);
 
-            (ImportApplicationDataResult result, string destPath) res = await new ImportApplicationDataMain().ImportApplicationData(importPath, AppInfo.UserFolder, cancelToken).ConfigureAwait(false);
+                res = await new ImportApplicationDataMain().ImportApplicationData(importPath, AppInfo.UserFolder, cancelToken).ConfigureAwait(false);
+            }
+            finally
+            {
+                // Both locks are released before the result is mapped, so that the logging calls below
+                // can reach the log files again.
+                DbSemaphore.Release();
+                appSem?.Dispose();
+            }
             ImportApplicationDataResult result = res.result;
-
-            // Both locks are released before the result is mapped, so that the logging calls below
-            // can reach the log files again.
-            DbSemaphore.Release();
-            appSem.Dispose();
             string destPath = res.destPath;
             // A non-empty second value is logged as an error whatever the result code is,
             // including Success.
