@@ -528,9 +528,9 @@ namespace Umbrella.BackgroundService.DeviceActionScenario.LightSolution
                     }
 
                     x.LightSolutionTempId = lsDev.TempId;
-                    // The command ids are appended to the existing list, not replacing it. This
-                    // method runs for both recovery and activation in the same flow.
-                    x.LightSolutionCommandIdList.AddRange(lsDev.CommandIds);
+                    // The command ids replace the existing list. This method runs for both
+                    // recovery and activation in the same flow.
+                    x.LightSolutionCommandIdList = lsDev.CommandIds.ToList();
 
                     return true;
                 })
