@@ -371,7 +371,7 @@ namespace Umbrella.BackgroundService.DiscoveryAutomation
                         // SetOutputHiddenItemFlag mutates the profile objects themselves, which
                         // are shared with config's section lists. The flags it sets stay set after
                         // export.
-                        eachDeviceLogProfile.Add(profile.Id, SetOutputHiddenItemFlag(profile, notOverriddenList));
+                        eachDeviceLogProfile[profile.Id] = SetOutputHiddenItemFlag(profile, notOverriddenList);
                     }
                     // The outer key is the JSON property name, not the C# name, so
                     // RemoveUnnecessaryItem can index the filter with the parsed JSON keys.
@@ -453,7 +453,7 @@ namespace Umbrella.BackgroundService.DiscoveryAutomation
                                 .Where(x => !iniFilePropertyInfos.Contains(x))
                                 .Select(x => x).ToList());
 
-                        eachSmartFilter.Add(profile.Id, notOverriddenList3);
+                        eachSmartFilter[profile.Id] = notOverriddenList3;
                     }
                     result.Add(dictionary["SmartFilters"], eachSmartFilter);
                 }
