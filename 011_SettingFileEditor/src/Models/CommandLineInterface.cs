@@ -21,6 +21,7 @@ namespace SettingFileEditor.Models
 
         private static CommandLineOperationType? Parse(string arg) =>
             Enum.GetValues(typeof(CommandLineOperationType)).OfType<CommandLineOperationType>()
-                .FirstOrDefault(v => v.GetString().ToUpperInvariant() == arg.ToUpperInvariant());
+                .Where(v => v.GetString().ToUpperInvariant() == arg.ToUpperInvariant())
+                .Select(v => (CommandLineOperationType?)v).FirstOrDefault();
     }
 }
