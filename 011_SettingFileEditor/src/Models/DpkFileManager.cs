@@ -69,12 +69,7 @@ namespace SettingFileEditor.Models
         /// <param name="password">dpkファイルのパスワード</param>
         public DpkFileManager(byte[] dpkFileData, string password)
         {
-            if (string.IsNullOrEmpty(password))
-            {
-                // With no password this returns at once and leaves both fields unset.
-                return;
-            }
-            var encryptInfo = new EncryptInfo(Model.AESCBCPKCS5) { Password = password };
+            var encryptInfo = string.IsNullOrEmpty(password) ? null : new EncryptInfo(Model.AESCBCPKCS5) { Password = password };
 
             // dpkファイルの解凍
             try
