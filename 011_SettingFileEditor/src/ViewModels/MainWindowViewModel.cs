@@ -378,10 +378,13 @@ namespace SettingFileEditor.ViewModels
 				}
 			}
 
+			string backupPath = null;
 			try
 			{
 				if (File.Exists(filepath))
 				{
+					backupPath = Path.GetTempFileName();
+					File.Copy(filepath, backupPath, true);
 					File.Delete(filepath);
 				}
 			}
@@ -404,6 +407,7 @@ namespace SettingFileEditor.ViewModels
 				{
 					// A failed write also reopens the save dialog rather than reporting failure,
 					// and returns whatever path that second attempt produces.
+					RestoreBackup(backupPath, filepath);
 					filepath = await SaveAsExecuteAsync("").ConfigureAwait(true);
 					return filepath;
 				}
@@ -416,6 +420,7 @@ namespace SettingFileEditor.ViewModels
 				var mapplyFlag = IsActiveMapplyMode.Value || _originalMapplyKeyItems.Count > 0;
 				if (!archiveData.MakeTrimmedFile(NodeManager.LatestJsonText, _edpkPassword, filepath, NodeManager.GetRemoveJsonPathList(), NodeManager.GetMapplyKeyPathList(), _originalMapplyKeyItems, isEditeorSaveAs, (mapplyFlag) ? _mapplyCsvImportList : new List<JArray>()))
 				{
+					RestoreBackup(backupPath, filepath);
 					filepath = await SaveAsExecuteAsync("").ConfigureAwait(true);
 					return filepath;
 				}
@@ -435,8 +440,22 @@ namespace SettingFileEditor.ViewModels
 				}
 			}
 
+			if (backupPath != null)
+			{
+				File.Delete(backupPath);
+			}
+
 			_edpkPassword = archiveData.EdpkPassword;
 			return filepath;
+		}
+
+		private static void RestoreBackup(string backupPath, string filepath)
+		{
+			if (backupPath != null)
+			{
+				File.Copy(backupPath, filepath, true);
+				File.Delete(backupPath);
+			}
 		}
 
 		private bool AnyChangedMapplyKey()
