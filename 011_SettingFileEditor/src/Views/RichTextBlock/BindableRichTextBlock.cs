@@ -33,6 +33,8 @@ namespace SettingFileEditor.Views.RichTextBlock
         {
             var textBlockRich = sender as BindableRichTextBlock;
             var collection = e.NewValue as InlineCollection;
+            // A RunChanged value is not a collection; the current inlines stay as they are.
+            if (collection == null) { return; }
             // The runs are copied into a list first. Adding an inline to this block takes it out
             // of its source collection, which would break a live enumeration.
             var inlineList = new List<Run>();
