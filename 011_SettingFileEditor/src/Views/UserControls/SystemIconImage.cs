@@ -39,7 +39,8 @@ namespace SettingFileEditor.Views.UserControls
         /// </summary>
         private void RenewIcon()
         {
-            using (var icon = SystemIconImage.GetIcon(this.Icon))
+            // The system icons are shared instances, so they are not disposed here.
+            var icon = SystemIconImage.GetIcon(this.Icon);
             {
                 if (icon == null)
                 {
