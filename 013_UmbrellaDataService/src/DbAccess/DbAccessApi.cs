@@ -398,9 +398,9 @@ namespace Umbrella.DataService.DbAccess
             {
                 using (DeviceManager.DeviceManager deviceManager = new DeviceManager.DeviceManager(dataSourcePath, password))
                 {
-                    // This manager is opened with only the path, not the password. It shares the
+                    // This manager is opened with the same path and password. It shares the
                     // same database file as the device manager opened above.
-                    using (var platManager = new PlatformDataManager.PlatformDataManager(dataSourcePath))
+                    using (var platManager = new PlatformDataManager.PlatformDataManager(dataSourcePath, password))
                     {
                         PlatformData plat = platManager.GetPlatformData();
                         // When no platform row exists yet, numbering starts from zero. The new row
