@@ -23,7 +23,7 @@ namespace Umbrella.DataService.DbManager
     {
         public override DateTimeOffset Parse(object value)
         {
-            return DateTimeOffset.TryParse((string)value, out DateTimeOffset result)
+            return DateTimeOffset.TryParse((string)value, CultureInfo.InvariantCulture, DateTimeStyles.None, out DateTimeOffset result)
                 ? result
                 : default(DateTimeOffset);
         }
