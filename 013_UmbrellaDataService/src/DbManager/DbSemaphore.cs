@@ -50,7 +50,7 @@ namespace Umbrella.DataService.DbManager
 
         public void Wait()
         {
-            _sem.WaitOne(1);
+            _sem.WaitOne();
         }
 
         /// <summary>
