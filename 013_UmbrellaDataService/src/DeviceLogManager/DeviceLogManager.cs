@@ -206,7 +206,7 @@ namespace Umbrella.DataService.DeviceLogManager
             List<DeviceLogData> overwriteDevices = new List<DeviceLogData>();
             // Machines that already have a row are updated in place and the rest are inserted, so
             // no new row is added for a machine already stored.
-            var latestDeviceLog = GetLatestDeviceLog(enumerable.Select(x => x.MachineId).ToList());
+            var latestDeviceLog = enumerable.Any() ? GetLatestDeviceLog(enumerable.Select(x => x.MachineId).ToList()) : null;
             var insertMachineIdList = new List<string>();
             if (latestDeviceLog != null)
             {
@@ -307,7 +307,7 @@ namespace Umbrella.DataService.DeviceLogManager
 
                 var query2 = new List<string>();
                 query2.Add(insertData.ToString());
-                _db.Execute(query2);
+                if (enumerable.Any()) _db.Execute(query2);
             }
 
             return sessionId;
