@@ -477,11 +477,20 @@ namespace Umbrella.DataService.DeviceManager
 
                 deviceList.ForEach(x =>
                 {
-                    // Overwriting replaces the profiles but neither assigns nor clears
-                    // DeviceLogId.
+                    // Overwriting replaces the profiles, assigns a DeviceLogId when there is none
+                    // and profiles are given, and clears it when no profile is given.
                     if (overWrite)
                     {
                         x.DeviceLogProfiles = profileIds;
+                        if (profileIds?.Any() == true)
+                        {
+                            if (x.DeviceLogId == 0)
+                                x.DeviceLogId = ++deviceLogSetting.MaxDeviceLogId;
+                        }
+                        else
+                        {
+                            x.DeviceLogId = 0;
+                        }
                     }
                     else
                     {
