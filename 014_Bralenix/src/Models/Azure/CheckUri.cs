@@ -2,6 +2,7 @@ using System;
 using System.Reactive;
 using System.Reactive.Linq;
 using System.Reactive.Subjects;
+using System.Reactive.Threading.Tasks;
 using System.Threading.Tasks;
 using Bralenix.Properties;
 using Umbrella.Common.ApplicationCommunication.PlatformAccess;
@@ -16,6 +17,8 @@ namespace Bralenix.Models.Azure
     public class CheckUri
     {
         private readonly bool _showSuccessMessage;
+
+        private TaskCompletionSource<bool> _dialogStarted;
 
         public Subject<bool> CloseSubject { get; }
 
@@ -37,19 +40,21 @@ namespace Bralenix.Models.Azure
         {
             // The dialog is started without awaiting it so the checks below are not blocked while
             // it opens.
+            _dialogStarted = new TaskCompletionSource<bool>();
             _ = Task.Run(() => { ShowDialog(); });
 
+            var blobCheckTask = DbModule.Current.CheckBlobUrlSubject.FirstAsync().ToTask();
             PlatformAccess.Instance.CheckAccessToBlob(blobUri, config.SectionProxy);
 
             // The result comes back asynchronously on the subject. Subscribing after the check has
             // started could miss a result that arrives first.
-            var blobCheck = await DbModule.Current.CheckBlobUrlSubject.FirstAsync();
+            var blobCheck = await blobCheckTask;
 
             // 接続結果が失敗だった場合
             if (blobCheck.Item1 != Umbrella.Common.Util.Azure.AzureCommon.AccessCheckResult.Success)
             {
                 // 接続中メッセージを非表示
-                CloseSubject.OnNext(true);
+                await CloseDialogAsync();
 
                 // If the result is not in the dictionary, the parameter keeps its default value,
                 // so the message text has an empty detail part.
@@ -68,11 +73,12 @@ namespace Bralenix.Models.Azure
             }
 
             // Reached only when the blob check has succeeded.
+            var tableCheckTask = DbModule.Current.CheckTableUrlSubject.FirstAsync().ToTask();
             PlatformAccess.Instance.CheckAccessToTable(tableUri, config.SectionProxy);
-            var tableCheck = await DbModule.Current.CheckTableUrlSubject.FirstAsync();
+            var tableCheck = await tableCheckTask;
 
             // 接続中メッセージを非表示
-            CloseSubject.OnNext(true);
+            await CloseDialogAsync();
 
             MessageUtil.AccessCheckResultMessageDict.TryGetValue(
                 tableCheck.Item1,
@@ -111,8 +117,15 @@ namespace Bralenix.Models.Azure
         {
             System.Windows.Application.Current.Dispatcher.Invoke(() =>
             {
+                _dialogStarted.TrySetResult(true);
                 new Services.MainWindowService().ShowWaitingDialog(CloseSubject, true);
             });
+        }
+
+        private async Task CloseDialogAsync()
+        {
+            await _dialogStarted.Task;
+            await System.Windows.Application.Current.Dispatcher.BeginInvoke(new Action(() => CloseSubject.OnNext(true)));
         }
     }
 }
