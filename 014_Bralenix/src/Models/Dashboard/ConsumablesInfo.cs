@@ -158,10 +158,15 @@ namespace Bralenix.Models.Dashboard
 
                     // 変数のリストの先頭が小さければ1(リストの先頭を比較)
                     // 変数のリストの先頭が大きければ-1(リストの先頭を比較)
+                    if (ColorList[0] == otherConsumInfo.ColorList[0])
+                    {
+                        return 0;
+                    }
+
                     if (ColorList[0] >= otherConsumInfo.ColorList[0])
                     {
                         // The two ColorList values are compared as enum values. Equal first colors
-                        // return 1, so equal items never compare as 0.
+                        // have already returned 0 above.
                         return 1;
                     }
 
