@@ -36,7 +36,7 @@ namespace Bralenix.Models.Dashboard
 
             // The query runs up to the current moment, not the range end, so a custom end date
             // does not cut off the data fetched.
-            var endTime = now;
+            var endTime = DateTimeOffset.Now;
 
             PrintDataList = await PlatformAccess.Instance.GetPrintVolumeListAsync(startTime, endTime).ConfigureAwait(true);
             if (PrintDataList == null)
