@@ -259,9 +259,10 @@ public class MainWindowPageNavigator : IMainWindowPageNavigator
             if (result.Item1)
             {
                 var closeSubj = new Subject<bool>();
+                var isDone = false;
                 // The waiting dialog is started without being awaited, so it is shown on the
-                // dispatcher while the settings are applied.
-                _ = Task.Run(() => Application.Current.Dispatcher.Invoke(() => service.ShowWaitingDialog(closeSubj, true)));
+                // dispatcher while the settings are applied. It is not shown once they are done.
+                _ = Task.Run(() => Application.Current.Dispatcher.Invoke(() => { if (!isDone) service.ShowWaitingDialog(closeSubj, true); }));
 
                 // ConfigureAwait(true) resumes on the UI thread, where the two actions below and
                 // the close signal run.
@@ -271,6 +272,7 @@ public class MainWindowPageNavigator : IMainWindowPageNavigator
 
                 // Pushing true through closeSubj closes the waiting dialog; this runs only if the
                 // actions above did not throw.
+                isDone = true;
                 closeSubj.OnNext(true);
             }
             return Observable.Return(result.Item1);
