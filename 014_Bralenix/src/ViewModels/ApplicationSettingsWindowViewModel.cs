@@ -503,6 +503,9 @@ namespace Bralenix.ViewModels
 
                                     this.IsAccept = true;
                                     this.DisplayWarningMessage(showMessage);
+                                    this.EmailServerSettingVm.Value.IfSaveWithSmtpSelectDeleteOAuthData();
+                                    this.SendDeviceStatusVm.Value.IfSaveWithOAuthSelectClearEmailFrom();
+                                    this.SendDeviceLogVm.Value.IfSaveWithOAuthSelectClearEmailFrom();
                                     appSettingsWindow.Close();
                                     return;
                                 }
@@ -527,6 +530,9 @@ namespace Bralenix.ViewModels
 
                                 this.IsAccept = true;
                                 this.DisplayWarningMessage(showMessage);
+                                this.EmailServerSettingVm.Value.IfSaveWithSmtpSelectDeleteOAuthData();
+                                this.SendDeviceStatusVm.Value.IfSaveWithOAuthSelectClearEmailFrom();
+                                this.SendDeviceLogVm.Value.IfSaveWithOAuthSelectClearEmailFrom();
                                 appSettingsWindow.Close();
                                 return;
                             }
@@ -684,11 +690,11 @@ namespace Bralenix.ViewModels
                                     // from the reloaded configuration.
                                     if (!this._isIniFileImported)
                                     {
-                                        this.Settings.SectionSmartFilter = backupSetting.SectionSmartFilter;
-                                        this.Settings.SectionStaticGroup = backupSetting.SectionStaticGroup;
-                                        this.Settings.SectionStaticGroupSub = backupSetting.SectionStaticGroupSub;
-                                        this.Settings.SectionStaticGroupSubSub = backupSetting.SectionStaticGroupSubSub;
-                                        this.Settings.SectionAzureProfile = backupSetting.SectionAzureProfile;
+                                        this.Settings.SectionSmartFilter = config.Item1.SectionSmartFilter;
+                                        this.Settings.SectionStaticGroup = config.Item1.SectionStaticGroup;
+                                        this.Settings.SectionStaticGroupSub = config.Item1.SectionStaticGroupSub;
+                                        this.Settings.SectionStaticGroupSubSub = config.Item1.SectionStaticGroupSubSub;
+                                        this.Settings.SectionAzureProfile = config.Item1.SectionAzureProfile;
                                     }
 
                                     // Only a profile with a non-empty client id refreshes the
