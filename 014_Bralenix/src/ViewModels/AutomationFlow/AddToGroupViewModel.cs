@@ -92,6 +92,7 @@ namespace Bralenix.ViewModels.AutomationFlow
                     AddStaticGroupVm(config, allDeviceList, groups);
                     return;
                 }
+                AddStaticGroupVm(config, allDeviceList, new List<ApplyAction>());
             }
             else
             {
