@@ -95,18 +95,21 @@ namespace Bralenix.ViewModels.AutomationFlow
                 {
                     // The waiting dialog is opened through a Task.Run and Dispatcher hop so it
                     // does not block this handler. It closes when closeSubj emits at the end of
-                    // the update.
+                    // the update; it is not opened once the update is done.
                     var closeSubj = new Subject<bool>();
+                    var isDone = false;
                     _ = Task.Run(() =>
                     {
                     Application.Current.Dispatcher.Invoke(() =>
                     {
-                        service.ShowWaitingDialog(closeSubj, true);
+                        if (!isDone) service.ShowWaitingDialog(closeSubj, true);
                     });
                     });
                     
                     this.Config = result.AppSettings;
 
+                    try
+                    {
                     // ConfigureAwait(true) resumes on the UI thread, which the following updates
                     // to bound collections and properties need.
                     await this._updateApplicationSetting(this.Config).ConfigureAwait(true);
@@ -119,8 +122,12 @@ namespace Bralenix.ViewModels.AutomationFlow
                     // Other screens are told about the new settings. Config already equals them,
                     // so this view's own subscription returns early.
                     Af.SettingsSubject.OnNext(result.AppSettings);
-                    
+                    }
+                    finally
+                    {
+                    isDone = true;
                     closeSubj.OnNext(true);
+                    }
                 }
             });
             
