@@ -111,13 +111,14 @@ namespace Bralenix.ViewModels.AutomationFlow
                 {
                     // The waiting dialog is opened on the dispatcher from a pool thread so this
                     // handler can continue into the save steps; it closes when closeSubj emits
-                    // true.
+                    // true. It is not opened once the save steps are done.
                     Subject<bool> closeSubj = new Subject<bool>();
+                    bool isDone = false;
                     _ = System.Threading.Tasks.Task.Run(() =>
                       {
                           System.Windows.Application.Current.Dispatcher.Invoke(() =>
                           {
-                              mainService
+                              if (!isDone) mainService
                               .ShowWaitingDialog(closeSubj);
                           });
                       });
@@ -128,10 +129,12 @@ namespace Bralenix.ViewModels.AutomationFlow
                     // Runs after the saved settings are applied so cpjl and fpjl paths are cleared
                     // only when the new solution section is disabled.
                     UpdateCpjlAndFpjlFilePath();
+                    UdpateFileList(showMessage);
                     SetSolSettingPanelVisibility();
                     // Broadcast to other steps; by then _config already holds this object, so this
                     // instance's own SettingChange handler returns early.
                     Af.SettingsSubject.OnNext(result.UpdatedConfigurationControl);
+                    isDone = true;
                     closeSubj.OnNext(true);
                 }
                 // The window closes whether or not the settings were saved.
