@@ -4,6 +4,7 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Reactive.Linq;
 using System.Reactive.Subjects;
+using System.Reactive.Threading.Tasks;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
@@ -501,9 +502,10 @@ namespace Bralenix.ViewModels.Azure
                 // The delete call reports its result only through DeleteTableDateResultSubject.
                 // FirstAsync waits for the next result, so the clients are deleted one at a time.
                 // A failure is recorded but does not stop the loop.
+                var resultTask = DbModule.Current.DeleteTableDateResultSubject.FirstAsync().ToTask();
                 PlatformAccess.Instance.DeleteTableRecordsSamePartitionKey(targetProfile, _configuration.SectionProxy, AzureUtil.PartitionKeyClient, new List<string> { targetClient.ClientId });
 
-                var result = await DbModule.Current.DeleteTableDateResultSubject.FirstAsync();
+                var result = await resultTask;
 
                 if (!result)
                 {
@@ -511,8 +513,10 @@ namespace Bralenix.ViewModels.Azure
                 }
 
                 // The client's progress record in the other partition is deleted as well. Its
-                // result is not awaited.
+                // result is awaited but does not count as a failure.
+                var progressResultTask = DbModule.Current.DeleteTableDateResultSubject.FirstAsync().ToTask();
                 PlatformAccess.Instance.DeleteTableRecordsSamePartitionKey(targetProfile, _configuration.SectionProxy, AzureUtil.PartitionKeyClientProgress, new List<string> { targetClient.ClientId });
+                await progressResultTask;
             }
 
             // Local records are removed for every client that was attempted, even when its table
