@@ -142,23 +142,20 @@ public class BackupAndRestoreViewModel : ViewModel
                     {
                         if (_setting.SectionPreferences.Lang != configur.SectionPreferences.Lang)
                         {
-                            // A changed language triggers a restart. The view-model updates below
-                            // still run afterwards.
+                            // A changed language triggers a restart. The view-model updates are
+                            // skipped in that case.
                             restartapp();
                         }
-                        updateSettingVm(configur, allDeviceList);
-                        updateDmsSettingVm(dmsList.GetAwaiter().GetResult(),allDeviceList);
-                    }
-                    // This second block repeats the language check, so restartapp can be called
-                    // twice for one import.
-                    var mcList = PlatformAccess.Instance.GetManageCertificateProfileListAsync().ConfigureAwait(true);
-                    if (settingExist)
-                    {
-                        if (_setting.SectionPreferences.Lang != configur.SectionPreferences.Lang)
+                        else
                         {
-                            restartapp();
+                            updateSettingVm(configur, allDeviceList);
+                            updateDmsSettingVm(dmsList.GetAwaiter().GetResult(),allDeviceList);
                         }
-                        updateSettingVm(configur, allDeviceList);
+                    }
+                    // The certificate profiles are updated only when no restart was requested.
+                    var mcList = PlatformAccess.Instance.GetManageCertificateProfileListAsync().ConfigureAwait(true);
+                    if (settingExist && _setting.SectionPreferences.Lang == configur.SectionPreferences.Lang)
+                    {
                         updateMcSettingVm(mcList.GetAwaiter().GetResult(),allDeviceList);
                     }
                 }
@@ -237,7 +234,7 @@ public class BackupAndRestoreViewModel : ViewModel
 
     /// <summary>
     /// This is async void because it is passed as the cancel callback of the progress dialog. It
-    /// cancels only the export scenario, even while an import is running.
+    /// cancels the running export or import scenario.
     /// </summary>
     private async void InterruptImportExport()
     {
@@ -249,7 +246,8 @@ public class BackupAndRestoreViewModel : ViewModel
             await DbAccessErrorDialogService.ShowErrorAndExit().ConfigureAwait(true);
             return;
         }
-        var file = scenario.FirstOrDefault(x => x.ActionTypeMainId == DeviceActionScenarioData.ActionType.ExportApplicationSettings);
+        var file = scenario.FirstOrDefault(x => x.ActionTypeMainId == DeviceActionScenarioData.ActionType.ExportApplicationSettings
+                                              || x.ActionTypeMainId == DeviceActionScenarioData.ActionType.ImportApplicationSettings);
         if (file != null)
         {
             PlatformAccess.Instance.CancelScenario(file.DeviceActionScenarioId);
