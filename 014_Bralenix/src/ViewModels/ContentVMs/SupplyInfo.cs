@@ -105,6 +105,7 @@ namespace Bralenix.ViewModels.ContentVMs
                 {
                     return ret;
                 }
+                return 0;
             }
             return 1;
         }
