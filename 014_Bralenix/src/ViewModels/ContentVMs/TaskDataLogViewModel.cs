@@ -541,13 +541,13 @@ namespace Bralenix.ViewModels.ContentVMs
         }
 
         /// <summary>
-        /// The config must not be null here. Outside Azure master mode only the bare number is
+        /// A null config counts as outside Azure master mode. Outside Azure master mode only the bare number is
         /// shown. In master mode, client and instant tasks get a unit suffix, for example "3
         /// Devices".
         /// </summary>
         public static string SetTargetStringShow(DeviceActionScenarioData.ActionType type, int num, ConfigurationControl? config)
         {
-            if (!config!.SectionAzureConnect.IsAzureMasterMode())
+            if (config?.SectionAzureConnect.IsAzureMasterMode() != true)
             {
                 return num.ToString();
             }
