@@ -199,11 +199,11 @@ public class DetailsOfRequiringCertificateUpdateDialogViewModel: Livet.ViewModel
             return dateString;
         }
 
-        // The display format comes from the configuration; the constructor defaults it to null, so
-        // callers must pass it whenever a date parses.
+        // The display format comes from the configuration; the constructor defaults it to null, and
+        // without it the OS date format is used.
         return DeviceDataUtil.ConvertDateFormat(
             dateTime,
-            configuration.SectionPreferences.DateFormat
+            configuration?.SectionPreferences.DateFormat
         );
     }
 
