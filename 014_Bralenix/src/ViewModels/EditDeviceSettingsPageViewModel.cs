@@ -149,8 +149,8 @@ namespace Bralenix.ViewModels
                 int ret;
                 if (unConfiguredFlg)
                 {
-                    var device = TargetDeviceList.List.First();
-                    // Only the first device's MAC address and maker go out with the call, but the
+                    var device = TargetDeviceList.List.First(d => d.Status.Value == DeviceStatus.UnConfigured);
+                    // Only the first unconfigured device's MAC address and maker go out with the call, but the
                     // ID list holds every unconfigured device. Configured devices in a mixed
                     // selection are skipped on this path.
                     ret = await PlatformAccess.Instance.SnmpSetUnConfigureDeviceAsync(TargetDeviceList.List.Where(d => d.Status.Value == DeviceStatus.UnConfigured).Select(x => x.MachineId.Value).ToList(), device.MacAddress.Value, IpAddressToString(IpAddress.Value), IpAddressToString(SubnetMask.Value), IpAddressToString(Gateway.Value), (int)BootMethod.Value, device.DeviceMaker.Value).ConfigureAwait(true);
