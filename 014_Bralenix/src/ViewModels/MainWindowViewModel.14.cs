@@ -41,10 +41,9 @@ namespace Bralenix.ViewModels
             foreach (var item in Configuration.SectionStaticGroupSub.ToList())
             {
                 // Entries are removed from subGroupSubList once claimed, so each entry goes to the
-                // first sub-group in section order whose ParentGroupId matches, and later
-                // sub-groups with the same ParentGroupId get an empty list.
+                // first sub-group in section order whose Id matches the entry's ParentGroupId.
                 List<ConfigurationSectionStaticGroup> subSubList = subGroupSubList
-                    .Where(x => x.ParentGroupId == item.ParentGroupId)
+                    .Where(x => x.ParentGroupId == item.Id)
                     .ToList();
 
                 if (subSubList.Count > 0)
