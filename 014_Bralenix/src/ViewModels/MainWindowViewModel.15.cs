@@ -141,11 +141,11 @@ namespace Bralenix.ViewModels
                 // The filter starts with one zero-weight entry per status. Status.None is listed
                 // twice.
                 FilterModel filterModel = new FilterModel(new PossibleStatus[] { new (Status.None, 0m), new (Status.OK, 0m), new (Status.Warning, 0m), new (Status.NG_G, 0m), new (Status.None, 0m), new (Status.NA, 0m) });
-                // Group building runs in the background and is not awaited. Init continues with
-                // the Azure refresh while GroupList, Filter and the group tree are still being
-                // filled. The later GroupListLock write and FilterDevice rely on this work, but
-                // nothing here waits for it to finish.
-                _ = Task.Run(() =>
+                // Group building runs on a background thread and is awaited. Init continues with
+                // the Azure refresh only after GroupList, Filter and the group tree have been
+                // filled. The later GroupListLock write and FilterDevice rely on this work, and
+                // any exception from it reaches the catch blocks below.
+                await Task.Run(() =>
                 {
                     GroupList.AddRange(Configuration.SectionStaticGroup.Select(g => new GroupVm(g, filterModel)));
                     //Filter
