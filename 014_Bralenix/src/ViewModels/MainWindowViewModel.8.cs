@@ -301,8 +301,8 @@ public partial class MainWindowViewModel : ViewModel
 	}
 
 	/// <summary>
-	/// First throws if the node name is missing from either list, so a status for a non-Azure
-	/// device fails at the Azure lookup after the first list was already updated.
+	/// A node name missing from either list is skipped for that list, so a status for a non-Azure
+	/// device still updates the first list and the status detail.
 	/// </summary>
 	private void OnDeviceStatusChanged_Work(Tuple<string, DeviceStatus> status)
 	{
@@ -310,11 +310,11 @@ public partial class MainWindowViewModel : ViewModel
 		{
 			using (DeviceListLock.Read())
 			{
-				ExistDeviceList.First((DeviceDataVm device) => device.NodeName.Value == status.Item1).ChangeStatus(status.Item2);
+				ExistDeviceList.FirstOrDefault((DeviceDataVm device) => device.NodeName.Value == status.Item1)?.ChangeStatus(status.Item2);
 			}
 			using (AzureDeviceListLock.Read())
 			{
-				AllAzureDeviceList.First((DeviceDataVm device) => device.NodeName.Value == status.Item1).ChangeStatus(status.Item2);
+				AllAzureDeviceList.FirstOrDefault((DeviceDataVm device) => device.NodeName.Value == status.Item1)?.ChangeStatus(status.Item2);
 			}
 			UpdateDeviceStatusDetail();
 		}
