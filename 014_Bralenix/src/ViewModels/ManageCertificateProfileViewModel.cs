@@ -114,7 +114,7 @@ namespace Bralenix.ViewModels
 
             // At most one read check runs per press: the CA file first, otherwise the device file.
             // A check that returns false ends the press silently. With both paths set,
-            // OnePathLeftToCheck is false, so the accepting handler does not close the window.
+            // OnePathLeftToCheck is false, so the handler checks the device file before closing.
             this.OkCommand.Subscribe(a =>
             {
                 CaFilePathCheckResult = true;
@@ -226,15 +226,22 @@ namespace Bralenix.ViewModels
                             return;
                         }
 
-                        IsAccept = true;
-
                         // Restored so the next OK press checks the CA file again.
                         CaFilePathCheckResult = true;
                         // closing
                         if (OnePathLeftToCheck)
                         {
+                            IsAccept = true;
                             CanRead?.Dispose();
                             window?.Close();
+                        }
+                        else if (Models.FileUtils.CheckReadPermissionScenario(DeviceCertificateFilePath.Value, DeviceActionScenarioData.ActionType.AutoProvisioning_ConfigurationFilesImport_Bradas))
+                        {
+                            OnePathLeftToCheck = true;
+                            Application.Current.Dispatcher.Invoke(() =>
+                            {
+                                new Services.MainWindowService().ShowWaitingDialog(CloseSubject, true);
+                            });
                         }
                     });
             }
