@@ -73,11 +73,12 @@ public sealed class ManageCertificateTaskViewModel : TaskViewModel
         ShowSnackBarAction(null, CreateTaskType.RunManageCertificate, null, null);
 
         // API call
+        var runningTask = SelectedTask.Value;
         _ = Task.Run(async () =>
         {
-            // Runs on a thread-pool thread and reads SelectedTask.Value again after the await, so
-            // the selection at that moment decides which task is reset.
-            var result = await PlatformAccess.Instance.ManageCertificateAsync(SelectedTask.Value.ProfileId)
+            // Runs on a thread-pool thread and uses the task captured when the request was issued,
+            // so a later change of selection does not decide which task is reset.
+            var result = await PlatformAccess.Instance.ManageCertificateAsync(runningTask.ProfileId)
                 .ConfigureAwait(true);
 
             // A result of 1 leaves the task marked as working and Run Now disabled; the log entry
@@ -89,10 +90,10 @@ public sealed class ManageCertificateTaskViewModel : TaskViewModel
             }
 
             // Release Run Now
-            SelectedTask.Value.IsWorking = false;
+            runningTask.IsWorking = false;
             // For any other result the working flag is cleared and Run Now is enabled again so the
             // user can retry.
-            if (runNowAction != null) runNowAction.Enable.Value = !SelectedTask.Value.IsWorking;
+            if (runNowAction != null && SelectedTask.Value == runningTask) runNowAction.Enable.Value = !runningTask.IsWorking;
         });
     }
 
