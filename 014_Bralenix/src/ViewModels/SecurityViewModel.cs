@@ -27,18 +27,15 @@ namespace Bralenix.ViewModels
                 {
                     security.CheckAndSet(config => config.LockPasswordHash, newPasswordHash);
                 }
-                // PasswordExist is only ever cleared here, never set back to true after a password
-                // is added.
-                if (string.IsNullOrEmpty(security.LockPasswordHash))
-                {
-                    PasswordExist.Value = false;
-                }
+                // PasswordExist follows whether a password hash is stored.
+                PasswordExist.Value = !string.IsNullOrEmpty(security.LockPasswordHash);
             });
 
             DeletePasswordCommand.Subscribe(() =>
             {
-                // Clears the stored hash, but PasswordExist is left unchanged.
+                // Clears the stored hash and PasswordExist.
                 security.CheckAndSet(config => config.LockPasswordHash, string.Empty);
+                PasswordExist.Value = false;
             });
         }
     }
