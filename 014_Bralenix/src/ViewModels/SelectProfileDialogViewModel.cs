@@ -71,8 +71,10 @@ namespace Bralenix.ViewModels
                 if (isEdit)
                 {
                     // The waiting dialog stays open until closeSubj emits. That happens only after
-                    // the new settings are applied and the list is rebuilt.
+                    // the new settings are applied and the list is rebuilt; it is not opened after
+                    // that.
                     Subject<bool> closeSubj = new Subject<bool>();
+                    bool isDone = false;
                     // The waiting dialog is shown from a pool thread that calls back into the
                     // dispatcher. This lets the apply steps below start without waiting for that
                     // dialog to open.
@@ -80,7 +82,7 @@ namespace Bralenix.ViewModels
                     {
                         Application.Current.Dispatcher.Invoke(() =>
                         {
-                            service.ShowWaitingDialog(closeSubj);
+                            if (!isDone) service.ShowWaitingDialog(closeSubj);
                         });
                     });
                     // _config must be replaced before UpdateProfileList runs, so the list reflects
@@ -89,6 +91,7 @@ namespace Bralenix.ViewModels
                     await settingChangeAction.Invoke(newConfig);
                     dmsSettingChangeAction.Invoke(newDmsSetting);
                     UpdateProfileList(applicationSettingType, _config, existProfiles);
+                    isDone = true;
                     closeSubj.OnNext(true);
                 }
 
