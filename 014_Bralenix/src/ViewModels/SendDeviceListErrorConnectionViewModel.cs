@@ -120,6 +120,10 @@ namespace Bralenix.ViewModels
                 // IndexOf finds the first match, and the index is passed to the duplicate check so
                 // the entry being edited does not count as its own duplicate.
                 var index = EmailList.IndexOf(emailAddress);
+                if (index < 0)
+                {
+                    return;
+                }
                 var editAddress = WindowService.ShowEmailSettingWindow(emailAddress, IsValidEmailAddress);
                 if (editAddress.IsSave)
                 {
