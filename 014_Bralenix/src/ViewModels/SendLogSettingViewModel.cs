@@ -689,9 +689,13 @@ namespace Bralenix.ViewModels
         {
             // 編集ウィンドウの表示
             var selectedEmail = SelectedEmail.Value;
-            // IndexOf returns -1 when nothing is selected. The index is then used for both the
-            // duplicate check and the assignment.
+            // IndexOf returns -1 when nothing is selected, and the edit is skipped. Otherwise the
+            // index is used for both the duplicate check and the assignment.
             var index = EmailList.Value.IndexOf(selectedEmail);
+            if (index < 0)
+            {
+                return;
+            }
 
             var item = WindowService.ShowEmailSettingWindow(selectedEmail, (x) => { return IsValidEmailAddress(x); });
 
@@ -732,8 +736,11 @@ namespace Bralenix.ViewModels
             // 編集ウィンドウの表示
             var selectedSchedule = SelectedSchedule.Value;
             var index = ScheduleList.IndexOf(SelectedSchedule.Value);
-            // This assumes a schedule is selected; selectedSchedule.Schedule is read without a
-            // null check.
+            // The edit is skipped when no schedule is selected.
+            if (selectedSchedule == null)
+            {
+                return;
+            }
             var item = WindowService.ShowScheduleSettingWindow(selectedSchedule.Schedule);
 
             if (item.Result)
