@@ -211,19 +211,27 @@ namespace Bralenix.ViewModels
                 if (editResult)
                 {
                     var closeSubj = new Subject<bool>();
+                    var isDone = false;
                     // The waiting dialog is shown from a background task so this handler is not
                     // blocked while it is open; closeSubj signals it to close once the settings
-                    // are applied and the title reloaded.
+                    // are applied and the title reloaded. It is not shown after that.
                     Task.Run(() =>
                     {
-                        Application.Current.Dispatcher.Invoke(() => mainWindowService.ShowWaitingDialog(closeSubj, true));
+                        Application.Current.Dispatcher.Invoke(() => { if (!isDone) mainWindowService.ShowWaitingDialog(closeSubj, true); });
                     });
-                    config = outputConfig;
-                    await settingChangedAction(config).ConfigureAwait(true);
-                    dmsSettingChangedAction(dms);
-                    mcSettingChangedAction(mc);
-                    Title.Value = LoadAndUpdateProfile(taskVm, config, profileId);
-                    closeSubj.OnNext(true);
+                    try
+                    {
+                        config = outputConfig;
+                        await settingChangedAction(config).ConfigureAwait(true);
+                        dmsSettingChangedAction(dms);
+                        mcSettingChangedAction(mc);
+                        Title.Value = LoadAndUpdateProfile(taskVm, config, profileId);
+                    }
+                    finally
+                    {
+                        isDone = true;
+                        closeSubj.OnNext(true);
+                    }
                 }
 
 
