@@ -662,17 +662,18 @@ namespace Bralenix.ViewModels
             this.SelectedTask.Value.TaskStatus.Value = TaskStatus.Active;
             this.ShowSnackBarAction(null, CreateTaskType.RunDeviceMasterSettings, null, null);
 
-            // Fire-and-forget; after the await, SelectedTask.Value is re-read, so the flag is
-            // reset on whichever task is selected by then.
+            // Fire-and-forget; the task started here is captured, so the flag is reset on that
+            // task even if the selection changes meanwhile.
+            var selectedTask = this.SelectedTask.Value;
             Task.Run(
                 async () =>
                 {
-                    if (await Umbrella.Common.ApplicationCommunication.PlatformAccess.PlatformAccess.Instance.DeviceMasterSettingsAsync(this.SelectedTask.Value.ProfileId).ConfigureAwait(true) != 1)
+                    if (await Umbrella.Common.ApplicationCommunication.PlatformAccess.PlatformAccess.Instance.DeviceMasterSettingsAsync(selectedTask.ProfileId).ConfigureAwait(true) != 1)
                     {
-                        this.SelectedTask.Value.IsWorking = false;
-                        if (runNowAction != null)
+                        selectedTask.IsWorking = false;
+                        if (runNowAction != null && this.SelectedTask.Value == selectedTask)
                         {
-                            runNowAction.Enable.Value = !this.SelectedTask.Value.IsWorking;
+                            runNowAction.Enable.Value = !selectedTask.IsWorking;
                         }
                     }
                 });
