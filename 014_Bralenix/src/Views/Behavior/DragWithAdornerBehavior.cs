@@ -20,6 +20,7 @@ namespace Bralenix.Views.Behavior
     {
         private DragAdorner _dragAdorner;
         private Point _ptMouseDown;
+        private bool _pressedOnItem;
 
         protected override void OnAttached()
         {
@@ -49,12 +50,14 @@ namespace Bralenix.Views.Behavior
         private void listView_PreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
             _ptMouseDown = GetMousePosition(AssociatedObject);
+            _pressedOnItem = e.OriginalSource is DependencyObject source
+                && ItemsControl.ContainerFromElement(AssociatedObject, source) is ListViewItem;
         }
 
         private void listView_PreviewMouseMove(object sender, MouseEventArgs e)
         {
-            // A drag starts on any move with the left button held. There is no minimum distance.
-            if (Mouse.LeftButton != MouseButtonState.Pressed)
+            // A drag starts on any move with the left button held after a press on a row. There is no minimum distance.
+            if (Mouse.LeftButton != MouseButtonState.Pressed || !_pressedOnItem)
             {
                 return;
             }
