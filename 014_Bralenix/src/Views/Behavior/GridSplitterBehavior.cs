@@ -26,12 +26,12 @@ namespace Bralenix.Views.Behavior
         private void AssociatedObject_MouseEnter(object sender, MouseEventArgs e)
         {
             // OverrideCursor applies to the whole application, not just this splitter, so it is
-            // set again when the pointer leaves.
+            // cleared when the pointer leaves.
             Mouse.OverrideCursor = Cursors.SizeWE;
         }
         private void AssociatedObject_MouseLeave(object sender, MouseEventArgs e)
         {
-            Mouse.OverrideCursor = Cursors.Arrow;
+            Mouse.OverrideCursor = null;
         }
     }
 }
