@@ -51,9 +51,12 @@ namespace Bralenix.Views.Behavior
             foreach (var setting in ColumnSettings.OrderBy(x => x.Position.Value))
             {
                 // Matches the first column whose SortMemberPath contains the key as a substring; a
-                // key with no match makes FirstOrDefault return null and throws.
-                dg.Columns.FirstOrDefault(col => col.SortMemberPath.Contains(setting.Key)).DisplayIndex = setting.Position.Value;
-                dg.Columns.FirstOrDefault(col => col.SortMemberPath.Contains(setting.Key)).Visibility = setting.IsVisible.Value ? Visibility.Visible : Visibility.Collapsed;
+                // key with no match is skipped.
+                var column = dg.Columns.FirstOrDefault(col => col.SortMemberPath.Contains(setting.Key));
+                if (column is null)
+                    continue;
+                column.DisplayIndex = setting.Position.Value;
+                column.Visibility = setting.IsVisible.Value ? Visibility.Visible : Visibility.Collapsed;
             }
         }
 
