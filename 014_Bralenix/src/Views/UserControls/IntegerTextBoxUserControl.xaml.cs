@@ -58,6 +58,13 @@ namespace Bralenix.Views.UserControls
         public IntegerTextBoxUserControl()
         {
             InitializeComponent();
+            TextBox.LostFocus += TextBoxInt_LostFocus;
+        }
+
+        private void TextBoxInt_LostFocus(object sender, RoutedEventArgs e)
+        {
+            int res;
+            SetCurrentNum(int.TryParse(TextBox.Text, out res) ? res : MinNum);
         }
 
         private void DownButton_Click(object sender, RoutedEventArgs e)
@@ -75,14 +82,16 @@ namespace Bralenix.Views.UserControls
         {
             // 定められた値をTextBoxのテキストに代入する
             int res;
-            // Empty or non-numeric text, including a lone minus sign, resets to MinNum, so the box
-            // never stays invalid.
+            // Empty or non-numeric text, including a lone minus sign, is kept while typing and
+            // resets to MinNum when the box loses focus.
             if (!int.TryParse(TextBox.Text, out res))
             {
-                CurrentNum = MinNum;
-                TextBox.Text = CurrentNum.ToString();
                 return;
             }
+
+            // A value below MinNum may still be the start of a valid number, so it is clamped on focus loss.
+            if (res < MinNum)
+                return;
 
             // Parsed text still goes through clamping, so typing 300 with MaxNum 255 shows 255.
             SetCurrentNum(res);
