@@ -47,7 +47,7 @@ namespace MassDeploymentTool.Models
                         {
                             SearchResultGroup.DeviceDatas.Add(deviceData);
                         }
-                    }, () => OnCompleted?.Invoke());
+                    }, ex => OnCompleted?.Invoke(), () => OnCompleted?.Invoke());
                 }).ConfigureAwait(true);
             }
             catch
@@ -89,17 +89,25 @@ namespace MassDeploymentTool.Models
 
             Task.Run(async () =>
             {
-                var c = new Discovery();
-                await c.DiscoverDeviceAsync(deviceData =>
+                try
                 {
-                    if (deviceData.IsValidForMdt())
+                    var c = new Discovery();
+                    await c.DiscoverDeviceAsync(deviceData =>
                     {
-                        subject.OnNext(deviceData);
-                    }
-                }, ApplicationService.Instance.ConfigurationControl, cancelToken).ConfigureAwait(true);
+                        if (deviceData.IsValidForMdt())
+                        {
+                            subject.OnNext(deviceData);
+                        }
+                    }, ApplicationService.Instance.ConfigurationControl, cancelToken).ConfigureAwait(true);
+                }
+                catch (Exception ex)
+                {
+                    subject.OnError(ex);
+                    return;
+                }
 
                 // Completion is signalled only after discovery finishes; if discovery throws, the
-                // observable never completes.
+                // observable reports the error instead.
                 subject.OnCompleted();
             });
             return subject;
