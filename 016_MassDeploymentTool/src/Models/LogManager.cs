@@ -124,11 +124,12 @@ namespace MassDeploymentTool.Models
         {
             //UMB-10840 ログファイルへの書き込みに例外発生時にファイル名を変更して対処する
             var outputLogFile = new FileInfo(this.appLogFilename);
-            // If the file cannot be written, retries with " (1).log", " (2).log" and so on; the
-            // loop has no upper bound.
+            // If an existing file cannot be written, retries with " (1).log", " (2).log" and so on;
+            // a failure on a name not yet in use ends the loop without a log.
             var num = 1;
             while (true)
             {
+                var existed = outputLogFile.Exists;
                 try
                 {
                     using (FileStream fs2 = outputLogFile.Open(FileMode.Create, FileAccess.Write))
@@ -152,6 +153,10 @@ namespace MassDeploymentTool.Models
                 }
                 catch (Exception)
                 {
+                    if (!existed)
+                    {
+                        break;
+                    }
                     // The suffix is built from the base name each time, e.g. "x.log" becomes "x
                     // (2).log", never "x (1) (2).log".
                     outputLogFile = new FileInfo(Regex.Replace(this.appLogFilename, ".log$", " (" + num + ").log"));
