@@ -96,10 +96,10 @@ namespace MassDeploymentTool.ViewModels.AddDevice
                 FoundDeviceCollectionView.AddRange(g.FoundDeviceDispObjs);
             });
 
-            this.ViewLoadedCommand.Subscribe(() => refreshAsync().ConfigureAwait(true));
+            this.ViewLoadedCommand.Subscribe(() => runRefresh());
 
             this.RefreshCommand = canRefresh.ToReactiveCommand();
-            this.RefreshCommand.Subscribe(() => refreshAsync().ConfigureAwait(true));
+            this.RefreshCommand.Subscribe(() => runRefresh());
 
             // The searching indicator is shown only in discovery mode, while refresh is disabled.
             this.IsSearching = canRefresh.Select(can => !can && !IsNowBraleNixDependency.Value).ToReactiveProperty();
@@ -144,6 +144,27 @@ namespace MassDeploymentTool.ViewModels.AddDevice
             {
                 return (int)g.Category == (IsNowBraleNixDependency.Value ? 1 : 0);
             }).First();
+        }
+
+        /// <summary>
+        /// Runs a refresh, re-enabling refresh if it ends abnormally; errors other than
+        /// cancellation are shown in the error window.
+        /// </summary>
+        private async void runRefresh()
+        {
+            try
+            {
+                await refreshAsync().ConfigureAwait(true);
+            }
+            catch (OperationCanceledException)
+            {
+                canRefresh.Value = true;
+            }
+            catch
+            {
+                canRefresh.Value = true;
+                ErrorWindowManager.ShowError(Properties.Resources.ERROR_UNEXPECTED);
+            }
         }
 
         /// <summary>
