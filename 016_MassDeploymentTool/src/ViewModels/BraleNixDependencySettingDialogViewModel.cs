@@ -24,7 +24,7 @@ namespace MassDeploymentTool.ViewModels
             // merged streams each report their own last check, so the latest emitted value decides
             // OK.
             OKCommand = Observable.Merge(this.BraleNixDependencySettingVM.IsBraleNixDependency.Select(dep => needPassword ? dep ? !string.IsNullOrEmpty(this.BraleNixDependencySettingVM.Password.Value) : true : true),
-                                         this.BraleNixDependencySettingVM.Password.Select(pass => needPassword ? !string.IsNullOrEmpty(pass) : true)).ToReactiveCommand();
+                                         this.BraleNixDependencySettingVM.Password.Select(pass => needPassword ? this.BraleNixDependencySettingVM.IsBraleNixDependency.Value ? !string.IsNullOrEmpty(pass) : true : true)).ToReactiveCommand();
 
             this.OKCommand.Subscribe(_ => onDetermined(this.BraleNixDependencySettingVM.IsBraleNixDependency.Value, this.BraleNixDependencySettingVM.Password.Value));
         }
