@@ -100,6 +100,11 @@ namespace MassDeploymentTool.ViewModels
 			{
 				this.IsCancellationSourceDisposed = true;
 				this.CloseWindow.Execute();
+			},
+			(ex) =>
+			{
+				this.IsCancellationSourceDisposed = true;
+				this.CloseWindow.Execute();
 			});
 		}
 
