@@ -143,9 +143,8 @@ namespace MassDeploymentTool.ViewModels
         }
 
         /// <summary>
-        /// Finds the device again using only the channel it was first found on. Any discovery error
-        /// is swallowed and the method still returns true, so the result does not show whether the
-        /// device was found.
+        /// Finds the device again using only the channel it was first found on. Returns false when
+        /// discovery fails or is cancelled.
         /// </summary>
         public async Task<bool> UpdateDeviceSettingProfileAsync(CancellationToken? cancelToken = null)
         {
@@ -199,11 +198,15 @@ namespace MassDeploymentTool.ViewModels
                     // setting file and password.
                     SettingProfile.Profile = new DeviceSettingProfile(deviceData, SettingProfile.SettingFileData, SettingProfile.SettingPassword);
                 }, cc, cancelToken ?? CancellationToken.None).ConfigureAwait(false);
-                // The push happens only after discovery completes without error. If it throws, the
-                // bound properties keep their old values.
+                // The profile is pushed whether discovery completes or fails, so the bound
+                // properties show whatever was updated.
                 SettingsProfileSubject.OnNext(SettingProfile);
             }
-            catch { }
+            catch
+            {
+                SettingsProfileSubject.OnNext(SettingProfile);
+                return false;
+            }
             return true;
         }
 
