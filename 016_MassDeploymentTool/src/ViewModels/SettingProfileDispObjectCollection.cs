@@ -142,10 +142,15 @@ public class SettingProfileDispObjectCollection : IDisposable
     {
         if (!disposedValue)
         {
-            // Item subscriptions in the map are not disposed here; call ClearProfileDispObj first
-            // if they must stop.
+            // Item subscriptions in the map are disposed here before the stream is closed.
             if (disposing)
             {
+                foreach (var disposableObj in DisposableDictionary.Values)
+                {
+                    disposableObj.Dispose();
+                }
+
+                DisposableDictionary.Clear();
                 _List.Dispose();
                 ItemPropertyChangedSubject.Dispose();
             }
