@@ -40,6 +40,11 @@ namespace MassDeploymentTool.Views.Converter
                 return ""; // not in group
             }
 
+            if (notification == null)
+            {
+                return DependencyProperty.UnsetValue;
+            }
+
             IMode mode = values[1] as IMode;
             // Three bound values are expected. A third value that is not a bool gives null, which
             // is treated as not light.
