@@ -143,7 +143,8 @@ namespace Bralenix.ViewModels
             SelectedTask.Value.TaskStatus.Value = TaskStatus.Active;
             ShowSnackBarAction(null, CreateTaskType.Autoconfiguration, null, null);
 
-            var result = await PlatformAccess.Instance.AutoConfigurationAsync(SelectedTask.Value.ProfileId)
+            var runningTask = SelectedTask.Value;
+            var result = await PlatformAccess.Instance.AutoConfigurationAsync(runningTask.ProfileId)
                 .ConfigureAwait(true);
             // -1 means the background service failed; the error dialog is shown on the UI thread.
             if (result == -1)
@@ -161,10 +162,10 @@ namespace Bralenix.ViewModels
             }
 
             // Reached on -1 and on any value other than 1, so Run Now becomes usable again.
-            SelectedTask.Value.IsWorking = false;
-            if (runNowAction != null)
+            runningTask.IsWorking = false;
+            if (runNowAction != null && SelectedTask.Value == runningTask)
             {
-                runNowAction.Enable.Value = !SelectedTask.Value.IsWorking;
+                runNowAction.Enable.Value = !runningTask.IsWorking;
             }
         }
 
