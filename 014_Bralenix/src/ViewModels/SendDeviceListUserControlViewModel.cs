@@ -134,6 +134,10 @@ namespace Bralenix.ViewModels
 				// below holds. That index is passed as the position to skip, so an address may be
 				// saved unchanged over itself.
 				var selectedIndex = AllDeviceEmailList.IndexOf(emailTarget);
+				if (selectedIndex < 0)
+				{
+					return;
+				}
 				var result = WindowService.ShowEmailSettingWindow(emailTarget, IsValidEmailAddress);
 
 				if (result.Item1)
@@ -262,6 +266,10 @@ namespace Bralenix.ViewModels
 		{
 			var schedule = SelectedSchedule.Value;
 			var selectedIndex = ScheduleList.IndexOf(SelectedSchedule.Value);
+			if (schedule == null)
+			{
+				return;
+			}
 			var result = WindowService.ShowScheduleSettingWindow(schedule.Schedule);
 			if (result.Item1)
 			{
