@@ -288,11 +288,12 @@ namespace Bralenix.ViewModels
                 {
                     // The waiting dialog is opened from a worker thread through Dispatcher.Invoke,
                     // so this handler can go on and await. It is closed by closeSubj after the
-                    // refresh steps.
+                    // refresh steps, and not opened once they are done.
                     var closeSubj = new Subject<bool>();
+                    var isDone = false;
                     _ = Task.Run(() =>
                     {
-                        Application.Current.Dispatcher.Invoke(() => mainWindowService.ShowWaitingDialog(closeSubj, true));
+                        Application.Current.Dispatcher.Invoke(() => { if (!isDone) mainWindowService.ShowWaitingDialog(closeSubj, true); });
                     });
                     Config = configurationControlLocal;
                     await SettingChangedAction(Config).ConfigureAwait(true);
@@ -300,6 +301,7 @@ namespace Bralenix.ViewModels
                     UpdateScheduleDiscovery();
                     UpdateTargetItem();
                     UpdateAutomationFlowList(_profile.DeviceActionScenarioDataList);
+                    isDone = true;
                     closeSubj.OnNext(true);
                 }
 

@@ -191,10 +191,12 @@ namespace Bralenix.ViewModels
             // This subject is the only way to close the processing dialog. It is signalled once
             // all settings are applied.
             var closeSubj = new Subject<bool>();
+            var isDone = false;
 
             // The dialog is opened through the dispatcher (WPF needs the UI thread) from a task
-            // that is not awaited, so applying the settings continues at once.
-            _ = Task.Run(() => System.Windows.Application.Current.Dispatcher.Invoke(() => this.drb._mainWindowService.ShowWaitingDialog(closeSubj, false)));
+            // that is not awaited, so applying the settings continues at once. It is not opened
+            // once they are applied.
+            _ = Task.Run(() => System.Windows.Application.Current.Dispatcher.Invoke(() => { if (!isDone) this.drb._mainWindowService.ShowWaitingDialog(closeSubj, false); }));
 
             await this.drb.UpdateApplicationSettingAsync(s.settings).ConfigureAwait(true);
 
@@ -204,6 +206,7 @@ namespace Bralenix.ViewModels
 
             this.drb.UpdateManageCertificate(s.mcProfileList);
 
+            isDone = true;
             closeSubj.OnNext(true);
         }
 

@@ -415,10 +415,12 @@ namespace Bralenix.ViewModels
                 if (isOk)
                 {
                     var closeSubj = new Subject<bool>();
+                    var isDone = false;
 
                     // Task.Run is not awaited here, so the wait dialog opens while the settings
-                    // are applied below, and closeSubj closes it afterwards.
-                    Task.Run(() => Application.Current.Dispatcher.Invoke(() => mainWindowService.ShowWaitingDialog(closeSubj, true)));
+                    // are applied below, and closeSubj closes it afterwards. It is not opened once
+                    // they are applied.
+                    Task.Run(() => Application.Current.Dispatcher.Invoke(() => { if (!isDone) mainWindowService.ShowWaitingDialog(closeSubj, true); }));
 
                     // Config must be assigned before UpdateProfileList, which reads the profile
                     // sections from Config.
@@ -430,6 +432,7 @@ namespace Bralenix.ViewModels
                     DmsSettingChangedAction(newDmsProfile);
                     McSettingChangedAction(newMcProfile);
 
+                    isDone = true;
                     closeSubj.OnNext(true);
                 }
             });
@@ -461,10 +464,12 @@ namespace Bralenix.ViewModels
                 if (isOk)
                 {
                     var closeSubj = new Subject<bool>();
+                    var isDone = false;
 
                     // Task.Run is not awaited here, so the wait dialog opens while the settings
-                    // are applied below, and closeSubj closes it afterwards.
-                    Task.Run(() => Application.Current.Dispatcher.Invoke(() => mainWindowService.ShowWaitingDialog(closeSubj, true)));
+                    // are applied below, and closeSubj closes it afterwards. It is not opened once
+                    // they are applied.
+                    Task.Run(() => Application.Current.Dispatcher.Invoke(() => { if (!isDone) mainWindowService.ShowWaitingDialog(closeSubj, true); }));
 
                     // Config must be assigned before UpdateProfileList, which reads the profile
                     // sections from Config.
@@ -476,6 +481,7 @@ namespace Bralenix.ViewModels
                     DmsSettingChangedAction(newDmsProfile);
                     McSettingChangedAction(newMcProfile);
 
+                    isDone = true;
                     closeSubj.OnNext(true);
                 }
             });

@@ -319,12 +319,13 @@ namespace Bralenix.ViewModels
                 if (result)
                 {
                     var closeSubj = new Subject<bool>();
+                    var isDone = false;
                     // The waiting dialog is opened through the dispatcher from a worker task so
                     // this handler can go on to the await below. closeSubj closes the dialog once
-                    // the settings are applied.
+                    // the settings are applied; it is not opened after that.
                     _ = Task.Run(() =>
                     {
-                        Application.Current.Dispatcher.Invoke(() => mainWindowService.ShowWaitingDialog(closeSubj, true));
+                        Application.Current.Dispatcher.Invoke(() => { if (!isDone) mainWindowService.ShowWaitingDialog(closeSubj, true); });
                     });
                     Config = newConfig;
                     SolutionId.Value = Config.SectionSolution.SolutionProviderId;
@@ -334,6 +335,7 @@ namespace Bralenix.ViewModels
                     // Applying new settings can disable the solution, and then a chosen encrypted
                     // print job path is cleared.
                     UpdateSolutionIdVisibility();
+                    isDone = true;
                     closeSubj.OnNext(true);
                 }
             });

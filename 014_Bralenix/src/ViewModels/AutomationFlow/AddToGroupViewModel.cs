@@ -289,11 +289,13 @@ namespace Bralenix.ViewModels.AutomationFlow
             {
                 // closeSubj closes the waiting dialog once the save below has finished.
                 Subject<bool> closeSubj = new Subject<bool>();
+                bool isDone = false;
                 // The waiting dialog is opened through the dispatcher from a pool thread. This
-                // call does not wait for it, so the save below runs while it is showing.
+                // call does not wait for it, so the save below runs while it is showing. It is not
+                // opened once the save is done.
                 _ = Task.Run(() => Application.Current.Dispatcher.Invoke(() =>
                 {
-                    service.ShowWaitingDialog(closeSubj, true);
+                    if (!isDone) service.ShowWaitingDialog(closeSubj, true);
                 }));
 
                 // The new group is added to the shared configuration as a top-level group before
@@ -311,6 +313,7 @@ namespace Bralenix.ViewModels.AutomationFlow
                 // This notifies other views. This instance ignores the echo through the Equals
                 // check in the constructor.
                 Af.SettingsSubject.OnNext(_config);
+                isDone = true;
                 closeSubj.OnNext(true);
             }
         }
