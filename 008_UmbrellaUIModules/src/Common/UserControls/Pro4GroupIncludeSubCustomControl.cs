@@ -125,9 +125,8 @@ namespace UmbrellaUIModules.Common.UserControls
         {
             var control = d as Pro4GroupIncludeSubCustomControl;
 
-            // The guard checks MenuGrid, but EditMenuItem is what gets written; if a template has
-            // the grid and lacks the item, this throws.
-            if (control?.MenuGrid != null)
+            // The null check is on EditMenuItem, the part that is written here.
+            if (control?.EditMenuItem != null)
             {
                 control.EditMenuItem.Header = control.EditableMenuItemText;
             }
