@@ -36,6 +36,10 @@ namespace MassDeploymentTool.Views.Converter
             {
                 return ""; // not in group
             }
+            if (notification == null)
+            {
+                return "";
+            }
             IMode mode = values[1] as IMode;
 
             // Keep these cases in step with DeviceStatusLabelStyleConverter so the text and the
