@@ -123,7 +123,15 @@ namespace UmbrellaUIModules.ApplicationSettings.ViewModels
                         Umbrella.Common.Log.Logger.Inform(LogCategory.UIModules_OAuthSettings, "SignOut");
                         // The stored file is removed before the in-memory data, so a failed delete
                         // leaves the panel still showing the account.
-                        await PlatformAccess.Instance.DeleteOAuthData().ConfigureAwait(false);
+                        try
+                        {
+                            await PlatformAccess.Instance.DeleteOAuthData().ConfigureAwait(false);
+                        }
+                        catch (Exception ex)
+                        {
+                            Umbrella.Common.Log.Logger.Error(LogCategory.UIModules_OAuthSettings, "SignOut Error:" + ex.Message);
+                            break;
+                        }
 
                         // Keeps only the provider type so the panel can still start a fresh
                         // sign-in.
