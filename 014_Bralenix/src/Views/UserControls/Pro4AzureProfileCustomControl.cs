@@ -196,9 +196,8 @@ namespace Bralenix.Views.UserControls
 		private static void AzureConnMenuItemTextChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
 		{
 			Pro4AzureProfileCustomControl control = d as Pro4AzureProfileCustomControl;
-			// The guard checks MenuGrid but writes to AzureConnMenuItem. This relies on both parts
-			// existing together in the template.
-			if (control?.MenuGrid is not null)
+			// The null check is on AzureConnMenuItem, the part that is written here.
+			if (control?.AzureConnMenuItem is not null)
 			{
 				control.AzureConnMenuItem.Header = control.AzureConnMenuItemText;
 			}
@@ -307,9 +306,8 @@ namespace Bralenix.Views.UserControls
 		private static void ExportMenuItemTextChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
 		{
 			Pro4AzureProfileCustomControl control = d as Pro4AzureProfileCustomControl;
-			// The guard checks MenuGrid but writes to ExportMenuItem. This relies on both parts
-			// existing together in the template.
-			if (control?.MenuGrid is not null)
+			// The null check is on ExportMenuItem, the part that is written here.
+			if (control?.ExportMenuItem is not null)
 			{
 				control.ExportMenuItem.Header = control.ExportMenuItemText;
 			}
@@ -517,9 +515,8 @@ namespace Bralenix.Views.UserControls
 		private static void EditableMenuItemTextChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
 		{
 			Pro4AzureProfileCustomControl control = d as Pro4AzureProfileCustomControl;
-			// The guard checks MenuGrid but writes to EditMenuItem. This relies on both parts
-			// existing together in the template.
-			if (control?.MenuGrid is not null)
+			// The null check is on EditMenuItem, the part that is written here.
+			if (control?.EditMenuItem is not null)
 			{
 				control.EditMenuItem.Header = control.EditableMenuItemText;
 			}
