@@ -40,6 +40,16 @@ namespace RemoteDeployment.Tests
         }
 
         [Fact]
+        public async Task OneLibraryRunsSeveralOperationsInARow()
+        {
+            var library = await Library();
+            await library.Register(PrinterFixture.Address, Password, "https://ecc.example/start", string.Empty);
+            Assert.True(await library.CheckECCExist(PrinterFixture.Address, Password));
+            await library.Deregister(PrinterFixture.Address, Password);
+            Assert.False(await library.CheckECCExist(PrinterFixture.Address, Password));
+        }
+
+        [Fact]
         public async Task AWrongPasswordFailsTheQuery()
         {
             await Assert.ThrowsAnyAsync<Exception>(async () => await (await Library()).CheckECCExist(PrinterFixture.Address, "wrong"));

@@ -370,5 +370,33 @@ namespace SettingCommand.Tests
                 Assert.Equal(Status(CallbackResult.DeployKeyFileDataMismatch.ToExitCode()), code);
             }
         }
+
+        [Fact]
+        public void ConvertSettingOfAPackageWithoutJsonFails()
+        {
+            using (var runner = new CommandRunner())
+            {
+                runner.AgreeEula();
+                // The packer takes a name holding ".json"; the converter wants one ending in it.
+                string setting = runner.Write("setting.json.txt", "{\"revision\":1}");
+                string package = Path.Combine(runner.Home, "package.dpk");
+                Assert.Equal(0, runner.Run("pack", "-o", package, "--packfiles", setting).ExitCode);
+
+                int code = runner.Run("convertsetting", "--source", package, "--destination", Path.Combine(runner.Home, "out.dpk"), "--revision", "2").ExitCode;
+
+                Assert.Equal(Status(AppLayerResult.FailedToConvertSetting.ToExitCode()), code);
+            }
+        }
+
+        [Fact]
+        public void GetOAuthTokenThatFailsExitsWithAnError()
+        {
+            using (var runner = new CommandRunner())
+            {
+                runner.AgreeEula();
+                // Mono has no WPF, so the sign-in throws before any browser opens.
+                Assert.NotEqual(0, runner.Run("getoauthtoken", "--provider", "Outlook").ExitCode);
+            }
+        }
     }
 }

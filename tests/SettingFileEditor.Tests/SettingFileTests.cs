@@ -51,6 +51,16 @@ namespace SettingFileEditor.Tests
         }
 
         [Fact]
+        public void PackageDataWithNoPasswordOpensUnencrypted()
+        {
+            var data = new DpkFileManager { SettingJson = Json }.GetArchivedData(null);
+
+            var json = JObject.Parse(new DpkFileManager(data, "").SettingJson);
+
+            Assert.Equal("hall", (string)json.SelectToken("$.settings.general.location"));
+        }
+
+        [Fact]
         public void KeywordCsvFillsTheArrayTypedBySchema()
         {
             var schema = JObject.Parse(@"{ ""properties"": { ""settings"": { ""properties"": { ""list"": { ""type"": ""array"",
