@@ -141,7 +141,7 @@ namespace Umbrella.PF.Protocol.Snmp.BER
 
     /// <summary>
     /// Value tags the encoder writes. BER_SNMP_INTEGER is the ENUMERATED tag, which the decoder
-    /// reads like INTEGER; UNSIGNED32 is the old UInteger32 tag, which the encoder skips.
+    /// reads like INTEGER; UNSIGNED32 is the old UInteger32 tag, which the v3 encoder skips.
     /// </summary>
     public enum StdSyntaxes
     {
