@@ -596,7 +596,7 @@ namespace Umbrella.PF.Control.Snmp
 
                                     _priorityVersion = SnmpV3;
                                     // Only the first varbind of the response is returned.
-                                    return new Tuple<int, OidData>(resultV3.Item1, resultV3.Item2[0]);
+                                    return new Tuple<int, OidData>(resultV3.Item1, resultV3.Item2?[0]);
                             }
 
                             errSts = resultV3.Item1;
@@ -609,7 +609,7 @@ namespace Umbrella.PF.Control.Snmp
                             if (resultV1.Item1 != SnmpTimeout)
                             {
                                 _priorityVersion = SnmpV1;
-                                return new Tuple<int, OidData>(resultV1.Item1, resultV1.Item2[0]);
+                                return new Tuple<int, OidData>(resultV1.Item1, resultV1.Item2?[0]);
                             }
 
                             errSts = resultV1.Item1;
@@ -626,7 +626,7 @@ namespace Umbrella.PF.Control.Snmp
                             if (resultV1.Item1 != SnmpTimeout)
                             {
                                 _priorityVersion = SnmpV1;
-                                return new Tuple<int, OidData>(resultV1.Item1, resultV1.Item2[0]);
+                                return new Tuple<int, OidData>(resultV1.Item1, resultV1.Item2?[0]);
                             }
 
                             errSts = resultV1.Item1;
@@ -658,7 +658,7 @@ namespace Umbrella.PF.Control.Snmp
                                     }
 
                                     _priorityVersion = SnmpV3;
-                                    return new Tuple<int, OidData>(resultV3.Item1, resultV3.Item2[0]);
+                                    return new Tuple<int, OidData>(resultV3.Item1, resultV3.Item2?[0]);
                             }
 
                             errSts = resultV3.Item1;
@@ -903,7 +903,7 @@ namespace Umbrella.PF.Control.Snmp
                                     }
 
                                     _priorityVersion = SnmpV3;
-                                    return new Tuple<int, OidData>(resultV3.Item1, resultV3.Item2[0]);
+                                    return new Tuple<int, OidData>(resultV3.Item1, resultV3.Item2?[0]);
                             }
 
                             errSts = resultV3.Item1;
@@ -916,7 +916,7 @@ namespace Umbrella.PF.Control.Snmp
                             if (resultV1.Item1 != SnmpTimeout)
                             {
                                 _priorityVersion = SnmpV1;
-                                return new Tuple<int, OidData>(resultV1.Item1, resultV1.Item2[0]);
+                                return new Tuple<int, OidData>(resultV1.Item1, resultV1.Item2?[0]);
                             }
 
                             errSts = resultV1.Item1;
@@ -933,7 +933,7 @@ namespace Umbrella.PF.Control.Snmp
                             if (resultV1.Item1 != SnmpTimeout)
                             {
                                 _priorityVersion = SnmpV1;
-                                return new Tuple<int, OidData>(resultV1.Item1, resultV1.Item2[0]);
+                                return new Tuple<int, OidData>(resultV1.Item1, resultV1.Item2?[0]);
                             }
 
                             errSts = resultV1.Item1;
@@ -965,7 +965,7 @@ namespace Umbrella.PF.Control.Snmp
                                     }
 
                                     _priorityVersion = SnmpV3;
-                                    return new Tuple<int, OidData>(resultV3.Item1, resultV3.Item2[0]);
+                                    return new Tuple<int, OidData>(resultV3.Item1, resultV3.Item2?[0]);
                             }
 
                             errSts = resultV3.Item1;
@@ -1260,7 +1260,7 @@ namespace Umbrella.PF.Control.Snmp
                                 return new Tuple<int, OidData>(resultV3.Item1, null);
                             default:
                                 _priorityVersion = SnmpV3;
-                                return new Tuple<int, OidData>(resultV3.Item1, resultV3.Item2[0]);
+                                return new Tuple<int, OidData>(resultV3.Item1, resultV3.Item2?[0]);
                         }
 
                         errSts = resultV3.Item1;
@@ -1273,7 +1273,7 @@ namespace Umbrella.PF.Control.Snmp
                         if (resultV1.Item1 != SnmpTimeout)
                         {
                             _priorityVersion = SnmpV1;
-                            return new Tuple<int, OidData>(resultV1.Item1, resultV1.Item2[0]);
+                            return new Tuple<int, OidData>(resultV1.Item1, resultV1.Item2?[0]);
                         }
 
                         errSts = resultV1.Item1;
@@ -1298,7 +1298,7 @@ namespace Umbrella.PF.Control.Snmp
                                 !_config.Snmpv3Enable)
                             {
                                 _priorityVersion = SnmpV1;
-                                return new Tuple<int, OidData>(resultV1.Item1, resultV1.Item2[0]);
+                                return new Tuple<int, OidData>(resultV1.Item1, resultV1.Item2?[0]);
                             }
                         }
 
@@ -1324,7 +1324,7 @@ namespace Umbrella.PF.Control.Snmp
                                 return new Tuple<int, OidData>(resultV3.Item1, null);
                             default:
                                 _priorityVersion = SnmpV3;
-                                return new Tuple<int, OidData>(resultV3.Item1, resultV3.Item2[0]);
+                                return new Tuple<int, OidData>(resultV3.Item1, resultV3.Item2?[0]);
                         }
 
                         errSts = resultV3.Item1;
@@ -1366,7 +1366,7 @@ namespace Umbrella.PF.Control.Snmp
                     case V3PrivacyFailure: // privacyFailureError
                         return new Tuple<int, OidData>(result.Item1, null);
                     default:
-                        return new Tuple<int, OidData>(result.Item1, result.Item2[0]);
+                        return new Tuple<int, OidData>(result.Item1, result.Item2?[0]);
                 }
 
                 count += 1;
