@@ -487,9 +487,9 @@ namespace Umbrella.PF.Protocol.Snmp
                             snmp.ErrSts = (int)errsts;
                         }
 
-                        // When snmp.ErrSts is 1 (tooBig), decoding stops with DATA_MISMATCH before
-                        // any variable is read.
-                        if (snmp.ErrSts == 1)
+                        // When the stored error status is 1 (tooBig), decoding stops with
+                        // DATA_MISMATCH before any variable is read.
+                        if ((asyncFlg ? data.ErrSts : snmp.ErrSts) == 1)
                         {
                             return (int)SnmpError.SNMP_ERR_CODE_DATA_MISMATCH;
                         }
