@@ -766,7 +766,7 @@ namespace Umbrella.PF.Control.Deploy
                     case BaseInformation info:
                         {
                             var objList = info.ToList();
-                            await this.Option.Output.WriteLineAsync(objList, this.Option.Level).ConfigureAwait(false);
+                            await this.Option.Output.WriteLineAsync(objList, level).ConfigureAwait(false);
                             if (_shareLogWithSingleton && this != Instance)
                             {
                                 await Instance.WriteLineAsync(level, objList).ConfigureAwait(false);
