@@ -383,7 +383,7 @@ namespace Umbrella.PF.Control.Deploy.SettingTask
                             catch (Exception exception)
                             {
                                 var err = exception.InnerException as BrPhoenixIOException;
-                                if (err.getErrorCode() == 401)
+                                if (err?.getErrorCode() == 401)
                                 {
                                     var info = exception.StackTrace;
                                 }
