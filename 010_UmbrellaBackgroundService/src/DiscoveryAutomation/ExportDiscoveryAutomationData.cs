@@ -399,7 +399,7 @@ namespace Umbrella.BackgroundService.DiscoveryAutomation
                                 .Where(x => !iniFilePropertyInfos.Contains(x))
                                 .Select(x => x).ToList());
 
-                        eachDeviceStatusProfile.Add(profile.Id, SetOutputHiddenItemFlag(profile, notOverriddenList1));
+                        eachDeviceStatusProfile[profile.Id] = SetOutputHiddenItemFlag(profile, notOverriddenList1);
                     }
                     result.Add(dictionary["DeviceStatusProfiles"], eachDeviceStatusProfile);
                 }
@@ -427,7 +427,7 @@ namespace Umbrella.BackgroundService.DiscoveryAutomation
 
                         // Groups and filters have no hidden-output flags, so their lists are used
                         // as built.
-                        eachStaticGroup.Add(profile.Id, notOverriddenList2);
+                        eachStaticGroup[profile.Id] = notOverriddenList2;
                     }
                     result.Add(dictionary["StaticGroups"], eachStaticGroup);
                 }
