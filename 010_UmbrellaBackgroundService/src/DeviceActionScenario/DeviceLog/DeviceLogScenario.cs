@@ -145,7 +145,7 @@ namespace Umbrella.BackgroundService.DeviceActionScenario.DeviceLog
             {
                 // The previous logs are read before any collection, so the local scenario and the
                 // error rows both see the state from before this run.
-                var previousDeviceLogDataList = deviceLogMng.GetLatestDeviceLog(devs.Select(dev => { return dev.MachineId; }).ToList());
+                var previousDeviceLogDataList = devs.Any() ? deviceLogMng.GetLatestDeviceLog(devs.Select(dev => { return dev.MachineId; }).ToList()) : null;
                 List<DeviceData> azureDev = devs.Where(y => y.IsAzureDevice()).ToList();
 
                 // Azure
