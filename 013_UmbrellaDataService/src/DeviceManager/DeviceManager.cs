@@ -21,6 +21,7 @@ namespace Umbrella.DataService.DeviceManager
         private readonly string _tableName;
         private readonly DbManager.DbManager _db;
         private readonly string _dataSourcePath;
+        private readonly string _password;
 
         /// <summary>
         /// A null or empty path falls back to AppInfo.DbFileName; the resolved name is kept in
@@ -37,6 +38,7 @@ namespace Umbrella.DataService.DeviceManager
             _db.CreateTable<DeviceData>();
             _tableName = DbAttribute.GetTableName<DeviceData>();
             _dataSourcePath = dbFileName;
+            _password = password;
         }
 
         ~DeviceManager()
@@ -464,7 +466,7 @@ namespace Umbrella.DataService.DeviceManager
             PlatformData deviceLogSetting;
             // The counter is saved before the device rows are written, so if the device update
             // then fails the counter stays advanced.
-            using (var pDb = new PlatformDataManager.PlatformDataManager(_dataSourcePath))
+            using (var pDb = new PlatformDataManager.PlatformDataManager(_dataSourcePath, _password))
             {
                 deviceLogSetting = pDb.GetPlatformData();
                 if (deviceLogSetting == null)
