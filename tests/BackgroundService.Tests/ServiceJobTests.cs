@@ -87,6 +87,14 @@ namespace BackgroundService.Tests
             => (await PlatformAccess.Instance.GetTaskLogWithoutDetailAsync())?.Any(l => l.ActionTypeMainId == type && (status == null || l.Status == status)) == true;
 
         [Fact]
+        public async Task AnOAuthRefreshIntervalOfThirtyDaysIsTakenByTheService()
+        {
+            // The setting allows 1 to 180 days; 30 days are more milliseconds than an Int32 holds.
+            await ConfigureAsync(c => c.SectionEmailServerSettings.OAuthRefreshIntervalDay = 30);
+            await ConfigureAsync(c => c.SectionEmailServerSettings.OAuthRefreshIntervalDay = 3);
+        }
+
+        [Fact]
         public async Task TableAccessCheckWithTheSettingsPagesProxyIsAnsweredByTheService()
         {
             using (var azurite = new Azurite())
