@@ -95,6 +95,32 @@ namespace BackgroundService.Tests
         }
 
         [Fact]
+        public async Task ACommandWrittenAfterACancelOfAnUnknownTaskIsStillRun()
+        {
+            Assert.True(Connect());
+            var read = new TaskCompletionSource<bool>();
+            PlatformAccess.Instance.CallbackActionCommand = c =>
+            {
+                if (c.Type == CommandType.UpdateConfigComplete)
+                {
+                    read.TrySetResult(true);
+                }
+
+                return Task.CompletedTask;
+            };
+
+            // Both commands in one write, so the service reads them as one batch.
+            using (var pipe = new System.IO.Pipes.NamedPipeClientStream(".", Umbrella.Common.ApplicationCommunication.NamedPipe.NamedPipeConfig.PipeName, System.IO.Pipes.PipeDirection.InOut))
+            {
+                pipe.Connect(5000);
+                var bytes = Encoding.Unicode.GetBytes(new UmbrellaCommand { Type = CommandType.CancelScenario, ScenarioId = 987654 }.ToJson() + UmbrellaCommand.CreateUpdateConfigCommand(false).ToJson());
+                pipe.Write(bytes, 0, bytes.Length);
+                pipe.Flush();
+                Assert.Same(read.Task, await Task.WhenAny(read.Task, Task.Delay(20000)));
+            }
+        }
+
+        [Fact]
         public async Task TableAccessCheckWithTheSettingsPagesProxyIsAnsweredByTheService()
         {
             using (var azurite = new Azurite())
