@@ -4,6 +4,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using Umbrella.Common.ApplicationCommunication.PlatformAccess;
 using Umbrella.Common.Data.AutoProvisioning;
+using Umbrella.Common.Data.ConfigurationControl;
 using Umbrella.Common.Data.DeviceActionScenario;
 using Umbrella.Common.Data.DiscoveryAutomation;
 using Umbrella.Common.Util;
@@ -35,6 +36,30 @@ namespace BackgroundService.Tests
             // The started service runs the next task to its end.
             var next = await RunAutoConfigurationAsync("after failure");
             Assert.True(await Until(async () => await FinishedAsync(next) != null));
+        }
+
+        [Fact]
+        public async Task ACyclicLogScheduleFoundAtTheStartGetsItsBaseTime()
+        {
+            // Written while the service is stopped, as an import or the installer leaves it.
+            _service.Stop();
+            var path = System.IO.Path.Combine(_service.DataFolder, "user", "setting.ini");
+            var (_, _, config) = Umbrella.Common.ServiceSetting.ServiceSettingManager.GetSettingData(path);
+            var profile = new ConfigurationSectionDeviceLogProfile();
+            profile.SectionDeviceLogSchedule.Add(new ConfigurationSchedule { Period = SchedulePeriod.Cyclic, CyclicHour = 24 });
+            config.SectionDeviceLogProfile.Add(profile);
+            Umbrella.Common.ServiceSetting.ServiceSettingManager.SetSettingData(config, path);
+            _service.Start();
+            Assert.True(Connect());
+
+            // The cycle's base time is kept, so the next start counts the cycle from it.
+            Assert.True(await Until(async () =>
+            {
+                using (var manager = new Umbrella.DataService.PlatformDataManager.PlatformDataManager(_service.DataBase))
+                {
+                    return await Task.FromResult(manager.GetPlatformData()?.ScheduleTaskCyclicBaseDatetimeInfoList.Any(x => x.ProfileId == profile.Id) == true);
+                }
+            }, 30));
         }
 
         /// <summary>A manual auto-configuration of the printer with the given steps, run now.</summary>
