@@ -750,6 +750,7 @@ namespace Umbrella.Common.Data.ConfigurationControl
                             else
                             {
                                 sectionName = secLine;
+                                keyOfSectionProperty.Clear();
 
                                 if (IsSectionList(secLine) == false)
                                 {
