@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using Umbrella.Common.Data.ConfigurationControl;
 using Xunit;
 
@@ -46,5 +47,18 @@ public class ConfigurationControlTests
 
         Assert.Equal(ConfigurationControlBase.ParseIniFileError.SyntaxErrorInvalidKeyDefinition, result.Item1);
         Assert.Contains(result.Item2, i => i.Contains("timeout"));
+    }
+
+    [Fact]
+    public void ListSectionAfterAnotherSectionIsWrittenBackOnce()
+    {
+        var path = WriteIni("[DeviceList.Profile]\nid=a\nname=A\n[SNMP]\ntimeout=5000\n[DeviceList.Profile]\nid=b\nname=B\n");
+        var config = new ConfigurationControl();
+        Assert.Contains(config.GetFileWithErrorCode(path).Item1, Read);
+        Assert.Equal(0, config.SetFile(path).Item1);
+
+        var reread = new ConfigurationControl();
+        Assert.Contains(reread.GetFileWithErrorCode(path).Item1, Read);
+        Assert.Equal(new[] { "a", "b" }, reread.SectionDeviceListProfile.Select(p => p.Id));
     }
 }
