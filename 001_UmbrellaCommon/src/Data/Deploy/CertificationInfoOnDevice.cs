@@ -40,7 +40,7 @@ namespace Umbrella.Common.Data.Deploy
                     certInfoToDeploy.ExpireDate = certInfoForDevice.ExpireDate;
                     // Zero-tick sentinel meaning "no new date". It is built exactly as in
                     // CheckExpireDateStatus, so the equality test there falls back to ExpireDate.
-                    certInfoToDeploy.NewExpireDate = new DateTimeOffset(new DateTime(0).ToUniversalTime(), TimeSpan.Zero);
+                    certInfoToDeploy.NewExpireDate = new DateTimeOffset(new DateTime(0, DateTimeKind.Utc), TimeSpan.Zero);
                 }
                 else
                 {
@@ -60,7 +60,7 @@ namespace Umbrella.Common.Data.Deploy
 
         public CertificationInfoToDeploy CheckExpireDateStatus(int period, bool deployCert)
         {
-            var minDateTimeOffset = new DateTimeOffset(new DateTime(0).ToUniversalTime(), TimeSpan.Zero);
+            var minDateTimeOffset = new DateTimeOffset(new DateTime(0, DateTimeKind.Utc), TimeSpan.Zero);
             // Uses NewExpireDate unless it equals the sentinel, in which case the device's current
             // ExpireDate decides the status.
             var expireDate = this.NewExpireDate == minDateTimeOffset ? this.ExpireDate : this.NewExpireDate;
