@@ -189,7 +189,7 @@ namespace Umbrella.Common.Util
         /// <summary>The setting file editor (011), installed beside the program in the installation folder.</summary>
         public static string GetSettingFileEditorPath()
         {
-            return Path.Combine(Path.GetFullPath(GetInstallationFolder(Pro4RegistryPath) ?? string.Empty), "SettingFileEditor.exe");
+            return Path.Combine(Path.GetFullPath(GetInstallationFolder(Pro4RegistryPath) ?? Directory.GetCurrentDirectory()), "SettingFileEditor.exe");
         }
 
         /// <summary>Installation folder from the registry</summary>
