@@ -816,7 +816,7 @@ namespace Umbrella.Common.UpdateSchema
                             return new OperationResult<(byte[] Content, HttpStatusCode? Status)> { Status = OperationStatus.Error, Value = (null!, status), ErrorMessage = $"HTTP {status}" };
                         }
                     }
-                    catch (OperationCanceledException)
+                    catch (OperationCanceledException) when (cancellationToken.IsCancellationRequested)
                     {
                         Logger.Trace(LogCategory.Update, "GetResourceAsync cancelled for URL: " + url);
                         return new OperationResult<(byte[] Content, HttpStatusCode? Status)> { Status = OperationStatus.Cancelled, Value = (null!, null), ErrorMessage = "Cancelled" };
