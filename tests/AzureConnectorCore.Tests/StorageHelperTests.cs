@@ -52,6 +52,25 @@ public class StorageHelperTests : IClassFixture<Azurite>
     }
 
     [Fact]
+    public async Task DeletingABlobLeavesBlobsThatOnlyBeginWithItsName()
+    {
+        const string container = "settings";
+        await new BlobContainerClient(new Uri($"https://{Azurite.BlobHost}/{container}"),
+            new StorageSharedKeyCredential(Azurite.Account, Azurite.Key), _azurite.Via(new BlobClientOptions())).CreateIfNotExistsAsync();
+        var sas = new BlobSasBuilder(BlobContainerSasPermissions.All, DateTimeOffset.UtcNow.AddHours(1)) { BlobContainerName = container }
+            .ToSasQueryParameters(new StorageSharedKeyCredential(Azurite.Account, Azurite.Key));
+        var blob = new BlobHelper(new Uri($"https://{Azurite.BlobHost}/{container}?{sas}"), _azurite.Proxy);
+        Assert.True((await blob.UploadFromStreamAsync("device2", "setting.json", new MemoryStream(new byte[] { 1 }))).success);
+        Assert.True((await blob.UploadFromStreamAsync("device2", "setting.json.bak", new MemoryStream(new byte[] { 2 }))).success);
+
+        var (deleted, deleteError) = await blob.DeleteBlobFileAsync("device2/setting.json");
+        Assert.True(deleted, deleteError);
+
+        Assert.True((await blob.DownloadToStreamAsync("device2/setting.json.bak")).success);
+        Assert.False((await blob.DownloadToStreamAsync("device2/setting.json")).success);
+    }
+
+    [Fact]
     public async Task TableEntityIsInsertedQueriedAndDeleted()
     {
         const string tableName = "instanttask";
