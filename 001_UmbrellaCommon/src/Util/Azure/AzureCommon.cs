@@ -127,7 +127,7 @@ namespace Umbrella.Common.Util.Azure
         public static Task<bool> UpdateTableClientAsync(ConfigurationControl config) => UpdateTableClientAsync(AzureUtil.PartitionKeyClient, config);
 
         /// <summary>Uploads the devices as the rows the master reads its cloud devices from (the registration partition).</summary>
-        public static Task UpdateTableDeviceDataAsync(ConfigurationSectionAzureProfile profile, ConfigurationSectionProxy proxy, List<DeviceData> devs)
+        public static Task<bool> UpdateTableDeviceDataAsync(ConfigurationSectionAzureProfile profile, ConfigurationSectionProxy proxy, List<DeviceData> devs)
             => UpdateTableDeviceDataAsync(profile, proxy, AzureUtil.PartitionKeyRegistration, devs);
 
         /// <summary>
@@ -139,8 +139,7 @@ namespace Umbrella.Common.Util.Azure
             if (string.IsNullOrEmpty(profile?.TableUri) || devs == null) return false;
             var now = DateTimeOffset.Now;
             devs.ForEach(x => x.LastUpdateDate = now);
-            await UpdateTableDeviceDataAsync(profile, proxy, devs).ConfigureAwait(false);
-            return true;
+            return await UpdateTableDeviceDataAsync(profile, proxy, devs).ConfigureAwait(false);
         }
 
         /// <summary>Writes the start time of this client's discovery (or refresh) into its progress row.</summary>
@@ -206,11 +205,11 @@ namespace Umbrella.Common.Util.Azure
         /// <param name="partitionKey">Partition key</param>
         /// <param name="devs">The device data list to upload</param>
         /// <returns></returns>
-        public static async Task UpdateTableDeviceDataAsync(ConfigurationSectionAzureProfile profile, ConfigurationSectionProxy proxy, string partitionKey, List<DeviceData> devs)
+        public static async Task<bool> UpdateTableDeviceDataAsync(ConfigurationSectionAzureProfile profile, ConfigurationSectionProxy proxy, string partitionKey, List<DeviceData> devs)
         {
             try
             {
-                if (profile == null) return;
+                if (profile == null) return false;
 
                 // The devices in the caller's list are changed in place, so the caller sees the
                 // edge-client fields set after this call.
@@ -234,13 +233,13 @@ namespace Umbrella.Common.Util.Azure
 
                 var entities = new List<BradminTableEntity>();
                 entities.AddRange(uploadTargetsEntities);
-                // Failures are only logged. This method has no result, so callers cannot tell
-                // whether the upload worked.
-                await UploadTableAsync(profile, proxy, entities, AzureUtil.AppIdEdgeClient).ConfigureAwait(false);
+                // Failures are logged and make this method return false.
+                return await UploadTableAsync(profile, proxy, entities, AzureUtil.AppIdEdgeClient).ConfigureAwait(false);
             }
             catch (Exception ex)
             {
                 Logger.Error(LogCategory.Azure, ex.Message);
+                return false;
             }
         }
 
