@@ -261,9 +261,9 @@ namespace Bralenix.Services
         public void ShowLicenseDialog()
         {
             // The "Licenses" name is appended without a separator, so the installation folder path
-            // must end with a backslash. When the registry path is missing, GetFullPath of an
-            // empty string throws ArgumentException.
-            var licenseFolder = Path.GetFullPath(AppInfo.GetInstallationFolder(AppInfo.Pro4RegistryPath) ?? string.Empty) + "Licenses";
+            // must end with a backslash. When the registry path is missing, the current directory
+            // is used instead.
+            var licenseFolder = Path.GetFullPath(AppInfo.GetInstallationFolder(AppInfo.Pro4RegistryPath) ?? Directory.GetCurrentDirectory()) + "Licenses";
 
             var dialog = new LicenseDialog(licenseFolder);
             var vmDlg = new LicenseDialogViewModel(dialog.Close);
