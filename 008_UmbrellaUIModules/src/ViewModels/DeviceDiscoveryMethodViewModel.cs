@@ -134,7 +134,7 @@ public class DeviceDiscoveryMethodViewModel : ViewModel, ISettingErrorCheck
         var ipAddressListCheckResult = IpUtil.CheckIpv4AddressList(ipAddressInputDeviceIps, true);
         // A count above 70000 replaces whatever result the checker gave, even an invalid-address
         // result, so too-many wins over a bad address.
-        if (ipAddressListCheckResult.Item2.Count > 70000)
+        if (ipAddressListCheckResult.Item2.Count > IpUtil.SpecifiedDeviceMaxCount)
         {
             return new Tuple<CheckIpv4AddressListResult, List<string>>(CheckIpv4AddressListResult.OverSpecifiedDeviceMaxCountError, ipAddressListCheckResult.Item2);
         }

@@ -22,7 +22,7 @@ namespace UmbrellaUIModules.ViewModels
             //Dialogを使用する
             IUnicastAddressSetingWindowService windowService = iWindowService ?? new UnicastAddressSetingWindowService(null, usePublicPath);
             var settings = unicastSettings.UnicastAddressList.ToISettingInformation().Concat(unicastSettings.UnicastAdressRangeList.ToISettingInformation()).Concat(unicastSettings.NodeNameList.ToISettingInformation());
-            this.SettingListVm = new CollectionControlListViewVM(settings, 70000, windowService, new UnicastCollectionControlMessageData(), enableSearchNetworkDeviceByUnicast, Resources.SEARCH_SETTINGS_IP_UNICAST);
+            this.SettingListVm = new CollectionControlListViewVM(settings, Umbrella.Common.Util.IpUtil.SpecifiedDeviceMaxCount, windowService, new UnicastCollectionControlMessageData(), enableSearchNetworkDeviceByUnicast, Resources.SEARCH_SETTINGS_IP_UNICAST);
         }
 
         public DeviceSearchUnicastSettings GetSettings()
