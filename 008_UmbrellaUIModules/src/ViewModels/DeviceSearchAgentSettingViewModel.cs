@@ -46,7 +46,7 @@ namespace UmbrellaUIModules.ViewModels
 
             // The agent list is capped at 255 entries; AddItem is disabled once that count is
             // reached.
-            this.SettingListVm = new CollectionControlListViewVM(agents, 255, windowService, new AgentCollectionControlMessageData(), enableSearchAgentDevice, Resources.SEARCH_SETTINGS_AGENT_BROADCAST);
+            this.SettingListVm = new CollectionControlListViewVM(agents, UmbrellaUIModules.ApplicationSettings.Models.DiscoverySettingDefines.MaxItemCount, windowService, new AgentCollectionControlMessageData(), enableSearchAgentDevice, Resources.SEARCH_SETTINGS_AGENT_BROADCAST);
 
             this.AgentServerPortMin = new ReactiveProperty<int>(agentSettings.AgentServerPortMin);
             this.AgentServerPortMax = new ReactiveProperty<int>(agentSettings.AgentServerPortMax);
