@@ -6,6 +6,7 @@ using System.Windows;
 using BRAdmin.Installer.Properties;
 
 using Umbrella.Common.Data.ConfigurationControl;
+using Umbrella.Common.Data.ConfigurationControl.ConfigConstants;
 using Umbrella.Common.ServiceSetting;
 
 using static Umbrella.Common.Data.ConfigurationControl.ConfigurationControlBase;
@@ -36,7 +37,7 @@ namespace BRAdmin.Installer.Models.Configurations
                 // is rejected.
                 if (recentConfigurationControl.SectionStaticGroup.Count +
                     recentConfigurationControl.SectionStaticGroupSub.Count +
-                    recentConfigurationControl.SectionStaticGroupSubSub.Count > 255)
+                    recentConfigurationControl.SectionStaticGroupSubSub.Count > ConstMaxNumberOfProfile.MaxNumOfStaticGroup)
                 {
                     // Only the first limit exceeded is reported, because the checks are an else-if
                     // chain.
@@ -44,7 +45,7 @@ namespace BRAdmin.Installer.Models.Configurations
                     errorItem.Add("StaticGroup");
                     message = Resources.Message_Error_IniItemTooMany;
                 }
-                else if (recentConfigurationControl.SectionSmartFilter.Count > 255)
+                else if (recentConfigurationControl.SectionSmartFilter.Count > ConstMaxNumberOfProfile.MaxNumOfSmartFilter)
                 {
                     result = ParseIniFileError.ParseIniFileErrorDataFormat;
                     errorItem.Add("SmartFilter");
