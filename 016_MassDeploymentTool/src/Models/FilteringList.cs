@@ -102,7 +102,7 @@ namespace MassDeploymentTool.Models
             }
 
             // 一致しない要素をビューから落とす。
-            _ViewList.Where(i => !ContainsAction(i, FilteringWord)).ToList().ToList().ForEach(i => _ViewList.Remove(i));
+            _ViewList.Where(i => !ContainsAction(i, FilteringWord)).ToList().ForEach(i => _ViewList.Remove(i));
 
             // 一致してビューから欠けた要素を追加する。
             _OriginalList.Where(i => ContainsAction(i, FilteringWord)).Where(i => !_ViewList.Contains(i)).ToList().ForEach(i => _ViewList.Add(i));
