@@ -28,7 +28,6 @@ using Umbrella.DataService.BFirstManager;
 using Umbrella.DataService.DeviceManager;
 using Umbrella.DataService.TaskLogManager;
 
-using Q = Umbrella.Common.Data.DeviceActionScenario.DeviceActionScenarioData;
 using Umbrella.BackgroundService.DeviceActionScenario.ImportApplicationData;
 using Newtonsoft.Json.Linq;
 using System.Net.Sockets;
@@ -41,7 +40,7 @@ namespace Umbrella.BackgroundService
 {
     public partial class BackgroundService : ServiceBase
     {
-        async Task DoImportApplicationDataAsync(Q scenario)
+        async Task DoImportApplicationDataAsync(DeviceActionScenarioData scenario)
         {
             // The flag is set before the wait and cleared in finally, so every path clears it,
             // including an early return and an exception.
@@ -117,7 +116,7 @@ namespace Umbrella.BackgroundService
             }
         }
 
-        async Task DoAutoConfigurationAsync(Q scenario)
+        async Task DoAutoConfigurationAsync(DeviceActionScenarioData scenario)
         {
             using (var autoConfigurationManager = new AutoConfigurationManager(_dataBasePath))
             {
@@ -152,7 +151,7 @@ namespace Umbrella.BackgroundService
 
                         TaskDeInit(scenario, profile, deviceDataList);
 
-                        if (profile.AutoConfigurationResultList.Any(x => x.CompletedDeviceActionScenario.Select(item => item.Item1).Contains(Q.ActionType.AutoUpdateConfigurationFileScenario)))
+                        if (profile.AutoConfigurationResultList.Any(x => x.CompletedDeviceActionScenario.Select(item => item.Item1).Contains(DeviceActionScenarioData.ActionType.AutoUpdateConfigurationFileScenario)))
                         {
                             // The scheduled and master-settings scenarios are rebuilt under
                             // _scenarioListLock, so the timer never sees a half-updated list.
@@ -179,7 +178,7 @@ namespace Umbrella.BackgroundService
                         var taskLog = new TaskLogData
                         {
                             StartedTime = DateTimeOffset.Now,
-                            ActionTypeMainId = Q.ActionType.ExecuteAutoConfigAutomationInstantTask
+                            ActionTypeMainId = DeviceActionScenarioData.ActionType.ExecuteAutoConfigAutomationInstantTask
                         };
 
                         var autoConfigurationExecution = new AutoConfigurationExecution(profile, _config, _dataBasePath);
@@ -187,7 +186,7 @@ namespace Umbrella.BackgroundService
                         autoConfigurationManager.AddAutoConfigurationProfile(new List<AutoConfigurationProfile> { result });
 
                         // Update UI device List after applying the configuration 
-                        if (profile.AutoConfigurationResultList.Any(x => x.CompletedDeviceActionScenario.Select(item => item.Item1).Contains(Q.ActionType.AutoUpdateDeviceSettingScenario)))
+                        if (profile.AutoConfigurationResultList.Any(x => x.CompletedDeviceActionScenario.Select(item => item.Item1).Contains(DeviceActionScenarioData.ActionType.AutoUpdateDeviceSettingScenario)))
                             NotifyUpdateConfig(-1);
 
                         var umbrellaCallbackResult = result.AutoConfigurationResultList.Select(x => x.UmbrellaCallbackResult).ToList();
@@ -200,7 +199,7 @@ namespace Umbrella.BackgroundService
 
                         TaskDeInit(profile, deviceDataList, taskLog);
 
-                        if (profile.AutoConfigurationResultList.Any(x => x.CompletedDeviceActionScenario.Select(item => item.Item1).Contains(Q.ActionType.AutoUpdateConfigurationFileScenario)))
+                        if (profile.AutoConfigurationResultList.Any(x => x.CompletedDeviceActionScenario.Select(item => item.Item1).Contains(DeviceActionScenarioData.ActionType.AutoUpdateConfigurationFileScenario)))
                         {
                             lock (_scenarioListLock)
                             {
@@ -228,7 +227,7 @@ namespace Umbrella.BackgroundService
             await DeviceActionScenario.LoadFirmware.LoadFirmwareScenario.UpdateFirmwareUpdateInfoOnDeviceDataAsync(deviceDataList, _dataBasePath, _config, _config.SectionDeviceTarget.TargetNetworkDestinationAddressUseNodename, _config.SectionPreferences.ConnectionMax).ConfigureAwait(false);
             // Passing null for both arguments is how this finish notice is sent for the firmware
             // check.
-            _servers.Write(Common.ApplicationCommunication.Command.UmbrellaCommand.CreateScenarioHasBeenFinishedCommand(null, Q.ActionType.ScenarioLoadFirmware, null).ToJson());
+            _servers.Write(Common.ApplicationCommunication.Command.UmbrellaCommand.CreateScenarioHasBeenFinishedCommand(null, DeviceActionScenarioData.ActionType.ScenarioLoadFirmware, null).ToJson());
         }
 
         async Task DoDbMaintenance()
@@ -300,7 +299,7 @@ namespace Umbrella.BackgroundService
                 using (var deviceManager = new DeviceManager(_dataBasePath))
                     deviceDataList = deviceManager.GetDeviceList().Where(x => x.IsLocalDevice()).ToList();
 
-                List<Q> scenarioList = await Umbrella.PF.BusinessLogic.Azure.Azure.CreateScenarioFromAzureTableAsync(profile.TableUri, profile.BlobUri, ProxyHelper.CreateWebProxy(_config.SectionProxy), deviceDataList.Select(x => x.MachineId).Append(profile.ModeClientId).ToList(), profile.ModeClientId);
+                List<DeviceActionScenarioData> scenarioList = await Umbrella.PF.BusinessLogic.Azure.Azure.CreateScenarioFromAzureTableAsync(profile.TableUri, profile.BlobUri, ProxyHelper.CreateWebProxy(_config.SectionProxy), deviceDataList.Select(x => x.MachineId).Append(profile.ModeClientId).ToList(), profile.ModeClientId);
                                                      
                 Logger.Debug(LogCategory.UserRequest, string.Format("Get {0} instant task(s) from azure table", scenarioList.Count));
                 // With no new tasks, the database and the in-memory scenario list stay as they
