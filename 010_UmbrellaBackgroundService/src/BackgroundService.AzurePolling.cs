@@ -357,7 +357,7 @@ namespace Umbrella.BackgroundService
 
         }
 
-        private void timer1_Elapsed(object sender, System.Timers.ElapsedEventArgs e)
+        private void schedule_timer_Elapsed(object sender, System.Timers.ElapsedEventArgs e)
         {
             try
             {

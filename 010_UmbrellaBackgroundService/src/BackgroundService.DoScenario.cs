@@ -47,7 +47,7 @@ namespace Umbrella.BackgroundService
                         }
                         // Discovery runs on the background worker. The scenario object is passed
                         // as its argument.
-                        backgroundWorker2.RunWorkerAsync(scenario);
+                        backgroundWorkerDiscovery.RunWorkerAsync(scenario);
                     }
                     else
                     {

@@ -43,7 +43,7 @@ namespace Umbrella.BackgroundService
         /// exceptions so that one failed job does not end the loop. Anything that reaches the outer
         /// catch stops all further job processing.
         /// </summary>
-        private async void backgroundWorker1_DoWork(object sender, DoWorkEventArgs e)
+        private async void backgroundWorkerScheduleTask_DoWork(object sender, DoWorkEventArgs e)
         {
             try
             {

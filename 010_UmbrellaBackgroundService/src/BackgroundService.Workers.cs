@@ -78,7 +78,7 @@ namespace Umbrella.BackgroundService
         /// the first await. The finally block, not RunWorkerCompleted, is what marks the end of
         /// discovery.
         /// </summary>
-        private async void BackgroundWorker2_DoWork(object sender, DoWorkEventArgs e)
+        private async void BackgroundWorkerDiscovery_DoWork(object sender, DoWorkEventArgs e)
         {
             try
             {
@@ -380,8 +380,8 @@ namespace Umbrella.BackgroundService
             this.notification_usb_timer = new System.Timers.Timer();
             this.refresh_network_timer = new System.Timers.Timer();
             this.refresh_usb_timer = new System.Timers.Timer();
-            this.backgroundWorker1 = new System.ComponentModel.BackgroundWorker();
-            this.backgroundWorker2 = new System.ComponentModel.BackgroundWorker();
+            this.backgroundWorkerScheduleTask = new System.ComponentModel.BackgroundWorker();
+            this.backgroundWorkerDiscovery = new System.ComponentModel.BackgroundWorker();
             this.backgroundWorkerInstantTask = new System.ComponentModel.BackgroundWorker();
             this.backgroundWorkerCyclicNonScenarioTask = new System.ComponentModel.BackgroundWorker();
             ((System.ComponentModel.ISupportInitialize)(this.schedule_timer)).BeginInit();
@@ -395,7 +395,7 @@ namespace Umbrella.BackgroundService
             // 
             this.schedule_timer.Enabled = true;
             this.schedule_timer.Interval = 60000;
-            this.schedule_timer.Elapsed += new System.Timers.ElapsedEventHandler(this.timer1_Elapsed);
+            this.schedule_timer.Elapsed += new System.Timers.ElapsedEventHandler(this.schedule_timer_Elapsed);
             // 
             // oauth_refresh_timer
             // 
@@ -419,15 +419,15 @@ namespace Umbrella.BackgroundService
             // 
             this.refresh_usb_timer.Elapsed += new System.Timers.ElapsedEventHandler(this.refresh_usb_timer_Elapsed);
             // 
-            // backgroundWorker1
+            // backgroundWorkerScheduleTask
             // 
-            this.backgroundWorker1.WorkerSupportsCancellation = true;
-            this.backgroundWorker1.DoWork += new System.ComponentModel.DoWorkEventHandler(this.backgroundWorker1_DoWork);
+            this.backgroundWorkerScheduleTask.WorkerSupportsCancellation = true;
+            this.backgroundWorkerScheduleTask.DoWork += new System.ComponentModel.DoWorkEventHandler(this.backgroundWorkerScheduleTask_DoWork);
             // 
-            // backgroundWorker2
+            // backgroundWorkerDiscovery
             // 
-            this.backgroundWorker2.WorkerSupportsCancellation = true;
-            this.backgroundWorker2.DoWork += new System.ComponentModel.DoWorkEventHandler(this.BackgroundWorker2_DoWork);
+            this.backgroundWorkerDiscovery.WorkerSupportsCancellation = true;
+            this.backgroundWorkerDiscovery.DoWork += new System.ComponentModel.DoWorkEventHandler(this.BackgroundWorkerDiscovery_DoWork);
             // 
             // backgroundWorkerInstantTask
             // 

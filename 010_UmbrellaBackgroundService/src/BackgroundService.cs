@@ -43,8 +43,8 @@ namespace Umbrella.BackgroundService
         private System.Timers.Timer notification_usb_timer;
         private System.Timers.Timer refresh_network_timer;
         private System.Timers.Timer refresh_usb_timer;
-        private BackgroundWorker backgroundWorker1;
-        private BackgroundWorker backgroundWorker2;
+        private BackgroundWorker backgroundWorkerScheduleTask;
+        private BackgroundWorker backgroundWorkerDiscovery;
         private BackgroundWorker backgroundWorkerInstantTask;
         private BackgroundWorker backgroundWorkerCyclicNonScenarioTask;
         private List<DeviceActionScenarioData> _scenarioList = new List<DeviceActionScenarioData>();
@@ -210,7 +210,7 @@ namespace Umbrella.BackgroundService
             // Workers start before the database is prepared, so they run while the scenario and
             // profile lists are still being loaded; the lists are replaced under their locks
             // below.
-            backgroundWorker1.RunWorkerAsync();
+            backgroundWorkerScheduleTask.RunWorkerAsync();
             backgroundWorkerInstantTask.RunWorkerAsync();
             backgroundWorkerCyclicNonScenarioTask.RunWorkerAsync();
 
