@@ -448,7 +448,7 @@ namespace Umbrella.BackgroundService
             {
                 // -1 is passed as the argument here, the same value used with NotifyUpdateConfig
                 // elsewhere in this class.
-                scenarioList = deviceActionScenarioManager.GetDeviceActionScenario(-1);
+                scenarioList = deviceActionScenarioManager.GetDeviceActionScenario(DeviceActionScenarioManager.DeviceActionScenarioAllGet);
             }
 
             var scenarioProcessingList =

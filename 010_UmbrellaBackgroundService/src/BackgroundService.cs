@@ -353,7 +353,7 @@ namespace Umbrella.BackgroundService
             using (var mng = new DeviceActionScenarioManager(_dataBasePath))
             {
                 //DBのScheduledTaskはすべて取得
-                var dbListAll = mng.GetDeviceActionScenario(-1);
+                var dbListAll = mng.GetDeviceActionScenario(DeviceActionScenarioManager.DeviceActionScenarioAllGet);
 
                 var addList = new List<DeviceActionScenarioData>();
                 // Scenarios already held in memory are kept in place of fresh database copies with
@@ -506,7 +506,7 @@ namespace Umbrella.BackgroundService
             }
             // The reload takes every schedule task in the database, so the list ends up with the
             // database ids of the rows just inserted.
-            IEnumerable<DeviceActionScenarioData> addList = mng.GetDeviceActionScenario(-1).Where(DeviceActionScenarioDataUtil.JudgeScheduleTask);
+            IEnumerable<DeviceActionScenarioData> addList = mng.GetDeviceActionScenario(DeviceActionScenarioManager.DeviceActionScenarioAllGet).Where(DeviceActionScenarioDataUtil.JudgeScheduleTask);
             scenarioList.AddRange(addList);
             return scenarioList;
         }
