@@ -170,8 +170,8 @@ namespace Umbrella.PF.Control.Snmp
                 {
                     // With binary keys both password fields are set to empty, so no password from
                     // the config reaches the manager along with the keys.
-                    p.SetV3SuutAuthKey(_config.AuthenticationBinaryKey);
-                    p.SetV3SuutPrivacyKey(_config.PrivacyBinaryKey);
+                    p.SetV3UsmAuthKey(_config.AuthenticationBinaryKey);
+                    p.SetV3UsmPrivacyKey(_config.PrivacyBinaryKey);
                     p.SetV3AuthPassword(string.Empty);
                     p.SetV3PrivacyPassword(string.Empty);
                 }

@@ -139,8 +139,8 @@ namespace Umbrella.PF.Control.Snmp
                 else
                 {
                     // Key
-                    p.SetV3SuutAuthKey(_config.AuthenticationBinaryKey);
-                    p.SetV3SuutPrivacyKey(_config.PrivacyBinaryKey);
+                    p.SetV3UsmAuthKey(_config.AuthenticationBinaryKey);
+                    p.SetV3UsmPrivacyKey(_config.PrivacyBinaryKey);
 
                     // In key mode both passwords are set to empty, so only the binary keys are
                     // supplied.

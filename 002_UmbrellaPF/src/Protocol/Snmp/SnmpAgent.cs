@@ -205,7 +205,7 @@ namespace Umbrella.PF.Protocol.Snmp
         {
           if (_config.V3AuthProto == 1 && _config.AuthenticationBinaryKey.Length == 16 || _config.V3AuthProto == 2 && _config.AuthenticationBinaryKey.Length == 20)
           {
-            Buffer.BlockCopy(_config.AuthenticationBinaryKey, 0, _snmp.V3SuutAuthKey, 0, _config.AuthenticationBinaryKey.Length);
+            Buffer.BlockCopy(_config.AuthenticationBinaryKey, 0, _snmp.V3UsmAuthKey, 0, _config.AuthenticationBinaryKey.Length);
           }
           else
           {
@@ -215,7 +215,7 @@ namespace Umbrella.PF.Protocol.Snmp
 
           if (_config.V3PrivacyProto == 1 && _config.PrivacyBinaryKey.Length == 16 || _config.V3PrivacyProto == 2 && _config.PrivacyBinaryKey.Length == 20)
           {
-            Buffer.BlockCopy(_config.PrivacyBinaryKey, 0, _snmp.V3SuutPrivacyKey, 0, _config.PrivacyBinaryKey.Length);
+            Buffer.BlockCopy(_config.PrivacyBinaryKey, 0, _snmp.V3UsmPrivacyKey, 0, _config.PrivacyBinaryKey.Length);
           }
           else
           {
@@ -270,8 +270,8 @@ namespace Umbrella.PF.Protocol.Snmp
           case SnmpConfig.SnmpV3KeyType.Key:
             if (config.V3AuthProto == 1 && config.AuthenticationBinaryKey.Length == 16 || config.V3AuthProto == 2 && config.AuthenticationBinaryKey.Length == 20)
             {
-              Buffer.BlockCopy(config.AuthenticationBinaryKey, 0, _snmp.V3SuutAuthKey, 0, config.AuthenticationBinaryKey.Length);
-              Buffer.BlockCopy(config.PrivacyBinaryKey, 0, _snmp.V3SuutPrivacyKey, 0, config.PrivacyBinaryKey.Length);
+              Buffer.BlockCopy(config.AuthenticationBinaryKey, 0, _snmp.V3UsmAuthKey, 0, config.AuthenticationBinaryKey.Length);
+              Buffer.BlockCopy(config.PrivacyBinaryKey, 0, _snmp.V3UsmPrivacyKey, 0, config.PrivacyBinaryKey.Length);
             }
             else
             {

@@ -44,8 +44,8 @@ namespace Umbrella.PF.Protocol.Snmp
         public byte[] V3PrivacyParameters { get; set; }       /*!< Varable security paramete   */
         public int V3PrivacyProto { get; set; }               /*!< Varable security paramete   */
         public int V3AuthProto { get; set; }                  /*!< Varable security paramete   */
-        public byte[] V3SuutAuthKey { get; set; }             /*!< Varable security paramete   */
-        public byte[] V3SuutPrivacyKey { get; set; }          /*!< Varable security paramete   */
+        public byte[] V3UsmAuthKey { get; set; }             /*!< Varable security paramete   */
+        public byte[] V3UsmPrivacyKey { get; set; }          /*!< Varable security paramete   */
         public uint V3SnmpDesSaltInteger { get; set; }        /*!< Varable security paramete   */
         public uint V3SnmpAesSaltU64Low { get; set; }         /*!< Varable security paramete   */
         public uint V3SnmpAesSaltU64High { get; set; }        /*!< Varable security paramete   */
@@ -112,8 +112,8 @@ namespace Umbrella.PF.Protocol.Snmp
             RcvV3PrivacyParameters = new byte[8];
             V3PrivacyProto = (int)SnmpV3PrivMode.SNMPV3_PRIV_MODE_DES56;
             V3AuthProto = (int)SnmpV3AuthMode.SNMPV3_AUTH_HMAC_MODE_MD5;
-            V3SuutAuthKey = new byte[64];
-            V3SuutPrivacyKey = new byte[64];
+            V3UsmAuthKey = new byte[64];
+            V3UsmPrivacyKey = new byte[64];
             V3ContextEngineId = new byte[12];
             RcvV3ContextEngineId = new byte[12];
             // Each salt is drawn over the full 32-bit range from the cryptographic generator. The

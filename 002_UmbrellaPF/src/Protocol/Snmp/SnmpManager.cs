@@ -78,8 +78,8 @@ namespace Umbrella.PF.Protocol.Snmp
         public void SetV3PrivacyProto(int proto) => V3PrivacyProto = proto;
         public void SetV3AuthPassword(string pass) => V3AuthPassword = pass;
         public void SetV3PrivacyPassword(string pass) => V3PrivacyPassword = pass;
-        public void SetV3SuutAuthKey(byte[] key) => Buffer.BlockCopy(key, 0, V3SuutAuthKey, 0, Math.Min(key.Length, V3SuutAuthKey.Length));
-        public void SetV3SuutPrivacyKey(byte[] key) => Buffer.BlockCopy(key, 0, V3SuutPrivacyKey, 0, Math.Min(key.Length, V3SuutPrivacyKey.Length));
+        public void SetV3UsmAuthKey(byte[] key) => Buffer.BlockCopy(key, 0, V3UsmAuthKey, 0, Math.Min(key.Length, V3UsmAuthKey.Length));
+        public void SetV3UsmPrivacyKey(byte[] key) => Buffer.BlockCopy(key, 0, V3UsmPrivacyKey, 0, Math.Min(key.Length, V3UsmPrivacyKey.Length));
         public void SetV3UserName(string name) => V3UserName.SetString(name);
         public void SetV3ContextName(string name) => V3ContextName.SetString(name);
         public void SetV3GlobalDataMsgFlag(int flag) => V3GlobalDataMsgFlag = (byte)flag;

@@ -77,8 +77,8 @@ namespace Umbrella.PF.Protocol.Snmp
         }
 
         /// <summary>
-        /// Localizes the auth and privacy passwords with V3AuthEngineId into V3SuutAuthKey and
-        /// V3SuutPrivacyKey. Returns 0, or -1 when there is no auth password.
+        /// Localizes the auth and privacy passwords with V3AuthEngineId into V3UsmAuthKey and
+        /// V3UsmPrivacyKey. Returns 0, or -1 when there is no auth password.
         /// </summary>
         public static int GenerateKeyedHash(SnmpBase snmp)
         {
@@ -88,14 +88,14 @@ namespace Umbrella.PF.Protocol.Snmp
             }
 
             var auth = LocalizedKey(snmp.V3AuthPassword, snmp.V3AuthEngineId, snmp.V3AuthProto);
-            Array.Clear(snmp.V3SuutAuthKey, 0, snmp.V3SuutAuthKey.Length);
-            Buffer.BlockCopy(auth, 0, snmp.V3SuutAuthKey, 0, KeyLength(snmp.V3AuthProto));
+            Array.Clear(snmp.V3UsmAuthKey, 0, snmp.V3UsmAuthKey.Length);
+            Buffer.BlockCopy(auth, 0, snmp.V3UsmAuthKey, 0, KeyLength(snmp.V3AuthProto));
 
             if (!string.IsNullOrEmpty(snmp.V3PrivacyPassword))
             {
                 var priv = LocalizedKey(snmp.V3PrivacyPassword, snmp.V3AuthEngineId, snmp.V3AuthProto);
-                Array.Clear(snmp.V3SuutPrivacyKey, 0, snmp.V3SuutPrivacyKey.Length);
-                Buffer.BlockCopy(priv, 0, snmp.V3SuutPrivacyKey, 0, Math.Min(priv.Length, snmp.V3SuutPrivacyKey.Length));
+                Array.Clear(snmp.V3UsmPrivacyKey, 0, snmp.V3UsmPrivacyKey.Length);
+                Buffer.BlockCopy(priv, 0, snmp.V3UsmPrivacyKey, 0, Math.Min(priv.Length, snmp.V3UsmPrivacyKey.Length));
             }
 
             return 0;
@@ -104,7 +104,7 @@ namespace Umbrella.PF.Protocol.Snmp
         /// <summary>Copies the localized privacy (or auth) key into key.</summary>
         public static void UsmGetKey(ref byte[] key, int kind, SnmpBase snmp)
         {
-            var src = kind == TaltaVio.Snmp.V3_USM_PRIVACY_KEY ? snmp.V3SuutPrivacyKey : snmp.V3SuutAuthKey;
+            var src = kind == TaltaVio.Snmp.V3_USM_PRIVACY_KEY ? snmp.V3UsmPrivacyKey : snmp.V3UsmAuthKey;
             Buffer.BlockCopy(src, 0, key, 0, Math.Min(key.Length, src.Length));
         }
 
@@ -120,7 +120,7 @@ namespace Umbrella.PF.Protocol.Snmp
             }
 
             var key = new byte[KeyLength(authProto)];
-            Buffer.BlockCopy(snmp.V3SuutAuthKey, 0, key, 0, key.Length);
+            Buffer.BlockCopy(snmp.V3UsmAuthKey, 0, key, 0, key.Length);
             using (var hmac = Hmac(authProto, key))
             {
                 var digest = hmac.ComputeHash(message);
