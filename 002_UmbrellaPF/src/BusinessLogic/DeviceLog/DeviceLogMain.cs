@@ -37,7 +37,7 @@ namespace Umbrella.PF.BusinessLogic.DeviceLog
             var snmp = config.SectionSnmp.ConvertToSnmpConfig();
             var useNodeName = config.SectionDeviceTarget.TargetNetworkDestinationAddressUseNodename;
 
-            // USB devices are read once Control/UsbControl is built (DeviceLogUsbPrinter).
+            // Only network devices are read; USB devices get no result.
             var network = devs.Where(d => d.CommunicationType != CommunicationType.Usb).ToList();
             var read = await Task.WhenAll(network.Select(async d =>
             {

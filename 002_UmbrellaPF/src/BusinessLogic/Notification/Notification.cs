@@ -178,7 +178,7 @@ namespace Umbrella.PF.BusinessLogic.Notification
             var snmp = config.SectionSnmp.ConvertToSnmpConfig();
             var useNodeName = config.SectionDeviceTarget.TargetNetworkDestinationAddressUseNodename;
 
-            // USB devices are read once Control/UsbControl is built (NotificationUsbPrinter).
+            // Only network devices are read; USB devices get no result.
             var network = devs.Where(d => d.CommunicationType != CommunicationType.Usb).ToList();
             var read = await Task.WhenAll(network.Select(d => Read(d, snmp, useNodeName))).ConfigureAwait(false);
 
