@@ -134,12 +134,12 @@ namespace Umbrella.PF.BusinessLogic.BrotherOnlineRegistration
         {
             switch (code)
             {
-                case -1:
+                case SnmpErrors.ConnectionError:
                     return CallbackResult.DeviceConnectionError;
-                case -101:
-                case -103:
-                case -105:
-                case -106:
+                case SnmpErrors.UsmStatsUnsupportedSecLevels:
+                case SnmpErrors.UsmStatsUnknownUserNames:
+                case SnmpErrors.UsmStatsWrongDigests:
+                case SnmpErrors.UsmStatsDecryptionErrors:
                     return CallbackResult.SnmpV3SecurityError;
                 default:
                     return CallbackResult.SnmpErrorNack;

@@ -1185,7 +1185,7 @@ namespace Umbrella.PF.Control.Snmp
                 if (res != 0)
                 {
                     Logger.Error(LogCategory.Snmp, $"Port9100 check: SNMP Error (Address = {address}, Error = {res})");
-                    return res <= -101 && res >= -106 ? CallbackResult.SnmpV3SecurityError : CallbackResult.SnmpError;
+                    return res <= SnmpErrors.UsmStatsUnsupportedSecLevels && res >= SnmpErrors.UsmStatsDecryptionErrors ? CallbackResult.SnmpV3SecurityError : CallbackResult.SnmpError;
                 }
                 return (int)val.IntValue == 1 ? CallbackResult.Success : CallbackResult.Port9100Disable;
             }
