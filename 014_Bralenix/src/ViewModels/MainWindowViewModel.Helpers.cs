@@ -25,8 +25,8 @@ using TaskStatusData = Umbrella.Common.Data.TaskStatus.TaskStatusData;
 namespace Bralenix.ViewModels
 {
     /// <summary>
-    /// The members the partial files of the main window call and none of them holds: the task
-    /// lists, the badges, the menu and page actions, the Azure profile table and the device delete.
+    /// Helpers of the main window: the task lists, the badges, the menu and page actions, the
+    /// group assignment rules, the Azure profile table and the device delete.
     /// </summary>
     public partial class MainWindowViewModel
     {
@@ -346,7 +346,7 @@ namespace Bralenix.ViewModels
             => Umbrella.PF.Control.DeviceListExport.DeviceListExport.ConvertDeviceDataToDeviceDataUi(list.Select(d => d.DeviceDataCopy).ToList(), Configuration.SectionPreferences);
 
         /// <summary>
-        /// When a retrieve for the setting file editor has ended, the editor (011) is started in its
+        /// When a retrieve for the setting file editor has ended, the editor is started in its
         /// advanced mode, where it takes the settings the service holds; the ended task is removed so
         /// that it opens the editor once.
         /// </summary>
