@@ -9,7 +9,7 @@ namespace Bralenix.Models
         Succeed,
         PartialSucceed,
         Failed,
-        // used by 014
+        // What the Azure device list update returns when only some of the devices were updated.
         PartiallyFailed
     }
 }

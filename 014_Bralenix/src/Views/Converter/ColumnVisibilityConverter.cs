@@ -91,7 +91,7 @@ namespace Bralenix.Views.Converter
                     //Target列は表示
                     case TargetColumn:
                         return Visibility.Visible;
-                    //#867 Schedule列は非表示
+                    //Schedule列は非表示
                     case ScheduleColumn:
                         // Of this group, only SendDeviceLog shows the Schedule column.
                         if (tabName == SendDeviceLog)
