@@ -644,7 +644,7 @@ namespace Bralenix.ViewModels
             this.ManageSolutions.Add(Resources.ManageSolutionsUserControl_ComboBoxItem_CostomUiWriteLock);
             // The registration item is added only when the key is present and true and advanced
             // mode is enabled. Otherwise index 3 can never be selected.
-            if (((ConfigurationSectionBase)configuration.SectionOperationMode).KeyAssignedInfo.TryGetValue("advanced_mode.enable", out var enableAdvanceMode) && enableAdvanceMode
+            if (configuration.SectionOperationMode.KeyAssignedInfo.TryGetValue("advanced_mode.enable", out var enableAdvanceMode) && enableAdvanceMode
                 && configuration.SectionOperationMode.AdvancedModeEnable)
             {
                 this.ManageSolutions.Add(Resources.ManageSolutionsUserControl_ComboBoxItem_BOR);

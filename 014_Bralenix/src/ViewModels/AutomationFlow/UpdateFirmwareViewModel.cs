@@ -172,9 +172,8 @@ namespace Bralenix.ViewModels.AutomationFlow
             // Blank rows are dropped, so the saved list holds only entered paths.
             var fileCollection = FilePathCollectionList.Where(x => !string.IsNullOrEmpty(x.FilePath.Value))
                 .Select(t => t.FilePath.Value).ToList();
-            // Compares against 0 directly: the value 0 maps to the normal update, any other value
-            // to the forced one.
-            var subType = (int)UpdateType.Value == 0
+            // Latest maps to the normal update, any other value to the forced one.
+            var subType = UpdateType.Value == UpdateMode.Latest
                 ? DeviceActionScenarioData.FirmwareUpdateActionSubType.UpdateFirmware
                 : DeviceActionScenarioData.FirmwareUpdateActionSubType.UpdateFirmwareForce;
             return (T)(object)AutoConfigurationSettingsUtil.CreateFirmwareUpdateSendFirmwareScenarioData(IsSet.Value, subType, fileCollection);

@@ -41,7 +41,7 @@ namespace Bralenix.Views.Helper
             var hMenu = GetSystemMenu( hWnd, false );
             if (hMenu != IntPtr.Zero)
             {
-                EnableMenuItem( hMenu, SC_CLOSE, MF_BYCOMMAND | (uint) (enable ? MF_ENABLED : MF_GRAYED) );
+                EnableMenuItem( hMenu, SC_CLOSE, MF_BYCOMMAND | (enable ? MF_ENABLED : MF_GRAYED) );
             }
         }
         #endregion CloseButtonActive
