@@ -154,7 +154,7 @@ namespace Bralenix.ViewModels
                      //タスク設定数の中でデバイスパスワードを変更が設定されてる場合、デバイスパスワードを変更を設定するダイアログを表示する
                     if (_profile.DeviceActionScenarioDataList.Any(x =>
                         x.ActionTypeMainId == DeviceActionScenarioData.ActionType.DevicePassword &&
-                        x.ActionTypeSubId == 6))
+                        x.ActionTypeSubId == DeviceActionCommon.DeviceActionSubtype.SetDevicePassword))
                     {
                         DoShowSetPwdForUnConfiguredDevDialog(mainWindowService);
                     }
@@ -651,11 +651,11 @@ namespace Bralenix.ViewModels
             switch (scenario.ActionTypeMainId)
             {
                 case DeviceActionScenarioData.ActionType.DevicePassword:
-                    if (scenario.ActionTypeSubId == 6)
+                    if (scenario.ActionTypeSubId == DeviceActionCommon.DeviceActionSubtype.SetDevicePassword)
                     {
                         return Resources.Common_Text_SetPwToUnconfiguredDevice;
                     }
-                    else if (scenario.ActionTypeSubId == 3)
+                    else if (scenario.ActionTypeSubId == DeviceActionCommon.DeviceActionSubtype.ChangeDevicePassword)
                     {
                         return Resources.Common_Text_ChangeDevicePw;
                     }

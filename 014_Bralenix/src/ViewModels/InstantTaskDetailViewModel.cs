@@ -247,10 +247,11 @@ namespace Bralenix.ViewModels
                         break;
                     case (CreateTaskType.PasswordSettings):
                         PasswordSettingsSubVm.Value = (PasswordSettingsTaskPageViewModel)subVm;
-                        // Sub id 3 opens change mode, with the task's device password used as the
-                        // current password. Any other sub id opens initial password mode. In both
-                        // modes the new and confirm fields receive the same stored value.
-                        if (TaskVm.Value.ActionTypeSubId.Value == 3)
+                        // The ChangeDevicePassword sub id opens change mode, with the task's device
+                        // password used as the current password. Any other sub id opens initial
+                        // password mode. In both modes the new and confirm fields receive the same
+                        // stored value.
+                        if (TaskVm.Value.ActionTypeSubId.Value == DeviceActionCommon.DeviceActionSubtype.ChangeDevicePassword)
                         {
                             PasswordSettingsSubVm.Value.ChangePasswordMode.Value = true;
                             PasswordSettingsSubVm.Value.CurrentDevicePassword.Value = actionParameter.InstantTask.DevicePassword;

@@ -170,7 +170,7 @@ namespace Bralenix.ViewModels.ContentVMs
                     // This is worked out once for the whole log and passed to every result group.
                     // Each group then knows whether the scenario included the DevicePassword
                     // action with sub id 6.
-                    var hasChangedInitialDevicePasswordAction = info.AutoConfigurationTaskLogResult!.DeviceActionScenarioDataList.Any(x => x.ActionTypeMainId == DeviceActionScenarioData.ActionType.DevicePassword && x.ActionTypeSubId == 6);
+                    var hasChangedInitialDevicePasswordAction = info.AutoConfigurationTaskLogResult!.DeviceActionScenarioDataList.Any(x => x.ActionTypeMainId == DeviceActionScenarioData.ActionType.DevicePassword && x.ActionTypeSubId == DeviceActionCommon.DeviceActionSubtype.SetDevicePassword);
                     this.AutoConfigurationResult.Value = info.AutoConfigurationTaskLogResult;
                     var tmpResultList = new System.Collections.Generic.List<TaskResultViewModel>();
                     info.AutoConfigurationTaskLogResult?.AutoConfigurationFilterAndMatchDeviceResults.ForEach(n =>
