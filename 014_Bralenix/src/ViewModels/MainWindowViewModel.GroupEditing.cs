@@ -23,9 +23,9 @@ namespace Bralenix.ViewModels
     {
         #region Private
 
-        internal void SetRenamedGroupVm(StaticGroupVm originalGroupVm)
+        internal void AddNewSubGroupVm(StaticGroupVm originalGroupVm)
         {
-            // The new group is linked to the parent through ParentId. Its other fields come from
+            // The new group is linked to the parent through ParentGroupId. Its other fields come from
             // the dialog.
             ConfigurationSectionStaticGroup groupInfo = new ConfigurationSectionStaticGroup { ParentGroupId = originalGroupVm.GroupId.Value };
 
@@ -69,7 +69,7 @@ namespace Bralenix.ViewModels
             Mouse.OverrideCursor = Cursors.Arrow;
         }
 
-        internal void SetSubRenamedGroupVm(StaticGroupSubVm originalGroupVm)
+        internal void AddNewSubSubGroupVm(StaticGroupSubVm originalGroupVm)
         {
             ConfigurationSectionStaticGroup groupInfo = new ConfigurationSectionStaticGroup { ParentGroupId = originalGroupVm.GroupId.Value };
 

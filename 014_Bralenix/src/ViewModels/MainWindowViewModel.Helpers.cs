@@ -383,9 +383,9 @@ namespace Bralenix.ViewModels
 
         #region Groups
 
-        private void AddSubGroup(StaticGroupVm parent) => SetRenamedGroupVm(parent);
+        private void AddSubGroup(StaticGroupVm parent) => AddNewSubGroupVm(parent);
 
-        private void AddSubGroup(StaticGroupSubVm parent) => SetSubRenamedGroupVm(parent);
+        private void AddSubGroup(StaticGroupSubVm parent) => AddNewSubSubGroupVm(parent);
 
         /// <summary>Whether the group may go (false when the user keeps a group that a profile assigns), and whether a profile assigns it.</summary>
         private (bool isUsed, bool IsAssigned) CheckGroupIsUsedAssigned(string groupId) => CanDeleteStaticGroup(service, groupId);
