@@ -232,7 +232,7 @@ namespace Bralenix.ViewModels
             this.SmartGroupList.ForceNotify();
         }
 
-        internal void AddDeviceToSmartGroup((StaticGroupBaseVm infoVm, List<DeviceDataVm> devices) addDeviceToGroupInfo)
+        internal void AddDeviceToStaticGroup((StaticGroupBaseVm infoVm, List<DeviceDataVm> devices) addDeviceToGroupInfo)
         {
             // If even one device is unconfigured, the whole add is skipped and no group changes.
             // The dialogs pass the same flag so the user can be warned.
@@ -255,7 +255,7 @@ namespace Bralenix.ViewModels
             {
                 this.SetGroupInfo(this.Configuration.SectionStaticGroupSub, addDeviceToGroupInfo.infoVm.GetGroupInfo());
 
-                if (addDeviceToGroupInfo.infoVm is StaticGroupSubVm notTwoVm && notTwoVm.ParentNodeVm is StaticGroupVm noteOneVm)
+                if (addDeviceToGroupInfo.infoVm is StaticGroupSubVm noteTwoVm && noteTwoVm.ParentNodeVm is StaticGroupVm noteOneVm)
                 {
                     addDeviceToGroupInfo.devices.ForEach(dev =>
                     {
@@ -270,19 +270,19 @@ namespace Bralenix.ViewModels
             {
                 this.SetGroupInfo(this.Configuration.SectionStaticGroupSubSub, addDeviceToGroupInfo.infoVm.GetGroupInfo());
 
-                if (addDeviceToGroupInfo.infoVm is StaticGroupSubVm notThreeVm && notThreeVm.ParentNodeVm is StaticGroupSubVm notTwoVm)
+                if (addDeviceToGroupInfo.infoVm is StaticGroupSubVm noteThreeVm && noteThreeVm.ParentNodeVm is StaticGroupSubVm noteTwoVm)
                 {
                     addDeviceToGroupInfo.devices.ForEach(dev =>
                     {
-                        notTwoVm.AddDevice(dev.MachineId.Value);
+                        noteTwoVm.AddDevice(dev.MachineId.Value);
                     });
-                    notTwoVm.DeviceIdList.ForceNotify();
+                    noteTwoVm.DeviceIdList.ForceNotify();
 
                     // The middle level's list has changed too, so it is saved in its own section
                     // as well as the third level.
-                    this.SetGroupInfo(this.Configuration.SectionStaticGroupSub, notTwoVm.GetGroupInfo());
+                    this.SetGroupInfo(this.Configuration.SectionStaticGroupSub, noteTwoVm.GetGroupInfo());
 
-                    if (notTwoVm.ParentNodeVm is StaticGroupVm noteOneVm)
+                    if (noteTwoVm.ParentNodeVm is StaticGroupVm noteOneVm)
                     {
                         addDeviceToGroupInfo.devices.ForEach(dev =>
                         {

@@ -240,7 +240,7 @@ namespace Bralenix.ViewModels
         {
             var (res, selectedItems) = _mainWindowService.OpenAddToGroupsDialog(StaticGroupList.Value.Cast<StaticGroupBaseVm>().ToList());
             if (res)
-                selectedItems.ForEach(g => AddDeviceToSmartGroup((g, CheckedDeviceList.List.ToList())));
+                selectedItems.ForEach(g => AddDeviceToStaticGroup((g, CheckedDeviceList.List.ToList())));
         }
 
         /// <summary>The checked devices leave the selected static group and the groups below it, which are saved as adding saves them.</summary>

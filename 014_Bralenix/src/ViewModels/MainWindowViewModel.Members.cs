@@ -196,7 +196,7 @@ namespace Bralenix.ViewModels
             _subscriptions.Add(DeleteDeviceContextCommand.Subscribe(OnDeleteDevice_Work));
             _subscriptions.Add(ToggleLeftSideCommand.Subscribe(_ => ToggleLeftSide()));
             _subscriptions.Add(ActionCommand.Subscribe(OnAction));
-            _subscriptions.Add(AddDeviceToGroupCommand.Subscribe(AddDeviceToSmartGroup));
+            _subscriptions.Add(AddDeviceToGroupCommand.Subscribe(AddDeviceToStaticGroup));
             _subscriptions.Add(UpdateAzureProfileCommand.Subscribe(UpdateAzureProfile));
             _subscriptions.Add(DeleteAzureProfileCommand.Subscribe(DeleteAzureProfileAction));
             _subscriptions.Add(ExportAzureFilesCommand.Subscribe(ExportAzureFilesAction));
