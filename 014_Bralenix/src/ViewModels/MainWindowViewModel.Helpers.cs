@@ -392,9 +392,9 @@ namespace Bralenix.ViewModels
 
         private void RemoveAssignmentRules(StaticGroupVm group) => OnDeleteStaticGroupChild_Work(group);
 
-        private void RemoveAssignmentRules(StaticGroupSubVm group) => OnDelegateStaticGroupChild_Work(group);
+        private void RemoveAssignmentRules(StaticGroupSubVm group) => OnDeleteStaticGroupChild_Work(group);
 
-        private void RemoveAssignmentRuleVm(StaticGroupSubVm group) => OnDelegateStaticGroupChildSecondary_Work(group);
+        private void RemoveAssignmentRuleVm(StaticGroupSubVm group) => OnDeleteStaticGroupChildSecondary_Work(group);
 
         #endregion
 

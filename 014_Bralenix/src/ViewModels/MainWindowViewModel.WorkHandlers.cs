@@ -72,7 +72,7 @@ public partial class MainWindowViewModel : ViewModel
 		StaticGroupList.ForceNotify();
 	}
 
-	private void OnDelegateStaticGroupChild_Work(StaticGroupSubVm groupInfo)
+	private void OnDeleteStaticGroupChild_Work(StaticGroupSubVm groupInfo)
 	{
 		GroupVm parentNodeVm = groupInfo.ParentNodeVm;
 		if (!(parentNodeVm is StaticGroupVm staticGroupVm))
@@ -97,7 +97,7 @@ public partial class MainWindowViewModel : ViewModel
 	/// Removes a third-level node, then removes its orphaned devices from the second-level parent,
 	/// and from the top-level group only when no other second-level child still holds them.
 	/// </summary>
-	private void OnDelegateStaticGroupChildSecondary_Work(StaticGroupSubVm groupInfo)
+	private void OnDeleteStaticGroupChildSecondary_Work(StaticGroupSubVm groupInfo)
 	{
 		GroupVm parentNodeVm = groupInfo.ParentNodeVm;
 		if (!(parentNodeVm is StaticGroupSubVm staticGroupSubVm))
