@@ -176,7 +176,7 @@ namespace Bralenix.Models
     internal enum WinTrustDataStateAction : uint
     {
         /// <summary>
-        /// Ignore WinTrusdtData.StateData value.
+        /// Ignore WinTrustData.StateData value.
         /// </summary>
         Ignore = 0,
 
