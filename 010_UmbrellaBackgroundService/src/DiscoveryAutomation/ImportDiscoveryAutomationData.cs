@@ -4,6 +4,7 @@ using System.IO;
 using System.IO.Compression;
 using System.Linq;
 using Umbrella.Common.Data.ConfigurationControl;
+using Umbrella.Common.Data.ConfigurationControl.ConfigConstants;
 using Umbrella.Common.Data.DiscoveryAutomation;
 using Umbrella.Common.Data.Log;
 using Umbrella.Common.Data.Result;
@@ -485,7 +486,7 @@ namespace Umbrella.BackgroundService.DiscoveryAutomation
                 return false;
             }
 
-            if (configProfiles.SmartFilters != null && config.SectionSmartFilter.Count + configProfiles.SmartFilters.Count > 255)
+            if (configProfiles.SmartFilters != null && config.SectionSmartFilter.Count + configProfiles.SmartFilters.Count > ConstMaxNumberOfProfile.MaxNumOfSmartFilter)
             {
                 Logger.Error(LogCategory.Service,$"Can not have more than {255} {"SmartFilter"}");
                 return false;

@@ -7,6 +7,7 @@ using Bralenix.Properties;
 using Umbrella.Common.ApplicationCommunication.PlatformAccess;
 using Umbrella.Common.Data;
 using Umbrella.Common.Data.ConfigurationControl;
+using Umbrella.Common.Data.ConfigurationControl.ConfigConstants;
 using Umbrella.Common.Data.Log;
 using Umbrella.Common.Log;
 using Umbrella.Common.ServiceSetting;
@@ -48,11 +49,11 @@ namespace Bralenix.Models.Configurations
                 string invalidSectionCount = String.Empty;
                 // The three static group sections share one limit of 255 combined. Only the first
                 // section group found over its limit is reported.
-                if (result.Item3.SectionStaticGroup.Count + result.Item3.SectionStaticGroupSub.Count + result.Item3.SectionStaticGroupSubSub.Count > 255)
+                if (result.Item3.SectionStaticGroup.Count + result.Item3.SectionStaticGroupSub.Count + result.Item3.SectionStaticGroupSubSub.Count > ConstMaxNumberOfProfile.MaxNumOfStaticGroup)
                 {
                     invalidSectionCount = "StaticGroup StaticGroupSub StaticGroupSubSub";
                 }
-                else if (result.Item3.SectionSmartFilter.Count > 255)
+                else if (result.Item3.SectionSmartFilter.Count > ConstMaxNumberOfProfile.MaxNumOfSmartFilter)
                 {
                     invalidSectionCount = "SmartFilter";
                 }
