@@ -9,6 +9,7 @@ using Umbrella.Common.Data.Result;
 using Umbrella.Common.Data.Snmp;
 using Umbrella.PF.BusinessLogic.Discovery;
 using Umbrella.PF.BusinessLogic.Contents;
+using Umbrella.PF.Protocol.Snmp;
 using Xunit;
 using SnmpFunction = Umbrella.PF.BusinessLogic.SnmpFunction.SnmpFunction;
 
@@ -87,6 +88,25 @@ namespace UmbrellaPF.Tests
 
             Assert.NotEqual(0, set);
             Assert.Equal("E00000001", read);
+        }
+
+        [Fact]
+        public async Task SetOneByOneJudgesEachValueByItsOwnReply()
+        {
+            var serial = "1.3.6.1.2.1.43.5.1.1.17.1";
+            var oids = new List<OidData>
+            {
+                new OidData { Oid = Location, Syntax = SnmpClient.SnmpSyntax.OString, Ostring = "Room 1" },
+                new OidData { Oid = serial, Syntax = SnmpClient.SnmpSyntax.OString, Ostring = "X" },
+            };
+
+            using (var client = new Umbrella.PF.Control.Snmp.SnmpManagerWrapper(Config()))
+            {
+                var (code, items) = await client.SetOneByOne(PrinterFixture.Address, oids);
+
+                Assert.NotEqual(0, code);
+                Assert.Equal(serial, items[1].Oid);
+            }
         }
 
         [Fact]

@@ -1577,6 +1577,7 @@ namespace Umbrella.PF.Control.Snmp
                     p.AsyncCallback = false;
                     p.SetOidMess(oid);
                     SnmpInit(p);
+                    p.AsyncListClear();
                     var r = await p.LoadAsync(SetRequest);
                     if (r != 0)
                     {

@@ -1713,6 +1713,7 @@ namespace Umbrella.PF.Control.Snmp
                     p.SetOidMess(oid);
 
                     SnmpInit(p);
+                    p.AsyncListClear();
 
                     if (await p.LoadAsync(SnmpManager.GET_TYPE_SET) !=
                         (int) SnmpError.NoError)
