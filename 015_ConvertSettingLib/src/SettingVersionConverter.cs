@@ -513,7 +513,7 @@ namespace ConvertSettingLib
                                 jp_fax_receive_enabled,
                                 jp_fax_send_enabled
                                 )),
-                            new JProperty("pageLimits", new JObject(
+                            new JProperty("page_limits", new JObject(
                                 new JProperty("print", new JObject(
                                     jp_page_limits_color_enabled,
                                     jp_page_limits_max_page

@@ -42,6 +42,15 @@ namespace ConvertSettingLib.Tests
             Assert.Null(settings.SelectToken("printer.tray"));
         }
 
+        [Fact]
+        public void GroupPageLimitsTakeThePublicSettingsKey()
+        {
+            var (_, converted) = SettingVersionConverter.ConvertSetting(Rev1Setting, 2);
+
+            var group = JObject.Parse(converted).SelectToken("settings.administrator.restriction_management.secure_function_lock.group_setting[0]");
+            Assert.Equal(50, (int)group.SelectToken("restricted_functions.page_limits.print.max_pages"));
+        }
+
         [Theory]
         [InlineData(4, 3)] // downgrade
         [InlineData(1, 1)] // same revision
