@@ -27,6 +27,7 @@ namespace Umbrella.BackgroundService
             var taskLogData = new Common.Data.TaskLog.TaskLogData
             {
                 ActionTypeMainId = scenario.ActionTypeMainId,
+                ActionTypeSubId = scenario.ActionTypeSubId,
                 ApplicationId = DeviceActionScenarioData.ApplicationType.AutoProvisioning,
                 AppliedDeviceNum = profile.AppliedDeviceNum,
                 StartedTime = scenario.StartedDate,

@@ -79,6 +79,16 @@ namespace BackgroundService.Tests
             => (await PlatformAccess.Instance.GetTaskLogWithoutDetailAsync())?.LastOrDefault(l => l.ProfileName == profileName)?.FinishedTime;
 
         [Fact]
+        public async Task AnAutoConfigurationsLogKeepsItsSubAction()
+        {
+            var name = await RunAutoConfigurationAsync("sub action");
+            Assert.True(await Until(async () => await FinishedAsync(name) != null));
+
+            // Run now: the manual-task sub action (2), as PlatformAccess asks for it.
+            Assert.Equal(2, (await PlatformAccess.Instance.GetTaskLogWithoutDetailAsync()).Last(l => l.ProfileName == name).ActionTypeSubId);
+        }
+
+        [Fact]
         public async Task AnEndedTaskIsNotRunAgainAfterARestart()
         {
             var first = await RunAutoConfigurationAsync("ended");
