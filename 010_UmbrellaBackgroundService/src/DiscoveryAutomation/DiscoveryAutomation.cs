@@ -73,6 +73,12 @@ namespace Umbrella.BackgroundService.DiscoveryAutomation
                 }
             }
 
+            // True only when a StaticGroup action returned at least one Success entry. Actions
+            // that returned null are absent from results, so a missing or unchanged group counts
+            // as false. Read before the merge below, which overwrites these result objects.
+            bool hasApplyStaticGroup = results.Where(x => x.Key.ProfileType == ProfileType.StaticGroup)
+                                              .Any(x => x.Value.Any(callbackResult => callbackResult.Result == CallbackResult.Success));
+
             // Merging happens after the DeviceManager is disposed, because it only touches the
             // result objects already collected.
             var mergedResults = new List<UmbrellaCallbackResult>();
@@ -99,12 +105,6 @@ namespace Umbrella.BackgroundService.DiscoveryAutomation
                     }
                 }
             }
-
-            // True only when a StaticGroup action returned at least one Success entry. Actions
-            // that returned null are absent from results, so a missing or unchanged group counts
-            // as false.
-            bool hasApplyStaticGroup = results.Where(x => x.Key.ProfileType == ProfileType.StaticGroup)
-                                              .Any(x => x.Value.Any(callbackResult => callbackResult.Result == CallbackResult.Success));
 
             return (mergedResults, hasApplyStaticGroup);
         }
