@@ -52,10 +52,10 @@ namespace BRAdmin.Installer {
 
         /// <summary>
         /// Each subject is signalled from CallbackAction when the matching completion command
-        /// arrives.
+        /// arrives. It keeps the signal, so one that comes before the wait subscribes is not lost.
         /// </summary>
-        private Subject <bool> _updateConfigSubject = new Subject <bool> ();
-        private Subject <bool> _updateTableClientSubject = new Subject <bool> ();
+        private ReplaySubject <bool> _updateConfigSubject = new ReplaySubject <bool> (1);
+        private ReplaySubject <bool> _updateTableClientSubject = new ReplaySubject <bool> (1);
         private int _importTaskNumber;
         private int _importTaskCount;
         private bool _isNoGui;
