@@ -266,8 +266,8 @@ namespace BRAdmin.Installer {
                     await DoImport (argParser).ConfigureAwait (true);
                 }
             
-                // _isDiscoveryAutomationFinish is set only by CallbackAction, once the NoError
-                // count reaches the number of zip files found.
+                // _isDiscoveryAutomationFinish is set by CallbackAction once the NoError count
+                // reaches the number of zip files found, or by DoImport when it found none.
                 while (_isImport && !_isDiscoveryAutomationFinish) {
                     await Task.Delay (100).ConfigureAwait (true);
                 }
@@ -367,6 +367,8 @@ namespace BRAdmin.Installer {
             var zipFilePathList = GetZipFiles (zipFilePathFolder);
 
             _importTaskNumber = zipFilePathList.Count;
+            // With no zip file no import callback comes, so there is nothing to wait for.
+            _isDiscoveryAutomationFinish = _importTaskNumber == 0;
             foreach (var zipFilePath in zipFilePathList) {
                 // Imports run one at a time. _importCompleted starts true so the first import
                 // starts at once, and it is set true again only by a NoError callback.
