@@ -127,6 +127,20 @@ namespace UIModules.Tests
         }
 
         [Fact]
+        public void ARangeTheSectionRejectsIsReportedAsARangeError()
+        {
+            var range = new UnicastAddressRange(IPAddress.Parse("::1"), IPAddress.Parse("::2"));
+            var edited = new DeviceSearchSettings(unicastSettings: new DeviceSearchUnicastSettings(new IPAddress[0], new[] { range }, new string[0]));
+            var (target, ranges) = FromPage(new ConfigurationSectionDeviceTarget(), edited);
+            var vm = System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(DeviceDiscoveryMethodViewModel));
+            var check = typeof(DeviceDiscoveryMethodViewModel).GetMethod("IsOverCountOfTargetDevices", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+
+            var result = (Tuple<CheckIpv4AddressListResult, List<string>>)check.Invoke(vm, new object[] { target, ranges });
+
+            Assert.Equal(CheckIpv4AddressListResult.OtherError, result.Item1);
+        }
+
+        [Fact]
         public void AnAddressListFileGivesAddressesRangesAndNodeNames()
         {
             var listPath = iniPath + ".txt";

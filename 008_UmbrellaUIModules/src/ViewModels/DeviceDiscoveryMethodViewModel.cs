@@ -125,10 +125,11 @@ public class DeviceDiscoveryMethodViewModel : ViewModel, ISettingErrorCheck
         List<ConfigurationTargetIpRange> sectionDeviceTargetIpRanges)
     {
         // Single addresses, node names and the string form of each range are checked together, so
-        // the limit applies to their combined total.
+        // the limit applies to their combined total. A range the section rejected is null and
+        // reads as "-", which fails the check as a bad range.
         var ipAddressInputDeviceIps = sectionDeviceTarget.UnicastAddresses.Concat(
             sectionDeviceTargetIpRanges
-                .Select(r => $"{r.Start}-{r.End}")
+                .Select(r => $"{r?.Start}-{r?.End}")
                 .ToList())
             .ToList();
         var ipAddressListCheckResult = IpUtil.CheckIpv4AddressList(ipAddressInputDeviceIps, true);
