@@ -194,10 +194,9 @@ namespace Bralenix.ViewModels
 				}
 			});
 
-			// The permission-result subscription exists only when a name list is passed. Without
-			// one, OK with an existing file shows the waiting dialog but nothing here closes the
-			// window.
-			if (profileNameList != null)
+			// The permission-result subscription exists only for a dialog, that is when a window is
+			// passed, whose closing disposes it. List rows built without a window never run OK.
+			if (window != null)
 			{
 				this.CanRead = Models.DbModule.Current.CanReadSubject.ObserveOn(System.Windows.Application.Current.Dispatcher).Subscribe(canRead =>
 				{

@@ -13,9 +13,9 @@ using static Umbrella.Common.Data.DeviceActionScenario.DeviceActionScenarioData;
 namespace Bralenix.ViewModels
 {
     /// <summary>
-    /// Edit dialog for one certificate profile. With a profile name list, a positive read check
-    /// shows a waiting dialog and the result arrives later through the database module's
-    /// CanReadSubject; without one, only the path-free branch of OK can accept.
+    /// Edit dialog for one certificate profile. Shown in a window, a positive read check shows a
+    /// waiting dialog and the result arrives later through the database module's CanReadSubject;
+    /// list rows built without a window never run OK.
     /// </summary>
     public class ManageCertificateProfileViewModel : Livet.ViewModel
     {
@@ -190,9 +190,9 @@ namespace Bralenix.ViewModels
 
 
             // source check
-            if (profileNameList != null)
+            if (window != null)
             {
-                // Runs only when a name list is given. ObserveOn puts the handler on the UI thread
+                // Runs only when a window is given. ObserveOn puts the handler on the UI thread
                 // so it can close the window and show messages.
                 this.CanRead = Models.DbModule.Current.CanReadSubject
                     .ObserveOn(System.Windows.Application.Current.Dispatcher)
