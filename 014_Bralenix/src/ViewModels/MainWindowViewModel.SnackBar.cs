@@ -168,11 +168,6 @@ namespace Bralenix.ViewModels
 					// IsSearching is cleared first so the search state ends together with the notice.
 					case DeviceActionScenarioData.ActionType.Discover:
 					case DeviceActionScenarioData.ActionType.AddDeviceRemote:
-					case DeviceActionScenarioData.ActionType.FirmwareUpdateRequest:
-						IsSearching.Value = false;
-						DiscoverSnackBarSubjectOnNext(Resources.SNACKBAR_DISCOVER_FINISH, $"{command.AddDeviceNum.GetValueOrDefault()} {Resources.SNACKBAR_DISCOVER_FINISH_NEW_DEVICE}", Properties.Resources.Common_Button_Close);
-						break;
-					case DeviceActionScenarioData.ActionType.RebootDeviceRequest:
 						IsSearching.Value = false;
 						DiscoverSnackBarSubjectOnNext(Resources.SNACKBAR_DISCOVER_FINISH, $"{command.AddDeviceNum.GetValueOrDefault()} {Resources.SNACKBAR_DISCOVER_FINISH_NEW_DEVICE}", Properties.Resources.Common_Button_Close);
 						break;
@@ -181,6 +176,7 @@ namespace Bralenix.ViewModels
 						IsSearching.Value = false;
 						DiscoverSnackBarSubjectOnNext(Resources.SNACKBAR_REFRESH_FINISH, string.Empty, Properties.Resources.Common_Button_Close);
 						break;
+					case DeviceActionScenarioData.ActionType.FirmwareUpdateRequest:
 					case DeviceActionScenarioData.ActionType.ResponseApplyFirmware:
 						// Failure notices are shown only when task is given and its status is
 						// Aborted. In every other case, success included, no notice appears. The
@@ -202,6 +198,7 @@ namespace Bralenix.ViewModels
 							});
 						}
 						break;
+					case DeviceActionScenarioData.ActionType.RebootDeviceRequest:
 					case DeviceActionScenarioData.ActionType.ResponseApplySettings:
 						if (task != null && task.Status == TaskStatus.Aborted)
 						{
