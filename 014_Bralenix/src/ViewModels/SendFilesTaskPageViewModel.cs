@@ -225,9 +225,6 @@ namespace Bralenix.ViewModels
             // the handler.
             FilePath.Subscribe(x =>
             {
-                // This is called before the loop below refreshes Support, so package types are
-                // judged against the support marks from the previous evaluation.
-                DevicePasswordIsEnable.Value = IsDevicePasswordEnable();
                 var extension = FolderHelper.GetFileExtension(FilePath.Value)?.Replace(".", "");
 
                 var fpjlFile = FileType.Fpjl.ToString().Equals(extension, StringComparison.OrdinalIgnoreCase);
@@ -288,6 +285,8 @@ namespace Bralenix.ViewModels
                 // The warning column is shown when at least one selected device cannot take this
                 // file type.
                 SupportVisibility.Value = TargetDeviceList.List.ToList().Any(n => n.Support.Value == NotSupported) ? Visibility.Visible : Visibility.Collapsed;
+                // Judged after the loop above, so package types use this file's support marks.
+                DevicePasswordIsEnable.Value = IsDevicePasswordEnable();
                 // Password dialogs open only when some device can take the file and the page is
                 // not in detail mode. Cancelling one of them clears FilePath.
                 if (TargetDeviceList.List.ToList().Any(n => n.Support.Value != NotSupported) && !isShowDetail)
