@@ -285,8 +285,9 @@ namespace Bralenix.ViewModels
 		public (bool isAccept, ConfigurationSectionSmtpSettings setting) GetSetting()
 		{
 			SmtpSetting.CheckAndSet(config => config.ServerName, ServerName.Value);
-			// int.Parse throws if the port text is not a whole number.
-			SmtpSetting.CheckAndSet(config => config.ServerPort, int.Parse(ServerPort.Value));
+			// The port is the last whole number typed, as the connection check uses; other text
+			// is not taken, as the dialog's other number boxes do.
+			SmtpSetting.CheckAndSet(config => config.ServerPort, ServerPortNum.Value);
 			SmtpSetting.Auth = Auth.Value;
 			SmtpSetting.CheckAndSet(config => config.AuthUsername, AuthUsername.Value);
 			SmtpSetting.CheckAndSet(config => config.AuthPassword, AuthPassword.Value);
