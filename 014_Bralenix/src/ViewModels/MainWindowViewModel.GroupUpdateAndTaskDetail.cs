@@ -140,8 +140,17 @@ namespace Bralenix.ViewModels
             AzureProfileList.Value.Clear();
             this.Configuration.SectionAzureProfile.ForEach(configSectionAzureProfile =>
             {
-                this.AzureProfileList.Value.Add(new AzureProfileVm(configSectionAzureProfile, AllAzureDeviceList.Select(d => d.DeviceDataCopy).ToList(), azureDeviceIdList, true,
-                    configSectionAzureProfile.ProfileId == selectedAzureProfileId ? selectedAzureConnectType : SubGroupType.None));
+                var azureProfileVm = new AzureProfileVm(configSectionAzureProfile, AllAzureDeviceList.Select(d => d.DeviceDataCopy).ToList(), azureDeviceIdList, true,
+                    configSectionAzureProfile.ProfileId == selectedAzureProfileId ? selectedAzureConnectType : SubGroupType.None);
+                // The profile selected itself, and the expand state captured above, are restored
+                // as the connect type's selection is.
+                if (configSectionAzureProfile.ProfileId == selectedAzureProfileId)
+                {
+                    azureProfileVm.SetIsSelect(true);
+                }
+                var isExpanded = expandAndHiddenProfileIds.Any(x => x.Item1 == configSectionAzureProfile.ProfileId && x.Item2);
+                azureProfileVm.AzureConnectTypes.ToList().ForEach(t => t.IsExpanded.Value = isExpanded);
+                this.AzureProfileList.Value.Add(azureProfileVm);
             });
 
             AzureProfileList.ForceNotify();
