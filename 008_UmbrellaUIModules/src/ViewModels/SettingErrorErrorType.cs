@@ -15,7 +15,6 @@ namespace UmbrellaUIModules.ViewModels
         /// </summary>
         Error,
         // used by 014
-        Broadcast,
-        Unicast
+        Broadcast
     }
 }

@@ -1214,9 +1214,9 @@ namespace Bralenix.ViewModels
             // ユニキャスト
             var resultDiscovery = this.DeviceDiscoveryMethodVm.Value.GetErrors().ToList();
 
-            // Only unicast errors block saving. Broadcast errors are reported after acceptance by
-            // DisplayWarningMessage and never stop the save.
-            if (resultDiscovery.Any(d => d.errorType == SettingErrorErrorType.Unicast))
+            // Only unicast errors block saving: the discovery page reports them as Error. Broadcast
+            // errors are reported after acceptance by DisplayWarningMessage and never stop the save.
+            if (resultDiscovery.Any(d => d.errorType == SettingErrorErrorType.Error))
             {
                 errMsg.Add((Resources.ApplicationSettingsDlg_TabItem_Discovery, UmbrellaUIModules.Properties.Resources.SEARCH_SETTINGS_IP_UNICAST, resultDiscovery.FirstOrDefault().message));
             }
