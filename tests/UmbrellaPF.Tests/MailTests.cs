@@ -71,6 +71,20 @@ public class MailTests : IDisposable
         Assert.True(_sink.Messages.TryTake(out _, 5000));
     }
 
+    [Fact]
+    public async Task DeviceListTestMail_WithSslIgnoringTheCertificate_IsNotSentInClear()
+    {
+        var smtp = Smtp(_sink.Port);
+        smtp.Ssl = SmtpSettingSsl.SslIgnoreCertificate;
+        var profile = new ConfigurationSectionDeviceListProfile { OutputEmail = true, EmailFrom = "pf@example.com" };
+
+        var result = await new Umbrella.PF.BusinessLogic.DeviceListExport.DeviceListExport().DoDeviceListExportTestEmail(
+            profile, smtp, new ConfigurationSectionDeviceListColumn(), new ConfigurationSectionPreferences(), new List<DeviceData>(), "admin@example.com");
+
+        Assert.NotEqual(DeviceListExportStatus.Success, result);
+        Assert.Empty(_sink.Messages);
+    }
+
     public void Dispose()
     {
         _sink.Dispose();

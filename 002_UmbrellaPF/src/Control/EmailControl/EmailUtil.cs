@@ -56,22 +56,22 @@ namespace Umbrella.PF.Control.EmailControl
             var authType = smtpConfig.Auth == SmtpSettingAuth.None ? 
                 SmtpWrapper.AuthMethodType.AuthNone : SmtpWrapper.AuthMethodType.Login;
             var encryption = SmtpWrapper.EncryptionType.None;
-            // Only Ssl and Tls select an encryption type. Every other value, including ones not
-            // listed, keeps None.
+            // Ssl and SslIgnoreCertificate select SSL, Tls selects TLS. Every other value,
+            // including ones not listed, keeps None.
             switch (smtpConfig.Ssl)
             {
                 case SmtpSettingSsl.Ssl:
+                case SmtpSettingSsl.SslIgnoreCertificate:
                     encryption = SmtpWrapper.EncryptionType.Ssl;
                     break;
                 case SmtpSettingSsl.Tls:
                     encryption = SmtpWrapper.EncryptionType.Tls;
                     break;
-                case SmtpSettingSsl.SslIgnoreCertificate:
                 case SmtpSettingSsl.None:
                 default:
                     break;
             }
-            var certificate = smtpConfig.SslVerifyCertificate;
+            var certificate = smtpConfig.SslVerifyCertificate && smtpConfig.Ssl != SmtpSettingSsl.SslIgnoreCertificate;
             var smtp = new SmtpWrapper(host, port, authType, encryption, certificate, username, password);
             // The second-to-last argument reads as "<product name> Ver.<version>". Both parts are
             // read through AppInfo from Pro4RegistryPath.
