@@ -85,6 +85,16 @@ public class MailTests : IDisposable
         Assert.Empty(_sink.Messages);
     }
 
+    [Fact]
+    public void SmtpTestMail_WithSslIgnoringTheCertificate_IsNotSentInClear()
+    {
+        var smtp = Smtp(_sink.Port);
+        smtp.Ssl = SmtpSettingSsl.SslIgnoreCertificate;
+
+        Assert.False(Umbrella.PF.BusinessLogic.Test.SmtpTest.SendEmailTest("t", "pf@example.com", "admin@example.com", smtp));
+        Assert.Empty(_sink.Messages);
+    }
+
     public void Dispose()
     {
         _sink.Dispose();

@@ -111,17 +111,17 @@ namespace Umbrella.PF.Control.EmailControl
             switch (smtpConfig.Ssl)
             {
                 case SmtpSettingSsl.Ssl:
+                case SmtpSettingSsl.SslIgnoreCertificate:
                     encryption = SmtpWrapper.EncryptionType.Ssl;
                     break;
                 case SmtpSettingSsl.Tls:
                     encryption = SmtpWrapper.EncryptionType.Tls;
                     break;
-                case SmtpSettingSsl.SslIgnoreCertificate:
                 case SmtpSettingSsl.None:
                 default:
                     break;
             }
-            var certificate = smtpConfig.SslVerifyCertificate;
+            var certificate = smtpConfig.SslVerifyCertificate && smtpConfig.Ssl != SmtpSettingSsl.SslIgnoreCertificate;
             var smtp = new SmtpWrapper(host, port, authType, encryption, certificate, username, password);
             // Only the last path segment reaches the wrapper, and the attachment body still comes
             // from fileContent. An empty path gives an empty name. On .NET Framework, a path with
