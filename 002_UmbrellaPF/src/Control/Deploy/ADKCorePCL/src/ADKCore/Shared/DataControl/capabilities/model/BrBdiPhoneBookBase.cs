@@ -8,7 +8,8 @@ using Umbrella.PF.Control.Deploy.ADKCorePCL.src.ADKCore.Shared.Common.DeviceCont
 namespace Umbrella.PF.Control.Deploy.ADKCorePCL.src.ADKCore.Shared.DataControl.capabilities.model
 {
     /// <summary>
-    /// Checker used for BrBdiGeneralBook lookups. Name matching comes from BrStringNameChecker.
+    /// Checker used for BrBdiGeneralBook lookups. Name matching comes from BrStringNameChecker;
+    /// the book's type must match as well, in the same way.
     /// </summary>
     public class BrGeneralBookChecker<TITEM> : BrStringNameChecker<TITEM>, IBrFindAllChecker<TITEM>
     {
@@ -18,6 +19,11 @@ namespace Umbrella.PF.Control.Deploy.ADKCorePCL.src.ADKCore.Shared.DataControl.c
             base(name)
         {
             this.mType = type;
+        }
+
+        public override bool Equal(TITEM item2)
+        {
+            return base.Equal(item2) && item2 is IBrNameBdiType<string> book && string.Equals(book.getType(), mType, StringComparison.OrdinalIgnoreCase);
         }
     }
 
