@@ -417,16 +417,18 @@ namespace SettingCommand
                                 AuthPassword = configurationControl.SectionSmtpSettings.AuthPassword,
                                 Ssl = ((Func<SmtpConfig.SettingSsl>)(() =>
                                 {
-                                    // The Tls setting maps to Automatic rather than On; any other
+                                    // The Tls setting maps to Automatic rather than On; SSL with
+                                    // the certificate ignored to On without the check; any other
                                     // value disables SSL.
                                     switch (configurationControl.SectionSmtpSettings.Ssl)
                                     {
+                                        case SmtpSettingSsl.SslIgnoreCertificate:
                                         case SmtpSettingSsl.Ssl: return SmtpConfig.SettingSsl.On;
                                         case SmtpSettingSsl.Tls: return SmtpConfig.SettingSsl.Automatic;
                                         default: return SmtpConfig.SettingSsl.Off;
                                     }
                                 }))(),
-                                SslVerifyCertificate = configurationControl.SectionSmtpSettings.SslVerifyCertificate
+                                SslVerifyCertificate = configurationControl.SectionSmtpSettings.SslVerifyCertificate && configurationControl.SectionSmtpSettings.Ssl != SmtpSettingSsl.SslIgnoreCertificate
                             };
 
                             var emailCallbackResult = SendEmail.Send(
