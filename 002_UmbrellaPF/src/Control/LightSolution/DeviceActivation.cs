@@ -73,13 +73,15 @@ namespace Umbrella.PF.Control.LightSolution
                     byte[] pjl = tmpRet.PjlData;
                     ServerControllerStatus ret = tmpRet.Status;
                     string message1 = tmpRet.Message;
-                    // A server failure or a missing PJL marks the device ServerError but does not
-                    // stop the loop. A later command id can still overwrite this result.
+                    // A server failure or a missing PJL marks the device ServerError and, like
+                    // a failed send, ends processing for this device.
                     if (ret != ServerControllerStatus.Success || pjl == null)
                     {
                         dev.UmbrellaResult = CallbackResult.ServerConnectionError;
                         status = ret;
                         message = message1;
+                        Logger.Debug(LogCategory.LightSolution, $"SendPjlFile end ({dev.ModelName}, {dev.IpAddress}, {dev.Serial})");
+                        return;
                     } else
                     {
                         DeviceData data = new DeviceData()
