@@ -309,7 +309,7 @@ namespace SettingCommand
             );
 
             // Start authorization and wait for result
-            Task.Run(() =>
+            OAuthState state = Task.Run(() =>
             {
                 // Completion is signalled through the event, not a return value, so this source
                 // bridges the event to a task that can be waited on.
@@ -329,13 +329,13 @@ namespace SettingCommand
 
                 _authorizeServices.StartAuthorize();
 
-                // Task.Run unwraps this inner task, so the Wait below lasts until the event fires,
-                // not just until StartAuthorize returns.
+                // Task.Run unwraps this inner task, so the Result below waits until the event
+                // fires, not just until StartAuthorize returns.
                 return tcs.Task;
-            }).Wait();
+            }).Result;
 
-            // Outcomes are reported through the log lines, not through the exit code.
-            return 0;
+            // Outcomes are reported through the log lines; only a successful sign-in exits with 0.
+            return state == OAuthState.Success ? 0 : 1;
         }
 
         /// <summary>
